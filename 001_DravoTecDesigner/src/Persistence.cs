@@ -1,0 +1,76 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+
+namespace DravoTec.Designer {
+
+	/// <summary>
+	/// Contract for reading and writing designer state through named properties; each Serialize
+	/// overload both loads and saves via its ref or return value.
+	/// </summary>
+	public interface IPersistBase : IDisposable {
+		/// <summary>
+		/// Value overloads take a default, so a writer can skip values equal to it and a reader can
+		/// fall back to it.
+		/// </summary>
+		bool Serialize(string propertyName, ref bool b, bool bDefault);
+		bool Serialize(string propertyName, ref short n, short nDefault);
+		bool Serialize(string propertyName, ref int n, int nDefault);
+		bool Serialize(string propertyName, ref double d, double dDefault);
+		bool Serialize(string propertyName, ref float f, float fDefault);
+		bool Serialize(string propertyName, ref string s);
+		bool Serialize(string propertyName, ref Color clr);
+		bool Serialize(string propertyName, ref Font font);
+		bool Serialize(string propertyName, ref Image img);
+		bool Serialize(string propertyName, ref Point point);
+		/// <summary>
+		/// Enums can't be passed by ref as a base type, so the value travels in and out through the
+		/// return value.
+		/// </summary>
+		Enum Serialize(string propertyName, Enum obj, Enum objDefault);
+		object Serialize(string propertyName, object obj, string typeName, ObjFlags flags);
+		PersFlags Flags { get; set; }
+		int FileContents { get; set; }
+		int FileVersion { get; set; }
+		CultureInfo Culture { get; set; }
+		EventHandler CreateObjectDelegate { get; set; }
+		bool Start(object objMain, string sSignature, PersFlags flagsInit);
+		bool CanSerialize(string propertyName);
+		bool OpenElement(string name);
+		void CloseElement();
+	}
+
+	/// <summary>
+	/// One method serves both directions; the saving flag tells the implementer whether pers is
+	/// being written or read.
+	/// </summary>
+	public interface IPersistable {
+		void Serialize(bool saving, IPersistBase pers);
+	}
+
+	/// <summary>
+	/// Bit flags; combine with bitwise OR.
+	/// </summary>
+	[Flags]
+	public enum ObjFlags : int {
+		None = 0,
+		PrefixName = 1,
+		Reference = 2,
+		Collection = 4,
+		NoCode = 8,
+		NoName = 16,
+		Array = 32,
+		External = 64,
+		NoType = 128,
+		Reuse = 256,
+		ItemType = 512,
+	}
+
+	[Flags]
+	public enum PersFlags : int {
+		KeepOldValues = 1,
+		User = 2,
+		FullName = 4,
+		Java = 16,
+	}
+}

@@ -1,0 +1,71 @@
+using DravoTec.Designer.Gauge.Services;
+using System.Collections;
+using System.Drawing;
+
+internal class StartAngleScale : SliderCustomizer
+{
+    /// <summary>
+    /// Reads the applied start angle for the current value and reports which source supplied it.
+    /// </summary>
+    private float APS(GaugeRenderer p, out string whatSource)
+    {
+        return ((IAppliedStartAngleService) p.GetServices().GetService(typeof(IAppliedStartAngleService))).AppliedStartAngle(this.currentValue, p.GetScaleIndex(), out whatSource);
+    }
+
+    public override void ApplyAngles(object value, GaugeRenderer p)
+    {
+        IRadialScaleAppliedAnglesService service = (IRadialScaleAppliedAnglesService) p.GetServices().GetService(typeof(IRadialScaleAppliedAnglesService));
+        // The incoming value is ignored; the handle always takes the scale's applied start angle.
+        base.ApplyAngles(service.AppliedStartAngle(p.GetScaleIndex()), p);
+    }
+
+    protected override void Refresh(GaugeRenderer p)
+    {
+        string str;
+        // The source name is discarded here and only used for the trace label.
+        this.currentValue = this.APS(p, out str);
+    }
+
+    protected override float[] GetTickValues(GaugeRenderer p)
+    {
+        // Without a visible border or with limits ignored, the default ticks apply.
+        IRadialBorderService service = (IRadialBorderService) p.GetServices().GetService(typeof(IRadialBorderService));
+        if (!service.Visible || service.IgnoreAllowableStartAndSweepAngle)
+        {
+            return base.GetTickValues(p);
+        }
+        // Walks down from the allowable start in 10 degree steps until passing start plus sweep,
+        // then adds that end point. A negative sweep is needed to reach the end, for example start
+        // 90 and sweep -40 gives 90, 80, 70, 60, 50.
+        ArrayList values = new ArrayList();
+        float allowableStartAngle = service.AllowableStartAngle;
+        values.Add(allowableStartAngle);
+        while (true)
+        {
+            allowableStartAngle -= 10.0f;
+            if (allowableStartAngle < (service.AllowableStartAngle + service.AllowableSweepAngle))
+            {
+                values.Add(GaugeDesignerHelpers.NormalizeAngleSingle(service.AllowableStartAngle + service.AllowableSweepAngle));
+                return (float[]) values.ToArray(typeof(float));
+            }
+            values.Add(GaugeDesignerHelpers.NormalizeAngleSingle(allowableStartAngle));
+        }
+    }
+
+    public override void DrawLabel(GaugeRenderer p, Graphics g)
+    {
+        base.DrawLabel(p, g);
+        p.DrawTick(GaugeDesignerHelpers.NormalizeAngleSingle(this.GetAngle()), Color.Red, "", g, true);
+        IDrawingTraceService service = (IDrawingTraceService) p.GetServices().GetService(typeof(IDrawingTraceService));
+        if ((service != null) && service.IsEnabled)
+        {
+            service.SetDefaultGraphics(g);
+            // The trace label shows which source produced the applied start angle, drawn at angle
+            // zero.
+            string str;
+            this.APS(p, out str);
+            p.DrawTick(0.0f, Color.DarkGray, str, g, false);
+            service.Reset();
+        }
+    }
+}

@@ -1,0 +1,245 @@
+using System;
+using System.Text;
+using DravoTec.WinForms.Internal;
+using System.ComponentModel;
+using System.Drawing;
+
+namespace DravoTec.WinForms 
+{
+    /// <summary>
+    /// Represents a general axis section which defines text color, grids and link.
+    /// </summary>
+    public abstract class AxisSectionBase : 
+        MarshalByRefObject, 
+        IRequiresAmbient, 
+        IUIObject
+    {
+        IAmbient pa;
+        AmbientColor pb;
+        Grids pc;
+        Link d;
+        int e;
+
+        /// <summary>
+        /// Without an ambient, Repaint does nothing and TextColor follows only the AmbientColor's
+        /// own fallback.
+        /// </summary>
+        internal AxisSectionBase() : this(null) {
+        }
+
+        internal AxisSectionBase(IAmbient A_0) 
+        {
+            pa = A_0;
+            // Grids receive the same ambient at construction; SetAmbient later pushes a
+            // replacement to them.
+            pc = new Grids(A_0);
+            // The text color starts unset, so it reads from the shared axis color until a value is
+            // assigned.
+            pb = new AmbientColor(ElementColor.Axis);
+        }
+
+        /// <summary>
+        /// Initializes the control with the given Ambient. Intended for internal use by the underlying controls only.
+        /// </summary>
+        /// <param name="ambient">Ambient to be applied to current instance.</param>
+        protected void SetAmbient(IAmbient ambient)
+        {
+            pa = ambient;
+            // The grids must follow the new ambient, or they keep drawing against the old one.
+            AmbientUtils.SetAmbient(pc, Ambient);
+            // The link is created lazily, so it is only rebound when it already exists.
+            if (d != null) 
+            {
+                d.Init(this, (ILinkHost)pa);
+            }
+        }
+
+        void IRequiresAmbient.SetAmbient(IAmbient A_0)
+        {
+            SetAmbient(A_0);
+        }
+
+        /// <summary>
+        /// Gets/sets the level of disabled repainting. 0 means that repaint is enabled. Every increase of 
+        /// <see cref="RepaintDisable"/> must be followed by a decrease after the modification is finished.
+        /// </summary>
+        protected int RepaintDisable {
+            get {
+                return e;
+            }
+            set {
+                // No bounds check here; callers must pair each increment with a decrement, or
+                // repainting stays off.
+                e = value;
+            }
+        }
+
+        ///<summary>Invalidates the underlying <see cref="IAmbientDisplay"/> instance.</summary>
+        protected void Repaint()
+        {
+            if (pa != null && e == 0)
+            {
+                ((IAmbientDisplay)pa).Repaint();
+            }
+        }
+
+        /// <summary>
+        /// Repaints with the given <paramref name="flags"/>.
+        /// </summary>
+        /// <param name="flags">repaint flags</param>
+        protected void Repaint(RepaintFlags flags)
+        {
+            if (pa != null && e == 0)
+            {
+                pa.Repaint(flags);
+            }
+        }
+
+        internal IAmbient Ambient {
+            get {
+                return pa;
+            }
+        }
+
+        /// <summary>
+        /// Serializes section to the given <paramref name="persistence"/> object.
+        /// </summary>
+        /// <param name="persistence">persist object</param>
+        protected void SerializeSectionBase (IPersistBase persistence) {
+            // Grids and link are always written, while the text color is written only when the
+            // file carries colors and styles.
+            FileContents content = (FileContents) persistence.FileContents;
+            // The result is assigned back because reading may return a new instance instead of
+            // updating the existing one.
+            pc = (Grids) persistence.Serialize("Grids", pc, "Grids", ObjFlags.None);
+            this.d = (Link) persistence.Serialize("Link", this.d, null, ObjFlags.None);
+            if ((content & FileContents.ColorsAndStyles) != 0) 
+            {
+                pb.Serialize ("TextColor", persistence);
+            }
+        }
+
+        /// <summary>
+        /// Gets/sets the title text color for the axis. Use the Color.Empty to restore the Ambient color.
+        /// By default, DravoTec adjusts the text color depending on the <see cref="BaseChart.BackColor"/> or the axis <see cref="ColorRect.Color2"/>
+        /// settings.
+        /// </summary>
+        [
+        NotifyParentProperty(true),
+        EldevexDescription("AxisSectionBase.TextColor"),
+        ]
+        public Color TextColor {
+            get {
+                return pb.Get(pa);
+            }
+            set {
+                // Setting Color.Empty returns the color to the ambient default.
+                pb.Set(value);
+                Repaint();
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public bool ShouldSerializeTextColor() {
+            // Only an explicitly set color is written by the designer; an inherited one is left
+            // out.
+            return !pb.IsFromAmbient;
+        }
+
+        /// <summary>
+        /// Gets <see cref="Grids"/> details for this axis.
+        /// </summary>
+        [
+        DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
+        NotifyParentProperty(true),
+        EldevexDescription("AxisSectionBase.Grid")
+        ]
+        public Grids Grids {
+            get {
+                return pc;
+            }
+        }
+
+        /// <summary>
+        /// Gets the <see cref="Link"/> properties for this axis. The properties are meaningful only if <see cref="Link.Enabled"/> is true.
+        /// </summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
+        public Link Link {
+            get {
+                if (d == null) 
+                {
+                    // Created on first access so sections that never use a link hold none; this
+                    // needs the ambient to be an ILinkHost.
+                    d = new Link(this, (ILinkHost)this.Ambient, false);
+                }
+                return d;
+            }
+        }
+
+        HitType IHitTestElement.HitType {
+            get {
+                return HitType.None;
+            }
+        }
+
+        object IHitTestElement.ContextData {
+            get {
+                return null;
+            }
+        }
+
+        int IUIObject.GetCommandMenu()
+        {
+            return -1;
+        }
+
+        void IUIObject.OnCommandEvent(object A_0, CommandsEventArgs A_1, ref bool A_2)
+        {
+        }
+
+        string IUIObject.GetString(UIString A_0)
+        {
+            return null;
+        }
+
+        object IUIObject.GetValue(UIValue A_0)
+        {
+            switch (A_0) 
+            {
+                case UIValue.Doc_LinkObject:
+                    // The raw field is returned, so this yields null instead of creating a link.
+                    return d;
+                case UIValue.Gal_TextColor:
+                    return this.TextColor;
+            }
+            return null;
+        }
+
+        internal void HandleCommand(object A_0, CommandsEventArgs A_1)
+        {
+            switch ((CommandId)A_1.nID)
+            {
+                case CommandId.TextColor:
+                    Color b = TextColor;
+                    // Only the palette's RGB is taken; the current alpha is carried over so
+                    // transparency survives a palette pick.
+                    TextColor = ChartUtils.a(b.A, Ambient.GetPaletteColor(A_1.nID2));
+                    break;
+                case CommandId.AxisGrid:
+                    // Toggles only the major grid; minor grid visibility is untouched.
+                    this.Grids.Major.Visible = !this.Grids.Major.Visible;
+                    break;
+                default:
+                    // Unknown commands are flagged to continue so another handler can process
+                    // them.
+                    A_1.bContinue = true;
+                    break;
+            }
+        }
+
+        bool IUIObject.MouseTrack(int A_0, int A_1)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,774 @@
+/*
+ * Connects the chart control to its inner parts. The host interfaces that adornments, data, the
+ * docked-bar frame and the container call back on either forward to hitTestRoot, the inner window
+ * that invalidates and hit-tests, or turn the request into pending repaint flags through
+ * ApplyRepaintFlags. Keyboard and mouse-wheel input scroll AxisX and AxisY and raise OnUserScroll,
+ * unless a keyboard extension consumes the event or highlighting is active. ShowHighlight and
+ * ReleaseHighlight work as a pair, sharing the isLoaded flag and a lock count on the highlight
+ * manager. OnPaint recalculates the layout only when the Window flag is pending, then lets the
+ * frame paint. Export sends the chart to a stream or to the clipboard.
+ */
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Design;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Security;
+using System.Text;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using IList = System.Collections.IList;
+using IDictionary = System.Collections.IDictionary;
+using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Internal.Highlight;
+using DravoTec.WinForms.Adornments;
+
+namespace DravoTec.WinForms
+{
+	/// <summary>
+	/// Chart object
+	/// </summary>
+	public partial class Chart : Control, 
+		IDeserializationCallback,
+		IFrameClient, 
+		IAdornmentHost, 
+		IContainerX, 
+		IDualData, 
+		IDataAmbient, 
+		IPaintDCHost, 
+		IPersistable,
+		ISerializable,
+		ISupportInitialize,
+		IChartControl
+	{
+		#region Private
+
+		/// <summary>
+		/// Returns a static PointAttributes for the gallery, created on first use and then shared
+		/// by every chart, so changing a returned object changes it for all callers. Any gallery
+		/// other than Lines, Bar and Pie gets null.
+		/// </summary>
+		internal static PointAttributes ResolvePointAttributes(Gallery A_0, object A_1)
+		{
+			bool flag = false;
+			IHighlightManager dt = null;
+			switch (A_0)
+			{
+				case Gallery.Lines:
+					if (Chart.sharedPointAttributes == null)
+					{
+						sharedPointAttributes = new PointAttributes();
+						sharedPointAttributes.Line.Width = 2;
+						sharedPointAttributes.MarkerSize = 4;
+					}
+					return Chart.sharedPointAttributes;
+
+				case Gallery.Bar:
+					if (Chart.sharedPointAttributes2 == null)
+					{
+						sharedPointAttributes2 = new PointAttributes();
+					}
+					return Chart.sharedPointAttributes2;
+
+				// For Pie the choice depends on A_1. If A_1 is an IHighlightManager that reports
+				// series highlighting as anything but Highlightable.No, the bordered variant
+				// without BetweenSegments is returned. A null A_1, or one that is not a manager,
+				// falls through to the variant with borders between segments.
+				case Gallery.Pie:
+					flag = false;
+					dt = A_1 as IHighlightManager;
+					if (dt != null)
+					{
+						flag = dt.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No;
+					}
+					if (flag)
+					{
+						if (Chart.sharedPointAttributes4 == null)
+						{
+							sharedPointAttributes4 = new PointAttributes();
+							sharedPointAttributes4.Border.Width = 2;
+						}
+						return Chart.sharedPointAttributes4;
+					}
+					if (Chart.sharedPointAttributes3 == null)
+					{
+						sharedPointAttributes3 = new PointAttributes();
+						sharedPointAttributes3.Border.BetweenSegments = true;
+						sharedPointAttributes3.Border.Width = 2;
+					}
+					return Chart.sharedPointAttributes3;
+			}
+			return null;
+		}
+		
+		/// <summary>
+		/// Does nothing when highlighting is disabled. Otherwise it highlights A_0, sets isLoaded,
+		/// takes one lock on the manager and suppresses commandRouter, in that order.
+		/// </summary>
+		internal void ShowHighlight(IUIObject A_0)
+		{
+			IHighlightManager hm = this.highlightAttributes;
+			if (!this.highlightAttributes.Enabled) return;
+			hm.ShowHighlightedObject(A_0 ,MouseButtons.Right);
+			this.isLoaded = true;
+			hm.Lock(1);
+			this.commandRouter.Suppressed = true;
+		}
+
+		/// <summary>
+		/// The isLoaded guard makes Lock(-1) run once per ShowHighlight, so a release without a
+		/// show, or a second release, leaves the lock count alone. A_0 true also clears the current
+		/// highlight.
+		/// </summary>
+		internal void ReleaseHighlight(bool A_0)
+		{
+			IHighlightManager hm = null;
+			if ( this.isLoaded ) 
+			{
+				this.isLoaded = false;
+				hm = this.highlightAttributes;
+				hm.Lock(-1);
+				if ( A_0 ) 
+				{
+					hm.ClearHighlight(null);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Each call creates a new Graphics for the control and wraps it in GraphicsEx.
+		/// </summary>
+		private IGraphicsEx CreateGraphicsEx()
+		{
+			return new GraphicsEx(this.CreateGraphics());
+		}
+
+		#region Anonymous IAmbientDisplay
+
+		void IAmbientDisplay.ShowContextMenu(Point A_0, IUIObject A_1, bool A_2)
+		{
+			this.hitTestRoot.ShowContextMenu(A_0, A_1, A_2);
+		}
+		
+		#endregion
+		#region Anonymous IAmbient
+
+		void IAmbient.SetFocus()
+		{
+			this.Focus();
+		}
+
+		#endregion
+		#region Anonymous IDataAmbient
+		
+		/// <summary>
+		/// After repainting the point through hitTestRoot, a visible dataGrid bar is repainted too,
+		/// so it is redrawn together with the plot.
+		/// </summary>
+		void IDataAmbient.InvalidatePoint(int A_0, GalleryProp A_1, bool A_2, bool A_3, int A_4)
+		{
+			this.hitTestRoot.InvalidatePoint(A_0, A_1, A_2, A_3, A_4);
+			if (ChartCommands.IsBarVisible(this.dataGrid))
+			{
+				this.dataGrid.Repaint();
+			}
+		}
+		void IDataAmbient.ScrollPlotArea(int A_0, bool A_1, bool A_2)
+		{
+			this.hitTestRoot.ScrollPlotArea(A_0, A_1, A_2);
+		}
+		/// <summary>
+		/// Has three outcomes: null when no DataSource is set, an empty collection when a source is
+		/// set but no provider resolves for it, and the provider's item properties otherwise.
+		/// </summary>
+		PropertyDescriptorCollection IDataAmbient.CurrentDataSourceColumns
+		{
+			get
+			{
+				if (this.DataSource == null)
+					return null;
+
+				IDataProvider dp = this.DataSourceSettings.ResolveDataProvider();
+				if (dp == null)
+					return new PropertyDescriptorCollection(new PropertyDescriptor[0]);
+
+				return dp.GetItemProperties();
+			}
+		}
+
+		/// <summary>
+		/// Detects a provider for any object A_0, not the chart's own DataSource. When no provider
+		/// is found it returns null rather than an empty collection.
+		/// </summary>
+		PropertyDescriptorCollection IDataAmbient.GetDataSourceColumns(object A_0)
+		{
+			IDataProvider dp = DravoTec.WinForms.DataSourceSettings.DetectDataProvider(A_0, this);
+			if (dp == null)
+				return null;
+
+			return dp.GetItemProperties();
+		}
+
+		#endregion
+		#region Anonymous IAdornmentHost
+		/// <summary>
+		/// A_0 true asks for a layout-level update, which is Layout when A_1 is also true and
+		/// Window otherwise. A_0 false asks only for Repaint, which OnPaint does not treat as a
+		/// layout request.
+		/// </summary>
+		void IAdornmentHost.OnAdornmentDirty(bool A_0, bool A_1)
+		{
+			if (A_0)
+			{
+				this.ApplyRepaintFlags(A_1 ? RepaintFlags.Layout : RepaintFlags.Window);
+				return;
+			}
+			this.ApplyRepaintFlags(RepaintFlags.Repaint);
+		}
+		
+		void IAdornmentHost.RecalcLayout(bool A_0)
+		{
+			this.ApplyRepaintFlags(A_0 ? RepaintFlags.Layout : RepaintFlags.Window);
+		}
+
+		#endregion
+		#region Anonymous IContainerX
+
+		Graphics IContainerX.CreateGraphics()
+		{
+			if ( this.hitTestRoot != null ) 
+			{
+				return this.hitTestRoot.CreateGraphics();
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Ignored while RepaintDeferred is set. An empty rectangle invalidates the whole
+		/// hitTestRoot window. After invalidating, Paint is recorded in scaleInfo.m_pendingUpdates.
+		/// </summary>
+		void IContainerX.Invalidate(Rectangle A_0)
+		{
+			if ( (this.internalFlags & ChartFlags.RepaintDeferred) != 0 ) 
+			{
+				return;
+			}
+			if ( !A_0.IsEmpty ) 
+			{
+				this.hitTestRoot.Invalidate(A_0);
+			}
+			else
+			{
+				this.hitTestRoot.Invalidate();
+			}
+			ChartScaleInfo vm = this.scaleInfo;
+			vm.m_pendingUpdates |= RepaintFlags.Paint;
+		}
+
+		object IContainerX.Window
+		{
+			get
+			{
+				return this.hitTestRoot;
+			}
+		}
+
+		#endregion
+		#region Anonymous IFrameClient
+
+		/// <summary>
+		/// Handles each layout stage. PreLayoutPaint rebuilds the algorithm and runs PaintLayout,
+		/// telling it whether the Print flag is set and passing A_0.m_rect by reference. PreLayout
+		/// requests Recalc. Layout moves hitTestRoot to the rectangle in A_0 and requests a legend
+		/// rebuild. LayoutPaint only requests an algorithm rebuild. Any other state is ignored.
+		/// </summary>
+		void IFrameClient.LayoutClient(BarLayoutEventArgs A_0, LayoutClientState A_1)
+		{
+			switch (A_1)
+			{
+				case LayoutClientState.PreLayoutPaint:
+					this.ApplyRepaintFlags(RepaintFlags.RebuildAlgorthim);
+					this.PaintLayout(A_0.m_gx, ((A_0.m_flags & LayoutFlag.Print) != 0), ref A_0.m_rect);
+					return;
+				case LayoutClientState.PreLayout:
+					this.ApplyRepaintFlags(RepaintFlags.Recalc);
+					return;
+				case LayoutClientState.Layout:
+					this.hitTestRoot.SetBounds(A_0.m_rect.X, A_0.m_rect.Y, A_0.m_rect.Width, A_0.m_rect.Height);
+					this.ApplyRepaintFlags(RepaintFlags.RebuildLegend);
+					return;
+				case LayoutClientState.LayoutPaint:
+					this.ApplyRepaintFlags(RepaintFlags.RebuildAlgorthim);
+					return;
+			}
+		}
+
+		#endregion
+		#region Anonymous IChartControl
+
+		/// <summary>
+		/// Routes hit-tested mouse events through the control's own protected On methods, so
+		/// overrides and event subscribers receive them as the chart's events.
+		/// </summary>
+		void IChartControl.MouseDown(HitTestEventArgs A_0)
+		{
+			this.OnMouseDown(A_0);
+		}
+
+		void IChartControl.MouseUp(HitTestEventArgs A_0)
+		{
+			this.OnMouseUp(A_0);
+		}
+
+		void IChartControl.MouseMove(HitTestEventArgs A_0)
+		{
+			this.OnMouseMove(A_0);
+		}
+
+		void IChartControl.MouseClick(HitTestEventArgs A_0)
+		{
+			this.OnMouseClick(A_0);
+		}
+
+		void IChartControl.MouseDoubleClick(HitTestEventArgs A_0)
+		{
+			this.OnMouseDoubleClick(A_0);
+		}
+
+		#endregion
+		
+		#region Events
+		/// <summary>
+		/// Follows the parent's BackColor. It falls back to white when there is no parent or when
+		/// reading the parent throws SecurityException.
+		/// </summary>
+		private Color DefaultPageColor
+		{
+			get
+			{
+				Color color;
+				try
+				{
+					if (this.Parent != null)
+					{
+						color = this.Parent.BackColor;
+					}
+					else
+					{
+						color = Color.White;
+					}
+				}
+				catch (SecurityException)
+				{
+					color = Color.White;
+				}
+				return color;
+			}
+		}
+		
+		/// <summary>
+		/// Notifies user after the mouse cursor enters the Chart object.
+		/// </summary>
+		/// <param name="e">A <see cref="EventArgs"/> that contains the event's data. </param>
+		protected internal void OnMouseEnter(EventArgs e)
+		{
+			base.OnMouseEnter(e);
+		}
+
+		/// <summary>
+		/// Notifies user after the mouse cursor leaves the Chart object.
+		/// </summary>
+		/// <param name="e">A <see cref="EventArgs"/> that contains the event's data. </param>
+		protected internal void OnMouseLeave(EventArgs e)
+		{
+			base.OnMouseLeave(e);
+		}
+
+		/// <summary>
+		/// Notifies user the chart has received the focus.
+		/// </summary>
+		/// <param name="e">A <see cref="EventArgs"/> that contains the event's data.</param>
+		protected override void OnGotFocus(EventArgs e)
+		{
+			// A keyboard extension that reports handling SetFocus (passed true on gaining focus)
+			// stops base.OnGotFocus, so GotFocus subscribers are not notified.
+			if (this.extensionItems != null && this.extensionItems.CallMethod(ExtensionTarget.Keyboard, IKeyboardXMethod.SetFocus, new object[]
+			{
+				true
+			}))
+			{
+				return;
+			}
+			base.OnGotFocus(e);
+		}
+
+		/// <summary>
+		/// Notifies user the chart has lost the focus.
+		/// </summary>
+		/// <param name="e">A <see cref="EventArgs"/> that contains the event's data.</param>
+		protected override void OnLostFocus(EventArgs e)
+		{
+			// Same as OnGotFocus with false: an extension that handles the loss of focus stops
+			// base.OnLostFocus.
+			if (this.extensionItems != null && this.extensionItems.CallMethod(ExtensionTarget.Keyboard, IKeyboardXMethod.SetFocus, new object[]
+			{
+				false
+			}))
+			{
+				return;
+			}
+			base.OnLostFocus(e);
+		}
+
+		/// <summary>
+		/// Notifies user the mouse scroll hweel changed.
+		/// </summary>
+		/// <param name="e">A <see cref="MouseEventArgs"/> that contains the event's data.</param>
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			// Windows reports wheel movement in steps of 120 per notch, so the integer division
+			// counts notches: a Delta of 240 moves two positions, and a partial Delta of 60 moves
+			// none. On a non-horizontal chart a forward notch lowers AxisX.ScrollPosition by 1; on
+			// a horizontal chart it raises it.
+			base.OnMouseWheel(e);
+			if (this.scaleInfo.m_bHorizontal)
+			{
+				this.AxisX.ScrollPosition += e.Delta / 120;
+			}
+			else
+			{
+				this.AxisX.ScrollPosition -= e.Delta / 120;
+			}
+			// Raised after every wheel event, including those whose delta divided to zero.
+			this.OnUserScroll(new AxisEventArgs(this.AxisX));
+		}
+		
+		/// <summary>
+		/// Notifies user a key was pressed.
+		/// </summary>
+		/// <param name="e">A <see cref="KeyEventArgs"/> that contains the event's data.</param>
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			#region KeyboardHookMethods
+			// Extensions get the first look at the key. When one reports handling it, neither base
+			// processing nor scrolling runs.
+			if (this.extensionItems != null && this.extensionItems.CallMethod(ExtensionTarget.Keyboard, IKeyboardXMethod.KeyDown, new object[]
+			{
+				e
+			}))
+			{
+				return;
+			}
+			#endregion
+			base.OnKeyDown(e);
+
+			int dx = 0;
+			int dy = 0;
+			// A KeyDown subscriber that sets Handled turns off the built-in highlight and scroll
+			// keys for that press.
+			if (e.Handled)
+			{
+				return;
+			}
+
+			#region Highlight
+			// While highlighting is active, keys drive the highlight manager instead of scrolling.
+			if (this.highlightAttributes.IsHighlighting)
+			{
+				this.highlightAttributes.HandleKey(true, e, this.hitTestRoot);
+				return;
+			}
+			#endregion
+
+			switch (e.KeyCode)
+			{
+				// End moves to ScrollSize. For example, with ScrollSize 50 and position 12, dx is
+				// 38. Page keys move by m_nNumMark / CurrentStep truncated to int, so 10 marks
+				// with a step of 2 gives 5.
+				case Keys.End:
+					dx = this.AxisX.ScrollSize - this.AxisX.ScrollPosition;
+					break;
+				case Keys.Prior:
+					dx = -(int)(this.scaleInfo.m_nNumMark / this.AxisX.CurrentStep);
+					break;
+				case Keys.Next:
+					dx = (int)(this.scaleInfo.m_nNumMark / this.AxisX.CurrentStep);
+					break;
+				case Keys.Home:
+					dx = -this.AxisX.ScrollPosition;
+					break;
+				case Keys.Left:
+					dx = -1;
+					break;
+				// Up and Down produce a Y delta and Left and Right an X delta, before the swap
+				// below.
+				case Keys.Up:
+					dy = 1;
+					break;
+				case Keys.Right:
+					dx = 1;
+					break;
+				case Keys.Down:
+					dy = -1;
+					break;
+			}
+			// On a horizontal chart the deltas are exchanged. Up then adds 1 to
+			// AxisX.ScrollPosition, and Right adds 1 to AxisY.ScrollPosition.
+			if (this.scaleInfo.m_bHorizontal)
+			{
+				ChartUtils.Swap(ref dx, ref dy);
+			}
+			// Only an axis with a non-zero delta moves and raises its own OnUserScroll. Keys not
+			// listed above leave both deltas at zero and raise nothing.
+			if (dx != 0)
+			{
+				this.AxisX.ScrollPosition += dx;
+				this.OnUserScroll(new AxisEventArgs(this.AxisX));
+			}
+			if (dy != 0)
+			{
+				this.AxisY.ScrollPosition += dy;
+				this.OnUserScroll(new AxisEventArgs(this.AxisY));
+			}
+		}
+		
+		/// <summary>
+		/// Notifies user a pressed key was released.
+		/// </summary>
+		/// <param name="e">A <see cref="KeyEventArgs"/> that contains the event's data.</param>
+		protected override void OnKeyUp(KeyEventArgs e)
+		{
+			#region KeyboardHookMethods
+			// Like OnKeyDown, an extension can consume the release. Otherwise base KeyUp runs and,
+			// while highlighting, the release goes to the highlight manager. e.Handled is not
+			// consulted here.
+			if (this.extensionItems != null && this.extensionItems.CallMethod(ExtensionTarget.Keyboard, IKeyboardXMethod.KeyUp, new object[]
+			{
+				e
+			}))
+			{
+				return;
+			}
+			#endregion
+			base.OnKeyUp(e);
+			#region Highlight
+			if (this.highlightAttributes.IsHighlighting)
+			{
+				this.highlightAttributes.HandleKey(false, e, this.hitTestRoot);
+			}
+			#endregion
+		}
+
+		/// <summary>
+		/// Notifies user the window handle is being destroyed.
+		/// </summary>
+		/// <param name="e">A <see cref="EventArgs"/> that contains the event's data.</param>
+		protected override void OnHandleDestroyed(EventArgs e)
+		{
+			// Saves personalization only when the handle is destroyed outside disposal, the chart
+			// is Dirty and AutoSave is on.
+			if (!base.Disposing && this.Dirty && this.personalizeAttributes.AutoSave)
+			{
+				this.personalizeAttributes.Save();
+			}
+			base.OnHandleDestroyed(e);
+		}
+		
+		/// <summary>
+		/// Handles the resizing of the Chart object.
+		/// </summary>
+		/// <param name="e">A System.EventArgs that contains the event's data.</param>
+		protected override void OnResize(EventArgs e)
+		{
+			// Marks the frame as sized and requests Window, so the next OnPaint recalculates the
+			// layout for the new client size.
+			this.frame.HasSize = true;
+			base.OnResize(e);
+			this.ApplyRepaintFlags(RepaintFlags.Window);
+		}
+			
+		/// <summary>
+		/// Notifies user the Chart object has become visible and requires painting.
+		/// </summary>
+		/// <param name="e">A <see cref="PaintEventArgs"/> that contains the event's data.
+		/// </param>
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			// Skips painting entirely while serializing.
+			if (IsSerializing) return;
+			
+			IGraphicsEx gx = new GraphicsEx(e.Graphics);
+			Rectangle rect =  ClientRectangle;
+			// The layout is recomputed only when a Window bit is pending. RecalculateLayout
+			// receives true only when all the Layout bits are pending as well. The frame then
+			// paints over the full ClientRectangle.
+			if ((this.scaleInfo.m_pendingUpdates & RepaintFlags.Window) != 0)
+			{
+				this.RecalculateLayout(gx, ((this.scaleInfo.m_pendingUpdates & RepaintFlags.Layout) == RepaintFlags.Layout));
+			}
+			frame.Paint(gx, ref rect, PaintBar.Layout);
+		}
+
+		private void InvalidateOnBackColorChange(object A_0, EventArgs A_1)
+		{
+			this.Invalidate();
+		}
+
+		/// <summary>
+		/// Clients that inherit Control can override this method to add code
+		/// to execute when the value of the Parent property changes.
+		/// </summary>
+		/// <param name="e">A System.EventArgs that contains the event's data.</param>
+		protected override void OnParentChanged(EventArgs e)
+		{
+			try
+			{
+				if (this.Parent != null)
+				{
+					// The handler is created once and reused, so the -= below removes the same
+					// delegate that was added.
+					if (this.backColorChangedHandler == null)
+					{
+						this.backColorChangedHandler = new EventHandler(this.InvalidateOnBackColorChange);
+					}
+					this.Parent.BackColorChanged += this.backColorChangedHandler;
+					// backColorSource remembers the parent, so the subscription can be removed
+					// from it once Parent becomes null.
+					this.backColorSource = this.Parent;
+				}
+				else if (this.backColorSource != null)
+				{
+					this.backColorSource.BackColorChanged -= this.backColorChangedHandler;
+					this.backColorSource = null;
+				}
+				this.Invalidate();
+			}
+			catch (SecurityException)
+			{
+			}
+		}
+
+		#endregion
+		#region Personalization
+
+		/// <summary>
+		/// Runs at most once per chart, because RestoreRequested is set at the end and ends later
+		/// calls; in design mode it never runs. When nothing can be restored yet and restoring is
+		/// enabled, the current settings become the default.
+		/// </summary>
+		internal void EnsurePersonalizeDefaults()
+		{
+			if (this.DesignMode || (this.internalFlags & ChartFlags.RestoreRequested) != 0)
+			{
+				return;
+			}
+			if (!this.personalizeAttributes.CanRestore)
+			{
+				if (this.personalizeAttributes.EnableRestore)
+				{
+					this.personalizeAttributes.SetAsDefault();
+				}
+			}
+			this.internalFlags |= ChartFlags.RestoreRequested;
+		}
+
+		internal void ClearStateFlag()
+		{
+			// Clears only StateChanged and leaves the other internalFlags bits, such as
+			// RestoreRequested, as they are.
+			this.internalFlags &= ~ChartFlags.StateChanged;
+		}
+
+		#endregion
+
+		#endregion
+		#region Public
+
+
+		#region Overrides
+
+		/// <summary>
+		/// Returns a string representation of the Chart object.
+		/// </summary>
+		/// <returns>The control's name followed by the text within it.</returns>
+		public override string ToString()
+		{
+			return this.Name;
+		}
+
+		#endregion
+
+		#region Exporting
+		
+		
+		/// <summary>
+		/// Reads and writes lastSize directly, with no checks. It is hidden from the property
+		/// browser and not written by the designer.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(System.ComponentModel.DesignerSerializationVisibility.Hidden)]
+		public Size ExportImageSize { get { return this.lastSize; } set { this.lastSize = value; } }
+
+		/// <summary>
+		/// Writes through ExportToStream to the caller's stream, which this method does not close.
+		/// </summary>
+		public void Export(FileFormat format, Stream stream)
+		{
+			this.ExportToStream(format, stream);
+		}
+
+		public void Export(FileFormat format)
+		{
+			// Each clipboard format calls SetDataObject with copy set to true, so the data stays
+			// on the clipboard after the application exits. Any other format throws
+			// InvalidEnumArgumentException, with the message formatted using the chart's Culture.
+			switch (format)
+			{
+				case FileFormat.Text:
+					// Copy to the clipboard in Unicode text format
+					{
+						MemoryStream ms = new MemoryStream();
+						// SaveSmall writes little-endian UTF-16 without a byte-order mark, which
+						// matches the Encoding.Unicode used to decode the buffer.
+						SaveSmall(ms, new UnicodeEncoding(false, false));
+						char[] chars = Encoding.Unicode.GetChars(ms.GetBuffer());
+						StringBuilder text = new StringBuilder(chars.Length);
+						text.Append(chars);
+						DataObject o = new DataObject(DataFormats.UnicodeText, text);
+						Clipboard.SetDataObject(o, true);
+						ms.Close();
+					}
+					break;
+				
+				case FileFormat.Bitmap:
+					// Copy to the clipboard in bitmap format
+					Bitmap img = this.CreateBitmap(null);
+					System.Windows.Forms.DataObject data = new System.Windows.Forms.DataObject(System.Windows.Forms.DataFormats.Bitmap, img);
+					Clipboard.SetDataObject(data, true);
+					img.Dispose();
+					break;
+
+			case FileFormat.Metafile:
+				// Copy to the clipboard in EMF format
+				Metafile emf = this.CreateMetafile(null);
+				// Instead of going through DataObject, the metafile handle from GetHenhmetafile is
+				// passed to ChartUtils.SetClipboardData with format 14.
+				ChartUtils.SetClipboardData(this, 14, emf.GetHenhmetafile());
+				break;
+
+			default:
+				throw new InvalidEnumArgumentException(
+					string.Format(this.Culture, 
+						   "Format not supported for the Clipboard ({0})", format.ToString()));
+			}		
+		}
+
+		#endregion
+
+		#endregion
+	}
+}

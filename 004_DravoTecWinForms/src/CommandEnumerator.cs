@@ -1,0 +1,36 @@
+using System;
+using System.Collections;
+namespace DravoTec.WinForms
+{
+	/// <summary>
+	/// Walks a CommandCollection by index. Items are fetched through g as the enumerator advances.
+	/// </summary>
+	sealed class CommandEnumerator : IEnumerator
+	{
+		int position;
+		CommandCollection commands;
+
+		public CommandEnumerator( CommandCollection commands)
+		{
+			this.commands = commands;
+			// Starts before the first item, so MoveNext must be called first.
+			position = -1;
+		}
+
+		object IEnumerator.Current
+		{ 
+			get{return commands.g(position);}
+		}
+
+		public bool MoveNext()
+		{
+			position++;
+			return (position < commands.Count);
+		}
+
+		public void Reset()
+		{
+			position=-1;
+		}
+	}
+}

@@ -1,0 +1,465 @@
+/*
+ * Keeps the panes of a chart in an ordered list whose first entry is never removed: Clear puts it
+ * back, RemoveAt and Remove skip it, Insert moves index 0 to 1, and Add replaces it when the new
+ * pane's Index is 0. Layout takes two passes. ArrangePanes first sums each visible pane's fixed
+ * layout size and Proportion, then shares the remaining length by proportion. LayoutPanes,
+ * PaintAxes, PaintAdornments and the hit tests walk the panes in list order. GetSplitterTrack
+ * finds the gap between two neighbouring panes and returns a PaneSplitterTrack, whose
+ * MouseTracking moves proportion from one pane to the other while their sum stays fixed.
+ */
+using System;
+using System.Collections;
+using System.Drawing;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms
+{
+	/// <summary>
+	/// Represents a collection of panes
+	/// </summary>
+	public sealed class PaneCollection : RequiresAmbientCollection, IListPersist, ICollectionEditable
+	{
+		#region Constructor
+
+		/// <summary>
+		/// Constructs a collection of panes
+		/// </summary>
+		internal PaneCollection(IAmbient Ambient, bool notDefer) : base(Ambient, true, (RepaintFlags)4143)
+		{
+			// With notDefer the first pane is created at once, so index 0 exists before Clear,
+			// which reads this[0].
+			if(notDefer)
+				base.Add(NewItem());
+		}
+
+		internal PaneCollection(IAmbient Ambient) : this(Ambient, true)
+		{
+		}
+		#endregion
+		#region IListPersist
+
+		int IListPersist.GetIndexes(out string[] names)
+		{
+			// Items persist under a single index named "index", and the return value is the number
+			// of names.
+			names = new string[] {"index"};
+			return 1;
+		}
+		void IListPersist.SetItem(int[] indices, object obj)
+		{
+			// This goes through Add, so a loaded pane whose Index is 0 replaces the first pane
+			// instead of being appended.
+			Add((Pane)obj);
+		}
+		void IListPersist.EnumeratedItemToIndex(object obj, out int[] indices, out object newObject)
+		{
+			indices = new int[1];
+			newObject = obj;
+			// A null item keeps index 0, the default of the new array.
+			if(obj != null)
+				indices[0] = ((Pane)obj).Index;
+		}
+		object IListPersist.ItemFromIndex(int[] indices)
+		{
+			int index = indices[0];
+			// One pane is added when index is at or past Count, and then this[index] is returned;
+			// with Count 2 and index 2, the new third pane comes back.
+			if (index >= this.Count)
+				this.Add (new Pane());
+			return this[index];
+		}
+
+		#endregion
+		#region ICollectionEditable
+
+		void ICollectionEditable.EndEdit()
+		{
+			// After editing, any series whose Pane is no longer in this collection has its Pane
+			// set to null.
+			foreach(SeriesAttributes a in ((Chart)Ambient).Series)
+			{
+				if(IndexOf(a.Pane) == -1)
+					a.Pane = null;
+			}
+		}
+		#endregion
+
+		#region Overrided from RequiresAmbientCollection
+		protected override object NewItem()
+		{
+			return new Pane(Ambient);
+		}
+		#endregion
+
+		#region Internal members
+
+		internal void LayoutPanes(ScaleInfoBase scaleInfo, IGraphicsEx graphics, RepaintFlags flags, ref Rectangle rect)
+		{
+			// rectangle starts as the input and grows to the per-pane maximum of X, Y, Width and
+			// Height over the rectangles that each pane's PaintAxes hands back.
+			Rectangle rectangle = rect;
+			foreach (Pane pane in (IEnumerable) this)
+			{
+				// Each pane starts from the original rect, so one pane's axes do not shrink the
+				// space that the next pane receives.
+				Rectangle outerRectangle = rect;
+				pane.PaintAxes(scaleInfo, graphics, flags, ref outerRectangle);
+				rectangle.X = Math.Max(rectangle.X, outerRectangle.X);
+				rectangle.Y = Math.Max(rectangle.Y, outerRectangle.Y);
+				rectangle.Width = Math.Max (rectangle.Width, outerRectangle.Width);
+				rectangle.Height = Math.Max(rectangle.Height, outerRectangle.Height);
+			}
+			ChartUtils.a(out rect, ref rectangle);
+		}
+
+
+		internal void ArrangePanes(ScaleInfoBase scaleInfo, IGraphicsEx graphics, int offset, int length)
+		{
+			// num1 is the running offset, num2 the total fixed size of the visible panes, and num3
+			// the sum of their proportions.
+			int num1 = 0;
+			int num2 = 0;
+			double num3 = 0.0;
+			bool flag = true;
+			foreach (Pane pane in (IEnumerable) this)
+			{
+				if (pane.Visible)
+				{
+					pane.UpdateTitleDock(scaleInfo);
+					// flag is true only for the first visible pane.
+					num2 += pane.ComputeLayoutSize(graphics, flag);
+					num3 += pane.Proportion;
+					flag = false;
+				}
+			}
+			// num5 is the length left over for proportional sharing once the fixed sizes are taken
+			// out; with length 400 and fixed sizes totalling 100, it is 300.
+			int num5 = length - num2;
+			if (length > 0)
+			{
+				// num4 is the proportion not yet handed out; with proportions 1 and 2, the first
+				// pane is called with num4 = 3 and the second with num4 = 2.
+				double num4 = num3;
+				foreach (Pane pane in (IEnumerable) this)
+				{
+					if (pane.Visible)
+					{
+						pane.UpdateOffsets(num5, num4, num3, ref num1, ref num2);
+						num4 -= pane.Proportion;
+					}
+				}
+			}
+			else
+			{
+				foreach (Pane pane in (IEnumerable) this)
+					pane.ResetOffsets();
+			}
+			// Every pane, visible or not, then gets PaintAxesInRange with the original offset and
+			// length.
+			foreach (Pane pane in (IEnumerable) this)
+				pane.PaintAxesInRange(scaleInfo, graphics, offset, length);
+		}
+
+		internal AxisPaint PaintAxes(SeriesPainter painter, System.Drawing.Rectangle [] rects, AxisPaint axisPaint)
+		{
+			// rectangleArray1 keeps the original rects, so each pane starts from the same input in
+			// its working copy rectangleArray2, and the flags from all panes are OR-ed together.
+			System.Drawing.Rectangle [] rectangleArray1 = new System.Drawing.Rectangle [rects.Length];
+			rects.CopyTo (rectangleArray1, 0);
+			System.Drawing.Rectangle [] rectangleArray2 = new System.Drawing.Rectangle [rects.Length];
+			AxisPaint dwAxisMarks = AxisPaint.None;
+			foreach (Pane pane in (IEnumerable) this)
+			{
+				rectangleArray1.CopyTo (rectangleArray2, 0);
+				dwAxisMarks |= pane.ResolveAxisPaint (painter, rectangleArray2, axisPaint);
+				ChartUtils.a (rects, rectangleArray2);
+			}
+			return dwAxisMarks;
+		}
+
+		internal void PaintAdornments(SeriesPainter painter, IAdornment adornment, bool flag)
+		{
+			foreach (Pane pane in (IEnumerable) this)
+				pane.PaintPane (painter, adornment, flag);
+		}
+
+		internal IUIObject FindUIObject(SeriesPainter painter, System.Drawing.Rectangle [] rects, int x, int y, bool flag)
+		{
+			// The first pane in list order that returns a hit wins, and null comes back when none
+			// does.
+			IUIObject uiObject = null;
+			foreach (Pane pane in (IEnumerable) this)
+			{
+				uiObject = pane.HitTest (painter, rects, x, y, flag);
+				if (uiObject != null)
+					break;
+			}
+			return uiObject;
+		}
+		internal PaneSplitterTrack GetSplitterTrack(int x, int y)
+		{
+			// A point outside the chart rectangle cannot lie on a splitter.
+			if (!Ambient.ScaleInfo.m_rcChart.Contains(x, y))
+				return null;
+			bool m_bHorizontal = Ambient.ScaleInfo.m_bHorizontal;
+			Pane pane1 = null;
+			foreach (Pane pane2 in (IEnumerable) this)
+			{
+				System.Drawing.Rectangle boundingRectangle = pane2.BoundingRectangle;
+				// A point inside any pane is not on a border, so no drag starts.
+				if (boundingRectangle.Contains(x, y))
+					return null;
+				// pane1 is the previous pane in list order, so a track always pairs neighbours,
+				// with the earlier pane first.
+				if (pane1 != null)
+				{
+					if (m_bHorizontal)
+					{
+						// Horizontal layout: the point must lie right of the current pane's left
+						// edge and within its vertical span.
+						if (x > boundingRectangle.X && y > boundingRectangle.Y && y < boundingRectangle.Bottom)
+							return new PaneSplitterTrack (pane1, pane2, m_bHorizontal);
+					}
+					else
+					{
+						// Vertical layout: the point must lie above the current pane's top and
+						// within its horizontal span.
+						if (y < boundingRectangle.Y && x > boundingRectangle.X && x < boundingRectangle.Right)
+							return new PaneSplitterTrack (pane1, pane2, m_bHorizontal);
+					}
+				}
+				pane1 = pane2;
+			}
+			return null;
+		}
+
+		#endregion
+		#region Public members
+
+		/// <summary>
+		/// Returns the element at the specified index.
+		/// </summary>
+		public Pane this [int index]
+		{
+			get
+			{
+				return (Pane) base[index];
+			}
+		}
+
+		/// <summary>
+		/// Returns a Pane object at a location.
+		/// </summary>
+		/// <param name="x">The x-coordinate of the target.</param>
+		/// <param name="y">The y-coordinate of the target.</param>
+		/// <returns>Returns the Pane hit, or returns <b>null</b> if none were hit.</returns>
+		public Pane HitTest(int x, int y)
+		{
+			Pane pane1 = null;
+			foreach (Pane pane2 in (IEnumerable) this)
+			{
+				// The first pane in list order whose bounding rectangle contains the point is
+				// returned.
+				if (pane2.BoundingRectangle.Contains(x, y))
+				{
+					pane1 = pane2;
+					break;
+				}
+			}
+			return pane1;
+		}
+
+		/// <summary>
+		/// Removes all items from the collection
+		/// </summary>
+		public override void Clear()
+		{
+			// The first pane is saved, the list is cleared, and the pane is re-added, so Count is
+			// 1 afterwards.
+			Pane item = this[0];
+			base.Clear();
+			base.Add(item);
+		}
+
+		/// <summary>
+		/// Removes the item at the specified position.
+		/// </summary>
+		/// <param name="index">The zero-based index of the item to add.</param>
+		public override void RemoveAt(int index)
+		{
+			// Removing index 0 is silently ignored.
+			if(index != 0)
+				base.RemoveAt (index);
+		}
+
+		/// <summary>
+		/// Adds a range of items to the collection.
+		/// </summary>
+		/// <param name="items">An array containing the objects to add to the collection</param>
+		public void AddRange(Pane[] items)
+		{
+			for(int i=0; i<items.Length; i++)
+			{
+				var item = items[i];
+				Add(item);
+			}
+		}
+
+		/// <summary>
+		/// Adds the Pane to the Panes collection.
+		/// </summary>
+		/// <param name="pane">The Pane to add.</param>
+		public void Add(Pane pane)
+		{
+			// A pane whose Index is 0 replaces the first pane, and any other pane is appended.
+			if(pane.Index != 0)
+				base.Add(pane);
+			else
+				base[0] = pane;
+		}
+
+		/// <summary>
+		/// Insert a Pane into the collection as the specified index.
+		/// </summary>
+		/// <param name="index">Integer representing the index of the new Pane.</param>
+		/// <param name="pane">The Pane object to insert into the collection.</param>
+		public void Insert(int index, Pane pane)
+		{
+			// Inserting at 0 goes to 1, so the first pane stays first.
+			if(index == 0)
+				index = 1;
+			base.Insert(index, pane);
+		}
+
+		/// <summary>
+		/// Copies a Pane object to the specified array.
+		/// </summary>
+		/// <param name="items">An array of Pane objects.</param>
+		/// <param name="index">The index of the location in the array where the collection will be copied.</param>
+		public void CopyTo(Pane[] items, int index)
+		{
+			base.CopyTo(items, index);
+		}
+
+		/// <summary>
+		/// Removes a Pane from the Panes collection.
+		/// </summary>
+		/// <param name="pane">The Pane to remove.</param>
+		public void Remove(Pane pane)
+		{
+			// A pane whose Index is 0 is never removed.
+			if(pane.Index != 0)
+				base.Remove(pane);
+		}
+
+		public override string ToString()
+		{
+			return "Panes";
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// The combined proportion and the joint rectangle of both panes are captured once, at
+	/// construction, so each drag shares a fixed sum over a fixed area.
+	/// </summary>
+	internal class PaneSplitterTrack : DravoTec.WinForms.Internal.IUIObjectTrack
+	{
+		private Pane firstPane;
+		private Pane secondPane;
+		private System.Drawing.Rectangle bounds;
+		private double totalProportion;
+		private bool horizontal;
+
+		internal PaneSplitterTrack(Pane first, Pane second, bool isHorizontal)
+		{
+			this.firstPane = first;
+			this.secondPane = second;
+			this.totalProportion = this.firstPane.Proportion + this.secondPane.Proportion;
+			this.bounds = Rectangle.Union(first.BoundingRectangle, second.BoundingRectangle);
+			this.horizontal = isHorizontal;
+		}
+
+		public DravoTec.WinForms.Internal.HitType HitType
+		{
+			get
+			{
+				return 0;
+			}
+		}
+
+		public object ContextData
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		public string GetString(DravoTec.WinForms.Internal.UIString nString)
+		{
+			return null;
+		}
+
+		public object GetValue(DravoTec.WinForms.Internal.UIValue nValue)
+		{
+			return null;
+		}
+
+		public int GetCommandMenu()
+		{
+			return -1;
+		}
+
+		public void OnCommandEvent(object objSender, DravoTec.WinForms.Internal.CommandsEventArgs command, ref bool changed)
+		{
+		}
+
+		public bool MouseTrack(int x, int y)
+		{
+			return true;
+		}
+
+		public DravoTec.WinForms.Internal.UITrackDirection BeginMouseTrack(int x, int y)
+		{
+            return (DravoTec.WinForms.Internal.UITrackDirection)4;
+		}
+
+		public void MouseTracking(int x, int y)
+		{
+			// Vertical case: with bounds Y 100, Height 200, total 2 and y 150, num = 50 × 2 / 200
+			// = 0.5. Horizontal case, measured from the left: with X 0, Width 200 and x 50, num =
+			// 2 − 0.5 = 1.5.
+			double num = 0.0;
+			if (!this.horizontal)
+			{
+				// The pointer is clamped to the joint bounds, so num stays between 0 and
+				// totalProportion.
+				if (y > this.bounds.Bottom)
+					y = this.bounds.Bottom;
+				if (y < this.bounds.Y)
+					y = this.bounds.Y;
+				num = (double) (y - this.bounds.Y) * this.totalProportion / (double) this.bounds.Height;
+			}
+			else
+			{
+				if (x > this.bounds.Right)
+					x = this.bounds.Right;
+				if (x < this.bounds.X)
+					x = this.bounds.X;
+				num = this.totalProportion - (double) (x - this.bounds.X) * this.totalProportion / (double) this.bounds.Width;
+			}
+			// num is kept between 1% and 99% of the total, so neither pane reaches zero; with a
+			// total of 2, the range is 0.02 to 1.98.
+			num = Math.Min(Math.Max(num, this.totalProportion * 0.01), this.totalProportion * 0.99);
+			this.firstPane.Proportion = num;
+			// The second pane takes the remainder, so the two proportions always add up to
+			// totalProportion.
+			this.secondPane.Proportion = this.totalProportion - this.firstPane.Proportion;
+		}
+
+		public void EndMouseTrack(int x, int y)
+		{
+		}
+	}
+}

@@ -1,0 +1,746 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using System.Resources;
+using System.Globalization;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms.Annotation {
+	/// <summary>
+	/// Chart extension that keeps a list of annotation shapes, draws them in two passes, turns
+	/// mouse and keyboard input into create, select, move and clipboard actions, and follows links
+	/// on shapes when editing is off.
+	/// </summary>
+	[DesignerAttribute(typeof(LinkedExtensionDesigner))]
+	[DefaultProperty("Chart")]
+	[ToolboxItem(false)]
+	public class Annotations : Component, IExtensionX, IPaintX, IPersistable, IMouseX, IKeyboardX, IDisposable, ILinkedExtension {
+		private AnnotationList m_list;
+		private AnnotationToolBarManager toolBarMenu;
+		private ResourceSet resources;
+		private Chart m_chart;
+		private MouseEventHandler mouseDown;
+		private MouseEventHandler mouseUp;
+		private MouseEventHandler mouseMove;
+		private AnnotationEventHandler objectCreated;
+		private EventHandler selectionChanged;
+		private EventHandler selectionDeleted;
+		private AnnotationEventHandler click;
+		private AnnotationCommandEventHandler internalCommand;
+		private AnnotationCommandEventHandler userCommand;
+		
+		public Annotations() : base()
+		{
+			this.m_list = new AnnotationList(this);
+			this.toolBarMenu = new AnnotationToolBarManager(this);
+		}
+
+		/// <summary>
+		/// Only explicit disposal does work; the finalizer path returns at once. Every shape is
+		/// disposed before the list and selection are emptied, and the toolbar is released and
+		/// dropped so a second call skips it.
+		/// </summary>
+		protected override void Dispose(bool disposing) {
+			if (!disposing) {
+				return;
+			}
+
+			foreach (IDisposable disposable in this.m_list) {
+				disposable.Dispose();
+			}
+			this.m_list.Clear();
+			this.m_list.Selection.Clear();
+
+			if (resources != null) {
+				this.resources.Dispose();
+			}
+
+			if (toolBarMenu != null) {
+				toolBarMenu.Release();
+				toolBarMenu = null;
+			}
+
+			m_chart = null;
+		}
+		
+		/// <summary>
+		/// Persists the list, default colours, the enable flag and the toolbar; A_0 is passed to
+		/// the toolbar and, when false, the loaded list is rebound to this component afterwards.
+		/// </summary>
+		void IPersistable.Serialize(bool A_0, IPersistBase A_1) {
+			int build = 0;
+			int fileVersion = A_1.FileVersion;
+
+			// When bit 2 of the flags is clear, the stored build number is read or written;
+			// otherwise build stays 0.
+			if (((int) A_1.Flags & 2) == 0) {
+				A_1.Serialize("_Build", ref build, build);
+			}
+
+			// FileVersion is switched to the build value for the nested members and restored at
+			// the end, so the caller's stream state is unchanged once this returns.
+			A_1.FileVersion = build;
+			FileContents contents = (FileContents) A_1.FileContents;
+
+			// The annotation list itself is persisted only when FileContents carries bit 512;
+			// colours and the enable flag are always persisted.
+			if (((int) contents & 512) != 0) {
+				m_list = (AnnotationList) A_1.Serialize("List", (object) m_list, (string) null, (ObjFlags) 580);
+			}
+
+			A_1.Serialize("DefaultFillColor", ref m_list.FillColor);
+			A_1.Serialize("DefaultBorderColor", ref m_list.BorderColor);
+			A_1.Serialize("Enabled", ref m_list.IsSelectionActive, false);
+			this.toolBarMenu.SerializeToolBar(A_0, A_1);
+			A_1.FileVersion = fileVersion;
+
+			// A list created while loading has no owner yet, so it is pointed back at this
+			// component.
+			if (!A_0) {
+				m_list.Annotations = this;
+			}
+		}
+		
+		internal string GetCurrentObjectIndexText() {
+			return String.Format(CultureInfo.InvariantCulture, "{0}", this.m_list.CurrentObjectIndex);
+		}
+
+		/// <summary>
+		/// A null container means detach. Every shape is given this component as owner again on
+		/// each call. The result is true only for a detach.
+		/// </summary>
+		bool IExtensionX.Attach(IContainerX A_0) {
+			if (A_0 == null) {
+				this.toolBarMenu.DetachFromContainer();
+			} else {
+				this.toolBarMenu.AttachToContainer(A_0);
+			}
+
+			// Container is an IContainerX other than a Chart, which leaves m_chart null and makes
+			// Container return null.
+			this.m_chart = A_0 as Chart;
+
+			foreach (AnnotationObject current in this.m_list) {
+				current.SetOwner(this);
+			}
+
+			return A_0 == null;
+		}
+
+		ExtensionInfo IExtensionX.ExtensionInfo
+		{
+			get {
+				ExtensionInfo info = new ExtensionInfo();
+				info.Name = "Annotation";
+				info.Version = 0;
+				return info;
+			}
+		}
+
+		/// <summary>
+		/// Toolbar commands are added only while attached to a chart and with editing enabled.
+		/// </summary>
+		bool IExtensionX.InitializeCommands(CommandCollection A_0) {
+			if (this.m_chart != null && this.m_list.IsSelectionActive) {
+				this.toolBarMenu.AddToolBarCommand(A_0);
+			}
+			return false;
+		}
+		
+		/// <summary>
+		/// Expects a single decimal index string; int.Parse throws on text that is not a number.
+		/// </summary>
+		IUIObject IExtensionX.GetUIObjectFromString(string[] A_0) {
+			if (A_0.Length != 1) {
+				return null;
+			}
+			
+			int index = int.Parse(A_0[0]);
+			return this.List[index];
+		}
+
+		bool IPaintX.PaintBackground(IGraphicsEx A_0, Rectangle A_1, bool A_2, int A_3, int A_4) {
+			return false;
+		}
+
+		/// <summary>
+		/// PaintBefore and PaintAfter both call ArrangeObjects, passing true and false respectively
+		/// as the fourth argument.
+		/// </summary>
+		bool IPaintX.PaintBefore(IGraphicsEx A_0, Rectangle A_1, bool A_2, int A_3, int A_4) {
+			m_list.ArrangeObjects(A_0, A_1, A_2, true, A_3, A_4);
+			return false;
+		}
+
+		bool IPaintX.PaintAfter(IGraphicsEx A_0, Rectangle A_1, bool A_2, int A_3, int A_4) {
+			m_list.ArrangeObjects(A_0, A_1, A_2, false, A_3, A_4);
+			return false;
+		}
+
+		bool IPaintX.PaintRecalc(IGraphicsEx A_0, Rectangle A_1, bool A_2) {
+			return false;
+		}
+		
+		/// <summary>
+		/// With editing off, only a left click is used, and only to follow a link on the shape
+		/// under the pointer. With editing on, single clicks create or select, and double clicks
+		/// finish a captured creation or follow a link.
+		/// </summary>
+		bool IMouseX.MouseDown(MouseEventArgs A_0) {
+			if (!(this.m_list.IsSelectionActive)) {
+				if (A_0.Button != MouseButtons.Left) {
+					return false;
+				}
+				AnnotationObject annotToSelect_ = this.HitTest(A_0.X, A_0.Y);
+				return this.handleNavigation(annotToSelect_, false);
+			}
+
+			// Subscribers to MouseDown are raised before any hit handling, so they see the press
+			// even when it is not handled here.
+			this.OnMouseDown(A_0);
+			Keys keys_ = Control.ModifierKeys;
+			bool bMouseHandled_ = false;
+
+			if (A_0.Clicks <= 1) {
+				if (A_0.Button == MouseButtons.Left) {
+					bMouseHandled_ = this.HandleCreateOrSelect(A_0.X, A_0.Y, keys_);
+				} else if (A_0.Button == MouseButtons.Right) {
+					bMouseHandled_ = this.SelectCurrentObject(A_0.X, A_0.Y, keys_);
+				}
+			} else {
+				if (A_0.Button == MouseButtons.Left) {
+					bMouseHandled_ = this.HandleCaptureOrHit(A_0.X, A_0.Y, keys_);
+				} else if (A_0.Button == MouseButtons.Right) {
+					bMouseHandled_ = this.HasSelection(A_0.X, A_0.Y, keys_);
+				}
+			}
+
+			return bMouseHandled_;
+		}
+		
+		bool IMouseX.MouseUp(MouseEventArgs A_0) {
+			if (!this.m_list.IsSelectionActive) {
+				return false;
+			}
+
+			Keys keys_ = Control.ModifierKeys;
+			bool bMouseHandled_ = false;
+			this.OnMouseUp(A_0);
+
+			if (A_0.Button == MouseButtons.Left) {
+				bMouseHandled_ = this.CompleteObjectCreation(A_0.X, A_0.Y, keys_);
+			} else if (A_0.Button == MouseButtons.Right) {
+				bMouseHandled_ = this.HandleModifyClick(A_0.X, A_0.Y, keys_);
+			}
+
+			return bMouseHandled_;
+		}
+		
+		/// <summary>
+		/// Editing input is used when nothing is under the pointer or the shape can be moved or
+		/// changed; a fixed shape falls back to link navigation and the hand cursor.
+		/// </summary>
+		bool IMouseX.MouseMove(MouseEventArgs A_0) {
+			AnnotationObject currentObject_ = HitTest(A_0.X, A_0.Y);
+
+			if (this.m_list.IsSelectionActive && (currentObject_ == null || currentObject_.AllowModify || currentObject_.AllowMove)) {
+				OnMouseMove(A_0);
+				Keys keys_ = Control.ModifierKeys;
+				Point ptCurrent_ = new Point(A_0.X, A_0.Y);
+				return m_list.HandleMouseMove(ptCurrent_, (keys_ & Keys.Shift) == Keys.Shift);
+			}
+
+			if (!handleNavigation(currentObject_, true)) {
+				return false;
+			}
+			this.setCursor();
+			return true;
+		}
+		
+		/// <summary>
+		/// The cursor change is best effort; a SecurityException is swallowed.
+		/// </summary>
+		private void setCursor() {
+			try {
+				((Control) Container.Window).Cursor = Cursors.Hand;
+			} catch(System.Security.SecurityException) {}
+		}
+
+		/// <summary>
+		/// A shape captured by an earlier press keeps the gesture: only its hit offset and the drag
+		/// origin are updated.
+		/// </summary>
+		internal bool HandleCreateOrSelect(int x, int y, Keys keys) {
+			Point pt = new Point(x, y);
+			AnnotationObject annotationObject = null;
+
+			if (m_list.HitObject != null && (m_list.HitState & HitFlag.Capture) == HitFlag.Capture) {
+				m_list.HitObject.HitTestOffset(x, y);
+				m_list.DragOrigin = m_list.LastMousePoint = pt;
+				return true;
+			}
+
+			// A new shape is created only when a type is chosen; otherwise a link on a shape that
+			// cannot be moved or changed is followed instead of starting a drag.
+			annotationObject = this.m_list.CreateAnnotation(this.m_list.AnnotationType, x, y, 0, 0);
+
+			if (annotationObject != null) {
+				m_list.HitObject = annotationObject;
+				// 2662 is the fixed state a newly created shape starts with; the handle hit at the
+				// press point is ORed in.
+				m_list.HitState = (HitFlag) 2662;
+				m_list.HitState |= m_list.HitObject.HitTestOffset(x, y);
+			} else {
+				AnnotationObject hitObject = m_list.HitObject;
+				if (hitObject != null && !hitObject.AllowModify && !hitObject.AllowMove && handleNavigation(hitObject, false)) {
+					return true;
+				}
+			}
+
+			if (m_list.BeginDrag(pt, keys == Keys.Shift)) {
+				return true;
+			}
+
+			// A click that starts no drag clears the selection unless Shift is held, which keeps
+			// it for adding shapes.
+			if ((keys & Keys.Shift) != Keys.Shift) {
+				m_list.ClearActive();
+				OnSelectionChanged(EventArgs.Empty);
+				toolBarMenu.UpdateCommandStates();
+			}
+			return false;
+		}
+		
+		/// <summary>
+		/// Ends the gesture begun on mouse down. ObjectCreated is raised only when a type was
+		/// chosen, and the type is then reset, so each pick makes one shape.
+		/// </summary>
+		internal bool CompleteObjectCreation(int x, int y, Keys keys) {
+			Point ptCurrent = new Point(x, y);
+
+			if (!(m_list.HandleMouseDown(ptCurrent, keys == Keys.Shift))) {
+				return false;
+			}
+
+			if (m_list.AnnotationType != null) {
+				OnObjectCreated(new AnnotationEventArgs(m_list.HitObject));
+			}
+
+			OnSelectionChanged(EventArgs.Empty);
+			m_list.AnnotationType = null;
+			toolBarMenu.UpdateCommandStates();
+			return true;
+		}
+		
+		internal bool SelectCurrentObject(int x, int y, Keys keys) {
+			if (m_list.HitObject == null) {
+				return false;
+			}
+
+			if ((m_list.HitState & HitFlag.Modify) != HitFlag.Modify) {
+				return false;
+			}
+
+			m_list.UpdateObjectSelection(m_list.HitObject, (keys & Keys.Shift) == Keys.Shift, true);
+			OnSelectionChanged(EventArgs.Empty);
+			return true;
+		}
+		
+		internal bool HandleModifyClick(int x, int y, Keys keys) {
+			if (m_list.HitObject == null) {
+				return false;
+			}
+
+			if ((m_list.HitState & HitFlag.Modify) == 0) {
+				return false;
+			}
+
+			Point ptCurrent = Point.Empty;
+			ptCurrent.X = x;
+			ptCurrent.Y = y;
+			toolBarMenu.ShowContextMenu(ptCurrent, AnnotationMode.Modify);
+			toolBarMenu.UpdateCommandStates();
+			return true;
+		}
+
+		/// <summary>
+		/// A double click during capture clears the capture bit first, then finishes creation as a
+		/// normal release would.
+		/// </summary>
+		internal bool HandleCaptureOrHit(int x, int y, Keys keys) {
+			if ((m_list.HitState & HitFlag.Capture) == HitFlag.Capture) {
+				m_list.HitState &= (~HitFlag.Capture);
+				CompleteObjectCreation(x, y, keys);
+				return true;
+			}
+			return this.handleNavigation(m_list.HitObject, false);
+		}
+		
+		internal bool HasSelection(int x, int y, Keys keys) {
+			if (m_list.HitObject != null) {
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Returns false for a null shape or a missing or empty link; A_1 is passed through to
+		/// NavigateToHyperlink.
+		/// </summary>
+		private bool handleNavigation(AnnotationObject A_0, bool A_1) {
+			Link link = null;
+
+			if (A_0 != null) {
+				link = A_0.Link;
+			}
+
+			if (link == null || ((ILink) link).IsEmpty) {
+				return false;
+			}
+
+			Container.NavigateToHyperlink(link, A_1);
+			return true;
+		}
+		
+		bool IKeyboardX.KeyDown(KeyEventArgs A_0) {
+			if (!(this.m_list.IsSelectionActive)) {
+				return false;
+			}
+
+			Keys keyData = A_0.KeyData;
+			Keys keyCode = A_0.KeyCode;
+			bool modified_ = false;
+			Point ptCurrent = Point.Empty;
+
+			if ((keyData & Keys.Control) != 0) {
+				modified_ = true;
+			}
+
+			// C, V and X act only with Ctrl held, and all three return false. Cut sends
+			// SelectionDeleted even when nothing was selected.
+			switch (keyCode) {
+			case Keys.Escape:
+				ptCurrent.Y = ptCurrent.X = 0;
+				return m_list.ProcessMouseInput(ptCurrent, false, true);
+
+			// Insert places a 50 by 50 shape at the pointer position in client coordinates and
+			// selects it alone.
+			case Keys.Insert: {
+				Control window = (Control) Container.Window;
+				ptCurrent = window.PointToClient(Control.MousePosition);
+				AnnotationObject sel = m_list.CreateAnnotation(m_list.AnnotationType, ptCurrent.X, ptCurrent.Y, 50, 50);
+				if (sel != null) {
+					OnObjectCreated(new AnnotationEventArgs(sel));
+					m_list.UpdateObjectSelection(sel, false, false);
+					OnSelectionChanged(EventArgs.Empty);
+					toolBarMenu.UpdateCommandStates();
+				}
+				return true;
+			}
+
+			case Keys.Delete:
+				if (!m_list.RemoveSelectedObjects()) {
+					return false;
+				}
+				OnSelectionDeleted(EventArgs.Empty);
+				toolBarMenu.UpdateCommandStates();
+				return true;
+
+			case Keys.C:
+				if (modified_) {
+					m_list.CopySelectionToClipboard();
+				}
+				return false;
+
+			case Keys.V:
+				if (modified_) {
+					m_list.PasteFromClipboard();
+				}
+				return false;
+
+			case Keys.X:
+				if (modified_) {
+					m_list.CopySelectionToClipboard();
+					m_list.RemoveSelectedObjects();
+					OnSelectionDeleted(EventArgs.Empty);
+				}
+				return false;
+			}
+
+			return false;
+		}
+		
+		bool IKeyboardX.KeyUp(KeyEventArgs A_0) {
+			return false;
+		}
+
+		bool IKeyboardX.SetFocus(bool A_0) {
+			return false;
+		}
+		
+		internal static string GetQualifiedResourceName(string A_0) {
+			return (typeof (Annotations).Namespace) + "." + A_0;
+		}
+
+		internal static ResourceManager CreateResourceManager(string A_0, Type A_1) {
+			return new ResourceManager(GetQualifiedResourceName(A_0), typeof (Annotations).Assembly, A_1);
+		}
+
+		internal ResourceSet LoadResourceSet(string baseName, Type usingResourceSet) {
+			ResourceManager resourceManager = CreateResourceManager(baseName, usingResourceSet);
+			ResourceSet resourceSet = resourceManager.GetResourceSet(CultureInfo.CurrentUICulture, true, true);
+
+			return resourceSet;
+		}
+
+		internal void EnsureResourcesLoaded() {
+			if (resources == null) {
+				resources = LoadResourceSet("Strings", (Type) null);
+			}
+		}
+
+		/// <summary>
+		/// The resource set is loaded for the current UI culture on first use and kept until
+		/// disposal.
+		/// </summary>
+		internal string GetResourceString(string A_0) {
+			if (resources == null) {
+				this.EnsureResourcesLoaded();
+			}
+			
+			return resources.GetString(A_0);
+		}
+
+		internal IContainerX Container {
+			get { return m_chart; }
+		}
+		
+		internal bool HasEvent
+		{
+			get { return (click != null); }
+		}
+		
+		[Browsable(false)]
+		public Chart Chart
+		{
+			get { return m_chart; }
+			set
+			{
+				// Setting the same chart again does nothing. The setter never assigns m_chart;
+				// adding or removing the extension on the chart is what sets or clears it through
+				// Attach.
+				if (m_chart == value) {
+					return;
+				}
+
+				if (m_chart != null) {
+					m_chart.Extensions.Remove(this);
+				}
+
+				if (value != null) {
+					value.Extensions.Add(this);
+				}
+			}
+		}
+
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public Type NewObjectType {
+			get { return this.m_list.AnnotationType; }
+			set { this.m_list.AnnotationType = value; this.toolBarMenu.UpdateCommandStates(); }
+		}
+
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public AnnotationList List {
+			get { return this.m_list; }
+		}
+
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public AnnotationListBase SelectionList {
+			get { return this.m_list.Selection; }
+		}
+
+		[DefaultValue(false)]
+		public bool EnableUI {
+			get { return this.m_list.IsSelectionActive; }
+			set {
+				this.m_list.IsSelectionActive = value;
+				this.toolBarMenu.UpdateCommandStates();
+			}
+		}
+		
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+		public ToolBar ToolBar {
+			get { return this.toolBarMenu.GetToolBar(); }
+		}
+
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public CommandCollection Commands {
+			get { return this.toolBarMenu.GetCommands(); }
+		}
+
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public System.Drawing.Color DefaultFillColor {
+			get { return this.m_list.FillColor; }
+			set { this.m_list.FillColor = value; this.toolBarMenu.UpdateCommandStates(); }
+		}
+
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public System.Drawing.Color DefaultBorderColor {
+			get { return this.m_list.BorderColor; }
+			set { this.m_list.BorderColor = value; this.toolBarMenu.UpdateCommandStates(); }
+		}
+
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public bool IsDirty {
+			// Reads and writes the list's dirty flag directly; no event is raised on change.
+			get { return ((AnnotationListBase) this.m_list).isDirty; }
+			set { ((AnnotationListBase) this.m_list).isDirty = value; }
+		}
+		
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public AnnotationObject HitTest(int x, int y) {
+			HitFlag flags_ = HitFlag.NoHit;
+			return this.List.HitTestObject(new Point(x, y), ref flags_);
+		}
+
+		public event MouseEventHandler MouseDown {
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { mouseDown += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { mouseDown -= value; }
+		}
+		
+		public event MouseEventHandler MouseUp
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { mouseUp += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { mouseUp -= value; }
+		}
+		
+		public event MouseEventHandler MouseMove
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { mouseMove += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { mouseMove -= value; }
+		}
+		
+		public event AnnotationEventHandler ObjectCreated
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { objectCreated += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { objectCreated -= value; }
+		}
+		
+		public event EventHandler SelectionChanged
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { selectionChanged += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { selectionChanged -= value; }
+		}
+		
+		public event EventHandler SelectionDeleted
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { selectionDeleted += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { selectionDeleted -= value; }
+		}
+		
+		private event AnnotationEventHandler Click
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { click += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { click -= value; }
+		}
+		
+		public event AnnotationCommandEventHandler InternalCommand
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { internalCommand += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { internalCommand -= value; }
+		}
+		
+		public event AnnotationCommandEventHandler UserCommand
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add { userCommand += value; }
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove { userCommand -= value; }
+		}
+		
+		/// <summary>
+		/// Each raiser checks the delegate for null before calling it, so no event fires with no
+		/// subscribers.
+		/// </summary>
+		protected internal virtual void OnMouseDown(MouseEventArgs e) {
+			if (null != this.mouseDown) {
+				this.mouseDown(this, e);
+			}
+		}
+		
+		protected internal virtual void OnMouseUp(MouseEventArgs e) {
+			if (null != this.mouseUp) {
+				this.mouseUp(this, e);
+			}
+		}
+		
+		protected internal virtual void OnMouseMove(MouseEventArgs e) {
+			if (null != this.mouseMove) {
+				this.mouseMove(this, e);
+			}
+		}
+		
+		protected internal virtual void OnObjectCreated(AnnotationEventArgs e) {
+			if (null != this.objectCreated) {
+				this.objectCreated(this, e);
+			}
+		}
+		
+		protected internal virtual void OnSelectionChanged(EventArgs e) {
+			if (null != this.selectionChanged) {
+				this.selectionChanged(this, e);
+			}
+		}
+		
+		protected internal virtual void OnSelectionDeleted(EventArgs e) {
+			if (null != this.selectionDeleted) {
+				this.selectionDeleted(this, e);
+			}
+		}
+
+		protected internal virtual void OnInternalCommand(AnnotationCommandEventArgs e) {
+			if (null != this.internalCommand) {
+				this.internalCommand(this, e);
+			}
+		}
+
+		protected internal virtual void OnUserCommand(AnnotationCommandEventArgs e) {
+			if (null != this.userCommand) {
+				this.userCommand(this, e);
+			}
+		}
+
+		protected internal virtual void OnClick(AnnotationEventArgs e) {
+			if (null != this.click) {
+				this.click(this, e);
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using System.Drawing.Drawing2D;
+
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms.Adornments
+{
+}

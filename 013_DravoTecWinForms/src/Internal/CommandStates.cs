@@ -1,0 +1,3 @@
+namespace DravoTec.WinForms.Internal
+{
+}

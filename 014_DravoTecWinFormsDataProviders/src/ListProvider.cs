@@ -1,0 +1,228 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Reflection;
+using DravoTec.WinForms.Internal;
+namespace DravoTec.WinForms.DataProviders
+{
+	public sealed class ListProvider : IDataProvider
+	{
+		private IList list;
+
+		private int position;
+
+		private int count;
+
+		private bool bound;
+
+		private System.Globalization.CultureInfo culture;
+
+		public ListProvider()
+		{
+		}
+
+		public ListProvider(IList list)
+		{
+			culture = null;
+			List = list;
+		}
+
+		object IDataProvider.Current
+		{
+			get
+			{
+				if (!bound)
+				{
+					return this.list[this.position];
+				}
+				return this.position;
+			}
+		}
+
+		PropertyDescriptorCollection IDataProvider.GetItemProperties()
+		{
+			PropertyDescriptor[] array;
+			if (this.IsListOfLists)
+			{
+				array = new PropertyDescriptor[list.Count];
+				int num = 0;
+				int count = 0;
+				Type type2 = null;
+				foreach (object item in this.list)
+				{
+					IList column = item as IList;
+					if (column == null)
+					{
+						continue;
+					}
+					// Throws if an inner list is empty; with entries, the first non-null value
+					// decides the type and an all-null list keeps the first entry's type.
+					type2 = column[0].GetType();
+					foreach (object value in column)
+					{
+						if (value == DBNull.Value || value == null)
+						{
+							continue;
+						}
+						type2 = value.GetType();
+						break;
+					}
+					PropertyDescriptor[] array3 = array;
+					int num2 = num;
+					num = num2 + 1;
+					// Fields are named by their one-based order among inner lists, so the first
+					// list becomes Field1; non-list items are skipped and leave trailing null
+					// slots in the array.
+					array3[num2] = new ListItemDescriptor(string.Format(this.Culture, "Field{0}", num), type2, column);
+					count = Math.Max(count, column.Count);
+				}
+				// Once bound, Current returns the row index, and each ListItemDescriptor reads
+				// that index from its own column.
+				bound = true;
+				this.count = count;
+			}
+			else
+			{
+				// Only the first item decides the shape; an object type exposes its public
+				// properties as fields, a primitive or string becomes the single field Field0.
+				Type type = this.list[0].GetType();
+				if (System.Type.GetTypeCode(type) == TypeCode.Object)
+				{
+					PropertyInfo[] properties = type.GetProperties();
+					array = new PropertyDescriptor[properties.Length];
+					for (int i = 0; i < properties.Length; i++)
+					{
+						array[i] = new PropertyInfoDescriptor(this, properties[i]);
+					}
+				}
+				else
+				{
+					array = new PropertyDescriptor[1];
+					array[0] = new TypedDescriptor("Field0", type);
+				}
+				this.count = this.list.Count;
+			}
+			return new PropertyDescriptorCollection(array);
+		}
+
+		private bool IsListOfLists
+		{
+			get
+			{
+				if (this.list != null && this.list.Count > 0)
+				{
+					return list[0] is IList;
+				}
+				return false;
+			}
+		}
+
+		int IDataProvider.Position
+		{
+			get
+			{
+				return this.position;
+			}
+			set
+			{
+				position = value;
+			}
+		}
+
+		int IDataProvider.Count
+		{
+			get
+			{
+				return Count;
+			}
+		}
+
+		private int Count
+		{
+			get
+			{
+				// Count is computed lazily while not yet set; for a list of lists it is the length
+				// of the longest inner list.
+				if (this.count <= 0)
+				{
+					if (this.IsListOfLists)
+					{
+						int maxCount = 0;
+						foreach (object item in this.list)
+						{
+							IList column = item as IList;
+							if (column != null)
+							{
+								maxCount = Math.Max(maxCount, column.Count);
+							}
+						}
+						count = maxCount;
+					}
+					else
+					{
+						count = this.list.Count;
+					}
+				}
+				return count;
+			}
+		}
+
+		bool IDataProvider.MoveNext()
+		{
+			position++;
+			// Position starts at -1, so the first MoveNext lands on 0; with an empty list it steps
+			// to 0, equals Count and stops.
+			if (position == ((IDataProvider)this).Count)
+			{
+				return false;
+			}
+			return true;
+		}
+
+		DataProviderFlags IDataProvider.Flags
+		{
+			get
+			{
+				if (!IsListOfLists)
+				{
+					return DataProviderFlags.IsTable;
+				}
+				return DataProviderFlags.None;
+			}
+		}
+
+		event DataChangedEventHandler IDataProvider.DataChanged
+		{
+			add
+			{
+			}
+			remove
+			{
+			}
+		}
+
+		internal System.Globalization.CultureInfo Culture
+		{
+			get
+			{
+				return culture;
+			}
+		}
+
+		public IList List
+		{
+			get
+			{
+				return list;
+			}
+			set
+			{
+				list = value;
+				// Resetting to -1 and unbinding lets the next GetItemProperties rebuild
+				// descriptors for the new list; count is left as it was.
+				position = -1;
+				bound = false;
+			}
+		}
+	}
+}

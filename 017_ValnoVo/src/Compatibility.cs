@@ -1,0 +1,65 @@
+namespace ValnoVo
+{
+    using System.Collections;
+    using System.Drawing;
+    using System.IO;
+    using System.Windows.Forms;
+    using System.Xml;
+
+    /// <summary>
+    /// Thin wrappers that keep image, XML and message-box calls in one place for the handheld
+    /// build.
+    /// </summary>
+    internal static class Compatibility
+    {
+        internal static Image ImageFromFile(string fileName)
+        {
+            return new Bitmap(fileName);
+        }
+
+        internal static Image ImageFromStream(Stream stream)
+        {
+            return new Bitmap(stream);
+        }
+
+        internal static XmlDocument XmlFromStream(Stream stream)
+        {
+            XmlDocument document = new XmlDocument();
+            // With no resolver, external DTDs and entities are never fetched during Load.
+            document.XmlResolver = null;
+            document.Load(stream);
+            return document;
+        }
+
+        internal static XmlElement XmlRootElement(XmlDocument xmlData)
+        {
+            return xmlData.DocumentElement;
+        }
+
+        internal static XmlDocument XmlFromFile(string fileName)
+        {
+            // The stream is closed only after a successful Load; if Load throws, it stays open.
+            FileStream stream = new FileStream(fileName, FileMode.Open);
+            XmlDocument document = new XmlDocument();
+            document.XmlResolver = null;
+            document.Load(stream);
+            stream.Close();
+            return document;
+        }
+
+        internal static IEnumerable XmlChildren(XmlElement elem)
+        {
+            return elem.ChildNodes;
+        }
+
+        internal static string XmlName(XmlElement elem)
+        {
+            return elem.Name;
+        }
+
+        internal static void ShowMessageBox(string message, string title)
+        {
+            MessageBox.Show(message, title);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ValnoVo
+{
+    class DeviceSettingsMC75A : DeviceSettingsMotorola
+    {
+        public override bool SupportsRotatedText
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

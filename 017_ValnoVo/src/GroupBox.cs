@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace ValnoVo
+{
+    // to change background color
+    class GroupBox : Control
+    {
+    }
+}

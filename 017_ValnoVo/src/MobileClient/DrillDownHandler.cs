@@ -1,0 +1,11 @@
+#region Using directives
+
+using System.Windows.Forms;
+
+using ValnoVo;
+
+#endregion
+
+namespace ValnoVo.MobileClient
+{
+}

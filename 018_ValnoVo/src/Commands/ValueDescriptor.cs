@@ -1,0 +1,38 @@
+using DravoTec.WinForms.Internal;
+using ValnoVo.Data;
+using System;
+using System.Management.Automation;
+using DravoTec.WinForms.Data;
+
+namespace ValnoVo.Commands
+{
+	/// <summary>
+	/// Column used for scalar pipelines. It plots the object itself as a double.
+	/// </summary>
+	internal class ValueDescriptor : TypedDescriptor
+	{
+		public ValueDescriptor()
+			: base("Value", typeof(double))
+		{
+		}
+
+		public override object a(object A_0)
+		{
+			PSObject PSObject1 = A_0 as PSObject;
+			if (PSObject1 == null)
+			{
+				// 1E+108 is returned both for a non-PSObject row and for a value that cannot be
+				// converted to double.
+				return 1E+108;
+			}
+			try
+			{
+				return Convert.ToDouble(PSObject1.BaseObject);
+			}
+			catch
+			{
+				return 1E+108;
+			}
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System.IO;
+using DravoTec.WinForms;
+
+namespace ValnoVo {
+	class FileStreamAdapter : ISerializer {
+		Stream ISerializer.ReadStream(object path) {
+			return File.OpenRead((string)path);
+		}
+		/// <summary>
+		/// Writing only deletes any existing file at path; nothing is written here.
+		/// </summary>
+		void ISerializer.WriteStream(object path) {
+			AppHelpers.DeleteFileQuietly((string)path);
+		}
+		object ISerializer.LoadText(string text) {
+			return text;
+		}
+		object ISerializer.LoadStream(Stream fileStream) {                            
+			// The stream is copied to a temporary file and its result is returned in place of the
+			// stream.
+			return AppHelpers.SaveStreamToTempFile(fileStream);
+		}
+	}
+}
