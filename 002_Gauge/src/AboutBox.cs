@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using DravoTec.Designer.Gauge;
 
 internal partial class AboutBox : FormBase
 {

@@ -1,8 +1,8 @@
 /*
  * Edits a table of tickmark labels. The constructor copies a Hashtable of value-to-text pairs into
- * a two-column DataTable and binds that table to a sortable grid, and GetLabels later reads the
+ * a two-column DataTable and binds that table to a sortable grid, and GetCustomLabels later reads the
  * edited rows back into a new Hashtable. The OK and Cancel buttons only set DialogResult, so the
- * caller decides from that result whether to call GetLabels.
+ * caller decides from that result whether to call GetCustomLabels.
  */
 using System;
 using System.Collections;
@@ -58,7 +58,7 @@ internal class CustomLabelsForm : Form
         // Create the value column
         //
         DataColumn column2;            
-        // The text column has no null guard, so a row can be left with an empty cell; GetLabels
+        // The text column has no null guard, so a row can be left with an empty cell; GetCustomLabels
         // drops such rows.
         column2 = new DataColumn("Value");
         column2.Caption = "Text to display at Value";
@@ -88,7 +88,7 @@ internal class CustomLabelsForm : Form
     /// All labels in a Hashtable. Given in the Ctor. The user may have modified
     /// the labels, which are returned by this method.
     /// </summary>
-    public Hashtable GetLabels()
+    public Hashtable GetCustomLabels()
     {
         Hashtable c = new Hashtable();
         for (int i = 0; i < _dataTable.Rows.Count; i++)

@@ -8,6 +8,7 @@ using System.Windows.Forms.Design;
 
 
 using System.Text;
+using DravoTec.Designer.Gauge;
 
 partial class DataBindingDropDown 
 {

@@ -8,9 +8,9 @@ using System.Text;
 
 internal enum LoadState : int
 {
-	Default = 0,
-	Alternate = 1,
-	Extended = 2,
+	NotLoaded = 0,
+	Loading = 1,
+	Loaded = 2,
 }
 
 /// <summary>
@@ -30,15 +30,15 @@ internal enum Orientation : int
 
 internal enum FrameworkVersion : int
 {
-	Inactive = 0,
-	Active = 1,
+	Net11 = 0,
+	Net20 = 1,
 }
 
 internal enum DialogResultCode : int
 {
-	Low = 0,
-	Medium = 1,
-	High = 2,
+	None = 0,
+	OK = 1,
+	Cancel = 2,
 }
 
 internal enum Direction : int
@@ -66,8 +66,8 @@ internal enum ArrowStyle : int
 
 internal enum ReflectionMode : int
 {
-	None = 0,
-	Solid = 1,
+	Horizontal = 0,
+	Vertical = 1,
 }
 
 /// <summary>
@@ -83,8 +83,8 @@ internal enum ServiceCategory : int
 
 internal enum ChangeKind : int
 {
-	Up = 0,
-	Down = 1,
+	Refresh2 = 0,
+	BeginComponentChange = 1,
 }
 
 /// <summary>
@@ -99,8 +99,8 @@ internal interface IResourceStore
 
 internal enum ImageEditorAction : int
 {
-	Above = 0,
-	Below = 1,
+	ColorPaletteForm = 0,
+	PatternsOrVectorControl = 1,
 	Start = 2,
 	End = 3,
 }

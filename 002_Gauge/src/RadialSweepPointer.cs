@@ -2,6 +2,7 @@ using DravoTec.Designer.Gauge.Services;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using DravoTec.Designer.Gauge;
 
 /// <summary>
 /// Sweep handle drawn relative to a fixed start angle; currentValue is the absolute end angle.

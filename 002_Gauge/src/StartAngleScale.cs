@@ -1,6 +1,7 @@
 using DravoTec.Designer.Gauge.Services;
 using System.Collections;
 using System.Drawing;
+using DravoTec.Designer.Gauge;
 
 internal class StartAngleScale : SliderCustomizer
 {

@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using DravoTec.Designer.Gauge.StylePerformances;
+using DravoTec.Designer.Gauge;
 internal class SortableDataGrid : System.Windows.Forms.DataGrid {
     private readonly System.Drawing.Image sortAscendingImage;
     private readonly System.Drawing.Image sortDescendingImage;
@@ -152,7 +153,7 @@ internal class SortableDataGrid : System.Windows.Forms.DataGrid {
         System.Data.DataView view=(System.Data.DataView) base.DataSource;
         for (int index = 0; index < GetCurrencyManager().Count; index++) {
             System.Data.DataRow row = view.Table.Rows[index];
-            if (row[metaDataColumn]==metaData) {
+            if (row[metaDataColumn].Equals(metaData)) {
                 base.Select(index);
             }
         }
@@ -718,7 +719,7 @@ internal class StylePerformanceCache {
                 try {
                     try {
                         System.Xml.Serialization.XmlSerializer serializer=new System.Xml.Serialization.XmlSerializer(typeof(DravoTec.Designer.Gauge.StylePerformances.LibraryPerformance));
-                        System.IO.Stream stream = ResourceLoader.ic.a("StylePerformances.xml", System.Text.Encoding.UTF8);
+                        System.IO.Stream stream = ResourceLoader.ic.OpenStream("StylePerformances.xml", System.Text.Encoding.UTF8);
                         if (stream!=null) {
                             libraryPerformance = (DravoTec.Designer.Gauge.StylePerformances.LibraryPerformance) serializer.Deserialize(stream);
                         }

@@ -509,7 +509,7 @@ namespace DravoTec.Designer.Gauge
             IWindowsFormsEditorService edSvc=(IWindowsFormsEditorService)serviceProvider.GetService( typeof(IWindowsFormsEditorService) );
             DataBindingDropDown picker=new DataBindingDropDown(edSvc,serviceProvider,context,binding);
             edSvc.DropDownControl(picker);
-            binding=picker.Binding;
+            binding=picker.GetSelectedBinding();
         }
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {

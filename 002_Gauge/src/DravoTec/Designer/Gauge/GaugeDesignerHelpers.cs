@@ -73,9 +73,9 @@ namespace DravoTec.Designer.Gauge {
 		{
 			if (Environment.Version.Major == 1)
 			{
-				return FrameworkVersion.a;
+				return FrameworkVersion.Net11;
 			}
-			return FrameworkVersion.b;
+			return FrameworkVersion.Net20;
 		}
 
 		public static float NormalizeAngleDouble(double value)
@@ -201,11 +201,11 @@ namespace DravoTec.Designer.Gauge {
 			{
 				// Negating the angle reflects it across the horizontal axis. For example, 30
 				// becomes 330 after normalizing.
-				case ReflectionMode.b:
+				case ReflectionMode.Horizontal:
 					value = 0f - a;
 					break;
 				// 180 - a reflects across the vertical axis. For example, 30 becomes 150.
-				case ReflectionMode.a:
+				case ReflectionMode.Vertical:
 					value = 0f - a + 180f; break;
 				default:
 					throw new InvalidEnumArgumentException();

@@ -44,17 +44,16 @@ namespace DravoTec.Designer.Gauge
                     DesignSite editCtx = new DesignSite(context.Instance);
                     IBaseGaugeCoreService coreService = (IBaseGaugeCoreService)editCtx.GetService(typeof(IBaseGaugeCoreService));
                     ImageEditorBase frm = null;
-                    // The editor chosen is the reverse of the name test: an instance whose type
-                    // name lacks "Vector" gets the vector editor, and the others get the bitmap
-                    // editor.
+                    // An instance whose type name lacks "Vector" gets the bitmap editor, and the
+                    // others get the vector editor.
                     if (!coreService.IsWebForms && IsBitmapImage(context))
-                        frm = new WinFormsVectorImageEditor(coreService.Component);
-                    else if (!coreService.IsWebForms && !IsBitmapImage(context))
                         frm = new WinFormsBitmapImageEditor(coreService.Component);
+                    else if (!coreService.IsWebForms && !IsBitmapImage(context))
+                        frm = new WinFormsVectorImageEditor(coreService.Component);
                     else if (coreService.IsWebForms && IsBitmapImage(context))
-                        frm = new WebFormsVectorImageEditor(coreService.Component);
-                    else if (coreService.IsWebForms && !IsBitmapImage(context))
                         frm = new WebFormsBitmapImageEditor(coreService.Component);
+                    else if (coreService.IsWebForms && !IsBitmapImage(context))
+                        frm = new WebFormsVectorImageEditor(coreService.Component);
 
                     if (frm != null)
                     {
