@@ -1,18 +1,36 @@
 #!/usr/bin/env bash
 # Builds every project of the solution into bin/; "bash build.sh test" then runs the tests under
-# mono (inside xvfb-run, since the tests make windows) and prints "N passed, N failed".
+# mono inside xvfb-run and prints "tests: N passed, N failed, N skipped". Each folder of tests/
+# runs in a process of its own, so that the windows one area leaves to the X display do not
+# reach another's.
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build DravoTec.slnx -nologo -v quiet -clp:ErrorsOnly
 if [ "${1:-}" = "test" ]; then
-  rm -f bin/test-results.xml
+  rm -f bin/test-results-*.xml
   status=0
-  xvfb-run -a mono bin/runner/xunit.console.exe bin/ValnoVo.Tests.dll -noshadow -xml bin/test-results.xml "${@:2}" || status=$?
+  for dir in tests/*/; do
+    area=$(basename "$dir")
+    namespaces=$(grep -rhoP '^\s*namespace\s+\K[\w.]+' "$dir" --include=*.cs | sort -u)
+    # only the folders that Tests.csproj compiles
+    grep -q "Include=\"$area/" tests/Tests.csproj && grep -rqE '\[(Fact|Theory)' "$dir" --include=*.cs || continue
+    args=()
+    for ns in $namespaces; do args+=(-namespace "$ns"); done
+    echo "== $area"
+    xvfb-run -a mono bin/runner/xunit.console.exe bin/ValnoVo.Tests.dll -noshadow "${args[@]}" \
+      -xml "bin/test-results-$area.xml" "${@:2}" || status=1
+  done
   python3 - <<'PY'
-import xml.etree.ElementTree as ET
-a = ET.parse('bin/test-results.xml').getroot().find('assembly')
-print('tests: %s passed, %s failed, %s skipped' % (a.get('passed'), a.get('failed'), a.get('skipped')))
+import glob, xml.etree.ElementTree as ET
+totals = [0, 0, 0]
+for path in glob.glob('bin/test-results-*.xml'):
+    a = ET.parse(path).getroot().find('assembly')
+    if a is None or a.get('total') is None:
+        continue
+    for i, key in enumerate(('passed', 'failed', 'skipped')):
+        totals[i] += int(a.get(key))
+print('tests: %d passed, %d failed, %d skipped' % tuple(totals))
 PY
   exit $status
 fi

@@ -111,8 +111,8 @@ namespace DravoTec.Designer {
 			licenseType = licenseObject.GetType().GetInterface(string.Concat(componentType.Namespace, ".Internal.ILicense"));
 		}
 
-		protected override Font GetDisplayFont() {
-			return this.Font;
+		protected override Font CaptionFont {
+			get { return this.Font; }
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs e) {

@@ -11,6 +11,8 @@ using System.Windows.Forms.Design;
 using System.Drawing.Design;
 using System.Collections;
 
+using DravoTec.WinForms.Internal;
+
 namespace DravoTec.Designer
 {
 	/// <summary>

@@ -7,6 +7,7 @@ namespace DravoTec.Designer
 	using System.Diagnostics;
 	using System.Runtime.Serialization;
 	using System.Globalization;
+	using DravoTec.WinForms.Internal;
 
 	//---------------------------------------------------------------------
 	// BinaryPersister2

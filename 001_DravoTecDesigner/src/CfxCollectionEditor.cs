@@ -12,9 +12,18 @@ namespace DravoTec.Designer {
 	public sealed class CfxCollectionEditor : CollectionEditor {
 		Type m_Type;
 
+		// Mono's CollectionEditor constructor asks for the item type before m_Type is set.
+		[ThreadStatic]
+		static Type s_Constructing;
+
 		public CfxCollectionEditor(Type type)
-			: base(typeof(CollectionBase)) {
+			: base(Constructing(type)) {
 			m_Type = type;
+		}
+
+		static Type Constructing(Type type) {
+			s_Constructing = type;
+			return typeof(CollectionBase);
 		}
 
 		/// <summary>
@@ -52,7 +61,7 @@ namespace DravoTec.Designer {
 
 		protected override Type CreateCollectionItemType() {
 			// The item type is taken from the indexer's return type.
-			var methodInfo = m_Type.GetMethod("get_Item");
+			var methodInfo = (m_Type ?? s_Constructing).GetMethod("get_Item");
 			return methodInfo.ReturnType;
 		}
 	}

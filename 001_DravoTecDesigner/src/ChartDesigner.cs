@@ -339,7 +339,7 @@ namespace DravoTec.Designer
 					BindingFlags.InvokeMethod,
 					null,
 					galleryAttributes,
-					new object[] { gallery });
+					new object[] { Convert.ToInt32(gallery) });
 
 				// Bit 4096 in the gallery properties decides whether the axes and panes wizard is
 				// offered for the current gallery type.

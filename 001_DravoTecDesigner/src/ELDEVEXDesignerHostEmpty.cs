@@ -5,6 +5,8 @@ using System.Data;
 using System.ComponentModel.Design.Data;
 using System.Drawing;
 
+using DravoTec.WinForms.Internal;
+
 namespace DravoTec.Designer
 {
 	/// <summary>

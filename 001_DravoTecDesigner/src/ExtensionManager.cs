@@ -516,11 +516,12 @@ namespace DravoTec.Designer
           rk = rkRoot.CreateSubKey(entry.Name);
           this.SetRegistryValue(rk, "Name", entry.Name);
           this.SetRegistryValue(rk, "Description", entry.Description);
-          this.SetRegistryValue(rk, "AssemblyName", entry.AssemblyName);
+          this.SetRegistryValue(rk, "Assembly", entry.AssemblyName);
+          this.SetRegistryValue(rk, "ClassName", entry.ClassName);
           this.SetRegistryValue(rk, "Name", entry.Name);
           this.SetRegistryValue(rk, "MoreUrl", entry.MoreUrl);
           this.SetRegistryValue(rk, "Icon", GetIconBuffer(entry.Icon));
-          this.SetRegistryValue(rk, "InNew", false);
+          this.SetRegistryValue(rk, "IsNew", false);
         }
 
         if (newChart)
@@ -740,6 +741,7 @@ namespace DravoTec.Designer
       {
         ExtensionEntry entry = new ExtensionEntry();
         entry.Name = extInfo.name;
+        entry.AssemblyName = extInfo.assemblyName;
         entry.ClassName = extInfo.className;
         entry.Description = extInfo.description;
         entry.MoreUrl = extInfo.moreUrl;

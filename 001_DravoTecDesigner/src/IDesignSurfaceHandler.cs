@@ -14,7 +14,7 @@ namespace DravoTec.Designer {
 		string GetSourceName();
 		void Reset();
 		string[] GetComponentNames();
-		void Refresh();
+		void RefreshActionList();
 		/// <summary>
 		/// The created flag reports back whether the call made a new object.
 		/// </summary>

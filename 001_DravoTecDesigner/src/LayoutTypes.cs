@@ -10,7 +10,7 @@ namespace DravoTec.Designer {
 		On = 1,
 	}
 
-	internal struct Padding {
+	internal struct WindowRect {
 		public int Left;
 		public int Top;
 		public int Right;
@@ -28,9 +28,9 @@ namespace DravoTec.Designer {
 	/// Header, body and footer paddings plus a native handle.
 	/// </summary>
 	internal struct LayoutRecord {
-		public Padding Header;
-		public Padding Body;
-		public Padding Footer;
+		public WindowRect Header;
+		public WindowRect Body;
+		public WindowRect Footer;
 		public IntPtr Handle;
 	}
 

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Globalization;
 
-namespace DravoTec.Designer {
+namespace DravoTec.WinForms.Internal {
 
 	/// <summary>
 	/// Contract for reading and writing designer state through named properties; each Serialize
@@ -64,6 +64,41 @@ namespace DravoTec.Designer {
 		NoType = 128,
 		Reuse = 256,
 		ItemType = 512,
+		// Names the chart's own files use for the same bits.
+		Named = PrefixName,
+		Flatten = PrefixName,
+		List = Collection,
+		CanCreate = Collection,
+		Create = Collection,
+		CreateSerialized = Collection,
+		NewSection = Collection,
+		SerializeAll = Collection,
+		NoElement = NoName,
+		Property = NoName,
+		Indexed = Array,
+		Persistent = Array,
+		Defaults = Array,
+		DataStoreData = Array,
+		Fixed = Array,
+		ShowAssembly = External,
+		Dynamic = External,
+		Children = External,
+		Extensible = External,
+		Serializable = External,
+		Root = External,
+		NotNone = External,
+		Unknown = External,
+		NoBrowse = NoType,
+		Existing = Reuse,
+		ReuseObject = Reuse,
+		CanNew = Reuse,
+		ItemTypes = ItemType,
+		Untyped = ItemType,
+		IsPersistable = Collection | External,
+		Normal = None,
+		Null = None,
+		CanBeNull = Array,
+		XmlName = External,
 	}
 
 	[Flags]
@@ -72,5 +107,27 @@ namespace DravoTec.Designer {
 		User = 2,
 		FullName = 4,
 		Java = 16,
+		// Names the chart's own files use for the same bits.
+		None = 0,
+		Default = KeepOldValues,
+		Merge = KeepOldValues,
+		Load = KeepOldValues,
+		SettingsFile = User,
+		Xml = User,
+		XmlName = User,
+		LoadPartialName = FullName,
+		PreInstalled = FullName,
+		ShowAssyVer = FullName,
+		ExtendedHeader = Java,
+		Design = 8,
+		Slicing1 = 32,
+		UIObject = 256,
+		// Set while reading or writing the old (version 2) schema, where each flag bit is
+		// stored under its own name; VersionGreaterThan2 marks the newer files.
+		OldSchemaRead = 64,
+		MigrateLayout = OldSchemaRead,
+		Downgrade = OldSchemaRead,
+		FlagFieldWasSet = OldSchemaRead,
+		VersionGreaterThan2 = 128,
 	}
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-using DravoTec.Designer.Internal;
+using DravoTec.WinForms.Internal;
 
 namespace DravoTec.Designer
 {

@@ -5,6 +5,8 @@ using System.Reflection;
 using System.Drawing;
 using System.ComponentModel;
 
+using DravoTec.WinForms.Internal;
+
 namespace DravoTec.Designer {
   internal abstract class PersistenceBase2 : IPersistBase {
     private Assembly baseAssembly;
@@ -294,6 +296,11 @@ namespace DravoTec.Designer {
       }
       set {
         fileVersion = value;
+      }
+    }
+    protected CultureInfo CultureContext {
+      get {
+        return culture;
       }
     }
     CultureInfo IPersistBase.Culture {

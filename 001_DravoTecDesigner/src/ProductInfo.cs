@@ -4,6 +4,8 @@ using System.IO;
 
 using Microsoft.Win32;
 
+using DravoTec.WinForms.Internal;
+
 namespace DravoTec.Designer
 {
     public sealed class ProductInfo

@@ -1,6 +1,8 @@
 using System.Collections;
 using Microsoft.Win32;
 
+using DravoTec.WinForms.Internal;
+
 namespace DravoTec.Designer
 {
 	/// <summary>
@@ -84,7 +86,7 @@ namespace DravoTec.Designer
 			_key.Close();
 		}
 
-		public override bool Start2(object source, string root, PersFlags flags)
+		public override bool Start(object source, string root, PersFlags flags)
 		{
 			// A missing path leaves the key null; starting then fails instead of reading.
 			if (_key == null)

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Drawing;
 using System.Globalization;
 
+using DravoTec.WinForms.Internal;
+
 namespace DravoTec.Designer
 {
     /// <summary>

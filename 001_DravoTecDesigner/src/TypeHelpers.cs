@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Reflection;
 
-using DravoTec.Designer.Internal;
+using DravoTec.WinForms.Internal;
 
 namespace DravoTec.Designer
 {

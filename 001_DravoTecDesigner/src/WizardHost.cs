@@ -321,7 +321,7 @@ namespace DravoTec.Designer
 						// cancelled edits do not mark the document dirty.
 						changeService.OnComponentChanged(this.Component, null, null, null);
 						dsgn.Reset();
-						dsgn.Refresh();
+						dsgn.RefreshActionList();
 						return true;
 					}
 				}
@@ -530,7 +530,7 @@ namespace DravoTec.Designer
 
 		private IWin32Window GetParentWindow(out Point pt)
 		{
-			Padding rect = default(Padding);
+			WindowRect rect = default(WindowRect);
 			IntPtr h = IntPtr.Zero;
 			if (owner == null)
 			{

@@ -4,6 +4,8 @@ using System.Globalization;
 using System.IO;
 using System.Xml;
 
+using DravoTec.WinForms.Internal;
+
 namespace DravoTec.Designer
 {
 	/// <summary>

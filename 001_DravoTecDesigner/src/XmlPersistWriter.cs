@@ -8,6 +8,8 @@ using System.Reflection;
 using System.Security;
 using System.Text;
 
+using DravoTec.WinForms.Internal;
+
 namespace DravoTec.Designer
 {
 	/// <summary>

@@ -169,7 +169,7 @@ namespace DravoTec.WinForms
 			{
 				rectangular = false;
 
-				return MaxTextSize( g, font, true );
+				return MeasureLabelArea( g, font, true );
 			}
 			else
 			{
@@ -221,7 +221,7 @@ namespace DravoTec.WinForms
 			}
 			else if ( HasSharedXData( m.m_scaleInfo ) )
 			{
-				txt = this.GetCommon().FormatNumber( 
+				txt = this.GetValueFormat().FormatNumber( 
 					m.m_scaleInfo.m_data.X[ m.m_currentPoint ] );
 			}
 
@@ -533,7 +533,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return GetStyle( AxisStyles.AutoScale );
+				return HasStyle( AxisStyles.AutoScale );
 			}
 			set
 			{ 
@@ -551,7 +551,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return GetStyle( AxisStyles.Notify );
+				return HasStyle( AxisStyles.Notify );
 			}
 			set
 			{
@@ -588,7 +588,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return GetStyle( AxisStyles.Show2Levels );
+				return HasStyle( AxisStyles.Show2Levels );
 			}
 			set
 			{
@@ -609,7 +609,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return GetStyle( AxisStyles.Inverted );
+				return HasStyle( AxisStyles.Inverted );
 			}
 			// Swap the stored limits only when their order disagrees with the requested direction.
 			// scaleMinimum equal to double.MaxValue means the limits are still unset, so there is
@@ -687,7 +687,7 @@ namespace DravoTec.WinForms
 					// recalculation is deferred.
 					if ( this.RepaintDisable == 0 )
 					{
-						this.Nativity( Ambient.ScaleInfo );
+						this.UpdateDetectedRange( Ambient.ScaleInfo );
 						Repaint( RepaintFlags.RecalcValues | RepaintFlags.ScaleInfo );
 					}
 				}

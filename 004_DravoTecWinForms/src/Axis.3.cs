@@ -556,7 +556,7 @@ namespace DravoTec.WinForms
                 this.axisStyles = (AxisStyles)persist.Serialize("Style", (Enum)this.axisStyles, (Enum)AxisStyles.Default);
                 // When migrating a layout, older separate boolean keys are folded into bits of the
                 // style value.
-                if ((persist.Flags & IOFlags.MigrateLayout) != IOFlags.None)
+                if ((persist.Flags & PersFlags.MigrateLayout) != PersFlags.None)
                 {
                     UInt32 styles = (UInt32)this.axisStyles;
                     styles = ChartUtils.MigrateStyleFlag(persist, "AutoScale", styles, 4096U, true, true);
@@ -625,7 +625,7 @@ namespace DravoTec.WinForms
                 // When migrating with no custom steps, an empty array is passed instead of null.
                 // Any empty result is then set to null, so after Serialize customTicks is never an
                 // empty array.
-                if (!writing && this.customTicks == null && (persist.Flags & IOFlags.MigrateLayout) != IOFlags.None)
+                if (!writing && this.customTicks == null && (persist.Flags & PersFlags.MigrateLayout) != PersFlags.None)
                     this.customTicks = new double[0];
                 this.customTicks = (double[])persist.Serialize("CustomSteps", this.customTicks, string.Empty, ObjFlags.Array);
                 if (this.customTicks != null && this.customTicks.Length == 0)

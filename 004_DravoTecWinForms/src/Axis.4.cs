@@ -56,11 +56,11 @@ namespace DravoTec.WinForms
             if (this.scaleInfo == null)
                 UpdateValueSource(scaleInfo);
 
-            // Before initialization, when this.scaleInfo.a() is true, the scale bounds give the
+            // Before initialization, when this.scaleInfo.IsEnabled() is true, the scale bounds give the
             // range. Once initialized, the visible span gives it. Otherwise the span from
             // logicalMin to currentValue is used.
             double range;
-            if (this.scaleInfo.a() && !isInitialized)
+            if (this.scaleInfo.IsEnabled() && !isInitialized)
             {
                 if (!IsValidValue(scaleMaximum) || !IsValidValue(scaleMinimum))
                     return;
@@ -175,10 +175,10 @@ namespace DravoTec.WinForms
             stepValue = Math.Max(stepValue, zoomStep);
             double roundedStep = stepValue;
 
-            // Step rounding through this.scaleInfo.a only applies to numeric labels with RoundStep
+            // Step rounding through this.scaleInfo.ComputeTickStep only applies to numeric labels with RoundStep
             // set.
             if (!hasLabels && (axisStyles & AxisStyles.RoundStep) != 0)
-                this.scaleInfo.a(range, ref roundedStep, ref stepValue);
+                this.scaleInfo.ComputeTickStep(range, ref roundedStep, ref stepValue);
 
             // A zero rounded step marks both step and minorStep as -1.
             if (roundedStep == 0)
@@ -233,8 +233,8 @@ namespace DravoTec.WinForms
 
         private void NormalizeRanges()
         {
-            ChartUtils.a(ref scaleMinimum, ref scaleMaximum);
-            ChartUtils.a(ref logicalMin, ref currentValue);
+            ChartUtils.FixMinMax(ref scaleMinimum, ref scaleMaximum);
+            ChartUtils.FixMinMax(ref logicalMin, ref currentValue);
         }
 
         /// <summary>

@@ -132,7 +132,7 @@ namespace DravoTec.WinForms {
                     DrawTextStyles textStyles;
                     int angle = this.ComputeLabelAngle(context, outers, ref info, out textStyles);
                     Size labelSize = this.ComputeLabelSize(this.step, info.clipped, info.bHorz, info.useTwoLevels, info.szLabel);
-                    info.rcLabel = this.ComputeAlignedRect(info.alignment, info.lineAlignment, labelSize);
+                    info.rcLabel = ComputeAlignedRect(info.alignment, info.lineAlignment, labelSize);
 
                     // Labels stay on one line for the SingleLine style, with no labels, or with
                     // two-level labels; word breaking is used only when clipped.
@@ -178,7 +178,7 @@ namespace DravoTec.WinForms {
                 if (context.m_bDetecting && (info.axisPaintRet & AxisPaint.Detected) != 0) {
                     return info.axisPaintRet;
                 }
-                this.UpdateLabelBounds(outers, ref info);
+                this.ReserveLabelArea(outers, ref info);
                 // Merges this axis's flags so axes painted afterwards see its group as taken.
                 flg |= this.repaintFlags;
                 if ((filter & AxisPaint.Title) != 0) {

@@ -65,7 +65,7 @@ namespace DravoTec.WinForms
 
 					// The tick position adds gridOffset, while the tooltip text adds labelOffset
 					// and dataOffset.
-					var text = scaleInfo.a(value + apiParam.labelOffset + apiParam.dataOffset, GetValueFormat());
+					var text = scaleInfo.FormatLabel(value + apiParam.labelOffset + apiParam.dataOffset, GetValueFormat());
 					var sizeF = apiParam.gx.MeasureString(text, Font);
 					tipSizeF = sizeF.ToSize();
 					// Example: a tip 40x12 on a primary horizontal axis moves 6 px right and 18 px
@@ -180,7 +180,7 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				text = scaleInfo.a(textValue, valueFormat);
+				text = scaleInfo.FormatLabel(textValue, valueFormat);
 
 				// iPutX and iPutY hold the position of the last label drawn on each row. Example:
 				// if that label is 30 px away and the rotated text is 40 px wide, the text is

@@ -323,6 +323,10 @@ namespace DravoTec.WinForms
             Tertiary,
             Quaternary,
             Quinary,
+            Horizontal2 = Secondary,
+            TwoLevels = Tertiary,
+            Diagonal = Quaternary,
+            Vertical2 = Quinary,
         }
     }
 

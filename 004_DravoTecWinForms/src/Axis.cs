@@ -99,7 +99,7 @@ namespace DravoTec.WinForms
             int nUnits = 0;
             if (this.UsesScrollExtent(_scale))
             {
-                double dLogLabelWidth = System.Math.Abs(this.TransformValue(this.currentValue) - this.TransformValue(this.logicalMin));
+                double dLogLabelWidth = System.Math.Abs(this.ToScale(this.currentValue) - this.ToScale(this.logicalMin));
                 // A zero step would divide by zero, so the count stays 0.
                 if (_logdesp != 0)
                 {
@@ -174,7 +174,7 @@ namespace DravoTec.WinForms
                     desp -= _ap.nWall;
             }
             Rectangle rcBar;
-            bool bOpposite = this.IsOpposite(_scale);
+            bool bOpposite = this.IsOnFarSide(_scale);
             // An opposite axis lies on the back plane, so the rectangle and offset are moved by
             // the 3D depth.
             if (bOpposite)
@@ -235,7 +235,7 @@ namespace DravoTec.WinForms
             dtTestValue = dtMonthIncrement;
             bDayFilter = false;
 
-            sizLargest = this.ComputeLargestLabel(_g, fnt, ChartUtils.DateToValue(dtMonthIncrement), 0, fmt);
+            sizLargest = this.MeasureValueText(_g, fnt, ChartUtils.DateToValue(dtMonthIncrement), 0, fmt);
             // The format probe uses en-US so the 'M' and 'D' checks do not depend on the user's
             // culture.
             System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
@@ -249,7 +249,7 @@ namespace DravoTec.WinForms
                 for (i = 0; i < 6; i++)
                 {
                     dtMonthIncrement = dtMonthIncrement.AddDays(1.0);
-                    size = this.ComputeLargestLabel(_g, fnt, ChartUtils.DateToValue(dtMonthIncrement), 0, fmt);
+                    size = this.MeasureValueText(_g, fnt, ChartUtils.DateToValue(dtMonthIncrement), 0, fmt);
                     if (size.Width > sizLargest.Width)
                         dtTestValue = dtMonthIncrement;
                     sizLargest = new System.Drawing.Size(System.Math.Max(size.Width, sizLargest.Width), System.Math.Max(size.Height, sizLargest.Height));
@@ -265,7 +265,7 @@ namespace DravoTec.WinForms
                 for (i = 1; i <= 12; i++)
                 {
                     dtMonthIncrement = new System.DateTime(dtTestValue.Year, i, dtTestValue.Day);
-                    size = this.ComputeLargestLabel(_g, fnt, ChartUtils.DateToValue(dtMonthIncrement), 0, fmt);
+                    size = this.MeasureValueText(_g, fnt, ChartUtils.DateToValue(dtMonthIncrement), 0, fmt);
                     if (size.Width > sizLargest.Width)
                         dtWidestMonth = dtMonthIncrement;
                     sizLargest = new System.Drawing.Size(System.Math.Max(size.Width, sizLargest.Width), System.Math.Max(size.Height, sizLargest.Height));
@@ -279,7 +279,7 @@ namespace DravoTec.WinForms
                     dtMonthIncrement = new System.DateTime(1970, dtWidestMonth.Month, 12);
                     for (i = 0; i < 7 && dtMonthIncrement.DayOfWeek != dtTestValue.DayOfWeek; i++)
                         dtMonthIncrement = dtMonthIncrement.AddDays(1.0);
-                    size = this.ComputeLargestLabel(_g, fnt, ChartUtils.DateToValue(dtMonthIncrement), 0, fmt);
+                    size = this.MeasureValueText(_g, fnt, ChartUtils.DateToValue(dtMonthIncrement), 0, fmt);
                     sizLargest = new System.Drawing.Size(System.Math.Max(size.Width, sizLargest.Width), System.Math.Max(size.Height, sizLargest.Height));
                 }
             }
@@ -307,8 +307,8 @@ namespace DravoTec.WinForms
             // transformed logical range.
             if (this.logBase != 0)
             {
-                this.visibleMin = System.Math.Max(this.TransformValue(this.logicalMin), System.Math.Floor(this.visibleMin));
-                this.visibleMax = System.Math.Min(this.TransformValue(this.currentValue), System.Math.Ceiling(this.visibleMax));
+                this.visibleMin = System.Math.Max(this.ToScale(this.logicalMin), System.Math.Floor(this.visibleMin));
+                this.visibleMax = System.Math.Min(this.ToScale(this.currentValue), System.Math.Ceiling(this.visibleMax));
                 return;
             }
             // When the range runs downward, floor and ceiling swap so rounding still widens the
@@ -449,7 +449,7 @@ namespace DravoTec.WinForms
                     return;
                 case CommandId.EditTitle:
                     _bRepaint = false;
-                    this.Title.Edit();
+                    this.Title.BeginEdit();
                     return;
             }
             if (cmd == CommandId.Font)
@@ -544,10 +544,10 @@ namespace DravoTec.WinForms
             // On categorical axes the pointer value maps to a one-based point; connected galleries
             // are centred between points, so the value shifts half a unit and the last point is
             // excluded.
-            if (this.IsCategorical(this.Ambient.ScaleInfo.m_bUseXData))
+            if (this.ShouldScroll(this.Ambient.ScaleInfo.m_bUseXData))
             {
                 DravoTec.WinForms.Internal.IGalleryType gtype = _chart.GalleryAttributes as DravoTec.WinForms.Internal.IGalleryType;
-                this.GetVisibleRange(out _, out double dMax, true);
+                this.GetValueBounds(out _, out double dMax, true);
                 int nMax = (int)dMax;
                 if ((gtype.GetProperties(0) & DravoTec.WinForms.Internal.GalleryProp.Connected) != 0)
                 {

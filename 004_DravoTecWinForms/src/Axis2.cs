@@ -320,8 +320,8 @@ namespace DravoTec.WinForms
 			{
 				// The two calls run in this order because the first fills hsSection, which the
 				// second receives.
-				axisSection.a(painter, out hsSection, out hsOther);
-				axisSection.a(painter, this, hsSection);
+				axisSection.GetHighlightStates(painter, out hsSection, out hsOther);
+				axisSection.DrawSection(painter, this, hsSection);
 			}
 		}
 

@@ -2,7 +2,6 @@ namespace DravoTec.WinForms {
 	using DravoTec.WinForms;
 	using DravoTec.WinForms.Internal;
 	using DravoTec.WinForms.Internal.Highlight;
-	using DravoTec.WinForms.Serialization;
 	using System;
 	using System.ComponentModel;
 	using System.Drawing;
@@ -214,7 +213,7 @@ namespace DravoTec.WinForms {
 
 			// The highlight colour is applied after the monochrome override, so highlighting still
 			// shows in monochrome.
-			color = gr.GetCustomHighlightColor(color, highlightState);
+			color = gr.ResolveHighlightColor(color, highlightState);
 
 			Brush backBrush = new SolidBrush(color);
 

@@ -96,8 +96,8 @@ namespace DravoTec.WinForms {
 
 		#region Public properties
 		[
-		DravoTec.WinForms.Adornments.Description("Determines the background color of an associated series/point/cell."),
-		DravoTec.WinForms.Adornments.DefaultValue(typeof(Color), "Empty"),
+		Description("Determines the background color of an associated series/point/cell."),
+		DefaultValue(typeof(Color), "Empty"),
 		]
 		public Color BackColor {
 			get {
@@ -110,8 +110,8 @@ namespace DravoTec.WinForms {
 		}
 
 		[
-		DravoTec.WinForms.Adornments.Description("Determines the text color of an associated series/point/cell."),
-		DravoTec.WinForms.Adornments.DefaultValue(typeof(Color), "Empty"),
+		Description("Determines the text color of an associated series/point/cell."),
+		DefaultValue(typeof(Color), "Empty"),
 		]
 		public Color TextColor {
 			get {
@@ -124,8 +124,8 @@ namespace DravoTec.WinForms {
 		}
 
 		[
-		DravoTec.WinForms.Adornments.Description("Determines the border color of an associated series/point/cell."),
-		DravoTec.WinForms.Adornments.DefaultValue(typeof(Color), "Empty"),
+		Description("Determines the border color of an associated series/point/cell."),
+		DefaultValue(typeof(Color), "Empty"),
 		]
 		public Color BorderColor {
 			get {
@@ -138,7 +138,7 @@ namespace DravoTec.WinForms {
 		}
 
 		[
-		DravoTec.WinForms.Adornments.Description("Determines the font style of an associated series/point/cell."),
+		Description("Determines the font style of an associated series/point/cell."),
 		]
 		public FontStyle FontStyle {
 			get {
@@ -151,8 +151,8 @@ namespace DravoTec.WinForms {
 		}
 
 		[
-		DravoTec.WinForms.Adornments.Description("Determines the border line width of an associated series/point/cell."),
-		DravoTec.WinForms.Adornments.DefaultValue(typeof(int), "-1"),
+		Description("Determines the border line width of an associated series/point/cell."),
+		DefaultValue(typeof(int), "-1"),
 		]
 		public int BorderWidth {
 			get {

@@ -11,24 +11,8 @@ namespace DravoTec.WinForms
 	/// <summary>
 	/// Use the Chart control to display charts and graphs.
 	/// </summary>
-	public partial class Chart : System.Windows.Forms.Control, System.Runtime.Serialization.IDeserializationCallback, DravoTec.WinForms.Internal.IFrameClient, DravoTec.WinForms.Internal.IAdornmentHost, DravoTec.WinForms.Internal.IContainerX, DravoTec.WinForms.Internal.IDualData, DravoTec.WinForms.Internal.IDataAmbient, DravoTec.WinForms.Internal.IPaintDCHost, DravoTec.WinForms.Internal.IPersistable, System.Runtime.Serialization.ISerializable, System.ComponentModel.ISupportInitialize, IChartBase
+	public partial class Chart : System.Windows.Forms.Control, System.Runtime.Serialization.IDeserializationCallback, DravoTec.WinForms.Internal.IFrameClient, DravoTec.WinForms.Internal.IAdornmentHost, DravoTec.WinForms.Internal.IContainerX, DravoTec.WinForms.Internal.IDualData, DravoTec.WinForms.Internal.IDataAmbient, DravoTec.WinForms.Internal.IPaintDCHost, DravoTec.WinForms.Internal.IPersistable, System.Runtime.Serialization.ISerializable, System.ComponentModel.ISupportInitialize, IChartControl
 	{
-		#region Members
-		private Palette chartPalette;
-		private AxisXCollection axesX;
-		private GlobalAttributes globalAttributes;
-		private SeriesAttributesCollection seriesAttributes;
-		private PointAttributesCollection pointAttributes;
-		private PaneCollection panes;
-		private ConditionalAttributesCollection conditionalAttributes;
-		private ExtensionCollection extensionItems;
-		private LegendBox legend;
-		private DataGrid dataGrid;
-		private IFrame frame;
-		private CommandCollection commands;
-		private ToolBar mainToolBar;
-		private ToolBar secondaryToolBar;
-		#endregion
 		/// <summary>
 		/// Gets or sets a string specifying the palette to use.
 		/// </summary>
@@ -104,9 +88,9 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				// Any other load may replace the whole extension set, so every chart region is
-				// marked for update.
-				ApplyUpdateFlags(ChartRegion.All);
+				// Any other load replaces the whole extension set, so the current extensions are
+				// released first (the parts read before this point stay as loaded).
+				ApplyUpdateFlags(ChartRegion.l);
 			}
 
 			extensionItems = (ExtensionCollection)persist.Serialize("Extensions", extensionItems, "ExtensionCollection", ObjFlags.None);
@@ -148,13 +132,13 @@ namespace DravoTec.WinForms
 				adornment = (IAdornment)persist.Serialize("Border", this.frame.Border, null, ObjFlags.NotNone);
 				// A null border or background from a slice is applied only when Slicing1 is clear,
 				// so a slice carrying no adornment leaves the current one in place.
-				if (adornment != null || (persist.Flags & ObjFlags.Slicing1) == ObjFlags.None)
+				if (adornment != null || (persist.Flags & PersFlags.Slicing1) == PersFlags.None)
 				{
 					this.frame.Border = adornment;
 				}
 
 				adornment = (IAdornment)persist.Serialize("Background", this.frame.Background, null, ObjFlags.NotNone);
-				if (adornment != null || (persist.Flags & ObjFlags.Slicing1) == ObjFlags.None)
+				if (adornment != null || (persist.Flags & PersFlags.Slicing1) == PersFlags.None)
 				{
 					this.frame.Background = adornment;
 				}
@@ -195,6 +179,13 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
+				if (mainToolBar == null)
+				{
+					mainToolBar = new ToolBar(this);
+					AddDockableBar(mainToolBar);
+					UpdateCommands(false, false, false);
+					ChartCommands.Copy2ToolBar(commands, mainToolBar, false, InteractiveImage);
+				}
 				return mainToolBar;
 			}
 		}
@@ -206,6 +197,12 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
+				if (secondaryToolBar == null)
+				{
+					secondaryToolBar = new ToolBar(this);
+					AddDockableBar(secondaryToolBar);
+					UpdateCommands(false, false, false);
+				}
 				return secondaryToolBar;
 			}
 		}
@@ -217,6 +214,11 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
+				if (legend == null)
+				{
+					legend = new LegendBox(this);
+					AddDockableBar(legend);
+				}
 				return legend;
 			}
 		}
@@ -228,6 +230,11 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
+				if (dataGrid == null)
+				{
+					dataGrid = new DataGrid(this);
+					AddDockableBar(dataGrid);
+				}
 				return dataGrid;
 			}
 		}
@@ -239,6 +246,8 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
+				if (extensionItems == null)
+					extensionItems = new ExtensionCollection(this);
 				return extensionItems;
 			}
 		}
@@ -297,7 +306,7 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				frame.Border=value;
+				frame.Border=(IAdornment)value;
 			}
 		}
 

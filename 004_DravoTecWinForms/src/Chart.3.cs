@@ -36,8 +36,8 @@ namespace DravoTec.WinForms
             Gallery gallery = series.Gallery;
             GalleryProp typeProp = series.TypeProp;
             CultureInfo culture = Culture;
-            ValueFormat valueFormat = axisX.q();
-            ValueFormat valueFormatY = axisY.q();
+            ValueFormat valueFormat = axisX.GetValueFormat();
+            ValueFormat valueFormatY = axisY.GetValueFormat();
             string percentFormat = "N" + valueFormatY.Decimals.ToString(CultureInfo.InvariantCulture);
 
             // Start (Ini) values count only when YFrom has data and the gallery takes part in it.
@@ -226,7 +226,7 @@ namespace DravoTec.WinForms
                             // This cache is not reset when a digit switches the series, so the
                             // cached series total stays that of the first series that asked for
                             // it.
-                            if (DataValues.b(pointTotal))
+                            if (DataValues.IsHiddenValue(pointTotal))
                             {
                                 pointTotal = data.GetPointTotal(pointIndex, out pointMin, out pointMax);
                             }
@@ -245,7 +245,7 @@ namespace DravoTec.WinForms
                             break;
                         case 'p':
                         case 't':
-                            if (DataValues.b(seriesTotal))
+                            if (DataValues.IsHiddenValue(seriesTotal))
                             {
                                 seriesTotal = data.GetSeriesTotal(seriesIndex, out seriesMin, out seriesMax);
                             }
@@ -334,7 +334,7 @@ namespace DravoTec.WinForms
                             skipSeparators = true;
                         }
                     }
-                    else if (!DataValues.b(value))
+                    else if (!DataValues.IsHiddenValue(value))
                     {
                         stringBuilder.Append(format.FormatNumber(value));
                     }
@@ -377,7 +377,7 @@ namespace DravoTec.WinForms
             // Expired licenses return no code. Invalid licenses and other errors return the flags
             // as hexadecimal text.
             code = null;
-            LicenseFlags licenseFlags = licenseChecker.l();
+            LicenseFlags licenseFlags = licenseChecker.GetLicenseFlags();
             int value = (int)licenseFlags;
             if ((licenseFlags & LicenseFlags.a) != 0)
             {

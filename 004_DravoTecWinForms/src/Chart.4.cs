@@ -86,8 +86,8 @@ namespace DravoTec.WinForms
 				for (int i = 0; i < axes.Length; i++)
 				{
 					Axis axis = axes[i];
-					if ((region & ChartRegion.b) != 0) { axis.ac(); }
-					if ((region & ChartRegion.c) != 0) { axis.ae(); }
+					if ((region & ChartRegion.b) != 0) { axis.DisposeCustomGridLines(); }
+					if ((region & ChartRegion.c) != 0) { axis.DisposeSections(); }
 				}
 			}
 
@@ -109,7 +109,7 @@ namespace DravoTec.WinForms
 				for (int i = 0; i < axes.Length; i++)
 				{
 					Axis axis = axes[i];
-					axis.t();
+					axis.ClearLabels();
 				}
 			}
 
@@ -122,7 +122,7 @@ namespace DravoTec.WinForms
 				if (this.personalizeAttributes != null && disposing) { this.personalizeAttributes.Dispose(); }
 
 				this.commandRouter = null;
-				this.a(disposing);
+				this.ResetFrame(disposing);
 			}
 
 			if ((region & ChartRegion.p) != 0)
@@ -195,7 +195,7 @@ namespace DravoTec.WinForms
 
 			// In horizontal charts each point's coordinates are swapped and then ordered
 			// descending, which maps the dragged box onto the rotated axes.
-			if (this.sm.m_bHorizontal)
+			if (this.scaleInfo.m_bHorizontal)
 			{
 				ChartUtils.a(ref x1, ref y1);
 				ChartUtils.a(ref x2, ref y2);
@@ -231,7 +231,7 @@ namespace DravoTec.WinForms
 					max = axis.PixelToValue(x2);
 					// Category X axes snap inward to whole points. Example: 2.3 to 5.8 becomes 3
 					// to 5.
-					if (!this.sm.m_bUseXData && !axis.LabelsFormat.IsDateTime)
+					if (!this.scaleInfo.m_bUseXData && !axis.LabelsFormat.IsDateTime)
 					{
 						min = GeometryMath.CeilingWithTolerance(min);
 						max = GeometryMath.FloorWithTolerance(max);
@@ -269,7 +269,7 @@ namespace DravoTec.WinForms
 				background.Host = ((IAdornmentHost) this); 
 			}
 
-			this.d((RepaintFlags)0x102020);
+			this.InvalidateChart((RepaintFlags)0x102020);
 		}
 
         internal void SetBorder(IAdornment border)
@@ -281,7 +281,7 @@ namespace DravoTec.WinForms
 				border.Host = (IAdornmentHost) this; 
 			}
 
-			this.f();
+			this.UpdateDoubleBufferStyle();
 		}
 
 		private void ApplyDefaultBackground()
@@ -323,7 +323,7 @@ namespace DravoTec.WinForms
 
 			// Flags are OR-ed into the pending set, so repeated calls accumulate and never clear
 			// earlier requests.
-			this.sm.m_pendingUpdates |= flags; 
+			this.scaleInfo.m_pendingUpdates |= flags; 
 		}
 
 		private void InitializePalettes()
@@ -396,7 +396,7 @@ namespace DravoTec.WinForms
 						? 0 : 8) 
 					: 0x0B));
 
-				this.d((RepaintFlags)0x110020); 
+				this.InvalidateChart((RepaintFlags)0x110020); 
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace DravoTec.WinForms
 				this.globalAttributes.ActivateGalleryType((Gallery) gallery, index, galleryType, value as IGalleryTypeEx, false);
 				this.globalAttributes.WarnOfGalleryChange = true;
 				this.Repaint((RepaintFlags)0xF0000); 
-				this.d((RepaintFlags)0x1F003F);
+				this.InvalidateChart((RepaintFlags)0x1F003F);
 
                 if (IsDesignMode)
                 {
@@ -475,14 +475,14 @@ namespace DravoTec.WinForms
                 // only requests repaint flags 0x30.
                 if (((int)this.chartStyles & 2) != ((int)previous & 2))
                 {
-                    this.e();
+                    this.ApplyDoubleBuffering();
                 }
                 else if (((int)this.chartStyles & 1024) != ((int)previous & 1024)) 
                 {
-                    this.e();
+                    this.ApplyDoubleBuffering();
                 }
 
-				this.d(flags);
+				this.InvalidateChart(flags);
 			}
 		}
         #endregion

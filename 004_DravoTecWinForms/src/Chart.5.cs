@@ -230,7 +230,7 @@ namespace DravoTec.WinForms
         LicenseTypes IContainerX.CheckExtension(string clsid, out string errMsg)
         {
             errMsg = null;
-            string str = this.licenseChecker.b(clsid);
+            string str = this.licenseChecker.GetExtraValue(clsid);
             if ((str == null) || (str.Length == 0))
             {
                 errMsg = string.Format(this.Culture, "Invalid {0} License", new object[] { clsid });
@@ -330,9 +330,9 @@ namespace DravoTec.WinForms
                 // then per-point settings, so later steps override earlier ones.
                 this.Series.ApplyAttributesAt(seriesIndex, dst);
                 this.Points.a(seriesIndex, pointIndex, dst);
-                if (this.sn != null)
+                if (this.currentPainter != null)
                 {
-                    this.sn.a(dst);
+                    this.currentPainter.ApplyMonochromeStyle(dst);
                 }
             }
             // This cast throws if pointAttributes is a non-null object of another type. Explicit
@@ -360,7 +360,7 @@ namespace DravoTec.WinForms
 
         void IContainerX.SetDirty()
         {
-            this.bq();
+            this.Dirty = true;
         }
 
         bool IContainerX.ValidateSeriesGallery

@@ -19,6 +19,7 @@ using System.Runtime.Serialization;
 using System.Diagnostics;
 using System.Security.Permissions;
 using System.Data;
+using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms
 {
@@ -636,7 +637,7 @@ namespace DravoTec.WinForms
             // Scale information is brought up to date before the frame lays out, and the pending
             // layout and text-size bits are cleared so the same work is not queued again.
             scaleInfo.Update();
-            scaleInfo.m_pendingUpdates &= ~(RepaintFlags.SHADOW_LAYOUT | RepaintFlags.SHADOW_TEXT_GRAPHICS_SIZE);
+            scaleInfo.m_pendingUpdates &= ~(RepaintFlags.SHADOW_LAYOUT | RepaintFlags.SHADOW_TEXT_GRAPHICS_SIZE | RepaintFlags.SHADOW_INVALIDATE);
 
             Internal.LayoutFlag lf = Internal.LayoutFlag.Interactive;
             // The IgnoreBars layout flag depends on the license state checked in the constructor,

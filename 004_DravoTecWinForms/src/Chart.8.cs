@@ -26,7 +26,8 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 	{
 		get
 		{
-			return null;
+			// An empty text, not null: the window system reads it when the handle is created.
+			return string.Empty;
 		}
 		set
 		{
@@ -141,7 +142,7 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 		HitTestItem hitTestItem = control as HitTestItem;
 		// Controls that are not a HitTestItem, including a null control, fall back to the root
 		// hit-test object.
-		IHitTest hitTest = (hitTestItem != null) ? hitTestItem.d() : hitTestRoot;
+		IHitTest hitTest = (hitTestItem != null) ? (IHitTest)hitTestItem.GetBar() : hitTestRoot;
 		IHitTestElement nTest = hitTest.HitTest(x, y);
 		return new HitTestEventArgs(clickArgs, control, nTest);
 	}
@@ -158,7 +159,7 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 
 	public bool ShowPropertiesDialog(object context, int pageNumber)
 	{
-		return ControlFactory.a(hitTestRoot, this, context as IUIObject, pageNumber, LoadResourceSet("UI.PropertyFrame", typeof(ResourceSetOptimized)));
+		return ControlFactory.ShowSettings(hitTestRoot, this, context as IUIObject, pageNumber, LoadResourceSet("UI.PropertyFrame", typeof(ResourceSetOptimized)));
 	}
 
 	/// <summary>
@@ -185,7 +186,7 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 	/// </summary>
 	protected override void OnFontChanged(EventArgs e)
 	{
-		d(RepaintFlags.ResetFonts);
+		InvalidateChart(RepaintFlags.ResetFonts);
 	}
 
 	/// <summary>
@@ -210,7 +211,7 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 	/// </summary>
 	public override void Refresh()
 	{
-		d(RepaintFlags.Topmost | RepaintFlags.RecalculateMisc | RepaintFlags.RecalculateDataArea | RepaintFlags.RedrawFrame);
+		InvalidateChart(RepaintFlags.Topmost | RepaintFlags.RecalculateMisc | RepaintFlags.RecalculateDataArea | RepaintFlags.RedrawFrame);
 		base.Refresh();
 	}
 

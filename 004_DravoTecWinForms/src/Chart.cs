@@ -96,7 +96,7 @@ namespace DravoTec.WinForms
 		private CommandCollection commands;
 		private ToolBar mainToolBar;
 		private ToolBar secondaryToolBar;
-		private ChartLayoutState commandRouter;
+		private ChartCommandBinder commandRouter;
 		private String[] paletteNames;
 		private Hashtable propertyBag;
 		private int updateDepth;
@@ -166,7 +166,7 @@ namespace DravoTec.WinForms
 					resourceManager = Chart.CreateResourceManager("Res." + sNamespace, null);
 
 					resourceSet = resourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, true);
-					ResourceRegistry.Register(resourceSet);
+					ResourceRegistry.SetResourceSet(resourceSet);
 				}
 				// The default palette is created under the same lock, so InitializeComponents
 				// always finds it set once InitializeResources has run.
@@ -186,7 +186,7 @@ namespace DravoTec.WinForms
 			margins = new Margins(this);
 			frame = new DockableFrame(this);
 			attributes3D = new Attributes3D(this);
-			updateState = new PendingUpdateState(this);
+			scaleInfo = new ChartScaleInfo(this);
 			defaultContents = FileContents.Default;
 			templateContents = FileContents.Template;
 			panes = new PaneCollection((IAmbient)this);
@@ -201,9 +201,9 @@ namespace DravoTec.WinForms
 			smoothFlags = DefaultSmoothFlags;
 			// Both data value fields start out as the same instance.
 			dataValues2 = dataValues = new DataValues(this);
-			// updateState is initialized after the styles and data values are set, since
+			// scaleInfo is initialized after the styles and data values are set, since
 			// SetChartStyles already writes into it.
-			updateState.Initialize();
+			scaleInfo.LoadData();
 			axesStyle = AxesStyle.FlatFrame;
 			chartFont = null;
 			highlightAttributes = new HighlightAttributes(this);
@@ -243,8 +243,8 @@ namespace DravoTec.WinForms
 			// The release update is applied before the 3D engine, axes, panes and bars are
 			// disposed, so it still runs while those parts exist.
 			ApplyUpdateFlags(ChartRegion.Release);
-			if (updateState.m_engine3D != null)
-				((IDisposable)updateState.m_engine3D).Dispose();
+			if (scaleInfo.m_engine3D != null)
+				ChartUtils.Dispose(scaleInfo.m_engine3D);
 			((IDisposable)axesX).Dispose();
 			((IDisposable)panes).Dispose();
 			ChartUtils.SafeDispose(mainToolBar);
@@ -264,22 +264,22 @@ namespace DravoTec.WinForms
 			// when no checker exists yet, so a later call never replaces one already set.
 			if (licenseString == null)
 			{
-				ChartLicenseProvider.LimitationChecker = null;
+				ChartLicenseProvider.ActiveLicense = null;
 				return;
 			}
 
-			LicenseChecker checker = ChartLicenseProvider.LimitationChecker;
+			LicenseChecker checker = ChartLicenseProvider.ActiveLicense;
 			if (checker == null)
 			{
 				checker = new LicenseChecker(typeof(Chart));
-				checker.SetLicenseString(licenseString);
-				ChartLicenseProvider.LimitationChecker = checker;
+				checker.SetKey(licenseString);
+				ChartLicenseProvider.ActiveLicense = checker;
 			}
 		}
 
 		private static void InitLicenseProvider(LicenseChecker licenseProvider, string sChartLicense, LicenseFlags flags)
 		{
-			licenseProvider.SetLicenseString(sChartLicense);
+			licenseProvider.SetKey(sChartLicense);
 			licenseProvider.SetFlags(licenseProvider.GetFlags() | flags);
 
 			// A valid license returns at once. An invalid one is acted on only while licensing
@@ -338,11 +338,11 @@ namespace DravoTec.WinForms
 			// control.
 			if (commandRouter == null)
 			{
-				commandRouter = new ChartLayoutState();
+				commandRouter = new ChartCommandBinder();
 				bForce = true;
 			}
 			if (bForce)
-				commandRouter.Attach(this);
+				commandRouter.Bind(this);
 		}
 
 		internal void UpdateCommands(bool bForce, bool bReload, bool bRefresh)
@@ -361,13 +361,13 @@ namespace DravoTec.WinForms
 		internal void Repaint(RepaintFlags repaintFlags)
 		{
 			if (commandRouter != null)
-				commandRouter.Repaint(repaintFlags);
+				commandRouter.UpdateCommandStates(repaintFlags);
 		}
 
 		internal void OnCommand(object sender, CommandsEventArgs eventArgs)
 		{
 			UpdateCommandRouter(false);
-			commandRouter.OnCommand(sender, eventArgs);
+			commandRouter.OnCommandEvent2(sender, eventArgs);
 		}
 
 		internal void SetSeriesGallery(int index, int id)
@@ -430,7 +430,7 @@ namespace DravoTec.WinForms
 				if (extensionItems != null)
 				{
 					extensionItems.Dispatch(ExtensionTarget.Paint, IPaintXMethod.PaintBackground,
-						new object[] { gx, updateState.m_rcControl, updateState.IsPrinting, updateState.m_nLogX, updateState.m_nLogY });
+						new object[] { gx, scaleInfo.m_rcControl, scaleInfo.IsPrinting, scaleInfo.m_nLogX, scaleInfo.m_nLogY });
 				}
 				// The full-border bit is added only when both the background and border bits are
 				// requested and the frame uses a full border.
@@ -443,7 +443,7 @@ namespace DravoTec.WinForms
 			painter.m_gx = gx;
 			currentPainter = painter;
 			int barCount;
-			painter.Prepare(frame, out barCount);
+			painter.Paint(frame, out barCount);
 			return painter;
 		}
 
@@ -464,16 +464,16 @@ namespace DravoTec.WinForms
 
 			// Pending recalculation runs before layout, because layout depends on the recalculated
 			// state.
-			if (((int)updateState.m_pendingUpdates & PendingRecalc) != 0)
+			if (((int)scaleInfo.m_pendingUpdates & PendingRecalc) != 0)
 				RecalculateLayout(gx, false);
 
-			if (((int)updateState.m_pendingUpdates & PendingLayout) != 0)
+			if (((int)scaleInfo.m_pendingUpdates & PendingLayout) != 0)
 			{
 				// An empty rectangle means "use the control's layout rectangle"; the computed
 				// rectangle is returned through the ref parameter.
 				if (rcLayout.IsEmpty)
 					rcLayout = GetLayoutRectangle();
-				updateState.CalculateLayout(gx, bPrinting, ref rcLayout);
+				scaleInfo.Render(gx, bPrinting, ref rcLayout);
 			}
 
 			if (bOwnGraphics)
@@ -483,7 +483,7 @@ namespace DravoTec.WinForms
 		private void RepaintFull()
 		{
 			Rectangle rcLayout = Rectangle.Empty;
-			PaintLayout(null, updateState.IsPrinting, ref rcLayout);
+			PaintLayout(null, scaleInfo.IsPrinting, ref rcLayout);
 		}
 
 		private void PaintGraphics(IGraphicsEx gx, bool bPrinting)
@@ -495,7 +495,7 @@ namespace DravoTec.WinForms
 		private void SetChartStyles(ChartStyles chartStyle)
 		{
 			chartStyles = chartStyle;
-			updateState.m_chartStyleMask = chartStyle;
+			scaleInfo.m_chartStyleMask = chartStyle;
 		}
 
 		private void ChangeChartStyles(ChartStyles chartStyle, bool bSet)
@@ -508,7 +508,7 @@ namespace DravoTec.WinForms
 			{
 				chartStyles = (ChartStyles)((int)chartStyles & ~(int)chartStyle);
 			}
-			updateState.m_chartStyleMask = chartStyles;
+			scaleInfo.m_chartStyleMask = chartStyles;
 		}
 
 		internal bool HasChartStyle(ChartStyles style)
@@ -547,7 +547,7 @@ namespace DravoTec.WinForms
 				int nFirst = 0;
 				nParentMax = 1;
 				nParentIndex = -1;
-				while (nFirst < updateState.m_seriesCount)
+				while (nFirst < scaleInfo.m_seriesCount)
 				{
 					SeriesAttributes series = Series[nFirst];
 					IGalleryType galleryType = series.GalleryType;

@@ -230,7 +230,7 @@ namespace DravoTec.WinForms
 				}
 
 				state.Fit3DViewport();
-				m_chart.AxesX.ArrangeAxes(this, gx, width - 1, height - 1);
+				m_chart.AxesX.LayoutAxes(this, gx, width - 1, height - 1);
 				m_chart.Panes.ArrangePanes(this, gx, width - 1, height - 1);
 				SetPaneBounds();
 
@@ -455,7 +455,7 @@ namespace DravoTec.WinForms
 
 			for (int i = 0; i < m_paneInfo.Length; i++)
 			{
-				m_paneInfo[i].bounds = m_chart.Panes[i].GetBounds(this);
+				m_paneInfo[i].bounds = m_chart.Panes[i].GetPaneBounds(this);
 			}
 		}
 
@@ -771,7 +771,7 @@ namespace DravoTec.WinForms
 			}
 		}
 
-		public override bool IsXYChart
+		public override bool UseXData
 		{
 			// True only when data-driven mode is not forced, X values exist and the gallery is an
 			// XY type.
@@ -815,7 +815,7 @@ namespace DravoTec.WinForms
 			if (forAxis)
 			{
 				m_chart.Panes.LayoutPanes(this, gx, pendingUpdates, ref extents);
-				m_chart.AxesX.CalcSize(this, gx, pendingUpdates, ref extents);
+				m_chart.AxesX.LayoutAxes(this, gx, pendingUpdates, ref extents);
 				if (state.IsFlag(AttributesFlags.Show3D))
 				{
 					int nWall = LogicalToPhysical(m_wallWidth);

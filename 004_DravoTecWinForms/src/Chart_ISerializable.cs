@@ -43,7 +43,7 @@ namespace DravoTec.WinForms
 			if (gr != null)
 			{
 				SeriesPainter painter = new SeriesPainter(gr);
-				t.Paint(painter, null, ref bounds, true, HighlightState.Normal);
+				t.Draw(painter, null, ref bounds, true, HighlightState.Normal);
 				t.Flags |= AdornmentFlags2.Selectable;
 			}
 			else
@@ -95,7 +95,7 @@ namespace DravoTec.WinForms
 		void IDeserializationCallback.OnDeserialization(object sender)
 		{
 			globalAttributes.AttachChart(this);
-			plotLayout.m_bHorizontal = globalAttributes.ComputeHorizontal();
+			scaleInfo.m_bHorizontal = globalAttributes.ComputeHorizontal();
 			((IAmbient)this).ReloadLegendBox();
 			AmbientUtils.SetAmbient(titles, this);
 			AmbientUtils.SetAmbient(dataValues, this);
@@ -137,7 +137,7 @@ namespace DravoTec.WinForms
 			{
 				conditionalAttributes.Recalculate();
 			}
-			RefreshChart((RepaintFlags)6230271);
+			InvalidateChart((RepaintFlags)6230271);
 		}
 
 		private void SetAdornmentHost(IAdornment item)
@@ -160,7 +160,7 @@ namespace DravoTec.WinForms
 			int serializedFileVersion = 6;
 			bool compatibilityMode = ((int)pb.Flags & 2) != 0;
 
-			if (!pb.Start(plotLayout, "CFX7", 0))
+			if (!pb.Start(scaleInfo, "CFX7", 0))
 			{
 				throw new FormatException(GetMaskText("InvalidFileFormat"));
 			}
@@ -258,7 +258,7 @@ namespace DravoTec.WinForms
 						randomData.Attach(dataValues);
 					}
 				}
-				plotLayout.Invalidate();
+				scaleInfo.LoadData();
 			}
 			panes = (PaneCollection)pb.Serialize("Panes", panes, "PaneCollection", (ObjFlags)260);
 			axesX = (AxisXCollection)pb.Serialize("AxesX", axesX, "AxisXCollection", (ObjFlags)260);
@@ -345,7 +345,7 @@ namespace DravoTec.WinForms
 			// are recomputed.
 			if (compatibilityMode || (fileContents & FileContents.Scale) == 0)
 			{
-				RefreshChart((RepaintFlags)0x200000);
+				InvalidateChart((RepaintFlags)0x200000);
 			}
 		}
 

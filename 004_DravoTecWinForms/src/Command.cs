@@ -251,7 +251,7 @@ internal sealed class CommandComboBox : ComboBox
 			if ((command.Style & CommandStyles.Selector) != 0)
 			{
 				ICommand selector = command;
-				if ((selector.State & CommandState.Checked) != 0)
+				if ((selector.State & CommandStates.Checked) != 0)
 					sc = command.SubCommands;
 			}
 		}

@@ -148,7 +148,7 @@ namespace DravoTec.WinForms
 		{
 			// Nothing is persisted for UI object serialization. Flags are always round-tripped
 			// first, and command data follows only if some command was recorded as modified.
-			if ((sb.Flags & IPersistBase.Flag.UIObject) != 0)
+			if ((sb.Flags & PersFlags.UIObject) != 0)
 			{
 				return;
 			}
@@ -177,7 +177,7 @@ namespace DravoTec.WinForms
 							continue;
 						}
 						// Only modified commands are persisted
-						if ((cmd.State & CommandStates.Dirty) != 0)
+						if ((((ICommand)cmd).State & CommandStates.Dirty) != 0)
 							sb.Serialize("Command", cmd, (string) null, ObjFlags.None);
 					}
 					// Marks the end of the list
@@ -202,9 +202,10 @@ namespace DravoTec.WinForms
 						sb.Serialize("Command", cmd, "Command", ObjFlags.None);
 						// The terminator written on save has position -1, which is what ends this
 						// loop.
-						if (cmd.Position == -1)
+						int cmdPosition = ((ICommand)cmd).Position;
+						if (cmdPosition == -1)
 							break;
-						commands[cmd.Position] = cmd;
+						commands[cmdPosition] = cmd;
 					}
 				}
 			}
@@ -465,7 +466,7 @@ namespace DravoTec.WinForms
 				Command cmd = this.commands[position + i];
 				if ((cmd.Style & CommandStyles.Selector) != 0)
 				{
-					cmd.SubCommands.c(position + i);
+					cmd.SubCommands.SetParentIndexes(position + i);
 				}
 			}
 

@@ -3,7 +3,7 @@ using System.Collections;
 namespace DravoTec.WinForms
 {
 	/// <summary>
-	/// Walks a CommandCollection by index. Items are fetched through g as the enumerator advances.
+	/// Walks a CommandCollection by index. Items are fetched through GetCommandAt as the enumerator advances.
 	/// </summary>
 	sealed class CommandEnumerator : IEnumerator
 	{
@@ -19,7 +19,7 @@ namespace DravoTec.WinForms
 
 		object IEnumerator.Current
 		{ 
-			get{return commands.g(position);}
+			get{return commands.GetCommandAt(position);}
 		}
 
 		public bool MoveNext()

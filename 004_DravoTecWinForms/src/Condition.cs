@@ -55,10 +55,10 @@ public class Condition : MarshalByRefObject, IPersistable
 	{
 		ar.Serialize("From", ref from, double.NegativeInfinity);
 		ar.Serialize("To", ref to, double.PositiveInfinity);
-		ar.Serialize("FromOpen", ref fromOpen, defaultValue: false);
-		ar.Serialize("ToOpen", ref toOpen, defaultValue: false);
-		ar.Serialize("Inverse", ref inverse, defaultValue: false);
-		ar.Serialize("Active", ref active, defaultValue: true);
+		ar.Serialize("FromOpen", ref fromOpen, false);
+		ar.Serialize("ToOpen", ref toOpen, false);
+		ar.Serialize("Inverse", ref inverse, false);
+		ar.Serialize("Active", ref active, true);
 		// DataElement is serialized through a boxed Enum round trip, and the result is cast back
 		// to DataElement.
 		dataElement = (DataElement)(object)ar.Serialize("DataElement", (Enum)dataElement, DataElement.YValue);

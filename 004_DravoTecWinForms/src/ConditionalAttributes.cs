@@ -76,7 +76,7 @@ public class ConditionalAttributes : PointAttributes, IPersistable, IConditionOw
 		}
 	}
 
-	void ICollectionBinding.a(ConditionalAttributesCollection2 parentCollection)
+	void ICollectionBinding.SetLabelsItemsCollection(ConditionalAttributesCollection2 parentCollection)
 	{
 		this.parentCollection = parentCollection;
 	}
@@ -91,7 +91,7 @@ public class ConditionalAttributes : PointAttributes, IPersistable, IConditionOw
 		{
 			ChangedProperty();
 		}
-		base.a(RepaintFlags.RecalculateDataArea);
+		base.Repaint(RepaintFlags.RecalculateDataArea);
 	}
 
 	PointAttributes ILegendItem.Attributes => this;
@@ -115,7 +115,7 @@ public class ConditionalAttributes : PointAttributes, IPersistable, IConditionOw
 		// SetIndex assigns.
 		if (attributeCode == AttributeCode.Text && parentCollection != null)
 		{
-			parentCollection.a(index, (string)attributeValue);
+			parentCollection.AssignTo(index, (string)attributeValue);
 		}
 		return base.SetAttribute(attributeCode, attributeValue);
 	}

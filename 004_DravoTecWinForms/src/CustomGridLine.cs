@@ -73,7 +73,7 @@ namespace DravoTec.WinForms
 
 		#region ICollectionBinding implementation
 
-		void ICollectionBinding.SetCollection(ConditionalAttributesCollection2 dm)
+		void ICollectionBinding.SetLabelsItemsCollection(ConditionalAttributesCollection2 dm)
 		{
 			m_document = dm;
 		}
@@ -93,7 +93,7 @@ namespace DravoTec.WinForms
 
 		void IPersistable.Serialize(bool bLoading, IPersistBase p)
 		{
-			FileContents fc = p.FileContents;
+			FileContents fc = (FileContents)p.FileContents;
 			if ((fc & FileContents.Scale) != 0)
 			{
 				p.Serialize("Value", ref m_value, 0.0);
@@ -109,7 +109,7 @@ namespace DravoTec.WinForms
 				// When downgrading, the individual style bits are also written as the separate
 				// ShowText, ShowLine and OutsideText entries, and the result is read back into
 				// m_extraStyle.
-				if ((p.Flags & SerializeFlags.Downgrade) != 0)
+				if ((p.Flags & PersFlags.Downgrade) != 0)
 				{
 					uint dexStyle = (uint) m_extraStyle;
 					dexStyle = ChartUtils.SerializeStyleFlag(p, "ShowText", dexStyle, (uint) CustomGridLineStyles.HideText, true, false);
@@ -161,7 +161,7 @@ namespace DravoTec.WinForms
 			{
 				if (sb.Length > 0)
 					sb.Append("=");
-				sb.Append(axis.Scale.FormatNumber(m_value));
+				sb.Append(axis.GetValueFormat().FormatNumber(m_value));
 			}
 			return sb.ToString();
 		}
@@ -178,7 +178,7 @@ namespace DravoTec.WinForms
 			bool bHorizontal = axis.IsHorizontal(si);
 			HighlightState hstate = HighlightState.Normal;
 
-			if(gs.UseHighlighting)
+			if(gs.IsHighlightActive)
 				hstate = gs.m_highlightManager.GetState(HighlightType.CustomGridLine, this);
 
 			int v = -1;
@@ -217,8 +217,8 @@ namespace DravoTec.WinForms
 				else
 					col = this.TextColor;
 
-				if (gs.UseHighlighting)
-					col = gs.GetHighlightColor(col, hstate);
+				if (gs.IsHighlightActive)
+					col = gs.ResolveHighlightColor(col, hstate);
 
 				StringAlignment ha = this.m_horzAlign;
 				Rectangle rc;
@@ -528,7 +528,7 @@ namespace DravoTec.WinForms
 			{
 				// The collection is notified with the old text before it is replaced.
 				if (m_document != null)
-					m_document.OnTextChanging(m_index, m_strText);
+					m_document.AssignTo(m_index, m_strText);
 				m_strText = value;
 				RepaintAll();
 			}

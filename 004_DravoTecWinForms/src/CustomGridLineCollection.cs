@@ -186,7 +186,7 @@ namespace DravoTec.WinForms
 			// Grid lines appear in the legend as a line with no marker shape.
 			pmb.m_dwTypeProp |= GalleryProp.Marker | GalleryProp.NeedPen;
 			// Dimming or highlighting is applied only when a highlight mode is active.
-			if (pmb.m_modeHighlight != default(HighlightMode))
+			if (pmb.m_modeHighlight != default(Internal.Highlight.HighlightModes))
 			{
 				ConditionalHighlightAttributes condHL = customGridLine.Highlight;
 				pmb.DimOrHighlight(condHL.Series, condHL.Point, false);

@@ -58,7 +58,7 @@ namespace DravoTec.WinForms
 			this.index = index;
 		}
 
-		void ICollectionBinding.a (ConditionalAttributesCollection2 owner) 
+		void ICollectionBinding.SetLabelsItemsCollection (ConditionalAttributesCollection2 owner) 
 		{
 			this.owner = owner;
 		}
@@ -76,7 +76,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private void RepaintLegend ()
 		{
-			attributes.a (RepaintFlags.LegendData | RepaintFlags.LegendLayout);
+			attributes.Repaint (RepaintFlags.LegendData | RepaintFlags.LegendLayout);
 		}
 
 		/// <summary>
@@ -134,7 +134,7 @@ namespace DravoTec.WinForms
 				// The owner is told about the new caption before it is stored, and only when the
 				// item is bound to a collection.
 				if (owner != null)
-					owner.a (index, value);
+					owner.AssignTo (index, value);
 
 				attributes.Text = value;
 			} 

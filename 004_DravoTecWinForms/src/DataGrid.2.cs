@@ -13,12 +13,9 @@ namespace DravoTec.WinForms
     using System.ComponentModel;
     using System.Drawing;
 
-    using Internal = WinForms.Internal;
 
     #endregion
 
-    [TypeConverter(typeof(ExpandableObjectConverter))]
-    [ToolboxItem(false)]
     public sealed partial class DataGrid : DockableBar, Internal.IRequiresAmbient, Internal.IPersistable, Internal.IUIObject, Internal.IScrollBarContainer, Internal.IDockableBarMouse, Internal.IHitTest,
         Internal.Highlight.IHighlightSource, IHighlightTarget
     {
@@ -66,7 +63,7 @@ namespace DravoTec.WinForms
                 if (this.renderState != null)
                 {
                     this.renderState.font = this.font;
-                    owner.highlight.a(this.renderState);
+                    owner.highlight.ApplyToRenderState(this.renderState);
                 }
                 this.pointInfo = new Internal.Highlight.SeriesPointInfo();
                 this.pointInfo.ForcePoint = true;
@@ -167,6 +164,22 @@ namespace DravoTec.WinForms
                     this.font = this.defaultFont;
                 }
                 return result;
+            }
+
+            /// <summary>
+            /// Prepares the painter for one group of cells: which highlight type their states are
+            /// asked for, and the text objects for normal and alternate (interlaced) rows. Without
+            /// an alternate color, or in monochrome, both rows use the same text object.
+            /// </summary>
+            internal void SetStyle(Internal.Highlight.HighlightType type, Color textColor, Color alternateColor, StringAlignment alignment)
+            {
+                this.ReleaseFonts();
+                this.highlightType = type;
+                this.normalText = new Internal.DrawText(this.monochrome ? Color.Black : textColor, alignment, StringAlignment.Center, Internal.DrawTextStyles.SingleLine);
+                if (this.monochrome || alternateColor.IsEmpty)
+                    this.highlightText = this.normalText;
+                else
+                    this.highlightText = new Internal.DrawText(alternateColor, alignment, StringAlignment.Center, Internal.DrawTextStyles.SingleLine);
             }
 
             /// <summary>

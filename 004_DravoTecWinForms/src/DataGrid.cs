@@ -23,7 +23,7 @@ namespace DravoTec.WinForms {
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
 	[ToolboxItem(false)]
-	public sealed partial class DataGrid : DockableBar, IRequiresAmbient, IPersistable, IUIObject, IScrollBarContainer, IDockableBarMouse, IHitTest, IHighlightSource, HighlightTarget {
+	public sealed partial class DataGrid : DockableBar, IRequiresAmbient, IPersistable, IUIObject, IScrollBarContainer, IDockableBarMouse, IHitTest, IHighlightSource, IHighlightTarget {
 		private const int MinimumDataColumns		= 2;
 		private const int SingleStep				= 1;
 		/// <summary>
@@ -272,7 +272,7 @@ namespace DravoTec.WinForms {
 		/// current ambient and control.
 		/// </summary>
 		private void EnsureHighlightAttributes() {
-			HighlightTarget target = this;
+			IHighlightTarget target = this;
 			if (highlight != null)
 				((HighlightLegendAttributes)highlight).Target	= target;
 			else
@@ -2388,7 +2388,7 @@ namespace DravoTec.WinForms {
 		/// scrolls it into view and repaints fully. Otherwise only that cell is invalidated, or the
 		/// rest of its row or column when the series or point is -1.
 		/// </summary>
-		void HighlightTarget.OnHighlight(object sender, HighlightEventArgs e) {
+		void IHighlightTarget.OnHighlight(object sender, HighlightEventArgs e) {
 			HighlightModes mode = e.Mode;
 			if ((mode & HighlightModes.GlobalChange) != 0) {
 				highlight.SetMode(mode);

@@ -66,7 +66,7 @@ namespace DravoTec.WinForms {
 			this.fields = (FieldMapCollection) ar.Serialize("Fields", this.fields, "FieldMapCollection", ObjFlags.CreateSerialized);
 		}
 
-		internal void SetChart(Chart owner) {
+		internal void AttachChart(Chart owner) {
 			this.owner = owner;
 		}
 
@@ -283,12 +283,27 @@ namespace DravoTec.WinForms {
 			// Set between BeginUpdate and EndUpdate so that OnDataChanged ignores notifications
 			// caused by the reload itself.
 			this.privateFlags |= UpdateState.Updating;
-			this.Reload();
+			this.ReadData();
 			this.privateFlags &= ~UpdateState.Updating;
 			this.owner.EndUpdate();
 		}
 
-		void Reload() {
+		/// <summary>
+		/// Reads the chart data from the given provider (e.g. random or text data) instead of the
+		/// bound one, which stays assigned.
+		/// </summary>
+		internal void ReadFrom(IDataProvider provider) {
+			IDataProvider bound = this.dataProvider;
+			this.dataProvider = provider;
+			try {
+				this.ReadData();
+			}
+			finally {
+				this.dataProvider = bound;
+			}
+		}
+
+		internal void ReadData() {
 			// Without a provider the chart's current data is left untouched.
 			if (this.dataProvider == null) {
 				return;
@@ -487,7 +502,7 @@ namespace DravoTec.WinForms {
 		}
 
 		static void InitSeriesLegend(IData data) {
-			data.GetSeriesAttributes().FirstInit(data);
+			data.GetSeriesAttributes().SyncWithData(data);
 		}
 
 		/// <summary>

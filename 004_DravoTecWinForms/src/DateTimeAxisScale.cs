@@ -159,7 +159,7 @@ namespace DravoTec.WinForms
 		{
 		}
 
-		public void ComputeDayStep(double range, ref double step, ref double minorStep)
+		public void ComputeTickStep(double range, ref double step, ref double minorStep)
 		{
 			// Steps over a year are rounded up to whole 365-day years. The minor step is about a
 			// tenth of that, in whole years.

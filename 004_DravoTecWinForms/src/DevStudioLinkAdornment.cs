@@ -128,12 +128,12 @@ namespace DravoTec.WinForms {
                         object[] array1 = new object[1];
                         array1[0] = url;
                         string formatString1 = string.Format(culture1, tableFirst1, array1);
-                        owner.b(formatString1, (string)null);
+                        owner.ShowErrorMessage(formatString1, (string)null);
                     }
                 }
-                owner.License.h();
-                LicenseChecker.a(true);
-                owner.a3();
+                owner.License.HideMessages();
+                LicenseChecker.SetChecked(true);
+                owner.UpdateSizeNow();
                 owner.Invalidate();
                 return;
             }
@@ -412,21 +412,21 @@ namespace DravoTec.WinForms {
                         this.frame.Background = null;
                         this.frame.Border = null;
                         this.UseContainerControls(this.frame);
-                        this.chart.License.h();
+                        this.chart.License.HideMessages();
                         try {
                             this.chart.IgnoreBackground = true;
                             // Exports at 4x the display size for sharpness. If that path is
                             // refused under the current permissions, it uses the alternate export
                             // at 2x.
                             this.chart.ExportImageSize = new Size(size2.Width * 4, size2.Height * 4);
-                            this.chartImage = this.chart.b((Stream)null);
+                            this.chartImage = this.chart.CreateMetafile((Stream)null);
                         }
                         catch (SecurityException) {
                             this.chart.ExportImageSize = new Size(size2.Width * 2, size2.Height * 2);
-                            this.chartImage = this.chart.d((Stream)null);
+                            this.chartImage = this.chart.CreateBitmap((Stream)null);
                         }
                         this.chart.IgnoreBackground = false;
-                        this.chart.License.f();
+                        this.chart.License.ShowMessages();
                     }
                     int num20 = location1.X + ((num10 + size1.Width) - size2.Width) / 2;
                     Rectangle rectangle6 = new Rectangle(num20, num8, size2.Width, size2.Height);
@@ -512,7 +512,7 @@ namespace DravoTec.WinForms {
         /// "A=1;DSN=X" with key "DSN" gives "X".
         /// </summary>
         private static string GetLicenseValue(Chart owner, string key, string defaultValue) {
-            string license = owner.License.t();
+            string license = ((ILicense)owner.License).Extra;
             CultureInfo culture = CultureInfo.InvariantCulture;
             string tmpString = "{0}=";
             object[] array = new object[1];

@@ -110,7 +110,7 @@ namespace DravoTec.WinForms
 			// Chart listeners get the first chance; if they set Handled, neither the bar nor
 			// resize tracking sees the press.
 			if (adapter != null) {
-				adapter.FireFxMouseDownEvent(he);
+				adapter.MouseDown(he);
 				if (he.Handled == true) {
 					return;
 				}
@@ -130,7 +130,7 @@ namespace DravoTec.WinForms
 			// Move events carry no hit element, so no hit test is run on moves.
 			HitTestEventArgs he = this.CreateHitTestEventArgs(e, null);
 			if (adapter != null) {
-				adapter.FireFxMouseMoveEvent(he);
+				adapter.MouseMove(he);
 				if (he.Handled == true)
 					return;
 			}
@@ -154,7 +154,7 @@ namespace DravoTec.WinForms
 			// Reports the element hit at mouse down, not the one under the pointer now.
 			HitTestEventArgs he = this.CreateHitTestEventArgs (e, hitElement);
 			if (adapter != null) {
-				adapter.FireFxMouseUpEvent(he);
+				adapter.MouseUp(he);
 				if (he.Handled == true) {
 					return;
 				}
@@ -178,14 +178,14 @@ namespace DravoTec.WinForms
 		{
 			base.OnMouseClick(e);
 			if (adapter != null)
-				adapter.FireFxMouseClickEvent(this.CreateHitTestEventArgs(e, hitElement));
+				adapter.MouseClick(this.CreateHitTestEventArgs(e, hitElement));
 		}
 
 		protected override void OnMouseDoubleClick(MouseEventArgs e)
 		{
 			base.OnMouseDoubleClick(e);
 			if (adapter != null)
-				adapter.FireFxMouseDoubleClickEvent (this.CreateHitTestEventArgs(e, hitElement));
+				adapter.MouseDoubleClick(this.CreateHitTestEventArgs(e, hitElement));
 		}
 
 		protected override void OnMouseEnter (EventArgs e)

@@ -253,7 +253,7 @@ namespace DravoTec.WinForms
 					string captionBox = this.Ambient.GetStringFromTable("Warning");
 					// Declining the prompt returns false, so callers such as the Gallery setter
 					// apply nothing.
-					if (MessageBox.Show(text, captionBox, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, fastChart.aj()) != DialogResult.Yes)
+					if (MessageBox.Show(text, captionBox, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, fastChart.GetMessageBoxOptions()) != DialogResult.Yes)
 					{
 						return false;
 					}
@@ -348,7 +348,7 @@ namespace DravoTec.WinForms
 			{
 				case Gallery.Lines:
 				case Gallery.Step:
-					gt = new Line();
+					gt = new Galleries.Line();
 					break;
 				case Gallery.Area:
 					gt = new Area();

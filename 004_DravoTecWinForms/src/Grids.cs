@@ -55,8 +55,8 @@ namespace DravoTec.WinForms
             var cont = (FileContents)pb.FileContents;
             // Both lines are serialized whatever the FileContents flags are. Each GridLine filters
             // its own fields.
-            m_major = (GridLine)pb.Serialize("Major", m_major, "GridLine");
-            m_minor = (GridLine)pb.Serialize("Minor", m_minor, "GridLine");            
+            m_major = (GridLine)pb.Serialize("Major", m_major, "GridLine", ObjFlags.None);
+            m_minor = (GridLine)pb.Serialize("Minor", m_minor, "GridLine", ObjFlags.None);            
             // When saving, the major flag is set again so that its defaults, such as visible and
             // dotted, apply while it is written.
             if (!loading)

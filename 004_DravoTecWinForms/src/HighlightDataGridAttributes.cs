@@ -39,7 +39,7 @@ namespace DravoTec.WinForms {
         /// <summary>
         /// The base constructor sets the legend defaults first, then the grid defaults are added.
         /// </summary>
-        internal HighlightDataGridAttributes (HighlightTarget owner) : base (owner) {
+        internal HighlightDataGridAttributes (IHighlightTarget owner) : base (owner) {
             CreateDefault ();
         }
 

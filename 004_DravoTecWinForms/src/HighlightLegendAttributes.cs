@@ -31,7 +31,7 @@ namespace DravoTec.WinForms {
         }
 
         HighlightLegendFlags _flags;
-        HighlightTarget _owner;
+        IHighlightTarget _owner;
         IAmbient _ambient;
         IHighlightManager _highlight;
         /// <summary>
@@ -52,7 +52,7 @@ namespace DravoTec.WinForms {
         /// </summary>
         public HighlightLegendAttributes () {}
         
-        internal HighlightLegendAttributes (HighlightTarget owner) {
+        internal HighlightLegendAttributes (IHighlightTarget owner) {
             CreateDefault ();
             _owner = owner;
         }
@@ -61,7 +61,7 @@ namespace DravoTec.WinForms {
             this.SerializeFlags (store);
         }
         
-        internal HighlightTarget Target {
+        internal IHighlightTarget Target {
             get { return _owner; }
             set { _owner = value; }
         }

@@ -52,14 +52,14 @@ namespace DravoTec.WinForms
 		}
 	}
 
-	sealed class XmlReadPersist : PersistBase, IPersistBase
+	sealed class XmlReadPersist : SerializerBase, IPersistBase
 	{
 		XmlDocument document;
 		XmlNode currentNode;
 
 	#region Methods
 		/// <summary>
-		/// If the stream is not well-formed XML, the document stays null, and FindNode then returns
+		/// If the stream is not well-formed XML, the document stays null, and LookupObject then returns
 		/// null for every name.
 		/// </summary>
 		public XmlReadPersist(Stream stream, object owner, CultureInfo culture) : base(owner, culture)
@@ -78,36 +78,36 @@ namespace DravoTec.WinForms
 			this.document = doc;
 		}
 
-		protected override object FindNode(string name)
+		protected override object LookupObject(string name)
 		{
 			string element;
 
 			if (document == null)
 				return null;				// Don't want to bomb when no form has been loaded
 
-			// The name found is joined onto whatever i() returns, matching the prefix the writer
+			// The name found is joined onto the current name prefix, matching the prefix the writer
 			// adds for flattened objects.
-			element = i();
+			element = GetCurrentName();
 			if(element == null)
 				element = name;
 			else
 				element += name;
 
 			foreach(XmlNode node in currentNode.ChildNodes)
-				if(String.Compare(element, node.Name, true, c()) == 0)
+				if(String.Compare(element, node.Name, true, ((IPersistBase)this).Culture) == 0)
 					return node;
 
 			return null;
 		}
 
-		protected override string ReadText(string name)
+		protected override string ReadValue(string name)
 		{
 			// A null name reads the current node's own text, which is how items written without a
 			// key are read back.
 			if (name == null)
 				return currentNode.InnerText.Trim();
 
-			XmlNode tmp = (XmlNode)FindNode(name);
+			XmlNode tmp = (XmlNode)LookupObject(name);
 			return tmp == null ? null : tmp.InnerText.Trim();
 		}
 
@@ -115,7 +115,7 @@ namespace DravoTec.WinForms
 		/// Makes the element the current node and returns the previous one, so the caller can
 		/// restore it afterwards.
 		/// </summary>
-		protected override object ReplaceNode(object element)
+		protected override object GetChildObject(object element)
 		{
 			object old = currentNode;
 
@@ -123,30 +123,30 @@ namespace DravoTec.WinForms
 			return old;
 		}
 
-		protected override void SetNode(object element)
+		protected override void FinishObject(object element)
 		{
 			currentNode = (XmlNode)element;
 		}
 
-		protected override string GetNodeName(object element)
+		protected override string GetObjectName(object element)
 		{
 			XmlNode node = (XmlNode)element;
 
 			return node.Name;
 		}
 
-		protected override string GetAttribute(string name)
+		protected override string ReadAttribute(string name)
 		{
 			XmlAttribute attrib = currentNode.Attributes[name];
 			return attrib == null? null : attrib.Value;
 		}
 
-		protected override IEnumerable GetChildNodes()
+		protected override IEnumerable GetChildren()
 		{
 			return new NodeEnumerator(currentNode);
 		}
 
-		protected override void ReleaseNode(object element)
+		protected override void ReleaseItem(object element)
 		{
 		}
 	#endregion 
@@ -639,7 +639,7 @@ namespace DravoTec.WinForms
                     if ((flags & ObjFlags.Indexed) != 0)
                         sb.AppendFormat(culture, " index=\"{0}\"", item);
 
-                    if (AssemblyNames.a(type))
+                    if (NameEscaper.IsSimpleType(type))
                     {
                         TypeConverter typeConverter = TypeDescriptor.GetConverter(type);
 
@@ -662,7 +662,7 @@ namespace DravoTec.WinForms
 
         string AssyAndAttr(Assembly asmb)
         {
-            return AssemblyNames.a(asmb, (persistFlags & PersFlags.ShowAssyVer) != 0);
+            return NameEscaper.GetAssemblyName(asmb, (persistFlags & PersFlags.ShowAssyVer) != 0);
         }
 
         class ElementStack

@@ -227,7 +227,7 @@ namespace DravoTec.WinForms
 				break;
 			case BarEvent.VisibleChanged:
 				if (m_highlight != null)
-					m_highlight.OnVisibleChanged((bool)param);
+					m_highlight.SetControlVisible((bool)param);
 				Repaint(RepaintFlags.RecalcLayout);
 				break;
 			}
@@ -278,29 +278,29 @@ namespace DravoTec.WinForms
 
 		bool IDockableBarMouse.OnMouseMove(MouseEventArgs e)
 		{
-			m_highlight.OnMouseMove(e, this);
+			m_highlight.HandleMouseMove(e, this);
 			return false;
 		}
 
 		bool IDockableBarMouse.OnMouseUp(MouseEventArgs e)
 		{
-			m_highlight.OnMouseUp(e, this);
+			m_highlight.HandleMouseClick(e, this);
 			return false;
 		}
 
 		void IDockableBarMouse.OnMouseLeave()
 		{
-			m_highlight.OnMouseLeave(this);
+			m_highlight.HandleMouseLeave(this);
 		}
 
 		void IDockableBarMouse.OnMouseEnter()
 		{
-			m_highlight.OnMouseEnter(this);
+			m_highlight.HandleMouseEnter(this);
 		}
 
 		void IDockableBarMouse.OnMouseHover()
 		{
-			m_highlight.OnMouseHover(this);
+			m_highlight.HandleMouseHover(this);
 		}
 
 		void IDockableBarMouse.OnCancel()
@@ -330,7 +330,7 @@ namespace DravoTec.WinForms
 
 		#region Implementation of IHighlightTarget
 
-		void IHighlightTarget.SetHighlightMode(object sender, Highlighting.HighlightEventArgs e)
+		void IHighlightTarget.OnHighlight(object sender, Highlighting.HighlightEventArgs e)
 		{
 			Highlighting.HighlightModes mode = e.Mode;
 
@@ -482,7 +482,7 @@ namespace DravoTec.WinForms
 					columnWidth, rowHeight, style, ref bounds);
 			}
 
-			pM.EndLoop();
+			pM.ReleaseResources();
 			return false;
 		}
 
@@ -677,7 +677,7 @@ namespace DravoTec.WinForms
 			}
 
 			itemCollection.AfterLoop(pM);
-			pM.EndLoop();
+			pM.ReleaseResources();
 			textDrawer.Dispose();
 			keyDrawer.Dispose();
 
@@ -1056,7 +1056,7 @@ namespace DravoTec.WinForms
 			numberIndex = seriesNum;
 			itemCollection.AfterLoop(pm);
 			item = current;
-			pm.EndLoop();
+			pm.ReleaseResources();
 			return true;
 		}
 		#endregion

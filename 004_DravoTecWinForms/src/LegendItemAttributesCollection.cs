@@ -140,6 +140,15 @@ namespace DravoTec.WinForms
 			this.hashtable [key] = value;
 		}
 
+		/// <summary>
+		/// Goes through the private indexer, so a missing entry is created and stored for the
+		/// reader to fill.
+		/// </summary>
+		object IListPersist.ItemFromIndex (int[] indexes) 
+		{
+			return this [this.Key (indexes)];
+		}
+
 		void IListPersist.EnumeratedItemToIndex (object enumeratedItem, out int[] index, out object item) 
 		{
 			if (enumeratedItem == null) 

@@ -123,7 +123,7 @@ namespace DravoTec.WinForms
 			s.Serialize("OnMouseDown", ref onmousedown);
 			s.Serialize("OnMouseUp", ref onmouseup);
 			s.Serialize("OnContextMenu", ref oncontextmenu);
-			if((s.Flags & ObjFlags.Design) != 0)
+			if((s.Flags & PersFlags.Design) != 0)
 			{
 				uint flags = (uint)this.flags;
 				flags = ChartUtils.SerializeFlags(s, "Reload", flags, (uint)LinkFlags.ReloadFlag, false, true);

@@ -17,7 +17,7 @@ namespace DravoTec.WinForms
 		/// Widens min and max outward to round values. On a linear axis a range of zero leaves both
 		/// untouched.
 		/// </summary>
-		public virtual void ScaleLogRange(ref double min, ref double max)
+		public virtual void AdjustRange(ref double min, ref double max)
 		{
 			bool forceZero = (axis.Style & AxisStyles.ForceZero) == AxisStyles.ForceZero;
 			double logBase = axis.LogBase;
@@ -72,9 +72,9 @@ namespace DravoTec.WinForms
 				}
 				else
 				{
-					min = Math.Pow(logBase, GeometryMath.FloorWithTolerance(axis.GetLogValue(min)));
+					min = Math.Pow(logBase, GeometryMath.FloorWithTolerance(axis.ToScale(min)));
 				}
-				max = Math.Pow(logBase, GeometryMath.CeilingWithTolerance(axis.GetLogValue(max)));
+				max = Math.Pow(logBase, GeometryMath.CeilingWithTolerance(axis.ToScale(max)));
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace DravoTec.WinForms
 			this.obj = obj;
 		}
 
-		internal Command( CommandCollection _obj, ref l _locator, int currentLocation, int offset, int _id, int imageOffset):this(_id + offset)
+		internal Command( CommandCollection _obj, ref ResourceState _locator, int currentLocation, int offset, int _id, int imageOffset):this(_id + offset)
 		{
 			obj      = _obj;
 			position = currentLocation;
@@ -135,7 +135,7 @@ namespace DravoTec.WinForms
 			if (Checked)
 			{
 				int result;
-				obj.b(null, position, this, out result);
+				obj.ProcessPushCommand(null, position, this, out result);
 			}
 		}
 
@@ -145,7 +145,7 @@ namespace DravoTec.WinForms
 			if (obj == null)
 				return;
 
-			if (!obj.e( id))
+			if (!obj.UpdateDirtyFlags( id))
 				return;
 
 			// Changed is always added together with the requested state.
@@ -243,7 +243,7 @@ namespace DravoTec.WinForms
 						if (obj!=null)
 						{
 							int result;
-							obj.b(null, position, this, out result);
+							obj.ProcessPushCommand(null, position, this, out result);
 						}
 					}
 				}
@@ -255,7 +255,7 @@ namespace DravoTec.WinForms
 						if (obj!=null)
 						{
 							int result;
-							obj.b(null, position, this, out result);
+							obj.ProcessPushCommand(null, position, this, out result);
 						}
 					}
 				}
@@ -330,7 +330,7 @@ namespace DravoTec.WinForms
 			get
 			{
 				// A command with no collection always counts as predefined.
-				return obj==null || obj.j( id);
+				return obj==null || obj.IsInRange( id);
 			}
 		}
 	}
@@ -385,7 +385,7 @@ namespace DravoTec.WinForms
 			{
 				CommandsEventArgs p = new CommandsEventArgs( id, nVirtual);
 				p.nNotify = CommandEventNotify.FillSubCommands;
-				objParent.a( p);
+				objParent.RaiseCommandEvent( p);
 				return nVirtual = p.nID2;
 			}
 		}

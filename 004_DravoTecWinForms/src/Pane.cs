@@ -17,6 +17,7 @@ namespace DravoTec.WinForms
 	using System.Globalization;
 
 	using DravoTec.WinForms.Internal;
+	using Highlight = DravoTec.WinForms.Internal.Highlight;
 	using DravoTec.WinForms.Adornments;
 	using System.Windows.Forms;
 

@@ -380,7 +380,7 @@ namespace DravoTec.WinForms
 			this.horizontal = isHorizontal;
 		}
 
-		public DravoTec.WinForms.Internal.HitType HitType
+		public DravoTec.WinForms.HitType HitType
 		{
 			get
 			{

@@ -9,13 +9,13 @@ using DravoTec.WinForms.Internal;
 namespace DravoTec.WinForms
 {
 	//PrintMargins persist class
-	internal class PersistentMargins : Margins, IPersistable
+	internal class PrintMargins : System.Drawing.Printing.Margins, IPersistable
 	{
-		public PersistentMargins(int left, int right, int top, int bottom) : base (left, right, top, bottom)
+		public PrintMargins(int left, int right, int top, int bottom) : base (left, right, top, bottom)
 		{
 		}
 
-		public PersistentMargins(Margins margins) : base (margins.Left, margins.Top, margins.Right, margins.Bottom)
+		public PrintMargins(System.Drawing.Printing.Margins margins) : base (margins.Left, margins.Right, margins.Top, margins.Bottom)
 		{
 		}
 

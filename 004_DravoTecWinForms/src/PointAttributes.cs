@@ -387,7 +387,7 @@ namespace DravoTec.WinForms {
             string name = null;
             // The XmlName flag selects the format: binary writes a count and then code and value
             // pairs, while XML writes one named element per attribute with no count.
-            bool xml = 0 != (persistence.Flags & ObjFlags.XmlName);
+            bool xml = 0 != (persistence.Flags & PersFlags.XmlName);
             if (saving) {
                 if (!xml) {
                     if (this.attributesTable != null) {
@@ -562,7 +562,7 @@ namespace DravoTec.WinForms {
             }
             // In binary form every remaining type, including links and axes, is handed to the
             // object serializer as a whole.
-            if (0 == (persistence.Flags & ObjFlags.XmlName)) {
+            if (0 == (persistence.Flags & PersFlags.XmlName)) {
                 value = persistence.Serialize(name, value, (string)null, ObjFlags.XmlName);
                 return true;
             }

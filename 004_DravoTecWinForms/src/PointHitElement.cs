@@ -61,7 +61,7 @@ namespace DravoTec.WinForms
         private void Repaint( RepaintFlags flags )
         {
             if (chart != null)
-                chart.d(flags);
+                chart.InvalidateChart(flags);
         }
 
         #region IAttributable Members
@@ -80,7 +80,7 @@ namespace DravoTec.WinForms
                         if (item != null)
                             return item;
                     }
-            return((PointAttributes)chart.AllSeries).a(code,series,point,this);
+            return((PointAttributes)chart.AllSeries).ResolveAttribute(code,series,point,this);
         }
         /// <summary>
         /// The write goes to the first layer that already holds the code. Only that path repaints
@@ -106,7 +106,7 @@ namespace DravoTec.WinForms
 
 			if ( code != AttributeCode.Color )
 				chart.Series[series].SetAttribute( code, value );
-			else if ( !chart.AllSeries.n() )
+			else if ( !chart.AllSeries.IsEachBarOrSingleSeries() )
 				chart.Series[series].Color = (Color)value;
 			else
 				chart.Points[point].Color = (Color)value;
@@ -227,7 +227,7 @@ namespace DravoTec.WinForms
 				case UIString.ToolTipInfo:
 					// Legend entries may carry -1 indices, and those get no tooltip.
 					if ( series >= 0 && point >= 0 )
-						return( chart.a( chart.ToolTipFormat, hitType, series, point, GetInfoStringFlag.Title ) );
+						return( chart.GetInfoString( chart.ToolTipFormat, hitType, series, point, GetInfoStringFlag.Title ) );
 					break;
 
 				case UIString.Identifier:
@@ -354,8 +354,8 @@ namespace DravoTec.WinForms
             if (si.IsStyle(ChartStyles.ToolTips))
             {
                 string s = si.m_bUseXData
-                    ? string.Format(ci, "{0},{1}", ax.q().FormatNumber(X), ay.q().FormatNumber(Y))
-                    : ay.q().FormatNumber(Y);
+                    ? string.Format(ci, "{0},{1}", ax.GetValueFormat().FormatNumber(X), ay.GetValueFormat().FormatNumber(Y))
+                    : ay.GetValueFormat().FormatNumber(Y);
                 chart.DrawWindow.a(s);
             }
 
@@ -407,7 +407,7 @@ namespace DravoTec.WinForms
 
             ScaleInfoBase b = ambient.ScaleInfo;
 			// In these cases every series at the point is highlighted at once.
-			if ( ( b.m_dwTypeProp & GalleryProp.OneSeries ) != 0 || b.m_seriesCount <= chart.AllSeries.i() || seriesIndex < 0 )
+			if ( ( b.m_dwTypeProp & GalleryProp.OneSeries ) != 0 || b.m_seriesCount <= chart.AllSeries.RequiredSeries || seriesIndex < 0 )
 			{
 				e.Mode = HighlightModes.Immediate;
 				seriesIndex = -1;

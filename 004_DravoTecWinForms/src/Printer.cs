@@ -275,7 +275,7 @@ namespace DravoTec.WinForms
 
 			if(m_bFirstPrint) {
 				m_bFirstPrint = false;
-				m_chart.d(RepaintFlags.AllContent | RepaintFlags.RestoreHotSpot);
+				m_chart.InvalidateChart(RepaintFlags.AllContent | RepaintFlags.RestoreHotSpot);
 
 				// print incremental layout
 				m_chart.Frame.BeginPaint(gr, ref r, paintbar, out m_layoutFlag, out m_repaintFlag);

@@ -42,7 +42,7 @@ namespace DravoTec.WinForms
 			// While Disabled is set, no random data is generated.
 			if ((_style & RandomDataStyles.Disabled)!=0)
 				return;
-			_data.RandomData(newSeries, newPoints, flags);
+			_data.ResizeAndRandomize(newSeries, newPoints, flags);
 		}
 
 		internal void Attach(DataValues data)

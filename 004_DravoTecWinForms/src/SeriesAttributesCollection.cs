@@ -101,6 +101,23 @@ namespace DravoTec.WinForms
 			}
 		}
 
+		/// <summary>
+		/// Moves a series to the end (drawn last, in front) or to the start of the drawing order.
+		/// The item keeps its Series, so the next layout reorders the data to match.
+		/// </summary>
+		internal void MoveItem(SeriesAttributes item, bool toFront)
+		{
+			int index = IndexOf(item);
+			if (index < 0)
+				return;
+			int target = toFront ? Count - 1 : 0;
+			if (index == target)
+				return;
+			RemoveAt(index);
+			Insert(target, item);
+			Repaint(RepaintFlags.SeriesOrder | RepaintFlags.Scale | RepaintFlags.Paint | RepaintFlags.UpdateLegends);
+		}
+
 		void ICollectionEditable.EndEdit() 
 		{
 			// At design time, the random sample data is resized to match the number of series that

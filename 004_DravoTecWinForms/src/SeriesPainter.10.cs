@@ -14,7 +14,6 @@ using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using DravoTec.WinForms;
-using DravoTec.WinForms.Gdi;
 using DravoTec.WinForms.Adornments;
 using DravoTec.WinForms.Internal;
 
@@ -60,7 +59,7 @@ namespace DravoTec.WinForms {
 					// past the last visible series ends at l_series and returns null below.
 					while(l_xserie<l_series)
 					{
-						SeriesAttributes l_attributes=chart.e(l_xserie);
+						SeriesAttributes l_attributes=chart.GetSeriesAttributes(l_xserie);
 						if(l_attributes.Visible)
 						{
 							if(l_visible>=l_serPick)
@@ -130,10 +129,10 @@ namespace DravoTec.WinForms {
 			IUIObject l_co=null;
 			if(includeAxes && !IsStyle(ChartStyles.OnlyChart))
 			{
-				l_co=chart.AxesX.a(this,l_ext,x,y,false);
+				l_co=chart.AxesX.HitTestAxes(this,l_ext,x,y,false);
 				if(null!=l_co)
 					return l_co;
-				l_co=chart.Panes.a(this,l_ext,x,y,false);
+				l_co=chart.Panes.FindUIObject(this,l_ext,x,y,false);
 				if(null!=l_co)
 					return l_co;
 			}
@@ -152,9 +151,9 @@ namespace DravoTec.WinForms {
 			// Same axis and pane check as GetLayoutObject, but passes true as the last argument.
 			if(!enabled || IsStyle(ChartStyles.OnlyChart))
 				return null;
-			if(null!=(l_bco=chart.AxesX.a(this,l_ext,x,y,true)))
+			if(null!=(l_bco=chart.AxesX.HitTestAxes(this,l_ext,x,y,true)))
 				return l_bco;
-			if(null!=(l_bco=chart.Panes.a(this,l_ext,x,y,true)))
+			if(null!=(l_bco=chart.Panes.FindUIObject(this,l_ext,x,y,true)))
 				return l_bco;
 			return null;
 		}
@@ -308,7 +307,7 @@ namespace DravoTec.WinForms {
 				l_rect=new Rectangle(l_center.X-l_halfWidth,l_center.Y-l_halfHeight,l_halfWidth*2,l_halfHeight*2);
 			}
 			// An empty rectangle is passed when the marker itself was not hit.
-			l_element.a(l_rect,m_dwTypeProp,m_attributesThis.markerSize);
+			l_element.SetTrackInfo(l_rect,m_dwTypeProp,m_attributesThis.markerSize);
 			return l_element;
 		}
 	}

@@ -10,8 +10,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DravoTec.WinForms.Internal;
-using DravoTec.WinForms.DataProviding;
-using DravoTec.WinForms.DataProviding.GenericMapping;
 using DravoTec.WinForms.Adornments;
 
 namespace DravoTec.WinForms 

@@ -126,9 +126,9 @@ namespace DravoTec.WinForms
 			{
 				pointLabelOrganizer = null;
 			}
-			lineInfo = default(LineInfo);
-			lastColor = Color.Empty;
-			lastAlternateColor = Color.Empty;
+			borderInfo = default(LineInfo);
+			brushColorFrom = Color.Empty;
+			brushColorTo = Color.Empty;
 			return m_nValues > 0;
 		}
 
@@ -347,7 +347,7 @@ namespace DravoTec.WinForms
 		public override void BeginLoop()
 		{
 			m_dwMultiMask = multiMask;
-			pointMultiMask = 0;
+			accumulatedMultiMask = 0;
 			int currentSeries = m_currentSeries;
 			if (m_currentSeries != m_previousSeries)
 			{
@@ -355,7 +355,7 @@ namespace DravoTec.WinForms
 				// its pane layout.
 				m_clippedFlags = (m_clippedFlagsLast = 0);
 				m_hiddenCount = 0;
-				int index = m_axisY.Pane.Index;
+				int index = m_axisY.GetPane().Index;
 				currentSeries = SelectSeries(m_currentSeries);
 				ApplyPaneLayout(index);
 			}

@@ -7,6 +7,7 @@
  * fields, so each marker depends on the one painted before it.
  */
 using DravoTec.WinForms.Internal;
+using Highlight = DravoTec.WinForms.Internal.Highlight;
 using System.Drawing;
 
 namespace DravoTec.WinForms
@@ -51,7 +52,7 @@ namespace DravoTec.WinForms
 							m_nThisCluster = GetReqSeries(m_currentSeries);
 						}
 					}
-					SeriesAttributes seriesAttributes = chart.e(m_currentSeries);
+					SeriesAttributes seriesAttributes = chart.GetSeriesAttributes(m_currentSeries);
 					Gallery gallery = seriesAttributes.Gallery;
 					// Hidden series are skipped only when the Visible multi flag or panes are set;
 					// otherwise they are visited like any other.
@@ -124,10 +125,10 @@ namespace DravoTec.WinForms
 			{
 				return;
 			}
-			SeriesAttributes previousAttributes = chart.e(previousSeries);
+			SeriesAttributes previousAttributes = chart.GetSeriesAttributes(previousSeries);
 			Gallery previousGallery = previousAttributes.Gallery;
 			GalleryProp previousProp = previousAttributes.TypeProp;
-			SeriesAttributes currentAttributes = chart.e(m_currentSeries);
+			SeriesAttributes currentAttributes = chart.GetSeriesAttributes(m_currentSeries);
 			Gallery currentGallery = currentAttributes.Gallery;
 			GalleryProp currentProp = currentAttributes.TypeProp;
 			bool newGroup;
@@ -140,14 +141,14 @@ namespace DravoTec.WinForms
 				// With several stacked groups, a stack continues only if both series are stacked
 				// and share a gallery. The series whose Stacked setting is checked depends on the
 				// walk direction.
-				bool currentStacked = chart.e(m_currentSeries).Stacked && (currentProp & GalleryProp.Stacked) != 0;
+				bool currentStacked = chart.GetSeriesAttributes(m_currentSeries).Stacked && (currentProp & GalleryProp.Stacked) != 0;
 				if (m_seriesSign >= 0)
 				{
 					newGroup = !currentStacked || (previousProp & GalleryProp.Stacked) == 0 || previousGallery != currentGallery;
 				}
 				else
 				{
-					bool previousStacked = chart.e(previousSeries).Stacked && (previousProp & GalleryProp.Stacked) != 0;
+					bool previousStacked = chart.GetSeriesAttributes(previousSeries).Stacked && (previousProp & GalleryProp.Stacked) != 0;
 					newGroup = !previousStacked || (currentProp & GalleryProp.Stacked) == 0 || previousGallery != currentGallery;
 				}
 			}

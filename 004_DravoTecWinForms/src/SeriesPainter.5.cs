@@ -103,7 +103,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
 
             if ((m_dwTypeProp & GalleryProp.No3D) != 0 && IsFlag(AttributesFlags.Show3D)) {
                 savedEngine3D = m_engine3D;
-                m_engine3D = Engine3D.a();
+                m_engine3D = Engine3D.CreateDefault();
                 m_attributesThis.flags &= ~AttributesFlags.Show3D;
             }
         }
@@ -130,9 +130,9 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
                 return;
             }
             ILabelCollection sLabelArray = null;
-            // Series names are read only when chart.bl() holds; if it doesn't, no captions are
+            // Series names are read only when chart.HasMultiFlags() holds; if it doesn't, no captions are
             // drawn.
-            if (chart.bl()) {
+            if (chart.HasMultiFlags()) {
                 sLabelArray = chart.Series;
             }
             Color dwColor;
@@ -254,7 +254,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
             else {
                 m_scaleInfo.m_zMax = 0;
             }
-            m_axisY.a(out m_minY, out m_maxY, true);
+            m_axisY.GetValueBounds(out m_minY, out m_maxY, true);
             return nOffsetY;
         }
 
@@ -267,8 +267,8 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
         public override void InitPercentageLabel(out PercLabelInfo info) {
             info = new PercLabelInfo();
             info.m_sb = new StringBuilder(128);
-            info.m_sFormat = "f" + m_axisY.q().Decimals;
-            info.m_pLabel = m_axisX.aj();
+            info.m_sFormat = "f" + m_axisY.GetValueFormat().Decimals;
+            info.m_pLabel = m_axisX.GetActiveLabels();
             info.m_nLabelCount = info.m_pLabel.Count;
             InitPointLabels(true);
             if (m_attributesThis.pointLabels.visible) {
@@ -281,7 +281,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
                         info.m_pLabel.GetTextExtent(graphics, m_labelFont, false, out hasPercentage);
                     }
                     else if (m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared) {
-                        szSize = m_axisX.a(graphics, m_labelFont, true);
+                        szSize = m_axisX.MeasureLabelArea(graphics, m_labelFont, true);
                     }
                     info.m_szSizeLabel.Width += szSize.Width;
                 }
@@ -296,7 +296,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
         /// </summary>
         private string FormatPercentageLabel(PercLabelInfo info, double value, int point) {
             if (m_attributesThis.pointLabels.format != null) {
-                return chart.a(this.m_attributesThis.pointLabels.format, HitType.PointLabel, m_currentSeries, m_currentPoint, GetInfoStringFlag.None);
+                return chart.GetInfoString(this.m_attributesThis.pointLabels.format, HitType.PointLabel, m_currentSeries, m_currentPoint, GetInfoStringFlag.None);
             }
             StringBuilder sbLabel = info.m_sb;
             // The builder in info is reused, so it is cleared on every call.
@@ -306,7 +306,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
                     sbLabel.Append(info.m_pLabel[point]);
                 }
                 else if (m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared) {
-                    sbLabel.Append(m_axisX.q().FormatNumber(m_scaleInfo.m_data.X[point]));
+                    sbLabel.Append(m_axisX.GetValueFormat().FormatNumber(m_scaleInfo.m_data.X[0, point]));
                 }
             }
             if (m_attributesThis.pointLabels.visible) {
@@ -340,7 +340,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
         /// settings were applied, then resets the accumulators.
         /// </summary>
         private void PrepareSeriesAttributes(int series) {
-            if (chart.bl()) {
+            if (chart.HasMultiFlags()) {
                 activeAttributes = attributes.Clone();
                 if (chart.Series.ApplyAttributesAt(series, activeAttributes)) {
                     m_attributesThis = activeAttributes;
@@ -362,7 +362,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
             MultiFlag multiBack = activeAttributes.multiMask;
             bool bOrgAsPalette = !IsFlag(AttributesFlags.EachBar);
 
-            if (chart.bl()) {
+            if (chart.HasMultiFlags()) {
                 activeAttributes = attributes.Clone();
                 if (bOrgAsPalette) {
                     SeriesAttributesCollection seriesList = chart.Series;
@@ -370,7 +370,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
                     if (seriesList.Count > 0) {
                         // When the collection has entries, the palette follows the series'
                         // OriginalPosition rather than its index.
-                        pos = chart.e(series).OriginalPosition;
+                        pos = chart.GetSeriesAttributes(series).OriginalPosition;
                     }
                     ApplyIndexedStyle(activeAttributes, pos);
                 }
@@ -399,7 +399,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
             ApplyGalleryProp(m_attributesThis.typeProp);
             m_axisX = m_attributesThis.axisX;
             m_axisY = m_attributesThis.axisY;
-            mergedMultiMask = multiBack | activeAttributes.multiMask;
+            accumulatedMultiMask = multiBack | activeAttributes.multiMask;
             this.m_currentSeriesAttributes = series;
         }
 
@@ -411,15 +411,15 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
         /// </summary>
         private void ApplyPaneLayout(int previousPane) {
             if (paneData != null) {
-                paneData[previousPane].a = m_nSide;
-                paneData[previousPane].b = m_nCluster;
-                int iPaneIndex = m_axisY.Pane.Index;
+                paneData[previousPane].side = m_nSide;
+                paneData[previousPane].cluster = m_nCluster;
+                int iPaneIndex = m_axisY.GetPane().Index;
                 if (iPaneIndex != previousPane) {
                     m_dAcumMax = m_dAcumMin = (double) 0;
                     m_nDepth = Math.Max(m_scaleInfo.m_paneInfo[iPaneIndex].depth, 1);
                     m_nSideBySide = Math.Max(m_scaleInfo.m_paneInfo[iPaneIndex].sideBySide, 1);
-                    m_nSide = paneData[iPaneIndex].a;
-                    m_nCluster = paneData[iPaneIndex].b;
+                    m_nSide = paneData[iPaneIndex].side;
+                    m_nCluster = paneData[iPaneIndex].cluster;
                     m_minYPix = m_scaleInfo.m_minYPix + m_scaleInfo.m_ySign * panes[iPaneIndex].OffsetFromMin;
                     m_maxYPix = m_scaleInfo.m_maxYPix - m_scaleInfo.m_ySign * panes[iPaneIndex].OffsetFromMax;
                     m_rcThisPane = m_scaleInfo.m_paneInfo[iPaneIndex].bounds;
@@ -445,7 +445,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
         /// </summary>
         public override void SelectSeriesUIObject(int series) {
             Object hlObject = null;
-            if (chart.bl()) {
+            if (chart.HasMultiFlags()) {
                 hlObject = chart.Series.ItemAt(series);
             }
             if (hlObject == null) {

@@ -19,8 +19,8 @@ namespace DravoTec.WinForms
 		{
 			if (m_bAxis)
 			{
-				m_axisY.a(out m_minY, out m_maxY, true);
-				m_axisX.a(out m_minX, out m_maxX, true);
+				m_axisY.GetValueBounds(out m_minY, out m_maxY, true);
+				m_axisX.GetValueBounds(out m_minX, out m_maxX, true);
 
 				// Work out where the zero line of the value axis lies
 				if ((m_axisY.Style & AxisStyles.BreakZero) == 0)
@@ -311,7 +311,7 @@ namespace DravoTec.WinForms
 			{
 				Rectangle bounds;
 				if (m_scaleInfo.m_paneInfo != null)
-					bounds = m_scaleInfo.m_paneInfo[m_axisY.Pane.Index].bounds;
+					bounds = m_scaleInfo.m_paneInfo[m_axisY.GetPane().Index].bounds;
 				else
 					bounds = m_rcChart;
 

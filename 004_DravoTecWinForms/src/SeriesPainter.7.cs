@@ -423,7 +423,7 @@ namespace DravoTec.WinForms
 				// Each diagonal is drawn three times, shifted by -1, 0 and +1 pixels horizontally,
 				// so the fill-coloured centre line is bordered on both sides. The short corner
 				// lines close the ends.
-				Pen pen2 = ChartUtils.GetDefaultColoredPen(brushFore);
+				Pen pen2 = new Pen(brushFore);
 				gx.DrawLine(border, x - 1, y,		 x + diameter - 1, y + diameter); 
 				gx.DrawLine(pen2, x, y,				 x + diameter, y + diameter);
 				gx.DrawLine(border, x + 1, y,		 x + diameter + 1, y + diameter);

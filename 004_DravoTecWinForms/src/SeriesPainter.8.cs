@@ -1,5 +1,6 @@
 using DravoTec.WinForms.Adornments;
 using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Internal.Highlight;
 using System.Drawing;
 
 namespace DravoTec.WinForms
@@ -10,7 +11,7 @@ namespace DravoTec.WinForms
 		/// Derives the per-series drawing flags from the gallery properties; accumulation flags are
 		/// rebuilt from scratch on each call, so earlier flags never carry over.
 		/// </summary>
-		private void SetGalleryProp(GalleryProp typeProp)
+		private void ApplyGalleryProp(GalleryProp typeProp)
 		{
 			m_dwTypeProp = typeProp;
 			m_bConnected = ((m_dwTypeProp & GalleryProp.Connected) != 0L);
@@ -27,7 +28,7 @@ namespace DravoTec.WinForms
 			bool stacked100 = this.m_attributesThis != null && this.m_attributesThis.stacked == Stacked.Stacked100;
 			// A 100% stack on either this series or the default attributes forces per-value
 			// accumulation and swaps values for their percentage share.
-			if (stacked100 || this.m_attributesDefault.stacked == Stacked.Stacked100)
+			if (stacked100 || this.attributes.stacked == Stacked.Stacked100)
 			{
 				base.m_nAccumulate |= (ACCUMFLAG.PerValue | ACCUMFLAG.ReplacePercentage);
 			}
@@ -46,13 +47,13 @@ namespace DravoTec.WinForms
 			}
 			// Highlighting keeps its own copy of the connected-marker setting, so it is updated
 			// only while a highlight mode is active.
-			if (this.m_modeHighlight != HighlightState.NONE)
+			if (this.m_modeHighlight != HighlightModes.None)
 			{
-				this.m_highlightInfo.ConnectedMarkers = this.m_connectedMarkers;
+				this.highlightArgs.ConnectedMarkers = this.m_connectedMarkers;
 			}
 		}
 
-		private void DrawBaseLines(bool always, bool front)
+		private void DrawGridLines(bool always, bool front)
 		{
 			// Base lines are drawn in the same pass as that axis's grid, front or back, unless
 			// always is set.
@@ -112,7 +113,7 @@ namespace DravoTec.WinForms
 			// Which side wall gets the depth segment depends on the sign of the 3D X angle and
 			// flips between the front and back passes.
 			bool rightSide = (this.m_scaleInfo.m_x3DSig >= 0) ? front : !front;
-			PaneRectangleEnumerator panes = new PaneRectangleEnumerator(this.m_scaleInfo.m_bHorizontal ? this.m_panes : null, this.m_scaleInfo);
+			PaneRectangleEnumerator panes = new PaneRectangleEnumerator(this.m_scaleInfo.m_bHorizontal ? this.panes : null, this.m_scaleInfo);
 			foreach (Rectangle rectangle in panes)
 			{
 				if (!this.IsFlag(AttributesFlags.Show3D))
@@ -142,7 +143,7 @@ namespace DravoTec.WinForms
 
 		public void DrawPaneVerticalLines(Pen pen, int x, bool front)
 		{
-			PaneRectangleEnumerator panes = new PaneRectangleEnumerator(this.m_scaleInfo.m_bHorizontal ? null : this.m_panes, this.m_scaleInfo);
+			PaneRectangleEnumerator panes = new PaneRectangleEnumerator(this.m_scaleInfo.m_bHorizontal ? null : this.panes, this.m_scaleInfo);
 			foreach (Rectangle rectangle in panes)
 			{
 				if (!this.IsFlag(AttributesFlags.Show3D))
@@ -174,7 +175,7 @@ namespace DravoTec.WinForms
 		{
 			double min;
 			double max;
-			axis.GetDisplayRange(out min, out max, true);
+			axis.GetValueBounds(out min, out max, true);
 			// Both ends are clamped to the visible range, so a band lying wholly outside collapses
 			// to from == to and nothing is filled.
 			from = ChartUtils.Clamp(from, min, max);
@@ -211,7 +212,7 @@ namespace DravoTec.WinForms
 			side[2].y = (side[3].y = (wall[2].y = (wall[3].y = bottom)));
 			using (Pen pen = new Pen(brush))
 			{
-				PaneRectangleEnumerator panes = new PaneRectangleEnumerator(this.m_scaleInfo.m_bHorizontal ? this.m_panes : null, this.m_scaleInfo);
+				PaneRectangleEnumerator panes = new PaneRectangleEnumerator(this.m_scaleInfo.m_bHorizontal ? this.panes : null, this.m_scaleInfo);
 				foreach (Rectangle rectangle in panes)
 				{
 					// Inset by one pixel on each side so the band stays inside the pane's left and

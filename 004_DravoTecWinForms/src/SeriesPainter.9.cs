@@ -375,7 +375,7 @@ namespace DravoTec.WinForms
                 // The string-table entry is used as a format string. The licence serial fills its
                 // first placeholder.
                 value = iAmbient.GetStringFromTable("Serial");
-                value = string.Format(iAmbient.Culture, value, chartControl.License.GetSerial());
+                value = string.Format(iAmbient.Culture, value, chartControl.License.ComputeSerial());
                 drawText = new DrawText(ChartUtils.FromArgb((int)(opacity * 255f), 0, 0, 0), StringAlignment.Far, StringAlignment.Near);
                 drawText.DrawString(graphicsEx, ((IAmbientDisplay)iAmbient).AmbientFont, value, ref rectangle);
                 drawText.Dispose();

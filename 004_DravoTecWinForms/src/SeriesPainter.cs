@@ -367,7 +367,7 @@ namespace DravoTec.WinForms
             if (usesAxes && !IsStyle(ChartStyles.OnlyChart))
             {
                 chart.Panes.PaintAdornments(this, chart.PlotAreaBackground, !needsRedraw);
-                chart.AxesX.PrepareAxes(this);
+                chart.AxesX.InitializeAxes(this);
                 AxisPaint paneFlags = needsRedraw
                     ? AxisPaint.Before
                     : AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid | AxisPaint.Before;

@@ -144,7 +144,7 @@ namespace DravoTec.WinForms
                 link = Link.Load(persist, link);
                 // In XML each of the two bits is stored under its own name; in other formats the
                 // whole flags value is stored as one entry.
-                if ((persist.Flags & SerializationFlags.Xml) != 0) {
+                if ((persist.Flags & PersFlags.Xml) != 0) {
                     flags = (AdornmentFlags2)ChartUtils.a(persist, "PlotAreaOnly", (uint)flags, 1U, true, true);
                     flags = (AdornmentFlags2)ChartUtils.a(persist, "RichText", (uint)flags, 16U, false, true);
                 }
@@ -712,6 +712,16 @@ namespace DravoTec.WinForms
 	    /// ShowEditor.
 	    /// </summary>
 	    private bool IsVertical => ChartUtils.a(Dock);
+
+	    /// <summary>
+	    /// Where the text was drawn by the last Draw; used for hit testing.
+	    /// </summary>
+	    internal Rectangle TextBounds => textBounds;
+
+	    /// <summary>
+	    /// What an adornment host reports for the title element: the size of the title strip.
+	    /// </summary>
+	    internal object GetElementInfo(IGraphicsEx graphics) => MeasureTitle(graphics, false);
 
 	    internal DockArea Dock
 		{

@@ -104,7 +104,7 @@ namespace DravoTec.WinForms
 		{
 			Serialize (bFixup, pers);
 			
-			if ((pers.Flags & PersistFlags.VersionGreaterThan2) != 0)
+			if ((pers.Flags & PersFlags.VersionGreaterThan2) != 0)
 			{
 				return;
 			}
@@ -1271,7 +1271,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public int FindCommand (int id)
 		{
-			if (items == null)
+			if (this.items == null)
 			{
 				return (-1);
 			}

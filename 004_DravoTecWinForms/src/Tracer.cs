@@ -9,7 +9,7 @@ namespace DravoTec.WinForms
         /// Calls compile away, arguments included, unless SERVER is defined where they are made.
         /// </summary>
         [Conditional("SERVER")]
-        public static void Trace(s anorak, string path, params object[] args) {
+        public static void Trace(object anorak, string path, params object[] args) {
         }
     }
 }

@@ -16,5 +16,9 @@ namespace DravoTec.WinForms
 		None = 0,
 		External = 1,
 		Internal = 2,
+		// A rectangle drawn around the bar.
+		Rectangle = Internal,
+		// The bar is separated by the parent frame's edge on the side facing the chart.
+		Parent = External,
 	}
 }

@@ -73,5 +73,17 @@ namespace DravoTec.WinForms
 		// Summary:
 		//     A section along an axis.
 		AxisSection = 15,
+		// Names the chart's elements report for the kinds above.
+		Pane = InsideArea,
+		DataPoint = Point,
+		Elem = Point,
+		PointLabel = Point,
+		Layout = Background,
+		LegendText = LegendBox,
+		LegendSerieValue = LegendBox,
+		DataElement = DataGrid,
+		ClientRect = Other,
+		ToolBar = Other,
+		Annotation = Other,
 	}
 }

@@ -57,6 +57,24 @@ namespace ValnoVo
             return elem.Name;
         }
 
+        /// <summary>
+        /// The desktop GDI+ font for a device LOGFONT, in pixels: a negative height is the em
+        /// height, a positive one the cell height (ascent plus descent); the weight picks bold.
+        /// Escapement has no desktop GDI+ counterpart.
+        /// </summary>
+        internal static Font FontFromLogFont(Microsoft.WindowsCE.Forms.LogFont lf)
+        {
+            FontStyle style = lf.Weight >= Microsoft.WindowsCE.Forms.LogFontWeight.Bold ? FontStyle.Bold : FontStyle.Regular;
+            Font font = new Font(lf.FaceName, System.Math.Abs(lf.Height), style, GraphicsUnit.Pixel);
+            if (lf.Height <= 0)
+                return font;
+            FontFamily family = font.FontFamily;
+            float cell = family.GetCellAscent(style) + family.GetCellDescent(style);
+            float emSize = lf.Height * family.GetEmHeight(style) / cell;
+            font.Dispose();
+            return new Font(lf.FaceName, emSize, style, GraphicsUnit.Pixel);
+        }
+
         internal static void ShowMessageBox(string message, string title)
         {
             MessageBox.Show(message, title);

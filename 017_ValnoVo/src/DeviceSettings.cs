@@ -114,7 +114,7 @@ namespace ValnoVo
                     lf.Quality = Microsoft.WindowsCE.Forms.LogFontQuality.ClearType;
                     lf.Weight = Microsoft.WindowsCE.Forms.LogFontWeight.Normal;
                     lf.FaceName = m_instance.FontName;
-                    g_font = Font.FromLogFont(lf);
+                    g_font = Compatibility.FontFromLogFont(lf);
                 }
                 return g_font;
             }
@@ -131,7 +131,7 @@ namespace ValnoVo
                     lf.Quality = Microsoft.WindowsCE.Forms.LogFontQuality.ClearType;
                     lf.Weight = Microsoft.WindowsCE.Forms.LogFontWeight.Bold;
                     lf.FaceName = m_instance.FontName;
-                    g_fontBold = Font.FromLogFont(lf);
+                    g_fontBold = Compatibility.FontFromLogFont(lf);
                 }
                 return g_fontBold;
             }
@@ -148,7 +148,7 @@ namespace ValnoVo
                     lf.Quality = Microsoft.WindowsCE.Forms.LogFontQuality.ClearType;
                     lf.Weight = Microsoft.WindowsCE.Forms.LogFontWeight.Normal;
                     lf.FaceName = m_instance.FontName;
-                    g_mediumFont = Font.FromLogFont(lf);
+                    g_mediumFont = Compatibility.FontFromLogFont(lf);
                 }
                 return g_mediumFont;
             }
@@ -179,7 +179,7 @@ namespace ValnoVo
                     lf.Escapement = 2700;
                     lf.Orientation = 2700;
                     lf.FaceName = m_instance.FontName;
-                    g_fontVertical = Font.FromLogFont(lf);
+                    g_fontVertical = Compatibility.FontFromLogFont(lf);
                 }
                 return g_fontVertical;
             }
@@ -198,7 +198,7 @@ namespace ValnoVo
                     lf.Escapement = 2700;
                     lf.Orientation = 2700;
                     lf.FaceName = m_instance.FontName;
-                    g_smallFontVertical = Font.FromLogFont(lf);
+                    g_smallFontVertical = Compatibility.FontFromLogFont(lf);
                 }
                 return g_smallFontVertical;
             }

@@ -163,7 +163,7 @@ public bool Rotate
         {
             if (!Settings.DirectoryExists("Cache"))
                 return null;
-            // This name must match the one SaveCachedOutput builds and the Img{ID}* pattern Delete
+            // This name must match the one SaveCachedOutput builds and the Img{ID}-* pattern Delete
             // uses.
             string outFile = Path.Combine("Cache", string.Format("Img{0}-{1}{2}{3}.png", m_id, item, isLandscape ? "L" : "P", rotate ? "R" : ""));
             if (Settings.FileExists(outFile))
@@ -609,9 +609,9 @@ public bool Rotate
                 {
                     foreach (Parameter param in parameters)
                     {
-                        // Only parameters whose source ranks at or above Scheduled and that have a
+                        // Only parameters whose source ranks at or above Personalized and that have a
                         // value are sent; values are escaped, names are not.
-                        if (param.Source >= ValnoVo.Data.ParameterSource.Scheduled  && param.CurrentValue != null )
+                        if (param.Source >= ValnoVo.Data.ParameterSource.Personalized  && param.CurrentValue != null )
                         {
                             builder.AppendFormat(format, "&p_{0}={1}", param.Name, Uri.EscapeDataString(param.CurrentValue.ToString()));
                         }
@@ -767,7 +767,7 @@ public bool Rotate
             // elements.
             sw.WriteLine("<ValnoVo>");
             XmlStringPersist pers = new XmlStringPersist(sw, ValnoVo.Data.PersWrapperFlags.Personalization);
-            pers.SecureText = new DpapiText();
+            ((IPersistWrapper)pers).SecureText = new DpapiText();
             ((IPersistableWrapper)this).Serialize(true, pers);
             sw.WriteLine("</ValnoVo>");
             sw.Flush();
@@ -802,7 +802,7 @@ public bool Rotate
                 StreamWriter sw = new StreamWriter(src);
                 sw.WriteLine("<ValnoVo>");
                 XmlStringPersist pers = new XmlStringPersist(sw, ValnoVo.Data.PersWrapperFlags.Personalization);
-                pers.SecureText = new DpapiText();
+                ((IPersistWrapper)pers).SecureText = new DpapiText();
                 foreach (Gadget gadget in m_allGadgets)
                 {
                     sw.Write("<PGItem>");
@@ -828,13 +828,13 @@ public bool Rotate
         {
             m_allGadgets.Remove(this);
             Settings.FileDelete(string.Format("gadget{0}.xml", m_id));
-            // The Img{ID}* pattern also matches longer IDs with the same leading digits, e.g. ID 1
-            // matches Img12-0P.png.
-            foreach (string cached in Settings.DirectoryContents("Cache", string.Format("Img{0}*.png", m_id) ))
+            if (!Settings.DirectoryExists("Cache"))
+                return;
+            foreach (string cached in Settings.DirectoryContents("Cache", string.Format("Img{0}-*.png", m_id) ))
             {
                 Settings.FileDelete(cached);
             }
-            foreach (string cached in Settings.DirectoryContents("Cache", string.Format("Map{0}*.bin", m_id)))
+            foreach (string cached in Settings.DirectoryContents("Cache", string.Format("Map{0}-*.bin", m_id)))
             {
                 Settings.FileDelete(cached);
             }

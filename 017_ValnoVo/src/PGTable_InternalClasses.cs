@@ -543,7 +543,7 @@ namespace ValnoVo
 				byte drillDownCount = 0;
 				if (saving)
 				{
-					drillDownCount = (byte)(m_drillDown.Length);
+					drillDownCount = (byte)(m_drillDown == null ? 0 : m_drillDown.Length);
 				}
 				pers.Serialize(null, ref drillDownCount, 0);
 
@@ -937,6 +937,7 @@ namespace ValnoVo
     				// Contains test.
     				m_rect = new Rectangle(minX, minY, maxX - minX, maxY - minY);
 				}
+				return;
 			}
 
 			byte drillDownSize = 0;

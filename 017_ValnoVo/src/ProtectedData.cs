@@ -6,7 +6,7 @@ namespace ValnoVo {
     /// <summary>
     /// Managed wrapper over the device's CryptProtectData and CryptUnprotectData calls.
     /// </summary>
-    public sealed class ProtectedData {
+    public sealed partial class ProtectedData {
         #region Native
 
         /// <summary>
@@ -24,21 +24,17 @@ namespace ValnoVo {
             public IntPtr pbData;
         }
 
-        [DllImport("Coredll.dll", SetLastError = true)]
-        private static extern bool CryptProtectData(ref CRYPTOAPI_BLOB pDataIn,
+        private static partial bool CryptProtectData(ref CRYPTOAPI_BLOB pDataIn,
             string szDataDescr, IntPtr pOptionalEntropy, IntPtr pvReserved,
             IntPtr pPromptStruct, uint dwFlags, ref CRYPTOAPI_BLOB pDataOut);
 
-        [DllImport("Coredll.dll", SetLastError = true)]
-        private static extern bool CryptUnprotectData(ref CRYPTOAPI_BLOB pDataIn,
+        private static partial bool CryptUnprotectData(ref CRYPTOAPI_BLOB pDataIn,
                     string ppszDataDescr, IntPtr Entropy, IntPtr pvReserved,
                     IntPtr pPromptStruct, uint dwFlags, ref CRYPTOAPI_BLOB pDataOut);
 
-        [DllImport("Coredll.dll")]
-        private static extern void memset(IntPtr pbData, uint offset, uint cbData);
+        private static partial void memset(IntPtr pbData, uint offset, uint cbData);
 
-        [DllImport("Coredll.dll")]
-        private static extern void LocalFree(IntPtr pbData);
+        private static partial void LocalFree(IntPtr pbData);
         #endregion
 
 

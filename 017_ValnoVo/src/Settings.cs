@@ -5,13 +5,6 @@ using System.Globalization;
 
 namespace ValnoVo
 {
-    enum PreloadStyle
-    {
-        Never = 0,
-        Rotation = 1,
-        Navigation = 2
-    }
-
     static class Settings
     {
         public static bool ShowIcons=true;
@@ -85,6 +78,7 @@ namespace ValnoVo
         public static Stream FileCreate(string fileName)
         {
             string absFileName = Path.IsPathRooted(fileName) ? fileName : Path.Combine(AppDataPath, fileName);
+            Directory.CreateDirectory(Path.GetDirectoryName(absFileName));
             return new FileStream(absFileName, FileMode.Create);
         }
         public static void FileDelete(string fileName)

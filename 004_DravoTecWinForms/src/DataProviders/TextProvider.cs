@@ -409,7 +409,7 @@ namespace DravoTec.WinForms.DataProviders
 				return typeof(Double);
 			if (lastWord != null) 
 			{
-                if (ChartHelpers.TryParseDateTime(lastWord, dateFormat, culture, out DateTime))
+                if (ChartUtils.TryParseDateTime(lastWord, dateFormat, culture, out DateTime))
 					return typeof(System.DateTime);
 			}
 			return typeof(System.String);

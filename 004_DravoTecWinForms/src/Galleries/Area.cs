@@ -175,9 +175,9 @@ namespace DravoTec.WinForms.Galleries { public sealed class Area : IGalleryType 
 		private static void DrawSegment(PaintMarkBase paint, int x1, int y1, int x2, int y2, int base1, int base2, Face face){
 			// All three pairs are swapped together so the segment runs left to right.
 			if (x1 > x2) {
-				RadarHelpers.a(ref x1, ref x2);
-				RadarHelpers.a(ref y1, ref y2);
-				RadarHelpers.a(ref base1, ref base2);
+				ChartUtils.Swap(ref x1, ref x2);
+				ChartUtils.Swap(ref y1, ref y2);
+				ChartUtils.Swap(ref base1, ref base2);
 			}
 			Point3D start = new Point3D();
 			Point3D end = new Point3D();

@@ -88,7 +88,7 @@ namespace DravoTec.WinForms.Galleries
 			switch (ga)
 			{
 				case Internal.GalleryAttribute.Highlight:
-					return Chart.Highlight(Gallery.Bar, oArgIn);
+					return Chart.ResolvePointAttributes(Gallery.Bar, oArgIn);
 				case Internal.GalleryAttribute.DesignString:
 				{
 					designString = oArgIn as string;

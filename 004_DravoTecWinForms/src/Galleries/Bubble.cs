@@ -107,12 +107,12 @@ namespace DravoTec.WinForms.Galleries
             // If the final series has no partner, the value is zero, which gives a bubble at the
             // minimum size.
             if (pmb.m_currentSeries + 1 < pmb.m_scaleInfo.m_seriesCount)
-                _valueZ = DataValues.GetValue(pmb.m_scaleInfo.m_data.Y[pmb.m_currentSeries+1,pmb.m_currentPoint]);
+                _valueZ = DataValues.ZeroIfHidden(pmb.m_scaleInfo.m_data.Y[pmb.m_currentSeries+1,pmb.m_currentPoint]);
             else
                 _valueZ = 0;
 
             _min = System.Math.Min(pmb.m_rcThisPane.Width, pmb.m_rcThisPane.Height);
-            _axisY.GetVisibleRange(out _minVisRange, out _maxVisRange, true);
+            _axisY.GetValueBounds(out _minVisRange, out _maxVisRange, true);
             // The size is the value's fraction of the visible range times MaximumBubbleSize
             // percent of half the smaller pane side. For example, with a value halfway through the
             // range, a pane of 400x300, and a maximum of 20, the result is 0.5*(20*300/200) = 15

@@ -81,7 +81,7 @@ namespace DravoTec.WinForms.Galleries {
 		object IGalleryType.GetAttr( int type, GalleryAttribute attribute, object value, PaintMarkBase paint ) {
 			switch( attribute ) {
 				case GalleryAttribute.Highlight:
-					return Chart.GetGalleryHighlight( Gallery.Lines, value );
+					return Chart.ResolvePointAttributes( Gallery.Lines, value );
 				case GalleryAttribute.NumSeriesPaint:
 					break;
 				case GalleryAttribute.DesignString:
@@ -291,7 +291,7 @@ namespace DravoTec.WinForms.Galleries {
 				if ( point < 0 || point >= paint.m_scaleInfo.m_pointCount )
 					break;
 				double dAt = paint.m_scaleInfo.m_data.Y[paint.m_currentSeries, point];
-				if ( DataValues.IsNull( dAt ) )
+				if ( DataValues.IsHiddenValue( dAt ) )
 					continue;
 				index += direction;
 				this.m_points[index].Y = paint.m_axisY.ValueToPixel( paint.m_scaleInfo, dAt );

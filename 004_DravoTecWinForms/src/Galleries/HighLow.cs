@@ -88,7 +88,7 @@ namespace DravoTec.WinForms.Galleries {
 					return Math.Min(series, seriesCount - 1);
 
 				case GalleryAttribute.Highlight:
-					return Chart.ChangeElementColors(
+					return Chart.ResolvePointAttributes(
 						Gallery.Bar, A_2);
 				case GalleryAttribute.NumSeriesPaint:
 					return null;

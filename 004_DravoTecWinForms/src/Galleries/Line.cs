@@ -48,7 +48,7 @@ namespace DravoTec.WinForms.Galleries
 			switch(A_1)
 			{
 				case GalleryAttribute.Highlight:
-					return Chart.a(Gallery.Lines,A_2);
+					return Chart.ResolvePointAttributes(Gallery.Lines,A_2);
 
 				case GalleryAttribute.NumSeriesPaint:
 					return null;

@@ -95,7 +95,7 @@ namespace DravoTec.WinForms.Galleries
 		/// </summary>
 		void IPersistable.Serialize(bool store, IPersistBase persist)
 		{
-			if ((persist.Flags&SerializableFlags.FlagFieldWasSet) != 0) {
+			if ((persist.Flags&PersFlags.FlagFieldWasSet) != 0) {
 				// The bit values 1, 2, 4, 8 and 16 match PieFlags, and the boolean after each one
 				// matches whether that bit is on in PieFlags.Default.
 				uint flags = (uint)pieFlag;

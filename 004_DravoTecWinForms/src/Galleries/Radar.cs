@@ -48,7 +48,7 @@ namespace DravoTec.WinForms.Galleries
 			// The old schema stores each option under its own name, so each call maps one named
 			// value onto one bit of st (1, 2, 4, 8, 32, 16) and the result replaces the whole
 			// style.
-			if ((pb.Flags & DravoTec.WinForms.Internal.PersistFlags.OldSchemaRead) != 0)
+			if ((pb.Flags & DravoTec.WinForms.Internal.PersFlags.OldSchemaRead) != 0)
 			{
 				uint st = (uint)m_style;
 				st = RadarHelpers.SerializeFlag (pb, "ShowLines", st, 1, true, true);

@@ -366,7 +366,7 @@ namespace DravoTec.WinForms.Galleries
 			Axis axisY = this.ambient.GlobalAttributes.axisY;
 			double max;
 			double min;
-			axisY.GetMinMax(out min, out max, true);
+			axisY.GetValueBounds(out min, out max, true);
 			double step = GetStep(axisY, min, max);
 			// Counts bands over the axis Min and Max, the same range the legend labels use.
 			return (int)(Math.Ceiling((axisY.Max - axisY.Min) / step));
@@ -423,7 +423,7 @@ namespace DravoTec.WinForms.Galleries
 			double step = GetStep(axisY, pmb.m_minY, pmb.m_maxY);
 
 			// #number - #number
-			ValueFormat fmt = axisY.GetCachedValueFormat();
+			ValueFormat fmt = axisY.GetValueFormat();
 			StringBuilder sb = new StringBuilder();
 			double s;
 			string str;
@@ -453,7 +453,7 @@ namespace DravoTec.WinForms.Galleries
 		{
 			secondString = Size.Empty;
 			Axis axisY = this.ambient.GlobalAttributes.axisY;
-			ValueFormat fmt = axisY.GetCachedValueFormat();
+			ValueFormat fmt = axisY.GetValueFormat();
 			int size = Math.Max(fmt.FormatNumber(axisY.Max).Length, fmt.FormatNumber(axisY.Min).Length);
 			// Nines stand in for the widest digits at twice the padded width, so the measured size
 			// fits any range label.

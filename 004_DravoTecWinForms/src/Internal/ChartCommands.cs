@@ -1,7 +1,7 @@
 /*
  * Sets up a chart's command collection from a resource set, fills toolbars with fixed id lists,
  * and adds or removes per-type commands under the submenu of the command at index 27.
- * InitializeCommandBar prepares the shared UI and the collection before anything else reads it.
+ * Update prepares the shared UI and the collection before anything else reads it.
  * The gallery methods set IgnoreDirty for their bulk changes and then restore the caller's
  * setting.
  */
@@ -30,7 +30,7 @@ namespace DravoTec.WinForms.Internal { internal static class ChartCommands {
 				CommandCollection.CmdUI = new ContextMenuUI();
 			}
 		}
-		internal static void InitializeCommandBar(Chart chart,bool updateRouter,bool skipExtensions){
+		internal static void Update(Chart chart,bool updateRouter,bool skipExtensions){
 			ResourceSet resources;
 			CommandCollection commands;
 			ChartCommands.EnsureCommandCollection();
@@ -61,7 +61,7 @@ namespace DravoTec.WinForms.Internal { internal static class ChartCommands {
 			toolBar.Commands = commands;
 			toolBar.Init(ids);
 		}
-		internal static void SetupToolBar(ICommandCollection commands, IToolBar toolBar, bool compact, bool alternate) {
+		internal static void Copy2ToolBar(ICommandCollection commands, IToolBar toolBar, bool compact, bool alternate) {
 			// A null toolbar or one that already has items is left as it is, so a second call does
 			// not fill it again.
 			if (toolBar == null || toolBar.HasItems) {

@@ -35,7 +35,7 @@ namespace DravoTec.WinForms.Internal
 				else if ((ActiveLicense.GetStateFlags() & LicenseFlags.u) != 0)
 				{
 					LicenseChecker license = ActiveLicense;
-					license.b(license.GetStateFlags() | LicenseFlags.aa);
+					license.SetStateFlags(license.GetStateFlags() | LicenseFlags.aa);
 					ActiveLicense = ActiveLicense.GetRegistered(true, false);
 				}
 			}

@@ -41,7 +41,7 @@ namespace DravoTec.WinForms.Internal {
     }
 
     public override void PostAdd(IDockableBar bar) {
-      ((DravoTec.WinForms.IAmbientDisplay) Ambient).RecalcLayout();
+      ((IAmbientDisplay) Ambient).RecalcLayout();
     }
 
     public override void DeleteAll(bool disposing, object controlMain) {

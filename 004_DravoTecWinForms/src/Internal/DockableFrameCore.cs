@@ -283,7 +283,7 @@ namespace DravoTec.WinForms.Internal {
 			// BuiltinBorder in BeginPaint.
 			if ((paintBarBase & PaintBar.AfterBorders) == 0 &&
 				(paintBarBase & (PaintBar.PaintImage | PaintBar.CliqMetafile)) != 0 &&
-				adornment != null && (adornment.Flags & AdornmentFlag.UseClientImage) == 0) {
+				adornment != null && (adornment.Flags & AdornmentFlags.UseClientImage) == 0) {
 				adornment = CreateBorder();
 				bBack = true;
 			}
@@ -490,7 +490,7 @@ namespace DravoTec.WinForms.Internal {
 			// When the built-in border may be used, layoutReset gets FullLayout so EndPaint
 			// refreshes HasBorder from the stored border.
 			if ((paintBar & PaintBar.AfterBorders) == 0 && (paintBar & (PaintBar.PaintImage | PaintBar.CliqMetafile)) != 0) {
-				if (m_adornmentBorder != null && (m_adornmentBorder.Flags & AdornmentFlag.UseClientImage) == 0) {
+				if (m_adornmentBorder != null && (m_adornmentBorder.Flags & AdornmentFlags.UseClientImage) == 0) {
 					layoutPaint |= LayoutFlag.BuiltinBorder; // Mode 2 border
 				}
 				layoutReset |= LayoutFlag.FullLayout;
@@ -573,7 +573,7 @@ namespace DravoTec.WinForms.Internal {
 
 		protected void GetAdornmentInfo(IAdornment adornment) {
 			// HasBorder is set only for a non-null adornment whose flags include HasBorder.
-			if (adornment == null || (adornment.Flags & AdornmentFlag.HasBorder) == 0) {
+			if (adornment == null || (adornment.Flags & AdornmentFlags.HasBorder) == 0) {
 				m_state &= ~DockFlags.HasBorder;
 				return;
 			}

@@ -13,7 +13,6 @@ namespace DravoTec.WinForms.Internal
 	using System.Drawing;
 	using System.Drawing.Drawing2D;
 
-	using DravoTec.WinForms.Drawing;
 
 	/// <summary>
 	/// A <b>ScrollBar</b> sub-component painted inside a rectangular box.

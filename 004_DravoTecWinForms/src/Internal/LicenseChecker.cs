@@ -26,6 +26,8 @@ namespace DravoTec.WinForms.Internal
 		private const int SerialDigits = 6;
 
 		private static bool isChecked = false;
+		private static bool showLicensingError = true;
+		private bool hideMessages;
 		private int serialNumber;
 
 		private Type componentType;
@@ -155,12 +157,12 @@ namespace DravoTec.WinForms.Internal
 			bool extended = false;
 			if (key == null)
 			{
-				if (!ResourceRegistry.UnpackLicense(componentType, licenseKey, out content, out extended, ref licenseFlags))
+				if (!ResourceRegistry.AttemptValidation(componentType, licenseKey, out content, out extended, ref licenseFlags))
 					return;
 			}
 			else
 			{
-				if (!ResourceRegistry.UnpackLicense(key, licenseKey, out content, ref licenseFlags))
+				if (!ResourceRegistry.VerifyStream(key, licenseKey, out content, ref licenseFlags))
 					return;
 			}
 
@@ -573,6 +575,111 @@ namespace DravoTec.WinForms.Internal
 			licenseKey = null;
 		}
 
+		/// <summary>
+		/// The licence result without the activation bit: zero for a usable licence; otherwise
+		/// the error (invalid, expired, caller mismatch) or evaluation bits the chart reports.
+		/// </summary>
+		internal LicenseFlags GetFlags()
+		{
+			return licenseFlags & ~LicenseFlags.Activated;
+		}
+
+		/// <summary>
+		/// Replaces the result bits; the activation bit is kept.
+		/// </summary>
+		internal void SetFlags(LicenseFlags flags)
+		{
+			licenseFlags = (flags & ~LicenseFlags.Activated) | (licenseFlags & LicenseFlags.Activated);
+		}
+
+		/// <summary>
+		/// Whether the licence lets the chart run without the licence message: no error or
+		/// evaluation bit is set in the result. With strict set a caller mismatch also counts.
+		/// </summary>
+		internal bool IsLicensed(bool strict)
+		{
+			LicenseFlags ignored = LicenseFlags.Activated;
+			if (!strict)
+			{
+				ignored |= LicenseFlags.CallerMismatch;
+			}
+			return (licenseFlags & ~ignored) == 0;
+		}
+
+		/// <summary>
+		/// True when the key was invalid (a failed unpack, signature or hardware check).
+		/// </summary>
+		internal bool IsInvalid()
+		{
+			return (licenseFlags & LicenseFlags.x) != 0;
+		}
+
+		/// <summary>
+		/// The licence message the chart shows at its bottom, from the chart's string table
+		/// (LicExpired, LicInvalid or LicError, the last two followed by the result code); null
+		/// when licensed.
+		/// </summary>
+		internal string GetErrorText()
+		{
+			if (IsLicensed(true))
+			{
+				return null;
+			}
+			int value = (int)licenseFlags;
+			if ((licenseFlags & LicenseFlags.a) != 0)
+			{
+				return Chart.GetResourceString("LicExpired");
+			}
+			string key = (licenseFlags & LicenseFlags.x) != 0 ? "LicInvalid" : "LicError";
+			return Chart.GetResourceString(key) + " " + value.ToString("X", CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Whether the chart's own centred messages (such as a gallery that cannot be drawn) are
+		/// kept back while a licence notice is up; the licence line and watermark are not
+		/// affected.
+		/// </summary>
+		internal bool HidesMessages()
+		{
+			return hideMessages;
+		}
+
+		internal void HideMessages()
+		{
+			hideMessages = true;
+		}
+
+		internal void ShowMessages()
+		{
+			hideMessages = false;
+		}
+
+		/// <summary>
+		/// Whether the evaluation limitation (watermark) applies to this licence.
+		/// </summary>
+		internal bool IsLimitationEnabled()
+		{
+			return (licenseFlags & LicenseFlags.Watermark) != 0;
+		}
+
+		/// <summary>
+		/// Stops treating an invalid licence as an evaluation: it is reported as invalid.
+		/// </summary>
+		internal void DisableLicenseLimitation()
+		{
+			licenseFlags |= LicenseFlags.x;
+		}
+
+		internal static bool GetShowLicensingError()
+		{
+			return showLicensingError;
+		}
+
+		internal static void SetShowLicensingError(bool value)
+		{
+			showLicensingError = value;
+		}
+
 		internal char GetPrimaryCode()
 		{
 			return primaryCode;
@@ -637,7 +744,7 @@ namespace DravoTec.WinForms.Internal
 			string text1 = this.serialNumber.ToString(culture).PadLeft(SerialDigits, '0');
 			uint num = (uint)(this.serialNumber * 13 * 27 * 17);
 			ASCIIEncoding encoding = new ASCIIEncoding();
-			byte[] bytes = encoding.GetBytes(this.registeredName);
+			byte[] bytes = encoding.GetBytes(this.registeredName ?? string.Empty);
 			for (int i = 0; i < bytes.Length; i++)
 			{
 				if (bytes[i] == 0)
@@ -647,7 +754,7 @@ namespace DravoTec.WinForms.Internal
 				num *= (uint)bytes[i];
 			}
 			string text2 = num.ToString(culture).PadLeft(SerialDigits, '0');
-			string text3 = this.registeredName;
+			string text3 = this.registeredName ?? string.Empty;
 			for (int i = 0; i < SerialDigits; i++)
 			{
 				text3 = text3.Insert(text3.Length, text1.Substring(i, 1));

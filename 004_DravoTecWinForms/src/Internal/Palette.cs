@@ -7,7 +7,7 @@ using System.Globalization;
 using System.Drawing;
 using System.Windows.Forms;
 
-using DravoTec.WinForms.Serialization;
+
 
 namespace DravoTec.WinForms.Internal
 {
@@ -291,8 +291,8 @@ namespace DravoTec.WinForms.Internal
 			string[] array = sName.Split('|');
 			if (array.Length == 4 && sName.IndexOf("DravoTec.") >= 0)
 			{
-				array[0] = NameEscaper.Convert(array[0]);
-				array[1] = NameEscaper.Convert(array[1]);
+				array[0] = NameEscaper.NormalizeTypeName(array[0]);
+				array[1] = NameEscaper.NormalizeTypeName(array[1]);
 				sName = string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}|{3}", array);
 			}
 			return sName;

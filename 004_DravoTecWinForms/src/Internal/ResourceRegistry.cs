@@ -114,14 +114,14 @@ namespace DravoTec.WinForms.Internal {
       if (license != null) {
         licenseInstance = new LicenseChecker(type, license, designTime, default(LicenseFlags));
         if (caller != null) {
-          if (licenseInstance.t() == null || licenseInstance.t().IndexOf("caller=" + caller) == -1) {
+          if (((ILicense)licenseInstance).Extra == null || ((ILicense)licenseInstance).Extra.IndexOf("caller=" + caller) == -1) {
             return null;
           }
-          licenseInstance.b(licenseInstance.GetStateFlags() | LicenseFlags.y);
+          licenseInstance.SetStateFlags(licenseInstance.GetStateFlags() | LicenseFlags.y);
           licenseInstance.ClearKey();
           return licenseInstance;
         }
-        if (licenseInstance.t() != null && licenseInstance.t().IndexOf("caller=") != -1) {
+        if (((ILicense)licenseInstance).Extra != null && ((ILicense)licenseInstance).Extra.IndexOf("caller=") != -1) {
           return null;
         }
         if (usageMode == LicenseUsageMode.Runtime && (licenseInstance.GetStateFlags() & LicenseFlags.t) != 0 && GetCallerLicenseKey(type, "") == null) {

@@ -28,10 +28,10 @@ namespace DravoTec.WinForms.Adornments
 		/// </summary>
 		internal static System.Drawing.Rectangle ReadRectangle(DravoTec.WinForms.Adornments.IImageResolver resolver)
 		{
-			int x = resolver.ReadInt();
-			int y = resolver.ReadInt();
-			int width = resolver.ReadInt();
-			int height = resolver.ReadInt();
+			int x = resolver.ReadInt32();
+			int y = resolver.ReadInt32();
+			int width = resolver.ReadInt32();
+			int height = resolver.ReadInt32();
 			return new System.Drawing.Rectangle(x, y, width, height);
 		}
 
@@ -95,17 +95,17 @@ namespace DravoTec.WinForms.Adornments
 		internal static DravoTec.WinForms.Adornments.BoundsInfo[] ReadSegments(DravoTec.WinForms.Adornments.IImageResolver resolver)
 		{
 			int index = 0;
-			int length = resolver.ReadInt();
+			int length = resolver.ReadInt32();
 			// A count of zero gives null rather than an empty array, so callers must check for
 			// null.
 			DravoTec.WinForms.Adornments.BoundsInfo[] segments = (length == 0) ? null : new DravoTec.WinForms.Adornments.BoundsInfo[length];
 			while (index < length)
 			{
-				segments[index].Placement = ((DravoTec.WinForms.Adornments.ScanFlags) (resolver.ReadInt()));
-				segments[index].Left = resolver.ReadInt();
-				segments[index].Top = resolver.ReadInt();
-				segments[index].Right = resolver.ReadInt();
-				segments[index].Bottom = resolver.ReadInt();
+				segments[index].Placement = ((DravoTec.WinForms.Adornments.ScanFlags) (resolver.ReadInt32()));
+				segments[index].Left = resolver.ReadInt32();
+				segments[index].Top = resolver.ReadInt32();
+				segments[index].Right = resolver.ReadInt32();
+				segments[index].Bottom = resolver.ReadInt32();
 				index++;
 			}
 			return segments;
@@ -155,15 +155,15 @@ namespace DravoTec.WinForms.Adornments
 					this.BoundsRect = DravoTec.WinForms.Adornments.AdornmentPainter.ReadRectangle(resolver);
 					this.ContentRect = DravoTec.WinForms.Adornments.AdornmentPainter.ReadRectangle(resolver);
 					this.ShadowRect = DravoTec.WinForms.Adornments.AdornmentPainter.ReadRectangle(resolver);
-					this.Thickness = resolver.ReadInt();
+					this.Thickness = resolver.ReadInt32();
 					this.TextRect = DravoTec.WinForms.Adornments.AdornmentPainter.ReadRectangle(resolver);
-					this.Spacing = resolver.ReadInt();
+					this.Spacing = resolver.ReadInt32();
 					this.PaddingRect = DravoTec.WinForms.Adornments.AdornmentPainter.ReadRectangle(resolver);
 					this.ClientRect = DravoTec.WinForms.Adornments.AdornmentPainter.ReadRectangle(resolver);
 					this.Segments = DravoTec.WinForms.Adornments.AdornmentPainter.ReadSegments(resolver);
 					this.MarginRect = DravoTec.WinForms.Adornments.AdornmentPainter.ReadRectangle(resolver);
 					// A count of zero leaves Items unchanged.
-					int count = resolver.ReadInt();
+					int count = resolver.ReadInt32();
 					if (count != 0)
 					{
 						this.Items = new DravoTec.WinForms.Adornments.AdornmentElementRenderer[count];

@@ -72,6 +72,12 @@ namespace DravoTec.WinForms.Adornments
       return ReadCount();
     }
 
+    // Read a 32-bit value (rectangles, segment data, element codes).
+    public int ReadInt32()
+    {
+      return reader.ReadInt32();
+    }
+
     // Read string.
     public string ReadText()
     {
@@ -269,6 +275,11 @@ namespace DravoTec.WinForms.Adornments
     int IImageResolver.ReadCount()
     {
       return ReadCount();
+    }
+
+    public int ReadInt32()
+    {
+      return ((IImageResolver)sets[0]).ReadInt32();
     }
 
     // Read string.

@@ -97,7 +97,7 @@ namespace DravoTec.WinForms.Adornments
 			SetColorType(type, false);
 
 			if (color != Color.Empty)
-				_painter.DisplayColor(color);
+				_painter.DisplayColor = color;
 		}
 
 		/// <summary>
@@ -361,10 +361,10 @@ namespace DravoTec.WinForms.Adornments
 		[EldevexDescription("ImageBorder.Color"), NotifyParentProperty(true)]
 		public Color Color
 		{
-			get {return _painter.DisplayColor();}
+			get {return _painter.DisplayColor;}
 			set
 			{
-				_painter.DisplayColor(value);
+				_painter.DisplayColor = value;
 
 				if(_host != null)
 					_host.OnAdornmentDirty( false, false );
@@ -909,7 +909,7 @@ namespace DravoTec.WinForms.Adornments
 			if (adornment != null)
 			{
 				Color oldExtColor = ai.clrExternal;
-				ai.clrExternal = _painter.DisplayColor();
+				ai.clrExternal = _painter.DisplayColor;
 				adornment.Draw(AdornmentItem.Faced, pi.gx, ref pos, ref ai, ref pi);
 				ai.clrExternal = oldExtColor;
 				return;

@@ -49,8 +49,8 @@ namespace DravoTec.WinForms.Adornments {
             RenderOption pfr,
             ref Rectangle rectFrame
         ) {
-            TileRegion subpictureT=PrimaryLayout.RenderTile(pfr);
-            TileRegion subpictureB=SecondaryLayout.RenderTile(pfr);
+            TileRegion subpictureT=PrimaryLayout[pfr];
+            TileRegion subpictureB=SecondaryLayout[pfr];
             // The mask is drawn first so the untinted primary image covers it; swapping the two
             // calls would tint over the picture.
             gx.DrawImage(
@@ -78,8 +78,8 @@ namespace DravoTec.WinForms.Adornments {
             int dir,
             bool adjustToRect
         ) {
-            TileRegion subpictureT=PrimaryLayout.RenderTile(pfr);
-            TileRegion subpictureB=SecondaryLayout.RenderTile(pfr);
+            TileRegion subpictureT=PrimaryLayout[pfr];
+            TileRegion subpictureB=SecondaryLayout[pfr];
             Rectangle r=subpictureT.Bounds;
             Rectangle rs=subpictureB.Bounds;
             int
@@ -247,7 +247,7 @@ namespace DravoTec.WinForms.Adornments {
 
         private void drawRectangle(
             Graphics gx,RenderOption pfr,Point p,ImageAttributes ia) {
-            TileRegion subpictureB=this.SecondaryLayout.RenderTile(pfr);
+            TileRegion subpictureB=this.SecondaryLayout[pfr];
             Rectangle r=subpictureB.Bounds;
             // With ShowFrame set, the tile's right edge is placed at p.X, and with ShowShadow set,
             // its bottom edge is placed at p.Y. An 8x8 corner at Right=100 goes to X=92.
@@ -302,14 +302,14 @@ namespace DravoTec.WinForms.Adornments {
         /// </summary>
         public override Size MeasureSide(RenderOption pfr) {
             BorderTileSet spT;
-            if(PrimaryLayout.IsEmpty()) spT=SecondaryLayout;
+            if(PrimaryLayout.IsEmpty) spT=SecondaryLayout;
             else spT=PrimaryLayout;
             if(pfr!=0) {
-                TileRegion data=spT.RenderTile(pfr);
+                TileRegion data=spT[pfr];
                 // If the chosen set has no image for this option, the mask tile's size is used, so
                 // a side without a picture still reserves its thickness.
-                if(data.Image==null) return SecondaryLayout.RenderTile(pfr).Bounds.Size;
-                return spT.RenderTile(pfr).Bounds.Size;
+                if(data.Image==null) return SecondaryLayout[pfr].Bounds.Size;
+                return spT[pfr].Bounds.Size;
             }
             RenderOption pfrA;
             RenderOption pfrB;
@@ -338,8 +338,8 @@ namespace DravoTec.WinForms.Adornments {
                     return new Size(0,0);
             }
             // A side is as thick as the larger of its two end tiles in each dimension.
-            Size r=spT.RenderTile(pfrA).Bounds.Size;
-            Size rC=spT.RenderTile(pfrB).Bounds.Size;
+            Size r=spT[pfrA].Bounds.Size;
+            Size rC=spT[pfrB].Bounds.Size;
             return new Size(
                 Math.Max(r.Width,rC.Width),
                 Math.Max(r.Height,rC.Height)
@@ -362,7 +362,7 @@ namespace DravoTec.WinForms.Adornments {
         internal AdornmentElement Element;
 
         public AdornmentElementRenderer(IImageResolver i) {
-            this.Element=(AdornmentElement)i.a();
+            this.Element=(AdornmentElement)i.ReadInt32();
             this.Bounds=AdornmentPainter.ReadRectangle(i);
         }
 

@@ -10,7 +10,8 @@ namespace DravoTec.WinForms.Adornments
 	{
 		Fill	= 0x0001,
 		Outline	= 0x0002,
-		Text	= 0x0004
+		Text	= 0x0004,
+		Numbered = 0x0008
 	}
 	struct BoundsInfo
 	{
@@ -31,6 +32,11 @@ namespace DravoTec.WinForms.Adornments
 		string GetName();
 		bool Exists(string name);
 		string Format(string name, string folder, string extension, LookupFlags flags);
+		Icon GetIcon(string name);
+		int ReadCount();
+		int ReadInt32();
+		void Close();
+		IImageResolver GetFolder(string name);
 	}
 	struct RenderState
 	{

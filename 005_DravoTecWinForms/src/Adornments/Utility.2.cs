@@ -46,7 +46,8 @@ namespace DravoTec.WinForms.Adornments
         Solid, SolidRivet, SolidLines, SolidLinesRivet,
         Open, OpenRivet, OpenLines, OpenLinesRivet,
         Colonial, Slide, Rounded, RoundedCaption, RoundedShadow, RoundedCaptionShadow,
-        Aqua, Butterfly, Gel, Museum, Pulsar
+        Aqua, Butterfly, Gel, Museum, Pulsar,
+        CroppedImage
     };
 
     /// <summary>

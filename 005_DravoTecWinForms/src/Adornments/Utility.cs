@@ -89,7 +89,8 @@ namespace DravoTec.WinForms.Adornments
         BackwardDiagonal,
         ForwardDiagonal,
         Radial,
-        Angled
+        Angled,
+        Center
     };
 
     public enum PainterFlags
@@ -108,9 +109,20 @@ namespace DravoTec.WinForms.Adornments
         BorderColor = 0x800,
         InternalRect = 0x1000000,
         InternalRectExtra = 0x2000000,
-        AdvancedDib = 0x4000000
+        AdvancedDib = 0x4000000,
+        // Either stock shape asks for the shared stock skins.
+        StockShapes = RoundedRectStock | SquareRectStock,
+        // The border colour in the file names an ElementColor slot.
+        MyElementColor = BorderColor,
+        // Set at run time once the tile bitmaps are ready.
+        PreparedBitmaps = 0x8000000
     };
+}
 
+// The chart and the adornments share one assembly, so the converter lives in the chart's
+// internal namespace, where the chart's types ask for it.
+namespace DravoTec.WinForms.Internal
+{
     /// <summary>
     /// Generates a parameterless constructor call for any adornment; the false argument marks the
     /// description as incomplete, so the serializer still writes the properties after construction.
@@ -136,6 +148,13 @@ namespace DravoTec.WinForms.Adornments
         }
     }
 
+}
+
+namespace DravoTec.WinForms.Adornments
+{
+#if ADORNMENTS_ASSEMBLY
+    // Copy for a separate adornments assembly; in the chart assembly the attribute in
+    // DravoTec.WinForms.Internal (ValueChangeDescriptor.cs) is used.
     [AttributeUsage(AttributeTargets.Property)]
     public sealed class EldevexDescriptionAttribute : System.ComponentModel.DescriptionAttribute
     {
@@ -185,4 +204,5 @@ namespace DravoTec.WinForms.Adornments
             set { s_dictionary = value; }
         }
     }
+#endif
 }

@@ -54,6 +54,11 @@ namespace DravoTec.WinForms.Internal
         /// <exclude/>
         DarkOuter          = (0x0002 | 0x0004 | 0x0100),
         /// <exclude/>
-        LightOuter         = (0x0002 | 0x0004 | 0x0200)
+        LightOuter         = (0x0002 | 0x0004 | 0x0200),
+        // The two layers of a raised 3D frame (outer and inner), as the plot area's frame uses.
+        /// <exclude/>
+        Fill               = RaisedOuter,
+        /// <exclude/>
+        RoundEdge          = RaisedInner
     };
 }

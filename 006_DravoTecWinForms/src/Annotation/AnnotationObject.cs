@@ -835,9 +835,9 @@ namespace DravoTec.WinForms.Annotation
                 AttachValues = (double[])pers.Serialize("LogicalPosition", AttachValues, null, ObjFlags.Fixed);
             }
             pers.Serialize("BackColor", ref FillColor);
-            BorderLine = (Line)pers.Serialize("Border", BorderLine);
+            BorderLine = (Line)pers.Serialize("Border", BorderLine, null, ObjFlags.None);
             Permissions = (AnnotationPermissions)pers.Serialize("Enable", Permissions, AnnotationPermissions.d);
-            LinkInfo = (Link)pers.Serialize("Link", LinkInfo);
+            LinkInfo = (Link)pers.Serialize("Link", LinkInfo, null, ObjFlags.None);
             pers.Serialize("Visible", ref IsVisible, true);
             pers.Serialize("PaintBefore", ref PaintBeforeFlag, false);
             pers.Serialize("PlotAreaOnly", ref PlotAreaOnlyFlag, false);

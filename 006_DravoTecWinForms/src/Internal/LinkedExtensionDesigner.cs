@@ -189,12 +189,12 @@ namespace DravoTec.WinForms.Internal
 			{
 				try 
 				{
-					// Adds the chart, its ".Adornments" companion and the extension assemblies to
-					// the project references. Any failure here is ignored so that creation can go
-					// on.
+					// Adds the chart, the assembly of its adornments (built into the chart's own
+					// assembly) and the extension assemblies to the project references. Any
+					// failure here is ignored so that creation can go on.
 					tr.ReferenceAssembly(typeof(Chart).Assembly.GetName());
 					string asmShortName = typeof(Chart).Assembly.GetName().Name;
-					Assembly asm = System.Reflection.Assembly.Load(asmShortName + ".Adornments");
+					Assembly asm = typeof(DravoTec.WinForms.Adornments.ImageBorder).Assembly;
 					tr.ReferenceAssembly(asm.GetName());
 					tr.ReferenceAssembly(extensionType.Assembly.GetName());
 				} 

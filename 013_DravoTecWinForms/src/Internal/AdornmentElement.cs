@@ -7,5 +7,9 @@ namespace DravoTec.WinForms.Internal
 	{	
 		MainTitle			= 0,
 		BackColor			= 1,
+		Title				= MainTitle,
+		Border				= BackColor,
+		Color				= BackColor,
+		ElementColorFace	= BackColor,
 	}
 }

@@ -12,7 +12,13 @@ namespace DravoTec.WinForms.Internal
 		/// </summary>
 		Click = 0,	//The sub or root menu item was clicked
 		GetSelectorLayout = 1,	//A button selector requests its layout
-		GetItemsCount = 2
+		GetItemsCount = 2,
+		// Names the chart's files use for the notifications above.
+		Execute = Click,
+		Measure = GetSelectorLayout,
+		QuerySize = GetSelectorLayout,
+		FillSubCommands = GetItemsCount,
+		QueryCount = GetItemsCount
 	}
 
 	//Summary: 
@@ -26,7 +32,18 @@ namespace DravoTec.WinForms.Internal
 		,
 		Dirty = 0x0008,
 		SelectorList = 0x0010,
-		DirtyList = 0x0020
+		DirtyList = 0x0020,
+		None = 0,
+		// Enabled and visible are the absence of Disabled (there is no hidden state).
+		Enabled = 0,
+		Visible = 0,
+		// A changed command is repainted with the next update.
+		Changed = Dirty,
+		// The sub-command list of a selector changed.
+		Modified = DirtyList,
+		// A child of a selector: only one child of the group stays checked.
+		GroupItem = SelectorList,
+		Exclusive = SelectorList
 	};
 
 	[Flags]

@@ -487,5 +487,6 @@ namespace DravoTec.WinForms.Internal
 		private Region m_clip;
 		private Image m_imageSaved;
 		private bool m_bOwner;
+		private bool m_bAdvMode;
 	};
 }

@@ -13,6 +13,7 @@ namespace ValnoVo.Data
         /// Each member is a distinct bit, so a wrapper can carry several purposes at once, e.g.
         /// Data | Xml is 0x44.
         /// </summary>
+        None                = 0x0000,
         Runtime             = 0x0001,
         DataHidden          = 0x0002,
         Data                = 0x0004,

@@ -228,7 +228,7 @@ namespace ValnoVo.MobileClient
                 // Only a foreground result (null context) starts preloading, so a preload reply
                 // cannot chain another preload. The preload passes context 1, which DownloadPage
                 // treats as a background request.
-                if (args.Context == null && (Settings.Preload == PreloadType.Size || Settings.Preload == PreloadType.Full))
+                if (args.Context == null && (Settings.Preload == PreloadStyle.Rotation || Settings.Preload == PreloadStyle.RotationAndNavigation))
                 {
                     Size clientSize = ClientSize;
                     // With an accelerometer the other likely view is the opposite orientation with

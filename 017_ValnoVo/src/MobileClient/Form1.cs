@@ -17,6 +17,12 @@ namespace ValnoVo.MobileClient {
             Settings.Load();
             DeviceSettings.Initialize();
             InitializeComponent();
+            // The header is measured in inches, so the DPI is needed before the first paint.
+            if (Settings.DPI == 0) {
+                Graphics graphics = CreateGraphics();
+                Settings.DPI = graphics.DpiY;
+                graphics.Dispose();
+            }
             DeviceSettingsBase deviceSettings = DeviceSettings.Instance;
             if (deviceSettings.ShowHeader) {
                 bool scaled;

@@ -235,10 +235,11 @@ namespace ValnoVo.MobileClient
 			if (m_scrollBar.Visible)
 				width -= m_scrollWidth;
 
-			m_offScreen = new Bitmap(width, height);
+			m_offScreen = new Bitmap(Math.Max(1, width), Math.Max(1, height));
 			// Maximum is the last item index, so scroll Value doubles as the index of the top
-			// visible row; with no items it becomes -1.
-			m_scrollBar.Maximum = m_cachedCount - 1;
+			// visible row; it stays 0 with no items, as a smaller Maximum would pull Minimum
+			// and Value down to -1.
+			m_scrollBar.Maximum = Math.Max(0, m_cachedCount - 1);
 		}
 
 		protected bool HasScroll

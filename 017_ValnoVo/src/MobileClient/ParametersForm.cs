@@ -11,7 +11,7 @@ namespace ValnoVo.MobileClient
 {
 	public class ParametersForm : System.Windows.Forms.Form
     {
-        private ValnoVo.MobileClient.ParameterUI m_paramUI;
+        private ParameterUI m_paramUI;
         internal ParametersStyles ParamStyle = ParametersStyles.MultiLine | ParametersStyles.ShowLines;
         private System.ComponentModel.IContainer components;
         private MainMenu mainMenu1;

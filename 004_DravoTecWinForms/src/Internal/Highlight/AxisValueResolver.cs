@@ -27,7 +27,7 @@ namespace DravoTec.WinForms.Internal.Highlight
             // Shift state is captured once at construction; later changes arrive only through
             // OnKey.
             shiftPressed = (Control.ModifierKeys & Keys.Shift) != 0;
-            pane = this.axis.d();
+            pane = this.axis.GetPane();
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace DravoTec.WinForms.Internal.Highlight
                         if (axis.IsY() != ax.IsY())
                             return HighlightState.Normal;
 
-                        if (axis.d() != ax.d())
+                        if (axis.GetPane() != ax.GetPane())
                             return HighlightState.Normal;
 
                         return HighlightState.Dimmed;
@@ -214,7 +214,7 @@ namespace DravoTec.WinForms.Internal.Highlight
                 case HighlightType.CustomGridLine:
                     {
                         CustomGridLine gridLine = (CustomGridLine)item;
-                        if (gridLine.Axis.d() != axis.d())
+                        if (gridLine.Axis.GetPane() != axis.GetPane())
                         {
                             return HighlightState.Normal;
                         }

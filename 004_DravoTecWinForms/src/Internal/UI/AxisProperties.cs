@@ -91,35 +91,35 @@ namespace DravoTec.WinForms.Internal.UI {
 			CommandCollection cc = chart.Commands;
 			this.SuspendLayout ();
 			Control[] scales;
-			this.tickmarkLabel = ControlFactory.j (lookup, "lbTickmark");
-			this.gridColorLabel = ControlFactory.j (lookup, "lbGridColor");
-			this.gridStyleLabel = ControlFactory.j (lookup, "lbGridStyle");
-			this.gridWeightLabel = ControlFactory.j (lookup, "lbGridWeight");
-			this.tickmarkCombo = ControlFactory.jf (lookup, "cbTickmark");
-			this.gridColorCombo = ControlFactory.a (lookup, "cbGridColor", cc, 19, axis.Grids.Major.Color.ToArgb ());
-			this.gridStyleCombo = ControlFactory.jf (lookup, "cbGridStyle");
-			this.gridWeightCombo = ControlFactory.jf (lookup, "cbGridWeight");
-			this.gridlinesCheck = ControlFactory.f (lookup, "checkGridlines");
-			this.interlacedCheck= ControlFactory.f (lookup, "checkInterlaced");
-			this.interlacedColorLabel = ControlFactory.j (lookup, "lbInterlacedColor");
-			this.interlacedColorCombo = ControlFactory.a (lookup, "cbInterlacedColor", cc, 19, axis.Grids.InterlacedColor.ToArgb ());
-			this.gridlinesGroup = ControlFactory.a (lookup, "groupGridlines", gridlinesCheck, tickmarkLabel, tickmarkCombo, gridColorLabel, gridColorCombo, this.gridStyleLabel, gridStyleCombo, gridWeightLabel, this.gridWeightCombo, this.interlacedCheck, interlacedColorLabel, interlacedColorCombo);
-			this.stepLabel = ControlFactory.j (lookup, "lbStep");
-			this.minLabel = ControlFactory.j (lookup, "lbMin");
-			this.maxLabel = ControlFactory.j (lookup, "lbMax");
-			this.formatLabel = ControlFactory.j (lookup, "lbFormat");
-			this.decimalsLabel = ControlFactory.j (lookup, "lbDecimals");
-			this.stepText = ControlFactory.d (lookup, "textStep");
-			this.minText = ControlFactory.d (lookup, "textMin");
-			this.maxText = ControlFactory.d (lookup, "textMax");
-			this.decimalsUpDown = ControlFactory.b (lookup, "udDecimals");
-			this.formatCombo = ControlFactory.jf (lookup, "cbFormat");
-			this.logCheck = ControlFactory.f (lookup, "checkLog");
-			this.scaleGroup = ControlFactory.a (lookup, "groupScale", stepLabel, stepText, minLabel, minText, maxLabel, maxText, decimalsLabel, decimalsUpDown, formatLabel, formatCombo, logCheck);
-			this.twoLevelsCheck = ControlFactory.f (lookup, "check2Levels");
-			this.labelAngleCombo = ControlFactory.jf (lookup, "cbLabelAngle");
-			this.labelAngleLabel = ControlFactory.j (lookup, "lbLabelAngle");
-			this.labelsGroup = ControlFactory.a (lookup, "groupLabels", twoLevelsCheck, labelAngleLabel, labelAngleCombo);
+			this.tickmarkLabel = ControlFactory.CreateLabel (lookup, "lbTickmark");
+			this.gridColorLabel = ControlFactory.CreateLabel (lookup, "lbGridColor");
+			this.gridStyleLabel = ControlFactory.CreateLabel (lookup, "lbGridStyle");
+			this.gridWeightLabel = ControlFactory.CreateLabel (lookup, "lbGridWeight");
+			this.tickmarkCombo = ControlFactory.CreateComboBox (lookup, "cbTickmark");
+			this.gridColorCombo = ControlFactory.CreateCommandEditor (lookup, "cbGridColor", cc, 19, axis.Grids.Major.Color.ToArgb ());
+			this.gridStyleCombo = ControlFactory.CreateComboBox (lookup, "cbGridStyle");
+			this.gridWeightCombo = ControlFactory.CreateComboBox (lookup, "cbGridWeight");
+			this.gridlinesCheck = ControlFactory.CreateCheckBox (lookup, "checkGridlines");
+			this.interlacedCheck= ControlFactory.CreateCheckBox (lookup, "checkInterlaced");
+			this.interlacedColorLabel = ControlFactory.CreateLabel (lookup, "lbInterlacedColor");
+			this.interlacedColorCombo = ControlFactory.CreateCommandEditor (lookup, "cbInterlacedColor", cc, 19, axis.Grids.InterlacedColor.ToArgb ());
+			this.gridlinesGroup = ControlFactory.CreateGroupBox (lookup, "groupGridlines", gridlinesCheck, tickmarkLabel, tickmarkCombo, gridColorLabel, gridColorCombo, this.gridStyleLabel, gridStyleCombo, gridWeightLabel, this.gridWeightCombo, this.interlacedCheck, interlacedColorLabel, interlacedColorCombo);
+			this.stepLabel = ControlFactory.CreateLabel (lookup, "lbStep");
+			this.minLabel = ControlFactory.CreateLabel (lookup, "lbMin");
+			this.maxLabel = ControlFactory.CreateLabel (lookup, "lbMax");
+			this.formatLabel = ControlFactory.CreateLabel (lookup, "lbFormat");
+			this.decimalsLabel = ControlFactory.CreateLabel (lookup, "lbDecimals");
+			this.stepText = ControlFactory.CreateTextBox (lookup, "textStep");
+			this.minText = ControlFactory.CreateTextBox (lookup, "textMin");
+			this.maxText = ControlFactory.CreateTextBox (lookup, "textMax");
+			this.decimalsUpDown = ControlFactory.CreateNumericUpDown (lookup, "udDecimals");
+			this.formatCombo = ControlFactory.CreateComboBox (lookup, "cbFormat");
+			this.logCheck = ControlFactory.CreateCheckBox (lookup, "checkLog");
+			this.scaleGroup = ControlFactory.CreateGroupBox (lookup, "groupScale", stepLabel, stepText, minLabel, minText, maxLabel, maxText, decimalsLabel, decimalsUpDown, formatLabel, formatCombo, logCheck);
+			this.twoLevelsCheck = ControlFactory.CreateCheckBox (lookup, "check2Levels");
+			this.labelAngleCombo = ControlFactory.CreateComboBox (lookup, "cbLabelAngle");
+			this.labelAngleLabel = ControlFactory.CreateLabel (lookup, "lbLabelAngle");
+			this.labelsGroup = ControlFactory.CreateGroupBox (lookup, "groupLabels", twoLevelsCheck, labelAngleLabel, labelAngleCombo);
 
 			ChartUtils.a (gridStyleCombo, typeof (DashStyle));
 			// Drops the last DashStyle entry so that combo indexes cast directly to DashStyle in
@@ -181,7 +181,7 @@ namespace DravoTec.WinForms.Internal.UI {
 			// mapping in LoadValues.
 			axis.LabelAngle = (short)(angle == 1 ? 90 : (angle == 0 ? 0 : 45));
 			// Full repaint except the state area and the legend, which this page does not change.
-			chart.d (RepaintFlags.FullRepaint & ~RepaintFlags.UpdateStateArea & ~RepaintFlags.UpdateLegend);
+			chart.InvalidateChart (RepaintFlags.FullRepaint & ~RepaintFlags.UpdateStateArea & ~RepaintFlags.UpdateLegend);
 		}
 		private void LoadValues () {
 			GridLine g = axis.Grids.Major;
@@ -194,7 +194,7 @@ namespace DravoTec.WinForms.Internal.UI {
 			interlacedCheck.Checked = axis.Grids.Interlaced;
 			twoLevelsCheck.Checked = axis.Staggered;
 			// Work on a copy so the combo and decimals edits stay off the axis until Apply.
-			labelFormat = axis.LabelsFormat.b ();
+			labelFormat = axis.LabelsFormat.Clone ();
 			bool isDateTime = labelFormat.IsDateTime;
 			if (isDateTime)
 				ChartUtils.a (formatCombo, 5, 8);
@@ -307,7 +307,7 @@ namespace DravoTec.WinForms.Internal.UI {
 		}
 		private string FormatValue (double value, bool auto, DravoTec.WinForms.ValueFormat valueFormat) {
 			if (!auto)
-				return valueFormat.a (value / axis.ScaleUnit);
+				return valueFormat.FormatForEdit (value / axis.ScaleUnit);
 			return ambient.GetStringFromTable ("Auto");
 		}
 		private void DrawItemBackground (object sender, DrawItemEventArgs e) {

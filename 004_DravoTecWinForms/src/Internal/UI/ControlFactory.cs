@@ -151,6 +151,14 @@ namespace DravoTec.WinForms.Internal.UI
 		}
 		#endregion
 
+		/// <summary>
+		/// The resource set the dialog reads its texts from; the pages use it too.
+		/// </summary>
+		internal ResourceSet UITextManager
+		{
+			get { return m_uiTextManager; }
+		}
+
 		#region public static 
 
 		/// <summary>
@@ -369,7 +377,7 @@ namespace DravoTec.WinForms.Internal.UI
 		/// Children are added between SuspendLayout and ResumeLayout so the group lays them out
 		/// once. TabStop is forced off after the resources are read.
 		/// </summary>
-		static internal GroupBox CreateGroupBox(ResourceLookup resources, string resName, Control[] children)
+		static internal GroupBox CreateGroupBox(ResourceLookup resources, string resName, params Control[] children)
 		{
 			GroupBox control = new GroupBox();
 			resources.ChangeScope(resName);

@@ -133,44 +133,44 @@ namespace DravoTec.WinForms.Internal.UI
             this.SuspendLayout();
             ResourceLookup lookup = new ResourceLookup(this.resources, typeof(SeriesEditorPanel));
             CommandCollection commands = this.chart.Commands;
-            this.lbBorderColor = ControlFactory.j(lookup, "lbBorderColor");
-            this.checkUseBorderForLines = ControlFactory.f(lookup, "checkUseBorderForLines");
-            this.lbFillColor = ControlFactory.j(lookup, "lbFillColor");
-            this.cbFillColor = ControlFactory.a(lookup, "cbFillColor", commands, 19, this.series.Color.ToArgb());
-            this.checkPointLabels = ControlFactory.f(lookup, "checkPointLabels");
-            this.udMarkerSize = ControlFactory.b(lookup, "udMarkerSize");
-            this.lbMarkerSize = ControlFactory.j(lookup, "lbMarkerSize");
-            this.cbMarkerShape = ControlFactory.jf(lookup, "cbMarkerShape");
-            this.lbMarkerShape = ControlFactory.j(lookup, "lbMarkerShape");
-            this.lbGallery = ControlFactory.j(lookup, "lbGallery");
-            this.cbGallery = ControlFactory.a(lookup, "cbGallery", commands, 27, 41, -1);
-            this.cbBorderStyle = ControlFactory.jf(lookup, "cbBorderStyle");
-            this.cbBorderColor = ControlFactory.a(lookup, "cbBorderColor", commands, 19, this.series.Border.Color.ToArgb());
-            this.lbBorderWeight = ControlFactory.j(lookup, "lbBorderWeight");
-            this.lbBorderStyle = ControlFactory.j(lookup, "lbBorderStyle");
-            this.cbBorderWeight = ControlFactory.jf(lookup, "cbBorderWeight");
-            this.lbSeries = ControlFactory.j(lookup, "lbSeries");
-            this.lbBorderEffect = ControlFactory.j(lookup, "lbBorderEffect");
-            this.cbBorderEffect = ControlFactory.jf(lookup, "cbBorderEffect");
-            this.lbScheme = ControlFactory.j(lookup, "lbScheme");
-            this.cbScheme = ControlFactory.a(lookup, "cbScheme", commands, -1, 68, -1);
-            this.lbPattern = ControlFactory.j(lookup, "lbPattern");
-            this.cbPattern = ControlFactory.jf(lookup, "cbPattern");
-            this.lbAlternateColor = ControlFactory.j(lookup, "lbAlternateColor");
-            this.cbAlternateColor = ControlFactory.a(lookup, "cbAlternateColor", commands, 19, this.series.AlternateColor.ToArgb());
-            this.checkBorder = ControlFactory.f(lookup, "checkBorder");
-            this.lbGapWidth = ControlFactory.j(lookup, "lbGapWidth");
-            this.udGapWidth = ControlFactory.b(lookup, "udGapWidth");
-            this.radioSquare = ControlFactory.e(lookup, "radioSquare");
-            this.radioCylinder = ControlFactory.e(lookup, "radioCylinder");
-            this.radioCone = ControlFactory.e(lookup, "radioCone");
+            this.lbBorderColor = ControlFactory.CreateLabel(lookup, "lbBorderColor");
+            this.checkUseBorderForLines = ControlFactory.CreateCheckBox(lookup, "checkUseBorderForLines");
+            this.lbFillColor = ControlFactory.CreateLabel(lookup, "lbFillColor");
+            this.cbFillColor = ControlFactory.CreateCommandEditor(lookup, "cbFillColor", commands, 19, this.series.Color.ToArgb());
+            this.checkPointLabels = ControlFactory.CreateCheckBox(lookup, "checkPointLabels");
+            this.udMarkerSize = ControlFactory.CreateNumericUpDown(lookup, "udMarkerSize");
+            this.lbMarkerSize = ControlFactory.CreateLabel(lookup, "lbMarkerSize");
+            this.cbMarkerShape = ControlFactory.CreateComboBox(lookup, "cbMarkerShape");
+            this.lbMarkerShape = ControlFactory.CreateLabel(lookup, "lbMarkerShape");
+            this.lbGallery = ControlFactory.CreateLabel(lookup, "lbGallery");
+            this.cbGallery = ControlFactory.CreateCommandComboBox(lookup, "cbGallery", commands, 27, 41, -1);
+            this.cbBorderStyle = ControlFactory.CreateComboBox(lookup, "cbBorderStyle");
+            this.cbBorderColor = ControlFactory.CreateCommandEditor(lookup, "cbBorderColor", commands, 19, this.series.Border.Color.ToArgb());
+            this.lbBorderWeight = ControlFactory.CreateLabel(lookup, "lbBorderWeight");
+            this.lbBorderStyle = ControlFactory.CreateLabel(lookup, "lbBorderStyle");
+            this.cbBorderWeight = ControlFactory.CreateComboBox(lookup, "cbBorderWeight");
+            this.lbSeries = ControlFactory.CreateLabel(lookup, "lbSeries");
+            this.lbBorderEffect = ControlFactory.CreateLabel(lookup, "lbBorderEffect");
+            this.cbBorderEffect = ControlFactory.CreateComboBox(lookup, "cbBorderEffect");
+            this.lbScheme = ControlFactory.CreateLabel(lookup, "lbScheme");
+            this.cbScheme = ControlFactory.CreateCommandComboBox(lookup, "cbScheme", commands, -1, 68, -1);
+            this.lbPattern = ControlFactory.CreateLabel(lookup, "lbPattern");
+            this.cbPattern = ControlFactory.CreateComboBox(lookup, "cbPattern");
+            this.lbAlternateColor = ControlFactory.CreateLabel(lookup, "lbAlternateColor");
+            this.cbAlternateColor = ControlFactory.CreateCommandEditor(lookup, "cbAlternateColor", commands, 19, this.series.AlternateColor.ToArgb());
+            this.checkBorder = ControlFactory.CreateCheckBox(lookup, "checkBorder");
+            this.lbGapWidth = ControlFactory.CreateLabel(lookup, "lbGapWidth");
+            this.udGapWidth = ControlFactory.CreateNumericUpDown(lookup, "udGapWidth");
+            this.radioSquare = ControlFactory.CreateRadioButton(lookup, "radioSquare");
+            this.radioCylinder = ControlFactory.CreateRadioButton(lookup, "radioCylinder");
+            this.radioCone = ControlFactory.CreateRadioButton(lookup, "radioCone");
             this.udMarkerSize.Minimum = new decimal(1);
             this.udGapWidth.Increment = new decimal(10);
 
-            this.groupFill = ControlFactory.a(lookup, "groupFill", new Control[] { this.lbFillColor, this.cbFillColor, this.lbScheme, this.cbScheme, this.lbPattern, this.cbPattern, this.lbAlternateColor, this.cbAlternateColor });
-            this.groupMarker = ControlFactory.a(lookup, "groupMarker", new Control[] { this.udMarkerSize, this.lbMarkerSize, this.cbMarkerShape, this.lbMarkerShape, this.checkUseBorderForLines });
-            this.groupBar = ControlFactory.a(lookup, "groupBar", new Control[] { this.lbGapWidth, this.udGapWidth, this.radioSquare, this.radioCylinder, this.radioCone });
-            this.groupBorder = ControlFactory.a(lookup, "groupBorder", new Control[] { this.cbBorderStyle, this.cbBorderColor, this.lbBorderWeight, this.lbBorderStyle, this.lbBorderColor, this.cbBorderWeight, this.lbBorderEffect, this.cbBorderEffect, this.checkBorder });
+            this.groupFill = ControlFactory.CreateGroupBox(lookup, "groupFill", new Control[] { this.lbFillColor, this.cbFillColor, this.lbScheme, this.cbScheme, this.lbPattern, this.cbPattern, this.lbAlternateColor, this.cbAlternateColor });
+            this.groupMarker = ControlFactory.CreateGroupBox(lookup, "groupMarker", new Control[] { this.udMarkerSize, this.lbMarkerSize, this.cbMarkerShape, this.lbMarkerShape, this.checkUseBorderForLines });
+            this.groupBar = ControlFactory.CreateGroupBox(lookup, "groupBar", new Control[] { this.lbGapWidth, this.udGapWidth, this.radioSquare, this.radioCylinder, this.radioCone });
+            this.groupBorder = ControlFactory.CreateGroupBox(lookup, "groupBorder", new Control[] { this.cbBorderStyle, this.cbBorderColor, this.lbBorderWeight, this.lbBorderStyle, this.lbBorderColor, this.cbBorderWeight, this.lbBorderEffect, this.cbBorderEffect, this.checkBorder });
             ChartUtils.a(this.cbMarkerShape, typeof(MarkerShape));
             ChartUtils.a(this.cbPattern, typeof(HatchStyle));
             ChartUtils.a(this.cbBorderStyle, typeof(DashStyle));
@@ -278,7 +278,7 @@ namespace DravoTec.WinForms.Internal.UI
             {
                 this.RemoveInheritedAttributes(attributes);
             }
-            this.chart.d(RepaintFlags.RethinkAxes | RepaintFlags.RethinkSurfaceLayout);
+            this.chart.InvalidateChart(RepaintFlags.RethinkAxes | RepaintFlags.RethinkSurfaceLayout);
         }
 
         private void RemoveInheritedAttributes(SeriesAttributes attributes)
@@ -349,7 +349,7 @@ namespace DravoTec.WinForms.Internal.UI
             // of 20 or less use the fixed block described below.
             if (((int) this.gallery) > 20)
             {
-                galleryItem = this.chart.Commands.GetCommandIndexFromID((int) this.gallery);
+                galleryItem = ((ICommandCollection) this.chart.Commands).GetCommandIndexFromID((int) this.gallery);
             }
             else
             {
@@ -435,7 +435,7 @@ namespace DravoTec.WinForms.Internal.UI
             if (((int) this.gallery) <= 20)
             {
                 IGalleryTypeEx extension;
-                this.chart.AllSeries.a(this.gallery, out galleryType, out extension);
+                this.chart.AllSeries.GetGalleryType(this.gallery, out galleryType, out extension);
                 index = (int) this.gallery;
             }
             else
@@ -558,7 +558,7 @@ namespace DravoTec.WinForms.Internal.UI
                 System.Drawing.Brush brush = new SolidBrush(this.fillColor);
                 Pen pen = this.CreatePen(1, DashStyle.Solid);
                 e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
-                SeriesPainter.a(new GraphicsEx(e.Graphics), e.Bounds.X + (e.Bounds.Width / 2), e.Bounds.Y + (e.Bounds.Height / 2), (e.Bounds.Height / 2) - 2, (MarkerShape) e.Index, brush, pen, pen, false, null, null, this.fillColor);
+                SeriesPainter.DrawMarkerShape(new GraphicsEx(e.Graphics), e.Bounds.X + (e.Bounds.Width / 2), e.Bounds.Y + (e.Bounds.Height / 2), (e.Bounds.Height / 2) - 2, (MarkerShape) e.Index, brush, pen, pen, false, null, null, this.fillColor);
                 pen.Dispose();
                 brush.Dispose();
             }

@@ -1,0 +1,11 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	[Flags]
+	public enum AxisFlags
+	{
+		NonLinear = 1,
+		PointAttr = 2,
+	}
+}

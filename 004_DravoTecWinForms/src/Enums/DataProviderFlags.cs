@@ -1,0 +1,29 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	/// <summary>
+	/// What a data provider offers. The data provider extensions use other names for three of the
+	/// bits: DataChanged (raises the DataChanged event), PropertyDescriptors (column names from
+	/// property descriptors) and PostColumnItems (column items); ForEach, IsTable and IsIndexed
+	/// describe how their rows are read. A provider without a DataChanged event answers 1
+	/// (ColumnNames only).
+	/// </summary>
+	[Flags]
+	public enum DataProviderFlags
+	{
+		None				= 0,
+		ColumnNames			= 0x001,
+		PropertyDescriptors	= ColumnNames,
+		ChangedEvent		= 0x002,
+		DataChanged			= ChangedEvent,
+		DelayReadToBind		= 0x004,
+		HasRandomData		= 0x008,
+		IsColumnItems		= 0x010,
+		PostColumnItems		= IsColumnItems,
+		RequiredDataSize	= 0x020,
+		ForEach				= 0x040,
+		IsTable				= 0x080,
+		IsIndexed			= 0x100,
+	}
+}

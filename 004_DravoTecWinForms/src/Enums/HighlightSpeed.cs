@@ -1,0 +1,9 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	public enum HighlightSpeed
+	{
+		Normal = 0,
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	[Flags]
+	public enum HiliteFlags
+	{
+		None = 0,
+		Off = 1,
+		On = 2,
+		Pushed = 4,
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public enum IKeyboardXMethod
+	{
+		KeyDown = 0,
+		KeyUp = 1,
+		SetFocus = 2,
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public enum IconKind
+	{
+		Arrow = 0,
+		Check = 1,
+	}
+}

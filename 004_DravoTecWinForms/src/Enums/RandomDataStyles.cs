@@ -1,0 +1,15 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	[Flags]
+	public enum RandomDataStyles
+	{
+		None = 0,
+		Disabled = 1,
+		FromValues = 2,
+		Labels = 4,
+		NegativeValues = 8,
+		XValues = 16,
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	/// <summary>
+	/// Margins taken by the axes. The bits are the margin bits of RepaintFlags, because each axis
+	/// ORs its margin repaint flags into the scale info's used margins.
+	/// </summary>
+	[Flags]
+	public enum UsedMargins
+	{
+		Left	= (int)RepaintFlags.MarginLeft,
+		Top		= (int)RepaintFlags.MarginTop,
+		Right	= (int)RepaintFlags.MarginRight,
+		Bottom	= (int)RepaintFlags.MarginBottom,
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	public delegate void HighlightingEventHandler(object sender, HighlightingEventArgs e);
+}
+
+namespace DravoTec.WinForms.Internal.Highlight
+{
+	public delegate void HighlightEventHandler(object sender, HighlightEventArgs e);
+}

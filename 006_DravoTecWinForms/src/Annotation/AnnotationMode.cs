@@ -1,0 +1,9 @@
+using System;
+
+namespace DravoTec.WinForms.Annotation
+{
+	public enum AnnotationMode
+	{
+		Modify = 0,
+	}
+}
