@@ -99,6 +99,11 @@ namespace DravoTec.WinForms.Internal {
 		Null = None,
 		CanBeNull = Array,
 		XmlName = External,
+		// Names the maps extension (007) uses.
+		Copy = Reuse,
+		Clean = Collection,
+		NoLinks = None,
+		NoNotify = Reuse,
 	}
 
 	[Flags]
@@ -129,5 +134,10 @@ namespace DravoTec.WinForms.Internal {
 		Downgrade = OldSchemaRead,
 		FlagFieldWasSet = OldSchemaRead,
 		VersionGreaterThan2 = 128,
+		// Bits the maps extension (007) tests: a template save, a save of licensed extensions,
+		// and label links to be read from their file on load.
+		Template = 512,
+		License = 1024,
+		SetAxisOptions = 2048,
 	}
 }

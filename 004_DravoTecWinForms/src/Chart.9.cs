@@ -1020,6 +1020,11 @@ namespace DravoTec.WinForms
 		void IFrameClient.GetAdornmentInfo(ref AdornmentInfo info)
 		{
 			info.host = this;
+			// The border fills the inside with the chart's background and the outside with the
+			// page colour.
+			info.clrBack = BackColor;
+			info.adornmentBack = frame.Background;
+			info.clrExternal = PageColor;
 		}
 
 		/// <summary>

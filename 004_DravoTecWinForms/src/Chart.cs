@@ -430,7 +430,7 @@ namespace DravoTec.WinForms
 				if (extensionItems != null)
 				{
 					extensionItems.Dispatch(ExtensionTarget.Paint, IPaintXMethod.PaintBackground,
-						new object[] { gx, scaleInfo.m_rcControl, scaleInfo.IsPrinting, scaleInfo.m_nLogX, scaleInfo.m_nLogY });
+						new object[] { gx, (Rectangle)scaleInfo.m_rcControl, scaleInfo.IsPrinting, (int)scaleInfo.m_nLogX, (int)scaleInfo.m_nLogY });
 				}
 				// The full-border bit is added only when both the background and border bits are
 				// requested and the frame uses a full border.

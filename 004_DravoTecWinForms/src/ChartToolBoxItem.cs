@@ -8,7 +8,7 @@ namespace DravoTec.WinForms
 	/// The toolbox entry of the Chart control.
 	/// </summary>
 	[Serializable]
-	internal class ChartToolBoxItem : ToolboxItem
+	internal partial class ChartToolBoxItem : ToolboxItem
 	{
 		public ChartToolBoxItem()
 		{

@@ -240,8 +240,17 @@ namespace DravoTec.WinForms
 		{
 			if (string.IsNullOrEmpty(text))
 				return Point.Empty;
-			string[] parts = text.Split(',');
-			return new Point(int.Parse(parts[0].Trim(), CultureInfo.InvariantCulture), int.Parse(parts[1].Trim(), CultureInfo.InvariantCulture));
+			// The writers store Point.ToString(): "{X=3,Y=4}"; a plain "3,4" reads too.
+			string[] parts = text.Trim('{', '}', ' ').Split(',');
+			return new Point(ParsePointPart(parts[0]), ParsePointPart(parts[1]));
+		}
+
+		private static int ParsePointPart(string part)
+		{
+			int eq = part.IndexOf('=');
+			if (eq >= 0)
+				part = part.Substring(eq + 1);
+			return int.Parse(part.Trim(), CultureInfo.InvariantCulture);
 		}
 
 		internal static Version GetVersion()

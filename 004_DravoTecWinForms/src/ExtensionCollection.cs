@@ -298,14 +298,15 @@ namespace DravoTec.WinForms
 				IGraphicsEx gx = (IGraphicsEx)args[0];
 				Rectangle rect = (Rectangle)args[1];
 				bool flag = (bool)args[2];
+				// The painters pass the scale's logical units as shorts.
 				switch ((IPaintXMethod)method)
 				{
 				case IPaintXMethod.PaintBackground:
-					return paint.PaintBackground(gx, rect, flag, (int)args[3], (int)args[4]);
+					return paint.PaintBackground(gx, rect, flag, Convert.ToInt32(args[3]), Convert.ToInt32(args[4]));
 				case IPaintXMethod.PaintBefore:
-					return paint.PaintBefore(gx, rect, flag, (int)args[3], (int)args[4]);
+					return paint.PaintBefore(gx, rect, flag, Convert.ToInt32(args[3]), Convert.ToInt32(args[4]));
 				case IPaintXMethod.PaintAfter:
-					return paint.PaintAfter(gx, rect, flag, (int)args[3], (int)args[4]);
+					return paint.PaintAfter(gx, rect, flag, Convert.ToInt32(args[3]), Convert.ToInt32(args[4]));
 				case IPaintXMethod.PaintRecalc:
 					return paint.PaintRecalc(gx, rect, flag);
 				}

@@ -139,7 +139,7 @@ namespace DravoTec.WinForms.Maps
 
         // Element row indexes are refreshed before the value is stored, and only when a gallery is
         // attached.
-        mg.MapElementCollection.UpdateCachedRowIndexes();
+        mg.MapElementCollection.ForceApplyDefaultAttributes = true;
 
         breakLoop = true;
       }

@@ -244,7 +244,7 @@ namespace DravoTec.WinForms.Maps {
                 }
                 // The file is loaded only when no links were restored and the flags ask for it, so
                 // links already restored are not added twice.
-                if ((labelLinkFile != null) && ((pb.Flags & PersistFlags.SetAxisOptions) > 0) && (Count == 0)) {
+                if ((labelLinkFile != null) && ((pb.Flags & PersFlags.SetAxisOptions) > 0) && (Count == 0)) {
                     LoadFromXml();
                 }
             }
@@ -278,7 +278,7 @@ namespace DravoTec.WinForms.Maps {
             //
             if (!fileExists) {
                 // A path not found as given is retried after resolving it against the gallery.
-                fileName = MapGallery.ToAbsolutePathIfRelative(fileName);
+                fileName = MapGallery.CombineWithStartupPath(fileName);
                 fileExists = File.Exists(fileName);
             }
             //

@@ -16,11 +16,7 @@ using System.Diagnostics;
 
 using DravoTec.WinForms;
 using DravoTec.WinForms.Maps.Editors;
-using DravoTec.WinForms.Maps.Internal;
-using DravoTec.WinForms.Maps.Serialization;
-using DravoTec.WinForms.DragDrop;
 using DravoTec.WinForms.Internal;
-using DravoTec.WinForms.Extension;
 using DravoTec.WinForms.Internal.Highlight;
 using DravoTec.WinForms.Annotation;
 
@@ -1016,7 +1012,7 @@ namespace DravoTec.WinForms.Maps
         /// <param name="stream">the stream to write to</param>
         public bool ExportMap(Stream stream)
         {
-            return _gallery.ExportMap(stream);
+            return _gallery.SaveMapData(stream);
         }
 
         /// <summary>
@@ -1025,7 +1021,7 @@ namespace DravoTec.WinForms.Maps
         /// <param name="stream">the stream to read from</param>
         public void ImportMap(Stream stream)
         {
-            _gallery.ImportMap(stream);
+            _gallery.LoadMapData(stream);
         }
 
         #region Cascaded Events
@@ -1148,7 +1144,7 @@ namespace DravoTec.WinForms.Maps
                 {
                     _gallery = (MapGallery)_chart.Extensions.Find(typeof(MapGallery));
                     _gallery.AttachMap(this);
-                    _gallery.SetMapSource(_gallery.MapSource, false);
+                    _gallery.LoadMapSource(_gallery.MapSource, false);
                     _extensionLoaded = false;
                 }
                 else
@@ -1244,10 +1240,10 @@ namespace DravoTec.WinForms.Maps
             // Without the License flag the gallery itself is persisted here. With the flag set,
             // reading only marks that the gallery must be taken from the chart's extensions on the
             // next Attach, and writing clears that mark.
-            if ((ar.Flags & PersistFlags.License) == 0)
+            if ((ar.Flags & PersFlags.License) == 0)
             {
                 _extensionLoaded = false;
-                _gallery = (MapGallery)ar.Serialize("MapGallery", _gallery);
+                _gallery = (MapGallery)ar.Serialize("MapGallery", _gallery, null, ObjFlags.None);
             }
             else
             {

@@ -483,7 +483,7 @@ namespace DravoTec.WinForms.Maps {
                 mapElement.RuleRanYet = true;
             }
 
-            mapGallery.DefaultAttributes.Changed = false;
+            mapGallery.DefaultAttributes.isDirty = false;
             forceApplyDefaultAttributes = false;
         }
 

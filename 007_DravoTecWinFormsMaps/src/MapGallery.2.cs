@@ -18,17 +18,17 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         {
             // The color is taken once from the ambient form-area text color and cached; after that
             // it stays non-empty and is not read again.
-            if (alternateTextColor.IsEmpty && Ambient != null)
+            if (backColor.IsEmpty && Ambient != null)
             {
-                alternateTextColor = ((Internal.IAmbientDisplay)Ambient).GetElementColor(Internal.ElementColor.FormAreaText);
+                backColor = ((Internal.IAmbientDisplay)Ambient).GetElementColor(Internal.ElementColor.FormAreaText);
             }
-            return alternateTextColor;
+            return backColor;
         }
         set
         {
-            alternateTextColor = value;
+            backColor = value;
             // Marks an explicit color so RefreshElements treats attributes as changed.
-            colorOverridden = true;
+            attributesChanged = true;
             Repaint(Internal.RepaintFlags.DisplayDirty);
         }
     }
@@ -40,9 +40,9 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
     {
         // Serialized only when a color is set and it differs from the ambient default; with no
         // Ambient this getter still casts it.
-        if (!alternateTextColor.IsEmpty)
+        if (!backColor.IsEmpty)
         {
-            return !alternateTextColor.Equals(((Internal.IAmbientDisplay)Ambient).GetElementColor(Internal.ElementColor.FormAreaText));
+            return !backColor.Equals(((Internal.IAmbientDisplay)Ambient).GetElementColor(Internal.ElementColor.FormAreaText));
         }
         return false;
     }
@@ -67,19 +67,19 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
 
     private void EnsureStringTable()
     {
-        if (stringTable == null)
+        if (resourceSet == null)
         {
-            stringTable = LoadResourceSet("StringTable", null);
+            resourceSet = LoadResourceSet("StringTable", null);
         }
     }
 
     internal string GetText(string key)
     {
-        if (stringTable == null)
+        if (resourceSet == null)
         {
             EnsureStringTable();
         }
-        return stringTable.GetString(key);
+        return resourceSet.GetString(key);
     }
 
     private Bitmap LoadBitmap(string resource)
@@ -91,11 +91,11 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
     {
         // A base of 0 means no commands are reserved, either because initialization has not run or
         // because RemoveCommands reset it, so callers get -1 instead of an id.
-        if (commandIdBase == 0)
+        if (firstCommand == 0)
         {
             return -1;
         }
-        return commandIdBase + (int)commandId;
+        return firstCommand + (int)commandId;
     }
 
     private Command AddCommand(Internal.ICommandCollection commands, out bool created, int id, string text, CommandStyles style, int imageIndex, bool isChecked)
@@ -108,7 +108,7 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
     {
         created = false;
         Command command = null;
-        Command[] array = Commands;
+        Command[] array = commandSlots;
         for (int i = 0; i < array.Length; i++)
         {
             Command existing = array[i];
@@ -129,10 +129,10 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
             command.Enabled = enabled;
             // Commands is indexed by offset from commandIdBase, so id must lie in the reserved
             // range; for example base 5000 and id 5004 stores at slot 4.
-            Commands[id - commandIdBase] = command;
+            commandSlots[id - firstCommand] = command;
         }
         // Reached on both paths, so an existing command is also added to toolBarCommands.
-        toolBarCommands.Add(command);
+        this.commands.Add(command);
         return command;
     }
 
@@ -150,35 +150,35 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         bool ignoreDirty = commands.IgnoreDirty;
         // Seven consecutive ids are reserved: base is zoom, +1 drill down, +2 cancel drill down,
         // +3 detail level, +4 less detail, +5 more detail, +6 the menu that groups them.
-        commandIdBase = commands.ReserveCommands(7);
-        toolBarCommands = commandCollection;
+        firstCommand = commands.ReserveCommands(7);
+        this.commands = commandCollection;
         // created is overwritten by each AddCommand, so after each call it reflects only that one
         // command; the checks below depend on reading it right after the matching call.
         bool created = false;
-        AddCommand(commands, out created, commandIdBase + 1, GetText("drill_down"), CommandStyles.None, -1, isChecked: false);
-        AddCommand(commands, out created, commandIdBase + 2, GetText("cancel_drill_down"), CommandStyles.None, -1, isChecked: false);
-        AddCommand(commands, out created, commandIdBase, GetText("zoom"), CommandStyles.None, -1, isChecked: false);
-        Command detailCommand = AddCommand(commands, out created, commandIdBase + 3, GetText("det_level"), CommandStyles.None, -1, isChecked: false);
-        int imageIndex = toolBarCommands.AppendImage(LoadBitmap("res.cfxmapsup_vs.png"));
-        AddCommand(commands, out created, commandIdBase + 4, GetText("less_det"), CommandStyles.None, imageIndex, isChecked: false);
-        imageIndex = toolBarCommands.AppendImage(LoadBitmap("res.cfxmapsdown_vs.png"));
-        AddCommand(commands, out created, commandIdBase + 5, GetText("more_det"), CommandStyles.None, imageIndex, isChecked: false);
+        AddCommand(commands, out created, firstCommand + 1, GetText("drill_down"), CommandStyles.None, -1, isChecked: false);
+        AddCommand(commands, out created, firstCommand + 2, GetText("cancel_drill_down"), CommandStyles.None, -1, isChecked: false);
+        AddCommand(commands, out created, firstCommand, GetText("zoom"), CommandStyles.None, -1, isChecked: false);
+        Command detailCommand = AddCommand(commands, out created, firstCommand + 3, GetText("det_level"), CommandStyles.None, -1, isChecked: false);
+        int imageIndex = this.commands.AppendImage(LoadBitmap("res.cfxmapsup_vs.png"));
+        AddCommand(commands, out created, firstCommand + 4, GetText("less_det"), CommandStyles.None, imageIndex, isChecked: false);
+        imageIndex = this.commands.AppendImage(LoadBitmap("res.cfxmapsdown_vs.png"));
+        AddCommand(commands, out created, firstCommand + 5, GetText("more_det"), CommandStyles.None, imageIndex, isChecked: false);
         // Sub-commands are attached only when the detail command was newly created here, so a
         // second initialization against the same collection does not add duplicate entries.
         if (detailCommand != null && created)
         {
-            detailCommand.SubCommands.Add(commandIdBase + 4);
-            detailCommand.SubCommands.Add(commandIdBase + 5);
+            detailCommand.SubCommands.Add(firstCommand + 4);
+            detailCommand.SubCommands.Add(firstCommand + 5);
         }
-        Command menuCommand = AddCommand(commands, out created, commandIdBase + 6, null, CommandStyles.None, -1, isChecked: false);
+        Command menuCommand = AddCommand(commands, out created, firstCommand + 6, null, CommandStyles.None, -1, isChecked: false);
         if (menuCommand != null && created)
         {
-            menuCommand.SubCommands.Add(commandIdBase + 1);
-            menuCommand.SubCommands.Add(commandIdBase + 2);
-            menuCommand.SubCommands.Add(commandIdBase);
+            menuCommand.SubCommands.Add(firstCommand + 1);
+            menuCommand.SubCommands.Add(firstCommand + 2);
+            menuCommand.SubCommands.Add(firstCommand);
             // An id of -1 inserts a separator between groups in the menu.
             menuCommand.SubCommands.Add(-1);
-            menuCommand.SubCommands.Add(commandIdBase + 3);
+            menuCommand.SubCommands.Add(firstCommand + 3);
             menuCommand.SubCommands.Add(-1);
             // These fixed ids refer to commands outside the reserved range and are appended to the
             // menu after the map's own commands.
@@ -208,22 +208,22 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
 
     private void RemoveCommands()
     {
-        if (toolBarCommands == null || map.IsDesignMode)
+        if (commands == null || map.IsDesignMode)
         {
             return;
         }
-        Internal.ICommandCollection commandCollection = toolBarCommands;
-        commandCollection.Remove(commandIdBase + 1);
-        commandCollection.Remove(commandIdBase + 2);
-        commandCollection.Remove(commandIdBase + 3);
-        commandCollection.Remove(commandIdBase + 4);
-        commandCollection.Remove(commandIdBase + 5);
-        commandCollection.Remove(commandIdBase);
-        commandCollection.Remove(commandIdBase + 6);
+        Internal.ICommandCollection commandCollection = commands;
+        commandCollection.Remove(firstCommand + 1);
+        commandCollection.Remove(firstCommand + 2);
+        commandCollection.Remove(firstCommand + 3);
+        commandCollection.Remove(firstCommand + 4);
+        commandCollection.Remove(firstCommand + 5);
+        commandCollection.Remove(firstCommand);
+        commandCollection.Remove(firstCommand + 6);
         commandCollection.IgnoreDirty = false;
         // Clearing the base marks the commands as gone, so GetCommandId returns -1 until
         // InitializeCommands reserves again.
-        commandIdBase = 0;
+        firstCommand = 0;
     }
 
     private bool RemoveToolBarItems()
@@ -235,11 +235,11 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         int length = toolBar.Length;
         for (int i = 0; i < length; i++)
         {
-            if (toolBar[i].CommandId == commandIdBase + 4)
+            if (toolBar[i].CommandId == firstCommand + 4)
             {
                 lessIndex = i;
             }
-            if (toolBar[i].CommandId == commandIdBase + 5)
+            if (toolBar[i].CommandId == firstCommand + 5)
             {
                 moreIndex = i;
             }
@@ -292,27 +292,27 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         // Appends a separator, then less detail, then more detail at the end; UnhookCommands and
         // RemoveToolBarItems rely on this order.
         toolBar.Insert(length, new ToolBarItem(-1));
-        toolBar.Insert(length + 1, new ToolBarItem(commandIdBase + 4));
-        toolBar.Insert(length + 2, new ToolBarItem(commandIdBase + 5));
+        toolBar.Insert(length + 1, new ToolBarItem(firstCommand + 4));
+        toolBar.Insert(length + 2, new ToolBarItem(firstCommand + 5));
         toolBarState.Dirty = dirty;
         UpdateCommandStates();
     }
 
     private void OnInternalCommand(object sender, CommandUIEventArgs e)
     {
-        if (e.CommandId == commandIdBase + 4)
+        if (e.CommandId == firstCommand + 4)
         {
             DecreaseDetailLevel();
             return;
         }
-        if (e.CommandId == commandIdBase + 5)
+        if (e.CommandId == firstCommand + 5)
         {
             IncreaseDetailLevel();
             return;
         }
         if (e.CommandId == 29554)
         {
-            IsZoomed = false;
+            zooming = false;
             return;
         }
         // Only this id while zoom is on resets the view; any other id is ignored here.
@@ -321,19 +321,19 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
             return;
         }
         elements.ReinitializeElements();
-        selectedElement = null;
+        drillDownElement = null;
         // While a download is in progress, the saved bounds are restored and the drill state
         // cleared instead of clearing zoom and scale.
-        if (WithinDownload)
+        if (withinDrillDown)
         {
-            Bounds = backupRect;
+            mapRectangle = clipRectangle;
             ResetDrillState();
         }
         else
         {
-            IsZoomed = false;
+            zooming = false;
             baseScale = 1d;
-            Bounds = Rectangle.Empty;
+            mapRectangle = Rectangle.Empty;
         }
     }
 
@@ -343,12 +343,12 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         {
             return;
         }
-        Internal.ICommandCollection commandCollection = toolBarCommands;
+        Internal.ICommandCollection commandCollection = commands;
         if (commandCollection == null)
         {
             return;
         }
-        int index = commandCollection.GetCommandIndexFromID(commandIdBase + 4);
+        int index = commandCollection.GetCommandIndexFromID(firstCommand + 4);
         if (index >= 0)
         {
             Command command = commandCollection.GetCommandFromIndex(index);
@@ -356,16 +356,16 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
             {
                 // Less detail is possible only above level 0, and more detail only below
                 // MaxDetailLevel.
-                command.Enabled = currentLevel > 0;
+                command.Enabled = detailLevel > 0;
             }
         }
-        index = commandCollection.GetCommandIndexFromID(commandIdBase + 5);
+        index = commandCollection.GetCommandIndexFromID(firstCommand + 5);
         if (index >= 0)
         {
             Command command = commandCollection.GetCommandFromIndex(index);
             if (command != null)
             {
-                command.Enabled = currentLevel < MaxDetailLevel;
+                command.Enabled = detailLevel < MaxDetailLevel;
             }
         }
     }
@@ -383,7 +383,7 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         int length = toolBar.Length;
         for (int i = 0; i < length; i++)
         {
-            if (toolBar[i].CommandId == commandIdBase + 4)
+            if (toolBar[i].CommandId == firstCommand + 4)
             {
                 index = i;
                 break;
@@ -419,14 +419,14 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
 
     private bool RefreshElements(bool skipLabels)
     {
-        bool changed = ActiveBinding.g();
+        bool changed = userChangesInfo.IsModified();
         // A pending reset forces a change once, then is cleared so it does not repeat.
         if (pendingReset)
         {
             changed = true;
             pendingReset = false;
         }
-        bool attributesChanged = colorOverridden;
+        bool attributesChanged = this.attributesChanged;
         if (DefaultAttributes.isDirty)
         {
             attributesChanged = true;
@@ -435,14 +435,14 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
                 elements.ForceApplyDefaultAttributes = true;
             }
         }
-        if (needsRedraw)
+        if (labelsChanged)
         {
             changed = true;
         }
         else if (changed || attributesChanged)
         {
             // Labels are refreshed only below the maximum detail level or during a download.
-            if (currentLevel < MaxDetailLevel || WithinDownload)
+            if (detailLevel < MaxDetailLevel || withinDrillDown)
             {
                 if (!skipLabels)
                 {
@@ -453,9 +453,9 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         }
         // In design mode the first call always reports a change so the designer draws the map
         // once.
-        if (!needsRefresh && map.IsDesignMode)
+        if (!layoutValid && map.IsDesignMode)
         {
-            needsRefresh = true;
+            layoutValid = true;
             changed = true;
         }
         return changed || attributesChanged;

@@ -66,7 +66,7 @@ namespace DravoTec.WinForms.Maps {
 			} 
 			// A set alternate text colour overrides the attribute border colour so the line
 			// matches path-style labels.
-			if (!alternateTextColor.IsEmpty) { 
+			if (!backColor.IsEmpty) { 
 				line.Color=RegionAlternateTextColor;
 			}
 			else { 
@@ -161,7 +161,7 @@ namespace DravoTec.WinForms.Maps {
 			// Without ShowRegionBorders the border takes the fill colour, making it blend in.
 			// Pattern fills use the attribute colour for the border, since the annotation colour
 			// then holds the alternate colour.
-			if ((LabelStyle&LabelStyles.ShowRegionBorders)==0) {
+			if ((labelStyles&LabelStyles.ShowRegionBorders)==0) {
 				line.Color=annotation.Color;
 			} 
 			else if (pattern) {
@@ -179,7 +179,7 @@ namespace DravoTec.WinForms.Maps {
 		#region UpdateLabelVisibility
 		private void UpdateLabelVisibility(AnnotationObject annotation, AttributesBase attributes, int level) {
 			// During a download label visibility is left untouched.
-			if (WithinDownload) {
+			if (withinDrillDown) {
 				return;
 			}
 			if (LabelStylesSettings.ShowNothing) {
@@ -187,7 +187,7 @@ namespace DravoTec.WinForms.Maps {
 				return;
 			}
 			if (LabelStylesSettings.ShowThisLevelOnly) {
-				if (level!=currentLevel) { 
+				if (level!=detailLevel) { 
 					annotation.Visible=false;
 				}
 				else { 
@@ -197,7 +197,7 @@ namespace DravoTec.WinForms.Maps {
 			else if (LabelStylesSettings.DontShowParentLevels) {
 				// With DontShowParentLevels, labels at the current level or deeper follow the
 				// attribute; shallower parent levels are hidden.
-				if (level>=currentLevel) {
+				if (level>=detailLevel) {
 					annotation.Visible=attributes.pointLabels.visible;
 				}
 				else {
@@ -263,7 +263,7 @@ namespace DravoTec.WinForms.Maps {
 			MapElement mapElement=null;
 			// Below the deepest level the label's display text locates its element, whose
 			// TextWithPath overrides the withPath argument.
-			if (currentLevel<MaxDetailLevel)
+			if (detailLevel<MaxDetailLevel)
 			{
 				mapElement=FindElementByLabel(label.Text,LabelLinkSearchTypes.FromDisplay);
 				if (mapElement!=null) {
@@ -301,16 +301,16 @@ namespace DravoTec.WinForms.Maps {
 		}
 
 		private void UpdateLabelSource(bool copyLabels) {
-			labelTexts=null;
+			labelsCache=null;
 			// At the deepest level dual data is switched off, which also disables labels.
-			if (dualData!=null && dualData.DualData && currentLevel==MaxDetailLevel) { 
+			if (mapData!=null && mapData.DualData && detailLevel==MaxDetailLevel) { 
 				SetDualData(false);
 			}
 			if (!copyLabels) {
 				return;
 			}
 			// Original labels are restored only when one step above the deepest level.
-			if (currentLevel+1==MaxDetailLevel) {
+			if (detailLevel+1==MaxDetailLevel) {
 				CopyLabels();
 			}
 		}
@@ -318,17 +318,17 @@ namespace DravoTec.WinForms.Maps {
 		#region RemoveLabelTitle
 		private void RemoveLabelTitle()
 		{
-			if (titleIndex != -1)
+			if (currentTitleIndex != -1)
 			{
-				map.Chart.Titles.RemoveAt(titleIndex);
+				map.Chart.Titles.RemoveAt(currentTitleIndex);
 				// Resetting to -1 makes repeated calls harmless.
-				titleIndex = -1;
+				currentTitleIndex = -1;
 			}
 		}
 		#endregion
 		#region CopyLabels
 		private void CopyLabels() {
-			if (OrigLabelsBackup==null || OrigLabelsBackup.Length<=0) {
+			if (originalLegends==null || originalLegends.Length<=0) {
 				return;
 			}
 			if (Labels.Count<=0) {
@@ -337,7 +337,7 @@ namespace DravoTec.WinForms.Maps {
 			int index=0;
 			// Labels are cleared and then refilled by index from the backup, in backup order.
 			Labels.Clear();
-			foreach (string label in OrigLabelsBackup) {
+			foreach (string label in originalLegends) {
 				Labels[index]=label;
 				index++;
 			}
@@ -345,11 +345,11 @@ namespace DravoTec.WinForms.Maps {
 		#endregion
 		#region SetDualData
 		private void SetDualData(bool value) {
-			if (dualData==null) {
+			if (mapData==null) {
 				return;
 			}
-			if (dualData.DualData!=value) {
-				dualData.DualData=value;
+			if (mapData.DualData!=value) {
+				mapData.DualData=value;
 			}
 			// labelsEnabled is set even when DualData already had the requested value.
 			labelsEnabled=value;

@@ -18,20 +18,20 @@ namespace DravoTec.WinForms.Maps
 			if (!elements.RebuildTotals)
 				return;
 
-			if (dualData.DualData)
+			if (mapData.DualData)
 				SetDualData(false);
 
 			elements.CreateRegionData(Culture);
 
 			// Labels are read from the cached labelTexts unless the links are dirty or nothing is
 			// cached yet; line 34 must use the same source so indexes stay aligned.
-			int nCount = (labelLinks.IsDirty || labelTexts == null) ? Labels.Count : labelTexts.Length;
+			int nCount = (labelLinks.IsDirty || labelsCache == null) ? Labels.Count : labelsCache.Length;
 			// Stops at the shorter of the data points and the labels, so a label or a point
 			// without a partner is ignored.
 			int nEnd = Math.Min(map.Chart.Data.Points, nCount);
 			for (int nPoint = 0; nPoint < nEnd; ++nPoint)
 			{
-				string label = (!labelLinks.IsDirty && labelTexts != null) ? labelTexts[nPoint] : Labels[nPoint];
+				string label = (!labelLinks.IsDirty && labelsCache != null) ? labelsCache[nPoint] : Labels[nPoint];
 
 				// A label that matches no map element is skipped and leaves its point unassigned.
 				int pos = elements.FindIndexByText(label, Culture);
@@ -82,7 +82,7 @@ namespace DravoTec.WinForms.Maps
 
 		private void UpdateMapData(bool forceRules, bool markRules)
 		{
-			if (BaseMap == null)
+			if (mapSource == null)
 				return;
 
 			if (!map.Chart.Data.Y.HasData)
@@ -101,31 +101,35 @@ namespace DravoTec.WinForms.Maps
 
 			// Below the deepest detail level, or during a download, the chart shows aggregated
 			// regions, so a second data set sized to the visible element count is filled.
-			if (Labels.Count > 0 && (currentLevel < MaxDetailLevel || WithinDownload))
+			if (Labels.Count > 0 && (detailLevel < MaxDetailLevel || withinDrillDown))
 			{
-				IData source = dualData.RawData;
+				IData source = mapData.RawData;
 				int nSeries = source.Series;
 
-				if (dualData.DualData)
+				if (mapData.DualData)
 				{
-					dataEx = dualData.Data;
-					((IData)dataEx).Series = nSeries;
-					((IData)dataEx).Points = nVisible;
+					dataEx = mapData.Data;
+					dataEx.Series = nSeries;
+					dataEx.Points = nVisible;
 				}
 				else
 				{
 					// The series attributes are read before SetDualData switches the data, then
 					// copied into the new set so the series keep their look.
-					SeriesAttributesCollection oldSeries = ((IData)dualData.RawData).GetSeriesAttributes();
+					SeriesAttributesCollection oldSeries = ((IData)mapData.RawData).GetSeriesAttributes();
 					SetDualData(true);
-					dataEx = dualData.Data;
-					((IData)dataEx).Series = source.Series;
-					((IData)dataEx).Points = nVisible;
+					dataEx = mapData.Data;
+					dataEx.Series = source.Series;
+					dataEx.Points = nVisible;
 
-					SeriesAttributesCollection newSeries = ((IData)dualData.Data).GetSeriesAttributes();
-					((RequiresAmbientCollection)newSeries).Clear();
-					foreach (SeriesAttributes attributes in oldSeries)
-						newSeries.Add(attributes);
+					SeriesAttributesCollection newSeries = ((IData)mapData.Data).GetSeriesAttributes();
+					// Both stores may share one series collection; then there is nothing to copy.
+					if (!object.ReferenceEquals(newSeries, oldSeries))
+					{
+						((RequiresAmbientCollection)newSeries).Clear();
+						foreach (SeriesAttributes attributes in oldSeries)
+							newSeries.Add(attributes);
+					}
 				}
 
 				ILabelCollection LabelsCollection = Labels;
@@ -137,22 +141,22 @@ namespace DravoTec.WinForms.Maps
 				nPoints = ((IData)dataEx).Points;
 			}
 
-			if (labelTexts == null || labelTexts.Length != Labels.Count)
+			if (labelsCache == null || labelsCache.Length != Labels.Count)
 			{
-				labelTexts = new string[Labels.Count];
-				((LabelCollection)Labels).CopyTo(labelTexts, 0);
+				labelsCache = new string[Labels.Count];
+				((LabelCollection)Labels).CopyTo(labelsCache, 0);
 			}
 
 			// Keeps a copy of the labels as they were before SyncLabelAt can replace them with
 			// display text.
-			OrigLabelsBackup = new string[labelTexts.Length];
-			labelTexts.CopyTo(OrigLabelsBackup, 0);
+			originalLegends = new string[labelsCache.Length];
+			labelsCache.CopyTo(originalLegends, 0);
 
-			nPoints = Math.Min(nPoints, labelLinks.IsDirty ? Labels.Count : labelTexts.Length);
+			nPoints = Math.Min(nPoints, labelLinks.IsDirty ? Labels.Count : labelsCache.Length);
 
 			for (int nRow = 0; nRow < nPoints && Labels.Count > 0; ++nRow)
 			{
-				string label = labelLinks.IsDirty ? Labels[nRow] : labelTexts[nRow];
+				string label = labelLinks.IsDirty ? Labels[nRow] : labelsCache[nRow];
 
 				int pos = elements.FindIndexByText(label, Culture);
 				MapElement element = pos < 0 ? null : elements[pos];
@@ -230,7 +234,7 @@ namespace DravoTec.WinForms.Maps
 
 						if (forceRules || markRules)
 						{
-							isLabelSearchEnabled = false;
+							dataConverted = false;
 							element.RuleRanYet = true;
 						}
 					}
@@ -253,8 +257,8 @@ namespace DravoTec.WinForms.Maps
 		{
 			// With dual data, the labels filled from the elements are copied back into labelTexts
 			// before they may be replaced by display text.
-			if (dualData.DualData)
-				labelTexts[n] = Labels[n];
+			if (mapData.DualData)
+				labelsCache[n] = Labels[n];
 
 			if (((IMapState)labelLinks).IsVisible)
 				Labels[n] = labelLinks.LookupDisplayText(Labels[n]);
@@ -271,24 +275,24 @@ namespace DravoTec.WinForms.Maps
 
 		internal bool ConvertDataAndCheck(bool force)
 		{
-			if (!IsKeyEnabled)
+			if (!isActive)
 				return false;
 
 			bool _handled = false;
 			if (labelLinks.IsDirty && Labels.Count > 0)
 			{
 				((IGalleryTypeEx)this).ConvertData(-1);
-				needsRedraw = false;
+				labelsChanged = false;
 				_handled = true;
 			}
 			else if (RefreshLayout2())
 			{
-				UpdateMapData(false, force || DefaultAttributes.isDirty || needsRedraw);
-				needsRedraw = false;
+				UpdateMapData(false, force || DefaultAttributes.isDirty || labelsChanged);
+				labelsChanged = false;
 				_handled = true;
 			}
 
-			IsAttached = true;
+			labelsLoaded = true;
 			return _handled;
 		}
 
@@ -300,17 +304,17 @@ namespace DravoTec.WinForms.Maps
 		{
 			int nPoints = map.Chart.Data.Points;
 
-			if (Labels.Count > 0 && (currentLevel < MaxDetailLevel || WithinDownload))
-				nPoints = ((IData)dualData.Data).Points;
+			if (Labels.Count > 0 && (detailLevel < MaxDetailLevel || withinDrillDown))
+				nPoints = ((IData)mapData.Data).Points;
 
 			if (MaxDetailLevel > 0)
 				elements.ProcessTopLevelElements();
 
-			nPoints = Math.Min(nPoints, labelLinks.IsDirty ? Labels.Count : labelTexts.Length);
+			nPoints = Math.Min(nPoints, labelLinks.IsDirty ? Labels.Count : labelsCache.Length);
 
 			for (int i = 0; i < nPoints && Labels.Count > 0; ++i)
 			{
-				string label = labelLinks.IsDirty ? Labels[i] : labelTexts[i];
+				string label = labelLinks.IsDirty ? Labels[i] : labelsCache[i];
 
 				int pos = elements.FindIndexByText(label, Culture);
 				if (pos < 0)
@@ -362,8 +366,8 @@ namespace DravoTec.WinForms.Maps
 
 			elements.ApplyRules();
 
-			colorOverridden = ((int)pbase.m_scaleInfo.m_flags & 64) != 0;
-			ActiveBinding.SetModified(false);
+			attributesChanged = ((int)pbase.m_scaleInfo.m_flags & 64) != 0;
+			userChangesInfo.SetModified(false);
 		}
 
 		#endregion function PaintLabels
@@ -374,7 +378,7 @@ namespace DravoTec.WinForms.Maps
 		{
 			// Styles move up only when a detail level is active, the element has a level and
 			// propagation is enabled.
-			if (currentLevel <= 0 || area.Level < 0 || !ActiveBinding.IsPropagationEnabled())
+			if (detailLevel <= 0 || area.Level < 0 || !userChangesInfo.IsPropagationEnabled())
 				return;
 
 			MapElement a = area;
@@ -386,17 +390,17 @@ namespace DravoTec.WinForms.Maps
 				if (a.RuleRanYet)
 					continue;
 
-				if (!WithinDownload)
+				if (!withinDrillDown)
 				{
 					if (a.Level == DetailLevel || !LabelStylesSettings.ShowThisLevelOnly)
 					{
-						if (a.VisibleText != ActiveBinding.GetTextVisible())
-							a.VisibleText = ActiveBinding.GetTextVisible();
+						if (a.VisibleText != userChangesInfo.GetTextVisible())
+							a.VisibleText = userChangesInfo.GetTextVisible();
 					}
 				}
 
-				if (a.ElementFont == MapSelectionMode.Secondary && a.Font != ActiveBinding.GetFont())
-					a.SetFont(ActiveBinding.GetFont());
+				if (a.ElementFont == MapSelectionMode.Secondary && a.Font != userChangesInfo.GetFont())
+					a.SetFont(userChangesInfo.GetFont());
 			}
 		}
 

@@ -17,10 +17,10 @@ namespace DravoTec.WinForms.Maps
 
 			// When zoomed, points are placed with the unzoomed base scale and offsets, unlike
 			// MapToChartRectangle, which always uses the current scale.
-			if (IsZoomed == false)
+			if (zooming == false)
 			{
-				x = (int)((p.X * scale) + offsetX + ScaleInfo.m_rcChart.left);
-				y = (int)((p.Y * scale) + offsetY + ScaleInfo.m_rcChart.top);
+				x = (int)((p.X * scaleX) + offsetX + ScaleInfo.m_rcChart.left);
+				y = (int)((p.Y * scaleX) + offsetY + ScaleInfo.m_rcChart.top);
 			}
 			else
 			{
@@ -38,23 +38,23 @@ namespace DravoTec.WinForms.Maps
 
 		private Rectangle MapToChartRectangle(Rectangle rect)
 		{
-			rect.X = (int)((rect.Left * scale) + offsetX + ScaleInfo.m_rcChart.left);
-			rect.Y = (int)((rect.Top * scale) + offsetY + ScaleInfo.m_rcChart.top);
-			rect.Width = (int)(rect.Width * scale);
-			rect.Height = (int)(rect.Height * scale);
+			rect.X = (int)((rect.Left * scaleX) + offsetX + ScaleInfo.m_rcChart.left);
+			rect.Y = (int)((rect.Top * scaleX) + offsetY + ScaleInfo.m_rcChart.top);
+			rect.Width = (int)(rect.Width * scaleX);
+			rect.Height = (int)(rect.Height * scaleX);
 			return rect;
 		}
 
 		internal void RefreshLayout()
 		{
-			if (!IsKeyEnabled)
+			if (!isActive)
 				return;
 
-			if (DetailLevel < MaxDetailLevel || WithinDownload)
+			if (DetailLevel < MaxDetailLevel || withinDrillDown)
 				RefreshLabels();
 
 			UpdateMapData(false, true);
-			colorOverridden = true;
+			attributesChanged = true;
 			Repaint(RepaintFlags.MAP_GALLERY);
 		}
 
@@ -68,7 +68,7 @@ namespace DravoTec.WinForms.Maps
 			// left unchanged if the result is zero-sized.
 			if (baseScale != 1)
 			{
-				double flRatio = scale / baseScale;
+				double flRatio = scaleX / baseScale;
 				Size szZoomTo = new Size((int)(r.Width * flRatio), (int)(r.Height * flRatio));
 				double x2 = r.X - ScaleInfo.m_rcChart.left - baseOffsetX;
 				double x1 = x2 * flRatio;
@@ -80,7 +80,7 @@ namespace DravoTec.WinForms.Maps
 
 				if (szZoomTo.Width > 0 && szZoomTo.Height > 0)
 				{
-					Bounds = new Rectangle(nNewX, nNewY, szZoomTo.Width, szZoomTo.Height);
+					mapRectangle = new Rectangle(nNewX, nNewY, szZoomTo.Width, szZoomTo.Height);
 				}
 			}
 			else
@@ -88,12 +88,12 @@ namespace DravoTec.WinForms.Maps
 				// Without a base scale, the drag rectangle is used directly, grown by 2 pixels on
 				// each side.
 				r.Inflate(2, 2);
-				Bounds = r;
+				mapRectangle = r;
 			}
 
 			// IsZoomed is set before the repaint so that LayoutMap keeps the zoomed scale and lays
 			// out scroll bars.
-			IsZoomed = true;
+			zooming = true;
 			ResetDrillState();
 			Repaint(RepaintFlags.MAP_GALLERY);
 			ResetZoomState();
@@ -154,7 +154,7 @@ namespace DravoTec.WinForms.Maps
 			{
 				case GalleryAttribute.PROPERTIES:
 					EnsureMapSource();
-					return new MapGalleryDesigner(this);
+					return new MapGalleryDesign(this);
 
 				case GalleryAttribute.DEFAULT_VIEW:
 					{
@@ -347,7 +347,7 @@ namespace DravoTec.WinForms.Maps
 
 			// Clipping happens before annotations so that zoomed content stays inside the chart
 			// area. Scroll bars are painted last, on top.
-			if (IsZoomed)
+			if (zooming)
 			{
 				ClipToChart(dimensions, pm);
 			}
@@ -359,7 +359,7 @@ namespace DravoTec.WinForms.Maps
 				DrawMessage(pm, GetText("IncompleteLink"));
 			}
 
-			if (IsZoomed)
+			if (zooming)
 			{
 				PaintScrollBars(dimensions, pm);
 			}
@@ -391,14 +391,14 @@ namespace DravoTec.WinForms.Maps
 			if (bFlip || RefreshElements(true))
 			{
 				PaintLabels(pm);
-				needsRedraw = false;
+				labelsChanged = false;
 			}
 		}
 
 		private void PaintAnnotations(PaintMarkBase pm, Rectangle r, int nLogX, int nLogY)
 		{
             IPaintX painter = annotations;
-            painter.PaintAfter(pm.m_gx, r, ((pm.m_scaleInfo.m_flags & SC_FLAGS.DESIGN_MODE) != 0), nLogX, nLogY);
+            painter.PaintAfter(pm.m_gx, r, map.IsDesignMode, nLogX, nLogY);
 		}
 
 		private void LayoutMap(DrawState dimensions, float flDpi)
@@ -414,22 +414,22 @@ namespace DravoTec.WinForms.Maps
 
 				// Room for each visible scroll bar is reserved before the zoom level is computed,
 				// so the map is fitted to the area left over.
-				if (CanScrollVertical)
+				if (verticalScrollVisible)
 				{
 					dimensions.SetWidth(ScrollBarSize);
 				}
 
-				if (CanScrollHorizontal)
+				if (horizontalScrollVisible)
 				{
 					dimensions.SetHeight(ScrollBarSize);
 				}
 
-				if (IsZoomed && !Bounds.IsEmpty)
+				if (zooming && !mapRectangle.IsEmpty)
 				{
 					// While zoomed, the client size is Bounds converted back to map units. With
 					// Bounds 200x100 at scale 2 it becomes 100x50, so the zoomed rectangle fills
 					// the chart.
-					dimensions.SetClientSize(new Size((int)(Bounds.Width / scale), (int)(Bounds.Height / scale)));
+					dimensions.SetClientSize(new Size((int)(mapRectangle.Width / scaleX), (int)(mapRectangle.Height / scaleX)));
 				}
 
 				Size size = dimensions.GetClientSize();
@@ -457,13 +457,13 @@ namespace DravoTec.WinForms.Maps
 				// While zoomed, only baseScale is recomputed, so the scale set by the zoom
 				// rectangle survives a relayout. Unzoomed, baseScale is reset to 1, which
 				// HandleUserZooming treats as "no base layout".
-				if (IsZoomed)
+				if (zooming)
 				{
 					baseScale = dimensions.GetZoomLevel() / flDpi;
 				}
 				else
 				{
-					scale = dimensions.GetZoomLevel() / flDpi;
+					scaleX = dimensions.GetZoomLevel() / flDpi;
 					baseScale = 1d;
 				}
 
@@ -471,12 +471,12 @@ namespace DravoTec.WinForms.Maps
 				dimensions.SetOffsetY(dimensions.GetZoomLevel() / flDpi * MapSvgSize.Height);
 				dimensions.SetBounds(Rectangle.Empty);
 
-				if (!IsZoomed)
+				if (!zooming)
 				{
 					CenterChart(dimensions);
 				}
 
-				if (selectedElement == null)
+				if (drillDownElement == null)
 				{
 					break;
 				}
@@ -484,7 +484,7 @@ namespace DravoTec.WinForms.Maps
 				ResetHover();
 			}
 
-			if (IsZoomed)
+			if (zooming)
 			{
 				LayoutScrollBars(dimensions, flDpi);
 			}

@@ -16,7 +16,7 @@ namespace DravoTec.WinForms.Maps
 		{
 			// Both scroll flags follow the zoom state alone, so an unzoomed map never scrolls in
 			// either direction.
-			CanScrollVertical = CanScrollHorizontal = IsZoomed;
+			verticalScrollVisible = horizontalScrollVisible = zooming;
 			double mapCenterX, mapCenterY;
 			if (TitleAdded > 0)
 			{
@@ -50,21 +50,21 @@ namespace DravoTec.WinForms.Maps
 			// skipped until isFramed is cleared elsewhere.
 			if (isFramed)
 			{
-				mapCenterX = HorizontalOffset;
-				mapCenterY = VerticalOffset;
+				mapCenterX = horizontalPosition;
+				mapCenterY = verticalPosition;
 			}
 			else
 			{
-				if (IsZoomed)
+				if (zooming)
 				{
 					// The zoom bounds are turned into a map offset by removing the chart origin
 					// and the current shift, then rescaling from the old zoom rate to the new zoom
 					// level.
-					mapCenterX = (Bounds.Left - state.GetScale().m_rcChart.left - offsetX) / scale * (state.GetZoomLevel() / zoomRate);
-					mapCenterY = (Bounds.Top - state.GetScale().m_rcChart.top - offsetY) / scale * (state.GetZoomLevel() / zoomRate);
+					mapCenterX = (mapRectangle.Left - state.GetScale().m_rcChart.left - offsetX) / scaleX * (state.GetZoomLevel() / zoomRate);
+					mapCenterY = (mapRectangle.Top - state.GetScale().m_rcChart.top - offsetY) / scaleX * (state.GetZoomLevel() / zoomRate);
 				}
-				mapCenterX += HorizontalOffset;
-				mapCenterY += VerticalOffset;
+				mapCenterX += horizontalPosition;
+				mapCenterY += verticalPosition;
 
 				if (mapCenterX > 0)
 				{
@@ -110,27 +110,27 @@ namespace DravoTec.WinForms.Maps
 				{
 					// The offset is rounded up to whole pixels, and zero or negative values clamp
 					// to 0, so the stored offsets are never negative.
-					HorizontalOffset = (int)Math.Ceiling(mapCenterX);
+					horizontalPosition = (int)Math.Ceiling(mapCenterX);
 				}
 				else
 				{
-					HorizontalOffset = 0;
+					horizontalPosition = 0;
 				}
-				mapCenterX = HorizontalOffset;
+				mapCenterX = horizontalPosition;
 				if (mapCenterY > 0)
 				{
-					VerticalOffset = (int)Math.Ceiling(mapCenterY);
+					verticalPosition = (int)Math.Ceiling(mapCenterY);
 				}
 				else
 				{
-					VerticalOffset = 0;
+					verticalPosition = 0;
 				}
-				mapCenterY = VerticalOffset;
+				mapCenterY = verticalPosition;
 				// Marks the layout as framed so later layouts keep these offsets.
 				isFramed = true;
 			}
-			MaxHorizontalOffset = (int)Math.Ceiling(state.GetOffsetX());
-			MaxVerticalOffset = (int)Math.Ceiling(state.GetOffsetY());
+			horizontalRange = (int)Math.Ceiling(state.GetOffsetX());
+			verticalRange = (int)Math.Ceiling(state.GetOffsetY());
 			if (mapCenterX > 0)
 			{
 				baseOffsetX = -mapCenterX;
@@ -157,34 +157,34 @@ namespace DravoTec.WinForms.Maps
 			{
 				baseOffsetY = 0d;
 			}
-			if (CanScrollVertical)
+			if (verticalScrollVisible)
 			{
 				// The bar is shortened by one bar width when the other bar also shows, leaving the
 				// corner square free.
-				int scrollBarLength = state.GetScale().m_rcChart.Width - (CanScrollHorizontal ? ScrollBarSize : 0);
+				int scrollBarLength = state.GetScale().m_rcChart.Width - (horizontalScrollVisible ? ScrollBarSize : 0);
 				if (state.GetIsVisible())
 				{
-					ConfigureScrollBar(HorizontalScrollBar, scrollBarLength, 1, 1, 1d);
+					ConfigureScrollBar(horizontalScrollBar, scrollBarLength, 1, 1, 1d);
 				}
 				else
 				{
 					// visibleRate is the visible share of the scrollable extent. With chart 400,
 					// overflow 116 and bar 16, it is 400 / 532, about 0.75.
 					double visibleRate = state.GetScale().m_rcChart.Width / Math.Ceiling(state.GetOffsetX() + state.GetScale().m_rcChart.Width + ScrollBarSize);
-					ConfigureScrollBar(HorizontalScrollBar, scrollBarLength, HorizontalOffset, MaxHorizontalOffset, visibleRate);
+					ConfigureScrollBar(horizontalScrollBar, scrollBarLength, horizontalPosition, horizontalRange, visibleRate);
 				}
 			}
-			if (CanScrollHorizontal)
+			if (horizontalScrollVisible)
 			{
-				int scrollBarLength = state.GetScale().m_rcChart.Height - (CanScrollVertical ? ScrollBarSize : 0);
+				int scrollBarLength = state.GetScale().m_rcChart.Height - (verticalScrollVisible ? ScrollBarSize : 0);
 				if (state.GetIsLocked())
 				{
-					ConfigureScrollBar(VerticalScrollBar, scrollBarLength, 1, 1, 1d);
+					ConfigureScrollBar(verticalScrollBar, scrollBarLength, 1, 1, 1d);
 				}
 				else
 				{
 					double visibleRate = state.GetScale().m_rcChart.Height / Math.Ceiling(state.GetOffsetY() + state.GetScale().m_rcChart.Height + ScrollBarSize);
-					ConfigureScrollBar(VerticalScrollBar, scrollBarLength, VerticalOffset, MaxVerticalOffset, visibleRate);
+					ConfigureScrollBar(verticalScrollBar, scrollBarLength, verticalPosition, verticalRange, visibleRate);
 				}
 			}
 		}
@@ -203,18 +203,18 @@ namespace DravoTec.WinForms.Maps
 
 		void ResetHover()
 		{
-			if (HasPendingSelection)
+			if (drillPending)
 			{
-				if (selectedElement != null)
+				if (drillDownElement != null)
 				{
-					Rectangle r = GetElementBounds(selectedElement, true);
+					Rectangle r = GetElementBounds(drillDownElement, true);
 					if (!r.IsEmpty)
 					{
 						// A 2 pixel margin keeps the selected element's outline inside the zoom
 						// bounds.
 						r.Inflate(2, 2);
-						Bounds = r;
-						IsZoomed = true;
+						mapRectangle = r;
+						zooming = true;
 					}
 				}
 			}
@@ -222,10 +222,10 @@ namespace DravoTec.WinForms.Maps
 			{
 				// Without a pending selection the hover ends in a drill-down. The selection is
 				// cleared either way.
-				DrillDown(selectedElement);
+				DrillDown(drillDownElement);
 			}
-			selectedElement = null;
-			HasPendingSelection = false;
+			drillDownElement = null;
+			drillPending = false;
 		}
 
 		void ClipToChart(DrawState state, PaintMarkBase paintMark)
@@ -256,38 +256,38 @@ namespace DravoTec.WinForms.Maps
 			paintMark.m_gx.Clip = state.GetClipRegion();
 
 			((IAmbientDisplay)Ambient).GetElementColor(ElementColor.FrameColor);
-			if (CanScrollVertical && ((int)paintMark.m_scaleInfo.m_flags & 64) == 0)
+			if (verticalScrollVisible && ((int)paintMark.m_scaleInfo.m_flags & 64) == 0)
 			{
 				Rectangle rcScrollBar = new Rectangle(
 					paintMark.m_scaleInfo.m_rcChart.left,
 					paintMark.m_scaleInfo.m_rcChart.Height + paintMark.m_scaleInfo.m_rcChart.top - ScrollBarSize,
-					paintMark.m_scaleInfo.m_rcChart.Width - (CanScrollHorizontal ? ScrollBarSize : 0),
+					paintMark.m_scaleInfo.m_rcChart.Width - (horizontalScrollVisible ? ScrollBarSize : 0),
 					ScrollBarSize);
 				if (state.GetIsVisible())
 				{
-					PaintScrollBar(paintMark.m_gx, HorizontalScrollBar, ref rcScrollBar, 1, 1, 1d);
+					PaintScrollBar(paintMark.m_gx, horizontalScrollBar, ref rcScrollBar, 1, 1, 1d);
 				}
 				else
 				{
 					double visibleRate = paintMark.m_scaleInfo.m_rcChart.Width / Math.Ceiling(state.GetOffsetX() + paintMark.m_scaleInfo.m_rcChart.Width + ScrollBarSize);
-					PaintScrollBar(paintMark.m_gx, HorizontalScrollBar, ref rcScrollBar, HorizontalOffset, MaxHorizontalOffset, visibleRate);
+					PaintScrollBar(paintMark.m_gx, horizontalScrollBar, ref rcScrollBar, horizontalPosition, horizontalRange, visibleRate);
 				}
 			}
-			if (CanScrollHorizontal && ((int)paintMark.m_scaleInfo.m_flags & 64) == 0)
+			if (horizontalScrollVisible && ((int)paintMark.m_scaleInfo.m_flags & 64) == 0)
 			{
 				Rectangle rcScrollBar = new Rectangle(
 					paintMark.m_scaleInfo.m_rcChart.Width + paintMark.m_scaleInfo.m_rcChart.left - ScrollBarSize,
 					paintMark.m_scaleInfo.m_rcChart.top,
 					ScrollBarSize,
-					paintMark.m_scaleInfo.m_rcChart.Height - (CanScrollVertical ? ScrollBarSize : 0));
+					paintMark.m_scaleInfo.m_rcChart.Height - (verticalScrollVisible ? ScrollBarSize : 0));
 				if (state.GetIsLocked())
 				{
-					PaintScrollBar(paintMark.m_gx, VerticalScrollBar, ref rcScrollBar, 1, 1, 1d);
+					PaintScrollBar(paintMark.m_gx, verticalScrollBar, ref rcScrollBar, 1, 1, 1d);
 				}
 				else
 				{
 					double visibleRate = paintMark.m_scaleInfo.m_rcChart.Height / Math.Ceiling(state.GetOffsetY() + paintMark.m_scaleInfo.m_rcChart.Height + ScrollBarSize);
-					PaintScrollBar(paintMark.m_gx, VerticalScrollBar, ref rcScrollBar, VerticalOffset, MaxVerticalOffset, visibleRate);
+					PaintScrollBar(paintMark.m_gx, verticalScrollBar, ref rcScrollBar, verticalPosition, verticalRange, visibleRate);
 				}
 			}
 		}
@@ -330,36 +330,36 @@ namespace DravoTec.WinForms.Maps
 		{
 			// Repeating the current state does nothing, which also stops the zoom handler from
 			// being subscribed twice.
-			if (IsKeyEnabled == dualData)
+			if (isActive == dualData)
 			{
 				return;
 			}
-			IsKeyEnabled = dualData;
+			isActive = dualData;
 			if (dualData)
 			{
-				this.dualData = data;
+				this.mapData = data;
 				if (Labels.Count > 0)
 				{
 					// Region data and cached label texts are dropped only below the maximum detail
 					// level or during a download.
-					if (currentLevel < MaxDetailLevel || WithinDownload)
+					if (detailLevel < MaxDetailLevel || withinDrillDown)
 					{
 						elements.ClearRegionData();
-						labelTexts = null;
+						labelsCache = null;
 					}
 					if (elements != null)
 					{
 						elements.RebuildTotals = true;
 					}
-					needsRedraw = true;
+					labelsChanged = true;
 					ConvertDataAndCheck(false);
 				}
-				if (TitleDock != null)
+				if (titleDock != null)
 				{
 					// The title's index is remembered so deactivation can take the same title
 					// back.
-					titleIndex = map.Chart.Titles.Count;
-					map.Chart.Titles.Add(TitleDock);
+					currentTitleIndex = map.Chart.Titles.Count;
+					map.Chart.Titles.Add(titleDock);
 				}
 				AddToolBarItems();
 				map.SetCurrentGalleryFlag(true);
@@ -368,7 +368,7 @@ namespace DravoTec.WinForms.Maps
 			}
 			else
 			{
-				if (this.dualData.DualData || labelsEnabled)
+				if (this.mapData.DualData || labelsEnabled)
 				{
 					SetDualData(false);
 				}
@@ -376,10 +376,10 @@ namespace DravoTec.WinForms.Maps
 				{
 					CopyLabels();
 				}
-				this.dualData = null;
-				if (titleIndex != -1)
+				this.mapData = null;
+				if (currentTitleIndex != -1)
 				{
-					TitleDock = map.Chart.Titles[titleIndex];
+					titleDock = (TitleDockable)map.Chart.Titles[currentTitleIndex];
 				}
 				RemoveLabelTitle();
 				UnhookCommands();
@@ -405,14 +405,14 @@ namespace DravoTec.WinForms.Maps
 
 		bool IGalleryTypeEx.ConvertData(int seriesIndex)
 		{
-			if (BaseMap == null)
+			if (mapSource == null)
 				return false;
 			if (Labels.Count == 0)
 				return false;
 			if (seriesIndex != -1)
 			{
 				// A concrete series index discards the original-labels backup.
-				OrigLabelsBackup = null;
+				originalLegends = null;
 			}
 			if (labelLinks.IsDirty)
 			{
@@ -425,10 +425,10 @@ namespace DravoTec.WinForms.Maps
 					// A negative index means the element has no link and keeps its own data text.
 					int index = labelLinks.FindSortedIndex(element.DataText);
 					MapElement mapel = (MapElement)((ICloneable)element).Clone();
-					if (element == selectedElement)
+					if (element == drillDownElement)
 					{
 						// The selection is moved to the clone so it survives the element swap.
-						selectedElement = mapel;
+						drillDownElement = mapel;
 					}
 					LabelLink ll = null;
 					if (index >= 0)
@@ -468,10 +468,10 @@ namespace DravoTec.WinForms.Maps
 				elements.RebuildTotals = true;
 			}
 			CopyLabels();
-			labelTexts = null;
+			labelsCache = null;
 			// From here the gallery counts as attached and the map data is rebuilt and redrawn.
-			IsAttached = true;
-			needsRedraw = true;
+			labelsLoaded = true;
+			labelsChanged = true;
 			UpdateMapData(true, true);
 			return true;
 		}

@@ -18,8 +18,8 @@ namespace DravoTec.WinForms.Maps
 		{
 			if(DefaultAttributes!=null)
 				((IRequiresAmbient)DefaultAttributes).SetAmbient(a);
-			if(PointAttributes!=null)
-				((IRequiresAmbient)PointAttributes).SetAmbient(a);
+			if(highlightAttributes!=null)
+				((IRequiresAmbient)highlightAttributes).SetAmbient(a);
 		}
 		internal bool AttachMap(Map map)
 		{
@@ -36,7 +36,7 @@ namespace DravoTec.WinForms.Maps
 			if(IsPendingAttach)
 				DefaultAttributes.MapGallery=this;
 
-			ActiveBinding = new ChartBinding(this.map.Chart);
+			userChangesInfo = new ChartBinding(this.map.Chart);
 			((IExtensionX)annotations).Attach(this.map.Chart);
 			IsPendingAttach=false;
 
@@ -44,7 +44,7 @@ namespace DravoTec.WinForms.Maps
 		}
 		private void Detach()
 		{
-			IsAttached = false;
+			labelsLoaded = false;
 			((IExtensionX)annotations).Attach(null);
 			RemoveCommands();
 		}
@@ -56,53 +56,53 @@ namespace DravoTec.WinForms.Maps
 		}
         internal bool HandleKeyDown(KeyEventArgs e)
         {
-            if (!IsKeyEnabled)
+            if (!isActive)
                 return (false);
             Keys key = e.KeyCode;
             // Ctrl combinations and an unzoomed map report the key as handled without moving the
             // view.
             if ((e.KeyData & Keys.Control)==Keys.Control)
                 return (true);
-            if (!IsZoomed)
+            if (!zooming)
                 return (true);
             // The page step is the visible chart extent minus the scroll bar size and a 50 pixel
             // overlap, so part of the previous view stays on screen. For example, a width of 600
             // with a bar size of 17 gives a step of 533.
             int i = -(ScrollBarSize + 50);
             // With no scrollable direction, the key is left unhandled.
-            if (!CanScrollVertical && !CanScrollHorizontal)
+            if (!verticalScrollVisible && !horizontalScrollVisible)
                 return (false);
             switch (key)
             {
                 case Keys.Left:
                     i += ScaleInfo.m_rcChart.Width;
                     // Scrolling left or up stops at offset 0.
-                    if (HorizontalOffset >= i)
-                        HorizontalOffset -= i;
+                    if (horizontalPosition >= i)
+                        horizontalPosition -= i;
                     else
-                        HorizontalOffset = 0;
+                        horizontalPosition = 0;
                     break;
                 case Keys.Up:
                     i += ScaleInfo.m_rcChart.Height;
-                    if (VerticalOffset >= i)
-                        VerticalOffset -= i;
+                    if (verticalPosition >= i)
+                        verticalPosition -= i;
                     else
-                        VerticalOffset = 0;
+                        verticalPosition = 0;
                     break;
                 case Keys.Right:
                     i += ScaleInfo.m_rcChart.Width;
                     // Scrolling right or down stops at the maximum offset.
-                    if (HorizontalOffset + i >= MaxHorizontalOffset)
-                        HorizontalOffset = MaxHorizontalOffset;
+                    if (horizontalPosition + i >= horizontalRange)
+                        horizontalPosition = horizontalRange;
                     else
-                        HorizontalOffset += i;
+                        horizontalPosition += i;
                     break;
                 case Keys.Down:
                     i += ScaleInfo.m_rcChart.Height;
-                    if (VerticalOffset + i >= MaxVerticalOffset)
-                        VerticalOffset = MaxVerticalOffset;
+                    if (verticalPosition + i >= verticalRange)
+                        verticalPosition = verticalRange;
                     else
-                        VerticalOffset += i;
+                        verticalPosition += i;
                     break;
                 default:
                     return (false);
@@ -133,7 +133,7 @@ namespace DravoTec.WinForms.Maps
 			ib.FileVersion=(int)((IExtensionX)this.annotations).ExtensionInfo.Version;
 			if((FileContents.Compatibility&fc)==FileContents.Compatibility)
 			{
-				if((ib.Flags&ObjFlags.Template)!=ObjFlags.Template)
+				if((ib.Flags&PersFlags.Template)!=PersFlags.Template)
 					annotations=(AnnotationList)ib.Serialize("AnnotationList",annotations,null,ObjFlags.Copy|ObjFlags.Create);
 			}
 			ib.FileVersion=iBackupFileVersion;
@@ -158,7 +158,7 @@ namespace DravoTec.WinForms.Maps
             nWidth = MapSvgSize.Width;
             nHeight = MapSvgSize.Height;
             fc = (FileContents)ib.FileContents;
-            bTemplate = (ib.Flags&ObjFlags.Template)==ObjFlags.Template;
+            bTemplate = (ib.Flags&PersFlags.Template)==PersFlags.Template;
             nBuild = 2;
             int nBackupFileVersion = ib.FileVersion;
             // On save this writes build 2. On load the stored build replaces nBuild, and it
@@ -172,7 +172,7 @@ namespace DravoTec.WinForms.Maps
             {
                 annots = annotations.List;
                 defaults = DefaultAttributes;
-                points = PointAttributes;
+                points = highlightAttributes;
             }
             else
             {
@@ -188,10 +188,10 @@ namespace DravoTec.WinForms.Maps
             if((FileContents.Compatibility&fc)==FileContents.Compatibility && !bTemplate)
                 elements = (MapElementCollection)ib.Serialize("MapElementCollection",elements,null,ObjFlags.Copy|ObjFlags.Create);
             labelLinks = (LabelLinkCollection)ib.Serialize("LabelLinkCollection",labelLinks,null,ObjFlags.Copy|ObjFlags.Create);
-            LabelStyle = (LabelStyles)ib.Serialize("LabelStyles",LabelStyle,LabelStyles.ShowRegionBorders);
-            ib.Serialize("DetailLevel",ref currentLevel,0);
-            ib.Serialize("MaxDetailLevel",ref MaxDetailLevel,-1);
-            ib.Serialize("BaseMap",ref BaseMap);
+            labelStyles = (LabelStyles)ib.Serialize("LabelStyles",labelStyles,LabelStyles.ShowRegionBorders);
+            ib.Serialize("DetailLevel",ref detailLevel,0);
+            ib.Serialize("MaxDetailLevel",ref maxDetailLevel,-1);
+            ib.Serialize("BaseMap",ref mapSource);
 
             // Without compatibility content, the original label arrays are dropped, both when
             // saving and when loading. Templates leave them untouched.
@@ -199,20 +199,20 @@ namespace DravoTec.WinForms.Maps
             {
                 if ((FileContents.Compatibility&fc)==FileContents.Compatibility)
                 {
-                    SerializeLabels(bSaving, ib, "OrigLabels", ref labelTexts);
-                    SerializeLabels(bSaving, ib, "OrigLabelsBackup", ref OrigLabelsBackup);
+                    SerializeLabels(bSaving, ib, "OrigLabels", ref labelsCache);
+                    SerializeLabels(bSaving, ib, "OrigLabelsBackup", ref originalLegends);
                 }
                 else
                 {
-                    labelTexts = null;
-                    OrigLabelsBackup = null;
+                    labelsCache = null;
+                    originalLegends = null;
                 }
             }
 
-            ib.Serialize("CurrentTitle",ref titleIndex,-1);
-            ib.Serialize("TitleAdded",ref TitleAdded,0);
-            ib.Serialize("TitleSeparator",ref TitleSeparator);
-            ib.Serialize("TitleFont",ref TitleFont);
+            ib.Serialize("CurrentTitle",ref currentTitleIndex,-1);
+            ib.Serialize("TitleAdded",ref titleAdded,0);
+            ib.Serialize("TitleSeparator",ref titleSeparator);
+            ib.Serialize("TitleFont",ref titleFont);
             ib.Serialize("MapSvgSizeWidth",ref nWidth,0);
             ib.Serialize("MapSvgSizeHeight",ref nHeight,0);
             DrillDownMode = (DrillDownMode)ib.Serialize("DrillDownMode", DrillDownMode, DrillDownMode.ShowDefault);
@@ -225,27 +225,27 @@ namespace DravoTec.WinForms.Maps
 
             // On load a fresh title dock is filled instead of overwriting the current one.
             if (!bSaving)
-                TitleDock = new TitleDockable();
-            TitleDock = (TitleDockable)ib.Serialize("TitleDockableSaved", TitleDock, null, 0);
+                titleDock = new TitleDockable();
+            titleDock = (TitleDockable)ib.Serialize("TitleDockableSaved", titleDock, null, 0);
             WinnerSeriesType = (WinnerSeriesType)ib.Serialize("WinnerSeriesType", WinnerSeriesType, WinnerSeriesType.Max);
 
             if ((FileContents.Zoom&fc)==FileContents.Zoom && !bTemplate)
             {
-                selectedElement = (MapElement)ib.Serialize("ZoomedElement",selectedElement,null,ObjFlags.Copy);
+                drillDownElement = (MapElement)ib.Serialize("ZoomedElement",drillDownElement,null,ObjFlags.Copy);
                 // Unnamed entries are matched by position, so the order of the offsets and bounds
                 // must be the same for saving and loading.
-                ib.Serialize(null,ref IsZoomed,false);
-                if (IsZoomed)
+                ib.Serialize(null,ref zooming,false);
+                if (zooming)
                 {
                     if (!bSaving)
-                        CanScrollHorizontal = CanScrollVertical = IsZoomed;
-                    ib.Serialize(null,ref HorizontalOffset,0);
-                    ib.Serialize(null,ref VerticalOffset,0);
+                        horizontalScrollVisible = verticalScrollVisible = zooming;
+                    ib.Serialize(null,ref horizontalPosition,0);
+                    ib.Serialize(null,ref verticalPosition,0);
                     // Explicit bounds are stored only when no zoomed element is stored to derive
                     // them from.
-                    if (selectedElement == null)
+                    if (drillDownElement == null)
                     {
-                        Rectangle r = Bounds;
+                        Rectangle r = mapRectangle;
                         int x = r.X;
                         int y = r.Y;
                         int w = r.Width;
@@ -255,7 +255,7 @@ namespace DravoTec.WinForms.Maps
                         ib.Serialize(null,ref w,0);
                         ib.Serialize(null,ref h,0);
                         if (!bSaving)
-                            Bounds = new Rectangle(x,y,w,h);
+                            mapRectangle = new Rectangle(x,y,w,h);
                     }
                 }
             }
@@ -264,15 +264,15 @@ namespace DravoTec.WinForms.Maps
             // on this machine falls back to the default path.
             if (nBuild >= 2)
             {
-                ib.Serialize("MapSourceBasePath",ref MapSourceBasePath);
+                ib.Serialize("MapSourceBasePath",ref mapSourceBasePath);
                 if (!string.IsNullOrEmpty(MapSourceBasePath) && !Directory.Exists(MapSourceBasePath))
-                    MapSourceBasePath = DefaultMapSourcePath;
+                    MapSourceBasePath = DefaultBasePath;
             }
 
             if(!bSaving)
             {
-                MapSvgSize.Width =nWidth;
-                MapSvgSize.Height=nHeight;
+                mapSvgSize.Width =nWidth;
+                mapSvgSize.Height=nHeight;
                 if ((FileContents.Compatibility&fc)==FileContents.Compatibility && !bTemplate)
                 {
                     annotations.List.Clear();
@@ -282,8 +282,8 @@ namespace DravoTec.WinForms.Maps
 
                 elements.MapGallery=this;
                 labelLinks.MapGallery = this;
-                DefaultAttributes = defaults;
-                PointAttributes = points;
+                defaultAttributes = defaults;
+                highlightAttributes = points;
                 IsInitialized = true;
                 // The gallery is marked to wire its default attributes to itself on the next
                 // attach.
@@ -291,18 +291,18 @@ namespace DravoTec.WinForms.Maps
 
                 // After load the zoom target comes from the top of the drill-down history, or from
                 // the element collection when no drill-down was saved.
-                if (IsZoomed)
+                if (zooming)
                 {
-                    HasPendingSelection = true;
-                    if (selectedElement == null)
+                    drillPending = true;
+                    if (drillDownElement == null)
                     {
-                        if (WithinDownload)
+                        if (withinDrillDown)
                         {
-                            if (DrillDownHistory.Count > 0)
-                                selectedElement = ((DrillDownElement)DrillDownHistory.Peek()).MapElement;
+                            if (drillDownStack.Count > 0)
+                                drillDownElement = ((DrillDownElement)drillDownStack.Peek()).MapElement;
                         }
                         else
-                            selectedElement = elements.FindZoomedElement();
+                            drillDownElement = elements.FindZoomedElement();
                     }
                 }
             }
@@ -313,25 +313,25 @@ namespace DravoTec.WinForms.Maps
         {
             // Everything below is present only when a drill-down was active, so both sides must
             // agree on this flag.
-            ib.Serialize("WithinDownload",ref WithinDownload,false);
-            if (!WithinDownload)
+            ib.Serialize("WithinDownload",ref withinDrillDown,false);
+            if (!withinDrillDown)
                 return;
 
             int nCount = 0;
             object[] items = null;
             if(bSaving)
             {
-                if (DrillDownHistory!=null)
-                    nCount = DrillDownHistory.Count;
+                if (drillDownStack!=null)
+                    nCount = drillDownStack.Count;
                 ib.Serialize("DrillDownStack",ref nCount,0);
-                items = DrillDownHistory.ToArray();
+                items = drillDownStack.ToArray();
             }
             else
             {
                 ib.Serialize("DrillDownStack",ref nCount,0);
                 // The history is emptied before reading, so loaded entries never mix with the
                 // current ones.
-                DrillDownHistory.Clear();
+                drillDownStack.Clear();
             }
             // The loop counts down, so the highest key is handled first. ToArray lists the stack
             // top first, so when saving, the bottom entry is written as DrillDown(n-1) and the top
@@ -348,10 +348,10 @@ namespace DravoTec.WinForms.Maps
                     de = new DrillDownElement();
                 de = (DrillDownElement)ib.Serialize("DrillDown"+nCount,de,null,ObjFlags.Copy);
                 if(!bSaving && de!=null)
-                    DrillDownHistory.Push(de);
+                    drillDownStack.Push(de);
             }
-            if(!bSaving && DrillDownHistory.Count>0)
-                selectedElement = ((DrillDownElement)DrillDownHistory.Peek()).MapElement;
+            if(!bSaving && drillDownStack.Count>0)
+                drillDownElement = ((DrillDownElement)drillDownStack.Peek()).MapElement;
         }
         /// <summary>
         /// Serialize the command array either loading or saving.
@@ -369,16 +369,16 @@ namespace DravoTec.WinForms.Maps
                 {
                     Command cmd = new Command(i);
                     cmd = (Command)ib.Serialize(null,cmd,"Command",0);
-                    Commands[i] = cmd;
+                    commandSlots[i] = cmd;
                 }
             }
             else
             {
-                nCount = Commands.Length;
+                nCount = commandSlots.Length;
                 ib.Serialize("BackupCommandsSize",ref nCount,7);
                 for (int i=0;i<nCount; i++)
                 {
-                    Command cmd = Commands[i];
+                    Command cmd = commandSlots[i];
                     cmd = (Command)ib.Serialize(null,cmd,"Command",0);
                 }
             }
@@ -412,10 +412,10 @@ namespace DravoTec.WinForms.Maps
 		{
 			// Falls back to the continental USA states map. Returns true only when that default
 			// was loaded, and throws if it still cannot be found.
-			if(BaseMap == null)
+			if(mapSource == null)
 			{
-				SetShortMapSource("US\\Continental-USA-StatesAbrev.svg",true);
-				if(BaseMap == null)
+				LoadMapSource("US\\Continental-USA-StatesAbrev.svg",true);
+				if(mapSource == null)
 					throw new Exception("The MapSource file cannot be not found!");
 				return(true);
 			}
@@ -428,16 +428,16 @@ namespace DravoTec.WinForms.Maps
 			// In design mode nothing on the map is hit.
 			if(map.IsDesignMode)
 				return(false);
-			if(IsZoomed)
+			if(zooming)
 			{
-				if(CanScrollVertical && HorizontalScrollBar.IsHit(x,y))
+				if(verticalScrollVisible && horizontalScrollBar.IsHit(x,y))
 				{
-					obj = FallbackHitTarget;
+					obj = horizontalTrack;
 					return(true);
 				}
-				if(CanScrollHorizontal && VerticalScrollBar.IsHit(x,y))
+				if(horizontalScrollVisible && verticalScrollBar.IsHit(x,y))
 				{
-					obj = PrimaryHitTarget;
+					obj = verticalTrack;
 					return(true);
 				}
 			}
@@ -456,7 +456,7 @@ namespace DravoTec.WinForms.Maps
 			}
 			// A map element counts only if it belongs to the detail level now shown and its region
 			// is displayed.
-			if (level==currentLevel && element.ShowRegion)
+			if (level==detailLevel && element.ShowRegion)
 			{
 				obj = element;
 				return(true);

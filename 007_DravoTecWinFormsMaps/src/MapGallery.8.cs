@@ -27,20 +27,20 @@ namespace DravoTec.WinForms.Maps {
 			lvl = 0;
 
 			// Model point
-			if ( IsZoomed ) {
+			if ( zooming ) {
 				// When zoomed, the model point is the mouse position minus the zoom offset and
 				// chart origin, divided by the zoom scale; e.g. x=250, offsetX=50, left=0, scale=2
 				// gives 100.
-				pt = new Point( (int) ((x - offsetX - ScaleInfo.m_rcChart.left) / scale),
-								(int) ((y - offsetY - ScaleInfo.m_rcChart.top) / scale) );
+				pt = new Point( (int) ((x - offsetX - ScaleInfo.m_rcChart.left) / scaleX),
+								(int) ((y - offsetY - ScaleInfo.m_rcChart.top) / scaleX) );
 			}
 			else {
 				// When not zoomed, the base offset and base scale are used, and the scroll bar
 				// size is added on each axis where a scroll bar is shown.
 				xData = x - ScaleInfo.m_rcChart.left - baseOffsetX;
-				if ( CanScrollVertical ) xData += ScrollBarSize;
+				if ( verticalScrollVisible ) xData += ScrollBarSize;
 				yData = y - ScaleInfo.m_rcChart.top - baseOffsetY;
-				if ( CanScrollHorizontal ) yData += ScrollBarSize;
+				if ( horizontalScrollVisible ) yData += ScrollBarSize;
 				pt = new Point( (int) (xData / baseScale), (int) (yData / baseScale) );
 			}
 
@@ -67,12 +67,12 @@ namespace DravoTec.WinForms.Maps {
 						meRet = me;
 						// Above the current level, search continues inside the element's boundary
 						// group so a deeper region can be found.
-						if ( lvl < currentLevel && me.Boundary.GetType() == typeof( AnnotationGroup ) )
+						if ( lvl < detailLevel && me.Boundary.GetType() == typeof( AnnotationGroup ) )
 							list = ((AnnotationGroup) me.Boundary).List;
 						break;
 					}
 				}
-			} while ( lvl < currentLevel && list != null );
+			} while ( lvl < detailLevel && list != null );
 
 			// An owning map element takes precedence; otherwise the raw annotation (or null) from
 			// the last hit test is returned.
@@ -114,19 +114,19 @@ namespace DravoTec.WinForms.Maps {
 		internal MapRegion FindRegionByLabel( string s, LabelLinkSearchTypes searchStrategy ) {
 			// Data is converted first when label search is not yet enabled, so the lookup has
 			// up-to-date data to match against.
-			if ( !isLabelSearchEnabled )
+			if ( !dataConverted )
 				ConvertDataAndCheck( true );
 			return FindElementInHierarchy( s, searchStrategy );
 		}
 		internal bool SelectElement( MapElement me ) {
 			bool ret = false;
 			if ( me != null && me.ShowRegion ) {
-				selectedElement = me;
-				HasPendingSelection = true;
+				drillDownElement = me;
+				drillPending = true;
 				// Drill state (framing and scroll offsets) is cleared before zoom is set so the
 				// selection starts unscrolled.
 				ResetDrillState();
-				IsZoomed = true;
+				zooming = true;
 				ret = true;
 				ResetZoomState();
 			}
@@ -154,7 +154,7 @@ namespace DravoTec.WinForms.Maps {
 			// are ignored, though drill state is still reset at the end.
 			if ( me != null && me.ShowRegion && me.Level != MaxDetailLevel ) {
 				visibleRegions = null;
-				bool isSelected = selectedElement == me;
+				bool isSelected = drillDownElement == me;
 
 				// isRaisingEvent guards against re-entry if a handler triggers another drill;
 				// setting Handled cancels the drill before any state changes.
@@ -170,8 +170,8 @@ namespace DravoTec.WinForms.Maps {
 
 				// The element becomes selected here only when the view is at its unzoomed,
 				// unscrolled origin.
-				if ( offsetX == 0 && offsetY == 0 && scale == 1 && !IsZoomed )
-					selectedElement = me;
+				if ( offsetX == 0 && offsetY == 0 && scaleX == 1 && !zooming )
+					drillDownElement = me;
 
 				Rectangle rect = GetElementBounds( me, false );
 				// Empty bounds skip the zoom entirely, so the method returns false even though
@@ -181,32 +181,32 @@ namespace DravoTec.WinForms.Maps {
 					// Re-drilling the already selected element only re-zooms; it pushes no history
 					// and does not change the level.
 					if ( !isSelected ) {
-						drill = new DrillDownElement( Bounds, me );
-						WithinDownload = true;
-						currentLevel = me.Level + 1;
+						drill = new DrillDownElement( mapRectangle, me );
+						withinDrillDown = true;
+						detailLevel = me.Level + 1;
 						UpdateCommandStates();
 						RefreshLabels();
 						elements.AddTitle( me );
-						needsRedraw = true;
+						labelsChanged = true;
 					}
 
 					ret = true;
 					// Two pixels of margin on each side keep the region's outline inside the
 					// zoomed view.
 					rect.Inflate( 2, 2 );
-					backupRect = rect;
+					clipRectangle = rect;
 					// The history entry records the bounds from before the zoom, so popping
 					// restores them.
 					if ( drill != null )
-						DrillDownHistory.Push( drill );
-					Bounds = rect;
-					IsZoomed = true;
+						drillDownStack.Push( drill );
+					mapRectangle = rect;
+					zooming = true;
 				}
 
 				if ( !isSelected ) {
-					if ( !isLabelSearchEnabled ) {
+					if ( !dataConverted ) {
 						ConvertDataAndCheck( true );
-						colorOverridden = true;
+						attributesChanged = true;
 					}
 					if ( map.DetailLevelChangedAttached )
 						map.OnDetailLevelChanged( this, EventArgs.Empty );
@@ -220,26 +220,26 @@ namespace DravoTec.WinForms.Maps {
 		}
 		private void ResetDrillState() {
 			isFramed = false;
-			HorizontalOffset = VerticalOffset = 0;
+			horizontalPosition = verticalPosition = 0;
 		}
 		internal void PopDrillDown() {
-			if ( DrillDownHistory.Count == 0 )
+			if ( drillDownStack.Count == 0 )
 				return;
 
 			visibleRegions = null;
 			// Pops the whole history and keeps the bottom entry, returning straight to the
 			// outermost view rather than one level up.
-			DrillDownElement drillDown = (DrillDownElement) DrillDownHistory.Peek();
-			while ( DrillDownHistory.Count != 0 )
-				drillDown = (DrillDownElement) DrillDownHistory.Pop();
+			DrillDownElement drillDown = (DrillDownElement) drillDownStack.Peek();
+			while ( drillDownStack.Count != 0 )
+				drillDown = (DrillDownElement) drillDownStack.Pop();
 
-			currentLevel = drillDown.MapElement.Level;
+			detailLevel = drillDown.MapElement.Level;
 			UpdateCommandStates();
-			Bounds = drillDown.RectZoom;
-			labelTexts = null;
-			WithinDownload = false;
-			selectedElement = null;
-			backupRect = Rectangle.Empty;
+			mapRectangle = drillDown.RectZoom;
+			labelsCache = null;
+			withinDrillDown = false;
+			drillDownElement = null;
+			clipRectangle = Rectangle.Empty;
 			elements.ShowAllRegions();
 
 			if ( map.DetailLevelChangedAttached )
@@ -253,8 +253,8 @@ namespace DravoTec.WinForms.Maps {
 			if ( map.CancellingDrillDownAttached && !isRaisingEvent ) {
 				isRaisingEvent = true;
 				MapDrillEventArgs e;
-				if ( WithinDownload ) {
-					DrillDownElement drill = (DrillDownElement) DrillDownHistory.Peek();
+				if ( withinDrillDown ) {
+					DrillDownElement drill = (DrillDownElement) drillDownStack.Peek();
 					e = new MapDrillEventArgs( drill.MapElement );
 				}
 				else
@@ -267,19 +267,19 @@ namespace DravoTec.WinForms.Maps {
 			}
 
 			// Nothing to undo unless a drill-down is active.
-			if ( !WithinDownload )
+			if ( !withinDrillDown )
 				return;
 
 			PopDrillDown();
 			RefreshLabels();
 			RemoveLabelTitle();
-			TitleDock = null;
+			titleDock = null;
 			ResetDrillState();
-			IsZoomed = false;
-			needsRedraw = true;
-			if ( !isLabelSearchEnabled ) {
+			zooming = false;
+			labelsChanged = true;
+			if ( !dataConverted ) {
 				ConvertDataAndCheck( true );
-				colorOverridden = true;
+				attributesChanged = true;
 			}
 			Repaint( RepaintFlags.VisibleArea );
 		}
@@ -295,9 +295,9 @@ namespace DravoTec.WinForms.Maps {
 		/// </summary>
 		void IScrollBarContainer.UpdateScrollPosition( EmbeddedScrollBar ctrl ) {
 			if ( ctrl.Horizontal )
-				HorizontalOffset = ctrl.Position;
+				horizontalPosition = ctrl.Position;
 			else
-				VerticalOffset = ctrl.Position;
+				verticalPosition = ctrl.Position;
 
 			isFramed = true;
 			Map.Ambient.Repaint( RepaintFlags.VisibleArea );
@@ -318,7 +318,7 @@ namespace DravoTec.WinForms.Maps {
 			private int width;
 			private int height;
 			private int zoomLevel;
-			private ScaleInfoBase scale;
+			private ScaleInfoBase scaleX;
 			private Region clipRegion;
 
 			public int GetZoomLevel() {
@@ -328,10 +328,10 @@ namespace DravoTec.WinForms.Maps {
 				zoomLevel = value;
 			}
 			public ScaleInfoBase GetScale() {
-				return scale;
+				return scaleX;
 			}
 			public void SetScale( ScaleInfoBase value ) {
-				scale = value;
+				scaleX = value;
 			}
 			public Rectangle GetBounds() {
 				return bounds;
@@ -393,7 +393,7 @@ namespace DravoTec.WinForms.Maps {
 				clientSize = Size.Empty;
 				offsetX = offsetY = 0;
 				bounds = Rectangle.Empty;
-				scale = info;
+				scaleX = info;
 			}
 		}
 		#endregion Helper

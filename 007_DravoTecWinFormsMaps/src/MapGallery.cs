@@ -81,7 +81,7 @@ namespace DravoTec.WinForms.Maps
         bool isActive;
         bool labelsLoaded;
         bool withinDrillDown;
-        RenderStateTracker userChangesInfo;
+        ChartBinding userChangesInfo;
         int currentTitleIndex;
         string titleSeparator;
         Font titleFont;
@@ -308,7 +308,7 @@ namespace DravoTec.WinForms.Maps
             }
         }
 
-        internal RenderStateTracker UserChangesInfo
+        internal ChartBinding UserChangesInfo
         {
             get
             {
@@ -401,14 +401,14 @@ namespace DravoTec.WinForms.Maps
             // The source is resolved against mapSourceBasePath before loading.
             string path = loader.ResolveMapPath(this.mapSource, this.mapSourceBasePath);
             MapElementCollection loaded = loader.LoadMap(path);
-            if (this.elements == null)
+            if (loaded == null)
             {
                 return;
             }
             this.elements = loaded;
             // For example, if the new map has levels 0 to 2 and the detail level was 4, it becomes
             // 2 when keepDetailLevel is false. When the flag is true it stays at 4.
-            this.maxDetailLevel = loader.DeepestLevel();
+            this.maxDetailLevel = loader.DeepestLevel;
             this.visibleRegions = null;
             if (!keepDetailLevel && this.detailLevel > this.maxDetailLevel)
             {

@@ -43,7 +43,7 @@ namespace DravoTec.WinForms.Maps
     {
         if (!_isDesignMode)
         {
-            filenameResult = MapGallery.GetAssemblyResourcePath(filename);
+            filenameResult = MapGallery.CombineWithStartupPath(filename);
             return File.Exists(filenameResult);
         }
 
@@ -75,7 +75,7 @@ namespace DravoTec.WinForms.Maps
         int i = filename.LastIndexOf('\\');
         if (i >= 0)
         {
-            filenameResult = MapGallery.GetAssemblyResourcePath(filename.Substring(i + 1));
+            filenameResult = MapGallery.CombineWithStartupPath(filename.Substring(i + 1));
             return File.Exists(filenameResult);
         }
         return false;

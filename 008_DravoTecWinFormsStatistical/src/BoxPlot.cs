@@ -69,11 +69,11 @@ namespace DravoTec.WinForms.Statistical
 			switch(attr)
 			{
 				case GalleryAttribute.Name:
-					return m_statistics.GetResourceString(System.Reflection.Assembly.GetExecutingAssembly(), "boxplot");
+					return m_statistics.ResourceString("boxplot");
 				case GalleryAttribute.Icon:
-					return Statistical.ResourceBitmap("BoxPlot");
+					return Utilities.LoadImage("BoxPlot");
 				case GalleryAttribute.CustomIcon:
-					return m_statistics.GetResourceString(System.Reflection.Assembly.GetExecutingAssembly(), "boxplotmask");
+					return m_statistics.ResourceString("boxplotmask");
 				case GalleryAttribute.CanDataTransform:
 					return true;
 				case GalleryAttribute.MinSeries:
@@ -241,7 +241,7 @@ namespace DravoTec.WinForms.Statistical
 			// side, so notchY is always measured from the median.
 			if(notch<0)
 			{
-				Statistical.Swap(ref bottom, ref top);
+				Utilities.Swap(ref bottom, ref top);
 			}
 
 			int notchY = top + notch;
@@ -285,11 +285,11 @@ namespace DravoTec.WinForms.Statistical
 			m_statistics.Gallery.CurrentGallery = Galleries.Gallery.BoxPlot;
 
 			Chart chart = (Chart)idd;
-			string[] labels =  Statistical.GetLabels(chart.Series);
+			string[] labels =  Utilities.CopyLabels(chart.Series);
 
 			idd.DualData = true;
 
-			Statistical.SetLabels(chart.AxisX.Labels,labels);
+			Utilities.SetLabels(chart.AxisX.Labels,labels);
 			m_ddSource = idd;
 			RecalcData();
 		}

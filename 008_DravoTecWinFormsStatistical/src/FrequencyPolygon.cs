@@ -29,7 +29,7 @@ namespace DravoTec.WinForms.Statistical
 		{
 			base.Attach (statistics);
 			// The line gallery is used in place of bars for the interval values.
-			m_bar = statistics.ContainerX.GetGalleryObj (Gallery.Lines);
+			galleryObj = statistics.ContainerX.GetGalleryObj (Gallery.Lines);
 		}
 
 
@@ -47,7 +47,7 @@ namespace DravoTec.WinForms.Statistical
 					this.Initialize();
 					break;
 				case GalleryAttribute.Name:
-					return TT_Texts.GetTT("FrequencyPolygon");
+					return StatisticalResources.Get("FrequencyPolygon");
 				case GalleryAttribute.DataSeriesCount:
 					// Only one data series is shown, matching the single-series rule for drawing
 					// markers.
@@ -55,7 +55,7 @@ namespace DravoTec.WinForms.Statistical
 				case GalleryAttribute.PointCaptions:
 					return new string[] 
 					{
-                        this.m_statistics.LocalizedGraphType("frequencypolygon")
+                        this.statistics.ResourceString("frequencypolygon")
 					};			
 			}
 			return null;

@@ -4,9 +4,6 @@ using System.Drawing.Design;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Internal;
 using System.Drawing.Drawing2D;
-using DravoTec.WinForms.Utilities;
-using DravoTec.WinForms.Extensions;
-using DravoTec.WinForms.Statistical.Internal;
 using IDisposable = System.IDisposable;
 
 namespace DravoTec.WinForms.Statistical

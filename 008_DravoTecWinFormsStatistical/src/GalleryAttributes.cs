@@ -77,7 +77,7 @@ namespace DravoTec.WinForms.Statistical
 			int id = Math.Min(n, 25) - 2;
 
 			double R = Statistics.CalculatorsRaw.Get(AnalysisMulti.AverageRange);
-			double d2 = CalculatorMulti.D2 [id];
+			double d2 = CalculatorMulti.ConstantsA [id];
 			// Sigma of the subgroup mean is R/d2 scaled down by sqrt(n).
 			return R / d2 / Math.Sqrt(n);
 		}
@@ -153,8 +153,8 @@ namespace DravoTec.WinForms.Statistical
 			int id = Math.Min(n, 25) - 2;
 
 			double R = Statistics.CalculatorsRaw.Get(AnalysisMulti.AverageRange);
-			double d3 = CalculatorMulti.D3[id];
-			double d2 = CalculatorMulti.D2 [id];
+			double d3 = CalculatorMulti.ConstantsB[id];
+			double d2 = CalculatorMulti.ConstantsA [id];
 			// Sigma of the range is D3 times the process sigma estimate R/d2.
 			return d3 * R / d2;
 		}
@@ -184,7 +184,7 @@ namespace DravoTec.WinForms.Statistical
 			switch(idAttribute)
 			{
 				case GalleryAttribute.DefaultSeriesPointFiller:
-					return new FillerPChart();
+					return new SpcChartDesign();
 
 				case GalleryAttribute.DefaultAxisX:
 				case GalleryAttribute.AllowSorting:
@@ -277,7 +277,7 @@ namespace DravoTec.WinForms.Statistical
 			switch(idAttribute)
 			{
 				case GalleryAttribute.DefaultSeriesPointFiller:
-					return new FillerPChart();
+					return new SpcChartDesign();
 
 				case GalleryAttribute.AllowSorting:
 				case GalleryAttribute.DefaultAxisX:

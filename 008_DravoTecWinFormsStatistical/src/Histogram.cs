@@ -29,7 +29,7 @@ namespace DravoTec.WinForms.Statistical
 		{
 			base.Attach (statistics);
 			// The bar gallery performs the actual interval painting in Paint.
-			m_bar = statistics.ContainerX.GetGalleryObj(Gallery.Bar);
+			galleryObj = statistics.ContainerX.GetGalleryObj(Gallery.Bar);
 		}
 
 		GalleryProp IGalleryType.GetProperties(int iPlane) 
@@ -46,7 +46,7 @@ namespace DravoTec.WinForms.Statistical
 					this.Initialize();
 					break;
                 case GalleryAttribute.Name:
-					return TT_Texts.GetTT("Histogram");					
+					return StatisticalResources.Get("Histogram");					
 				case GalleryAttribute.DataSeriesCount:
 					// Only one data series is shown, matching the single-series rule for drawing
 					// markers.
@@ -54,7 +54,7 @@ namespace DravoTec.WinForms.Statistical
 				case GalleryAttribute.PointCaptions:
 					return new string[]
 					{
-                        this.m_statistics.LocalizedGraphType("histogram")
+                        this.statistics.ResourceString("histogram")
 					};				
 			}
 			return null;

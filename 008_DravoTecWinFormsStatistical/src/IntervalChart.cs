@@ -152,11 +152,11 @@ namespace DravoTec.WinForms.Statistical{
                  
                 // Series labels are read before dual data is switched on and put back after
                 // Recalculate, because Recalculate clears the displayed data.
-                string[] labels = Statistical.b.a(chart.Series);
+                string[] labels = Utilities.CopyLabels(chart.Series);
                 data.DualData = true;
                 this.dualData = data;    
                 Recalculate(data);
-                Statistical.b.a(chart.Series, labels);
+                Utilities.SetLabels(chart.Series, labels);
             }
         }
 

@@ -67,14 +67,14 @@ namespace DravoTec.WinForms.Statistical
         /// </summary>
         protected override void UpdateLimits()
         {
-            if (this.m_statistics.Calculators.Count > 0)
+            if (this.statistics.Calculators.Count > 0)
             {
                 // Left share is the normal CDF at the left marker's data value, MinData + index *
                 // IntervalSize. Example: MinData 10, size 2, index 3 gives value 16.
-                this.m_leftPercentage = global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.m_statistics.Calculators[0].CalculateZScore(this.MinData + this.m_upperLimitIndex * this.IntervalSize));
+                this.m_leftPercentage = global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_upperLimitIndex * this.IntervalSize));
                 // Right share is the upper tail beyond the right marker, so the middle share is 1
                 // minus both tails.
-                this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.m_statistics.Calculators[0].CalculateZScore(this.MinData + this.m_lowerLimitIndex * this.IntervalSize));
+                this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_lowerLimitIndex * this.IntervalSize));
             }
         }
 		/// <summary>
@@ -91,12 +91,12 @@ namespace DravoTec.WinForms.Statistical
 			if
 				(!pm.m_bDetecting && this.m_showNormal && pm.m_currentPoint == pm.m_firstPoint)
 			{
-				PaintNormalCurve(pm, this.m_statistics.Calculators[pm.m_currentSeries]);
+				PaintNormalCurve(pm, this.statistics.Calculators[pm.m_currentSeries]);
 			}
 
 			// Plane 2 is passed through to the attached bar or line gallery, which draws the
 			// intervals themselves.
-			m_bar.Paint(2, pm, out iWidth, out iDepth);
+			galleryObj.Paint(2, pm, out iWidth, out iDepth);
 
 			// Markers and labels are drawn last, on the final point, and only in an unrotated view
 			// with one visible series, since their pixel positions are taken from the X axis
@@ -356,7 +356,7 @@ namespace DravoTec.WinForms.Statistical
 			{
 				LimitsStatus limitSelected = IsInLimits(e);
 
-				bw = this.m_statistics.ContainerX.Window;
+				bw = this.statistics.ContainerX.Window;
 				if
 					(limitSelected == LimitsStatus.Altro)
 					pc = Cursors.Arrow;
@@ -392,7 +392,7 @@ namespace DravoTec.WinForms.Statistical
 
 					this.m_upperLimitIndex = newIndexLower;
 					this.m_leftPercentage =
-						global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.m_statistics.Calculators[0].CalculateZScore(this.MinData + newIndexLower * this.IntervalSize));
+						global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + newIndexLower * this.IntervalSize));
 
 					if
 						((System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0)
@@ -400,7 +400,7 @@ namespace DravoTec.WinForms.Statistical
 						// With Shift held, the other marker is placed symmetrically from the axis
 						// maximum.
 						this.m_lowerLimitIndex = limitRight - newIndexLower;
-						this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.m_statistics.Calculators[0].CalculateZScore(this.MinData + this.m_lowerLimitIndex * this.IntervalSize));
+						this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_lowerLimitIndex * this.IntervalSize));
 					}
 				}
 			}
@@ -421,14 +421,14 @@ namespace DravoTec.WinForms.Statistical
 					}
 
 					this.m_lowerLimitIndex = newIndexLower;
-					this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.m_statistics.Calculators[0].CalculateZScore(this.MinData + newIndexLower * this.IntervalSize));
+					this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + newIndexLower * this.IntervalSize));
 
 					if
 						((System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0)
 					{
 						this.m_upperLimitIndex = limitRight - newIndexLower;
 						this.m_leftPercentage =
-                            global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.m_statistics.Calculators[0].CalculateZScore(this.MinData + this.m_upperLimitIndex * this.IntervalSize));
+                            global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_upperLimitIndex * this.IntervalSize));
 					}
 				}
 			}
@@ -520,7 +520,7 @@ namespace DravoTec.WinForms.Statistical
 				// share.
 				m_upperLimitIndex = value;
 				m_leftPercentage = 
-                    global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(m_statistics.Calculators[0].CalculateZScore(MinData + m_upperLimitIndex * IntervalSize));			
+                    global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(statistics.Calculators[0].CalculateZScore(MinData + m_upperLimitIndex * IntervalSize));			
 				Repaint();
 			}			
 		}
@@ -541,7 +541,7 @@ namespace DravoTec.WinForms.Statistical
 				// The right index is clamped to the last boundary so drawing stays inside the
 				// point array.
 				m_lowerLimitIndex = Math.Min(value, Intervals);
-				m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(m_statistics.Calculators[0].CalculateZScore(MinData + m_lowerLimitIndex * IntervalSize));
+				m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(statistics.Calculators[0].CalculateZScore(MinData + m_lowerLimitIndex * IntervalSize));
 				Repaint();
 			}
 		}

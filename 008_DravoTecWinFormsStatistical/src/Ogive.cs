@@ -45,7 +45,7 @@ namespace DravoTec.WinForms.Statistical
 		{
 			base.Attach (statistics);
 			// Cumulative values are drawn as a line through the interval totals.
-			m_bar = statistics.ContainerX.GetGalleryObj (Gallery.Lines);
+			galleryObj = statistics.ContainerX.GetGalleryObj (Gallery.Lines);
 		}
 
 		#region PaintIGalleryType
@@ -53,7 +53,7 @@ namespace DravoTec.WinForms.Statistical
 		{
 			// Only the line gallery paints; the width and depth it sets are then replaced with
 			// fixed values.
-			m_bar.Paint(2, pm, out iWidth, out iDepth);
+			galleryObj.Paint(2, pm, out iWidth, out iDepth);
 			iWidth = 0;
 			iDepth = 1;
 		}
@@ -72,13 +72,13 @@ namespace DravoTec.WinForms.Statistical
 					this.Initialize();
 					break;
 				case GalleryAttribute.Name:
-					return TT_Texts.GetTT("Ogive");					
+					return StatisticalResources.Get("Ogive");					
 				case GalleryAttribute.DataSeriesCount:
 					return 1;
 				case GalleryAttribute.PointCaptions:
 					return new string[]
 					{
-                        this.m_statistics.LocalizedGraphType("ogive")
+                        this.statistics.ResourceString("ogive")
 					};				
 			}
 			return null;

@@ -65,7 +65,7 @@ namespace DravoTec.WinForms.Statistical
             {
                 case DravoTec.WinForms.Internal.GalleryAttribute.Legend:
                 {
-                    return Statistical.b.a("Regression");
+                    return StatisticalResources.Get("Regression");
                 }
                 case DravoTec.WinForms.Internal.GalleryAttribute.LibVersion:
                 {
@@ -75,7 +75,7 @@ namespace DravoTec.WinForms.Statistical
                 case DravoTec.WinForms.Internal.GalleryAttribute.PaintReturnMulti:
                 {
                     string[] strings = new string[1];
-                    strings[0] = this.statistics.b("regression");
+                    strings[0] = this.statistics.ResourceString("regression");
                     return strings;
                 }
                 case DravoTec.WinForms.Internal.GalleryAttribute.ToolTip:
@@ -118,7 +118,7 @@ namespace DravoTec.WinForms.Statistical
                 return;
             }
 
-            int currentSeries = this.statistics.a(paintMark.m_currentSeries);
+            int currentSeries = this.statistics.IgnoredSeries2ActualSeries(paintMark.m_currentSeries);
 
             // A negative index means the series has no calculator, so no line is drawn.
             if (currentSeries < 0)
@@ -155,7 +155,7 @@ namespace DravoTec.WinForms.Statistical
         {
             if (activate)
             {
-                this.statistics.Gallery.CurrentGallery = DravoTec.WinForms.Galleries.Gallery.Regression;
+                this.statistics.Gallery.CurrentGallery = Galleries.Gallery.Regression;
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using DravoTec.WinForms.Designers;
 using DravoTec.WinForms.Galleries;
 using DravoTec.WinForms.Internal;
 using DravoTec.WinForms.Statistical;
@@ -18,7 +17,7 @@ namespace DravoTec.WinForms.Statistical
 
 		private Statistics	stats;
 		private IGalleryType baseGallery;
-		private Gallery			curGallery;
+		private Galleries.Gallery			curGallery;
 		private	IDualData		cData;
 		private	double			oldMin;
 		private double			oldMax;
@@ -68,8 +67,8 @@ namespace DravoTec.WinForms.Statistical
 			this.stats = stats;
 
 			// set labels
-			lclStudy.Text = stats.GetLabel("lcl");
-			ucStudy.Text = stats.GetLabel("ucl");
+			lclStudy.Text = stats.ResourceString("lcl");
+			ucStudy.Text = stats.ResourceString("ucl");
 		}	// SetStatistics
 
 		void IPersistable.Serialize(bool doSer, DravoTec.WinForms.Internal.IPersistBase ipb)
@@ -151,7 +150,7 @@ namespace DravoTec.WinForms.Statistical
       else
       {
         // shutdown this gallery
-        stats.Gallery.CurrentGallery = Gallery.None;
+        stats.Gallery.CurrentGallery = Galleries.Gallery.None;
 				this.cData = null;
 				dualData.DualData = false;
 
@@ -165,7 +164,7 @@ namespace DravoTec.WinForms.Statistical
 				DeleteStudyAll();
 				
 				// remove last series
-				stats.RemoveSeriesLast();
+				stats.ForceRecalcStudies();
         return;
       }
 
@@ -185,9 +184,9 @@ namespace DravoTec.WinForms.Statistical
 		{
 			// set label for myself and make sure labels are 
 			// sync'ed to the underlying raw labels
-			string[] lbs = ChartUtil.GetLabels(chart.Series);
+			string[] lbs = Utilities.CopyLabels(chart.Series);
 			dualData.DualData = true;
-			ChartUtil.SetLabels(chart.AxisX.Labels, lbs);
+			Utilities.SetLabels(chart.AxisX.Labels, lbs);
 		}	// InitializeDualData
 
 		/// <summary>
@@ -296,7 +295,7 @@ namespace DravoTec.WinForms.Statistical
 		/// </summary>
 		private void CreateStudy(ref StudyConstant cl)
 		{
-			Study s = this.stats.Studies.Find(cl.ID);
+			Study s = this.stats.Studies.InternalFind(cl.ID);
 			
 			// Reuses a study with the same ID already in the collection, so restored or repeated
 			// activation never adds a duplicate; the field is then pointed at the existing
@@ -357,7 +356,7 @@ namespace DravoTec.WinForms.Statistical
 			// Data and statistics must be committed before the scale is recalculated and the
 			// studies are computed from them.
 			dataEx.CommitChanges();
-			this.stats.CommitChanges();
+			this.stats.UpdateCalculators();
 
 			// adjust the scale to accomodate this gallery's data
 			dualData.RecalculateScaleIfNeeded();
@@ -374,7 +373,7 @@ namespace DravoTec.WinForms.Statistical
 			this.stats.Calculators[0].Sigma = this.Sigma;
 
 			// recalculate the studies
-			this.stats.Studies.CalculateStudies();
+			this.stats.Studies.Recalculate();
 
 			// Make the mean labels italic.
 			CustomGridLine cgl;
@@ -490,7 +489,7 @@ namespace DravoTec.WinForms.Statistical
 			}
 		}	// BaseGallery
 
-		protected Gallery CurrentGallery
+		protected Galleries.Gallery CurrentGallery
 		{
 			get
 			{
@@ -643,9 +642,9 @@ namespace DravoTec.WinForms.Statistical
 		{
 			// set label for myself and make sure labels are 
 			// sync'ed to the underlying raw labels
-			string[] lbs = ChartUtil.GetLabels(chart.AxisX.Labels);
+			string[] lbs = Utilities.CopyLabels(chart.AxisX.Labels);
 			dualData.DualData = true;
-			ChartUtil.SetLabels(chart.AxisX.Labels, lbs);
+			Utilities.SetLabels(chart.AxisX.Labels, lbs);
 		}	// InitializeDualData
 
 		protected override void CalculateData(IDualData dualData)
@@ -686,7 +685,7 @@ namespace DravoTec.WinForms.Statistical
 				dataEx.Y[0,i] = this.GetDataValue(dataRaw, i);
 
 			dataEx.CommitChanges();
-			this.Statistics.CommitChanges();
+			this.Statistics.UpdateCalculators();
 
 			// adjust the scale to accomodate this gallery's data
 			dualData.RecalculateScaleIfNeeded();

@@ -18,7 +18,7 @@ namespace DravoTec.WinForms.Statistical
 	[ToolboxItem(typeof(StatisticalToolBoxItem))]
 	[Designer(typeof(LinkedExtensionDesigner))]
 	[DefaultProperty("Chart")]
-	public class Statistics :
+	public partial class Statistics :
 		Component,
 		IExtensionX, //extension support
 		IDataX, //data change support
@@ -186,7 +186,7 @@ namespace DravoTec.WinForms.Statistical
 
 				// Studies are disposed on detach, but the field is not cleared.
 				if (m_studies != null)
-					m_studies.Dispose();
+					m_studies.DetachFromChart();
 
 				if (m_legendbox != null)
 				{
@@ -235,7 +235,7 @@ namespace DravoTec.WinForms.Statistical
 				case 'S':
 					// get studies
 					int index = int.Parse(ids[1]);
-					return m_studies.GetItem(index) as IUIObject;
+					return m_studies[index] as IUIObject;
 			}
 			return null;
 		}
@@ -541,9 +541,9 @@ namespace DravoTec.WinForms.Statistical
 		/// </summary>
 		private void prepareCalculator(CalculatorMulti calculator, IData data)
 		{
-			calculator.PrepareData(data, m_sampledata, my_Freeze);
+			if (!my_Freeze) calculator.Calculate(data, m_sampledata, true);
 
-			if (m_studies != null) m_studies.Recalculate(this);
+			if (m_studies != null) m_studies.Recalculate();
 
 			if (m_legendbox != null)
 				m_legendbox.UpdateData(true); //series selection change

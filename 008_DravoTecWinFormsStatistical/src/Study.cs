@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Resources;
 
 using DravoTec.WinForms;
-using DravoTec.WinForms.Utilities;
 
 using DravoTec.WinForms.Internal;
 
@@ -18,7 +17,7 @@ namespace DravoTec.WinForms.Statistical
 	/// Represents a generic study.
 	/// </summary>
 	[TypeConverter(typeof(InstanceDescriptorConverter))]  
-	public class Study : IStudy, IPersistable
+	public partial class Study : IStudy, IPersistable
 	{
 		/// <summary>
 		/// An ID stores the study type and its member as type * 100 + member. For example, type 1
@@ -269,7 +268,7 @@ namespace DravoTec.WinForms.Statistical
 				return;
 
 			stat.AttachDataSource();
-			UpdateSeries();
+			UpdateChart();
 		}
 
 		internal virtual void UpdateDisplay()
@@ -280,7 +279,7 @@ namespace DravoTec.WinForms.Statistical
 		/// <summary>
 		/// Invoked when one of the Calculator Series changes
 		/// </summary>
-		internal virtual void UpdateSeries()
+		internal virtual void UpdateChart()
 		{
 			if (_stat == null)
 				return;
@@ -421,7 +420,7 @@ namespace DravoTec.WinForms.Statistical
 				if (_text == null)
 				{
 					if (_stat != null)
-						_text = _stat.GetString(_type.ToString());
+						_text = _stat.ResourceString(_type.ToString());
 				}
 
 				return _text;

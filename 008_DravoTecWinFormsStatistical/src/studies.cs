@@ -7,7 +7,7 @@ namespace DravoTec.WinForms.Statistical {
 	/// <summary>
 	/// Represents the collection of studies
 	/// </summary>
-	public sealed class StudiesCollection : System.Collections.CollectionBase {
+	public sealed partial class StudiesCollection : System.Collections.CollectionBase {
 		private Statistics stats = null;
 
 		public StudiesCollection() {}
@@ -31,7 +31,7 @@ namespace DravoTec.WinForms.Statistical {
 		internal void SetStatistics(Statistics stats) {
 			this.stats = stats;
 			foreach (Study s in this.List) {
-				s.SetStatistics(stats);
+				s.Attach(stats);
 			}
 		}
 
@@ -44,7 +44,7 @@ namespace DravoTec.WinForms.Statistical {
 			base.OnInsert(index, value);
 			Study study = value as Study;
 			if (study != null) {
-				study.SetStatistics(this.stats);
+				study.Attach(this.stats);
 			}
 			if (this.stats != null) {
 				this.stats.InvalidateStudies();
@@ -111,7 +111,7 @@ namespace DravoTec.WinForms.Statistical {
 				default:
 					break;
 				case StudyGroup.CentralTendencyMean:
-					AddTitle(stats.GetString("ct"));
+					AddTitle(stats.ResourceString("ct"));
 					Add(Analysis.Mean);
 					Add(Analysis.Range);
 					Add(Analysis.StandardDeviation);
@@ -123,7 +123,7 @@ namespace DravoTec.WinForms.Statistical {
 					Add(Analysis.ErrorBars);
 					break;
 				case StudyGroup.CentralTendencyMedian:
-					AddTitle(stats.GetString("ct"));
+					AddTitle(stats.ResourceString("ct"));
 					Add(Analysis.Median);
 					Add(Analysis.Range);
 					Add(Analysis.LowerQuartile);
@@ -131,7 +131,7 @@ namespace DravoTec.WinForms.Statistical {
 					Add(Analysis.IQR);
 					break;
 				case StudyGroup.XYCorrelation:
-					AddTitle(stats.GetString("xy"));
+					AddTitle(stats.ResourceString("xy"));
 					Add(Analysis.RegressionLine);
 					Add(Analysis.PearsonCorrelationCoefficient);
 					Add(Analysis.CoefficientOfDetermination);
@@ -144,26 +144,26 @@ namespace DravoTec.WinForms.Statistical {
 				// the group without indentation.
 				case StudyGroup.Anova: {
 					Study node;
-					AddTitle(stats.GetString("anova"));
-					AddTitle(stats.GetString("sos"));
+					AddTitle(stats.ResourceString("anova"));
+					AddTitle(stats.ResourceString("sos"));
 					node = Add(AnalysisMulti.AnovaSSTR);
-					node.Text = stats.GetString("treatments");
+					node.Text = stats.ResourceString("treatments");
 					node = Add(AnalysisMulti.AnovaSSE);
-					node.Text = stats.GetString("error");
+					node.Text = stats.ResourceString("error");
 					node = Add(AnalysisMulti.AnovaSST);
-					node.Text = stats.GetString("total");
-					AddTitle(stats.GetString("dof"));
+					node.Text = stats.ResourceString("total");
+					AddTitle(stats.ResourceString("dof"));
 					node = Add(AnalysisMulti.AnovaDFNumerator);
-					node.Text = stats.GetString("treatments");
+					node.Text = stats.ResourceString("treatments");
 					node = Add(AnalysisMulti.AnovaDFDenominator);
-					node.Text = stats.GetString("error");
+					node.Text = stats.ResourceString("error");
 					node = Add(AnalysisMulti.AnovaDFTotal);
-					node.Text = stats.GetString("total");
-					AddTitle(stats.GetString("ms"));
+					node.Text = stats.ResourceString("total");
+					AddTitle(stats.ResourceString("ms"));
 					node = Add(AnalysisMulti.AnovaMSTR);
-					node.Text = stats.GetString("treatments");
+					node.Text = stats.ResourceString("treatments");
 					node = Add(AnalysisMulti.AnovaMSE);
-					node.Text = stats.GetString("error");
+					node.Text = stats.ResourceString("error");
 					node = Add(AnalysisMulti.AnovaF);
 					node.Indented = false;
 					node = Add(TestMulti.AnovaF);
@@ -171,17 +171,17 @@ namespace DravoTec.WinForms.Statistical {
 					break;
 				}
 				case StudyGroup.TwoPopulations:
-					AddTitle(stats.GetString("2p"));
+					AddTitle(stats.ResourceString("2p"));
 					Add(TestMulti.FTestEqual);
 					Add(TestMulti.TTestMeans);
 					break;
 				case StudyGroup.MatchedPopulations:
-					AddTitle(stats.GetString("mp"));
+					AddTitle(stats.ResourceString("mp"));
 					Add(TestMulti.FTestEqual);
 					Add(TestMulti.TTestMatched);
 					break;
 				case StudyGroup.Spc:
-					AddTitle(stats.GetString("spc"));
+					AddTitle(stats.ResourceString("spc"));
 					Add(Analysis.Mean);
 					Add(Analysis.Sigma1);
 					Add(Analysis.Sigma2);

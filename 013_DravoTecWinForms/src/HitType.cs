@@ -85,5 +85,7 @@ namespace DravoTec.WinForms
 		ClientRect = Other,
 		ToolBar = Other,
 		Annotation = Other,
+		Type_Link = Point,
+		Scrollbar = Scroll,
 	}
 }

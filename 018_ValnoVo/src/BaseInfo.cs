@@ -122,8 +122,8 @@ namespace ValnoVo {
                 }
                 GaugeInfo gaugeInfo = (GaugeInfo)currInfo;
                 GaugeType gaugeType = GaugeInfo.ParseGaugeType(gadgetType);
-                if (gaugeType != gaugeInfo.m_gaugeType) {
-                    gaugeInfo.m_gaugeType = gaugeType;
+                if (gaugeType != gaugeInfo.gaugeType) {
+                    gaugeInfo.gaugeType = gaugeType;
                     gaugeInfo.CreateControl();
                 }
                 return currInfo;
@@ -137,7 +137,7 @@ namespace ValnoVo {
                 chartInfo = new ChartInfo(globalInfo, null);
             }
             chartInfo.SetMapEnabled(string.Compare(gadgetType, "Map", true) == 0);
-            if (chartInfo.IsMapEnabled()) {
+            if (chartInfo.IsMapEnabled) {
                 BuildSpecificMap(chartInfo);
             }
             return chartInfo;
@@ -314,7 +314,7 @@ namespace ValnoVo {
         public void ExportTemplate(string template, Stream stream, SerializeFlags templateFlags) {
             MemoryStream memoryStream = null;
             if (template != null) {
-                template = this.FixTemplatePath(template, templateFlags, m_dataInfo, true);
+                template = FixTemplatePath(template, templateFlags, m_dataInfo, true);
                 memoryStream = new MemoryStream();
                 stream = memoryStream;
             }
@@ -520,17 +520,17 @@ namespace ValnoVo {
         public virtual void LoadMulti(DataItem multiInfo, int pos, ToolFlags flags) {
             CleanupDataFields();
             bool floating = m_globalInfo.Floating;
-            if (multiInfo.Tag() != null) {
-                Stream stream = m_globalInfo.DataHandler.OpenStream(multiInfo.Tag());
+            if (multiInfo.Tag != null) {
+                Stream stream = m_globalInfo.DataHandler.ReadStream(multiInfo.Tag);
                 ISecureText secureText = m_secureText;
-                m_secureText = multiInfo.EncryptedValue();
+                m_secureText = multiInfo.EncryptedValue;
                 Serialize(false, stream, multiInfo, 0);
                 m_secureText = secureText;
                 stream.Close();
-            } else if (multiInfo.CachedData() != null) {
-                Stream stream = m_globalInfo.DataHandler.OpenStream(multiInfo.CachedData());
+            } else if (multiInfo.CachedData != null) {
+                Stream stream = m_globalInfo.DataHandler.ReadStream(multiInfo.CachedData);
                 ISecureText secureText = m_secureText;
-                m_secureText = multiInfo.EncryptedBackup();
+                m_secureText = multiInfo.EncryptedBackup;
                 // Reset clears properties that are not in the cached template. ExcludeGlobal keeps
                 // the shared GlobalInfo settings of the group.
                 ImportTemplate(stream, SerializeFlags.ExcludeGlobal | SerializeFlags.Reset | SerializeFlags.IncludeData, null);
@@ -558,7 +558,7 @@ namespace ValnoVo {
                     }
                 }
             } else {
-                Init(true, multiInfo.Caption());
+                Init(true, multiInfo.Caption);
                 InitializeMembers();
             }
             // The floating state is saved before the load and restored after it, so the per-item
@@ -744,7 +744,7 @@ namespace ValnoVo {
             }
             IGadgetPresenter chartHolder = m_globalInfo.ChartHolder;
             if (chartHolder != null) {
-                m_dataState.HostControl = chartHolder.Canvas();
+                m_dataState.HostControl = chartHolder.Canvas;
             }
             // A synchronous wait is forced when no live window handle exists. Without a handle,
             // Control.Invoke from the worker thread could not deliver the result.
@@ -836,7 +836,7 @@ namespace ValnoVo {
             if (loadState.Result != null) {
                 IDataSourceBinding binding = m_dataSource as IDataSourceBinding;
                 if (binding != null) {
-                    binding.SetDataLoaded(true);
+                    binding.SetEnabled(true);
                 }
             }
         }
@@ -878,8 +878,8 @@ namespace ValnoVo {
                     // The current index may be past the end of the item list. The per-item
                     // bookkeeping is best-effort and never blocks the data update.
                     if (items != null && m_globalInfo.CurrentChart < items.Count) {
-                        items[m_globalInfo.CurrentChart].LastError(null);
-                        items[m_globalInfo.CurrentChart].LastRead(m_lastReadData);
+                        items[m_globalInfo.CurrentChart].LastError = null;
+                        items[m_globalInfo.CurrentChart].LastRead = m_lastReadData;
                     }
                 } catch {
                 }
@@ -891,7 +891,7 @@ namespace ValnoVo {
                 try {
                     List<DataItem> items = m_globalInfo.Items;
                     if (items != null && m_globalInfo.CurrentChart < items.Count) {
-                        items[m_globalInfo.CurrentChart].LastError(m_lastError);
+                        items[m_globalInfo.CurrentChart].LastError = m_lastError;
                     }
                 } catch {
                 }
@@ -938,7 +938,7 @@ namespace ValnoVo {
                 m_dataSource.Close();
             }
             if (m_globalInfo.ChartHolder != null) {
-                m_globalInfo.ChartHolder.IsDocked(true);
+                m_globalInfo.ChartHolder.IsDocked = true;
             }
         }
 
@@ -999,7 +999,7 @@ namespace ValnoVo {
             IDataSourceBinding binding = m_dataSource as IDataSourceBinding;
             object value = item;
             if (binding != null) {
-                value = binding.Unwrap(item);
+                value = binding.GetValue(item);
             }
             TypeCode typeCode = Type.GetTypeCode(value.GetType());
             if (typeCode != TypeCode.Object && (typeCode != TypeCode.DateTime || !hasValueFields)) {
@@ -1012,7 +1012,7 @@ namespace ValnoVo {
                     property = properties[m_valueFields[0]];
                 }
             } else if (binding != null) {
-                binding.BindFields(this, item);
+                binding.Apply(this, item);
             } else {
                 PropertyDescriptorCollection properties = provider.GetItemProperties();
                 foreach (PropertyDescriptor descriptor in properties) {
@@ -1106,7 +1106,7 @@ namespace ValnoVo {
                 return fileName;
             }
             if (dataHost != null) {
-                basePath = dataHost.Label();
+                basePath = dataHost.Label;
                 if (basePath == null) {
                     basePath = Directory.GetCurrentDirectory();
                 }
@@ -1475,20 +1475,20 @@ namespace ValnoVo {
                 return;
             }
             if (fromFile) {
-                item.Tag(m_globalInfo.DataHandler.LoadFile(fileName));
-                item.EncryptedValue(m_secureText);
+                item.Tag = m_globalInfo.DataHandler.LoadText(fileName);
+                item.EncryptedValue = m_secureText;
             }
-            item.Name(name);
+            item.Name = name;
             item.ApplyInfo(this, false);
             // When the caller gave no name, the Name stored in the file becomes the item name.
             if (string.IsNullOrEmpty(modelessName) && !string.IsNullOrEmpty(m_modelessName)) {
-                item.Name(m_modelessName);
+                item.Name = m_modelessName;
                 return;
             }
             // When FixModelessName changed the name, the item is excluded and the new name is
             // kept, so it does not collide with an existing gadget.
             if (name != modelessName) {
-                item.Included(false);
+                item.Included = false;
                 m_modelessName = name;
             }
         }
@@ -1523,7 +1523,7 @@ namespace ValnoVo {
                             return null;
                         }
                         List<DataItem> items = m_globalInfo.Items;
-                        if (items != null && m_globalInfo.CurrentChart < items.Count && !items[m_globalInfo.CurrentChart].Included()) {
+                        if (items != null && m_globalInfo.CurrentChart < items.Count && !items[m_globalInfo.CurrentChart].Included) {
                             return null;
                         }
                         return name + ".pgt";
@@ -1723,7 +1723,7 @@ namespace ValnoVo {
             ImageList images = new ImageList();
             images.ImageSize = new Size(16, 16);
             images.Images.AddStrip(Resources.Icons);
-            if ((m_globalInfo.ChartHolder.Mode() & Visibility.Collapsed) != 0) {
+            if ((m_globalInfo.ChartHolder.Mode & Visibility.Collapsed) != 0) {
                 string floatingText = Resources.Floating;
                 ToolStripMenuItem floatingItem = new ToolStripMenuItem(floatingText, null, new EventHandler(this.OnFloating));
                 floatingItem.Name = floatingText;
@@ -1753,7 +1753,7 @@ namespace ValnoVo {
                 item.Tag = predefined;
                 sizeItems.Add(item);
             }
-            if ((m_globalInfo.ChartHolder.Mode() & Visibility.Shown) != 0) {
+            if ((m_globalInfo.ChartHolder.Mode & Visibility.Shown) != 0) {
                 items.Add(Resources.Close, images.Images[1], new EventHandler(this.OnClose));
             }
             images.Dispose();
@@ -1809,11 +1809,11 @@ namespace ValnoVo {
             if (customizer == null) {
                 return true;
             }
-            if (customizer.Apply() == newSize) {
+            if (customizer.Apply == newSize) {
                 return false;
             }
             ((IToolbarState) customizer).SetEnabled(visual);
-            m_customizer = customizer.Owner();
+            m_customizer = customizer.Owner;
             return true;
         }
 

@@ -510,9 +510,9 @@ namespace ValnoVo
             return displayMode;
         }
 
-        Visibility IGadgetPresenter.Mode()
+        Visibility IGadgetPresenter.Mode
         {
-            return GetDisplayMode();
+            get { return GetDisplayMode(); }
         }
 
         public void SetDisplayMode(Visibility mode)

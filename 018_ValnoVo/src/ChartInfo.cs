@@ -61,7 +61,7 @@ namespace ValnoVo {
     internal static readonly string[] PaletteNames;
     internal static readonly int[] PaletteOrder;
 
-    Chart m_chart;
+    internal Chart m_chart;
     PointAttributes m_pointAttributes;
     MemoryStream m_resetStream;
     SmartSettings m_supportedOptions;
@@ -326,7 +326,7 @@ namespace ValnoVo {
       SendParentMouseMsg(m_control, WM_MOUSEMOVE, e.AbsoluteLocation);
     }
 
-    public override bool ChartRenderer {
+    public override bool TransparentInSidebar {
       get {
         if (m_chart == null) {
           return false;
@@ -384,7 +384,7 @@ namespace ValnoVo {
       return new Point(-2, 65);
     }
 
-    public override bool HasSeparatedSlices {
+    public override bool ChangeMask {
       get {
         if (m_chart.Gallery != Gallery.Pie && m_chart.Gallery != Gallery.Doughnut) {
           return false;
@@ -409,14 +409,13 @@ namespace ValnoVo {
       }
     }
 
-    public override bool IsDirty {
+    public override bool Dirty {
       get {
         return m_chart.Dirty;
       }
-    }
-
-    public override void SetDirty(bool b) {
-      m_chart.Dirty = b;
+      set {
+        m_chart.Dirty = value;
+      }
     }
     
     internal static bool IsGalleryExcluded(Chart chart) {
@@ -536,7 +535,7 @@ namespace ValnoVo {
       m_originalTooltipFmt = m_chart.AxisX.LabelsFormat.Format;
     }
     
-    public override bool SupportsAmbientData {
+    public bool SupportsAmbientData {
       get {
         return true;
       }
@@ -700,7 +699,7 @@ namespace ValnoVo {
       base.LoadMulti(abcInfo, galleryIndex, flags);
     }
 
-    public override string ChartKind {
+    public override string Identifier {
       get {
         if (!m_isMap) {
           return "Chart";

@@ -68,6 +68,7 @@ namespace ValnoVo
         private string m_sidebarPkgImage;
         private Point m_forceLocation = new Point(-1, -1);
         private IGadgetPresenter m_chartHolder;
+        private ChartForm m_form;
         private ISerializer m_dataHandler = new FileStreamAdapter();
 
         private IPanelLayout m_multiUI;
@@ -870,13 +871,13 @@ namespace ValnoVo
             string path = m_currBaseInfo.FixTemplatePath(PersonalizedName, SerializeFlags.Settings);
 
             if (m_currBaseInfo.m_customizer != null)
-                m_currBaseInfo.m_customizer.IsDocked = false;
+                m_currBaseInfo.m_customizer.SetEnabled(false);
 
             m_currBaseInfo.SerializeWindowSettings(true, path);
 
             if (m_currBaseInfo.m_customizer != null)
             {
-                m_currBaseInfo.m_customizer.SetEnabledState(false);
+                m_currBaseInfo.m_customizer.SetVisible(false);
             }
         }
 

@@ -51,5 +51,9 @@ namespace ValnoVo.Data
     {
         Runtime = 1,
         DataHidden = 2,
+        Binary = 4,
+        Save = 8,
+        SaveOnEvent = 0x10,
+        NoConvert = 0x20,
     }
 }

@@ -39,7 +39,10 @@ namespace ValnoVo.Data
     {
         Low,
         Middle,
-        High
+        High,
+        None = Low,
+        Info = Middle,
+        Warning = High
     }
 
 }

@@ -25,25 +25,25 @@ using StringReader = System.IO.StringReader;
 
 namespace ValnoVo
 {
-	static class Helpers
+	static class AppHelpers
 	{
 		internal const Anchor TopRightAnchor = Anchor.TopRight;
 		internal const Anchor BottomLeftAnchor = Anchor.BottomLeft;
 
-		internal static Icon MainIcon
+		internal static Icon GetMainIcon()
 		{
-			get { return PresenterResources.MainIcon; }
+			return Resources.MainIcon;
 		}
 
-		internal static bool IsBasicNumericType(Type x)
+		internal static bool IsIntegralType(Type x)
 		{
 			return x == typeof(int) || x == typeof(short) || x == typeof(uint) || x == typeof(ushort) ||
 							x == typeof(float) || x == typeof(double) || x == typeof(decimal);
 		}
 
-		internal static bool IsAnyNumericType(Type x)
+		internal static bool IsNumericType(Type x)
 		{
-			return IsBasicNumericType(x) || x == typeof(long) || x == typeof(ulong);
+			return IsIntegralType(x) || x == typeof(long) || x == typeof(ulong);
 		}
 
 		internal static Rectangle GetWindowBounds(IntPtr hWnd)
@@ -76,10 +76,10 @@ namespace ValnoVo
 				}
 			}
 			
-			throw new FormatException(string.Format(PresenterResources.CannotConvertToNumber, s));
+			throw new FormatException(string.Format(Resources.CannotConvertToNumber, s));
 		}
 
-		internal static Point ArrayToPoint(object[] args)
+		internal static Point ParsePoint(object[] args)
 		{
 			int x = -1;
 			int y = -1;
@@ -249,7 +249,7 @@ namespace ValnoVo
 		private static void UpdateCache()
 		{
 			OperatingSystem osInfo = Environment.OSVersion;
-			isVistaOrLater = osInfo.Version.Major >= 6;
+			isVistaOrLater = osInfo.Platform == PlatformID.Win32NT && osInfo.Version.Major >= 6;
 			cacheInitialized = true;
 
 			is64Bit = Marshal.SizeOf(typeof(IntPtr)) >= 8;
@@ -278,13 +278,10 @@ namespace ValnoVo
 		private static bool isWow64;
 
 		// Check if operating system is Microsoft Windows Vista or higher
-		internal static bool IsVistaOrLater
+		internal static bool IsVistaOrLater()
 		{
-			get
-			{
-				if (!cacheInitialized) UpdateCache();
-				return isVistaOrLater;
-			}
+			if (!cacheInitialized) UpdateCache();
+			return isVistaOrLater;
 		}
 
 		// Check if process is 64-bit.
@@ -298,24 +295,21 @@ namespace ValnoVo
 		}
 
 		// Check if process is 32-bit on 64-bit OS.
-		internal static bool IsWow64
+		internal static bool IsRunningInWow64()
 		{
-			get
-			{
-				if (!cacheInitialized) UpdateCache();
-				return isWow64;
-			}
+			if (!cacheInitialized) UpdateCache();
+			return isWow64;
 		}
 
-		internal static bool IsCompositionEnabled()
+		internal static bool IsAeroEnabled()
 		{
-			if (!IsVistaOrLater) return false;
+			if (!IsVistaOrLater()) return false;
 			bool compositionEnabled;
 			IntPtr hr = NativeMethods.DwmIsCompositionEnabled(out compositionEnabled);
 			return hr == IntPtr.Zero && compositionEnabled;
 		}
 
-		internal static void ExtendFrame(Control control, int left, int right, int top, int bottom)
+		internal static void ExtendGlassFrame(Control control, int left, int right, int top, int bottom)
 		{
 			NativeMethods.DwmMargins margins = new NativeMethods.DwmMargins();
 			margins.left = left;
@@ -340,13 +334,13 @@ namespace ValnoVo
 		/// <summary>
 		/// Get instance from type name by invoking default constructor.
 		/// </summary>
-		internal static object CreateInstance(string fullName)
+		internal static object CreateInstanceByName(string fullName)
 		{
 			Type t = Type.GetType(fullName, true);
 			return t.GetConstructor(Type.EmptyTypes).Invoke(null);
 		}
 
-		internal static void DeleteFileSafe(string path)
+		internal static void DeleteFileQuietly(string path)
 		{
 			try
 			{
@@ -483,7 +477,7 @@ namespace ValnoVo
 			return path;
 		}
 
-		internal static string ReadSetting(string valueName, string defaultValue)
+		internal static string ReadSettingValue(string valueName, string defaultValue)
 		{
 			return ReadMachineSetting(Settings.RegistryKeyName, valueName, defaultValue);
 		}
@@ -526,7 +520,7 @@ namespace ValnoVo
 			if (subKey != null) keyName += @"\" + subKey;
 			
 			RegistryKey key = Registry.CurrentUser.OpenSubKey(keyName);
-			string result = Helpers.ReadValueOrDefault(key, name, defaultValue);
+			string result = AppHelpers.ReadValueOrDefault(key, name, defaultValue);
 			if (key != null) key.Close();
 			return result;
 		}
@@ -553,7 +547,7 @@ namespace ValnoVo
 			{
 				key = Registry.CurrentUser.CreateSubKey(keyName);
 
-				Helpers.WriteValue(key, name, value);
+				AppHelpers.WriteValue(key, name, value);
 			}
 			finally
 			{
@@ -569,12 +563,12 @@ namespace ValnoVo
 			WriteUserSetting(name, value, null);
 		}
 
-		internal static void ApplyGlowEffect(MaskedBitmap task, Bitmap height, List<Point> buffer, MaskInfo mask, MaskedBitmap onTop)
+		internal static void CompareBitmaps(ColoredImage task, Bitmap height, List<Point> buffer, Cookie mask, ColoredImage onTop)
 		{
 			if (buffer != null) buffer.Clear();
 
-			Bitmap bitmapControl = task.Bitmap;
-			Bitmap bitmapOnTop = onTop.Bitmap;
+			Bitmap bitmapControl = task.GetImage();
+			Bitmap bitmapOnTop = onTop.GetImage();
 			BitmapData dataControl = bitmapControl.LockBits(
 				new Rectangle(0, 0, bitmapControl.Width, bitmapControl.Height),
 				ImageLockMode.ReadWrite,
@@ -605,15 +599,15 @@ namespace ValnoVo
 
 				for (int y = 0; y < bitmapControl.Height; y++)
 				{
-					ptrControlY = new IntPtr(dataControl.Scan0.ToInt32() + y * stride);
+					ptrControlY = new IntPtr(dataControl.Scan0.ToInt64() + y * stride);
 					Marshal.Copy(ptrControlY, arrayControl, 0, stride);
 
-					ptrOnTopY = new IntPtr(dataOnTop.Scan0.ToInt32() + y * stride);
+					ptrOnTopY = new IntPtr(dataOnTop.Scan0.ToInt64() + y * stride);
 					Marshal.Copy(ptrOnTopY, arrayOnTop, 0, stride);
 
 					if (dataHeight != null)
 					{
-						ptrHeightY = new IntPtr(dataHeight.Scan0.ToInt32() + y * stride);
+						ptrHeightY = new IntPtr(dataHeight.Scan0.ToInt64() + y * stride);
 					}
 					int i = 0;
 					for (int x = 0; x < bitmapControl.Width; x++, i += 4)
@@ -636,12 +630,12 @@ namespace ValnoVo
 						if (match)
 						{
 							if (dataHeight != null)
-								Marshal.Copy(opaqueColor, 0, new IntPtr(ptrHeightY.ToInt32() + x * 4), 4);
+								Marshal.Copy(opaqueColor, 0, new IntPtr(ptrHeightY.ToInt64() + x * 4), 4);
 							continue;
 						}
 
 						if (dataHeight != null)
-							Marshal.Copy(inactiveColor, 0, new IntPtr(ptrHeightY.ToInt32() + x * 4), 4);
+							Marshal.Copy(inactiveColor, 0, new IntPtr(ptrHeightY.ToInt64() + x * 4), 4);
 
 						a1 = (byte)(255 + g1 - r1);
 						byte h = (byte)(255.0 * g1 / a1);
@@ -652,7 +646,7 @@ namespace ValnoVo
 						arrayControl[i + 1] = h; // G
 						arrayControl[i] = h; // B
 
-						Marshal.Copy(arrayControl, i, new IntPtr(ptrControlY.ToInt32() + x * 4), 4);
+						Marshal.Copy(arrayControl, i, new IntPtr(ptrControlY.ToInt64() + x * 4), 4);
 
 						if (buffer != null)
 						{
@@ -695,7 +689,7 @@ namespace ValnoVo
 				for (int y = 0; y < value.Height; y++)
 				{
 					// Go to next line
-					ptrY = new IntPtr(data.Scan0.ToInt32() + y * stride);
+					ptrY = new IntPtr(data.Scan0.ToInt64() + y * stride);
 					// Get line data.
 					Marshal.Copy(ptrY, array, 0, stride);
 
@@ -710,7 +704,7 @@ namespace ValnoVo
 						array[i] = b;
 
 						// Copy opaque color.
-						Marshal.Copy(array, i, new IntPtr(ptrY.ToInt32() + x * 4), 4);
+						Marshal.Copy(array, i, new IntPtr(ptrY.ToInt64() + x * 4), 4);
 					}
 				}
 			}
@@ -723,7 +717,7 @@ namespace ValnoVo
 		/// <summary>
 		/// Make the listed pixels fully transparent.
 		/// </summary>
-		internal static void ClearPixels(Bitmap value, List<Point> buffer)
+		internal static void ClearPixelsAt(Bitmap value, List<Point> buffer)
 		{
 			if (buffer == null) return;
 
@@ -744,10 +738,10 @@ namespace ValnoVo
 					if (point.Y != y_)
 					{
 						y_ = point.Y;
-						ptrX = new IntPtr(data.Scan0.ToInt32() + y_ * stride);
+						ptrX = new IntPtr(data.Scan0.ToInt64() + y_ * stride);
 					}
 
-					Marshal.Copy(transparent, 0, new IntPtr(ptrX.ToInt32() + point.X * 4), 4);
+					Marshal.Copy(transparent, 0, new IntPtr(ptrX.ToInt64() + point.X * 4), 4);
 				}
 			}
 			finally // Unlock bitmap.
@@ -814,12 +808,12 @@ namespace ValnoVo
 			return null;
 		}
 
-		internal static void ReportError(ChartForm owner, IWin32Window window, Exception ex, string caption)
+		internal static void ShowError(ChartForm owner, IWin32Window window, Exception ex, string caption)
 		{
 			if (ex is TargetInvocationException && ex.InnerException != null)
 				ex = ex.InnerException;
 
-			string displayName = ChartForm.GetDisplayTitle(owner);
+			string displayName = ChartForm.DescribeChart(owner);
 			if (window == null)
 				window = owner;
 
@@ -841,11 +835,11 @@ namespace ValnoVo
 			catch
 			{ }
 
-			if (IsVistaOrLater)
+			if (IsVistaOrLater())
 			{
 				try
 				{
-					Helpers.ShowTaskMessage(
+					AppHelpers.ShowTaskMessage(
 						window,
 						displayName,
 						caption,
@@ -874,7 +868,7 @@ namespace ValnoVo
 			}
 			catch
 			{
-				MessageBox.Show(PresenterResources.Viewer_Message, "ValnoVo");
+				MessageBox.Show(Resources.Viewer_Message, "ValnoVo");
 			}
 		}
 
@@ -972,8 +966,8 @@ namespace ValnoVo
 			Icon mainIcon,
 			params object[] args)
 		{
-			ResourceManager resources = PresenterResources.ResourceManager;
-			string displayName = ChartForm.GetDisplayTitle(owner);
+			ResourceManager resources = Resources.ResourceManager;
+			string displayName = ChartForm.DescribeChart(owner);
 			if (window == null)
 				window = owner;
 			string pattern = resources.GetString(key + "XP");
@@ -994,8 +988,8 @@ namespace ValnoVo
 			Icon mainIcon,
 			params object[] args)
 		{
-			ResourceManager resources = PresenterResources.ResourceManager;
-			string displayName = ChartForm.GetDisplayTitle(owner);
+			ResourceManager resources = Resources.ResourceManager;
+			string displayName = ChartForm.DescribeChart(owner);
 			if (window == null)
 				window = owner;
 
@@ -1019,7 +1013,7 @@ namespace ValnoVo
 			Icon mainIcon,
 			params object[] args)
 		{
-			if (IsVistaOrLater)
+			if (IsVistaOrLater())
 			{
 				try
 				{
@@ -1066,7 +1060,7 @@ namespace ValnoVo
 		/// <summary>
 		/// Test if cmdlet is a chart, gauge or map output cmdlet.
 		/// </summary>
-		internal static bool IsChartOutput(string cmdletName)
+		internal static bool IsOutputType(string cmdletName)
 		{
 			return cmdletName == "out-chart" || cmdletName == "out-gauge" || cmdletName == "out-map";
 		}
@@ -1200,7 +1194,7 @@ namespace ValnoVo
 		internal static SignatureStatus VerifySignature(string gpfFilePath, out object certificate, out string subject)
 		{
 			certificate = null;
-			subject = PresenterResources.UnknownPublisher;
+			subject = Resources.UnknownPublisher;
 
 			XmlDocument xmlDocument = new XmlDocument();
 			xmlDocument.XmlResolver = null;
@@ -1250,7 +1244,7 @@ namespace ValnoVo
 					return SignatureStatus.Invalid;
 				}
 			
-				subject = PresenterResources.UnknownPublisher;
+				subject = Resources.UnknownPublisher;
 				return SignatureStatus.Unknown; 
 			}
 

@@ -130,12 +130,18 @@ namespace DravoTec.Examples.DesignerHost
 		public DropDownEditorService EditorService { get; set; }
 
 		/// <summary>
-		/// Creates a component through the host, as a toolbox drop does: the host sites it and
-		/// creates its designer; a control is placed on the form at the point and selected.
+		/// Drops a component as a toolbox does: the type's toolbox item (its [ToolboxItem]) creates
+		/// the components through the host, which sites them and creates their designers; the
+		/// first is placed on the form at the point and selected.
 		/// </summary>
 		public IComponent Drop(Type type, Point location)
 		{
-			IComponent component = Host.CreateComponent(type);
+			ToolboxItem item = null;
+			ToolboxItemAttribute named = (ToolboxItemAttribute)TypeDescriptor.GetAttributes(type)[typeof(ToolboxItemAttribute)];
+			if (named != null && named.ToolboxItemType != null)
+				item = (ToolboxItem)Activator.CreateInstance(named.ToolboxItemType, new object[] { type });
+			IComponent[] created = item != null ? item.CreateComponents(Host) : new IComponent[] { Host.CreateComponent(type) };
+			IComponent component = created[0];
 			Control control = component as Control;
 			if (control != null)
 			{

@@ -21,6 +21,7 @@ namespace DravoTec.Examples.DesignerHost
 		readonly ListBox toolbox = new ListBox();
 		readonly ToolStripMenuItem verbsMenu = new ToolStripMenuItem("&Verbs");
 		readonly ToolStripStatusLabel status = new ToolStripStatusLabel();
+		readonly SplitContainer right;
 		bool rebuildPending;
 
 		public HostForm()
@@ -47,7 +48,7 @@ namespace DravoTec.Examples.DesignerHost
 			view.DragEnter += delegate(object s, DragEventArgs e) { e.Effect = DragDropEffects.Copy; };
 			view.DragDrop += delegate(object s, DragEventArgs e) { DropChart(host.RootForm.PointToClient(new Point(e.X, e.Y))); };
 
-			SplitContainer right = new SplitContainer();
+			right = new SplitContainer();
 			right.Orientation = Orientation.Horizontal;
 			right.Dock = DockStyle.Right;
 			right.Width = 330;
@@ -55,7 +56,6 @@ namespace DravoTec.Examples.DesignerHost
 			smartTag.Dock = DockStyle.Fill;
 			right.Panel1.Controls.Add(grid);
 			right.Panel2.Controls.Add(smartTag);
-			right.SplitterDistance = 280;
 
 			MenuStrip menu = new MenuStrip();
 			ToolStripMenuItem file = new ToolStripMenuItem("&File");
@@ -88,6 +88,13 @@ namespace DravoTec.Examples.DesignerHost
 		}
 
 		public ChartDesignHost DesignHost { get { return host; } }
+
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			// the property grid above, the smart-tag panel below with room for all its items
+			right.SplitterDistance = right.Height * 2 / 5;
+		}
 
 		public Chart DropChart(Point location)
 		{

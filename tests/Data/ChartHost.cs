@@ -23,7 +23,6 @@ namespace DravoTec.WinForms.Data.Tests
 			Chart.Dock = DockStyle.Fill;
 			form.Controls.Add(Chart);
 			form.Show();
-			Application.DoEvents();
 		}
 
 		public Chart Chart { get; private set; }

@@ -32,6 +32,44 @@ namespace DravoTec.Designer.Tests
 		}
 
 		[Fact]
+		public void DroppingAChartOffersTheExtensionManagerWhenItsChoiceIsSet()
+		{
+			string root = DravoTec.Stubs.ExtensionService.Setup.ProductKey + @"\Extensions";
+			Registry.LocalMachine.DeleteSubKeyTree(root, false);
+			DravoTec.Stubs.ExtensionService.Setup.Install(DesignedChart.BinFolder, null, null);
+			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(root, true))
+			{
+				key.SetValue("ShowUI", "True");
+				key.SetValue("CheckForNew", "False");
+			}
+			try
+			{
+				DesignedChart d = null;
+				List<SeenWindow> seen = Modal.Run(() => d = new DesignedChart(), w =>
+				{
+					if (w.TypeName != "ExtensionManager")
+						return false;
+					foreach (object entry in ((ListBox)DesignedChart.Field(w.Form, "m_extensionList")).Items)
+						entry.GetType().GetField("IsUsed").SetValue(entry, string.Equals(entry.ToString(), "Annotations", StringComparison.OrdinalIgnoreCase));
+					w.Form.DialogResult = DialogResult.OK;
+					w.Form.Close();
+					return true;
+				});
+				using (d)
+				{
+					Assert.Contains(seen, w => w.TypeName == "ExtensionManager");
+					IComponent annotations = d.Host.Host.Container.Components.Cast<IComponent>().Single(c => c.GetType().FullName == "DravoTec.WinForms.Annotation.Annotations");
+					Assert.Same(d.Chart, annotations.GetType().GetProperty("Chart").GetValue(annotations, null));
+				}
+			}
+			finally
+			{
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(root, true))
+					key.SetValue("ShowUI", "False");
+			}
+		}
+
+		[Fact]
 		public void TheSmartTagListsTheDesignersItems()
 		{
 			using (DesignedChart d = new DesignedChart())
@@ -267,6 +305,47 @@ namespace DravoTec.Designer.Tests
 			}
 		}
 
+		/// <summary>A component with a renderer setting, as the web chart has.</summary>
+		public class RenderedComponent : Component
+		{
+			string renderFormat = ".NET";
+
+			[System.ComponentModel.Editor(typeof(ExternalEditor), typeof(System.Drawing.Design.UITypeEditor))]
+			public string RenderFormat
+			{
+				get { return renderFormat; }
+				set { renderFormat = value; }
+			}
+		}
+
+		[Fact]
+		public void WriterEditorListsTheRenderersAndReferencesAnInstalledWriter()
+		{
+			string writers = DravoTec.Stubs.ExtensionService.Setup.ProductKey + @"\OutputWriters";
+			Registry.LocalMachine.CreateSubKey(writers + @"\Svg").Close();
+			using (DesignedChart d = new DesignedChart())
+			{
+				RenderedComponent rendered = new RenderedComponent();
+				d.Host.Host.Container.Add(rendered, "rendered1");
+				PickingEditorService editors = new PickingEditorService();
+				d.Host.EditorService = editors;
+				List<string> offered = null;
+				editors.Pick = c =>
+				{
+					ListBox list = DesignedChart.Find<ListBox>(c);
+					offered = list.Items.Cast<string>().ToList();
+					list.SelectedIndex = offered.FindIndex(n => string.Equals(n, "Svg", StringComparison.OrdinalIgnoreCase));
+				};
+				d.Host.EditProperty(rendered, "RenderFormat");
+				Assert.Equal(new[] { "Auto", ".NET", "Image" }, offered.Take(3));
+				Assert.Equal("svg", rendered.RenderFormat.ToLowerInvariant());
+				Assert.Contains(d.Host.TypeResolution.References, n => string.Equals(n.Name, "DravoTec.WebForms.Writer.Svg", StringComparison.OrdinalIgnoreCase));
+				editors.Pick = c => Choose(c, "Image");
+				d.Host.EditProperty(rendered, "RenderFormat");
+				Assert.Equal("Image", rendered.RenderFormat);
+			}
+		}
+
 		static void Choose(Control dropDown, string item)
 		{
 			ListBox list = DesignedChart.Find<ListBox>(dropDown);
@@ -296,6 +375,37 @@ namespace DravoTec.Designer.Tests
 				d.Host.EditProperty(d.Chart.LegendBox, "Titles");
 				Assert.Equal(2, d.Chart.LegendBox.Titles.Count);
 				Assert.Equal("South", d.Chart.LegendBox.Titles[1].Text);
+			}
+		}
+
+		[Fact]
+		public void CollectionEditorRefillsAxisGridLinesAndSections()
+		{
+			using (DesignedChart d = new DesignedChart())
+			{
+				PickingEditorService editors = new PickingEditorService();
+				d.Host.EditorService = editors;
+				object[] next = null;
+				editors.Pick = c =>
+				{
+					Form form = (Form)c;
+					System.Reflection.PropertyInfo items = null;
+					for (Type t = form.GetType(); items == null && t != null; t = t.BaseType)
+						items = t.GetProperty("Items", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+					items.SetValue(form, next, null);
+					form.DialogResult = DialogResult.OK;
+				};
+				next = new object[] { new CustomGridLine(25, "target"), new CustomGridLine(75, "limit") };
+				d.Host.EditProperty(d.Chart.AxisY, "CustomGridLines");
+				Assert.Equal(2, d.Chart.AxisY.CustomGridLines.Count);
+				Assert.Equal(75, d.Chart.AxisY.CustomGridLines[1].Value);
+				AxisSection section = new AxisSection();
+				section.From = 10;
+				section.To = 20;
+				next = new object[] { section };
+				d.Host.EditProperty(d.Chart.AxisX, "Sections");
+				Assert.Equal(1, d.Chart.AxisX.Sections.Count);
+				Assert.Equal(20, d.Chart.AxisX.Sections[0].To);
 			}
 		}
 

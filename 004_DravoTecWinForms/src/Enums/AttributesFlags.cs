@@ -19,5 +19,6 @@ namespace DravoTec.WinForms.Internal
 		EachBar				= 0x0010000,
 		InternalBorder		= 0x2000000,
 		HideSeries			= 0x4000000,
+		RegionBorder		= UseBorderForLines,
 	}
 }

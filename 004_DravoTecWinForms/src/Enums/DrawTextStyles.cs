@@ -18,5 +18,6 @@ namespace DravoTec.WinForms.Internal
 		ClipText		= NoClipping,
 		RichText		= 0x08,
 		RightAlignBug	= 0x10,
+		Clip			= None,
 	}
 }

@@ -31,6 +31,7 @@ namespace DravoTec.WinForms
 		TitlesText			= Text,
 		DockableBars		= 0x080000,
 		Titles				= 0x200000,
+		Compatibility		= 0x100000,
 		Template			= AxisSections | ColorsAndStyles | CustomGridLines | DockableBars | Extensions | Fonts | General
 								| PerPointAttributes | PrinterInfo | Scale | SeriesAttributes | Titles,
 		All					= Template | Data | DataBind | License | ReuseExtensions | ScrollZoomInfo | Text,

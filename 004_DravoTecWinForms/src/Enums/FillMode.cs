@@ -11,5 +11,6 @@ namespace DravoTec.WinForms
 		Monochrome = 1,
 		Pattern = 2,
 		Gradient = 3,
+		Hatch = Pattern,
 	}
 }

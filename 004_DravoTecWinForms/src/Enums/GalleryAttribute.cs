@@ -16,5 +16,12 @@ namespace DravoTec.WinForms.Internal
 		NumTypes = 9,
 		Reset = 10,
 		BarOuterGap = 11,
+		// Names the maps extension (007) uses.
+		PROPERTIES = DesignObject,
+		DEFAULT_VIEW = GalleryBitmap,
+		ACTUAL_DIMENSION = NumSeriesPaint,
+		TIP_MASK = InfoString,
+		ASSIGN_ELEMENT = GalleryStrings,
+		DEFAULT_HIGHLIGHT_ATTRIBUTES = Highlight,
 	}
 }

@@ -49,5 +49,16 @@ namespace DravoTec.WinForms.Internal
 		SideBySide = 1L << 30,
 		UseIniValues = 1L << 31,
 		XY = 1L << 32,
+		// Names the maps extension (007) uses: one paint for all series, no crosstab, no 3D, no
+		// multiple galleries, no cluster, no gallery detection, no clipping.
+		SUPPORT_CONCURRENT = OneSeries,
+		SUPPORT_RECURSION = NoCrossTab,
+		SUPPORT_NOTCH_X = No3D,
+		SUPPORT_NOTCH_Y = No3DView,
+		SUPPORT_INTERACT = NoMulti,
+		SUPPORT_SCROLLBARS = NoCluster,
+		SUPPORT_TRANSLATE = NoDetect,
+		SUPPORT_HITWEIGHT_LEAF = NoClip,
+		SUPPORT_HITWEIGHT_NONLEAF = NoClip,
 	}
 }

@@ -11,5 +11,6 @@ namespace DravoTec.WinForms
 		Labels = 4,
 		NegativeValues = 8,
 		XValues = 16,
+		Scaling = 32,
 	}
 }

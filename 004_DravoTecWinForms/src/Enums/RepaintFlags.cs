@@ -162,6 +162,14 @@ namespace DravoTec.WinForms.Internal
 		UpdatePersist				= UpdateStateArea,
 		Collection					= UpdateStateArea,
 
+		// Names the maps extension (007) uses: repaints of the map gallery's area.
+		NoUIUpdate					= None,
+		MAP_GALLERY					= SHADOW_CLIENT,
+		SoftRepaint					= SHADOW_CLIENT,
+		DisplayDirty				= SHADOW_CLIENT,
+		VisibleArea					= SHADOW_CLIENT,
+		RepaintMaps					= SHADOW_CLIENT,
+		GalleryChanged				= SHADOW_SHAPE | SHADOW_CLIENT,
 		AllLegend					= SHADOW_LEGENDBOX_DRAW | AllLegendChanged,
 		AllContent					= SHADOW_CLIENT | SHADOW_BARS | SHADOW_LEGENDBOX_DRAW | SHADOW_DATA_EDITOR_DRAW,
 		AllGraph					= SHADOW_CLIENT | SHADOW_SHAPE | SHADOW_ATTRIBUTES | SHADOW_PALETTE | SHADOW_GDI_OBJECTS | Scale | Data | Axes | RecalcPoints,
@@ -169,5 +177,6 @@ namespace DravoTec.WinForms.Internal
 		FullRepaint					= SHADOW_LAYOUT | SHADOW_SIZE | SHADOW_TEXT_GRAPHICS_SIZE | SHADOW_INVALIDATE | AllContent | SHADOW_TOOLBAR_DRAW | SHADOW_MENUBAR_DRAW,
 		All							= FullRepaint | AllGraph | RecalcValues | AllLegendChanged | UpdateCommands | UpdateCommandsView | UpdateCommandsGlobal | UpdateCommandsAxis | DataSource | SeriesOrder,
 		RepaintAll					= All,
+		Full						= All,
 	}
 }

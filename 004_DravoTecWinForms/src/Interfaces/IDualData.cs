@@ -10,5 +10,6 @@ namespace DravoTec.WinForms.Internal
 	{
 		IDataEx Data { get; }
 		IDataEx RawData { get; }
+		bool DualData { get; set; }
 	}
 }

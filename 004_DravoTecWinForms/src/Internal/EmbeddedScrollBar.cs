@@ -114,7 +114,13 @@ namespace DravoTec.WinForms.Internal
 			/// <summary>
 			/// Thumb moves only after the dragging has finished if <b>true</b>.
 			/// </summary>
-			DelayMove = 0x10
+			DelayMove = 0x10,
+			// Names the maps extension (007) uses; the bar always has its arrows and thumb.
+			Horizontal = Horz,
+			HasLine = DrawBox,
+			HasArrows = None,
+			HasThumb = None,
+			AutoRepaint = None,
 		}
 
 		private enum ArrowDirection

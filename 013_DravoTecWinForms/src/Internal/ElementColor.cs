@@ -78,6 +78,11 @@ namespace DravoTec.WinForms.Internal
 		Highlight				= HighlightBackText,
 		Light					= BorderLight,
 		Dark					= BorderVivid,
+		FrameColor				= Border,
+		FormAreaText			= TitlesFore,
+		Red						= HighlightBorder,
+		SeriesTitle				= TitlesBack,
+		SeriesElementForeNormal	= TitlesFore,
 		NumElements				= 28
 	}
 }

@@ -36,6 +36,7 @@ namespace DravoTec.WinForms.Internal
 		CommandItem			= Name,
 		AnnotationName		= Name,
 		ToolTipInfo			= 2,
+		ToolTip				= ToolTipInfo,
 	}
 
 	/// <summary>
@@ -58,5 +59,6 @@ namespace DravoTec.WinForms.Internal
 		SeriesIndex			= 5,
 		PointIndex			= 6,
 		HelpContextID		= 7,
+		Chart				= 8,
 	}
 }

@@ -954,18 +954,18 @@ namespace ValnoVo.Commands
 		/// Fills the types used by TabCompletion: the source object type, the command type for its
 		/// own parameters, and an optional item type.
 		/// </summary>
-		private static ValnoVo.Configuration.ObjectType BarOut(ref Type sourceType, ref Type myType, ref Type itemType) {
+		private static Configuration.ObjectType BarOut(ref Type sourceType, ref Type myType, ref Type itemType) {
 			sourceType = OutChartCommand.ObjectType;
 			myType = typeof(OutChartCommand);
 			itemType = null;
-			return ValnoVo.Configuration.ObjectType.Chart;
+			return Configuration.ObjectType.Chart;
 		}
 
-		private static ValnoVo.Configuration.ObjectType GeographicMapOut(ref Type sourceType, ref Type myType, ref Type itemType) {
+		private static Configuration.ObjectType GeographicMapOut(ref Type sourceType, ref Type myType, ref Type itemType) {
 			sourceType = OutChartCommand.ObjectType;
 			myType = typeof(OutMapCommand);
 			itemType = typeof(DravoTec.WinForms.Maps.Map);
-			return ValnoVo.Configuration.ObjectType.Map;
+			return Configuration.ObjectType.Map;
 		}
 
 		private static string StripAmps(string str) {
@@ -1006,7 +1006,7 @@ namespace ValnoVo.Commands
 
 		public static string[] TabCompletion(string cmdlet, string line, string lastWord) {
 			Type objectClass = null, editorClass = null, itemType = null, mapType = null;
-			ValnoVo.Configuration.ObjectType objType = ValnoVo.Configuration.ObjectType.Chart;
+			Configuration.ObjectType objType = Configuration.ObjectType.Chart;
 			// Unknown command names leave all types null, so only the fixed value lists below can
 			// return anything.
 			cmdlet = cmdlet.ToLowerInvariant();
@@ -1072,7 +1072,7 @@ namespace ValnoVo.Commands
 						return null;
 					}
 				}
-				else if (tag == "mapsource" && objType == ValnoVo.Configuration.ObjectType.Map) {
+				else if (tag == "mapsource" && objType == Configuration.ObjectType.Map) {
 					ChartLicense.Initialize();
 					ListDirectory(lastWord, vals, Settings.MapsPath, "*.svg", true);
 				}

@@ -146,7 +146,7 @@ namespace ValnoVo.Commands
 					{
 						// A template that cannot be read is reported as non-fatal and dropped, so
 						// later steps do not use it.
-						SignalError(true, ValnoVo.Commands.Resources.GaugeInvalidTemplate);
+						SignalError(true, Resources.GaugeInvalidTemplate);
 						// Clearing the template also skips the later template import and template
 						// data steps.
 						ChartSettings.m_template = null;

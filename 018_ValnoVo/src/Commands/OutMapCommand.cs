@@ -110,11 +110,11 @@ namespace ValnoVo.Commands
 					// Output file already exist, overwrite it?
 					var choices = new Collection<ChoiceDescription>();
 					// Add options...
-					choices.Add(new ChoiceDescription(ValnoVo.Commands.Resources.NoPrompt));
-					choices.Add(new ChoiceDescription(ValnoVo.Commands.Resources.YesPrompt));
+					choices.Add(new ChoiceDescription(Resources.NoPrompt));
+					choices.Add(new ChoiceDescription(Resources.YesPrompt));
 					// Prompt the user to confirm overwriting...
 					if (CommandRuntime.Host.UI.PromptForChoice("CreateLabelLinkFile",
-						string.Format(ValnoVo.Commands.Resources.OverwriteFile,
+						string.Format(Resources.OverwriteFile,
 							m_labelLinkFile), choices, 0) == 0)
 						// No, exit.
 						return;
@@ -149,7 +149,7 @@ namespace ValnoVo.Commands
 
 					// Signal user...
 					WriteObject(string.Format(
-						ValnoVo.Commands.Resources.LabelLinkGenerated,
+						Resources.LabelLinkGenerated,
 						m_labelLinkFile));
 				}
 				finally
@@ -243,7 +243,7 @@ namespace ValnoVo.Commands
 			{
 				// The map file doesn't exist...
 				m_chartInfo.m_dataInfo.SignalError(false,
-					string.Format(ValnoVo.Commands.Resources.MapNotFound, mapSource));
+					string.Format(Resources.MapNotFound, mapSource));
 				// Returning false stops post-processing once the error has been signalled; no map
 				// is shown.
 				return false;
@@ -269,7 +269,7 @@ namespace ValnoVo.Commands
 					map.LabelLinkFile = xmlFn;
 				else
 					SignalError(true,
-						string.Format(ValnoVo.Commands.Resources.FileNotFound, labelLinkFile));
+						string.Format(Resources.FileNotFound, labelLinkFile));
 			}
 
 			ApplyOption(map, null, false, m_binding);

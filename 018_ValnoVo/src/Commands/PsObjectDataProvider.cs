@@ -7,7 +7,6 @@ using System.Collections.Specialized;
 using System.Management.Automation;
 using System.ComponentModel;
 using System.Collections;
-using DravoTec.WinForms.Data;
 
 namespace ValnoVo.Commands
 {

@@ -1,4 +1,3 @@
-using DravoTec.WinForms.Data;
 using DravoTec.WinForms.Internal;
 using ValnoVo.Data;
 using System;
@@ -151,7 +150,7 @@ namespace ValnoVo.Commands
             return Convert.ToDouble(obj);
         }
 
-        public override object a(object A_0)
+        public override object GetValue(object A_0)
         {
             bool flag = true;
             if (this.extras == null)
@@ -196,7 +195,9 @@ namespace ValnoVo.Commands
             this.extras[A_0] = A_1;
         }
 
-        public override Type b()
+        public override Type PropertyType
+        {
+        get
         {
             if ((this.flags & CommandFlags.Run) == CommandFlags.Run)
             {
@@ -208,6 +209,7 @@ namespace ValnoVo.Commands
                 // being read.
                 return this.valueType ?? base.PropertyType;
             }
+        }
         }
 
         public bool HasScriptOrMethod()

@@ -2,7 +2,6 @@ using DravoTec.WinForms.Internal;
 using ValnoVo.Data;
 using System;
 using System.Management.Automation;
-using DravoTec.WinForms.Data;
 
 namespace ValnoVo.Commands
 {
@@ -16,7 +15,7 @@ namespace ValnoVo.Commands
 		{
 		}
 
-		public override object a(object A_0)
+		public override object GetValue(object A_0)
 		{
 			PSObject PSObject1 = A_0 as PSObject;
 			if (PSObject1 == null)

@@ -1,0 +1,53 @@
+using System;
+
+namespace DravoTec.WinForms.Maps
+{
+	/// <summary>
+	/// State of the map gallery that MapGallery.2-.8 use and MapGallery.cs does not declare.
+	/// </summary>
+	public partial class MapGallery
+	{
+		/// <summary>
+		/// Scale and offsets of the whole map fitted into the chart, kept while zoomed (the zoomed
+		/// view uses scaleX, offsetX and offsetY). A base scale of 1 means no base layout yet.
+		/// </summary>
+		double baseScale = 1d;
+		double baseOffsetX;
+		double baseOffsetY;
+		/// <summary>
+		/// Set once the gallery has been read from a stream: its labels are then painted on every
+		/// paint.
+		/// </summary>
+		bool IsInitialized;
+		/// <summary>
+		/// Set after a load, so the next attach binds the loaded default attributes to the gallery.
+		/// </summary>
+		bool IsPendingAttach;
+		/// <summary>
+		/// Forces the next RefreshElements to report a change.
+		/// </summary>
+		bool pendingReset;
+		/// <summary>
+		/// Whether the gallery switched the chart to its own data store.
+		/// </summary>
+		bool labelsEnabled;
+		/// <summary>
+		/// Guards the drill-down events against re-entry from a handler.
+		/// </summary>
+		bool isRaisingEvent;
+		/// <summary>
+		/// Set once the zoomed view has its scroll offsets, which later layouts keep.
+		/// </summary>
+		bool isFramed;
+
+		/// <summary>
+		/// Has every region styled again from its attributes on the next paint.
+		/// </summary>
+		private void UpdateElementStyles()
+		{
+			attributesChanged = true;
+			if (elements != null)
+				elements.ForceApplyDefaultAttributes = true;
+		}
+	}
+}

@@ -1,0 +1,27 @@
+namespace ValnoVo
+{
+    using System;
+
+    /// <summary>
+    /// What a template export/import or a settings pass covers; bits combine by OR, none set is the
+    /// plain full template.
+    /// </summary>
+    [Flags]
+    internal enum SerializeFlags
+    {
+        None = 0,
+        Settings = 1,
+        Hints = 2,
+        DataOnly = 4,
+        FullSize = 8,
+        IncludeData = 0x10,
+        ExcludeGlobal = 0x20,
+        Reset = 0x40,
+        Personalization = 0x80,
+        Silent = 0x100,
+        GroupSettings = 0x200,
+        NoFields = 0x400,
+        KeepModified = 0x800,
+        PersistData = 0x1000
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Galleries;
+using Xunit;
+
+namespace DravoTec.WinForms.Data.Tests
+{
+	public class TreeMapTests
+	{
+		private static readonly Color[] Colors =
+		{
+			Color.FromArgb(200, 0, 0), Color.FromArgb(0, 160, 0), Color.FromArgb(0, 0, 200),
+			Color.FromArgb(200, 200, 0), Color.FromArgb(0, 200, 200), Color.FromArgb(200, 0, 200),
+		};
+
+		/// <summary>A chart holding one series of the given values, each point in its own colour,
+		/// with the TreeMap added to the extensions and made the gallery (as 018 does).</summary>
+		private static TreeMap Setup(Chart chart, TreeMapLayout layout, params double[] values)
+		{
+			chart.Data.Series = 1;
+			chart.Data.Points = values.Length;
+			for (int i = 0; i < values.Length; i++)
+			{
+				chart.Data[0, i] = values[i];
+				chart.Points[0, i].Color = Colors[i];
+			}
+			TreeMap tm = new TreeMap();
+			tm.Layout = layout;
+			chart.Extensions.Add(tm);
+			chart.GalleryAttributes = tm;
+			return tm;
+		}
+
+		private static int[] CountColors(Bitmap bitmap, int n)
+		{
+			int[] counts = new int[n];
+			for (int y = 0; y < bitmap.Height; y++)
+				for (int x = 0; x < bitmap.Width; x++)
+				{
+					int argb = bitmap.GetPixel(x, y).ToArgb();
+					for (int i = 0; i < n; i++)
+						if (Colors[i].ToArgb() == argb)
+							counts[i]++;
+				}
+			return counts;
+		}
+
+		[Fact]
+		public void DrawsAreasProportionalToTheValues()
+		{
+			using (ChartHost host = new ChartHost(500, 400))
+			{
+				Setup(host.Chart, TreeMapLayout.Squarified, 50, 30, 20);
+				Assert.Same(typeof(TreeMap), host.Chart.GalleryAttributes.GetType());
+				using (Bitmap bitmap = host.Render())
+				{
+					int[] counts = CountColors(bitmap, 3);
+					double total = counts[0] + counts[1] + counts[2];
+					Assert.True(total > 10000, "the tree map fills the plot area: " + total);
+					Assert.InRange(counts[0] / total, 0.47, 0.53);
+					Assert.InRange(counts[1] / total, 0.27, 0.33);
+					Assert.InRange(counts[2] / total, 0.17, 0.23);
+				}
+			}
+		}
+	}
+}
