@@ -35,8 +35,9 @@ namespace DravoTec.WinForms
 		public Color Color
 		{
 			get { return (Color)owner.GetAttribute(AttributeCode.Border_Color, true); }
-			// Color.Empty removes the override, so the border takes the ambient colour again.
-			set { Set(AttributeCode.Border_Color, value.IsEmpty ? null : (object)value); }
+			// Color.Empty removes a series or point override; on AllSeries it is stored, and the
+			// border takes the ambient colour again.
+			set { Set(AttributeCode.Border_Color, value.IsEmpty && !(owner is GlobalAttributes) ? null : (object)value); }
 		}
 
 		[NotifyParentProperty(true)]
