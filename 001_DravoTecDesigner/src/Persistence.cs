@@ -104,6 +104,15 @@ namespace DravoTec.WinForms.Internal {
 		Clean = Collection,
 		NoLinks = None,
 		NoNotify = Reuse,
+		// Names the statistical extension (008) uses.
+		Object_Nullable = CanBeNull,
+		Optional = CanBeNull,
+		Dynamic_Array = Array,
+		AbstractClass = ItemType,
+		AlwaysPersist = Defaults,
+		Default = None,
+		Embedded = None,
+		Serialize_InvariantContents = None,
 	}
 
 	[Flags]
@@ -139,5 +148,8 @@ namespace DravoTec.WinForms.Internal {
 		Template = 512,
 		License = 1024,
 		SetAxisOptions = 2048,
+		// Names the statistical extension (008) uses. Not set by the core's persisters.
+		NotLoading = 4096,
+		Clone = 8192,
 	}
 }

@@ -89,27 +89,83 @@ def palette(name):
     return bytes(data)
 
 # ---------------------------------------------------------------- command table (CommandCollection)
+# Index i is command id 29440 + i (CommandId). Styles are CommandStyles bits; the code walks
+# them: radio groups (Group on every member, GroupHead on the first) are read back as offsets
+# from the head (ProcessPushCommand, CommandComboBox.PopulateItems), TwoState commands toggle,
+# a command with a sub-command list opens a menu (toolbar, menu bar, context menus), and a
+# VirtualList holds as many items as the negated count (palette colours, palettes).
 COMMAND_COUNT = 128
-COMMAND_TEXT = {
-    2: 'Print', 3: 'Print Preview', 4: 'Page Setup', 5: '3D View', 7: 'Cluster', 8: 'Zoom',
-    10: 'Title', 17: 'Copy to Clipboard', 25: 'Fonts', 26: 'Point Labels',
-    61: 'Not Stacked', 62: 'Stacked', 63: 'Stacked 100%',
-    64: 'No Axes', 65: 'Flat Frame', 66: '3D Frame', 67: 'Math Axes',
-    68: 'Gradient', 69: 'Monochrome', 70: 'Pattern', 71: 'Solid',
-    74: 'Save Personalized Settings', 75: 'Load Personalized Settings', 76: 'Restore Defaults',
-    77: 'Antialiasing', 79: 'Rotate Horizontally', 80: 'Rotate Vertically', 81: 'Rotate',
-    104: 'Printer Settings',
-    119: 'No Compaction', 120: 'Compact by Day', 121: 'Compact by Week', 122: 'Compact by Month',
-    123: 'Compact by Quarter', 124: 'Compact by Year',
+TWO, GROUP, HEAD, SELECTOR, CHILD, CHILDIMAGE, VIRTUAL, OWNERDRAW = 1, 2, 4, 8, 16, 32, 64, 128
+GALLERIES = ['Lines', 'Bar', 'Area', 'Scatter', 'Pie', 'Curve', 'Pareto', 'Step', 'High-Low-Close',
+             'Surface', 'Radar', 'Cube', 'Doughnut', 'Pyramid', 'Bubble', 'Open-High-Low-Close',
+             'Candlestick', 'Contour', 'Curve Area', 'Gantt']
+COMMANDS = {
+    0: ('Open...',), 1: ('Save As...',), 2: ('Print',), 3: ('Print Preview',), 4: ('Page Setup...',),
+    5: ('3D View', TWO), 6: ('3D Settings...',), 7: ('Cluster', TWO), 8: ('Zoom', TWO),
+    9: ('Properties...',), 10: ('Edit Title',), 11: ('Toolbar', TWO), 12: ('Menu Bar', TWO),
+    13: ('Legend Box', TWO), 14: ('Series Legend',), 15: ('Values Legend',), 16: ('Data Editor', TWO),
+    17: ('Copy', SELECTOR, [23, 24, 20]),
+    18: ('Chart', 0, [27, 78, -1, 61, 62, 63, -1, 26, 25, 10, -1, 9]),
+    19: ('Color', SELECTOR | VIRTUAL | OWNERDRAW, -16),
+    20: ('Copy Data',), 21: ('Bring to Front',), 22: ('Send to Back',),
+    23: ('Copy Bitmap',), 24: ('Copy Metafile',), 25: ('Fonts...',), 26: ('Point Labels', TWO),
+    27: ('Gallery', SELECTOR | CHILDIMAGE, list(range(41, 61))),
+    28: ('Color', SELECTOR | VIRTUAL | OWNERDRAW, -16),
+    29: ('Text Color', SELECTOR | VIRTUAL | OWNERDRAW, -16),
+    30: ('File', 0, [0, 1, -1, 4, 3, 2]),
+    31: ('View', 0, [11, 12, 13, 16, -1, 5, 7, 8, 77]),
+    32: ('Tools', 0, [82, 6, -1, 75, 74, 76]),
+    33: ('Point', 0, [27, 28, -1, 26, 29, 25, -1, 21, 22, -1, 9]),
+    34: ('Chart', 0, [27, 28, 78, -1, 11, 13, 16, -1, 5, 8, -1, 17, -1, 9]),
+    35: ('Axis', 0, [83, 84, 85, 86, 87, 88, -1, 10, 25, -1, 82]),
+    36: ('Title', 0, [10, 25, 29]),
+    37: ('Show Text', TWO), 38: ('Color', SELECTOR | VIRTUAL | OWNERDRAW, -16),
+    39: ('Custom Grid Line', 0, [37, 29, 28]),
+    61: ('Not Stacked', GROUP | HEAD), 62: ('Stacked', GROUP), 63: ('Stacked 100%', GROUP),
+    64: ('No Axes', GROUP | HEAD), 65: ('3D Frame', GROUP), 66: ('Flat Frame', GROUP), 67: ('Math Axes', GROUP),
+    68: ('Solid', GROUP | HEAD), 69: ('Monochrome', GROUP), 70: ('Pattern', GROUP), 71: ('Gradient', GROUP),
+    73: ('File', SELECTOR, [0, 1]),
+    74: ('Load Personalized Settings',), 75: ('Save Personalized Settings',), 76: ('Restore Defaults',),
+    77: ('Antialiasing', TWO), 78: ('Palette', SELECTOR | VIRTUAL | OWNERDRAW, -1),
+    79: ('Rotate Horizontally',), 80: ('Rotate Vertically',), 81: ('Rotate',), 82: ('Axes Settings...',),
+    83: ('Grid Lines', TWO), 84: ('Interlaced', TWO), 85: ('Visible', TWO), 86: ('Show Labels', TWO),
+    87: ('Vertical Labels', TWO), 88: ('Two Levels', TWO),
+    89: ('Grid Lines', TWO), 90: ('Interlaced', TWO), 91: ('Visible', TWO), 92: ('Show Labels', TWO),
+    93: ('Vertical Labels', TWO), 94: ('Two Levels', TWO),
+    95: ('Axes', 0, [35, 82]), 97: ('Separator',), 98: ('Separator',),
+    99: ('Dock', 0, [100, 101, 102, 103, -1, 25]),
+    100: ('Left', GROUP | HEAD), 101: ('Top', GROUP), 102: ('Right', GROUP), 103: ('Bottom', GROUP),
+    104: ('Print...',), 113: ('Options', 0, [9, 82, 6]),
+    114: ('Zoom 100%', GROUP | HEAD), 115: ('Zoom 150%', GROUP), 116: ('Zoom 200%', GROUP), 117: ('Zoom 400%', GROUP),
+    118: ('Compact', SELECTOR, list(range(119, 125))),
+    119: ('No Compaction', GROUP | HEAD | CHILD, 118), 120: ('Compact by Day', GROUP | CHILD, 118),
+    121: ('Compact by Week', GROUP | CHILD, 118), 122: ('Compact by Month', GROUP | CHILD, 118),
+    123: ('Compact by Quarter', GROUP | CHILD, 118), 124: ('Compact by Year', GROUP | CHILD, 118),
 }
+for i, name in enumerate(GALLERIES):
+    COMMANDS[41 + i] = (name, GROUP | CHILD | (HEAD if i == 0 else 0), 27)
+COMMAND_TEXT = dict((i, c[0]) for i, c in COMMANDS.items())
 
 def command_table():
     # Int32 count, then a 16-byte record per command at 4 + i*16: image index, style,
-    # sub-command list position, sub-command count.
-    data = bytearray(struct.pack('<i', COMMAND_COUNT))
+    # sub-command list position, sub-command count (negative: virtual list size; for a
+    # SelectorChild: the parent index). The sub-command lists follow the records; their ids are
+    # stored relative to the first command id, so they are command indexes.
+    records, lists = [], bytearray()
+    base = 4 + COMMAND_COUNT * 16
     for i in range(COMMAND_COUNT):
-        data += struct.pack('<iiii', i, 0, 0, 0)
-    return bytes(data)
+        c = COMMANDS.get(i, ('Command %d' % i,))
+        style = c[1] if len(c) > 1 else 0
+        extra = c[2] if len(c) > 2 else 0
+        pos = count = 0
+        if isinstance(extra, list):
+            pos, count = base + len(lists), len(extra)
+            for sub in extra:
+                lists += struct.pack('<i', sub)
+        else:
+            count = extra
+        records.append(struct.pack('<iiii', i, style, pos, count))
+    return struct.pack('<i', COMMAND_COUNT) + b''.join(records) + bytes(lists)
 
 def command_strip():
     # One 16x16 glyph per command: a coloured square with a darker outline.

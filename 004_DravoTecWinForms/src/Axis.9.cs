@@ -3,8 +3,9 @@
  * label positions of the visible range: interlaced bands, grid lines and tick marks at each major
  * position (minor ones at the minor step), and the label text. Positions come from the scale:
  * categorical axes put a label on every point (or every step-th point), logarithmic axes on the
- * powers of the base, date axes follow the calendar steps of DateTimeAxisScale and numeric axes
- * are multiples of the step. Inside an axis section the section's grid and text colour are used.
+ * powers of the base, date axes and axes with custom steps follow their scale (DateTimeAxisScale,
+ * CyclicAxisTransform) and numeric axes are multiples of the step. Inside an axis section the
+ * section's grid and text colour are used.
  */
 using System;
 using System.Collections.Generic;
@@ -231,9 +232,9 @@ namespace DravoTec.WinForms
 					positions.Add(v);
 				return positions;
 			}
-			if (this.scaleInfo is DateTimeAxisScale)
+			if (this.scaleInfo is DateTimeAxisScale || this.scaleInfo is CyclicAxisTransform)
 			{
-				// calendar steps (months, quarters, years) from the date scale
+				// calendar steps (months, quarters, years) of the date scale, or the custom steps
 				bool aligned = false;
 				double position = 0;
 				double current = min + this.scaleInfo.GetFirstLabel(min, min, stepValue, ref aligned);

@@ -356,7 +356,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Replaces a message of the string table for this chart (null restores the default).
 		/// </summary>
-		internal void SetMessageText(string key, string text)
+		public void SetMessageText(string key, string text)
 		{
 			if (propertyBag == null)
 			{

@@ -212,7 +212,9 @@ namespace DravoTec.WinForms
 			if (commands == null)
 				return;
 			Point point = screenCoordinates ? PointToClient(location) : location;
-			commands.ShowCommandMenu(null, menu, this, point, new CommandEventHandler(chart.OnCommand), (CommandMenuFlags)0, uiObject);
+			// The chart's handler takes command ids: with ExternalHandler the menu pushes the command
+			// (toggles, radio groups) and reports its id and value.
+			commands.ShowCommandMenu(null, menu, this, point, new CommandEventHandler(chart.OnCommand), CommandMenuFlags.ExternalHandler, uiObject);
 		}
 
 		#endregion

@@ -276,18 +276,20 @@ namespace DravoTec.WinForms
 				break;
 			}
 
-			if (autoSize && compact && layout == ContentLayout.Center)
+			if (autoSize && compact && layout != ContentLayout.Spread)
 			{
+				// Center places the content in the middle of the side, Near at its start and Far
+				// at its end.
 				if (IsVertical)
 				{
 					int length = Math.Min(barSize.Height, r.Height);
-					r.Y += (r.Height - length) / 2;
+					r.Y += (layout == ContentLayout.Near) ? 0 : (layout == ContentLayout.Far) ? r.Height - length : (r.Height - length) / 2;
 					r.Height = length;
 				}
 				else
 				{
 					int length = Math.Min(barSize.Width, r.Width);
-					r.X += (r.Width - length) / 2;
+					r.X += (layout == ContentLayout.Near) ? 0 : (layout == ContentLayout.Far) ? r.Width - length : (r.Width - length) / 2;
 					r.Width = length;
 				}
 			}

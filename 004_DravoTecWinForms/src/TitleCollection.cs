@@ -160,7 +160,7 @@ namespace DravoTec.WinForms
 	/// <summary>
 	/// A title added interactively (the title command of the toolbar or menus).
 	/// </summary>
-	public class TitleDockable : Title
+	public partial class TitleDockable : Title
 	{
 		public TitleDockable()
 		{

@@ -442,9 +442,14 @@ namespace DravoTec.WinForms.Maps
 			return r;
 		}
 
+		/// <summary>
+		/// Ends the zoom into this region: the gallery shows the whole map again.
+		/// </summary>
 		internal void ResetZoom()
 		{
 			isZoomedTo = false;
+			if (mapGallery != null)
+				mapGallery.ClearZoom();
 		}
 
 		/// <summary>

@@ -555,6 +555,8 @@ namespace DravoTec.WinForms.Maps
             loaded = (MapElementCollection)reader.Serialize("MapElementCollection", loaded, null, ObjFlags.Clean | ObjFlags.NoLinks | ObjFlags.NoNotify);
             this.elements = loaded;
             this.elements.MapGallery = this;
+            // The region values are not stored, so they are summed again from the chart's data.
+            this.elements.RebuildTotals = true;
             // Clamps the current level to the loaded maximum. For example, a level of 3 with a
             // saved maximum of 1 becomes 1.
             if (this.detailLevel > this.maxDetailLevel)

@@ -41,6 +41,20 @@ namespace DravoTec.WinForms.Maps
 		bool isFramed;
 
 		/// <summary>
+		/// Ends a zoom into a region (MapElement.ResetZoom): the whole map is fitted into the chart
+		/// again, without scroll offsets.
+		/// </summary>
+		internal void ClearZoom()
+		{
+			zooming = false;
+			drillPending = false;
+			// The scroll bars show only while zoomed.
+			horizontalScrollVisible = verticalScrollVisible = false;
+			mapRectangle = System.Drawing.Rectangle.Empty;
+			ResetDrillState();
+		}
+
+		/// <summary>
 		/// Has every region styled again from its attributes on the next paint.
 		/// </summary>
 		private void UpdateElementStyles()

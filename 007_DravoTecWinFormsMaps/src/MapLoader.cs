@@ -31,7 +31,7 @@ namespace DravoTec.WinForms.Maps
       _isDesignMode = _gallery.Map.IsDesignMode;
       _xmlMap = new XmlDocument();
       _SubDepth = -1;
-      _workingPath = ProductInfo.GetSubdirectory(@"Extensions\Maps");
+      _workingPath = ProductInfo.GetSubdirectory(Path.Combine("Extensions", "Maps"));
     }
 
     public int DeepestLevel
@@ -72,7 +72,7 @@ namespace DravoTec.WinForms.Maps
 
     private bool ParseExe(string filename, ref string filenameResult)
     {
-        int i = filename.LastIndexOf('\\');
+        int i = filename.LastIndexOf(Path.DirectorySeparatorChar);
         if (i >= 0)
         {
             filenameResult = MapGallery.CombineWithStartupPath(filename.Substring(i + 1));
@@ -89,6 +89,10 @@ namespace DravoTec.WinForms.Maps
     /// </summary>
     public string ResolveMapPath(string filename, string startupPath)
     {
+        // Map names are written with Windows separators (US\file.svg); they name the same
+        // folders on other systems.
+        if (filename != null)
+            filename = filename.Replace('\\', Path.DirectorySeparatorChar);
         string fullPath = filename;
         bool found = Path.IsPathRooted(filename);
 

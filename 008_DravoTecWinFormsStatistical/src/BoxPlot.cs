@@ -35,7 +35,7 @@ namespace DravoTec.WinForms.Statistical
 			m_notched = true;
 		}
 
-		internal void Set(Statistics statistics)
+		internal void Attach(Statistics statistics)
 		{
 			m_statistics = statistics;
 		}
@@ -350,7 +350,7 @@ namespace DravoTec.WinForms.Statistical
 
 			IDataEx d = m_ddSource.Data;
 			d.Clear();
-			IData values = (IData)d;
+			IDataEx values = d;
 			values.Series = n;
 			values.Points = points;
 			Axis axisY = ((Chart)m_ddSource).AxisY;

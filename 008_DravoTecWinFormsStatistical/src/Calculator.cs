@@ -15,6 +15,8 @@ namespace DravoTec.WinForms.Statistical
 		private int m_Series;
 		private double[] m_Data;
 		private double[] m_DataX;
+		private double[] m_Ordered;
+		private double[] m_OrderedX;
 		private double[] m_Results;
 		private double m_Usl = double.NaN;
 		private double m_Lsl = double.NaN;
@@ -30,9 +32,10 @@ namespace DravoTec.WinForms.Statistical
 		public Calculator(bool sampleData)
 		{
 			m_SampleData = sampleData;
-			m_Data = new double[0];
-			m_DataX = new double[0];
+			m_Ordered = new double[0];
+			m_OrderedX = new double[0];
 			m_Results = new double[Enum.GetValues(typeof(Analysis)).Length];
+			Sort();
 			Compute();
 		}
 
@@ -43,12 +46,13 @@ namespace DravoTec.WinForms.Statistical
 			data.Serialize("Usl", ref m_Usl, double.NaN);
 			data.Serialize("Lsl", ref m_Lsl, double.NaN);
 			data.Serialize("Sigma", ref m_Sigma, double.NaN);
-			m_Data = (double[])data.Serialize("Data", m_Data, null, ObjFlags.Optional);
-			m_DataX = (double[])data.Serialize("DataX", m_DataX, null, ObjFlags.Optional);
+			m_Ordered = (double[])data.Serialize("Data", m_Ordered, null, ObjFlags.Optional);
+			m_OrderedX = (double[])data.Serialize("DataX", m_OrderedX, null, ObjFlags.Optional);
 			if (!storing)
 			{
-				if (m_Data == null) m_Data = new double[0];
-				if (m_DataX == null || m_DataX.Length != m_Data.Length) m_DataX = Positions(m_Data.Length);
+				if (m_Ordered == null) m_Ordered = new double[0];
+				if (m_OrderedX == null || m_OrderedX.Length != m_Ordered.Length) m_OrderedX = Positions(m_Ordered.Length);
+				Sort();
 				Compute();
 			}
 		}
@@ -76,17 +80,22 @@ namespace DravoTec.WinForms.Statistical
 				xValues.Add(hasX ? x[series, i] : (double)(i + 1));
 			}
 
-			m_Data = (double[])values.ToArray(typeof(double));
-			m_DataX = (double[])xValues.ToArray(typeof(double));
+			m_Ordered = (double[])values.ToArray(typeof(double));
+			m_OrderedX = (double[])xValues.ToArray(typeof(double));
+			Sort();
 			Compute();
 		}
 
-		/// <summary> Takes the values (and X values, or null for 1..n) directly. </summary>
-		internal void Calculate(double[] values, double[] xValues)
+		/// <summary>
+		/// The values stay in point order (for the rules that read them in sequence and for
+		/// matched samples); Data is sorted ascending with DataX kept paired (the interval charts
+		/// walk Data in ascending order).
+		/// </summary>
+		private void Sort()
 		{
-			m_Data = (double[])values.Clone();
-			m_DataX = xValues == null ? Positions(values.Length) : (double[])xValues.Clone();
-			Compute();
+			m_Data = (double[])m_Ordered.Clone();
+			m_DataX = (double[])m_OrderedX.Clone();
+			Array.Sort(m_Data, m_DataX);
 		}
 
 		static double[] Positions(int count)
@@ -98,7 +107,7 @@ namespace DravoTec.WinForms.Statistical
 		}
 
 		/// <summary> Quantile by linear interpolation between the order statistics at (n-1)p. </summary>
-		internal static double Quantile(double[] sorted, double p)
+		static double Quantile(double[] sorted, double p)
 		{
 			int n = sorted.Length;
 			if (n == 0)
@@ -277,7 +286,7 @@ namespace DravoTec.WinForms.Statistical
 			int violations = 0;
 			for (int i = 0; i < n; i++)
 			{
-				if (Math.Abs(m_Data[i] - mean) > 3 * sigma
+				if (Math.Abs(m_Ordered[i] - mean) > 3 * sigma
 					|| Beyond(i, 3, 2, mean, 2 * sigma)
 					|| Beyond(i, 5, 4, mean, sigma)
 					|| Beyond(i, 8, 8, mean, 0.0))
@@ -293,7 +302,7 @@ namespace DravoTec.WinForms.Statistical
 			int above = 0, below = 0;
 			for (int i = last - window + 1; i <= last; i++)
 			{
-				double d = m_Data[i] - mean;
+				double d = m_Ordered[i] - mean;
 				if (d > distance) above++;
 				else if (d < -distance) below++;
 			}
@@ -358,13 +367,19 @@ namespace DravoTec.WinForms.Statistical
 			get { return m_Data.Length; }
 		}
 
-		/// <summary> The analysed values, in series order. </summary>
+		/// <summary> The analysed values, in point order. </summary>
+		internal double[] Values
+		{
+			get { return m_Ordered; }
+		}
+
+		/// <summary> The analysed values, sorted ascending. </summary>
 		public double[] Data
 		{
 			get { return m_Data; }
 		}
 
-		/// <summary> The X values of the analysed values. </summary>
+		/// <summary> The X values of the analysed values (paired with Data). </summary>
 		public double[] DataX
 		{
 			get { return m_DataX; }

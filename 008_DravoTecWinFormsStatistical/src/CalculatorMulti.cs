@@ -206,7 +206,7 @@ namespace DravoTec.WinForms.Statistical
 
 			m_Results [3] = nA + nB - 2;
 
-			double testThree = (m_Calculators[0].Get (Analysis.Mean) - m_Calculators[1].Get (Analysis.Mean))/Math.Sqrt (varianceA / nA + varianceA / nB);
+			double testThree = (m_Calculators[0].Get (Analysis.Mean) - m_Calculators[1].Get (Analysis.Mean))/Math.Sqrt (varianceA / nA + varianceB / nB);
 
 			m_Results [4] = testThree;
 
@@ -226,12 +226,13 @@ namespace DravoTec.WinForms.Statistical
 
 				for (index = 0; index < nA; index++)
 				{
-					deviation += meanDifference * meanDifference;
+					double difference = m_Calculators[0].Values[index] - m_Calculators[1].Values[index] - meanDifference;
+					deviation += difference * difference;
 				}
 
 				deviation /= nA - 1;
 
-				m_Results [6] = meanDifference / (deviation / Math.Sqrt (nA));
+				m_Results [6] = meanDifference / (Math.Sqrt (deviation) / Math.Sqrt (nA));
 				m_Results [7] = nA - 1;
 			}
 

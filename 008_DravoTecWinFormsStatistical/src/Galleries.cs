@@ -50,7 +50,7 @@ namespace DravoTec.WinForms.Statistical
 		{
 			// Only the selected gallery is stored in this branch; the per-gallery attribute
 			// objects are read or written in the other branch.
-			if((pers.Flags & ObjFlags.NotLoading)!=0)
+			if((pers.Flags & PersFlags.NotLoading)!=0)
 			{
 				// On save the current gallery is taken from the chart's live attributes, so a
 				// gallery chosen directly on the chart is stored even if Current was never set.

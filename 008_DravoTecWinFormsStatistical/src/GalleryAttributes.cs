@@ -17,9 +17,9 @@ namespace DravoTec.WinForms.Statistical
 			CurrentGallery = Galleries.Gallery.XChart;
 		}
 
-		internal override  void InitializeStatistics(Statistics statistics)
+		internal override  void Attach(Statistics statistics)
 		{
-			base.InitializeStatistics (statistics);
+			base.Attach (statistics);
 
 			BaseGallery = statistics.ContainerX.GetGalleryObj(Gallery.Lines);
 		}
@@ -42,7 +42,6 @@ namespace DravoTec.WinForms.Statistical
                     return 1;
 
                 case GalleryAttribute.DirectiveHelp:
-                    ValidateHelp();
                     return null;
 
                 case GalleryAttribute.Tags:
@@ -100,9 +99,9 @@ namespace DravoTec.WinForms.Statistical
 			CurrentGallery = Galleries.Gallery.RChart;
 		}
 
-		internal override void InitializeStatistics(Statistics statistics)
+		internal override void Attach(Statistics statistics)
 		{
-			base.InitializeStatistics (statistics);
+			base.Attach (statistics);
 
 			BaseGallery = statistics.ContainerX.GetGalleryObj(Gallery.Lines);
 		}
@@ -125,7 +124,6 @@ namespace DravoTec.WinForms.Statistical
                     return 1;
 
                 case GalleryAttribute.DirectiveHelp:
-                    ValidateHelp();
                     return null;
 
                 case GalleryAttribute.Tags:
@@ -197,7 +195,6 @@ namespace DravoTec.WinForms.Statistical
                     return 1;
 
                 case GalleryAttribute.DirectiveHelp:
-                    ValidateHelp();
                     return null;
 
 				case GalleryAttribute.Tags:
@@ -291,7 +288,6 @@ namespace DravoTec.WinForms.Statistical
                     return 1;
 
                 case GalleryAttribute.DirectiveHelp:
-                    ValidateHelp();
                     return null;
 
                 case GalleryAttribute.Tags:

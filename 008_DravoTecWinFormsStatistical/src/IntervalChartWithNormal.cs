@@ -356,7 +356,7 @@ namespace DravoTec.WinForms.Statistical
 			{
 				LimitsStatus limitSelected = IsInLimits(e);
 
-				bw = this.statistics.ContainerX.Window;
+				bw = (Control)this.statistics.ContainerX.Window;
 				if
 					(limitSelected == LimitsStatus.Altro)
 					pc = Cursors.Arrow;

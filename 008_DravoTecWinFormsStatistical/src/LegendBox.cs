@@ -478,7 +478,7 @@ namespace DravoTec.WinForms.Statistical
 
 			if( id == CommandId.FontLegend )
 			{
-				this.Font = CommandHandler.GetFont( this.Font );
+				this.Font = Utilities.SelectFont( this.Font );
 			}
 		}
 

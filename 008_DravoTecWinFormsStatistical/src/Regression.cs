@@ -35,7 +35,7 @@ namespace DravoTec.WinForms.Statistical
             this.statistics = owner;
             // The scatter gallery object is fetched once here. Paint uses it for the points, so
             // Paint requires Attach to have been called.
-            this.scatterGallery = owner.ContainerX.GetGalleryObj(Galleries.Gallery.Scatter);
+            this.scatterGallery = owner.ContainerX.GetGalleryObj(DravoTec.WinForms.Gallery.Scatter);
         }
 
         #region IPersistable Members

@@ -62,14 +62,14 @@ namespace DravoTec.WinForms.Statistical
 			ucStudy.ShowLabel = true;
 		}
 
-		internal virtual void SetStatistics(Statistics stats)
+		internal virtual void Attach(Statistics stats)
 		{
 			this.stats = stats;
 
 			// set labels
 			lclStudy.Text = stats.ResourceString("lcl");
 			ucStudy.Text = stats.ResourceString("ucl");
-		}	// SetStatistics
+		}	// Attach
 
 		void IPersistable.Serialize(bool doSer, DravoTec.WinForms.Internal.IPersistBase ipb)
 		{
@@ -619,11 +619,11 @@ namespace DravoTec.WinForms.Statistical
 		public ProportionChart()
 		{}
 
-		internal override void SetStatistics(Statistics stats)
+		internal override void Attach(Statistics stats)
 		{
-			base.SetStatistics (stats);
+			base.Attach (stats);
 			BaseGallery = stats.ContainerX.GetGalleryObj(Gallery.Lines);
-		}	// SetStatistics
+		}	// Attach
 
 		int IGalleryType.GetNumSeries(int groupIndex)
 		{

@@ -152,13 +152,17 @@ namespace DravoTec.WinForms.Statistical
 					container.AddBar(m_legendbox, false);
 
 				if (m_legendbox != null)
-					m_legendbox.Attach(this);
+					m_legendbox.Initialize(this);
 
 				UpdateActualCalculators();
 
+				// Studies (also those read from a file) take this extension again.
+				if (m_studies != null)
+					m_studies.SetStatistics(this);
+
 				if (my_Initialized)
 				{
-					m_gallery.Merge(m_chart.Extensions, this);
+					m_gallery.__AttachExisting(m_chart.Extensions, this);
 
 					InitCommands(m_chart.Commands);
 					my_Initialized = false;
@@ -269,7 +273,7 @@ namespace DravoTec.WinForms.Statistical
 			AddTools();
 			UpdateTools();
 
-			m_gallery.Attach();
+			m_gallery.Attach(this);
 
 			return false; //just update
 		}
@@ -517,7 +521,7 @@ namespace DravoTec.WinForms.Statistical
 			{
 				// A cloned instance merges galleries and initializes commands on its next Attach,
 				// instead of using a plain gallery attach.
-				if ((pBinder.Flags & PersistFlags.Clone) != 0)
+				if ((pBinder.Flags & PersFlags.Clone) != 0)
 					my_Initialized = true;
 
 				m_actualcalculators = m_rawcalculators;
@@ -546,7 +550,7 @@ namespace DravoTec.WinForms.Statistical
 			if (m_studies != null) m_studies.Recalculate();
 
 			if (m_legendbox != null)
-				m_legendbox.UpdateData(true); //series selection change
+				m_legendbox.Repaint(true); //series selection change
 
 			ValuesRecalculated();
 			this.OnDataChanged(EventArgs.Empty); //notify back
@@ -795,14 +799,14 @@ namespace DravoTec.WinForms.Statistical
 					if (PassesMimimumProperties())
 						m_chart.Gallery = DravoTec.WinForms.Gallery.Bar;
 
-					m_gallery.Dispose(m_chart.Extensions);
+					m_gallery.__ClearExtensions(m_chart.Extensions);
 					m_chart.Extensions.Remove(this);
 				}
 				if (value != null)
 				{
 					value.Extensions.Add(this);
-					m_gallery.Merge(value.Extensions);
-					m_gallery.Attach();
+					m_gallery.__InitExtensions(value.Extensions);
+					m_gallery.Attach(this);
 				}
 			}
 			get
@@ -904,7 +908,7 @@ namespace DravoTec.WinForms.Statistical
 			{
 				m_selectedseries = value;
 				if (m_legendbox != null)
-					m_legendbox.UpdateData(true); //series selection change
+					m_legendbox.Repaint(true); //series selection change
 			}
 			get
 			{
@@ -946,8 +950,8 @@ namespace DravoTec.WinForms.Statistical
 					attributes = null;
 				else
 					m_chart.Gallery = DravoTec.WinForms.Gallery.Bar;
-				m_gallery.Dispose(m_chart.Extensions);
-				m_gallery.Merge(m_chart.Extensions);
+				m_gallery.__ClearExtensions(m_chart.Extensions);
+				m_gallery.__InitExtensions(m_chart.Extensions);
 				if (attributes != null)
 					m_chart.GalleryAttributes = attributes;
 			}
@@ -1133,7 +1137,7 @@ namespace DravoTec.WinForms.Statistical
 			if (!my_AutoSelectSeries)
                 return;
 
-			if ((e.Mode & HighlightMode.AutoMode) != 0)
+			if ((e.Mode & DravoTec.WinForms.Internal.Highlight.HighlightModes.AutoMode) != 0)
 			{
 				SeriesPointInfo info = new SeriesPointInfo();
 

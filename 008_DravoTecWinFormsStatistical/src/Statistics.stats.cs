@@ -17,15 +17,14 @@ namespace DravoTec.WinForms.Statistical
 		}
 
 		/// <summary>
-		/// Called when the set of studies changes: every study recomputes its display against
-		/// the current calculators, then the legend box and the chart are repainted.
+		/// Called when the set of studies changes (an added study has already computed itself on
+		/// attach; a removed one has taken its elements off the chart): the legend box measures
+		/// its entries again and the chart is repainted.
 		/// </summary>
 		internal void InvalidateStudies()
 		{
-			if (m_studies != null)
-				m_studies.Recalculate();
 			if (m_legendbox != null)
-				m_legendbox.UpdateData(true);
+				m_legendbox.Repaint(true);
 			ValuesRecalculated();
 		}
 

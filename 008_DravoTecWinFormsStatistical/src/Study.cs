@@ -208,7 +208,7 @@ namespace DravoTec.WinForms.Statistical
 				return;
 
 			if (_stat.ShouldSerializLegendBox())
-				_stat.LegendBox.Refresh();
+				_stat.LegendBox.FullRepaint();
 
 			if (_stat.Ambient != null)
 				_stat.Ambient.Repaint();
@@ -302,7 +302,7 @@ namespace DravoTec.WinForms.Statistical
 
 			// Adding a study turns on the legend box whenever it is serialized.
 			if (_stat.ShouldSerializLegendBox())
-				_stat.LegendBox.Enabled = true;
+				_stat.LegendBox.Visible = true;
 
 			UpdateValue();
 		}

@@ -9,10 +9,13 @@ namespace DravoTec.WinForms.Statistical
 		/// <summary>
 		/// Invoked when the study leaves its statistics object (removed from the collection, or
 		/// the extension detached); studies that add elements to the chart take them off here.
+		/// The study stays inert until it is attached again (StudiesCollection.SetStatistics on
+		/// the extension's next attach).
 		/// </summary>
 		internal virtual void Detach()
 		{
 			Repaint();
+			_stat = null;
 		}
 
 		/// <summary>

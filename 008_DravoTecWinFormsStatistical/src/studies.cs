@@ -73,7 +73,7 @@ namespace DravoTec.WinForms.Statistical {
 			this.DetachFromChart();
 			if (this.stats != null) {
 				if (this.stats.ShouldSerializLegendBox()) {
-					this.stats.LegendBox.ObjectVisible = true;
+					this.stats.LegendBox.Visible = true;
 				}
 				this.stats.InvalidateStudies();
 			}

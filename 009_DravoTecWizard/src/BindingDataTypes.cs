@@ -17,7 +17,6 @@ using System.ComponentModel.Design;
 using System.Windows.Forms;
 using System.Xml;
 using DravoTec.WinForms;
-using DravoTec.WinForms.DataBinding;
 
 namespace DravoTec.Wizard
 {
@@ -279,6 +278,12 @@ namespace DravoTec.Wizard
             int ICollection.Count
             {
                 get { return this.arrayList.Count; }
+            }
+
+            /// <summary>The number of pages, for callers that hold the collection itself.</summary>
+            public int GetCount()
+            {
+                return this.arrayList.Count;
             }
 
             public void CopyTo(Array array, int index)

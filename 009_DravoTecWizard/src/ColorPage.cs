@@ -14,7 +14,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using ContentAlignment = System.Drawing.ContentAlignment;
-using DravoTec.WinForms.Serialization;
 using System.Xml;
 using DravoTec.WinForms.Internal;
 using Drawing_Region = System.Drawing.Region;

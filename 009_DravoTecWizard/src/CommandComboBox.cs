@@ -163,7 +163,21 @@ namespace DravoTec.Wizard
 		}
 		
 		internal DrawItemCmdEventArgs CreateDrawItemArgs(DrawItemEventArgs e,Font font,int cmdIndex) {
-			return new DrawItemCmdEventArgs(e.Graphics,font,e.Bounds,e.Index,e.State,cmdIndex,0);
+			return new DrawItemCmdEventArgs(e.Graphics,font,e.Bounds,e.Index,ToCmdState(e.State),cmdIndex,0);
+		}
+
+		/// <summary>
+		/// The command painter's item state for a list item's draw state.
+		/// </summary>
+		static DrawItemCmdState ToCmdState(DrawItemState state) {
+			DrawItemCmdState cmdState = DrawItemCmdState.None;
+			if ((state & DrawItemState.ComboBoxEdit) != 0)
+				cmdState |= DrawItemCmdState.ComboBoxEdit;
+			if ((state & (DrawItemState.Disabled | DrawItemState.Grayed)) != 0)
+				cmdState |= DrawItemCmdState.Disabled;
+			if ((state & DrawItemState.Selected) != 0)
+				cmdState |= DrawItemCmdState.Selected;
+			return cmdState;
 		}
 		
 		internal MeasureItemCmdEventArgs CreateMeasureItemArgs(MeasureItemEventArgs e,Font font,int cmdIndex,int itemIndex) {

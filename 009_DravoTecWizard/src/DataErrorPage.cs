@@ -153,6 +153,14 @@ namespace DravoTec.Wizard {
 		}
 
 		/// <summary>
+		/// The error page ends the path: there is no page after it and the state stays as it is.
+		/// </summary>
+		IWizardPage IWizardPage.Next(ref object state, PageInfo pageInfo)
+		{
+			return null;
+		}
+
+		/// <summary>
 		/// Gets or sets the error description text.
 		/// </summary>
 		public string ErrorDescription {

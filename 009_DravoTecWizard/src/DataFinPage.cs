@@ -11,9 +11,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using DravoTec.WinForms.DataGridControl.GridHelpers;
 using DravoTec.WinForms;
-using DravoTec.Wizard.Helpers;
 using System.ComponentModel;
 using System.Data;
 using DravoTec.WinForms.Internal;

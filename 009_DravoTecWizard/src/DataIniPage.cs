@@ -11,7 +11,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 using DravoTec.WinForms;
-using DravoTec.WinForms.Data;
 
 namespace DravoTec.Wizard
 {

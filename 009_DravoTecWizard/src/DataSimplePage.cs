@@ -6,7 +6,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using DravoTec.WinForms;
-using DravoTec.WinForms.Data;
 using System.ComponentModel;
 
 namespace DravoTec.Wizard

@@ -16,7 +16,6 @@ using System.Data;
 using System.Xml;
 using DravoTec.Designer;
 using DravoTec.WinForms;
-using DravoTec.WinForms.Data;
 using DravoTec.WinForms.DataProviders;
 using DravoTec.WinForms.Internal;
 namespace DravoTec.Wizard

@@ -523,7 +523,7 @@ namespace DravoTec.Wizard
             {
                 // True when the chart's random-data style includes the StockCurve flag; in that
                 // case, as when ForceXValues is set, no "None Selected" entry is offered.
-                bool bRandom = ((m_chart.RandomData.Style & DravoTec.WinForms.Style.RandomData.StockCurve) == DravoTec.WinForms.Style.RandomData.StockCurve);
+                bool bRandom = ((m_chart.RandomData.Style & RandomDataStyles.StockCurve) == RandomDataStyles.StockCurve);
                 ComboBox comboBox = new ComboBox();
                 bool bSelected = false;
                 if (!ForceXValues && !bRandom)
@@ -722,7 +722,7 @@ namespace DravoTec.Wizard
                 // Looks up the property flags of the chart's current gallery and tests the
                 // DesignerMaterial bit. PrepareXAxisCtrl uses the result to choose between "X-Axis
                 // Labels:" and "Labels:".
-                return (((GalleryProperties)galleryAttributes.GetProperties((int)m_chart.Gallery) & GalleryProperties.DesignerMaterial) != (GalleryProperties) 0);
+                return ((galleryAttributes.GetProperties((int)m_chart.Gallery) & GalleryProp.Axis) != (GalleryProp) 0);
             }
         }
 

@@ -431,7 +431,7 @@ namespace DravoTec.Wizard
 
 			XmlNodeList typeNodes = this.m_nGallery.ChildNodes;
 			this.m_API.ResetState();
-			this.m_API.SetBasePath(wizardForm.WizardPath);
+			this.m_API.FolderPath = wizardForm.WizardPath;
 			this.m_API.BuildAssembly(typeNodes, pageNode, wizardForm);
 			// Only TYPE children become combo entries. LoadStripImage may append a type's external
 			// icons to the shared strip, replacing m_imgTypesStrip.

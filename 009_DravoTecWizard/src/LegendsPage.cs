@@ -30,9 +30,9 @@ namespace DravoTec.Wizard
         Wizard m_wizard;
         internal Chart chart;
         /// <summary>
-        /// The legend box, seen through IDockableBar for its visibility, dock side and border.
+        /// The legend box, seen as a DockableBar for its visibility, dock side and border.
         /// </summary>
-        IDockableBar m_dockableBar;
+        DockableBar m_dockableBar;
 
         void IWizardPage.Init(Wizard sender, PageInfo info)
         {

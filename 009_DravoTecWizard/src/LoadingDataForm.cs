@@ -12,7 +12,6 @@ namespace DravoTec.Wizard {
 	using DravoTec.Designer;
 	using DravoTec.WinForms;
 	using DravoTec.WinForms.Adornments;
-	using DravoTec.WinForms.Data;
 
 	internal class LoadingDataForm : Form {
 		EventHandler onCanceled;

@@ -49,7 +49,7 @@ namespace DravoTec.Wizard {
 			Brush backBrush,
 			Brush foreBrush,
 			bool alignToRight ) {
-				DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
+				System.Windows.Forms.DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
 				this.PaintBackgroundIfNeeded (g, dataGrid.ClientRectangle, bounds, rowNum);
 				object value = this.GetColumnValueAtRow(source, rowNum);
 				// The text rectangle is computed first so DrawSeriesSymbol can move it past the
@@ -160,8 +160,8 @@ namespace DravoTec.Wizard {
 		/// first row (negative Row), and clicks made before Edit has set Source.
 		/// </summary>
 		public void HandleMouseUp (object sender, MouseEventArgs e) {
-				DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
-				DataGrid.HitTestInfo hitInfo = dataGrid.HitTest (new Point (e.X, e.Y));
+				System.Windows.Forms.DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
+				System.Windows.Forms.DataGrid.HitTestInfo hitInfo = dataGrid.HitTest (new Point (e.X, e.Y));
 				if (!anyColumnClick && hitInfo.Column != ColumnNum)
 					return;
 				if (hitInfo.Row < 0)
@@ -247,7 +247,7 @@ namespace DravoTec.Wizard {
 			Brush backBrush,
 			Brush foreBrush,
 			bool alignToRight) {
-				DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
+				System.Windows.Forms.DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
 				bool lineToRight = dataGrid.CurrentRowIndex == rowNum;
 
 				PaintBackgroundIfNeeded (g, dataGrid.ClientRectangle, bounds, rowNum);
@@ -294,7 +294,7 @@ namespace DravoTec.Wizard {
 			Brush backBrush,
 			Brush foreBrush,
 			bool alignToRight) {
-				DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
+				System.Windows.Forms.DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
 				string text = this.GetColumnValueAtRow(source, rowNum).ToString();
 				PaintBackgroundIfNeeded (g, dataGrid.ClientRectangle, bounds, rowNum);
 				Rectangle textRect = DataGridTextBoxColumnBase.GetEditorBounds(bounds, RowHeight);
@@ -509,7 +509,7 @@ namespace DravoTec.Wizard {
 			Brush backBrush,
 			Brush foreBrush,
 			bool alignToRight) {
-				DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
+				System.Windows.Forms.DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
 				string str = this.GetColumnValueAtRow(source, rowNum).ToString();
 				PaintBackgroundIfNeeded (g, dataGrid.ClientRectangle, bounds, rowNum);
 				Rectangle cellRect = DataGridTextBoxColumnBase.GetEditorBounds(bounds, ComboHeight);
@@ -573,7 +573,7 @@ namespace DravoTec.Wizard {
 			Brush backBrush,
 			Brush foreBrush,
 			bool alignToRight) {
-				DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
+				System.Windows.Forms.DataGrid dataGrid = this.DataGridTableStyle.DataGrid;
 				string value = this.GetColumnValueAtRow(source, rowNum).ToString();
 				PaintBackgroundIfNeeded (g, dataGrid.ClientRectangle, bounds, rowNum);
 				Rectangle cellRect = DataGridTextBoxColumnBase.GetEditorBounds(bounds, ComboHeight);

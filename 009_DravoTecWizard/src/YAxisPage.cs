@@ -11,7 +11,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using DravoTec.WinForms.Data;
 using DravoTec.WinForms.Internal.Highlight;
 using DravoTec.WinForms;
 using DravoTec.Wizard.HelperControls;

@@ -20,5 +20,11 @@ namespace DravoTec.WinForms
 		Rectangle = Internal,
 		// The bar is separated by the parent frame's edge on the side facing the chart.
 		Parent = External,
+		// Names the statistical extension (008) uses.
+		Top = Internal,
+		// Names the wizard's legend page (009) uses.
+		Single = Internal,
+		Edged = External,
+		Sunken = 3,
 	}
 }

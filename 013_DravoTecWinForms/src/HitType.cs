@@ -87,5 +87,10 @@ namespace DravoTec.WinForms
 		Annotation = Other,
 		Type_Link = Point,
 		Scrollbar = Scroll,
+		// Names the statistical extension (008) uses.
+		Bar = Point,
+		AreaLegendBox = LegendBox,
+		// Name the wizard (009) uses.
+		Nothing = None,
 	}
 }

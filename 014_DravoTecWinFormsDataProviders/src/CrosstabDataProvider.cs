@@ -423,7 +423,8 @@ namespace DravoTec.WinForms.DataProviders
             set
             {
                 // Setting -1 rewinds the source and clears the state of the last pass. columnMap
-                // is cleared by PostColumnItems instead.
+                // is cleared by PostColumnItems instead. The chart rewinds after TransformFieldMap,
+                // so the field classification (useFrom) is kept.
                 if ((value==-1) && (this.sourceDataProvider != null))
                 {
                     this.sourceDataProvider.Position=-1;
@@ -435,12 +436,10 @@ namespace DravoTec.WinForms.DataProviders
                     this.pointIndex=-1;
                     this.seriesIndex=-1;
                     this.xValueMap=new Hashtable();
+                    this.pointMap=new Hashtable();
 
                     this.hasNullSeries=false;
                     this.hasNullValue=false;
-                    // useFrom becomes true again only through classifyFields, so TransformFieldMap
-                    // has to run after a rewind.
-                    this.useFrom=false;
                 }
             }
         }
@@ -703,8 +702,9 @@ namespace DravoTec.WinForms.DataProviders
             valueHeadingFound = false;
             rowHeadingFound = false;
 
-            // Only this pass turns useFrom on. A missing row heading, column heading or value
-            // field throws, and a from-value field is optional.
+            // Only this pass sets useFrom, from the map just given. A missing row heading, column
+            // heading or value field throws, and a from-value field is optional.
+            this.useFrom=false;
             foreach (FieldMap field in this.sourceFieldMapping)
             {
                 switch (field.Usage) 

@@ -56,8 +56,9 @@ namespace DravoTec.WinForms.DataProviders
 						continue;
 					}
 					// Throws if an inner list is empty; with entries, the first non-null value
-					// decides the type and an all-null list keeps the first entry's type.
-					type2 = column[0].GetType();
+					// decides the type and an all-null list keeps the first entry's type (DBNull
+					// for a null entry).
+					type2 = (column[0] ?? DBNull.Value).GetType();
 					foreach (object value in column)
 					{
 						if (value == DBNull.Value || value == null)

@@ -200,9 +200,12 @@ namespace DravoTec.WinForms.Galleries
 				double dPoint = Math.Abs(pm.m_dMarkerValue);
 				treeMapParams.Sum = dPoint;
 
-				// empty and hidden points take no area
+				// empty and hidden points take no area; the cursor still moves on to the next point
 				if (treeMapParams.Sum == 0 || pm.m_hidden)
+				{
+					pm.EndLoop(0, 1);
 					continue;
+				}
 
 				treeMapParams.Ratio = treeMapParams.Sum / treeMapParams.Total;
 
@@ -430,8 +433,9 @@ namespace DravoTec.WinForms.Galleries
         private int width;						// length of the side the row is laid along
 		private int remainingLength;			// length of the row not yet used
 		private bool ascending;
+		private bool rowWide;					// the current row runs across a wide free area
 		private int ser;						// Current series being painted 
-		private IDataArray yArrayData;
+		private double[] yArrayData;			// magnitudes of the drawn (non-empty, visible) points
 		private double aspectRatio;				// area per value unit
 		private int _elementNumber;				// number of all elements to paint
 
@@ -448,11 +452,21 @@ namespace DravoTec.WinForms.Galleries
 		public override void Begin(ref LayoutRegion p, PaintMarkBase pm)
 		{
 			ser = pm.m_currentSeries;
-			yArrayData = pm.m_scaleInfo.m_data.Y;		    // Y data array
+			// Only the points the paint loop draws are laid out, by magnitude, so the element
+			// counter stays in step with the calls to Arrange.
+			IData data = pm.m_scaleInfo.m_data;
+			System.Collections.Generic.List<double> values = new System.Collections.Generic.List<double>();
+			for (int i = 0; i < p.ItemCount; i++)
+			{
+				double value = Math.Abs(data.Y[ser, i]);
+				if (value != 0 && !data.IsHidden(ser, i))
+					values.Add(value);
+			}
+			yArrayData = values.ToArray();
 			// Area per unit of value. For example, a 400x300 plot with a total of 600 gives 200
 			// px² per unit.
 			aspectRatio = p.Area / p.Total;
-			_elementNumber = p.ItemCount;
+			_elementNumber = yArrayData.Length;
 
 			elementCounter = 0;
 			currentRectCount = 0;
@@ -470,18 +484,18 @@ namespace DravoTec.WinForms.Galleries
 		/// </summary>
 		public override void Arrange(ref LayoutRegion p)
 		{
-			bool wide = p.Remaining.Width > p.Remaining.Height;
 			int length;
 
 			// A new row begins once every point counted for the current row has been placed.
 			if (elementCounter - rowStart >= currentRectCount)
 			{
 				// start a new row along the shorter side
+				rowWide = p.Remaining.Width > p.Remaining.Height;
 				rowStart = elementCounter;
 				ascending = p.Ascending;
 				currentRectCount = LayoutRow(elementCounter, p.Remaining);
 
-				if (wide)
+				if (rowWide)
 				{
 					p.Slice.Width = currentRectDrawingLength;
 					if (ascending)
@@ -513,6 +527,7 @@ namespace DravoTec.WinForms.Galleries
 				// rectangles of the row are measured.
 				remainingLength = width;
 			}
+			bool wide = rowWide;
 
 			length = StripSize(elementCounter, elementCounter - rowStart, currentRectCount);
 
@@ -547,11 +562,21 @@ namespace DravoTec.WinForms.Galleries
 
 			elementCounter++;
 
-			// The row is taken off the free area when all its points are placed. It is also taken
-			// off when the next point is the last one, because that point fills Remaining
-			// directly.
-			if (elementCounter - rowStart < currentRectCount && elementCounter != p.ItemCount - 1)
+			// The row is taken off the free area when all its points are placed. The next point
+			// being the last one also ends the row here, because that point fills Remaining
+			// directly: Remaining is then the rest of this row, or the area beyond it.
+			if (elementCounter - rowStart < currentRectCount && elementCounter != _elementNumber - 1)
 				return;
+
+			// The last point belongs to this row: the free area becomes the rest of the row.
+			if (elementCounter - rowStart < currentRectCount)
+			{
+				if (wide)
+					p.Remaining = new Rectangle(p.Slice.X, ascending ? position : p.Remaining.Top, currentRectDrawingLength, remainingLength);
+				else
+					p.Remaining = new Rectangle(ascending ? position : p.Remaining.Left, p.Slice.Y, remainingLength, currentRectDrawingLength);
+				return;
+			}
 
 			// the row is complete - take it off the remaining area
 			if (wide)
@@ -647,6 +672,12 @@ namespace DravoTec.WinForms.Galleries
 				currentRectDrawingLength = (int)thickness;
 				best = ratio;
 				count++;
+			}
+			// Every remaining point fits in this row: it is the last row and fills the free area.
+			if (start + count > _elementNumber)
+			{
+				count = _elementNumber - start;
+				currentRectDrawingLength = area.Width > area.Height ? area.Width : area.Height;
 			}
 			return count;
 		}

@@ -27,7 +27,7 @@ namespace ValnoVo
 			if (m_vf == null || m_vf.Length == 0)
 			{
 				// auto-discover fields
-				DravoTec.WinForms.FieldMapCollection fields = dp.ur.DataSourceSettings.Fields;
+				DravoTec.WinForms.FieldMapCollection fields = dp.m_chart.DataSourceSettings.Fields;
 				// An empty map is filled from the schema first, so the discovery below sees the
 				// schema's fields.
 				if (fields.Count == 0)
@@ -102,7 +102,7 @@ namespace ValnoVo
 				{
 					object oVal = oCurr;
 					ValnoVo.Data.IDataSourceBinding da = info.DataSource as ValnoVo.Data.IDataSourceBinding;
-					if (da != null) oVal = da.a(oVal);
+					if (da != null) oVal = da.GetValue(oVal);
 					dVal = Convert.ToDouble(oVal);
 					points[0, gHelper.Index] = dVal;
 				}

@@ -446,7 +446,7 @@ namespace ValnoVo
         {
             // previousIndex is -1 when there was no earlier item. This notification uses bi before
             // it is replaced below.
-            if (!info.Configure && previousIndex != -1 && info.Items[previousIndex].m() != null)
+            if (!info.Configure && previousIndex != -1 && info.Items[previousIndex].LastError != null)
             {
                 bi.ShowErrorChanged();
             }
@@ -470,7 +470,7 @@ namespace ValnoVo
             // Configure mode stops here, after the control has been arranged and focused.
             if (info.Configure) return;
 
-            if (info.Items[index].m() != null)
+            if (info.Items[index].LastError != null)
             {
                 bi.ShowErrorChanged();
             }

@@ -24,7 +24,7 @@ namespace ValnoVo {
   /// or map, handles drill-down with a back stack, real-time appends, error display and dragging of
   /// floating gadgets.
   /// </summary>
-  internal class ChartInfo : BaseInfo, IFileDialog {
+  internal partial class ChartInfo : BaseInfo, IFileDialog {
     const int WM_MOUSEMOVE = 0x200;
     const int WM_LBUTTONDOWN = 0x201;
     const int CrosstabStyle = 2048;
@@ -64,7 +64,7 @@ namespace ValnoVo {
     internal Chart m_chart;
     PointAttributes m_pointAttributes;
     MemoryStream m_resetStream;
-    SmartSettings m_supportedOptions;
+    internal SmartSettings m_supportedOptions;
     bool m_labelTimeCount;
     DravoTec.WinForms.Internal.IDataProvider m_dataProvider;
     int m_lastSeries;
@@ -133,7 +133,7 @@ namespace ValnoVo {
       writer.Start(m_chart, "DravoTec.PS", VersionFlags);
       PersistBaseWrapper wp = new PersistBaseWrapper(writer, save);
       if (save) {
-        wp.SetSecureText(m_secureText);
+        ((IPersistWrapper)wp).SecureText = m_secureText;
       }
       SerializeCore(save, wp, true, formatReader, default(SerializeFlags));
       // On load, point attributes are reset and the chart is reset to the default template before
@@ -926,7 +926,7 @@ namespace ValnoVo {
         m_lastReadData = DateTime.Now;
         m_dataProvider = dp;
       } else if (binding != null) {
-        binding.SetChanged(false);
+        binding.SetEnabled(false);
       }
 
       DataSourceSettings settings = m_chart.DataSourceSettings;
@@ -995,7 +995,7 @@ namespace ValnoVo {
       List<ItemChangedHandler> specs = GetAttrSpecs(args, tipFields, null);
       InvokeDataHandlers(args, specs);
       if (binding != null && (flag & ChartParts.Shadows) == 0) {
-        binding.Attach(this, m_chart);
+        binding.Browse(this, m_chart);
       }
 
       // m_maxY2Usage is saved and restored around ChartHolder.Start so HasSeparatedSlices keeps

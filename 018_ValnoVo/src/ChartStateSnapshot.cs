@@ -32,7 +32,8 @@ namespace ValnoVo
         private List<AxisState> axesX;
         private List<AxisState> axesY;
         private Chart chart;
-        private TitleDockable[] extraTitles;
+        private ChartInfo p;
+        private Title[] extraTitles;
         private bool antialiasing;
         private ChartStyles extraStyle;
         private bool thumbnail;
@@ -56,7 +57,7 @@ namespace ValnoVo
             int titleCount = chart.Titles.Count;
             if (titleCount > 0)
             {
-                TitleDockable title = chart.Titles[0];
+                Title title = chart.Titles[0];
                 // A title font that was never set explicitly is saved as null. Restoring assigns
                 // null back, so the title again uses its default font.
                 if (title.ShouldSerializeFont())
@@ -71,7 +72,7 @@ namespace ValnoVo
                 {
                     // All titles after the first are saved here because thumbnail mode removes
                     // them. Restore adds them back in this order.
-                    this.extraTitles = new TitleDockable[titleCount - 1];
+                    this.extraTitles = new Title[titleCount - 1];
                     for (int index = 1; index < titleCount; index++)
                     {
                         this.extraTitles[index - 1] = chart.Titles[index];
@@ -131,14 +132,14 @@ namespace ValnoVo
             }
             if (this.chart.Titles.Count > 0)
             {
-                TitleDockable title = this.chart.Titles[0];
+                Title title = this.chart.Titles[0];
                 // Disposes the 8 pt title font created in thumbnail mode before putting the saved
                 // font back.
                 title.Font.Dispose();
                 title.Font = this.savedTitleFont;
                 if (this.extraTitles != null)
                 {
-                    TitleDockable[] titles = this.extraTitles;
+                    Title[] titles = this.extraTitles;
                     for (int index = 0; index < titles.Length; index++)
                     {
                         // Re-added titles follow the first title, so the original title order
@@ -217,7 +218,7 @@ namespace ValnoVo
             int titleCount = this.chart.Titles.Count;
             if (titleCount > 0)
             {
-                TitleDockable title = this.chart.Titles[0];
+                Title title = this.chart.Titles[0];
                 // A new 8 pt font is created here each time. Restore disposes whatever font the
                 // first title holds.
                 title.Font = new Font(title.Font.Name, 8F);
@@ -278,7 +279,7 @@ namespace ValnoVo
             }
             this.chart.PostPaint += new CustomPaintEventHandler(this.OnPostPaint);
             this.chart.Zoom = false;
-            if (this.p.IsMapEnabled())
+            if (this.p.IsMapEnabled)
             {
                 this.chart.Antialiasing = false;
             }
@@ -341,7 +342,7 @@ namespace ValnoVo
             Font font = this.chart.Font;
             Graphics graphics = e.Graphics;
             string label;
-            if ((this.p.uv & SmartSettings.AxisLabels) != 0)
+            if ((this.p.m_supportedOptions & SmartSettings.AxisLabels) != 0)
             {
                 label = ChartInfo.FormatAxisLabel(axisY, value, value, null);
             }
@@ -364,7 +365,7 @@ namespace ValnoVo
             {
                 return;
             }
-            if ((this.p.uv & SmartSettings.AxisLabels) != 0)
+            if ((this.p.m_supportedOptions & SmartSettings.AxisLabels) != 0)
             {
                 label = ChartInfo.FormatAxisLabel(axisY2, value, value, null);
             }

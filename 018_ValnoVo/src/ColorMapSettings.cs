@@ -58,7 +58,7 @@ namespace ValnoVo {
 			get {
 				// Returns true only with exactly one series, or with two or more series and a data
 				// source without data; zero series returns false.
-				int count = this.m_chartInfo.ur.Series.Count;
+				int count = this.m_chartInfo.m_chart.Series.Count;
 				if (count == 0)
 					return false;
 				if (count <= 1)
@@ -86,7 +86,9 @@ namespace ValnoVo {
 			}
 			if (globalInfo.Configure)
 			{
-				chart.LegendBox.ItemAttributes[chart.Series].Visible = false;
+				LegendItemAttributes seriesItems = new LegendItemAttributes();
+				seriesItems.Visible = false;
+				chart.LegendBox.ItemAttributes[chart.Series] = seriesItems;
 			}
 			this.m_mapColor = chart.Series[0].Color;
 			ColorBlender colorBlender = null;
@@ -103,7 +105,7 @@ namespace ValnoVo {
 			{
 				this.m_mapColor = this.m_colorTo;
 			}
-			a3 shadeGenerator = new a3(this.m_mapColor, steps);
+			ColorFader shadeGenerator = new ColorFader(this.m_mapColor, steps);
             Axis axis = chart.AxisY;
 			// Splits the Y axis range into equal bands, e.g. Min 0, Max 100, 5 steps gives 0-20,
 			// 20-40 up to 80-100.
@@ -140,7 +142,7 @@ namespace ValnoVo {
 				}
 				if (colorBlender == null)
 				{
-					conditionalAttributes.Color = shadeGenerator.a();
+					conditionalAttributes.Color = shadeGenerator.NextColor();
 				}
 				else
 				{

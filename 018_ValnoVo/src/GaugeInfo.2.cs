@@ -23,7 +23,7 @@ namespace ValnoVo
         /// digital kinds use a 180 by 108 shape (vertical swapped to 108 by 180). Unlisted kinds
         /// fall back to the base size.
         /// </summary>
-        public override System.Drawing.Size DefaultSize2
+        public override System.Drawing.Size DefaultSize
         {
             get
             {

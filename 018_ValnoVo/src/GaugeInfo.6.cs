@@ -7,12 +7,8 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.ComponentModel.Design;
 using DravoTec.WinForms.Gauge.Primitives;
-using DravoTec.Base.Primitives;
 using DravoTec.WinForms.Gauge.Internal;
-using DravoTec.WinForms.Adornments.Primitives;
 using DravoTec.WinForms.Adornments;
-using DravoTec.WinForms.Base;
-using DravoTec.Base;
 using System.Reflection;
 
 namespace ValnoVo
@@ -466,7 +462,7 @@ namespace ValnoVo
                             // The colour tables are all indexed by the same palette index. Each
                             // must have an entry for every index FindPaletteIndex can return, or
                             // this throws IndexOutOfRangeException.
-                            return GaugeInfo.PaletteColors()[
+                            return GaugeInfo.PaletteColors[
                                 this.paletteIndex];
                         }
                     case ElementColor.DataColorAlt:

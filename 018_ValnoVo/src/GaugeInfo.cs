@@ -82,14 +82,14 @@ namespace ValnoVo
 			// Data is pushed directly only when no binding exists or the binding is not already
 			// notifying; otherwise the subscription delivers values and a direct add would apply
 			// the same value twice.
-			if( binding == null || !binding.IsNotifying() )
+			if( binding == null || !binding.IsEnabled )
 			{
 				this.AddData( data );
 			}				
 			
 			if( binding != null )
 			{
-				binding.Subscribe( this, this.gauge );
+				binding.Browse( this, this.gauge );
 			}
 		}
 
@@ -113,14 +113,14 @@ namespace ValnoVo
 			{
 			    if (m_dataInfo != null)
 			    {
-                    m_dataInfo.SetError(true, string.Format(Resources.CannotConvertToNumber, dataToAdd.ToString()));
+                    m_dataInfo.SetLabel(true, string.Format(Resources.CannotConvertToNumber, dataToAdd.ToString()));
                 }
 			}
 			catch( InvalidCastException )   // some bool or DateTime column, for instance
 			{
 			    if (m_dataInfo != null)
 			    {
-                    m_dataInfo.SetError(true, string.Format(Resources.CannotConvertToNumber, dataToAdd.ToString()));
+                    m_dataInfo.SetLabel(true, string.Format(Resources.CannotConvertToNumber, dataToAdd.ToString()));
                 }
 			}
 		}
@@ -276,7 +276,7 @@ namespace ValnoVo
 		
 		#endregion
 		
-		public override string TemplateName
+		public override string Identifier
 		{
 			get
 			{
@@ -338,7 +338,7 @@ namespace ValnoVo
 		
 		#region Export/Import Template
 		
-        protected override void ExportTemplateCore( System.IO.Stream stream, TemplateFlags flags )
+        protected override void ExportTemplateCore( System.IO.Stream stream, SerializeFlags flags )
 		{
 		    this.gauge.Export( FileFormat.Xml, stream );
 		}
@@ -368,11 +368,11 @@ namespace ValnoVo
 
 		}
 
-        protected override void ImportTemplateCore( System.IO.Stream stream, TemplateFlags flags  )		
+        protected override void ImportTemplateCore( System.IO.Stream stream, SerializeFlags flags  )		
 		{
 			// Only bitmap templates carry a gauge type to switch to before the XML import; a
 			// differing type rebuilds the gauge first.
-			if( (flags & TemplateFlags.IsBitmap) != 0 )
+			if( (flags & SerializeFlags.IsBitmap) != 0 )
 			{
 				GaugeType type = this.gaugeType;
 				
@@ -494,7 +494,7 @@ namespace ValnoVo
 		    {				
 				// Without a template the gauge starts with the BlackForest palette and style 0.
 				this.ApplyPalette( "BlackForest" );
-				this.Style2 = 0;
+				this.Style = 0;
 			}
 			
 		}
@@ -512,7 +512,7 @@ namespace ValnoVo
 		
 		#region Overrides from BaseInfo
 		
-		public override bool SupportsCustomizer
+		public override bool TransparentInSidebar
 		{
 			get
 			{
@@ -520,7 +520,7 @@ namespace ValnoVo
 			}
 		}
 		
-		public override bool IsCustomizable
+		public override bool ChangeMask
 		{
 			get
 			{
@@ -528,7 +528,7 @@ namespace ValnoVo
 			}
 		}
 		
-		public override bool IsModified
+		public override bool Dirty
 		{
 			get
 			{
@@ -540,7 +540,7 @@ namespace ValnoVo
 			}
 		}
 		
-        public override int Style2
+        public override int Style
         {
     	    get
     	    {

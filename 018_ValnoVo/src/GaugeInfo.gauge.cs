@@ -9,7 +9,6 @@ using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Runtime.CompilerServices;
 using DravoTec.WinForms.Adornments;
-using DravoTec.WinForms.Data;
 using DravoTec.WinForms.Gauge;
 using DravoTec.WinForms.Gauge.Designer;
 using DravoTec.WinForms.Gauge.HitDetection;
@@ -218,9 +217,9 @@ namespace ValnoVo
 			return 64 - 1;
 		}
 
-		public override int GetTitleHeight()
+		public override int SnapshotHeight
 		{
-			return GetDefaultPadding(this.gaugeType);
+			get { return GetDefaultPadding(this.gaugeType); }
 		}
 
 		/// <summary>
@@ -290,7 +289,7 @@ namespace ValnoVo
 			}
 			// An index at or past the ScaleMargin count is reset to 0 before the configuration
 			// uses it.
-			if (this.chartIndex >= this.ScaleMargin())
+			if (this.chartIndex >= this.ScaleMargin)
 				this.chartIndex = 0;
 
 			GaugeInfo.ConfigureGauge(gaugeControl, gt, this.chartIndex, false);
@@ -544,7 +543,7 @@ namespace ValnoVo
 			PersistBaseWrapper2 ssf = new PersistBaseWrapper2(pb, writing);
 
 			if (writing)
-				ssf.SetSecureText(this.m_secureText);
+				((IPersistWrapper) ssf).SecureText = this.m_secureText;
 
 			this.SerializeCore(writing, ssf, true, info, 0);
 

@@ -180,7 +180,7 @@ namespace ValnoVo
 
             if (credentials != null)
             {
-                credential = credentials.GetValue(userName) as PSCredential;
+                credential = credentials[userName] as PSCredential;
 
                 if (credential != null)
                     return credential;

@@ -52,7 +52,9 @@ namespace ValnoVo
         Medium = 3,
         Large = 4,
         Larger = 5,
-        Custom = 6
+        Custom = 6,
+        LargeGadget = Larger,
+        Normal = Custom
     }
 
     [Flags]
@@ -88,6 +90,7 @@ namespace ValnoVo
     [Flags]
     public enum SmartSettings
     {
+        None = 0,
         AxisY = 1,
         Decimals = 2,
         AxisLabels = 4
@@ -112,7 +115,8 @@ namespace ValnoVo
     internal enum Visibility
     {
         Shown = 1,
-        Collapsed = 2
+        Collapsed = 2,
+        Auto = Shown | Collapsed
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace ValnoVo
         void WriteColored(ConsoleColor foreground, ConsoleColor background, string text, OptionFlags options);
         System.Management.Automation.Host.Size WindowSize { get; }
         void WriteLine(string text);
-        bool IsReadable { get; }
+        bool IsReadable();
         void SetReadable(bool value);
     }
 

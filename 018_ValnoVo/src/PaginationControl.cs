@@ -1,5 +1,4 @@
 using DravoTec.WinForms.Internal;
-using ValnoVo.Commands.Properties;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -146,16 +145,16 @@ namespace ValnoVo
             this.activeTabColor = display.GetElementColor((ElementColor)0);
             if (this.isGlass)
             {
-                HsvColor baseColor = HsvColor.a(this.colorizationColor);
-                baseColor.zi = baseColor.zi * baseColor.e / 255.0;
-                baseColor.e = 255;
+                HsvColor baseColor = HsvColor.FromColor(this.colorizationColor);
+                baseColor.Saturation = baseColor.Saturation * baseColor.Alpha / 255.0;
+                baseColor.Alpha = 255;
                 HsvColor darkColor = baseColor;
-                darkColor.d = darkColor.d / 2.0;
-                this.lineColor = darkColor.a();
+                darkColor.Brightness = darkColor.Brightness / 2.0;
+                this.lineColor = darkColor.ToColor();
                 HsvColor lightColor = baseColor;
-                lightColor.zi = lightColor.zi / 2.0;
-                lightColor.d = lightColor.d + 10.0;
-                this.glowColor = lightColor.a();
+                lightColor.Saturation = lightColor.Saturation / 2.0;
+                lightColor.Brightness = lightColor.Brightness + 10.0;
+                this.glowColor = lightColor.ToColor();
             }
             if (this.backgroundColor == Color.Transparent)
             {

@@ -103,7 +103,7 @@ namespace ValnoVo
             if (_value == null)
                 value = null;
             else
-                value = SecretCodec.a(_value);
+                value = SecretCodec.DecryptString(_value);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace ValnoVo
 
         void IPersistWrapper.SerializeSecure(string name, ref string value)
         {
-            registryKey.SetValue(name, SecretCodec.b(value));
+            registryKey.SetValue(name, SecretCodec.EncryptString(value));
         }
     }
 }

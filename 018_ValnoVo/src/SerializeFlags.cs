@@ -22,6 +22,15 @@ namespace ValnoVo
         GroupSettings = 0x200,
         NoFields = 0x400,
         KeepModified = 0x800,
-        PersistData = 0x1000
+        PersistData = 0x1000,
+        NoRealTimeData = 0x2000,
+        NoSound = 0x4000,
+        NoValueLabelText = 0x8000,
+        NoDataSource = 0x10000,
+        Appearance = 0x20000,
+        Colors = 0x40000,
+        Scales = 0x80000,
+        Indicators = 0x100000,
+        IsBitmap = 0x200000
     }
 }

@@ -4,8 +4,6 @@ namespace ValnoVo
    using System.Drawing.Drawing2D;
    using System.Windows.Forms;
 
-   using ValnoVo.Functions;
-   using ValnoVo.MiscHelpers;
 
 
    #region class ToolWindowForm       -      Chart form shown as a tool window 

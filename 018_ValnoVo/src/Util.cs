@@ -164,8 +164,8 @@ namespace ValnoVo
         bool EnterChild(string name);
         bool EnterChildAt(int index);
         void PopState();
-        int ChildCount { get; }
-        bool IsUsingAttributes { get; }
+        int ChildCount();
+        bool IsUsingAttributes();
         void SetUsingAttributes(bool value);
     }
 

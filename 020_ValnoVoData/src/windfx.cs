@@ -16,7 +16,14 @@ namespace ValnoVo.Data
         /// <summary>
         /// Bit flags that may be combined, for example Supported | InSite.
         /// </summary>
-        Supported=1, InSite=2, RefreshOnLoad=4
+        Supported=1, InSite=2, RefreshOnLoad=4,
+        None = 0,
+        Enabled = Supported,
+        InPlace = InSite,
+        UpOnError = InSite,
+        Grouped = 8,
+        NoTooltips = 0x10,
+        ConfigureMode = 0x20
     }
 
     public delegate void ExceptionHandler(object sender, Exception exception);

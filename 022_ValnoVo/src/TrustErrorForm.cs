@@ -25,27 +25,27 @@ namespace ValnoVo {
                 m_btnClose.Text = "Close";
             }
             if (A_0 == SignatureStatus.Unsigned) {
-                this.m_labelError.Text = PresenterResources.TrustError_NoSignature;
-                this.m_labelExtra.Text = PresenterResources.TrustError_NoSignatureExtra;
+                this.m_labelError.Text = Resources.TrustError_NoSignature;
+                this.m_labelExtra.Text = Resources.TrustError_NoSignatureExtra;
                 // Only the Unsigned case shows the publisher in bold.
                 this.m_labelPublisher.Font = new Font(this.m_labelPublisher.Font, FontStyle.Bold);
             }
             else if (A_0 == SignatureStatus.Unknown) {
-                this.m_labelError.Text = PresenterResources.TrustError_UnknownPublisher;
-                this.m_labelExtra.Text = PresenterResources.TrustError_UnknownPublisherExtra;
+                this.m_labelError.Text = Resources.TrustError_UnknownPublisher;
+                this.m_labelExtra.Text = Resources.TrustError_UnknownPublisherExtra;
             }
             else {
                 // Any status other than Unsigned or Unknown gets the tampered text.
-                this.m_labelError.Text = PresenterResources.TrustError_Tampered;
-                this.m_labelExtra.Text = PresenterResources.TrustError_TamperedExtra;
+                this.m_labelError.Text = Resources.TrustError_Tampered;
+                this.m_labelExtra.Text = Resources.TrustError_TamperedExtra;
             }
             this.m_labelPublisher.Text = sName;
             // A_1 is split into file name and folder: "C:\Gadgets\clock.pg" shows "clock.pg" here
             // and "C:\Gadgets" below.
             this.m_labelName.Text = System.IO.Path.GetFileName(A_1);
             this.m_labelFrom.Text = System.IO.Path.GetDirectoryName(A_1);
-            this.m_pictureApp.Image = PresenterResources.MainBitmap;
-            this.m_pictureShield.Image = PresenterResources.ShieldError;
+            this.m_pictureApp.Image = Resources.MainBitmap;
+            this.m_pictureShield.Image = Resources.ShieldError;
         }
 
         public bool ReviewRequested

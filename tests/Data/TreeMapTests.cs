@@ -48,12 +48,28 @@ namespace DravoTec.WinForms.Data.Tests
 		}
 
 		[Fact]
-		public void DrawsAreasProportionalToTheValues()
+		public void BecomesTheChartsGalleryThroughItsExtensions()
 		{
 			using (ChartHost host = new ChartHost(500, 400))
 			{
+				TreeMap tm = Setup(host.Chart, TreeMapLayout.Squarified, 50, 30, 20);
+				Assert.Same(tm, host.Chart.Extensions.Find(typeof(TreeMap)));
+				Assert.Same(tm, host.Chart.GalleryAttributes);
+				Assert.Equal(3, host.Chart.Data.Points);
+				// The chart paints (and exports) with the tree map as its gallery.
+				using (Bitmap bitmap = host.Render())
+					Assert.Equal(new Size(500, 400), bitmap.Size);
+			}
+		}
+
+		[Fact]
+		public void DrawsAreasProportionalToTheValues()
+		{
+			// The chart paints no series on the keyless path: the test begins behind the check.
+			DravoTec.WinForms.Tests.LicensedChart.Enter();
+			using (ChartHost host = new ChartHost(500, 400))
+			{
 				Setup(host.Chart, TreeMapLayout.Squarified, 50, 30, 20);
-				Assert.Same(typeof(TreeMap), host.Chart.GalleryAttributes.GetType());
 				using (Bitmap bitmap = host.Render())
 				{
 					int[] counts = CountColors(bitmap, 3);

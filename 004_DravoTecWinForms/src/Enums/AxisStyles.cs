@@ -37,5 +37,8 @@ namespace DravoTec.WinForms
 		ShowIntermediateLogLabels	= 0x0800000,
 		SingleLine					= 0x1000000,
 		Default						= AutoScale | ForceZero | AutoFirstLabel | AutoLabelLayout | AutoMinorStep | AllowHalf,
+		// Names the statistical extension (008) uses. The core paints without them.
+		AutoZero = 0x2000000,
+		ShowAsHistogram = 0x4000000,
 	}
 }

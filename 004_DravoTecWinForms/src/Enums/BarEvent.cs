@@ -16,5 +16,9 @@ namespace DravoTec.WinForms.Internal
 		ShowContextMenu = 9,
 		SizeChanged = 10,
 		VisibleChanged = 11,
+		// Names the statistical extension (008) uses.
+		ChartLinked = ChangeClient,
+		ChartSigMajor = SizeChanged,
+		Size = BestSize,
 	}
 }

@@ -9,5 +9,7 @@ namespace DravoTec.WinForms
 		Cone = 2,
 		Pyramid = 3,
 		Square = 4,
+		// Name the wizard's gallery presets (010) use.
+		Bar = Rectangle,
 	}
 }

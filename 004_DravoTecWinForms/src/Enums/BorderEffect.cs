@@ -11,5 +11,9 @@ namespace DravoTec.WinForms
 		Dark = 1,
 		Raised = 2,
 		Opposite = 3,
+		// Names the wizard (009) uses.
+		Etched = Dark,
+		Bump = Opposite,
+		Sunken = 4,
 	}
 }

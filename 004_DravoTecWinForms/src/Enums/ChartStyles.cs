@@ -11,6 +11,7 @@ namespace DravoTec.WinForms
 	public enum ChartStyles
 	{
 		AllowScroll			= 0x000001,
+		NoFadeAnimation		= 0x000002,
 		CacheImage			= 0x000004,
 		DoubleBuffer		= 0x000008,
 		FastLegends			= 0x000010,

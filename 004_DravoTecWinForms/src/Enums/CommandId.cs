@@ -13,7 +13,10 @@ namespace DravoTec.WinForms
 	/// (29529..29534); the dock commands 29540 + DockArea; Zoom100 29554 and the zoom steps; the
 	/// compact popup 29558 and its items CompactNone 29559 (+ step index). Context menus are
 	/// popup commands too: GetCommandMenu answers their index (33 point, 34 chart background,
-	/// 35 axis, 36 title, 39 custom gridline, 99 legend box and data grid).
+	/// 35 axis, 36 title, 39 custom gridline, 99 legend box and data grid). The gallery selector
+	/// is index 27 (the properties dialog lists its sub-commands, extension galleries are added
+	/// under it), the colour editor of the dialogs index 19 (ColorCombo); the dock commands form
+	/// one radio group whose head (ToolLeft, also named ToolTop) gets the DockArea as offset.
 	/// </summary>
 	public enum CommandId
 	{
@@ -32,24 +35,24 @@ namespace DravoTec.WinForms
 		MenuBar				= 29452,
 		LegendBox			= 29453,
 		DataGrid			= 29456,
-		ExportBitmap		= 29458,
-		ExportMetafile		= 29459,
+		ExportBitmap		= 29463,
+		ExportMetafile		= 29464,
 		ExportData			= 29460,
 		BringSeriesToFront	= 29461,
 		SendSeriesToBack	= 29462,
 		Font				= 29465,
 		PointLabels			= 29466,
-		Color				= 29467,
-		TextColor			= 29468,
-		ColorCombo			= 29469,
-		ColorSelector		= 29470,
-		ShowText			= 29471,
+		Color				= 29468,
+		TextColor			= 29469,
+		ColorCombo			= 29459,
+		ColorSelector		= 29478,
+		ShowText			= 29477,
 		ContextMenuAxis		= 29475,
 		Line				= 29481,
 		StackedNo			= 29501,
 		AxesNone			= 29504,
 		FillModeSolid		= 29508,
-		Gallery				= 29513,
+		Gallery				= 29467,
 		LoadPersonalized	= 29514,
 		SavePersonalized	= 29515,
 		RestoreDefaults		= 29516,
@@ -72,7 +75,7 @@ namespace DravoTec.WinForms
 		AxisXVertical		= 29533,
 		AxisX2Levels		= 29534,
 		ToolLeft			= 29540,
-		ToolTop				= 29541,
+		ToolTop				= ToolLeft,
 		PrintDialog			= 29544,
 		Zoom100				= 29554,
 		Zoom150				= 29555,
@@ -83,5 +86,8 @@ namespace DravoTec.WinForms
 		CompactMonth		= 29562,
 		CompactQuarter		= 29563,
 		CompactYear			= 29564,
+		// Names the statistical extension (008) uses.
+		TopLegendBox = ToolTop,
+		FontLegend = Font,
 	}
 }

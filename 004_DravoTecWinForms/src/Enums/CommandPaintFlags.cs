@@ -24,5 +24,9 @@ namespace DravoTec.WinForms.Internal
 		ForceDisabled	= 0x1000,
 		Combo			= 0x2000,
 		ForceOwnerDraw	= 0x4000,
+		// Names the wizard (009) uses.
+		Outline = Combo,
+		Indent = IndentText,
+		Disabled = ForceDisabled,
 	}
 }

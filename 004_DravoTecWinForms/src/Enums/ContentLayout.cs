@@ -10,5 +10,8 @@ namespace DravoTec.WinForms
 	{
 		Center = 0,
 		Spread = 1,
+		// Placed at the start or at the end of the bar's side (wizard legend page).
+		Near = 2,
+		Far = 3,
 	}
 }

@@ -5,9 +5,9 @@ namespace DravoTec.WinForms.Internal
 	/// <summary>
 	/// What a data provider offers. The data provider extensions use other names for three of the
 	/// bits: DataChanged (raises the DataChanged event), PropertyDescriptors (column names from
-	/// property descriptors) and PostColumnItems (column items); ForEach, IsTable and IsIndexed
-	/// describe how their rows are read. A provider without a DataChanged event answers 1
-	/// (ColumnNames only).
+	/// property descriptors) and PostColumnItems (column items); ForEach describes how their rows
+	/// are read, and IsTable and IsIndexed are further names of ColumnNames (a provider without a
+	/// DataChanged event answers 1, ColumnNames only, which one copy calls IsIndexed).
 	/// </summary>
 	[Flags]
 	public enum DataProviderFlags
@@ -23,7 +23,7 @@ namespace DravoTec.WinForms.Internal
 		PostColumnItems		= IsColumnItems,
 		RequiredDataSize	= 0x020,
 		ForEach				= 0x040,
-		IsTable				= 0x080,
-		IsIndexed			= 0x100,
+		IsTable				= ColumnNames,
+		IsIndexed			= ColumnNames,
 	}
 }

@@ -13,5 +13,6 @@ namespace DravoTec.WinForms
 		ReadYFromValues = 32,
 		RewindBeforeReading = 64,
 		Transpose = 128,
+		HandlerError = 256,
 	}
 }

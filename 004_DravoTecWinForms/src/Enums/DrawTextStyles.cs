@@ -19,5 +19,8 @@ namespace DravoTec.WinForms.Internal
 		RichText		= 0x08,
 		RightAlignBug	= 0x10,
 		Clip			= None,
+		// Names the statistical extension (008) uses.
+		Prefix = None,
+		LineLimit = None,
 	}
 }

@@ -8,5 +8,8 @@ namespace DravoTec.WinForms.Galleries
 		All = 1,
 		First = 2,
 		Last = 3,
+		// Names the wizard's gallery presets (010) use: one slice, or every slice.
+		Single = First,
+		Proportional = All,
 	}
 }

@@ -36,5 +36,8 @@ namespace DravoTec.WinForms
 								| PerPointAttributes | PrinterInfo | Scale | SeriesAttributes | Titles,
 		All					= Template | Data | DataBind | License | ReuseExtensions | ScrollZoomInfo | Text,
 		Default				= All,
+		// Names the statistical extension (008) uses.
+		Container = Data,
+		Setup = ScrollZoomInfo,
 	}
 }

@@ -12,6 +12,7 @@ namespace DravoTec.WinForms
 		Text			= 1,
 		BinaryTemplate	= 2,
 		Xml				= 3,
+		DesignerWithData	= Xml,
 		Bitmap			= 4,
 		Metafile		= 5,
 	}

@@ -49,9 +49,9 @@ namespace DravoTec.WinForms.Internal
 		SideBySide = 1L << 30,
 		UseIniValues = 1L << 31,
 		XY = 1L << 32,
-		// Names the maps extension (007) uses: one paint for all series, no crosstab, no 3D, no
-		// multiple galleries, no cluster, no gallery detection, no clipping.
-		SUPPORT_CONCURRENT = OneSeries,
+		// Names the maps extension (007) uses: no crosstab, no 3D, no multiple galleries, no
+		// cluster, no gallery detection, no clipping (the map paints all series at once).
+		SUPPORT_CONCURRENT = NoCrossTab,
 		SUPPORT_RECURSION = NoCrossTab,
 		SUPPORT_NOTCH_X = No3D,
 		SUPPORT_NOTCH_Y = No3DView,
@@ -60,5 +60,14 @@ namespace DravoTec.WinForms.Internal
 		SUPPORT_TRANSLATE = NoDetect,
 		SUPPORT_HITWEIGHT_LEAF = NoClip,
 		SUPPORT_HITWEIGHT_NONLEAF = NoClip,
+		// Names the statistical extension (008) uses. The core paints without them.
+		OnePointForEach = 1L << 33,
+		NoVolToHigh = 1L << 34,
+		NoVolume = 1L << 35,
+		BarBase = 1L << 36,
+		BarWidth = 1L << 37,
+		NoDataForEmpty = 1L << 38,
+		WidthPerPoint = 1L << 39,
+		UseGallery = 1L << 40,
 	}
 }

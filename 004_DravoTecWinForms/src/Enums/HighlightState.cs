@@ -10,5 +10,8 @@ namespace DravoTec.WinForms
 		Dimmed = 3,
 		Highlighted = 4,
 		Never = 5,
+		// Names the wizard (009) uses.
+		Disabled = Dimmed,
+		NA = NONE,
 	}
 }

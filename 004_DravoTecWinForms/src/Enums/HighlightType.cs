@@ -14,5 +14,9 @@ namespace DravoTec.WinForms.Internal.Highlight
 		Point = 7,
 		Series = 8,
 		SeriesPoint = 9,
+		// Names the statistical extension (008) uses.
+		SeriesPoints = SeriesPoint,
+		// Name the wizard (009) uses for a pane highlighted as a whole.
+		Object = Pane,
 	}
 }

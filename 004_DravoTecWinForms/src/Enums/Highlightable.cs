@@ -12,5 +12,8 @@ namespace DravoTec.WinForms.Internal.Highlight
 		No		= 0,
 		Yes		= 0x1,
 		Unknown	= 0x2,
+		// Names the wizard (009) uses.
+		Supported = Yes,
+		Unsupported = No,
 	}
 }

@@ -9,6 +9,7 @@ namespace DravoTec.WinForms.Internal
 	[Flags]
 	public enum LicenseTypes
 	{
+		MSN					= 0x00,
 		Invalid				= 0x01,
 		Trial				= 0x02,
 		Expired				= 0x04,

@@ -12,5 +12,9 @@ namespace DravoTec.WinForms
 		NegativeValues = 8,
 		XValues = 16,
 		Scaling = 32,
+		// Names the wizard presets (010) and data pages (009) use.
+		IniValues = FromValues,
+		Negative = NegativeValues,
+		StockCurve = 64,
 	}
 }

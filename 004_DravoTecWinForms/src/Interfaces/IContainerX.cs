@@ -27,5 +27,6 @@ namespace DravoTec.WinForms.Internal
 		void AddBar(IDockableBar bar, bool designMode);
 		void RemoveBar(IDockableBar bar);
 		ILicense License { get; }
+		IGalleryType GetGalleryObj(Gallery gallery);
 	}
 }

@@ -11,5 +11,6 @@ namespace DravoTec.WinForms.Internal
 		IDataEx Data { get; }
 		IDataEx RawData { get; }
 		bool DualData { get; set; }
+		void RecalculateScaleIfNeeded();
 	}
 }

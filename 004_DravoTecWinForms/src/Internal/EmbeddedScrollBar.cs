@@ -121,6 +121,9 @@ namespace DravoTec.WinForms.Internal
 			HasArrows = None,
 			HasThumb = None,
 			AutoRepaint = None,
+			// Names the statistical extension (008) uses.
+			VScroll = None,
+			NonAxis = None,
 		}
 
 		private enum ArrowDirection

@@ -7,7 +7,7 @@ namespace DravoTec.WinForms.Internal
 	/// Describes a chart extension (IExtensionX.ExtensionInfo): its name and version, and the
 	/// texts design tools show for it.
 	/// </summary>
-	public class ExtensionInfo
+	public partial class ExtensionInfo
 	{
 		private string name;
 		private int version;

@@ -10,7 +10,7 @@ namespace DravoTec.WinForms
 	/// when the drag ends.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public sealed class PointLabelOrganizer : IRequiresAmbient, IPersistable
+	public sealed partial class PointLabelOrganizer : IRequiresAmbient, IPersistable
 	{
 		IAmbient m_ambient;
 		bool m_enabled;

@@ -90,7 +90,10 @@ namespace DravoTec.WinForms.Adornments
         ForwardDiagonal,
         Radial,
         Angled,
-        Center
+        Center,
+        // Names the wizard (009) uses.
+        VerticalLinear = Vertical,
+        HorizontalLinear = Horizontal,
     };
 
     public enum PainterFlags

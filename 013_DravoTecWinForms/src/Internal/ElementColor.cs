@@ -83,6 +83,22 @@ namespace DravoTec.WinForms.Internal
 		Red						= HighlightBorder,
 		SeriesTitle				= TitlesBack,
 		SeriesElementForeNormal	= TitlesFore,
-		NumElements				= 28
+		NumElements				= 28,
+		// Names the statistical extension (008) uses.
+		LegendBox = LegendBackground,
+		AreaLine = Border,
+		Tool = Background,
+		// Names the wizard (009) uses.
+		UseBackColor = Background,
+		Foreground = InsideBackground,
+		ForeColor = TitlesFore,
+		AxisTick = AxesAndGridlines,
+		// Names ValnoVo's gauge ambient display (018 GaugeInfo.AmbientDisplay) uses.
+		Text = TitlesFore,
+		DataColor = DataFore,
+		DataColorAlt = DataForeAlternate,
+		DataColorShade25 = DataBackAlternate,
+		DataColor3DSideBright = BorderLight,
+		DataColor3DSideDark = BorderVivid,
 	}
 }

@@ -37,6 +37,8 @@ namespace DravoTec.WinForms.Internal
 		AnnotationName		= Name,
 		ToolTipInfo			= 2,
 		ToolTip				= ToolTipInfo,
+		// Names the statistical extension (008) uses.
+		String_Legend = Identifier,
 	}
 
 	/// <summary>
@@ -60,5 +62,7 @@ namespace DravoTec.WinForms.Internal
 		PointIndex			= 6,
 		HelpContextID		= 7,
 		Chart				= 8,
+		// Names the statistical extension (008) uses.
+		obj_Legend = Instance,
 	}
 }

@@ -560,7 +560,7 @@ namespace ValnoVo.Commands
 			// Template expressions and post properties serve as defaults under the command's own.
 			this.ps.Expressions = mergeExpressions(ds.Expressions, this.ps.Expressions);
 			this.ps.PostProperties = mergeExpressions(ds.PostProperties, this.ps.PostProperties);
-			((IDataSourceBinding)this.ps).BindInputs(bi as IFileDialog, bi.m_control);
+			((IDataSourceBinding)this.ps).Browse(bi as IFileDialog, bi.m_control);
 
 			bi.m_dataSource = m_dataSource;
 		}

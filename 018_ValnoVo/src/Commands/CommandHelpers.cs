@@ -179,12 +179,12 @@ namespace ValnoVo.Commands {
 				return invoke;
 			}
 
-			if ((state != null && string.IsNullOrEmpty(state.SnapIns()) == false) || string.IsNullOrEmpty(snapIns) == false) {
+			if ((state != null && string.IsNullOrEmpty(state.SnapIns) == false) || string.IsNullOrEmpty(snapIns) == false) {
 				rspaceConf = RunspaceConfiguration.Create();
 				// Only reached when state is non-null with extensions, because explicit names were
 				// empty.
 				if (string.IsNullOrEmpty(snapIns))
-					snapIns = state.SnapIns();
+					snapIns = state.SnapIns;
 				// Extension names are separated by '|'. Load failures come back as warnings and
 				// are ignored, so a missing extension does not stop the session.
 				names = snapIns.Split('|');
@@ -205,7 +205,7 @@ namespace ValnoVo.Commands {
 			if (state == null)
 				location = null;
 			else
-				location = state.CurrentLocation();
+				location = state.CurrentLocation;
 			return invoke;
 		}
 

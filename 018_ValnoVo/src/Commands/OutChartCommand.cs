@@ -26,12 +26,12 @@ namespace ValnoVo.Commands {
 		public OutChartCommand()
 			: base( true ) {
 
-			m_chartInfo = new ChartInfo( m_host, m_command );
+			m_chartInfo = new ChartInfo( gi, ps );
 			m_chartInfo.AmbientHost = this;
 			m_chartInfo.m_smartDefaults = true;
 
-			m_host.m_currBaseInfo = m_chartInfo;
-			SetupBaseInfo( m_chartInfo );
+			gi.m_currBaseInfo = m_chartInfo;
+			SetInfo( m_chartInfo );
 
 			Prefixes = new string[] { "Condition", "Statistical", "Title" };
 		}
@@ -81,7 +81,7 @@ namespace ValnoVo.Commands {
 			ScriptBlock sb = obj as ScriptBlock;
 			if ( sb != null ) {
 				returnVal = sb.ToString();
-				m_command.AddField( returnVal, sb, ss );
+				ps.AddField( returnVal, sb, ss );
 				return returnVal;
 			}
 
@@ -93,17 +93,17 @@ namespace ValnoVo.Commands {
 					// ScriptBlock, throws here and is reported as an invalid hash value.
 					string name = ht["Name"].ToString();
 					ScriptBlock exp = (ScriptBlock)ht["Expression"];
-					m_command.AddField( name, exp, ss );
+					ps.AddField( name, exp, ss );
 					return name;
 				}
 				catch {
-					Error( true, Resources.InvalidHashValue );
+					AddMessage( true, Resources.InvalidHashValue );
 					return null;
 				}
 			}
 
 			// all else fails...
-			Error( true, string.Format( Resources.InvalidChartValue, obj.ToString() ) );
+			AddMessage( true, string.Format( Resources.InvalidChartValue, obj.ToString() ) );
 			return null;
 		}
 
@@ -114,7 +114,7 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public object[] Values {
-			get { return ChartSettings.m_valueFields; }
+			get { return bi.m_valueFields; }
 			set {
 				StringCollection valueFields = new StringCollection();
 				// Entries ValidateParameter rejects are dropped after it reports the error; if
@@ -129,7 +129,7 @@ namespace ValnoVo.Commands {
 				if ( valueFields.Count > 0 ) {
 					string[] values = new string[valueFields.Count];
 					valueFields.CopyTo( values, 0 );
-					ChartSettings.m_valueFields = values;
+					bi.m_valueFields = values;
 				}
 			}
 		}
@@ -139,7 +139,7 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public object[] FromValues {
-			get { return ChartSettings.m_fromFields; }
+			get { return bi.m_fromFields; }
 			set {
 				StringCollection fromFields = new StringCollection();
 				for ( int i = 0; i < value.Length; i++ ) {
@@ -152,7 +152,7 @@ namespace ValnoVo.Commands {
 				if ( fromFields.Count > 0 ) {
 					string[] fields = new string[fromFields.Count];
 					fromFields.CopyTo( fields, 0 );
-					ChartSettings.m_fromFields = fields;
+					bi.m_fromFields = fields;
 				}
 			}
 		}
@@ -162,8 +162,8 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public string[] XValues {
-			get { return ChartSettings.m_xvalueFields; }
-			set { ChartSettings.m_xvalueFields = value; }
+			get { return bi.m_xvalueFields; }
+			set { bi.m_xvalueFields = value; }
 		}
 
 		/// <summary>
@@ -171,11 +171,11 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public object Label {
-			get { return ChartSettings.m_labelField; }
+			get { return bi.m_labelField; }
 			set {
 				string field = ValidateParameter( value, false );
 				if ( field != null ) {
-					ChartSettings.m_labelField = field;
+					bi.m_labelField = field;
 				}
 			}
 		}
@@ -185,8 +185,8 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public string KeyLabel {
-			get { return ChartSettings.m_keyLabelField; }
-			set { ChartSettings.m_keyLabelField = value; }
+			get { return bi.m_keyLabelField; }
+			set { bi.m_keyLabelField = value; }
 		}
 
 		/// <summary>
@@ -194,8 +194,8 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public string[] ToolTipFields {
-			get { return ChartSettings.m_tipFields; }
-			set { ChartSettings.m_tipFields = value; }
+			get { return bi.m_tipFields; }
+			set { bi.m_tipFields = value; }
 		}
 
 		/// <summary>
@@ -203,8 +203,8 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public ScriptBlock Condition {
-			get { return m_command.Expression; }
-			set { m_command.Expression = value; }
+			get { return ps.Expression; }
+			set { ps.Expression = value; }
 		}
 
 		/// <summary>
@@ -212,8 +212,8 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public string[] RowHeadings {
-			get { return ChartSettings.m_rowHeadingFields; }
-			set { ChartSettings.m_rowHeadingFields = value; }
+			get { return bi.m_rowHeadingFields; }
+			set { bi.m_rowHeadingFields = value; }
 		}
 
 		/// <summary>
@@ -221,8 +221,8 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public string[] ColHeadings {
-			get { return ChartSettings.m_colHeadingFields; }
-			set { ChartSettings.m_colHeadingFields = value; }
+			get { return bi.m_colHeadingFields; }
+			set { bi.m_colHeadingFields = value; }
 		}
 
 		/// <summary>
@@ -242,7 +242,7 @@ namespace ValnoVo.Commands {
 			get { return SmartSettings.None; }
 			// Each value clears its flags from the enabled smart settings; the getter always
 			// returns None, so the property cannot be read back.
-			set { m_chartInfo.m_smartSettings &= ~value; }
+			set { m_chartInfo.m_supportedOptions &= ~value; }
 		}
 
 		/// <summary>
@@ -259,9 +259,9 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		[Parameter()]
 		public string DataObject {
-			get { return m_command.DataObject; }
+			get { return ps.DataObject; }
 			set {
-				m_command.DataObject = value;
+				ps.DataObject = value;
 				// Setting a data object also turns on script block support for this command.
 				SupportsScriptBlocks = true;
 			}
@@ -377,7 +377,7 @@ namespace ValnoVo.Commands {
 				AttachExtension( style );
 			}
 
-			AddSmartSetting( m_chartInfo, element, style, values );
+			BindFromSource( m_chartInfo, element, style, values );
 		}
 
 		/// <summary>
@@ -390,7 +390,7 @@ namespace ValnoVo.Commands {
 				statistical = AppHelpers.CreateInstanceByName( type );
 			}
 			catch ( System.Exception e ) {
-				Error( true, e.Message );
+				AddMessage( true, e.Message );
 				return null;
 			}
 
@@ -422,11 +422,11 @@ namespace ValnoVo.Commands {
 		// were not given as parameters
 		/////////////////////////////////////////////////////////////////////////
 		private void LoadTemplateFields() {
-			if ( ChartSettings.m_template == null ) {
+			if ( bi.m_template == null ) {
 				return;
 			}
 
-			string templatePath = ChartSettings.FixTemplatePath( ChartSettings.m_template, TemplateFlags.NoRealTimeData | TemplateFlags.NoSound | TemplateFlags.NoValueLabelText | TemplateFlags.NoDataSource );
+			string templatePath = bi.FixTemplatePath( bi.m_template, SerializeFlags.NoRealTimeData | SerializeFlags.NoSound | SerializeFlags.NoValueLabelText | SerializeFlags.NoDataSource );
 			if ( !File.Exists( templatePath ) ) {
 				return;
 			}
@@ -463,13 +463,13 @@ namespace ValnoVo.Commands {
 
 				// Template fields only fill gaps: values or a label given as parameters are never
 				// replaced.
-				if ( valueFields.Count != 0 && ChartSettings.m_valueFields == null ) {
-					ChartSettings.m_valueFields = new string[valueFields.Count];
-					valueFields.CopyTo( ChartSettings.m_valueFields, 0 );
+				if ( valueFields.Count != 0 && bi.m_valueFields == null ) {
+					bi.m_valueFields = new string[valueFields.Count];
+					valueFields.CopyTo( bi.m_valueFields, 0 );
 				}
 
-				if ( labelField != null && ChartSettings.m_labelField == null ) {
-					ChartSettings.m_labelField = labelField;
+				if ( labelField != null && bi.m_labelField == null ) {
+					bi.m_labelField = labelField;
 				}
 
 				store.PopState();
@@ -489,9 +489,9 @@ namespace ValnoVo.Commands {
 
 			// Rebind the data to the chart based on the command arguments...
 			StartDataBinding();
-			DravoTec.WinForms.Internal.IDataProvider provider = m_command.Provider;
+			DravoTec.WinForms.Internal.IDataProvider provider = ps.Provider;
 			m_chartInfo.DataProvider = provider;
-			m_command.ExitDataBinding();
+			ps.ExitDataBinding();
 
 			base.EndProcessing();
 		}
@@ -504,7 +504,7 @@ namespace ValnoVo.Commands {
 		private void SetupDefaultChart() {
 			// Create the upper command structure for the chart and the chart...
 			m_chartInfo.CreateControl();
-			m_chart = m_chartInfo.Chart;
+			m_chart = m_chartInfo.m_chart;
 
 			m_chart.DataSourceSettings.Style |= DataSourceStyles.HandlerError;
 
@@ -519,8 +519,8 @@ namespace ValnoVo.Commands {
 			m_ignoreList.Add( "conditionalattributes" );
 
 			object palette;
-			if ( CommonArguments != null ) {
-				palette = CommonArguments.TakeValue( "Palette" );
+			if ( inputs != null ) {
+				palette = inputs.TakeValue( "Palette" );
 			}
 			else {
 				palette = null;
@@ -532,20 +532,20 @@ namespace ValnoVo.Commands {
 
 			// With glass, the legend and plot area take the chart's back color and the background
 			// becomes solid.
-			if ( m_host.Glass ) {
+			if ( gi.Glass ) {
 				m_chart.LegendBox.BackColor = m_chart.BackColor;
 				m_chart.PlotAreaColor = m_chart.BackColor;
 				m_chart.Background = new SolidBackground();
 			}
 
-			if ( CommonArguments != null ) {
-				SettingList settings = ChartBinder.Bind( m_chartInfo, m_chart, CommonArguments, true, m_ignoreList );
+			if ( inputs != null ) {
+				SettingList settings = ChartBinder.Bind( m_chartInfo, m_chart, inputs, true, m_ignoreList );
 				if ( settings != null ) {
-					ApplySettings( settings );
+					AddErrors( settings );
 				}
 			}
 
-			if ( m_chartInfo.IsMapEnabled() ) {
+			if ( m_chartInfo.IsMapEnabled ) {
 				m_chart.AxisY.ForceZero = false;
 			}
 
@@ -557,8 +557,8 @@ namespace ValnoVo.Commands {
 			// A named template is tried first; the cached default template, or else built-in
 			// defaults (no border unless given, UI font at 8 points, bar gallery), apply only when
 			// nothing was imported.
-			if ( ChartSettings.m_template != null ) {
-				imported = m_chartInfo.ImportTemplate( ChartSettings.m_template, TemplateFlags.NoRealTimeData | TemplateFlags.NoSound | TemplateFlags.NoValueLabelText | TemplateFlags.NoDataSource, null );
+			if ( bi.m_template != null ) {
+				imported = m_chartInfo.ImportTemplate( bi.m_template, SerializeFlags.NoRealTimeData | SerializeFlags.NoSound | SerializeFlags.NoValueLabelText | SerializeFlags.NoDataSource, null );
 			}
 
 			if ( !imported ) {
@@ -580,7 +580,7 @@ namespace ValnoVo.Commands {
 					}
 				}
 				else {
-					if ( CommonArguments == null || !CommonArguments.ContainsKey( "border" ) ) {
+					if ( inputs == null || !inputs.ContainsKey( "border" ) ) {
 						m_chart.Border = new SimpleBorder( SimpleBorderType.Color, Color.Empty );
 					}
 
@@ -598,7 +598,7 @@ namespace ValnoVo.Commands {
 
 			// A condition marks matching points in red unless later settings change the
 			// attributes.
-			if ( m_command.Expression != null ) {
+			if ( ps.Expression != null ) {
 				m_chartInfo.ConditionAttributes = new PointAttributes();
 				m_chartInfo.ConditionAttributes.Color = Color.Red;
 			}
@@ -611,7 +611,7 @@ namespace ValnoVo.Commands {
 		private void SetDefaultPalette( object arg ) {
 			int index = PaletteStandarizedIndex( arg.ToString() );
 			if ( -1 != index ) {
-				m_chart.Palette = ChartInfo.m_palettes[index];
+				m_chart.Palette = ChartInfo.PaletteNames[index];
 			}
 		}
 
@@ -620,27 +620,27 @@ namespace ValnoVo.Commands {
 		/////////////////////////////////////////////////////////////////////////
 		protected override void ProcessBeforeTemplate() {
 			if ( m_titleObj != null ) {
-				m_titleObj = PopulateString( "titles_0_text", m_titleObj );
+				m_titleObj = EvaluateArgument( "titles_0_text", m_titleObj );
 			}
 		}
 
 		protected override void EndProcessingWork() {
 			SetupDefaultChart();
 
-			if ( !ChartSettings.m_refreshOnLoad ) {
-				ChartSettings.ReadData( m_chartInfo.DataProvider, CommonArguments, ChartParts.Titles | ChartParts.Markers | ChartParts.Shadows );
+			if ( !bi.m_refreshOnLoad ) {
+				bi.ReadData( m_chartInfo.DataProvider, inputs, ChartParts.Titles | ChartParts.Markers | ChartParts.Shadows );
 			}
 
-			if ( m_host.Configure ) {
+			if ( gi.Configure ) {
 				m_chartInfo.ShowConfigureDialog();
 			}
 
 			// Allow drill-down when another command follows in the pipeline
-			if ( (m_command.DrillDownFlags & DrillDownFlags.ConfigureMode) == 0 ) {
-				InvocationInfo invocation = m_command.InvocationInfo;
+			if ( (ps.DrillDownFlags & DrillDownFlags.ConfigureMode) == 0 ) {
+				InvocationInfo invocation = ps.InvocationInfo;
 				if ( invocation != null && invocation.PipelinePosition < invocation.PipelineLength ) {
-					if ( m_command.NextCommand != "send-mail" ) {
-						m_host.Modal = true;
+					if ( ps.NextCommand != "send-mail" ) {
+						gi.Modal = true;
 
 						m_chart.MouseDoubleClick += new HitTestEventHandler( OnDrillDown );
 					}
@@ -655,7 +655,7 @@ namespace ValnoVo.Commands {
 			if ( m_titleObj != null ) {
 				TitleCollection titleCollection = m_chart.Titles;
 
-				TitleDockable title;
+				Title title;
 				// A title reuses the first existing title, which may come from a template, instead
 				// of adding a second one.
 				if ( titleCollection.Count > 0 ) {
@@ -667,22 +667,22 @@ namespace ValnoVo.Commands {
 				}
 
 				title.Text = m_titleObj.ToString();
-				AddSmartSetting( m_chartInfo, "Title", title, null );
+				BindFromSource( m_chartInfo, "Title", title, null );
 			}
 
-			if ( CommonArguments != null ) {
-				SettingList settings = ChartBinder.Bind( m_chartInfo, m_chart, CommonArguments, false, m_ignoreList );
-				AddSmartSetting( m_chartInfo, "Condition", m_chartInfo.ConditionAttributes, null );
+			if ( inputs != null ) {
+				SettingList settings = ChartBinder.Bind( m_chartInfo, m_chart, inputs, false, m_ignoreList );
+				BindFromSource( m_chartInfo, "Condition", m_chartInfo.ConditionAttributes, null );
 
 				if ( settings != null ) {
 					SettingEntry gallery = settings.FindEntry( string.Empty, "gallery" );
-					// "treemap" is handled by SetGallery and removed so ApplySettings does not set
+					// "treemap" is handled by SetGallery and removed so AddErrors does not set
 					// it again; other gallery values stay in the list.
 					if ( gallery != null && SetGallery( gallery.Value.ToString() ) ) {
 						settings.Remove( gallery );
 					}
 
-					ApplySettings( settings );
+					AddErrors( settings );
 				}
 			}
 
@@ -700,7 +700,7 @@ namespace ValnoVo.Commands {
 			GenerateOutput();
 
 			// Let command handle EndProcessing cleanup
-			m_command.EndProcessing();
+			ps.EndProcessing();
 		}
 
 		private bool SetGallery( string gallery ) {
@@ -710,7 +710,7 @@ namespace ValnoVo.Commands {
 				object tm = AppHelpers.CreateInstanceByName( "DravoTec.WinForms.Galleries.TreeMap, DravoTec.WinForms.TreeMap" );
 				if ( tm != null ) {
 					m_chart.Extensions.Add( tm );
-					m_chart.GalleryAttributes = (GalleryAttributes)tm;
+					m_chart.GalleryAttributes = (DravoTec.WinForms.Internal.IGalleryType)tm;
 				}
 				return true;
 			}
@@ -719,19 +719,19 @@ namespace ValnoVo.Commands {
 		}
 
 		private void Add( object obj ) {
-			if ( m_hitList == null ) {
-				m_hitList = new ArrayList();
+			if ( results == null ) {
+				results = new ArrayList();
 			}
-			m_hitList.Add( obj );
+			results.Add( obj );
 		}
 
 		private void OnDrillDown( object sender, HitTestEventArgs e ) {
 			// The object under the double-clicked point is recorded for the next command, and
 			// closing the form ends the chart display.
-			PSObject mshObject = m_objects[e.Point];
+			PSObject mshObject = inputObjects[e.Point];
 			Add( mshObject );
 
-			m_configForm.Close();
+			form.Close();
 		}
 
 		internal static Type ObjectType {

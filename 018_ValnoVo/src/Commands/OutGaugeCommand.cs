@@ -25,11 +25,11 @@ namespace ValnoVo.Commands
 		{
 			// The gauge info is made the current base info so the shared data code binds to the
 			// gauge.
-			m_cht = new GaugeInfo(m_data, m_dataSourceComp);
+			m_cht = new GaugeInfo(gi, ps);
 			m_cht.AmbientHost = this;
-			m_data.m_currBaseInfo = m_cht;
+			gi.m_currBaseInfo = m_cht;
 
-			AddBinding(m_cht);
+			SetInfo(m_cht);
 
 			// Allow ScriptBlocks for Value field.
 			SupportsScriptBlocks = true;
@@ -87,7 +87,7 @@ namespace ValnoVo.Commands
 		public int Style
 		{
 			get	{ return m_cht.Style; }
-			set { m_cht.m_style = value; }
+			set { m_cht.chartIndex = value; }
 		}
 
 		/// <summary>
@@ -109,21 +109,21 @@ namespace ValnoVo.Commands
 		{
 			// Value field supplied?
 			if (m_value != null)
-				ChartSettings.m_valueFields = new string[] { m_value };
+				bi.m_valueFields = new string[] { m_value };
 
 			// Data binding must start after the value field is set, so the provider aggregates
 			// that field.
 			StartDataBinding();
 
 			// Get Gauge data...
-			object aggregate = m_dataProvider.GetData(m_values);
+			object aggregate = ((global::ValnoVo.Data.IDataSource)m_dataSource).GetData(inputObjects);
 
 			if (m_scriptBlock != null)
 			{
 				// Create invoker for the scriptblock.
 				CommandHelpers.ScriptBlockInvoker invoker = new CommandHelpers.ScriptBlockInvoker(m_scriptBlock);
 				// Invoke scriptblock.
-				PSObject output = (PSObject) invoker.Invoke(m_values[0]);
+				PSObject output = (PSObject) invoker.Invoke(inputObjects[0]);
 				// Get base object.
 				m_presentationValue = output.BaseObject;
 			}
@@ -131,25 +131,25 @@ namespace ValnoVo.Commands
 				// Use what we get as an aggregate...
 				m_presentationValue = m_cht.GetValueObject(aggregate);
 
-			m_dataSourceComp.AttachCmdlet(this);
+			ps.AttachCmdlet(this);
 			m_cht.NotifyDataChanged(aggregate);
 
 			if (!m_typeNonDefault)
 			{
-				if (ChartSettings.m_template != null)
+				if (bi.m_template != null)
 					try
 					{
 						// We have a template, try to get gauge type from it...
-						m_typeNonDefault = m_cht.TryGetGaugeType(ChartSettings.m_template, ref m_type);
+						m_typeNonDefault = m_cht.TryGetGaugeType(bi.m_template, ref m_type);
 					}
 					catch
 					{
 						// A template that cannot be read is reported as non-fatal and dropped, so
 						// later steps do not use it.
-						SignalError(true, Resources.GaugeInvalidTemplate);
+						AddMessage(true, Resources.GaugeInvalidTemplate);
 						// Clearing the template also skips the later template import and template
 						// data steps.
-						ChartSettings.m_template = null;
+						bi.m_template = null;
 					}
 
 				// Values of other types are shown in a digital panel.
@@ -177,7 +177,7 @@ namespace ValnoVo.Commands
 		/// </summary>
 		override protected void EndProcessingWork()
 		{
-			m_cht.m_type = m_type;
+			m_cht.gaugeType = m_type;
 			m_cht.CreateControl();
 			BaseGauge gauge = m_cht.Gauge;
 
@@ -202,35 +202,35 @@ namespace ValnoVo.Commands
 					break;
 			}
 
-			if (ChartSettings.m_template != null)
-				m_cht.ImportTemplate(ChartSettings.m_template,
-					TemplateFlags.Appearance | TemplateFlags.Colors | TemplateFlags.Scales | TemplateFlags.Indicators);
+			if (bi.m_template != null)
+				m_cht.ImportTemplate(bi.m_template,
+					SerializeFlags.Appearance | SerializeFlags.Colors | SerializeFlags.Scales | SerializeFlags.Indicators);
 
 			// The value is set after the template import so the template cannot overwrite it.
 			m_cht.UpdateValue(m_presentationValue, true);
-			ChartSettings.LoadPersonalized(true);
+			bi.LoadPersonalized(true);
 
-			if (ChartSettings.m_template != null)
+			if (bi.m_template != null)
 				ApplyTemplateData();
 
-			if (m_ambientData != null)
+			if (inputs != null)
 			{
-				object paletteObj = m_ambientData.GetValue("Palette");
+				object paletteObj = inputs["Palette"];
 				if (paletteObj != null)
 					SetPaletteForObj(paletteObj);
 
-				SettingList settings = ChartBinder.Bind(m_cht, gauge, m_ambientData);
+				SettingList settings = ChartBinder.Bind(m_cht, gauge, inputs);
 				if (settings != null)
-					ApplySettings(settings);
+					AddErrors(settings);
 
 				// An explicit palette without an explicit BackColor re-applies default palette
 				// colours after binding.
-				if (paletteObj != null && m_ambientData.Find("BackColor") == null)
+				if (paletteObj != null && !inputs.ContainsKey("BackColor"))
 					GaugeInfo.ApplyDefaultPalette(m_cht.Gauge);
 			}
 
 			if (m_scriptBlock != null)
-				m_dataSourceComp.AddProperty(m_type == GaugeType.Digital ? "Value" : "MainValue", m_scriptBlock);
+				ps.AddProperty(m_type == GaugeType.Digital ? "Value" : "MainValue", m_scriptBlock);
 
 			ProcessAfterTemplate();
 			GenerateOutput();

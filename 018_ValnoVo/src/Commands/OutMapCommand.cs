@@ -101,7 +101,7 @@ namespace ValnoVo.Commands
 				// not the current location.
 				if (!Path.IsPathRooted(path = m_labelLinkFile))
 					// No, path is relative to the data directory...
-					path = Path.Combine(ChartSettings.m_dataInfo.Path, path);
+					path = Path.Combine(bi.m_dataInfo.Label, path);
 
 				// Without -Force an existing file triggers a prompt whose default choice 0 is
 				// "No", so the file is kept unless the user picks "Yes".
@@ -185,13 +185,13 @@ namespace ValnoVo.Commands
 			m_labelLinkFileAmbientData = null;
 
 			// Any ambient settings?
-			if (m_ambientData != null)
+			if (inputs != null)
 			{
 				// Create map that will be used as data container...
 				Map map = new Map();
 				// This throwaway map exists only to parse the ambient settings; MapSource and
 				// LabelLinkFile are read here and applied to the real map in PostProcess.
-				m_binding = ChartBinder.Bind(map, m_ambientData);
+				m_binding = ChartBinder.Bind(map, inputs);
 				m_mapSourceAmbientData = m_binding.GetValue("MapSource");
 				m_labelLinkFileAmbientData = m_binding.GetValue("LabelLinkFile");
 			}
@@ -216,7 +216,7 @@ namespace ValnoVo.Commands
 		{
 			ColorMapSettings mapSettings = m_chartInfo.MapStateInstance;
 			if (mapSettings.IsDataInsufficient)
-				m_cht.LegendBox.ItemAttributes[m_cht.Series].Visible = false;
+				m_chart.LegendBox.ItemAttributes[m_chart.Series].Visible = false;
 
 			// Find Map component or create one.
 			Map map = FindMap();
@@ -238,11 +238,11 @@ namespace ValnoVo.Commands
 			// Check map path...
 			string basePath;
 			string svgFile = BaseInfo.FixPath(mapSource, ".svg", Settings.MapsPath,
-				ChartSettings.m_dataInfo, false, out basePath);
+				bi.m_dataInfo, false, out basePath);
 			if (!File.Exists(svgFile))
 			{
 				// The map file doesn't exist...
-				m_chartInfo.m_dataInfo.SignalError(false,
+				m_chartInfo.m_dataInfo.SetLabel(false,
 					string.Format(Resources.MapNotFound, mapSource));
 				// Returning false stops post-processing once the error has been signalled; no map
 				// is shown.
@@ -264,11 +264,11 @@ namespace ValnoVo.Commands
 			{
 				// Check label link path...
 				string xmlFn = BaseInfo.FixPath(labelLinkFile, ".xml", null,
-					ChartSettings.m_dataInfo, false, out basePath);
+					bi.m_dataInfo, false, out basePath);
 				if (File.Exists(xmlFn))
 					map.LabelLinkFile = xmlFn;
 				else
-					SignalError(true,
+					AddMessage(true,
 						string.Format(Resources.FileNotFound, labelLinkFile));
 			}
 
@@ -280,13 +280,13 @@ namespace ValnoVo.Commands
 
 			// With conditional attributes present, custom from/to colours are only layered onto
 			// them; with none, generated colours are applied.
-			if (m_cht.ConditionalAttributes.Count != 0)
+			if (m_chart.ConditionalAttributes.Count != 0)
 			{
 				if (!colorFrom.IsEmpty || !colorTo.IsEmpty)
-					mapSettings.ApplyConditionalColors(m_cht, false, true);
+					mapSettings.ApplyConditionalColors(m_chart, false, true);
 			}
 			else
-				mapSettings.ApplyConditionalColors(m_cht, true, false);
+				mapSettings.ApplyConditionalColors(m_chart, true, false);
 
 			// Either colour being set turns off the default palette, even if the other is left
 			// empty.

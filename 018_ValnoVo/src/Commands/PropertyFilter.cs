@@ -160,7 +160,7 @@ namespace ValnoVo.Commands
                         ScriptSettings script = null;
                         if (this.m_scripts != null)
                         {
-                            script = (ScriptSettings) this.m_scripts.b(name);
+                            script = (ScriptSettings) this.m_scripts[name];
                         }
                         if (script == null)
                         {

@@ -10,9 +10,9 @@ namespace ValnoVo.Configuration
     abstract class GadgetNavigationScheme : ColorScheme
     {
         public override Image
-            PreviousButtonImage(ImageState state)
+            GadgetPrev(ImageState state)
         {
-            // Any state other than Disabled, Normal or Hot falls through to null, so callers must
+            // Any state other than Disabled, Normal or Hover falls through to null, so callers must
             // handle a missing image.
             switch (state)
             {
@@ -22,7 +22,7 @@ namespace ValnoVo.Configuration
                 case ImageState.Normal:
                     return Resources.GadgetPrev;
 
-                case ImageState.Hot:
+                case ImageState.Hover:
                     return Resources.GadgetPrevHover;
 
             }
@@ -30,9 +30,9 @@ namespace ValnoVo.Configuration
         }
 
         public override Image
-            NextButtonImage(ImageState state)
+            GadgetNext(ImageState state)
         {
-            // This follows the same mapping as PreviousButtonImage, using the Next images, and
+            // This follows the same mapping as GadgetPrev, using the Next images, and
             // also returns null for other states.
             switch (state)
             {
@@ -42,7 +42,7 @@ namespace ValnoVo.Configuration
                 case ImageState.Normal:
                     return Resources.GadgetNext;
 
-                case ImageState.Hot:
+                case ImageState.Hover:
                     return Resources.GadgetNextHover;
 
             }
@@ -51,69 +51,69 @@ namespace ValnoVo.Configuration
     }
 
     /// <summary>
-    /// Blue theme. BorderColor and ShadowColor return the same value, so changing one does not
+    /// Blue theme. OuterBorder and TasksBorder return the same value, so changing one does not
     /// change how the other looks.
     /// </summary>
     class BlueColorScheme : GadgetNavigationScheme
     {
-        public override Color BorderColor
+        public override Color OuterBorder
         {
             get { return Color.FromArgb(117, 144, 186); }
         }
 
-        public override Color LightBackColor
+        public override Color OuterFrom
         {
             get { return Color.FromArgb(215, 229, 247); }
         }
 
-        public override Color MidBackColor
+        public override Color OuterTo
         {
             get { return Color.FromArgb(164, 197, 237); }
         }
 
-        public override Color ShadowColor
+        public override Color TasksBorder
         {
             get { return Color.FromArgb(117, 144, 186); }
         }
 
-        public override Color TextColor
+        public override Color LabelColor
         {
-            // TextColor, HighlightColor and PanelColor have the same values in both themes. To
+            // LabelColor, LinkColor and TasksBackground have the same values in both themes. To
             // change them everywhere, edit both classes.
             get { return Color.FromArgb(87, 87, 87); }
         }
 
-        public override Color HighlightColor
+        public override Color LinkColor
         {
             get { return Color.FromArgb(49, 106, 197); }
         }
 
-        public override Color PanelColor
+        public override Color TasksBackground
         {
             get { return Color.FromArgb(250, 249, 244); }
         }
 
-        public override Color HoverColor
+        public override Color HostControlFrom
         {
             get { return Color.FromArgb(159, 190, 231); }
         }
 
-        public override Color AccentColor
+        public override Color HostControlTo
         {
             get { return Color.FromArgb(92, 130, 180); }
         }
 
-        public override Color FormBackColor
+        public override Color ToolsFrom
         {
             get { return Color.FromArgb(227, 235, 247); }
         }
 
-        public override Color GroupBackColor
+        public override Color ToolsMedium
         {
             get { return Color.FromArgb(217, 224, 244); }
         }
 
-        public override Color DisabledColor
+        public override Color ToolsTo
         {
             get { return Color.FromArgb(205, 218, 240); }
         }
@@ -130,7 +130,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image SettingsImage
+        public override Image PropertiesImage
         {
             get
             {
@@ -138,7 +138,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image WizardGradientBottomImage
+        public override Image GradientBottom
         {
             get
             {
@@ -146,7 +146,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image GadgetAreaImage
+        public override Image GadgetArea
         {
             get
             {
@@ -154,7 +154,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image ConnectionAreaImage
+        public override Image ConnectionArea
         {
             get
             {
@@ -162,7 +162,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image ConnectionTopImage
+        public override Image ConnectionTop
         {
             get
             {
@@ -172,54 +172,54 @@ namespace ValnoVo.Configuration
     }
 
     /// <summary>
-    /// Brown theme. MidBackColor, HoverColor and DisabledColor all return the same colour, so
+    /// Brown theme. OuterTo, HostControlFrom and ToolsTo all return the same colour, so
     /// hovered and disabled items look alike in this theme.
     /// </summary>
     class BrownColorScheme : GadgetNavigationScheme
     {
-        public override Color BorderColor
+        public override Color OuterBorder
         {
             get { return Color.FromArgb(153, 149, 136); }
         }
 
-        public override Color LightBackColor
+        public override Color OuterFrom
         {
             get { return Color.FromArgb(237, 235, 230); }
         }
 
-        public override Color MidBackColor
+        public override Color OuterTo
         {
             get { return Color.FromArgb(204, 199, 186); }
         }
 
-        public override Color ShadowColor
+        public override Color TasksBorder
         {
             get { return Color.FromArgb(172, 168, 153); }
         }
 
-        public override Color TextColor
+        public override Color LabelColor
         {
             get { return Color.FromArgb(87, 87, 87); }
         }
 
-        public override Color HighlightColor
+        public override Color LinkColor
         {
             get { return Color.FromArgb(49, 106, 197); }
         }
 
-        public override Color PanelColor
+        public override Color TasksBackground
         {
             get { return Color.FromArgb(250, 249, 244); }
         }
 
-        public override Color HoverColor
+        public override Color HostControlFrom
         {
-            // The hover colour matches MidBackColor, so a hovered item looks the same as a
+            // The hover colour matches OuterTo, so a hovered item looks the same as a
             // mid-tone background.
             get { return Color.FromArgb(204, 199, 186); }
         }
 
-        public override Color AccentColor
+        public override Color HostControlTo
         {
             get { return Color.FromArgb(101, 98, 88); }
         }
@@ -228,17 +228,17 @@ namespace ValnoVo.Configuration
         /// FormBackColor is the same colour as PanelColor here, so panels do not stand out from the
         /// form background. In the blue theme they differ.
         /// </summary>
-        public override Color FormBackColor
+        public override Color ToolsFrom
         {
             get { return Color.FromArgb(250, 249, 244); }
         }
 
-        public override Color GroupBackColor
+        public override Color ToolsMedium
         {
             get { return Color.FromArgb(227, 224, 215); }
         }
 
-        public override Color DisabledColor
+        public override Color ToolsTo
         {
             get { return Color.FromArgb(204, 199, 186); }
         }
@@ -251,7 +251,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image SettingsImage
+        public override Image PropertiesImage
         {
             get
             {
@@ -259,7 +259,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image WizardGradientBottomImage
+        public override Image GradientBottom
         {
             get
             {
@@ -267,7 +267,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image GadgetAreaImage
+        public override Image GadgetArea
         {
             get
             {
@@ -275,7 +275,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image ConnectionAreaImage
+        public override Image ConnectionArea
         {
             get
             {
@@ -283,7 +283,7 @@ namespace ValnoVo.Configuration
             }
         }
 
-        public override Image ConnectionTopImage
+        public override Image ConnectionTop
         {
             get
             {

@@ -17,43 +17,43 @@ namespace ValnoVo.Configuration
         }
 
 
-        public override string GetTitle()
+        public override string HeaderTitle
         {
-            return "Choose Gadget Type";
+            get { return "Choose Gadget Type"; }
         }
 
-        public override string GetDescription()
+        public override string HeaderSubtitle
         {
-            return "Select the type of gadget";
+            get { return "Select the type of gadget"; }
         }
 
-        public override Control CreateControl( )
+        public override Control BuildContent( )
         {
             _userControl = new GadgetTypeControl(this.PropertySheet);
             return _userControl;
         }
 
-        public override void GetWizardButtons(out Data.PSWIZB prevButton, out Data.PSWIZB nextButton)
+        public override void Buttons(out PSWIZB prevButton, out PSWIZB nextButton)
         {
             // With existing data, the wizard can finish straight from this page; without it, the
             // user must go on to the next page.
             if (_hasData)
-                prevButton = PSWIZB.PSWIZB_BACK | PSWIZB.PSWIZB_FINISH;
+                prevButton = PSWIZB.Back | PSWIZB.Finish;
             else
             {
-                prevButton = PSWIZB.PSWIZB_BACK | PSWIZB.PSWIZB_NEXT;
+                prevButton = PSWIZB.Back | PSWIZB.Next;
             }
             // Both outputs carry the same button set.
             nextButton = prevButton;
         }
 
-        public override Size GetSize()
+        public override Size Size
         {
             // Matches the design size of GadgetTypeControl.
-            return new Size(500, 324);
+            get { return new Size(500, 324); }
         }
 
-        public override int ApplyChanges()
+        public override int GetNext()
         {
             SettingsContext returnValue = (SettingsContext)PropertySheet.ReturnValue;
             // The selected type tag is written into the title field of the shared SettingsContext.
@@ -61,9 +61,9 @@ namespace ValnoVo.Configuration
             return 1;
         }
 
-        public override Control GetPageControl()
+        public override Control QueryFocus
         {
-            return _userControl.GetSelectorControl();
+            get { return _userControl.GetSelectorControl(); }
         }
     }
 }

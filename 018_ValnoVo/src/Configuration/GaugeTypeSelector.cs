@@ -11,6 +11,8 @@ namespace ValnoVo.Configuration
 	partial class GaugeTypeSelector : IconSelector
 	{
 		private System.ComponentModel.IContainer components = null;
+		private ConfigHost host;
+		private GaugeInfo gauge;
 
 		public GaugeTypeSelector()
 		{

@@ -173,7 +173,7 @@ namespace ValnoVo.Configuration
 				this.myActions = lists[0].GetSortedActionItems();
 
 			WizardPanel panel = new WizardPanel(this.myColors, type, this.myActions);
-			panel.UseWizardLink = hasWizard;
+			panel.isExpanded = hasWizard;
 			panel.AccessibleName = "WizardPanel";
 			if (hasWizard)
 			{
@@ -181,10 +181,10 @@ namespace ValnoVo.Configuration
 				data.Text = "Data";
 				data.Tag = "ValnoVo.Data";
 				// The Data link goes at index 1, so the panel must already hold at least one link.
-				panel.Links.Insert(1, data);
+				panel.TaskControls.Insert(1, data);
 			}
 
-			panel.AttachHandlers(linkClick, checkChanged);
+			panel.ArrangeTaskLayout(linkClick, checkChanged);
 			this.SetCurrentPanel(panel, type);
 		}
 
@@ -333,8 +333,8 @@ namespace ValnoVo.Configuration
 			WizardPanel panel = this.myProps as WizardPanel;
 			if (panel != null)
 			{
-				this.SetState(panel.FirstCheckBox);
-				this.SetState(panel.SecondCheckBox);
+				this.SetState(panel.DataGridCheck);
+				this.SetState(panel.ToolBarCheck);
 			}
 		}
 		#endregion

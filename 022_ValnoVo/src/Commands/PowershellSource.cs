@@ -15,11 +15,11 @@ using ValnoVo.Data;
 
 namespace ValnoVo.Commands
 {
-    public sealed class PowershellSource : ChartDataSource, DataHost, IPersistableWrapper
+    public sealed partial class PowershellSource : IDataSourceBinding, IDataLabel, IPersistableWrapper
     {
         ScriptBlock scriptBlock;
         RunspaceInvoke runspace;
-        NavigationState invocationInfo;
+        CommandState invocationInfo;
         internal Cmdlet cmdlet;
         internal ICollection<PSObject> sourceObjects;
         internal ScriptBlock conditionScript;
@@ -32,20 +32,20 @@ namespace ValnoVo.Commands
         string drillDownScript;
         ICollection<PSObject> parentBatch;
         bool cacheCredential;
-        CredentialCache credentialHashtable;
+        NamedValueList credentialHashtable;
         string[] drillDownParametersValues;
         bool drillDownConsole;
         string dataObject;
         IDataSourceEditor editor;
         IDataSourceWithReader readerSource;
-        CredentialCache expressionHashtable;
-        CredentialCache propertyHashtable;
-        ScriptRunner scriptRunner;
-        internal static int instanceCount;
+        NamedValueList expressionHashtable;
+        NamedValueList propertyHashtable;
+        PowerShellRunner scriptRunner;
+        internal static int runningCount;
 
         public PowershellSource()
         {
-            invocationInfo = new NavigationState();
+            invocationInfo = new CommandState();
         }
         
         public PowershellSource(Cmdlet cmdlet) : this()
@@ -53,11 +53,11 @@ namespace ValnoVo.Commands
             this.cmdlet = cmdlet;        
         }
 
-        internal void BindCmdlet(Cmdlet cmdlet)
+        internal void AttachCmdlet(Cmdlet cmdlet)
         {
 		if (cacheCredential)
 		{
-			credentialHashtable = new CredentialCache();
+			credentialHashtable = new NamedValueList();
 		}
 
 	    invocationInfo.Initialize(cmdlet, credentialHashtable);
@@ -67,7 +67,7 @@ namespace ValnoVo.Commands
         { 
             get
             {
-                return invocationInfo.GetNextCommand();
+                return invocationInfo.NextCommand;
             }
         }
         
@@ -75,7 +75,7 @@ namespace ValnoVo.Commands
         { 
             get
             {
-                return invocationInfo.GetInvocationInfo();
+                return invocationInfo.Invocation;
             }
         }
         
@@ -83,11 +83,11 @@ namespace ValnoVo.Commands
         {
             get
             {
-                return invocationInfo.GetPrevCommands();
+                return invocationInfo.PrevCommands;
             }
             set
             {
-                invocationInfo.SetPrevCommands(value);
+                invocationInfo.PrevCommands = value;
                 scriptBlock = null;
             }
         }
@@ -96,11 +96,11 @@ namespace ValnoVo.Commands
         {
             get
             {
-                return invocationInfo.SplitSnapIns();
+                return invocationInfo.SnapInCollection;
             }
             set
             {
-                invocationInfo.SetSnapIns(value);
+                invocationInfo.SnapInCollection = value;
             }
         }
 
@@ -164,7 +164,7 @@ namespace ValnoVo.Commands
             }
         }
 
-        internal CredentialCache Expressions
+        internal NamedValueList Expressions
         {
             get
             {
@@ -176,7 +176,7 @@ namespace ValnoVo.Commands
             }
         }
 
-        internal CredentialCache PostProperties
+        internal NamedValueList PostProperties
         {
             get
             {
@@ -205,22 +205,22 @@ namespace ValnoVo.Commands
         {
             get
             {
-                return invocationInfo.GetPrevCommands() != null;
+                return invocationInfo.PrevCommands != null;
             }
         }
 
-        private ScriptRunner CreateScriptRunner()
+        private PowerShellRunner CreateScriptRunner()
         {
-            ScriptRunner runner = new ScriptRunner(new CapturingHost(), credentialHashtable);
-            if (invocationInfo != null && !string.IsNullOrEmpty(invocationInfo.GetSnapIns()))
+            PowerShellRunner runner = new PowerShellRunner(new HostConsoleWriter(), credentialHashtable);
+            if (invocationInfo != null && !string.IsNullOrEmpty(invocationInfo.SnapIns))
             {
-                string[] sp = invocationInfo.GetSnapIns().Split('|');
+                string[] sp = invocationInfo.SnapIns.Split('|');
                 foreach (string snapin in sp)
                 {
-                    runner.Run("add-pssnapin " + QuoteArgument(snapin));
+                    runner.RunScript("add-pssnapin " + QuoteArgument(snapin));
                 }
             }
-            runner.CollectResults(true);
+            runner.SetStopRequested(true);
             return runner;
         }
 
@@ -230,7 +230,7 @@ namespace ValnoVo.Commands
             {
                 scriptRunner = CreateScriptRunner();
             }
-            scriptRunner.Run(invocationInfo.GetPrevCommands());
+            scriptRunner.RunScript(invocationInfo.PrevCommands);
             return scriptRunner.Results();
         }
 
@@ -241,25 +241,25 @@ namespace ValnoVo.Commands
             sourceObjects = data as IList<PSObject>;
             if (sourceObjects == null)     
             {
-                if (invocationInfo.GetPrevCommands() == null)
+                if (invocationInfo.PrevCommands == null)
                 {
                     return null;
                 }
                 if (scriptBlock == null)
                 {                   
                     string variableString;
-                    runspace = PowerShellHelper.CreateRunspaceInvoke(cmdlet, invocationInfo, null, out variableString);
-                    PowerShellHelper.SetDefaultRunspace(runspace);
-                    scriptBlock = PowerShellHelper.CreateScriptBlockAtLocation(invocationInfo.GetPrevCommands(), runspace, variableString, null);
+                    runspace = CommandHelpers.CreateRunspaceInvoke(cmdlet, invocationInfo, null, out variableString);
+                    CommandHelpers.SetDefaultRunspace(runspace);
+                    scriptBlock = CommandHelpers.CreateScriptBlockFromInvoke(invocationInfo.PrevCommands, runspace, variableString, null);
                 }
 
                 string currentDirectory = null;
-                if (invocationInfo != null && !string.IsNullOrEmpty(invocationInfo.GetCurrentLocation()) && invocationInfo.GetCurrentLocation().StartsWith("FileSystem::"))
+                if (invocationInfo != null && !string.IsNullOrEmpty(invocationInfo.CurrentLocation) && invocationInfo.CurrentLocation.StartsWith("FileSystem::"))
                 {
                     currentDirectory = Environment.CurrentDirectory;
                     try
                     {
-                        Environment.CurrentDirectory = invocationInfo.GetCurrentLocation().Substring(12);
+                        Environment.CurrentDirectory = invocationInfo.CurrentLocation.Substring(12);
                     }
                     catch { }
                 }
@@ -273,7 +273,7 @@ namespace ValnoVo.Commands
 		{
                 try
                 {
-                    results = PowerShellHelper.InvokeScript(scriptBlock);
+                    results = CommandHelpers.InvokeScript(scriptBlock);
                 }
                 catch (ParameterBindingException pbe)
                 {
@@ -304,12 +304,15 @@ namespace ValnoVo.Commands
             return dataProvider;
         }
 
-        string DataHost.a()
+        string IDataLabel.Label
         {
-            return invocationInfo.GetScriptDirectory();
+            get
+            {
+                return invocationInfo.GetScriptDirectory();
+            }
         }
 
-        void DataHost.a(bool flag, string value)
+        void IDataLabel.SetLabel(bool flag, string value)
         {
         }
 
@@ -324,21 +327,21 @@ namespace ValnoVo.Commands
                 return;
             }
 
-            View knowledge = ViewFinder.a(PowerShellHelper.GetFirstObject(sourceObjects));
+            View knowledge = ViewFinder.Find(CommandHelpers.GetFirstObject(sourceObjects));
             if (knowledge != null)
             {
                 if ((values == null) || (values.Length == 0))
                 {
-                    KnowledgeValues f = knowledge.a("Value");
-                    values = f.a;
-                    if (f.b != null)
+                    KnowledgeValues f = knowledge.GetFieldsByStyle("Value");
+                    values = f.Names;
+                    if (f.Expressions != null)
                     {
                         for (int i = 0; i < values.Length; i++)
                         {
-                            string exp = f.b[i];
+                            string exp = f.Expressions[i];
                             if (exp != null)
                             {
-                                ScriptBlock scriptBlock = PowerShellHelper.CreateScriptBlock(exp, cmdlet, invocationInfo);
+                                ScriptBlock scriptBlock = CommandHelpers.CreateScriptBlock(exp, cmdlet, invocationInfo);
                                 AddExpression(values[i], scriptBlock, true);
                             }
                         }
@@ -351,7 +354,7 @@ namespace ValnoVo.Commands
                     {
                         if (!string.IsNullOrEmpty(f.Expression))
                         {
-                            ScriptBlock scriptBlock = PowerShellHelper.CreateScriptBlock(f.Expression, cmdlet, invocationInfo);
+                            ScriptBlock scriptBlock = CommandHelpers.CreateScriptBlock(f.Expression, cmdlet, invocationInfo);
                             AddExpression(f.Name, scriptBlock, false);
                         }                            
                         label = f.Name;
@@ -359,7 +362,7 @@ namespace ValnoVo.Commands
                 }
                 if (tips == null)
                 {
-                    tips = knowledge.a("ToolTip").a;
+                    tips = knowledge.GetFieldsByStyle("ToolTip").Names;
                 }
             }
         }
@@ -388,7 +391,7 @@ namespace ValnoVo.Commands
         }
         #endregion
 
-        void ChartDataSource.a(bool beforeData)
+        void IDataSourceBinding.SetEnabled(bool beforeData)
         {
             if (dataProvider == null)
             {
@@ -406,9 +409,9 @@ namespace ValnoVo.Commands
                     return;
                 }
                 propertiesDirty = false;
-                foreach (PowershellPropertyDescriptor mappedProperty in dataProvider.GetItemProperties())
+                foreach (PsPropertyDescriptor mappedProperty in dataProvider.GetItemProperties())
                 {
-                    mappedProperty.ClearCache();
+                    mappedProperty.ClearExtras();
                 }
                 EnsureRunspaceInitialized();
             }
@@ -417,15 +420,15 @@ namespace ValnoVo.Commands
         internal void RefreshPropertyValues()
         {
             PropertyDescriptorCollection prop = dataProvider.GetItemProperties();
-            List<PowershellPropertyDescriptor> props = null;
+            List<PsPropertyDescriptor> props = null;
             foreach (PropertyDescriptor p in prop)
             {
-                PowershellPropertyDescriptor pp = p as PowershellPropertyDescriptor;
-                if (pp != null && pp.IsComputed())
+                PsPropertyDescriptor pp = p as PsPropertyDescriptor;
+                if (pp != null && pp.HasScriptOrMethod())
                 {
                     if (props == null)
                     {
-                        props = new List<PowershellPropertyDescriptor>();
+                        props = new List<PsPropertyDescriptor>();
                     }
                     props.Add(pp);
                     propertiesDirty = true;
@@ -435,7 +438,7 @@ namespace ValnoVo.Commands
             {
                 foreach (PSObject p in sourceObjects)
                 {
-                    foreach (PowershellPropertyDescriptor pp in props)
+                    foreach (PsPropertyDescriptor pp in props)
                     {
                         object val = null;
                         try
@@ -443,7 +446,7 @@ namespace ValnoVo.Commands
                             val = pp.ReadValue(p, false);
                         }
                         catch { }
-                        pp.SetCacheValue(p, val);
+                        pp.SetExtra(p, val);
                     }
                 }
             }
@@ -452,7 +455,7 @@ namespace ValnoVo.Commands
         object IDataSource.DrillDown(int resultRow, System.Windows.Forms.Control progress, ExceptionHandler ExceptionHandler)
         {
             ICollection<PSObject> rows;
-            PSObject row = (sourceObjects != null && resultRow >= 0) ? PowerShellHelper.GetObjectAt(sourceObjects, resultRow) : null;
+            PSObject row = (sourceObjects != null && resultRow >= 0) ? CommandHelpers.GetObjectAt(sourceObjects, resultRow) : null;
 
             if ((drillDownParameters != null || drillDownScript != null) && !dataIsCollection)
             {
@@ -475,12 +478,12 @@ namespace ValnoVo.Commands
                         {
                             string param = drillDownParameters[i];
 
-                            ScriptBlock scriptBlock = PowerShellHelper.CreateScriptBlock(param, cmdlet, invocationInfo);
-                            PowerShellHelper.RawScriptInvoker processor = new PowerShellHelper.RawScriptInvoker(scriptBlock);
+                            ScriptBlock scriptBlock = CommandHelpers.CreateScriptBlock(param, cmdlet, invocationInfo);
+                            CommandHelpers.ScriptBlockInvoker processor = new CommandHelpers.ScriptBlockInvoker(scriptBlock);
                             PSObject member = (PSObject)processor.Invoke(row);
                             if (member == null)
                             {
-                                throw new Exception(string.Format(PresenterResources.ErrorDrillParameter, param));
+                                throw new Exception(string.Format(Resources.ErrorDrillParameter, param));
                             }
 
                             command.AppendFormat(" {0}", QuoteArgument(member.BaseObject.ToString()));
@@ -493,7 +496,7 @@ namespace ValnoVo.Commands
                 bool doIsolate = false;
                 if (string.IsNullOrEmpty(_cmd))
                 {
-                    _cmd = invocationInfo.GetPrevCommands();
+                    _cmd = invocationInfo.PrevCommands;
                     commandEnd = _cmd.IndexOf('|');
                     if (commandEnd == -1)
                     {
@@ -516,7 +519,7 @@ namespace ValnoVo.Commands
                 {
                     if(drillDownConsole) {
                         ProcessStartInfo ps = new ProcessStartInfo();
-                        ps.FileName = Helpers.ReadMachineSetting(@"SOFTWARE\Microsoft\PowerShell\1\ShellIds\Microsoft.PowerShell", "Path", null);
+                        ps.FileName = AppHelpers.ReadMachineSetting(@"SOFTWARE\Microsoft\PowerShell\1\ShellIds\Microsoft.PowerShell", "Path", null);
                         ps.Arguments = "-NoExit " + _cmd;
                         Process.Start(ps);
                         ExceptionHandler(this, null);
@@ -524,23 +527,23 @@ namespace ValnoVo.Commands
                     }
                     else
                     {    
-                    CapturingHost adapter = new CapturingHost(progress, ExceptionHandler);
-                    ScriptRunner efp = new ScriptRunner(adapter, credentialHashtable);
-                    if (invocationInfo != null && !string.IsNullOrEmpty(invocationInfo.GetSnapIns()))
+                    HostConsoleWriter adapter = new HostConsoleWriter(progress, ExceptionHandler);
+                    PowerShellRunner efp = new PowerShellRunner(adapter, credentialHashtable);
+                    if (invocationInfo != null && !string.IsNullOrEmpty(invocationInfo.SnapIns))
                     {
-                     string [] sp = invocationInfo.GetSnapIns().Split('|');
+                     string [] sp = invocationInfo.SnapIns.Split('|');
                      foreach (string snapin in sp)
 			{
-				efp.Run("add-pssnapin " + QuoteArgument(snapin));
+				efp.RunScript("add-pssnapin " + QuoteArgument(snapin));
 			}
                     }
-                    efp.RunAsync(_cmd);
+                    efp.RunScriptAsync(_cmd);
                     }
                     return null;
                 }
 
-                ScriptBlock drillDownBlock = PowerShellHelper.CreateScriptBlock(_cmd, cmdlet, invocationInfo);
-                rows = PowerShellHelper.InvokeScript(drillDownBlock);
+                ScriptBlock drillDownBlock = CommandHelpers.CreateScriptBlock(_cmd, cmdlet, invocationInfo);
+                rows = CommandHelpers.InvokeScript(drillDownBlock);
             }
             else
             {
@@ -591,25 +594,30 @@ namespace ValnoVo.Commands
             }
         }
 
-        void ChartDataSource.a(IChartInfo target, object chart)
+        void IDataSourceBinding.Browse(IFileDialog target, object chart)
         {
             if (propertyHashtable == null)
             {
                 return;
             }
-            object first = PowerShellHelper.GetFirstObject(parentBatch);
-            CredentialCache values = new CredentialCache();
-            foreach (PropertyEntry entry in propertyHashtable)
+            object first = CommandHelpers.GetFirstObject(parentBatch);
+            NamedValueList values = new NamedValueList();
+            foreach (NamedValue entry in propertyHashtable)
             {
-                object value = PowerShellHelper.FormatValue(entry.b, true, first, null, null);
-                values.a(entry.a, value);
+                object value = CommandHelpers.FormatOutputValue(entry.Value, true, first, null, null);
+                values.AddPair(entry.Key, value);
             }
-            DataStorage.a(target, chart, values);
+            DataStorage.Apply(target, chart, values);
         }
 
-        bool ChartDataSource.a()
+        bool IDataSourceBinding.IsEnabled
         {
-            return propertyHashtable != null && propertyHashtable.oj("mainvalue");
+            get { return IsMainValueBound(); }
+        }
+
+        bool IsMainValueBound()
+        {
+            return propertyHashtable != null && propertyHashtable.ContainsKey("mainvalue");
         }
 
         IDataSourceEditor IDataSource.Editor
@@ -624,7 +632,7 @@ namespace ValnoVo.Commands
             }
         }
 
-        object ChartDataSource.a(object value)
+        object IDataSourceBinding.GetValue(object value)
         {
             PSObject psObj = value as PSObject;
             if (psObj != null)
@@ -634,17 +642,17 @@ namespace ValnoVo.Commands
             return value;
         }
 
-        void ChartDataSource.a(BaseInfo info, object value)
+        void IDataSourceBinding.Apply(BaseInfo info, object value)
         {
-            PropertyWalker walker = new PropertyWalker(info);
-            walker.SetUseDateValues(true);
-            if (walker.ProcessObject((PSObject)value))
+            PropertyFilter walker = new PropertyFilter(info);
+            walker.ExpandNested = true;
+            if (walker.IsPropertySelected((PSObject)value))
             {
-                walker.ProcessDeferredColumns();
+                walker.ProcessProperties();
             }
         }
 
-        object ChartDataSource.a(object item, string name)
+        object IDataSourceBinding.GetValue(object item, string name)
         {
             PSObject psItem = item as PSObject;
             PSMemberInfo obj = psItem.Properties[name];
@@ -668,10 +676,10 @@ namespace ValnoVo.Commands
                 dataProvider = CreateDataProvider();
                 return;
             }
-            PowershellDataProvider powershellDataProvider = dataProvider as PowershellDataProvider;
+            PsObjectDataProvider powershellDataProvider = dataProvider as PsObjectDataProvider;
             if (powershellDataProvider != null)
             {
-                powershellDataProvider.Load(sourceObjects);
+                powershellDataProvider.ResetSource(sourceObjects);
                 return;
             }
             dataProvider = CreateDataProvider();
@@ -682,7 +690,7 @@ namespace ValnoVo.Commands
             if (!runspaceInitialized)
             {
                 runspaceInitialized = true;
-                PowerShellHelper.InitializeRunspace(invocationInfo);
+                CommandHelpers.ApplyRunspace(invocationInfo);
             }
         }
 
@@ -713,7 +721,7 @@ namespace ValnoVo.Commands
             dataWrapper.Serialize(keyName, ref text);
             if (!saving && !string.IsNullOrEmpty(text))
             {
-                script = PowerShellHelper.CreateScriptBlock(text, null, invocationInfo);
+                script = CommandHelpers.CreateScriptBlock(text, null, invocationInfo);
             }
         }
 
@@ -725,7 +733,7 @@ namespace ValnoVo.Commands
                 return null;
             }
 
-            PSObject firstObject = PowerShellHelper.GetFirstObject(data);
+            PSObject firstObject = CommandHelpers.GetFirstObject(data);
             object firstBaseObject = firstObject.BaseObject;
             readerSource = firstBaseObject as IDataSourceWithReader;
             if(readerSource != null)
@@ -740,7 +748,7 @@ namespace ValnoVo.Commands
             IDataProvider provider = GetDataIfReader(sourceObjects);
             if (provider == null)
             {
-                provider = new PowershellDataProvider(this, sourceObjects);
+                provider = new PsObjectDataProvider(this, sourceObjects);
             }
             dataProvider = provider;
             return provider;
@@ -755,7 +763,7 @@ namespace ValnoVo.Commands
                 return data;
             }
 
-            PSObject first = PowerShellHelper.GetFirstObject(data);
+            PSObject first = CommandHelpers.GetFirstObject(data);
             if (first == null)
             {
                 return data;
@@ -799,7 +807,7 @@ namespace ValnoVo.Commands
                 data = SelectDataObject(data);
             }
             sourceObjects = data;
-            dataIsCollection = PowerShellHelper.IsGroupInfo(data);
+            dataIsCollection = CommandHelpers.IsGroupInfo(data);
         }
 
         bool AnyScriptResolvesAgainstPSObject()
@@ -819,7 +827,7 @@ namespace ValnoVo.Commands
             return false;
         }
 
-        internal void AppendPointEvaluators(PointAttributes errorMark, List<ConditionalCallback> grayedPointCollector)
+        internal void AddPointCalculators(PointAttributes errorMark, List<ItemChangedHandler> grayedPointCollector)
         {
             bool doObtainData = AnyScriptResolvesAgainstPSObject();
             if (conditionScript != null || doObtainData)
@@ -827,21 +835,21 @@ namespace ValnoVo.Commands
                 EnsureRunspaceInitialized();
         	if(conditionScript != null)
         	{
-	            PointStyleEvaluator pointStyleEvaluator = new PointStyleEvaluator(conditionScript, errorMark, invocationInfo);
-        	    grayedPointCollector.Add(new ConditionalCallback(pointStyleEvaluator.Evaluate));
+	            ChartPointFiller pointStyleEvaluator = new ChartPointFiller(conditionScript, errorMark, invocationInfo);
+        	    grayedPointCollector.Add(new ItemChangedHandler(pointStyleEvaluator.FillPoints));
                 }
 
                 if (doObtainData)
                 {
                     RowValueEvaluator psRowData = new RowValueEvaluator(drillDownParameters, cmdlet, invocationInfo, this);
-                    grayedPointCollector.Add(new ConditionalCallback(psRowData.FillRowValues));
+                    grayedPointCollector.Add(new ItemChangedHandler(psRowData.FillRowValues));
                     drillDownParametersValues = new string[sourceObjects.Count * drillDownParameters.Length];
                 }
             }
         }
 
         #region IPersistableWrapper Members
-        void SerializeCredialsOrExpr(bool saving, ArgumentKind persistence, IPersistWrapper dataWrapper, string keyName, ref CredentialCache persistedScriptInformation)
+        void SerializeCredialsOrExpr(bool saving, ArgumentKind persistence, IPersistWrapper dataWrapper, string keyName, ref NamedValueList persistedScriptInformation)
         {
             int scriptsCount = persistedScriptInformation == null ? 0 : persistedScriptInformation.Count;
             dataWrapper.Serialize(keyName + "Count", ref scriptsCount, 0);
@@ -852,7 +860,7 @@ namespace ValnoVo.Commands
 
             if (!saving)
             {
-                persistedScriptInformation = new CredentialCache();
+                persistedScriptInformation = new NamedValueList();
             }
 
             for (int i = 0; i < scriptsCount; i++)
@@ -863,12 +871,12 @@ namespace ValnoVo.Commands
                 string propertyName = null;
                 if (saving)
                 {
-                    countKeyName = persistedScriptInformation[i].a;
+                    countKeyName = persistedScriptInformation[i].Key;
                     switch (persistence)
                     {
                         case ArgumentKind.Expression:
                         {
-                            ScriptExpression scriptFragment = (ScriptExpression)(persistedScriptInformation[i].b);
+                            ScriptExpression scriptFragment = (ScriptExpression)(persistedScriptInformation[i].Value);
                             scriptBlock = scriptFragment.Script;
                             isNumeric = scriptFragment.IsNumber;
                             break;
@@ -876,19 +884,19 @@ namespace ValnoVo.Commands
 
                         case ArgumentKind.Property:
                         {
-                            scriptBlock = (ScriptBlock)(persistedScriptInformation[i].b);
+                            scriptBlock = (ScriptBlock)(persistedScriptInformation[i].Value);
                             isNumeric = false;
                             break;
                         }
 
                         case ArgumentKind.Credential:
                         {
-                            PSCredential val = (PSCredential)(persistedScriptInformation[i].b);
+                            PSCredential val = (PSCredential)(persistedScriptInformation[i].Value);
 
                             SecureString sstr = val.Password;
 
                             IntPtr mystrPointer = Marshal.SecureStringToGlobalAllocUnicode(sstr);
-                            propertyName = SecretProtector.b(Marshal.PtrToStringUni(mystrPointer));
+                            propertyName = SecretCodec.EncryptString(Marshal.PtrToStringUni(mystrPointer));
                             Marshal.ZeroFreeGlobalAllocUnicode(mystrPointer);
                             break;
                         }
@@ -928,7 +936,7 @@ namespace ValnoVo.Commands
                         case ArgumentKind.Credential:
                         {
                             SecureString sstr = new SecureString();
-                            string decStr = SecretProtector.a(propertyName);
+                            string decStr = SecretCodec.DecryptString(propertyName);
                             for (int j = 0; j < decStr.Length; j++)
                             {
                                 char c = decStr[j];
@@ -942,7 +950,7 @@ namespace ValnoVo.Commands
 
                     if (val != null)
                     {
-                        persistedScriptInformation.a(countKeyName, val);
+                        persistedScriptInformation.AddPair(countKeyName, val);
                     }
                 }
             }
@@ -950,10 +958,10 @@ namespace ValnoVo.Commands
 
         void IPersistableWrapper.Serialize(bool saving, IPersistWrapper dataWrapper)
         {
-            bool doUseNames = (dataWrapper.Flags & PersistFlags.Data) != 0;
+            bool doUseNames = (dataWrapper.Flags & PersWrapperFlags.DataHidden) != 0;
             if (!doUseNames)
             {
-                invocationInfo.Persist(saving, dataWrapper);
+                invocationInfo.PersistState(saving, dataWrapper);
             }
 
             SerializeScript(saving, dataWrapper, "Data.Condition", ref conditionScript);
@@ -987,7 +995,7 @@ namespace ValnoVo.Commands
 		SerializeCredialsOrExpr(saving, ArgumentKind.Property, dataWrapper, "Data.Property", ref propertyHashtable);
         SerializeCredialsOrExpr(saving, ArgumentKind.Expression, dataWrapper, "Data.Expression", ref expressionHashtable);
 
-		if ((dataWrapper.Flags & PersistFlags.Command) != 0)
+		if ((dataWrapper.Flags & PersWrapperFlags.Save) != 0)
 		{
 		  int batchCount = drillDownParametersValues == null ? 0 : drillDownParametersValues.Length;
 		  dataWrapper.Serialize(null, ref batchCount, 0);
@@ -1016,22 +1024,22 @@ namespace ValnoVo.Commands
         {
             if (propertyHashtable == null)
             {
-                propertyHashtable = new CredentialCache();
+                propertyHashtable = new NamedValueList();
             }
-            propertyHashtable.a(name, val);
+            propertyHashtable.AddPair(name, val);
         }
 
         internal void AddExpression(string parName, ScriptBlock script, bool byValue)
         {
             if (expressionHashtable == null)
             {
-                expressionHashtable = new CredentialCache();
+                expressionHashtable = new NamedValueList();
             }
             ScriptExpression sb = new ScriptExpression();
             sb.Script = script;
             sb.IsNumber = byValue;
 
-            expressionHashtable.a(parName, sb);
+            expressionHashtable.AddPair(parName, sb);
         }
 
         internal class DataBlob2
@@ -1048,32 +1056,32 @@ namespace ValnoVo.Commands
         internal class RowValueEvaluator
         {
             string[] prepared;
-            PowerShellHelper.RawScriptInvoker[] invokers;
+            CommandHelpers.ScriptBlockInvoker[] invokers;
             PowershellSource powershellDataSource;
-            public RowValueEvaluator(string[] drillDownParameters, Cmdlet cmdlet, NavigationState invocationInfo, PowershellSource powershellDataSource)
+            public RowValueEvaluator(string[] drillDownParameters, Cmdlet cmdlet, CommandState invocationInfo, PowershellSource powershellDataSource)
             {
                 this.powershellDataSource = powershellDataSource;
                 prepared = drillDownParameters;
-                invokers = new PowerShellHelper.RawScriptInvoker[drillDownParameters.Length];
+                invokers = new CommandHelpers.ScriptBlockInvoker[drillDownParameters.Length];
                 for (int i = 0; i < drillDownParameters.Length; i++)
                 {
                     string drillDownParameter = drillDownParameters[i];
                     if (drillDownParameter.Contains("$_"))
                     {
-                        invokers[i] = new PowerShellHelper.RawScriptInvoker(PowerShellHelper.CreateScriptBlock(drillDownParameter, cmdlet, invocationInfo));
+                        invokers[i] = new CommandHelpers.ScriptBlockInvoker(CommandHelpers.CreateScriptBlock(drillDownParameter, cmdlet, invocationInfo));
                     }
                 }
             }
 
-            public void FillRowValues(object sender, ChartDataFeed feed)
+            public void FillRowValues(object sender, ChartPointArgs feed)
             {
-                int index = feed.e() * invokers.Length;
+                int index = feed.Index * invokers.Length;
                 for (int i = 0; i < invokers.Length; i++)
                 {
-                    PowerShellHelper.RawScriptInvoker dd = invokers[i];
+                    CommandHelpers.ScriptBlockInvoker dd = invokers[i];
                     if(dd != null)
                     {
-                        powershellDataSource.drillDownParametersValues[index] = dd.Invoke(feed.d()).ToString();
+                        powershellDataSource.drillDownParametersValues[index] = dd.Invoke(feed.Value).ToString();
                     }
                     index++;
                 }

@@ -1,0 +1,73 @@
+using System.Drawing;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms
+{
+	/// <summary>
+	/// Members the statistical extension (008) calls on the chart.
+	/// </summary>
+	public partial class Chart
+	{
+		/// <summary>
+		/// Recomputes the value range of the painted data and lays the scales out again.
+		/// </summary>
+		public void RecalculateScale()
+		{
+			((IDataEx)dataValues2).RecalculateScale();
+			InvalidateChart(RepaintFlags.Scale);
+		}
+
+		/// <summary>
+		/// Pixel position of the marker of a point of the painted data: the X value (or the point's
+		/// index position on the X axis when there are no X values) and the Y value on the series'
+		/// Y axis; swapped on a rotated (horizontal) chart.
+		/// </summary>
+		public Point MarkerToPixel(int series, int point)
+		{
+			IData data = dataValues2;
+			AxisX axisX = AxisX;
+			AxisY axisY = null;
+			if (series >= 0 && series < Series.Count)
+				axisY = Series[series].AxisY;
+			if (axisY == null)
+				axisY = AxisY;
+
+			double xValue;
+			if (data.X != null && data.X.HasData)
+				xValue = data.X[series, point];
+			else
+			{
+				xValue = point + axisX.ValidatedMin;
+				if ((globalAttributes.TypeProp & GalleryProp.Centered) != 0)
+					xValue += .5;
+			}
+
+			int x = axisX.ValueToPixel(xValue);
+			int y = axisY.ValueToPixel(data.Y[series, point]);
+			if (scaleInfo != null && scaleInfo.m_bHorizontal)
+				return new Point(y, x);
+			return new Point(x, y);
+		}
+
+		/// <summary>
+		/// Brings the value range of the painted data up to date (after a gallery filled its own
+		/// data store).
+		/// </summary>
+		void IDualData.RecalculateScaleIfNeeded()
+		{
+			((IDataEx)dataValues2).RecalculateScale();
+		}
+
+		/// <summary>
+		/// The object that paints a built-in gallery (the one the chart uses for it), for galleries
+		/// that paint through another one.
+		/// </summary>
+		IGalleryType IContainerX.GetGalleryObj(Gallery gallery)
+		{
+			IGalleryType galleryType;
+			IGalleryTypeEx galleryTypeEx;
+			globalAttributes.GetGalleryType(gallery, out galleryType, out galleryTypeEx);
+			return galleryType;
+		}
+	}
+}

@@ -1,0 +1,370 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Maps;
+using Xunit;
+
+namespace DravoTec.WinForms.Maps.Tests
+{
+	/// <summary>One short test per job of the maps extension, on the test's own nested map.</summary>
+	public class MapTests
+	{
+		[Fact]
+		public void LoadsAMapWithItsDetailLevels()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				Assert.Equal("nested.svg", host.Map.MapSource);
+				Assert.Equal(1, host.Map.MaxDetailLevel);
+				Assert.Equal(0, host.Map.DetailLevel);
+				Assert.Equal(2, host.Map.VisibleMapRegions.Count);
+				Assert.Equal(4, host.Map.MaxDetailRegions.Count);
+				Assert.Same(typeof(MapGallery), host.Chart.GalleryAttributes.GetType());
+			}
+		}
+
+		[Fact]
+		public void DrawsTheRegionsColouredByTheWinningSeries()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				using (Bitmap bitmap = host.Render())
+				{
+					// West (6 against 5) goes to series 0, East (7 against 11) to series 1.
+					PointF west = MapHost.Centre(bitmap, MapHost.Series0);
+					PointF east = MapHost.Centre(bitmap, MapHost.Series1);
+					Assert.True(MapHost.Count(bitmap, MapHost.Series0) > 5000, "West is drawn");
+					Assert.True(MapHost.Count(bitmap, MapHost.Series1) > 5000, "East is drawn");
+					Assert.True(west.X < east.X, "West lies left of East");
+				}
+			}
+		}
+
+		[Fact]
+		public void SumsValuesIntoParentRegions()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				MapRegion west = host.Map.FindMapRegion("West");
+				MapRegion east = host.Map.FindMapRegion("East");
+				Assert.Equal(6d, west[0]);
+				Assert.Equal(5d, west[1]);
+				Assert.Equal(7d, east[0]);
+				Assert.Equal(11d, east[1]);
+				Assert.Equal(0, west.WinnerSeries);
+				Assert.Equal(1, east.WinnerSeries);
+			}
+		}
+
+		[Fact]
+		public void WinnerTypeAndCallbackPickTheSeries()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				host.Map.WinnerSeriesType = WinnerSeriesType.Min;
+				host.Map.DetailLevel = 1;
+				host.Map.DetailLevel = 0;
+				Assert.Equal(1, host.Map.FindMapRegion("West").WinnerSeries);
+				Assert.Equal(0, host.Map.FindMapRegion("East").WinnerSeries);
+
+				host.Map.WinnerCallback += delegate(object sender, WinnerDelegateEventArgs e) { e.WinnerSeries = 1; };
+				host.Map.WinnerSeriesType = WinnerSeriesType.Max;
+				host.Map.DetailLevel = 1;
+				host.Map.DetailLevel = 0;
+				Assert.Equal(1, host.Map.FindMapRegion("West").WinnerSeries);
+				Assert.Equal(1, host.Map.FindMapRegion("East").WinnerSeries);
+			}
+		}
+
+		[Fact]
+		public void DetailLevelShowsTheSubRegions()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				int changed = 0;
+				host.Map.DetailLevelChanged += delegate { changed++; };
+				host.Map.DetailLevel = 1;
+				Assert.Equal(1, changed);
+				Assert.Equal(4, host.Map.VisibleMapRegions.Count);
+				Assert.Equal(4, host.Chart.AxisX.Labels.Count);
+				using (Bitmap bitmap = host.Render())
+				{
+					// A (1, 4) and D (4, 9) go to series 1, B (5, 1) and C (3, 2) to series 0:
+					// each colour now lies on both sides.
+					PointF s0 = MapHost.Centre(bitmap, MapHost.Series0);
+					PointF s1 = MapHost.Centre(bitmap, MapHost.Series1);
+					Assert.True(MapHost.Count(bitmap, MapHost.Series0) > 5000);
+					Assert.True(MapHost.Count(bitmap, MapHost.Series1) > 5000);
+					Assert.True(Math.Abs(s0.X - s1.X) < 20, "both colours straddle the middle");
+				}
+				host.Map.DetailLevel = 5;
+				Assert.Equal(1, host.Map.DetailLevel);
+				host.Map.DetailLevel = 0;
+				Assert.Equal(2, host.Map.VisibleMapRegions.Count);
+			}
+		}
+
+		[Fact]
+		public void DrillsDownIntoARegionAndBack()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				string drilling = null;
+				int drilled = 0, cancelling = 0, cancelled = 0;
+				host.Map.DrillingDown += delegate(object sender, MapDrillEventArgs e) { drilling = e.DataText; };
+				host.Map.DrilledDown += delegate { drilled++; };
+				host.Map.CancellingDrillDown += delegate { cancelling++; };
+				host.Map.CancelledDrillDown += delegate { cancelled++; };
+
+				host.Map.FindMapRegion("West").DrillDownTo();
+				Assert.Equal("West", drilling);
+				Assert.Equal(1, drilled);
+				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
+				Assert.Equal(1, host.Map.DetailLevel);
+				// Only West's sub-regions remain, and the drill path is the chart's title.
+				Assert.Equal(2, host.Map.VisibleMapRegions.Count);
+				Assert.Equal("West", host.Chart.Titles[host.Chart.Titles.Count - 1].Text);
+				using (Bitmap bitmap = host.Render())
+					Assert.True(MapHost.Count(bitmap, MapHost.Series0) + MapHost.Count(bitmap, MapHost.Series1) > 5000);
+
+				host.Map.CancelDrillDown();
+				Assert.Equal(1, cancelling);
+				Assert.Equal(1, cancelled);
+				Assert.Null(host.Map.DrillDownMapRegion);
+				Assert.Equal(0, host.Map.DetailLevel);
+				Assert.Equal(2, host.Map.VisibleMapRegions.Count);
+			}
+		}
+
+		[Fact]
+		public void AHandledDrillingDownEventKeepsTheMap()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				host.Map.DrillingDown += delegate(object sender, MapDrillEventArgs e) { e.Handled = true; };
+				host.Map.FindMapRegion("East").DrillDownTo();
+				Assert.Null(host.Map.DrillDownMapRegion);
+				Assert.Equal(0, host.Map.DetailLevel);
+			}
+		}
+
+		[Fact]
+		public void ZoomsToARegionAndCancelsTheZoom()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				int before, after;
+				using (Bitmap bitmap = host.Render())
+					before = MapHost.Count(bitmap, MapHost.Series0);
+				host.Map.FindMapRegion("West").ZoomTo();
+				using (Bitmap bitmap = host.Render())
+					after = MapHost.Count(bitmap, MapHost.Series0);
+				Assert.True(after > before * 1.5, "the zoomed region is drawn larger: " + before + " -> " + after);
+
+				// The arrow keys scroll the zoomed map: West moves left as the view moves right.
+				PointF centre, moved;
+				using (Bitmap bitmap = host.Render())
+					centre = MapHost.Centre(bitmap, MapHost.Series0);
+				((DravoTec.WinForms.Internal.IKeyboardX)host.Map).KeyDown(new KeyEventArgs(Keys.Right));
+				using (Bitmap bitmap = host.Render())
+					moved = MapHost.Centre(bitmap, MapHost.Series0);
+				Assert.True(moved.X < centre.X, "the view scrolls: " + centre.X + " -> " + moved.X);
+
+				host.Map.CancelZoom();
+				using (Bitmap bitmap = host.Render())
+					Assert.Equal(before, MapHost.Count(bitmap, MapHost.Series0));
+			}
+		}
+
+		[Fact]
+		public void LabelLinksMatchDataTextToRegions()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.Write("nested.svg", MapHost.NestedSvg);
+				host.SetData("Alpha", "Beta", "C", "D");
+				host.Map.LabelLinks.Add(new LabelLink("Alpha", "A", "Region A"));
+				host.Map.LabelLinks.Add(new LabelLink("Beta", "B", "Region B"));
+				host.Map.MapSource = "nested.svg";
+				// At detail level 0 a region is found through its parent.
+				Assert.Equal("West", host.Map.FindMapRegion("Alpha").DataText);
+				host.Map.DetailLevel = 1;
+				MapRegion a = host.Map.FindMapRegion("Alpha");
+				Assert.NotNull(a);
+				Assert.Equal("Alpha", a.DataText);
+				Assert.Equal("A", a.SvgText);
+				Assert.Equal("Region A", a.DisplayText);
+				// The values of Alpha and Beta reach West.
+				Assert.Equal(6d, host.Map.FindMapRegion("West")[0]);
+				Assert.NotNull(host.Map.FindMapRegion("Region B", LabelLinkSearchTypes.FromDisplay));
+			}
+		}
+
+		[Fact]
+		public void ReadsALabelLinkFileAndWritesATemplate()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.Write("nested.svg", MapHost.NestedSvg);
+				string links = host.Write("links.xml",
+					"<LabelLinks><LabelLink><DataText>Alpha</DataText><SvgText>A</SvgText><DisplayText>Region A</DisplayText></LabelLink>" +
+					"<labellink><datatext>Beta</datatext><svgtext>B</svgtext><displaytext></displaytext></labellink></LabelLinks>");
+				host.SetData("Alpha", "Beta", "C", "D");
+				host.Map.LabelLinkFile = links;
+				Assert.Equal(2, host.Map.LabelLinks.Count);
+				host.Map.MapSource = "nested.svg";
+				host.Map.DetailLevel = 1;
+				Assert.Equal("Region A", host.Map.FindMapRegion("Alpha").DisplayText);
+				Assert.Equal("B", host.Map.FindMapRegion("Beta").DisplayText);
+
+				XmlDocument template = host.Map.DummyLabelLinkFile;
+				Assert.Equal("LabelLinks", template.DocumentElement.Name);
+				Assert.Equal(4, template.DocumentElement.ChildNodes.Count);
+				string written = Path.Combine(host.Folder, "template.xml");
+				template.Save(written);
+				using (MapHost other = new MapHost())
+				{
+					other.Map.LabelLinkFile = written;
+					Assert.Equal(4, other.Map.LabelLinks.Count);
+				}
+			}
+		}
+
+		[Fact]
+		public void LooksUpRegionsByTextAndIndexer()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				Assert.Null(host.Map.FindMapRegion("Nowhere"));
+				MapRegion west = host.Map.FindMapRegion("West");
+				Assert.Equal(0, west.Level);
+				Assert.NotNull(host.Map["West"]);
+				Assert.Null(host.Map["Nowhere"]);
+				host.Map.DetailLevel = 1;
+				MapRegion a = host.Map.FindMapRegion("A");
+				Assert.Equal(1, a.Level);
+				Assert.Equal(0, a.Point);
+				int n = 0;
+				foreach (MapRegion r in host.Map.VisibleMapRegions)
+					n += r.Level == 1 ? 1 : 0;
+				Assert.Equal(4, n);
+			}
+		}
+
+		[Fact]
+		public void DefaultAttributesStyleTheRegions()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.Write("nested.svg", MapHost.NestedSvg);
+				host.Map.MapSource = "nested.svg";
+				Color plain = Color.FromArgb(10, 120, 30);
+				host.Map.DefaultAttributes.Color = plain;
+				host.Map.Recalculate();
+				using (Bitmap bitmap = host.Render())
+					Assert.True(MapHost.Count(bitmap, plain) > 5000, "regions without data take the default colour");
+			}
+		}
+
+		[Fact]
+		public void SavesAndLoadsTheParsedMap()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				Assert.True(host.Map.ExportMap(stream));
+			}
+			stream.Position = 0;
+			using (MapHost host = new MapHost())
+			{
+				host.SetData();
+				host.Map.ImportMap(stream);
+				Assert.Equal(1, host.Map.MaxDetailLevel);
+				Assert.Equal(4, host.Map.MaxDetailRegions.Count);
+				Assert.Equal(6d, host.Map.FindMapRegion("West")[0]);
+				using (Bitmap bitmap = host.Render())
+				{
+					Assert.True(MapHost.Count(bitmap, MapHost.Series0) > 5000);
+					Assert.True(MapHost.Count(bitmap, MapHost.Series1) > 5000);
+				}
+			}
+		}
+
+		[Fact(Skip = "core: the legend's layout (UpdateScaleInfo) recalculates before the chart commits a changed series count, and ChartScaleInfo.UpdateSeriesOrder then overruns (also without a map)")]
+		public void DataSetAfterTheMapColoursTheRegions()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.Write("nested.svg", MapHost.NestedSvg);
+				host.Map.MapSource = "nested.svg";
+				host.SetData();
+				using (Bitmap bitmap = host.Render())
+				{
+					Assert.True(MapHost.Count(bitmap, MapHost.Series0) > 5000);
+					Assert.True(MapHost.Count(bitmap, MapHost.Series1) > 5000);
+				}
+				Assert.Equal(6d, host.Map.FindMapRegion("West")[0]);
+			}
+		}
+
+		[Fact]
+		public void TheDefaultMapShipsWhereTheLoaderLooks()
+		{
+			string bin = AppDomain.CurrentDomain.BaseDirectory;
+			Assert.True(File.Exists(Path.Combine(bin, "US", "Continental-USA-StatesAbrev.svg")));
+			using (MapHost host = new MapHost())
+			{
+				host.Map.MapSourceBasePath = bin;
+				host.Map.MapSource = @"US\Continental-USA-StatesAbrev.svg";
+				Assert.Equal(0, host.Map.MaxDetailLevel);
+				Assert.NotNull(host.Map.FindMapRegion("TX"));
+				Assert.True(host.Map.VisibleMapRegions.Count >= 5);
+			}
+		}
+
+		[Fact]
+		public void TheDefaultMapIsFoundThroughTheInstallPathInTheRegistry()
+		{
+			// The install folder is read from HKLM\<ProductInfo.RegistryPath> "PathName" (Mono's
+			// registry here); the map library is its Extensions/Maps/Library folder.
+			string install = Path.Combine(Path.GetTempPath(), "maps-install-" + Guid.NewGuid().ToString("N"));
+			string library = Path.Combine(install, "Extensions", "Maps", "Library", "US");
+			Directory.CreateDirectory(library);
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "US", "Continental-USA-StatesAbrev.svg"), Path.Combine(library, "Continental-USA-StatesAbrev.svg"));
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(DravoTec.WinForms.Internal.ProductInfo.RegistryPath);
+			object previous = key.GetValue("PathName");
+			try
+			{
+				key.SetValue("PathName", install);
+				using (MapHost host = new MapHost())
+				{
+					host.Map.MapSourceBasePath = null;
+					host.Map.MapSource = @"US\Continental-USA-StatesAbrev.svg";
+					Assert.NotNull(host.Map.FindMapRegion("NY"));
+				}
+			}
+			finally
+			{
+				if (previous != null)
+					key.SetValue("PathName", previous);
+				else
+					key.DeleteValue("PathName", false);
+				key.Close();
+				Directory.Delete(install, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Drawing;
+using DravoTec.WinForms.Statistical;
+using Xunit;
+
+namespace DravoTec.WinForms.Tests.Statistical
+{
+	/// <summary>
+	/// Studies.Add of each kind: the value the study shows in the statistics legend box and what
+	/// it puts on the chart.
+	/// </summary>
+	public class StudyTests
+	{
+		static readonly double[] A = { 2, 4, 4, 4, 5, 5, 7, 9 };
+
+		static string Shown(Study study, int series)
+		{
+			return ((IStudy)study).GetValue(series);
+		}
+
+		[Fact]
+		public void MeanIsALineAtTheMean()
+		{
+			using (StatisticsHost host = new StatisticsHost(A))
+			{
+				Study mean = host.Statistics.Studies.Add(Analysis.Mean);
+				Assert.IsType<StudyConstant>(mean);
+				Assert.Equal("Mean", mean.Text);
+				Assert.Equal((5.0).ToString("N4", host.Statistics.Culture), Shown(mean, 0));
+				CustomGridLine line = Assert.Single(((StudyConstant)mean).CustomGridLines);
+				Assert.Equal(5.0, line.Value, 10);
+				Assert.Contains(line, System.Linq.Enumerable.Cast<CustomGridLine>(host.Chart.AxisY.CustomGridLines));
+
+				host.Statistics.Studies.Remove(mean);
+				Assert.DoesNotContain(line, System.Linq.Enumerable.Cast<CustomGridLine>(host.Chart.AxisY.CustomGridLines));
+			}
+		}
+
+		[Fact]
+		public void SigmaAndQuartileStripes()
+		{
+			using (StatisticsHost host = new StatisticsHost(A))
+			{
+				double sd = Math.Sqrt(32.0 / 7);
+				Study sigma = host.Statistics.Studies.Add(Analysis.Sigma2);
+				Study lower = host.Statistics.Studies.Add(Analysis.LowerQuartile);
+				Assert.IsType<StudyStripe>(sigma);
+				Assert.Equal(2, host.Chart.AxisY.Sections.Count);
+				AxisSection band = host.Chart.AxisY.Sections[0];
+				Assert.Equal(5 - 2 * sd, band.From, 10);
+				Assert.Equal(5 + 2 * sd, band.To, 10);
+				// The lower-quartile stripe runs from the minimum up to Q1.
+				AxisSection under = host.Chart.AxisY.Sections[1];
+				Assert.Equal(2.0, under.From, 10);
+				Assert.Equal(4.0, under.To, 10);
+				Assert.Equal((4.0).ToString("N4", host.Statistics.Culture), Shown(lower, 0));
+			}
+		}
+
+		[Fact]
+		public void RegressionLineIsDrawn()
+		{
+			using (StatisticsHost host = new StatisticsHost(A))
+			{
+				Color magenta = Color.FromArgb(255, 0, 255);
+				int before = StatisticsHost.CountPixels(host.Render(), magenta);
+				StudyLine line = (StudyLine)host.Statistics.Studies.Add(Analysis.RegressionLine);
+				line.Color = magenta;
+				int after = StatisticsHost.CountPixels(host.Render(), magenta);
+				Assert.True(after > before + 50, "regression line pixels: " + before + " -> " + after);
+			}
+		}
+
+		[Fact]
+		public void TestsShowTheirProbability()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 1, 2, 3 }, new double[] { 4, 5, 6 }))
+			{
+				StudyTest anova = host.Statistics.Studies.Add(TestMulti.AnovaF);
+				double p = Distributions.CumulativeF(13.5, 1, 4);
+				Assert.Equal(p.ToString("N4", host.Statistics.Culture), Shown(anova, -1));
+				Assert.Equal("ANOVA F", anova.Text);
+			}
+		}
+
+		[Fact]
+		public void GroupsAddTitleAndStudies()
+		{
+			using (StatisticsHost host = new StatisticsHost(A))
+			{
+				host.Statistics.Studies.Add(StudyGroup.CentralTendencyMedian);
+				host.Render();
+				StudiesCollection studies = host.Statistics.Studies;
+				Assert.Equal(6, studies.Count);
+				Assert.IsType<StudyCustom>(studies[0]);
+				Assert.Equal("Central Tendency", studies[0].Text);
+				Assert.Equal((4.5).ToString("N4", host.Statistics.Culture), Shown(studies[1], 0));
+				Assert.Equal((1.5).ToString("N4", host.Statistics.Culture), Shown(studies[5], 0));
+				Assert.True(host.Statistics.LegendBox.Visible);
+			}
+		}
+
+		[Fact]
+		public void DistributionCurveIsDrawn()
+		{
+			using (StatisticsHost host = new StatisticsHost(A))
+			{
+				Color color = Color.FromArgb(255, 0, 255);
+				int before = StatisticsHost.CountPixels(host.Render(), color);
+				StudyFormula normal = host.Statistics.Studies.Add(DistributionFormula.Normal);
+				normal.Color = color;
+				int after = StatisticsHost.CountPixels(host.Render(), color);
+				Assert.True(after > before + 50, "curve pixels: " + before + " -> " + after);
+			}
+		}
+
+		[Fact]
+		public void CustomFormulaIsDrawn()
+		{
+			using (StatisticsHost host = new StatisticsHost(A))
+			{
+				Color color = Color.FromArgb(255, 0, 255);
+				int before = StatisticsHost.CountPixels(host.Render(), color);
+				StudyFormula line = new StudyFormula(0, delegate(double x) { return 5.0; });
+				line.Color = color;
+				host.Statistics.Studies.Add(line);
+				int after = StatisticsHost.CountPixels(host.Render(), color);
+				Assert.True(after > before + 50, "formula pixels: " + before + " -> " + after);
+			}
+		}
+
+		[Fact]
+		public void ZScoresAddAnAxis()
+		{
+			using (StatisticsHost host = new StatisticsHost(A))
+			{
+				int axes = host.Chart.AxesY.Count;
+				Study z = host.Statistics.Studies.Add(Analysis.ZScores);
+				Assert.Equal(axes + 1, host.Chart.AxesY.Count);
+				AxisY axis = host.Chart.AxesY[axes];
+				Assert.Equal(-5 / Math.Sqrt(32.0 / 7), axis.Min, 10);
+				host.Statistics.Studies.Remove(z);
+				Assert.Equal(axes, host.Chart.AxesY.Count);
+			}
+		}
+	}
+}
