@@ -159,19 +159,23 @@ namespace DravoTec.WinForms
 			if (!attributes.showGrid && attributes.tickMark == TickMark.None)
 				return;
 			int pixel = ValueToPixel(value + info.gridOffset);
+			// Grid lines are antialiased only when the smoothing asks for grids (SmoothFlags.Grid);
+			// dashed 3D grid lines never are.
 			SmoothFlags smooth = painter.m_gx.Smooth;
 			if (attributes.dashLine)
 				painter.m_gx.Smooth = SmoothFlags.None;
+			else if ((smooth & SmoothFlags.Grid) == 0)
+				painter.m_gx.Smooth = smooth & ~SmoothFlags.Antialiasing;
 			if (info.bHorz)
 				DrawOppositeTickMarks(painter, ref info, pixel, ref attributes, tickLength);
 			else
 				DrawTickMarks(painter, ref info, pixel, ref attributes, tickLength);
-			if (attributes.dashLine)
-				painter.m_gx.Smooth = smooth;
+			painter.m_gx.Smooth = smooth;
 		}
 
 		/// <summary>
-		/// The section holding value; the later of two overlapping sections wins.
+		/// The section holding value strictly inside it (a line on a section's edge keeps the
+		/// axis style); the later of two overlapping sections wins.
 		/// </summary>
 		private AxisSection FindSectionAtValue(double value)
 		{
@@ -182,7 +186,7 @@ namespace DravoTec.WinForms
 				AxisSection section = this.sections[i];
 				double from = Math.Min(section.From, section.To);
 				double to = Math.Max(section.From, section.To);
-				if (value >= from && value <= to)
+				if (value > from && value < to)
 					return section;
 			}
 			return null;

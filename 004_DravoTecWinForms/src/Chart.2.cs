@@ -306,7 +306,7 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				frame.Border=(IAdornment)value;
+				SetBorder((IAdornment)value);
 			}
 		}
 
@@ -321,7 +321,7 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				frame.Background=value;
+				SetBackground((IAdornment)value);
 			}
 		}
 

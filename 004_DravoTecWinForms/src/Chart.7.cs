@@ -611,7 +611,8 @@ namespace DravoTec.WinForms
 			{
 				this.RecalculateLayout(gx, ((this.scaleInfo.m_pendingUpdates & RepaintFlags.Layout) == RepaintFlags.Layout));
 			}
-			frame.Paint(gx, ref rect, PaintBar.Layout);
+			// Back: the frame fills its background (around the bars and the plot) itself.
+			frame.Paint(gx, ref rect, PaintBar.Layout | PaintBar.Back);
 		}
 
 		private void InvalidateOnBackColorChange(object A_0, EventArgs A_1)

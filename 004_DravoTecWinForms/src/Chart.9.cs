@@ -253,6 +253,30 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
+		/// The chart's background colour: its own colour when one is set (also by a
+		/// SolidBackground adornment), otherwise the palette's background colour.
+		/// </summary>
+		public override Color BackColor
+		{
+			get { return ambientBackColor.Get(this); }
+			set
+			{
+				// Assigning the colour the chart already shows keeps it following the palette.
+				if (value == ambientBackColor.Get(this))
+					return;
+				ambientBackColor.Set(value);
+				if (!value.IsEmpty && value.A == 255)
+					base.BackColor = value;
+				InvalidateChart(RepaintFlags.Paint | RepaintFlags.Window);
+			}
+		}
+
+		public override void ResetBackColor()
+		{
+			BackColor = Color.Empty;
+		}
+
+		/// <summary>
 		/// The colour of the plot area.
 		/// </summary>
 		[Category("Appearance")]
@@ -723,18 +747,27 @@ namespace DravoTec.WinForms
 		{
 			IGraphicsEx gx = new GraphicsEx(g);
 			Rectangle rect = new Rectangle(Point.Empty, size);
-			frame.RecalcLayout(gx, LayoutFlag.Print | LayoutFlag.FullLayout);
-			frame.Paint(gx, ref rect, PaintBar.Layout | PaintBar.Export);
-			Rectangle plot = GetLayoutRectangle();
-			if (hitTestRoot != null)
+			// The frame lays the chart out for the output rectangle (as the printer does), paints
+			// the border, background and bars, then the plot; EndPaint returns to the screen layout.
+			PaintBar paintBar = PaintBar.Frame | PaintBar.Content | PaintBar.Back | PaintBar.Background | PaintBar.Border |
+				PaintBar.Area | PaintBar.HighQuality | PaintBar.Export;
+			LayoutFlag layoutPaint, layoutReset;
+			// A pending recalculation is done now against the screen, so that the layout pass of
+			// BeginPaint (PaintLayout) keeps the output rectangle instead of laying out the screen.
+			if (((int)scaleInfo.m_pendingUpdates & PendingRecalc) != 0)
 			{
-				plot.Offset(hitTestRoot.Location);
+				RecalculateLayout(gx, false);
+				scaleInfo.m_pendingUpdates &= ~(RepaintFlags)PendingRecalc;
 			}
-			System.Drawing.Drawing2D.GraphicsState state = g.Save();
-			g.TranslateTransform(plot.X, plot.Y);
-			Rectangle client = new Rectangle(Point.Empty, plot.Size);
-			((IFrameClient)this).PaintClient(PaintBar.Background | PaintBar.Area | PaintBar.HighQuality | PaintBar.Export, gx, ref client);
-			g.Restore(state);
+			frame.BeginPaint(gx, ref rect, paintBar, out layoutPaint, out layoutReset);
+			try
+			{
+				frame.DoPaint(gx, ref rect, paintBar, layoutPaint);
+			}
+			finally
+			{
+				frame.EndPaint(gx, layoutReset);
+			}
 			ApplyRepaintFlags(RepaintFlags.Layout | RepaintFlags.Window);
 		}
 
@@ -960,7 +993,7 @@ namespace DravoTec.WinForms
 				if (bounds.IsEmpty)
 					bounds = GetLayoutRectangle();
 				scaleInfo.m_pendingUpdates |= RepaintFlags.Scale;
-				scaleInfo.Render(gx, printing, ref bounds);
+				RenderScale(gx, printing, ref bounds);
 			}
 			finally
 			{
@@ -1017,6 +1050,23 @@ namespace DravoTec.WinForms
 
 		#region IFrameClient
 
+		/// <summary>
+		/// Brings the scales up to date for rect. After a frame layout (AllLegendChanged) the
+		/// margins of all four sides are measured; their bits are shared with the low layout bits,
+		/// so only the bits added here are taken back afterwards.
+		/// </summary>
+		private void RenderScale(IGraphicsEx gx, bool printing, ref Rectangle rect)
+		{
+			const RepaintFlags margins = RepaintFlags.MarginLeft | RepaintFlags.MarginTop | RepaintFlags.MarginRight | RepaintFlags.MarginBottom;
+			bool measure = (scaleInfo.m_pendingUpdates & RepaintFlags.AllLegendChanged) != 0;
+			RepaintFlags pending = scaleInfo.m_pendingUpdates & margins;
+			if (measure)
+				scaleInfo.m_pendingUpdates |= margins;
+			scaleInfo.Render(gx, printing, ref rect);
+			if (measure && (scaleInfo.m_pendingUpdates & RepaintFlags.AllLegendChanged) == 0)
+				scaleInfo.m_pendingUpdates = (scaleInfo.m_pendingUpdates & ~margins) | pending;
+		}
+
 		void IFrameClient.GetAdornmentInfo(ref AdornmentInfo info)
 		{
 			info.host = this;
@@ -1038,7 +1088,7 @@ namespace DravoTec.WinForms
 			bool printing = (paint & (PaintBar.Print | PaintBar.Export)) != 0;
 			if (rect != (Rectangle)scaleInfo.m_rcControl || printing)
 				scaleInfo.m_pendingUpdates |= RepaintFlags.Scale;
-			scaleInfo.Render(gx, printing, ref rect);
+			RenderScale(gx, printing, ref rect);
 			BeginPaintBar(paint, gx);
 			currentPainter = null;
 		}
@@ -1057,16 +1107,19 @@ namespace DravoTec.WinForms
 			get { return dataValues; }
 		}
 
+		// The data rescales only the automatic axes; limits the user fixed (Min/Max) stay.
 		void IDataAmbient.AdjustAxesScale()
 		{
 			foreach (Axis axis in GetAllAxes(true))
-				axis.AdjustScale();
+				if (axis.AutoScale)
+					axis.AdjustScale();
 		}
 
 		void IDataAmbient.ResetAxesScale()
 		{
 			foreach (Axis axis in GetAllAxes(true))
-				axis.ResetScale();
+				if (axis.AutoScale)
+					axis.ResetScale();
 		}
 
 		void IDataAmbient.ChangeDataSourceAtDesignTime()

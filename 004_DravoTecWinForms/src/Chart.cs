@@ -473,7 +473,7 @@ namespace DravoTec.WinForms
 				// rectangle is returned through the ref parameter.
 				if (rcLayout.IsEmpty)
 					rcLayout = GetLayoutRectangle();
-				scaleInfo.Render(gx, bPrinting, ref rcLayout);
+				RenderScale(gx, bPrinting, ref rcLayout);
 			}
 
 			if (bOwnGraphics)

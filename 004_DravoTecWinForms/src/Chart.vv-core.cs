@@ -75,31 +75,37 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Draws the chart into bounds of g at the bounds' size. Without PaintStyles.Background the
-		/// chart's own background is left out, so the chart stands on what g already holds.
+		/// Draws the chart into bounds of g at the bounds' size, as PaintChart does for an export.
+		/// Without PaintStyles.Background the chart's background and border are left out, so the
+		/// chart stands on what g already holds.
 		/// </summary>
 		public void Paint(Graphics g, Rectangle bounds, PaintStyles style)
 		{
-			GraphicsState outer = g.Save();
-			g.TranslateTransform(bounds.X, bounds.Y);
-			g.IntersectClip(new Rectangle(Point.Empty, bounds.Size));
-			IGraphicsEx gx = new GraphicsEx(g);
-			Rectangle rect = new Rectangle(Point.Empty, bounds.Size);
-			frame.RecalcLayout(gx, LayoutFlag.Print | LayoutFlag.FullLayout);
-			if ((style & PaintStyles.Background) != 0)
-				frame.Paint(gx, ref rect, PaintBar.Layout | PaintBar.Export);
-			Rectangle plot = GetLayoutRectangle();
-			if (hitTestRoot != null)
-				plot.Offset(hitTestRoot.Location);
 			GraphicsState state = g.Save();
-			g.TranslateTransform(plot.X, plot.Y);
-			Rectangle client = new Rectangle(Point.Empty, plot.Size);
-			PaintBar bars = PaintBar.Area | PaintBar.HighQuality | PaintBar.Export;
-			if ((style & PaintStyles.Background) != 0)
-				bars |= PaintBar.Background;
-			((IFrameClient)this).PaintClient(bars, gx, ref client);
-			g.Restore(state);
-			g.Restore(outer);
+			try
+			{
+				g.TranslateTransform(bounds.X, bounds.Y);
+				g.IntersectClip(new Rectangle(Point.Empty, bounds.Size));
+				IGraphicsEx gx = new GraphicsEx(g);
+				Rectangle rect = new Rectangle(Point.Empty, bounds.Size);
+				PaintBar paintBar = PaintBar.Frame | PaintBar.Content | PaintBar.Area | PaintBar.HighQuality | PaintBar.Export;
+				if ((style & PaintStyles.Background) != 0)
+					paintBar |= PaintBar.Back | PaintBar.Background | PaintBar.Border;
+				LayoutFlag layoutPaint, layoutReset;
+				frame.BeginPaint(gx, ref rect, paintBar, out layoutPaint, out layoutReset);
+				try
+				{
+					frame.DoPaint(gx, ref rect, paintBar, layoutPaint);
+				}
+				finally
+				{
+					frame.EndPaint(gx, layoutReset);
+				}
+			}
+			finally
+			{
+				g.Restore(state);
+			}
 			ApplyRepaintFlags(RepaintFlags.Layout | RepaintFlags.Window);
 		}
 	}

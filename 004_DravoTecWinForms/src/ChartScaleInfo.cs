@@ -747,6 +747,9 @@ namespace DravoTec.WinForms
 
 			foreach (SeriesAttributes series in (IEnumerable)m_chart.Series)
 			{
+				// The attributes may list more series than the data holds; only the data's are ordered.
+				if (index >= m_seriesCount)
+					break;
 				int position = series.Series;
 				if (position != index)
 				{
@@ -808,7 +811,10 @@ namespace DravoTec.WinForms
 				disposeGx = true;
 			}
 
-			RepaintFlags pendingUpdates = m_pendingUpdates;
+			// Every side is measured: the margin bits share their values with the layout bits
+			// the frame clears, so they cannot tell which sides are stale.
+			RepaintFlags pendingUpdates = m_pendingUpdates | RepaintFlags.MarginLeft | RepaintFlags.MarginTop
+				| RepaintFlags.MarginRight | RepaintFlags.MarginBottom;
 			m_pendingUpdates &= ~RepaintFlags.AllLegendChanged;
 			Rectangle extents = new Rectangle(0, 0, 0, 0);
 			bool forAxis = (m_chart.AllSeries.TypeProp & GalleryProp.Axis) != 0;
@@ -875,7 +881,7 @@ namespace DravoTec.WinForms
 			else
 				defaultMargins = new RECT(30, 30, 30, 30);
 
-			// Each side is recomputed only when its flag was pending. An explicit plot margin
+			// Each side is recomputed when its flag is set (always, see above). An explicit plot margin
 			// wins, then the frame gap plus extents, then the default, and the result is never
 			// below extents. For example, gap 10 and extents 25 give 35, while an explicit 20
 			// against extents 25 gives 25.

@@ -99,13 +99,14 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Offset of side-by-side slot side inside a point slot of the given width.
+		/// Offset of side-by-side slot side from the start of the bar area of the given width
+		/// (Bar adds it to the left edge of that area).
 		/// </summary>
 		internal static int GetSideOffset(int side, int width, int sideBySide)
 		{
 			if (sideBySide <= 0)
 				return 0;
-			return MulDiv(width, side, sideBySide) - width / 2;
+			return MulDiv(width, side, sideBySide);
 		}
 
 		/// <summary>
@@ -650,11 +651,14 @@ namespace DravoTec.WinForms
 		internal static Rectangle[] CreateMarginsArray(ref RECT control, ref RECT chart, int messageHeight)
 		{
 			int bottom = control.bottom - messageHeight;
-			Rectangle[] rects = new Rectangle[4];
+			Rectangle[] rects = new Rectangle[6];
 			rects[(int)DockArea.Left] = Rectangle.FromLTRB(control.left, chart.top, chart.left, chart.bottom);
 			rects[(int)DockArea.Top] = Rectangle.FromLTRB(chart.left, control.top, chart.right, chart.top);
 			rects[(int)DockArea.Right] = Rectangle.FromLTRB(chart.right, chart.top, control.right, chart.bottom);
 			rects[(int)DockArea.Bottom] = Rectangle.FromLTRB(chart.left, chart.bottom, chart.right, Math.Max(chart.bottom, bottom));
+			// The axes and titles also read entry 4, the client area, and entry 5, the plot area.
+			rects[4] = Rectangle.FromLTRB(control.left, control.top, control.right, Math.Max(control.top, bottom));
+			rects[5] = Rectangle.FromLTRB(chart.left, chart.top, chart.right, chart.bottom);
 			return rects;
 		}
 

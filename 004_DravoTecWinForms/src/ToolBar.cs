@@ -1103,7 +1103,8 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return items.Length;
+				// A bar whose items were dropped (to be rebuilt from the commands) has none.
+				return items == null ? 0 : items.Length;
 			}
 		}
 		

@@ -36,8 +36,12 @@ namespace DravoTec.WinForms.Maps
 			if(IsPendingAttach)
 				DefaultAttributes.MapGallery=this;
 
-			userChangesInfo = new ChartBinding(this.map.Chart);
+			userChangesInfo = new ChartBinding(this.map.Chart, this);
 			((IExtensionX)annotations).Attach(this.map.Chart);
+			// Attached again after a detach (the chart detaches its extensions while it saves
+			// itself): the commands the detach removed are registered again.
+			if(firstCommand==0 && commands!=null)
+				InitializeCommands(commands);
 			IsPendingAttach=false;
 
 			return(true);

@@ -29,6 +29,8 @@ namespace DravoTec.WinForms.Statistical
 		public CalculatorMulti()
 		{
 			m_Series = 0;
+			// No series until the first calculation (SampleData may be set before any data).
+			m_Calculators = new Calculator [0];
 			// One result slot per AnalysisMulti value; Get indexes this array directly by the
 			// enum's integer value.
 			m_Results = new double [Enum.GetValues(typeof(AnalysisMulti)).Length];

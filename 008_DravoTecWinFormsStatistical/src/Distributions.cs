@@ -36,6 +36,9 @@ namespace DravoTec.WinForms.Statistical
 				return double.NaN;
 			if (x < 0)
 				return 0.0;
+			if (x == 0)
+				// The density starts at infinity (d1 = 1), at 1 (d1 = 2) or at 0 (d1 > 2).
+				return degreesOfFreedom1 == 1 ? double.PositiveInfinity : degreesOfFreedom1 == 2 ? 1.0 : 0.0;
 			return FisherSnedecor.PDF(degreesOfFreedom1, degreesOfFreedom2, x);
 		}
 
@@ -60,6 +63,8 @@ namespace DravoTec.WinForms.Statistical
 		{
 			if (degreesOfFreedom < 1)
 				return double.NaN;
+			if (double.IsInfinity(x))
+				return x > 0 ? 1.0 : 0.0;
 			return StudentT.CDF(0.0, 1.0, degreesOfFreedom, x);
 		}
 
@@ -70,6 +75,8 @@ namespace DravoTec.WinForms.Statistical
 				return double.NaN;
 			if (x <= 0)
 				return 0.0;
+			if (double.IsPositiveInfinity(x))
+				return 1.0;
 			return FisherSnedecor.CDF(degreesOfFreedom1, degreesOfFreedom2, x);
 		}
 
@@ -80,6 +87,8 @@ namespace DravoTec.WinForms.Statistical
 				return double.NaN;
 			if (x <= 0)
 				return 0.0;
+			if (double.IsPositiveInfinity(x))
+				return 1.0;
 			return ChiSquared.CDF(degreesOfFreedom, x);
 		}
 

@@ -231,7 +231,9 @@ namespace DravoTec.WinForms.Statistical
 
 			string value = pm.m_axisY.LabelsFormat.FormatNumber(percentage * 100d) + "%";
 
-			Size size = pm.m_gx.MeasureString(value, pm.m_labelFont).ToSize();
+			// The painter has a label font only while point labels are shown; else the chart's font.
+			Font labelFont = pm.m_labelFont != null ? pm.m_labelFont : this.statistics.Chart.Font;
+			Size size = pm.m_gx.MeasureString(value, labelFont).ToSize();
 
 			// Box is padded by 2 pixels on each side around the measured text.
 			Rectangle rcPercentage = new Rectangle(middle - size.Width / 2 - 2, top + size.Height - 2, size.Width + 4, size.Height + 4);
@@ -248,7 +250,7 @@ namespace DravoTec.WinForms.Statistical
 				using (StringFormat sf = new StringFormat()) 
 				{
 					sf.Alignment = StringAlignment.Center;
-					pm.m_gx.DrawString(value, pm.m_labelFont, brush, middle, top + size.Height + 2, sf);
+					pm.m_gx.DrawString(value, labelFont, brush, middle, top + size.Height + 2, sf);
 				}
 			}
 		}

@@ -56,6 +56,9 @@ namespace DravoTec.WinForms.Statistical
 
         DravoTec.WinForms.Internal.GalleryProp DravoTec.WinForms.Internal.IGalleryType.GetProperties(int series)
         {
+            // Drawn as the scatter gallery plus the fitted line, so the scatter's layout (axes, X values) applies.
+            if (this.scatterGallery != null)
+                return this.scatterGallery.GetProperties(4);
             return (DravoTec.WinForms.Internal.GalleryProp)13922L;
         }
 

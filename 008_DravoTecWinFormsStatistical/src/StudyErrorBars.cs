@@ -84,7 +84,8 @@ namespace DravoTec.WinForms.Statistical {
 		/// </summary>
 		protected override double GetValue(int series) {
 			if (double.IsNaN(Value))
-				return Calculators[series].Get(analysis);
+				// Series -1 (none selected) has a value only when there is a single series.
+				return (series < 0 && Calculators.Count != 1) ? double.NaN : Calculators[System.Math.Max(series, 0)].Get(analysis);
 			else
 				return Value;
 		}

@@ -384,7 +384,12 @@ namespace DravoTec.Wizard
         /// <summary>
         /// Auto is the default for NextEnabled; Yes and No give a fixed enabled or disabled state.
         /// </summary>
-        public enum Next { Yes, No, Auto }
+        public enum Next
+        {
+            Yes, No, Auto,
+            // Names the maps pages (003) use: always on, or on when a later page follows.
+            Enabled = Yes, Forward = Auto
+        }
     }
     #endregion
 

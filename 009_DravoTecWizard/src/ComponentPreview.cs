@@ -18,7 +18,7 @@ namespace DravoTec.Wizard
 
 	public class ComponentPreview : IWizardComponentPreview
 	{
-		private const int XValueFlag = 1;
+		private const int XValueFlag = (int)RandomDataStyles.XValues;
 		private const FileContents LayoutContents = (FileContents)0x80000;
 		private const FileFormat BinaryFormat = (FileFormat)0;
 

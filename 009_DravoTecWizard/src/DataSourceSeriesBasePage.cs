@@ -424,8 +424,8 @@ namespace DravoTec.Wizard
                 // ColumnOnXAxis marks the chosen column so PrepareXAxisCtrl can preselect it next
                 // time; value columns are cleared to false below.
                 labelColumn.ColumnOnXAxis = true;
-                // A DateTime column always maps as Label; any other type maps as Label when
-                // ForceXValues is set and as XValue otherwise.
+                // A DateTime column always maps as Label; any other type maps as XValue when
+                // ForceXValues is set and as Label otherwise.
                 if (labelColumn.ColumnType.Equals(typeof(DateTime)))
                 {
                     fieldMap.Usage = FieldUsage.Label;
@@ -434,11 +434,11 @@ namespace DravoTec.Wizard
                 {
                     if (ForceXValues)
                     {
-                        fieldMap.Usage = FieldUsage.Label;
+                        fieldMap.Usage = FieldUsage.XValue;
                     }
                     else
                     {
-                        fieldMap.Usage = FieldUsage.XValue;
+                        fieldMap.Usage = FieldUsage.Label;
                     }
                 }
             }

@@ -1616,8 +1616,7 @@ namespace ValnoVo {
             if (!tagName.StartsWith("ValnoVo.")) {
                 return null;
             }
-            // 13 is the length of "ValnoVo.".
-            return tagName.Substring(13);
+            return tagName.Substring("ValnoVo.".Length);
         }
         
         protected virtual void ApplyDataSettings(string[] valueFields, string labelField, string[] tipFields, string keyLabelField, string[] xvalueFields, string[] fromFields) {

@@ -54,7 +54,8 @@ namespace ValnoVo
         Larger = 5,
         Custom = 6,
         LargeGadget = Larger,
-        Normal = Custom
+        Normal = Custom,
+        None = -1
     }
 
     [Flags]
@@ -69,7 +70,8 @@ namespace ValnoVo
         NoData = 0x40,
         Unnamed = 0x80,
         Tool = 0x100,
-        Interactive = 0x200
+        Interactive = 0x200,
+        Replace = Reset
     }
 
     /// <summary>

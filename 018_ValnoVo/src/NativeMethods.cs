@@ -7,7 +7,7 @@ namespace ValnoVo
     /// <summary>
     /// Win32 entry points (user32, kernel32, dwmapi, crypt32, credui) and the structures they take.
     /// </summary>
-    internal static class NativeMethods
+    internal static partial class NativeMethods
     {
         /// <summary>X509_ASN_ENCODING | PKCS_7_ASN_ENCODING.</summary>
         internal const uint EncodingType = 0x00000001 | 0x00010000;

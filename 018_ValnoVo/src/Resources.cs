@@ -9,7 +9,7 @@ namespace ValnoVo
 	using System.Globalization;
 	using System.Resources;
 
-	internal class Resources
+	internal partial class Resources
 	{
 		private static ResourceManager resourceMan;
 		private static CultureInfo resourceCulture;

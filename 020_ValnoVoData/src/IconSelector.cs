@@ -14,10 +14,10 @@ namespace ValnoVo.Data
     public class IconSelector : UserControl
     {
         IconSelectorItem[] m_items;
-        int m_selectedIndex = -1;
+        int m_selectedIndex;
         int m_iconGap = 4;
         int m_titleGap = 4;
-        int m_titleSeparation = 2;
+        int m_titleSeparation = -1;
         int m_topGap;
         int m_extraSelection;
         bool m_titleBottom;
@@ -96,9 +96,13 @@ namespace ValnoVo.Data
             set { m_titleGap = value; m_layoutDone = false; Invalidate(); }
         }
 
+        /// <summary>
+        /// Distance from the title's top to the text's top; by default the title font's height
+        /// and two pixels.
+        /// </summary>
         public int TitleSeparation
         {
-            get { return m_titleSeparation; }
+            get { return m_titleSeparation < 0 ? TitleFont.Height + 2 : m_titleSeparation; }
             set { m_titleSeparation = value; m_layoutDone = false; Invalidate(); }
         }
 

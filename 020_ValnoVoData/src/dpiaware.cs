@@ -27,6 +27,15 @@ namespace ValnoVo.Data
 
         public DPIAwarePaint()
         {
+            // Outside Windows there is no user32/gdi32 screen DC; the screen's Graphics reports the
+            // same resolution.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                using (Graphics screen = Graphics.FromHwnd(IntPtr.Zero))
+                    Init(screen.DpiX, screen.DpiY);
+                return;
+            }
+
             // The screen DC is released right after both capabilities are read, so no handle stays
             // open.
             IntPtr hdc = NativeMethods.GetDC(IntPtr.Zero);

@@ -9,7 +9,10 @@ namespace ValnoVo.Data
         Back = 1,
         Next = 2,
         Finish = 4,
-        DisabledFinish = 8
+        DisabledFinish = 8,
+        // Names the 019/025 pages use for the same bits
+        BACK = Back, NEXT = Next, FINISH = Finish, DISABLEDFINISH = DisabledFinish,
+        PSWIZB_BACK = Back, PSWIZB_NEXT = Next, PSWIZB_FINISH = Finish, PSWIZB_DISABLEDFINISH = DisabledFinish
     }
 
     public interface IPropertySheet

@@ -863,7 +863,7 @@ namespace ValnoVo
 		{
 			try
 			{
-				KnowledgeValues form = new KnowledgeValues();
+				ViewerForm form = new ViewerForm();
 				form.ShowDialog(window);
 			}
 			catch
@@ -1207,12 +1207,6 @@ namespace ValnoVo
 			{
 				// Unsigned.
 				return SignatureStatus.Unsigned;
-			}
-
-			// The signature cannot be checked in a 64-bit process.
-			if (Marshal.SizeOf(typeof(IntPtr)) == 8)
-			{
-				return SignatureStatus.Unknown;
 			}
 
 			// [NOTE] Do not insert blank space. This data will be hashed.

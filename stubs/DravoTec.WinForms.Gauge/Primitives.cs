@@ -126,7 +126,11 @@ namespace DravoTec.WinForms.Gauge
 	[Serializable, TypeConverter(typeof(PaletteConverter))]
 	public sealed class Palette
 	{
-		private static readonly string[] names = new string[] { "BlackForest", "Default", "Blue", "Green", "Red", "Gray", "Sunset", "Ocean", "Gold", "Silver" };
+		private static readonly string[] names = new string[] { "BlackForest", "Default", "Blue", "Green", "Red", "Gray", "Sunset", "Ocean", "Gold", "Silver",
+			// the palette names ValnoVo offers for its gauges (-Palette, GaugeInfo.paletteNames)
+			"HighContrast", "Professional", "EarthTones", "ModernBusiness", "NatureSky", "Mesa", "BrownSugar", "NatureAdventure", "SandAndSky",
+			"Colorful", "DarkPastels", "Vivid", "Classic", "Autumn", "Oceanica", "Slate", "SnowyPine", "LilacsInMist", "RainyDay", "Alternate",
+			"Simple", "Windows", "DravoTec6" };
 		private static readonly Color[][] colors = new Color[][]
 		{
 			// face, border, scale, text, indicator
@@ -140,6 +144,29 @@ namespace DravoTec.WinForms.Gauge
 			new Color[] { Color.LightCyan, Color.Teal, Color.DarkSlateGray, Color.DarkSlateGray, Color.Coral },
 			new Color[] { Color.Cornsilk, Color.Goldenrod, Color.DarkGoldenrod, Color.Black, Color.DarkRed },
 			new Color[] { Color.WhiteSmoke, Color.Silver, Color.DimGray, Color.Black, Color.RoyalBlue },
+			new Color[] { Color.Black, Color.White, Color.Yellow, Color.White, Color.Lime },                                   // HighContrast
+			new Color[] { Color.WhiteSmoke, Color.FromArgb(60, 80, 110), Color.FromArgb(40, 50, 70), Color.Black, Color.FromArgb(200, 60, 40) }, // Professional
+			new Color[] { Color.FromArgb(240, 230, 210), Color.FromArgb(120, 90, 50), Color.FromArgb(90, 60, 30), Color.FromArgb(70, 50, 30), Color.OliveDrab }, // EarthTones
+			new Color[] { Color.White, Color.FromArgb(0, 70, 130), Color.FromArgb(30, 30, 30), Color.FromArgb(30, 30, 30), Color.FromArgb(230, 120, 0) }, // ModernBusiness
+			new Color[] { Color.FromArgb(225, 240, 255), Color.FromArgb(70, 130, 180), Color.FromArgb(20, 70, 120), Color.FromArgb(20, 70, 120), Color.ForestGreen }, // NatureSky
+			new Color[] { Color.FromArgb(250, 235, 215), Color.FromArgb(190, 90, 50), Color.FromArgb(120, 50, 30), Color.FromArgb(120, 50, 30), Color.FromArgb(60, 110, 140) }, // Mesa
+			new Color[] { Color.FromArgb(245, 225, 200), Color.FromArgb(140, 90, 50), Color.FromArgb(100, 60, 30), Color.FromArgb(80, 50, 25), Color.FromArgb(190, 60, 30) }, // BrownSugar
+			new Color[] { Color.FromArgb(235, 245, 225), Color.FromArgb(85, 120, 60), Color.FromArgb(50, 80, 40), Color.FromArgb(50, 80, 40), Color.DarkOrange }, // NatureAdventure
+			new Color[] { Color.FromArgb(250, 240, 210), Color.FromArgb(100, 150, 200), Color.FromArgb(120, 100, 60), Color.FromArgb(70, 70, 70), Color.FromArgb(40, 110, 180) }, // SandAndSky
+			new Color[] { Color.White, Color.FromArgb(0, 120, 215), Color.Black, Color.Black, Color.FromArgb(230, 30, 120) },         // Colorful
+			new Color[] { Color.FromArgb(60, 60, 75), Color.FromArgb(140, 120, 160), Color.FromArgb(210, 200, 220), Color.FromArgb(230, 225, 235), Color.FromArgb(240, 170, 150) }, // DarkPastels
+			new Color[] { Color.White, Color.FromArgb(220, 0, 80), Color.Black, Color.Black, Color.FromArgb(0, 160, 230) },          // Vivid
+			new Color[] { Color.Ivory, Color.DarkSlateGray, Color.Black, Color.Black, Color.DarkRed },                             // Classic
+			new Color[] { Color.FromArgb(255, 245, 225), Color.FromArgb(180, 80, 20), Color.FromArgb(110, 50, 20), Color.FromArgb(110, 50, 20), Color.FromArgb(200, 40, 20) }, // Autumn
+			new Color[] { Color.FromArgb(220, 240, 245), Color.FromArgb(0, 105, 140), Color.FromArgb(0, 60, 90), Color.FromArgb(0, 60, 90), Color.FromArgb(255, 120, 80) }, // Oceanica
+			new Color[] { Color.FromArgb(225, 230, 235), Color.FromArgb(100, 110, 125), Color.FromArgb(50, 55, 65), Color.FromArgb(50, 55, 65), Color.FromArgb(200, 70, 50) }, // Slate
+			new Color[] { Color.FromArgb(245, 250, 250), Color.FromArgb(40, 90, 70), Color.FromArgb(30, 60, 50), Color.FromArgb(30, 60, 50), Color.FromArgb(180, 30, 40) }, // SnowyPine
+			new Color[] { Color.FromArgb(245, 240, 250), Color.FromArgb(150, 120, 180), Color.FromArgb(90, 70, 120), Color.FromArgb(90, 70, 120), Color.FromArgb(120, 160, 90) }, // LilacsInMist
+			new Color[] { Color.FromArgb(230, 235, 240), Color.FromArgb(110, 125, 145), Color.FromArgb(60, 70, 85), Color.FromArgb(60, 70, 85), Color.FromArgb(40, 110, 170) }, // RainyDay
+			new Color[] { Color.White, Color.FromArgb(80, 80, 80), Color.FromArgb(40, 40, 40), Color.Black, Color.FromArgb(0, 150, 80) }, // Alternate
+			new Color[] { Color.White, Color.Black, Color.Black, Color.Black, Color.Black },                                      // Simple
+			new Color[] { SystemColors.Window, SystemColors.ActiveBorder, SystemColors.WindowText, SystemColors.WindowText, SystemColors.Highlight }, // Windows
+			new Color[] { Color.White, Color.FromArgb(0, 90, 160), Color.FromArgb(20, 40, 70), Color.FromArgb(20, 40, 70), Color.FromArgb(240, 140, 0) }, // DravoTec6
 		};
 
 		private readonly int index;

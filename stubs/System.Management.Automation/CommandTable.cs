@@ -60,6 +60,12 @@ namespace System.Management.Automation
       }
     }
 
+    /// <summary>Adds the cmdlets of an assembly entry added to an open runspace (Add-PSSnapin).</summary>
+    internal void Add(AssemblyConfigurationEntry entry)
+    {
+      AddAssembly(Load(entry));
+    }
+
     internal Type Find(string name)
     {
       Type type;

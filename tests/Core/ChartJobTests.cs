@@ -22,9 +22,12 @@ namespace DravoTec.WinForms.Tests.Core
 		/// <summary>The columns of the bars: the colour's column runs that stand on the base line.</summary>
 		private static List<Rectangle> Bars(Bitmap bitmap, Color color)
 		{
+			// The base line is the bottom most of the runs share (a legend or grid mark stands apart).
 			List<Rectangle> runs = Pixels.Columns(bitmap, color);
-			int baseLine = runs.Count == 0 ? 0 : runs.Max(r => r.Bottom);
-			return runs.Where(r => Math.Abs(r.Bottom - baseLine) <= 2).ToList();
+			if (runs.Count == 0)
+				return runs;
+			int baseLine = runs.GroupBy(r => r.Bottom).OrderByDescending(g => g.Count()).ThenByDescending(g => g.Key).First().Key;
+			return runs.Where(r => Math.Abs(r.Bottom - baseLine) <= 2 && r.Height > 2).ToList();
 		}
 
 		[Fact]
@@ -115,10 +118,14 @@ namespace DravoTec.WinForms.Tests.Core
 		public void EveryGalleryDrawsItsOwnShape()
 		{
 			var pictures = new Dictionary<Gallery, string>();
+			var errors = new List<string>();
+			var done = new HashSet<Gallery>();
 			foreach (Gallery gallery in Enum.GetValues(typeof(Gallery)))
 			{
-				if (gallery == Gallery.None || pictures.ContainsKey(gallery))
+				if (gallery == Gallery.None || !done.Add(gallery))
 					continue;
+				try
+				{
 				using (CoreChartHost host = new CoreChartHost())
 				{
 					// Four series, as the open/high/low/close galleries read them.
@@ -135,9 +142,15 @@ namespace DravoTec.WinForms.Tests.Core
 						pictures[gallery] = hash.ToString();
 					}
 				}
+				}
+				catch (Exception e)
+				{
+					errors.Add(gallery + ": " + e.GetType().Name + " " + e.Message);
+				}
 			}
 			var groups = pictures.GroupBy(p => p.Value).Where(g => g.Count() > 1).Select(g => string.Join("=", g.Select(p => p.Key))).ToList();
-			Assert.True(groups.Count == 0, "galleries with the same picture: " + string.Join(", ", groups));
+			Assert.True(errors.Count == 0 && groups.Count == 0,
+				"galleries that fail to draw: " + string.Join("; ", errors) + "; galleries with the same picture: " + string.Join(", ", groups));
 		}
 
 		[Fact]
@@ -344,17 +357,19 @@ namespace DravoTec.WinForms.Tests.Core
 			{
 				host.SetData(new double[] { 10, 20, 40 });
 				host.Chart.Gallery = Gallery.Bar;
-				host.Chart.LegendBox.Visible = false;
+				host.Chart.LegendBox.Visible = true;
 				host.Chart.Border = new SimpleBorder(SimpleBorderType.Color, Red);
 				host.Chart.Background = new SolidBackground(back);
 				using (Bitmap bitmap = host.Render())
 				{
-					// The border runs round the edge; the background fills inside it, off the plot.
+					// The border runs round the edge.
 					Assert.True(Pixels.Near(bitmap.GetPixel(bitmap.Width / 2, 0), Red), "top edge");
 					Assert.True(Pixels.Near(bitmap.GetPixel(0, bitmap.Height / 2), Red), "left edge");
 					Assert.True(Pixels.Near(bitmap.GetPixel(bitmap.Width - 1, bitmap.Height / 2), Red), "right edge");
 					Assert.True(Pixels.Near(bitmap.GetPixel(bitmap.Width / 2, bitmap.Height - 1), Red), "bottom edge");
-					Assert.True(Pixels.Near(bitmap.GetPixel(3, 3), back), "background inside the border");
+					// The background fills the frame inside it, round the legend box.
+					Rectangle legendSide = new Rectangle(bitmap.Width * 3 / 4, 1, bitmap.Width / 4 - 1, bitmap.Height / 3);
+					Assert.True(Pixels.Count(bitmap, back, legendSide) > legendSide.Width * legendSide.Height / 2, "the background round the legend");
 				}
 			}
 		}
@@ -395,6 +410,39 @@ namespace DravoTec.WinForms.Tests.Core
 					// The message text stands where the plot would be.
 					Assert.True(Pixels.Count(bitmap, Color.Black, 80) > 40, "the licence message is drawn");
 				}
+			}
+		}
+
+		[Fact]
+		public void TheExampleWritesItsChartToAPng()
+		{
+			string bin = System.IO.Path.GetDirectoryName(typeof(Chart).Assembly.Location);
+			string output = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-example-" + Guid.NewGuid().ToString("N") + ".png");
+			var start = new System.Diagnostics.ProcessStartInfo("mono",
+				"\"" + System.IO.Path.Combine(bin, "ChartExample.exe") + "\" Bar \"" + output + "\" \"5,10,15;3,6,9\"");
+			start.UseShellExecute = false;
+			try
+			{
+				using (var process = System.Diagnostics.Process.Start(start))
+				{
+					Assert.True(process.WaitForExit(60000), "the example finishes");
+					Assert.Equal(0, process.ExitCode);
+				}
+				using (Bitmap bitmap = new Bitmap(output))
+				{
+					// The example's form client size, and a picture (not one colour).
+					Assert.Equal(new Size(640, 420), bitmap.Size);
+					var colours = new HashSet<int>();
+					for (int y = 0; y < bitmap.Height; y += 7)
+						for (int x = 0; x < bitmap.Width; x += 7)
+							colours.Add(bitmap.GetPixel(x, y).ToArgb());
+					Assert.True(colours.Count > 5);
+				}
+			}
+			finally
+			{
+				if (System.IO.File.Exists(output))
+					System.IO.File.Delete(output);
 			}
 		}
 	}

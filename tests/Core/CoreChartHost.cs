@@ -24,7 +24,11 @@ namespace DravoTec.WinForms.Tests.Core
 				LicensedChart.Enter();
 			else
 				LicensedChart.Leave();
+			// The mouse stays off the chart, so that no element is highlighted (hover dims the rest).
+			Cursor.Position = Point.Empty;
 			form = new Form();
+			form.StartPosition = FormStartPosition.Manual;
+			form.Location = new Point(40, 40);
 			form.ClientSize = new Size(width, height);
 			Chart = new Chart();
 			Chart.Dock = DockStyle.Fill;
@@ -45,7 +49,10 @@ namespace DravoTec.WinForms.Tests.Core
 					Chart.Data[s, p] = series[s][p];
 		}
 
-		/// <summary>The chart as it exports itself (FileFormat.Bitmap).</summary>
+		/// <summary>
+		/// The chart as it exports itself (FileFormat.Bitmap). With CORE_TEST_PICTURES set to a
+		/// folder, each picture is also saved there under the test's name, for looking at.
+		/// </summary>
 		public Bitmap Render()
 		{
 			MemoryStream stream = new MemoryStream();

@@ -113,6 +113,31 @@ namespace DravoTec.WinForms.Maps.Tests
 		}
 
 		[Fact]
+		public void TheDetailCommandsChangeTheLevel()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				int more = host.Map.GetMapCommandID(MapCommandId.MoreDetail);
+				int less = host.Map.GetMapCommandID(MapCommandId.LessDetail);
+				Assert.Equal(more - 1, less);
+				bool onToolBar = false;
+				for (int i = 0; i < host.Chart.ToolBar.Length; i++)
+					onToolBar |= host.Chart.ToolBar[i].CommandId == more;
+				Assert.True(onToolBar, "the more-detail button is on the toolbar");
+
+				// What a click on the toolbar button sends through the chart's commands.
+				DravoTec.WinForms.Internal.ICommandCollection commands = host.Chart.Commands;
+				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(more, 0));
+				Assert.Equal(1, host.Map.DetailLevel);
+				Assert.Equal(4, host.Map.VisibleMapRegions.Count);
+				less = host.Map.GetMapCommandID(MapCommandId.LessDetail);
+				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(less, 0));
+				Assert.Equal(0, host.Map.DetailLevel);
+			}
+		}
+
+		[Fact]
 		public void DrillsDownIntoARegionAndBack()
 		{
 			using (MapHost host = new MapHost())
@@ -146,6 +171,29 @@ namespace DravoTec.WinForms.Maps.Tests
 		}
 
 		[Fact]
+		public void AClickHitsTheRegionUnderTheMouse()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				PointF west, east;
+				using (Bitmap bitmap = host.Render())
+				{
+					west = MapHost.Centre(bitmap, MapHost.Series0);
+					east = MapHost.Centre(bitmap, MapHost.Series1);
+				}
+				HitTestEventArgs hit = host.Chart.HitTest((int)west.X, (int)west.Y);
+				MapRegion region = Assert.IsAssignableFrom<MapRegion>(hit.Object);
+				Assert.Equal("West", region.DataText);
+				Assert.Equal("East", ((MapRegion)host.Chart.HitTest((int)east.X, (int)east.Y).Object).DataText);
+
+				// What a click handler does with the region under the mouse.
+				region.DrillDownTo();
+				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
+			}
+		}
+
+		[Fact]
 		public void AHandledDrillingDownEventKeepsTheMap()
 		{
 			using (MapHost host = new MapHost())
@@ -165,6 +213,9 @@ namespace DravoTec.WinForms.Maps.Tests
 			{
 				host.LoadNested();
 				int before, after;
+				// The first picture is laid out before the legend has its size; the second is
+				// the settled layout.
+				host.Render().Dispose();
 				using (Bitmap bitmap = host.Render())
 					before = MapHost.Count(bitmap, MapHost.Series0);
 				host.Map.FindMapRegion("West").ZoomTo();
@@ -303,7 +354,7 @@ namespace DravoTec.WinForms.Maps.Tests
 			}
 		}
 
-		[Fact(Skip = "core: the legend's layout (UpdateScaleInfo) recalculates before the chart commits a changed series count, and ChartScaleInfo.UpdateSeriesOrder then overruns (also without a map)")]
+		[Fact]
 		public void DataSetAfterTheMapColoursTheRegions()
 		{
 			using (MapHost host = new MapHost())
@@ -317,6 +368,12 @@ namespace DravoTec.WinForms.Maps.Tests
 					Assert.True(MapHost.Count(bitmap, MapHost.Series1) > 5000);
 				}
 				Assert.Equal(6d, host.Map.FindMapRegion("West")[0]);
+
+				// New values are summed again: West (6, 25) now goes to series 1 as well.
+				host.Chart.Data[1, 0] = 24;
+				using (Bitmap bitmap = host.Render())
+					Assert.True(MapHost.Count(bitmap, MapHost.Series0) < 1000, "no region is left to series 0");
+				Assert.Equal(25d, host.Map.FindMapRegion("West")[1]);
 			}
 		}
 

@@ -81,6 +81,25 @@ namespace DravoTec.WinForms.Tests.Statistical
 			return count;
 		}
 
+		/// <summary>
+		/// Number of strongly coloured pixels inside the plot part of the picture (left of the
+		/// chart's legend): series, studies and limits are drawn in colour, the frame, grid and
+		/// axes in greys.
+		/// </summary>
+		public static int CountColoured(Bitmap bitmap)
+		{
+			int count = 0;
+			for (int y = 0; y < bitmap.Height; y++)
+				for (int x = 0; x < bitmap.Width * 4 / 5; x++)
+				{
+					Color c = bitmap.GetPixel(x, y);
+					int max = Math.Max(c.R, Math.Max(c.G, c.B)), min = Math.Min(c.R, Math.Min(c.G, c.B));
+					if (max - min > 80)
+						count++;
+				}
+			return count;
+		}
+
 		private static void SetExtensionEntry(string extra)
 		{
 			Assembly core = typeof(Chart).Assembly;

@@ -80,6 +80,13 @@ namespace DravoTec.WinForms.Tests.Statistical
 				double p = Distributions.CumulativeF(13.5, 1, 4);
 				Assert.Equal(p.ToString("N4", host.Statistics.Culture), Shown(anova, -1));
 				Assert.Equal("ANOVA F", anova.Text);
+				Study f = host.Statistics.Studies.Add(AnalysisMulti.AnovaF);
+				Assert.Equal((13.5).ToString("N4", host.Statistics.Culture), Shown(f, -1));
+				// Per series: 4 5 6 lies exactly on a line (no error), so its regression F-test gives
+				// probability 1; the study shows the value of the selected series.
+				StudyTest t = host.Statistics.Studies.Add(Test.RegressionFTest);
+				Assert.Equal("Regression F-test", t.Text);
+				Assert.Equal((1.0).ToString("N4", host.Statistics.Culture), Shown(t, 1));
 			}
 		}
 
@@ -88,6 +95,10 @@ namespace DravoTec.WinForms.Tests.Statistical
 		{
 			using (StatisticsHost host = new StatisticsHost(A))
 			{
+				// The legend box exists once asked for (or toggled by its toolbar button); adding
+				// studies turns it on.
+				DravoTec.WinForms.Statistical.LegendBox legend = host.Statistics.LegendBox;
+				legend.Visible = false;
 				host.Statistics.Studies.Add(StudyGroup.CentralTendencyMedian);
 				host.Render();
 				StudiesCollection studies = host.Statistics.Studies;
@@ -96,7 +107,7 @@ namespace DravoTec.WinForms.Tests.Statistical
 				Assert.Equal("Central Tendency", studies[0].Text);
 				Assert.Equal((4.5).ToString("N4", host.Statistics.Culture), Shown(studies[1], 0));
 				Assert.Equal((1.5).ToString("N4", host.Statistics.Culture), Shown(studies[5], 0));
-				Assert.True(host.Statistics.LegendBox.Visible);
+				Assert.True(legend.Visible);
 			}
 		}
 

@@ -60,14 +60,16 @@ namespace DravoTec.WinForms.Internal
 		SUPPORT_TRANSLATE = NoDetect,
 		SUPPORT_HITWEIGHT_LEAF = NoClip,
 		SUPPORT_HITWEIGHT_NONLEAF = NoClip,
-		// Names the statistical extension (008) uses. The core paints without them.
-		OnePointForEach = 1L << 33,
+		// Names the statistical extension (008) uses. One value per point laid out along the X axis (SPC
+		// charts, centred on the ticks) and a width per point (box plot) are the core's axis layout;
+		// the rest the core paints without.
+		OnePointForEach = Axis | Centered,
 		NoVolToHigh = 1L << 34,
 		NoVolume = 1L << 35,
 		BarBase = 1L << 36,
 		BarWidth = 1L << 37,
 		NoDataForEmpty = 1L << 38,
-		WidthPerPoint = 1L << 39,
+		WidthPerPoint = Axis,
 		UseGallery = 1L << 40,
 	}
 }

@@ -145,13 +145,16 @@ namespace DravoTec.WinForms.Internal
 		DataSource					= 0x02000000,
 		SeriesOrder					= 0x04000000,
 
-		MarginLeft					= 0x08000000,
+		// The plot margin of one side must be measured again: one bit per DockArea side
+		// (1 << DockArea), as Title.GetRepaintFlags and ChartUtils.Adjust read them; they share
+		// the low layout bits.
+		MarginLeft					= SHADOW_LAYOUT,
 		LeftMargin					= MarginLeft,
-		MarginTop					= 0x10000000,
+		MarginTop					= SHADOW_SIZE,
 		TopMargin					= MarginTop,
-		MarginRight					= 0x20000000,
+		MarginRight					= SHADOW_TEXT_GRAPHICS_SIZE,
 		RightMargin					= MarginRight,
-		MarginBottom				= 0x40000000,
+		MarginBottom				= SHADOW_INVALIDATE,
 		BottomMargin				= MarginBottom,
 
 		// Changes the designer and the saved layout must hear about (not painting).

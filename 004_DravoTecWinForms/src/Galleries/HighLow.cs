@@ -62,9 +62,6 @@ namespace DravoTec.WinForms.Galleries {
 						m_bResetColumn = true;
 					}
 					int seriesCount = A_3.m_scaleInfo.m_seriesCount;
-					// Plain HighLowClose always reports the group's first series.
-					if (A_0 == (int)Gallery.HighLowClose)
-						return Math.Min(m_nFirstSeries, seriesCount - 1);
 					IData data = A_3.m_scaleInfo.m_data;
 					IDataArray dataArray = data.Y;
 					if (A_3.IsMulti(MultiFlag.Gallery))
@@ -80,6 +77,10 @@ namespace DravoTec.WinForms.Galleries {
 					else
 						m_bHighLow = dataArray[m_nFirstSeries + 2, A_3.m_currentPoint] >=
 							dataArray[m_nFirstSeries + 1, A_3.m_currentPoint];
+					// Plain HighLowClose always reports the group's first series (its overflow
+					// state is still set above, so an incomplete group is not painted).
+					if (A_0 == (int)Gallery.HighLowClose)
+						return Math.Min(m_nFirstSeries, seriesCount - 1);
 					int series = m_nFirstSeries;
 					// For the middle slot, the series is picked by m_bHighLow, so the slot gets
 					// whichever of the two inner series fits the drawing direction.

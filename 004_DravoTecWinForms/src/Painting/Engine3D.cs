@@ -377,15 +377,12 @@ namespace DravoTec.WinForms.Internal
 		}
 
 		/// <summary>
-		/// A plane seen from the side (walls, bands on the side wall): drawn with the side shade
-		/// of the brush.
+		/// A flat polygon that runs in depth (line ribbons, bands on the side wall or floor),
+		/// drawn with the brush as given.
 		/// </summary>
 		public void Plane(IGraphicsEx gx, Point3D[] points, int count, Brush brush, Pen pen)
 		{
-			Brush face = FaceBrush(brush, Face.Left);
-			FillAndDraw(gx, ProjectAll(points, count), face, pen);
-			if (face != null && face != brush)
-				face.Dispose();
+			FillAndDraw(gx, ProjectAll(points, count), brush, pen);
 		}
 
 		#endregion
@@ -716,9 +713,9 @@ namespace DravoTec.WinForms.Internal
 		}
 
 		/// <summary>
-		/// One slice of a pie or doughnut. With a depth the slice is extruded downward: the bottom,
-		/// the visible part of the outer wall (the lower half of the ellipse) and the cut faces
-		/// are drawn in darker shades before the top.
+		/// One slice of a pie or doughnut. With a depth the slice is extruded downward: the cut
+		/// faces that face the front, the visible part of the outer wall (the lower half of the
+		/// ellipse) and, for doughnuts, of the inner wall are drawn in a darker shade before the top.
 		/// </summary>
 		public void PieSlice(IGraphicsEx gx, ref Rectangle bounds, double startAngle, double sweepAngle, Brush brush, Pen pen, Flag3D flags, int depth, ref Rectangle hole, bool exploded, bool shadows)
 		{
@@ -732,6 +729,17 @@ namespace DravoTec.WinForms.Internal
 				Rectangle lowerHole = hole;
 				lowerHole.Offset(0, depth);
 				Brush side = FaceBrushForced(brush, 0.7);
+				// The cut faces of a slice that is not a full circle come first, so the outer wall
+				// covers them; only a cut whose outer side faces the front (screen bottom) is drawn.
+				if (Math.Abs(sweepAngle) < 360.0)
+				{
+					double first = sweepAngle >= 0 ? startAngle : startAngle + sweepAngle;
+					double last = sweepAngle >= 0 ? startAngle + sweepAngle : startAngle;
+					if (Math.Cos(first * Math.PI / 180.0) < 0)
+						DrawCut(gx, bounds, hasHole ? hole : Rectangle.Empty, depth, first, side, pen);
+					if (Math.Cos(last * Math.PI / 180.0) > 0)
+						DrawCut(gx, bounds, hasHole ? hole : Rectangle.Empty, depth, last, side, pen);
+				}
 				using (GraphicsPath wall = new GraphicsPath())
 				{
 					// outer wall: only the part of the slice between 0 and 180 degrees faces the viewer
@@ -756,12 +764,6 @@ namespace DravoTec.WinForms.Internal
 								gx.DrawPath(pen, inner);
 						}
 					}
-				}
-				// the two cut faces of a slice that is not a full circle
-				if (Math.Abs(sweepAngle) < 360.0)
-				{
-					DrawCut(gx, bounds, hasHole ? hole : Rectangle.Empty, depth, startAngle, side, pen);
-					DrawCut(gx, bounds, hasHole ? hole : Rectangle.Empty, depth, startAngle + sweepAngle, side, pen);
 				}
 				if (side != brush)
 					side.Dispose();

@@ -282,8 +282,11 @@ namespace ValnoVo.Commands
 						if (!property.IsDefined(typeof(ParameterAttribute), true))
 							continue;
 					}
-					else if (!IsBrowsable(property) || !(property.CanWrite || IsComposite(property.PropertyType)))
+					else if (!(property.CanWrite || IsComposite(property.PropertyType)) || (IsFramework(t) && !IsBrowsable(property)))
 					{
+						// The object's own properties are all offered (the chart hides some from
+						// the designer, such as Gallery); those of the framework base classes only
+						// when they are browsable.
 						continue;
 					}
 					string option = "-" + property.Name;
@@ -375,6 +378,12 @@ namespace ValnoVo.Commands
 		{
 			BrowsableAttribute browsable = (BrowsableAttribute)Attribute.GetCustomAttribute(property, typeof(BrowsableAttribute), true);
 			return browsable == null || browsable.Browsable;
+		}
+
+		private static bool IsFramework(Type type)
+		{
+			Assembly assembly = type.Assembly;
+			return assembly == typeof(object).Assembly || assembly == typeof(Component).Assembly || assembly == typeof(System.Windows.Forms.Control).Assembly;
 		}
 
 		private static bool IsComposite(Type type)

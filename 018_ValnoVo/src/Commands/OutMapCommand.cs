@@ -216,7 +216,7 @@ namespace ValnoVo.Commands
 		{
 			ColorMapSettings mapSettings = m_chartInfo.MapStateInstance;
 			if (mapSettings.IsDataInsufficient)
-				m_chart.LegendBox.ItemAttributes[m_chart.Series].Visible = false;
+				m_chart.LegendBox.ItemAttributes[m_chart.Series] = new DravoTec.WinForms.LegendItemAttributes { Visible = false };
 
 			// Find Map component or create one.
 			Map map = FindMap();
@@ -291,7 +291,7 @@ namespace ValnoVo.Commands
 			// Either colour being set turns off the default palette, even if the other is left
 			// empty.
 			if (!colorFrom.IsEmpty || !colorTo.IsEmpty)
-				mapSettings.SetUseDefaultColors(false);
+				mapSettings.MapAttributes = true;
 			return true;
 		}
 	}

@@ -197,19 +197,19 @@ namespace ValnoVo.Commands
 
         public override Type PropertyType
         {
-        get
-        {
-            if ((this.flags & CommandFlags.Run) == CommandFlags.Run)
+            get
             {
-                return typeof(double);
+                if ((this.flags & CommandFlags.Run) == CommandFlags.Run)
+                {
+                    return typeof(double);
+                }
+                else
+                {
+                    // The reported type follows the last value read, so it can change while values are
+                    // being read.
+                    return this.valueType ?? base.PropertyType;
+                }
             }
-            else
-            {
-                // The reported type follows the last value read, so it can change while values are
-                // being read.
-                return this.valueType ?? base.PropertyType;
-            }
-        }
         }
 
         public bool HasScriptOrMethod()

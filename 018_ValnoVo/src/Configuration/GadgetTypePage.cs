@@ -55,9 +55,9 @@ namespace ValnoVo.Configuration
 
         public override int GetNext()
         {
-            SettingsContext returnValue = (SettingsContext)PropertySheet.ReturnValue;
-            // The selected type tag is written into the title field of the shared SettingsContext.
-            returnValue.title = _userControl.GetSelectedType();
+            GadgetSelection returnValue = (GadgetSelection)PropertySheet.ReturnValue;
+            // The selected type tag becomes the wizard's control type.
+            returnValue.ControlType = _userControl.GetSelectedType();
             return 1;
         }
 

@@ -150,7 +150,8 @@ namespace ValnoVo.Data
 				{
 					OdbcConnection	odbcConnection;
 
-					odbcConnection = new OdbcConnection(connectionString);
+					// "ODBC;" only marks the string as ODBC; the driver manager gets what follows.
+					odbcConnection = new OdbcConnection(connectionString.Substring("ODBC;".Length));
 					odbcConnection.Open();
 					this.connection = odbcConnection;
 				}

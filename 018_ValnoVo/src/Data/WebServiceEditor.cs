@@ -102,7 +102,7 @@ namespace ValnoVo.Data
             methodCombo.Enabled = false;
             methodCombo.Width = ComboWidth;
 
-            source.a(methodCombo);
+            source.PopulateMethods(methodCombo);
 
             y += 30;
             parameterLabel = this.CreateLabel();
@@ -116,7 +116,7 @@ namespace ValnoVo.Data
             object methodState;
             // Assumes the source always returns a method; a null result would throw on
             // GetParameters.
-            MethodInfo methodInfo = source.a(out methodState);
+            MethodInfo methodInfo = source.GetMethodInfo(out methodState);
             ComboBox.ObjectCollection parameters = this.parameterCombo.Items;
             foreach (ParameterInfo parameter in methodInfo.GetParameters())
             {
@@ -157,7 +157,7 @@ namespace ValnoVo.Data
                 return;
             }
 
-            valueControl = source.a(methodParameter.Parameter, true);
+            valueControl = source.AddInput(methodParameter.Parameter, true);
             valueControl.Location = this.valueLocation;
             ComboBox comboBox = valueControl as ComboBox;
             if (comboBox != null)

@@ -81,7 +81,7 @@ namespace ValnoVo.Configuration
             System.Windows.Forms.OpenFileDialog fdlg = new System.Windows.Forms.OpenFileDialog();
 
             fdlg.Filter = Resources.ImageFilter;
-            fdlg.InitialDirectory = ControlPainter.c(ControlPainter.e("SidebarPkgImagePath", null));
+            fdlg.InitialDirectory = AppHelpers.GetExistingFolderOrDefault(AppHelpers.ReadUserSettingOrNull("SidebarPkgImagePath", null));
             fdlg.FilterIndex = 4;
 
             if (fdlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
@@ -92,7 +92,7 @@ namespace ValnoVo.Configuration
                     // kept; the folder is remembered only on success.
                     m_image = Image.FromFile(fdlg.FileName);
 
-                    ControlPainter.d("SidebarPkgImagePath", System.IO.Path.GetDirectoryName(fdlg.FileName));
+                    AppHelpers.WriteUserSettingOrNull("SidebarPkgImagePath", System.IO.Path.GetDirectoryName(fdlg.FileName));
 
                     m_sampleImage.Image = m_image;
                 }
@@ -125,11 +125,11 @@ namespace ValnoVo.Configuration
         {
             SaveFileDialog dlg = new SaveFileDialog();
             dlg.Filter = Resources.SidebarFilter;
-            dlg.InitialDirectory = ControlPainter.c(ControlPainter.e("SidebarPkgPath", null));
+            dlg.InitialDirectory = AppHelpers.GetExistingFolderOrDefault(AppHelpers.ReadUserSettingOrNull("SidebarPkgPath", null));
             if (dlg.ShowDialog(this) == DialogResult.OK)
             {
                 filePathBox.Text = dlg.FileName;
-                ControlPainter.d("SidebarPkgPath", System.IO.Path.GetDirectoryName(filePathBox.Text));
+                AppHelpers.WriteUserSettingOrNull("SidebarPkgPath", System.IO.Path.GetDirectoryName(filePathBox.Text));
             }
         }
         #endregion

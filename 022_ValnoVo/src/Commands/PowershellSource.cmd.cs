@@ -61,6 +61,23 @@ namespace ValnoVo.Commands
         }
 
         /// <summary>
+        /// Runs a data or drill-down script, counted in runningCount while it runs: a cmdlet that
+        /// the script itself starts (BaseCommand) then stays on the calling thread.
+        /// </summary>
+        private static ICollection<PSObject> InvokeScriptCounted(ScriptBlock script)
+        {
+            runningCount++;
+            try
+            {
+                return CommandHelpers.InvokeScript(script);
+            }
+            finally
+            {
+                runningCount--;
+            }
+        }
+
+        /// <summary>
         /// The cmdlet is done: releases the runspace and readers this source opened.
         /// </summary>
         internal void EndProcessing()

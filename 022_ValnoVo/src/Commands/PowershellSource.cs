@@ -273,7 +273,7 @@ namespace ValnoVo.Commands
 		{
                 try
                 {
-                    results = CommandHelpers.InvokeScript(scriptBlock);
+                    results = InvokeScriptCounted(scriptBlock);
                 }
                 catch (ParameterBindingException pbe)
                 {
@@ -543,7 +543,7 @@ namespace ValnoVo.Commands
                 }
 
                 ScriptBlock drillDownBlock = CommandHelpers.CreateScriptBlock(_cmd, cmdlet, invocationInfo);
-                rows = CommandHelpers.InvokeScript(drillDownBlock);
+                rows = InvokeScriptCounted(drillDownBlock);
             }
             else
             {
@@ -607,7 +607,7 @@ namespace ValnoVo.Commands
                 object value = CommandHelpers.FormatOutputValue(entry.Value, true, first, null, null);
                 values.AddPair(entry.Key, value);
             }
-            DataStorage.Apply(target, chart, values);
+            ChartBinder.Bind(target, chart, values);
         }
 
         bool IDataSourceBinding.IsEnabled
@@ -710,6 +710,12 @@ namespace ValnoVo.Commands
                 if (dataIsCollection)
                 {
                     flags |= DrillDownFlags.Grouped;
+                }
+                // Drill-down parameters are taken from the rows, which a gadget file does not
+                // carry: a modeless gadget reads its data again when it is loaded.
+                if (drillDownParameters != null)
+                {
+                    flags |= DrillDownFlags.RefreshOnLoad;
                 }
                 return flags;
             }

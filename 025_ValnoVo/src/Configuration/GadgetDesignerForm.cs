@@ -47,13 +47,13 @@ namespace ValnoVo.Configuration
         }
 
         //-----------------------------------------------------
-        public GadgetDesignerForm(GadgetFileEntry globalInfo) : base(globalInfo.m_path)
+        public GadgetDesignerForm(GadgetFileEntry globalInfo) : base(globalInfo.Source)
         {
             this.Init();
 
             // A gadget opened from a path is already populated, so the first-gadget prompt in
             // OnShown only appears when no path was given.
-            m_loaded = String.IsNullOrEmpty(globalInfo.m_path);
+            m_loaded = String.IsNullOrEmpty(globalInfo.Source);
 
             // Start initializing the form
             //
@@ -61,7 +61,7 @@ namespace ValnoVo.Configuration
 
             // The certificate must be applied after m_globalInfo exists, because ReadCertificate
             // sets UseData on it and ApplyCertificate may refresh the current item.
-            ApplyCertificate(globalInfo.m_path, globalInfo.m_certificateSource, globalInfo.m_certificate);
+            ApplyCertificate(globalInfo.Source, globalInfo.m_certificateSource, globalInfo.m_certificate);
             
             // Complete the initialization
             //
@@ -104,7 +104,7 @@ namespace ValnoVo.Configuration
         {
             // Runs once per process. The remembered folder is shared by every designer instance
             // and written back to the registry when a form closes.
-            m_lastGadgetPath = GadgetHelper.ReadRegistry("GadgetPath", null);
+            m_lastGadgetPath = AppHelpers.ReadUserSettingOrNull("GadgetPath", null);
         }
 
         //-----------------------------------------------------
@@ -138,14 +138,15 @@ namespace ValnoVo.Configuration
             GadgetSelection selection = new GadgetSelection(m_globalInfo);
             selection.DataSource = m_baseInfo.DataSource;
 
-            sheet.AddPage(selection);
+            selection.AddPages(sheet);
             sheet.SetCaption(Resources.ConnectGadget);
-            sheet.SetIcon(GadgetHelper.GetAppIcon());
+            sheet.SetIcon(AppHelpers.GetMainIcon());
 
             ConfigurationFormBase.FixConfigControls(sheet);
 
             if (sheet.Run(this) == DialogResult.OK)
             {
+                selection.SaveSettings();
                 ApplyDataSource(selection.DataSource);
             }
         }
@@ -165,7 +166,7 @@ namespace ValnoVo.Configuration
 			m_removeCurrentMenu.Enabled = false;
 			m_removeCurrentTBtn.Enabled = false;
 
-			m_settingsHelper =  new RecentFileList(10,
+			m_settingsHelper =  new RecentFilesMenu(10,
 															Settings.RegistryKeyName + "\\Gadgets",
 															m_recentFilesMenu, 
 															new EventHandler(OnRecentFileMenuClick));
@@ -298,7 +299,7 @@ namespace ValnoVo.Configuration
             m_baseInfo.DataSource = (IDataSource)dataSource;
             // The item is flagged as having custom data only when a source is set. A null source
             // clears the flag.
-            m_globalInfo.Items[m_globalInfo.CurrentChart].SetCustomData(dataSource != null);
+            m_globalInfo.Items[m_globalInfo.CurrentChart].HasData = dataSource != null;
 
             MarkDirty();
 
@@ -368,14 +369,14 @@ namespace ValnoVo.Configuration
                 return;
             }
 
-            GadgetHelper.SignPGF(m_globalInfo, m_gadgetCert, m_fileName);
+            AppHelpers.SignAndSaveXml(m_globalInfo, m_gadgetCert, m_fileName);
         }
 
         //-----------------------------------------------------
         protected override void ConfigureSaveDialog(SaveFileDialog dlg)
         {
             dlg.Filter = Settings.GadgetFilter;
-            dlg.InitialDirectory = GadgetHelper.InitialDir(m_lastGadgetPath);
+            dlg.InitialDirectory = AppHelpers.GetExistingFolderOrDefault(m_lastGadgetPath);
         }
 
         //-----------------------------------------------------
@@ -396,7 +397,7 @@ namespace ValnoVo.Configuration
         protected override void ConfigureOpenDialog(OpenFileDialog dlg)
         {
             dlg.Filter = Settings.GadgetFilter;
-            dlg.InitialDirectory = GadgetHelper.InitialDir(m_lastGadgetPath);
+            dlg.InitialDirectory = AppHelpers.GetExistingFolderOrDefault(m_lastGadgetPath);
         }
 
         //-----------------------------------------------------
@@ -492,7 +493,7 @@ namespace ValnoVo.Configuration
             if (m_globalInfo.UseData)
             {
                 // -1 is passed through to Refresh together with the default refresh mode.
-                m_globalInfo.m_currBaseInfo.Refresh(-1, RefreshMode.Default);
+                m_globalInfo.m_currBaseInfo.Refresh(-1, 0);
             }
         }
 
@@ -505,7 +506,7 @@ namespace ValnoVo.Configuration
             // only fitted to it.
             if (m_globalInfo.PredefinedSize == PredefinedSize.None)
             {
-                m_globalInfo.ApplyPredefined(m_globalInfo.PredefinedSize, PredefinedSize.Large, GadgetDefaults.Sizes);
+                m_globalInfo.ApplyPredefined(m_globalInfo.PredefinedSize, PredefinedSize.Large, ViewFlags.None);
             }
             else
             {
@@ -563,7 +564,7 @@ namespace ValnoVo.Configuration
 
             // The secure text implementation is chosen by a type name stored in the registry.
             // Type.GetType returns null for a name it cannot resolve.
-            string typeName = GadgetHelper.ReadRegistryValue("Type", "ValnoVo.DpapiText", "SecuritySettings");
+            string typeName = AppHelpers.ReadUserSetting("Type", "ValnoVo.DpapiText", "SecuritySettings");
             Type secureTextType = Type.GetType(typeName);
             ISecureText secureText = secureTextType.GetConstructor(Type.EmptyTypes).Invoke(null) as ISecureText;
 
@@ -572,7 +573,7 @@ namespace ValnoVo.Configuration
             {
                 // Implementations that can be persisted load their settings from the current
                 // user's SecuritySettings key. False is passed to Serialize for this read.
-                RegistryStore store = new RegistryStore(Registry.CurrentUser, Settings.RegistryKeyName + "\\SecuritySettings");
+                RegistryPersistReader store = new RegistryPersistReader(Registry.CurrentUser, Settings.RegistryKeyName + "\\SecuritySettings");
                 persistable.Serialize(false, store);
                 store.Close();
             }
@@ -582,7 +583,7 @@ namespace ValnoVo.Configuration
             if (originalSize != PredefinedSize.Large)
             {
                 // Converts from Large back to the size the gadget had before building.
-                m_globalInfo.Size = m_globalInfo.ApplyPredefined(PredefinedSize.Large, originalSize, GadgetDefaults.Sizes);
+                m_globalInfo.Size = m_globalInfo.ApplyPredefined(PredefinedSize.Large, originalSize, ViewFlags.None);
             }
 
             return base.BuildGadget(useDefault);
@@ -628,23 +629,23 @@ namespace ValnoVo.Configuration
         //-----------------------------------------------------
         private void NewDataControl(string controlType, object dataSource, bool add, Stream stream)
         {
-            GadgetFileEntry entry = new GadgetFileEntry();
-            entry.m_type = controlType;
+            PresenterSpec entry = new PresenterSpec();
+            entry.Identifier = controlType;
             // Add appends after the existing items. Replace overwrites the current item, which is
             // how the first-gadget prompt swaps out the default chart.
-            entry.m_actions = add ? PresenterActions.Add : PresenterActions.Replace;
+            entry.Actions = add ? PresenterActions.Add : PresenterActions.Replace;
 
             // With a stream, the item is built from serialized XML, as in paste. Without one, it
             // gets the defaults for its type.
             if (stream != null)
             {
-                entry.m_stream = stream;
+                entry.DataStream = stream;
             }
 
             int index = m_globalInfo.AddFile(entry, null);
             // LoadMulti makes the new entry the current item, so m_currBaseInfo below refers to
             // it.
-            m_globalInfo.LoadMulti(index, LoadFlags.None);
+            m_globalInfo.LoadMulti(index, 0);
 
             BaseInfo baseInfo = m_globalInfo.m_currBaseInfo;
             baseInfo.ForceTransparency();
@@ -810,7 +811,7 @@ namespace ValnoVo.Configuration
             base.OnClosed(e);
 
             // An empty folder is not written, so the last saved value in the registry stays.
-            if (!String.IsNullOrEmpty(m_lastGadgetPath)) GadgetHelper.WriteRegistry("GadgetPath", m_lastGadgetPath);
+            if (!String.IsNullOrEmpty(m_lastGadgetPath)) AppHelpers.WriteUserSettingOrNull("GadgetPath", m_lastGadgetPath);
         }
 
         //-----------------------------------------------------
@@ -985,6 +986,11 @@ namespace ValnoVo.Configuration
         //-----------------------------------------------------
         private void OnSecuritySettingsMenuItemClick(object sender, EventArgs e)
         {
+            using (SecuritySettingsDialog dialog = new SecuritySettingsDialog(m_globalInfo))
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    SetDirty(true);
+            }
         }
 
         //-----------------------------------------------------
@@ -1048,7 +1054,7 @@ namespace ValnoVo.Configuration
 
             catch (Exception error)
             {
-                GadgetHelper.ErrorMessageBox(this, this, error, "Paste");
+                AppHelpers.ShowError(this, this, error, "Paste");
             }
         }
 

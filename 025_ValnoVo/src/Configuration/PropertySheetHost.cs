@@ -1,7 +1,7 @@
 namespace ValnoVo.Configuration
 {
-    using Data;
-    using Gadgets.Properties;
+    using ValnoVo.Data;
+
     using System;
     using System.Collections.Generic;
     using System.Drawing;
@@ -67,10 +67,15 @@ namespace ValnoVo.Configuration
 
         private int m_dpiY;
 
+        /// <summary>
+        /// Outside Windows there is no comctl32 property sheet; the pages run in its stand-in.
+        /// </summary>
+        private ValnoVo.PropertySheet.WizardSheet m_standIn;
+
         #region Public members
         public PropertySheetHost()
         {
-            m_aero = GadgetHelper.IsVistaOrLater();
+            m_aero = AppHelpers.IsVistaOrLater();
             m_header = new NativeMethods.PropSheetHeader();
             m_header.Size = Marshal.SizeOf(m_header);
             // Every page is hosted as a wizard page; Aero and Wizard97 are mutually exclusive
@@ -82,6 +87,11 @@ namespace ValnoVo.Configuration
             // must stay reachable for as long as the sheet can call it.
             m_callbackHandle = GCHandle.Alloc(m_callback);
             m_stack = new Stack<int>();
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                m_standIn = new ValnoVo.PropertySheet.WizardSheet();
+                return;
+            }
             // Font metrics must be known before any page is added, because BuildTemplate writes
             // the font size and scale into each template.
             this.InitializeFontMetrics();
@@ -143,6 +153,11 @@ namespace ValnoVo.Configuration
         /// </param>
         public void MoveToPage(int Count)
         {
+            if (m_standIn != null)
+            {
+                m_standIn.MoveToPage(Count);
+                return;
+            }
             // The current page's result is not checked here, so the jump happens even when GetNext
             // would refuse it.
             m_current.GetNext();
@@ -163,6 +178,11 @@ namespace ValnoVo.Configuration
         /// <param name="Enable">True if the button should be enabled, false if disabled.</param>
         public void EnableButton(PSWIZB Buttons, bool Enable)
         {
+            if (m_standIn != null)
+            {
+                m_standIn.EnableButton(Buttons, Enable);
+                return;
+            }
             // Aero takes separate masks for which buttons to change and their new state; a zero
             // state disables every button in the mask.
             if (m_aero)
@@ -204,6 +224,11 @@ namespace ValnoVo.Configuration
         /// <param name="Buttons">One or more members of the PSWIZB enumeration or 0</param>
         public void ShowButton(PSWIZB Buttons)
         {
+            if (m_standIn != null)
+            {
+                m_standIn.ShowButton(Buttons);
+                return;
+            }
             // Back is left out on the first page, because there is nothing to go back to.
             PSWIZB btns = PSWIZB.Back;
             if (m_index == 0)
@@ -538,6 +563,12 @@ namespace ValnoVo.Configuration
             if (Page == null)
                 return;
             Page.PropertySheet = this;
+            if (m_standIn != null)
+            {
+                m_standIn.AddPage(Page);
+                m_header.PageCount++;
+                return;
+            }
             NativeMethods.PropSheetPage[] newn = m_pageData;
             PropertyPage[] newcb = m_pages;
             int num = m_header.PageCount;
@@ -570,6 +601,8 @@ namespace ValnoVo.Configuration
         /// <returns>A member of the <see cref="DialogResult"/> enumeration.</returns>
         public DialogResult Run(Control Owner)
         {
+            if (m_standIn != null)
+                return m_standIn.Run(Owner, m_header.Caption, m_icon, m_header.StartPage.ToInt32());
             m_header.Parent = Owner.Handle;
 
             // The page array is pinned because the native header stores its address during the

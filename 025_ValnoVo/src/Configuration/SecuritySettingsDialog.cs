@@ -1,7 +1,7 @@
 namespace ValnoVo.Configuration
 {
-    using Data;
-    using Gadgets.Properties;
+    using ValnoVo.Data;
+
     using Microsoft.Win32;
     using System;
     using System.ComponentModel;
@@ -27,7 +27,7 @@ namespace ValnoVo.Configuration
         {
             this.InitializeComponent();
 
-            this.Icon = GadgetHelper.GetApplicationIcon();
+            this.Icon = AppHelpers.GetMainIcon();
             GadgetHelper.StyleTitle(m_labelTitle);
         }
 
@@ -72,7 +72,7 @@ namespace ValnoVo.Configuration
             // The order of these items sets the indexes used elsewhere: 0 is plain text, 1 is
             // DPAPI, 2 is digital signature.
             IconSelectorItem[] items = new IconSelectorItem[3];
-            ResourceManager manager = Resources.ResourceManager;
+            ResourceManager manager = Resources.ConfigurationResourceManager;
             items[0] = new IconSelectorItem(manager, "ClearText");
             items[1] = new IconSelectorItem(manager, "Dpapi");
             items[2] = new IconSelectorItem(manager, "DigitalSignature");
@@ -148,14 +148,14 @@ namespace ValnoVo.Configuration
             m_info.m_allDirty = true;
 
             // Save settings
-            GadgetHelper.SaveSetting("Type", newText.GetType().FullName, "SecuritySettings");
+            AppHelpers.WriteUserSetting("Type", newText.GetType().FullName, "SecuritySettings");
 
             // Only storage types that support persistence write extra values under the
             // SecuritySettings key.
             var pers = newText as IPersistableWrapper;
             if (pers != null)
             {
-                RegistrySettingsStore pr = new RegistrySettingsStore(Registry.CurrentUser, Settings.RegistryKeyName + @"\SecuritySettings");
+                RegistryPersistWriter pr = new RegistryPersistWriter(Registry.CurrentUser, Settings.RegistryKeyName + @"\SecuritySettings");
                 pers.Serialize(true, pr);
                 pr.Close();
             }

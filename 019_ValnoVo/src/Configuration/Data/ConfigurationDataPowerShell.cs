@@ -32,7 +32,7 @@ namespace ValnoVo.Configuration.Data
 
 		#region Variables
 
-		private PowershellRunner pShell;
+		private PowerShellRunner pShell;
 		private RichTextHostUi host;
 		private IPropertySheet propertySheet;
 		private StringCollection prevSnapins;
@@ -41,8 +41,8 @@ namespace ValnoVo.Configuration.Data
 		/// not add them again.
 		/// </summary>
 		private bool changedSnapins;
-		private ExpressionList postProperties;
-		private ExpressionList expressions;
+		private NamedValueList postProperties;
+		private NamedValueList expressions;
 
 		#endregion
 
@@ -61,7 +61,7 @@ namespace ValnoVo.Configuration.Data
 
 			propertySheet = ps;
 			prevSnapins = new StringCollection();
-			SourceSetting data = (SourceSetting)ps.ReturnValue;
+			GadgetSelection data = (GadgetSelection)ps.ReturnValue;
 			PowershellSource src = data.DataSource as PowershellSource;
 			if( src != null ) {
 				m_textScript.Text = src.PrevCommands;
@@ -114,8 +114,8 @@ namespace ValnoVo.Configuration.Data
 				this.Cursor = Cursors.WaitCursor;
 				// The script is compiled and serialized with the chosen snap-ins as a check; any
 				// failure reruns it through Test to show the error and returns null.
-				runspace = PowershellHelper.PrepareRunspace(null, null, SnapinList.ToArray(prevSnapins), out runspaceSetup);
-				sb = PowershellHelper.Create(script, runspace, runspaceSetup, null);
+				runspace = CommandHelpers.CreateRunspaceInvoke(null, null, SnapinList.ToArray(prevSnapins), out runspaceSetup);
+				sb = CommandHelpers.CreateScriptBlockFromInvoke(script, runspace, runspaceSetup, null);
 				PowershellHelper.Serialize(sb);
 			} 
 			catch 
@@ -167,12 +167,12 @@ namespace ValnoVo.Configuration.Data
 					if( !prevSnapins.Contains(snapinName) ) {
 						// Only the difference from the previous set is applied, so snap-ins
 						// already loaded are not added twice.
-						pShell.RunCommands("add-pssnapin " + QuoteArgument(snapinName));
+						pShell.RunScript("add-pssnapin " + QuoteArgument(snapinName));
 					}
 				}
 				foreach( string name in prevSnapins ) {
 					if( !snapins.Contains(name) ) {
-						pShell.RunCommands("remove-pssnapin " + QuoteArgument(name));
+						pShell.RunScript("remove-pssnapin " + QuoteArgument(name));
 					}
 				}
 				prevSnapins = snapins;
@@ -210,16 +210,16 @@ namespace ValnoVo.Configuration.Data
 				changedSnapins = true;
 				bool containsValnoVo = false;
 				foreach( string s in prevSnapins ) {
-					pShell.RunCommands("add-pssnapin " + QuoteArgument(s));
+					pShell.RunScript("add-pssnapin " + QuoteArgument(s));
 					if( string.Compare(s, "valnovo", true) == 0 ) {
 						containsValnoVo = true;
 					}
 				}
 				if( !containsValnoVo ) {
-					pShell.RunCommands("add-pssnapin valnovo");
+					pShell.RunScript("add-pssnapin valnovo");
 				}
 			}
-			pShell.MyTest(m_textScript.Text);
+			pShell.RunScriptAsync(m_textScript.Text);
 		}
 
 		private static string QuoteArgument(string value) 
@@ -239,7 +239,7 @@ namespace ValnoVo.Configuration.Data
 			// stay loaded.
 			if( pShell == null ) {
 				host = new RichTextHostUi(m_rtfResults, new EventHandler(PowerShellUI_FinishedTestRun));
-				pShell = new PowershellRunner(host, null);
+				pShell = new PowerShellRunner(host, null);
 			}
 		}
 
@@ -444,7 +444,7 @@ namespace ValnoVo.Configuration.Data
 				return 0;
 			}
 
-			SourceSetting data = (SourceSetting)PropertySheet.ReturnValue;
+			GadgetSelection data = (GadgetSelection)PropertySheet.ReturnValue;
 			data.DataSource = psSource;
 			return 1;
 		}

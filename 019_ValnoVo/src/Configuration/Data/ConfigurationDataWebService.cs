@@ -63,13 +63,13 @@ namespace ValnoVo.Configuration.Data
 
 		public WebServiceSourceControl(IPropertySheet ps): this() {
 			propertySheet = ps;
-			SourceSetting data = (SourceSetting)propertySheet.ReturnValue;
+			GadgetSelection data = (GadgetSelection)propertySheet.ReturnValue;
 
 			WebServiceSource wss = data.DataSource as WebServiceSource;
 			if(wss == null) {
 				// With no saved web service source, the last WSDL stored under WebServiceWSDL is
 				// offered.
-				m_textWSDL.Text = ConfigReader.GetSetting("WebServiceWSDL", "", "DataSettings");
+				m_textWSDL.Text = AppHelpers.ReadUserSetting("WebServiceWSDL", "", "DataSettings");
 			}
 			else {
 				m_textWSDL.Text = wss.Wsdl;
@@ -119,7 +119,7 @@ namespace ValnoVo.Configuration.Data
 			object[] objs = new object[inputs.Length];
 			for( int i = 0; i < inputs.Length; i++ ) {
 				// Input text is converted to the parameter's declared type, matched by position.
-				objs[i] = ParameterConverter.ChangeType( inputs[i].Text, paramTypes[i] );
+				objs[i] = WebServiceSource.ConvertArgument( inputs[i].Text, paramTypes[i] );
 			}
 			ws.Parameters = objs;
 			return ws;
@@ -587,7 +587,7 @@ namespace ValnoVo.Configuration.Data
 
 		public override int GetNext() 
 		{
-			SourceSetting data = (SourceSetting)PropertySheet.ReturnValue;
+			GadgetSelection data = (GadgetSelection)PropertySheet.ReturnValue;
 			WebServiceSource wss = ui.BuildSource();
 			data.DataSource = wss;
 			if( data.PreferenceCollection != null ) {

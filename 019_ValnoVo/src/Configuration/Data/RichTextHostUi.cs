@@ -12,7 +12,7 @@ namespace ValnoVo.Configuration.Data {
 	/// PowerShell host output sink that appends coloured text to a rich text box, marshalling calls
 	/// onto its UI thread.
 	/// </summary>
-	internal class RichTextHostUi : IHostState {
+	internal class RichTextHostUi : IConsoleHost {
 		#region Variables
 
 		private System.Windows.Forms.RichTextBox richTextBox;
@@ -58,7 +58,7 @@ namespace ValnoVo.Configuration.Data {
 			allowAppending = value;
 		}
 
-		public bool GetReadingInput() 
+		public bool IsReadable() 
 		{
 			return readingInput;
 		}
@@ -68,7 +68,7 @@ namespace ValnoVo.Configuration.Data {
 			readingInput = value;
 		}
 
-		void IHostState.SetReadingInput(bool value) 
+		void IConsoleHost.SetReadable(bool value) 
 		{
 			SetReadingInput(value);
 		}
@@ -101,14 +101,14 @@ namespace ValnoVo.Configuration.Data {
 			return System.Drawing.Color.Black;
 		}
 
-		public void WriteColored(System.ConsoleColor foregroundColor, System.ConsoleColor backgroundColor, string value, OutputFlags flags) 
+		public void WriteColored(System.ConsoleColor foregroundColor, System.ConsoleColor backgroundColor, string value, OptionFlags flags) 
 		{
 			if( !allowAppending ) {
 				return;
 			}
 
 			// Empty text is skipped unless it ends a line, so blank lines still count.
-			if( (value == null || value.Length == 0) && (flags & OutputFlags.PresenterMsg) == 0 ) {
+			if( (value == null || value.Length == 0) && (flags & OptionFlags.Sync) == 0 ) {
 				return;
 			}
 
@@ -123,13 +123,13 @@ namespace ValnoVo.Configuration.Data {
 			richTextBox.SelectionColor = ConsoleColorToColor(foregroundColor);
 			if( value.Length == maxChars ) {
 				// A value filling the width ends the line, so the next write starts a new row.
-				flags |= OutputFlags.PresenterMsg; // if we wrote all characters of the value, add a new line
+				flags |= OptionFlags.Sync; // if we wrote all characters of the value, add a new line
 			}
-			if( (flags & OutputFlags.PresenterMsg) != 0 ) {
+			if( (flags & OptionFlags.Sync) != 0 ) {
 				value += "\n";
 			}
 			richTextBox.SelectedText = value;
-			if( (flags & OutputFlags.PresenterMsg) != 0 ) {
+			if( (flags & OptionFlags.Sync) != 0 ) {
 				++linesWritten;
 				charsWritten = 0;
 			}
@@ -143,11 +143,11 @@ namespace ValnoVo.Configuration.Data {
 			get
 			{
 				// 80 columns on Windows Server 2003, 68 elsewhere.
-				return new Size(ConfigReader.IsWin2003 ? 80 : 68, 25);
+				return new Size(GadgetHelper.IsWin2003 ? 80 : 68, 25);
 			}
 		}
 
-		public void BeginOutput(string commandToRun) 
+		public void WriteLine(string commandToRun) 
 		{
 			linesWritten = 0;
 			charsWritten = 0;
@@ -162,6 +162,6 @@ namespace ValnoVo.Configuration.Data {
 
 		#endregion
 
-		internal delegate void WriteDelegate(System.ConsoleColor foregroundColor, System.ConsoleColor backgroundColor, string value, OutputFlags flags);
+		internal delegate void WriteDelegate(System.ConsoleColor foregroundColor, System.ConsoleColor backgroundColor, string value, OptionFlags flags);
 	}
 }

@@ -299,14 +299,14 @@ namespace ValnoVo.Configuration.Data
                     if (!r.Read())
                     {
                         Exception ex = new Exception("Failed to connect to database " + m_comboDatabase.Text);
-                        ConfigReader.ShowError(null, m_parent, ex, "SQLServer Connection");
+                        AppHelpers.ShowError(null, m_parent, ex, "SQLServer Connection");
                         return false;
                     }
                     r.Close();
                 }
                 catch (Exception e)
                 {
-                    ConfigReader.ShowError(null, m_parent, e, "SQLServer Connection");
+                    AppHelpers.ShowError(null, m_parent, e, "SQLServer Connection");
                     return false;
                 }
             }
@@ -362,12 +362,12 @@ namespace ValnoVo.Configuration.Data
 
             if (settingsDictionary != null)
             {
-                ConfigReader.SetSetting(settingsDictionary, "SqlProvider", Editor);
-                ConfigReader.SetSetting(settingsDictionary, "SqlServer", m_comboServerName.Text);
-                ConfigReader.SetSetting(settingsDictionary, "SqlServerDatabase", this.m_comboDatabase.Text);
+                GadgetHelper.SetSetting(settingsDictionary, "SqlProvider", Editor);
+                GadgetHelper.SetSetting(settingsDictionary, "SqlServer", m_comboServerName.Text);
+                GadgetHelper.SetSetting(settingsDictionary, "SqlServerDatabase", this.m_comboDatabase.Text);
                 // The password is never saved. Under Windows auth an empty user is stored, which
                 // Attach reads back as Windows auth.
-                ConfigReader.SetSetting(settingsDictionary, "SqlServerUser", m_radioSqlAuth.Checked ? m_textUser.Text : string.Empty);
+                GadgetHelper.SetSetting(settingsDictionary, "SqlServerUser", m_radioSqlAuth.Checked ? m_textUser.Text : string.Empty);
             }
         }
 
@@ -380,9 +380,9 @@ namespace ValnoVo.Configuration.Data
         {
             if (info == null)
             {
-                m_comboServerName.Text = ConfigReader.ReadSetting("SqlServer", string.Empty, "DataSettings");
-                m_comboDatabase.Text = ConfigReader.ReadSetting("SqlServerDatabase", string.Empty, "DataSettings");
-                string userName = ConfigReader.ReadSetting("SqlServerUser", null, "DataSettings");
+                m_comboServerName.Text = AppHelpers.ReadUserSetting("SqlServer", string.Empty, "DataSettings");
+                m_comboDatabase.Text = AppHelpers.ReadUserSetting("SqlServerDatabase", string.Empty, "DataSettings");
+                string userName = AppHelpers.ReadUserSetting("SqlServerUser", null, "DataSettings");
                 if (string.IsNullOrEmpty(userName))
                 {
                     m_radioWinAuth.Checked = true;

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
 
-using ValnoVo.Resources;
+
 using ValnoVo.Data;
 
 namespace ValnoVo.Configuration.Data
@@ -36,9 +36,9 @@ namespace ValnoVo.Configuration.Data
     		// the left, 4 down.
     		m_pointControlPosition = new Point(IconWidth + IconMargin, 4);
 			m_propSheet = sheet;
-			SourceSetting data = (SourceSetting)sheet.ReturnValue;
+			GadgetSelection data = (GadgetSelection)sheet.ReturnValue;
 
-            SqlDataSource dataSource = data.Source as SqlDataSource;
+            SqlDataSource dataSource = data.DataSource as SqlDataSource;
             // Index into the icon strip and the switch below: 0 SQL Server, 1 Access, 2 OLE DB, 3
             // ODBC. Stays 0 (SQL Server) when nothing else matches.
             int nSqlProvider = 0;
@@ -49,7 +49,7 @@ namespace ValnoVo.Configuration.Data
                 string sProvider;
                 // With no existing SQL source, the last provider stored under "DataSettings" picks
                 // the starting page; an unknown or missing value falls back to SQL Server.
-                sProvider = ConfigReader.ReadString("SqlProvider", null, "DataSettings");
+                sProvider = AppHelpers.ReadUserSetting("SqlProvider", null, "DataSettings");
                 if (sProvider == AccessConnectionControl.GetSqlProvider())
                     nSqlProvider = 1;
                 else if (sProvider == OleDbConnectionControl.GetSqlProvider())
@@ -206,14 +206,14 @@ namespace ValnoVo.Configuration.Data
 				return null;
 			
 			// Returns a data source
-			SourceSetting data = (SourceSetting)m_propSheet.ReturnValue;
-			SqlDataSource dataSource = data.Source as SqlDataSource;
+			GadgetSelection data = (GadgetSelection)m_propSheet.ReturnValue;
+			SqlDataSource dataSource = data.DataSource as SqlDataSource;
 			if ( dataSource == null )
 				dataSource = new SqlDataSource();
 
 			// StoreAs goes to Apply, so the current provider control decides how the password and
 			// other details are stored.
-			m_currentIDatabaseControl.Apply( dataSource , data.StoreAs );
+			m_currentIDatabaseControl.Apply( dataSource , data.PreferenceCollection );
 
 			return dataSource;
 
@@ -267,7 +267,7 @@ namespace ValnoVo.Configuration.Data
 		private void viewSecurePracticesLink_Click( object sender , System.EventArgs e )
 		{
 			// Shows the secure practice information dialog.
-			CredentialsDialog dialogInfo = new CredentialsDialog( m_globalInfo );
+			SecuritySettingsDialog dialogInfo = new SecuritySettingsDialog( m_globalInfo );
 
 			// If the text ever gets set, reset the text info.
 			if ( dialogInfo.ShowDialog( Parent ) == DialogResult.OK )

@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 using System.Drawing;
 
-using ValnoVo.Resources;
+
 using ValnoVo.Data;
 
 namespace ValnoVo.Configuration.Data
@@ -82,13 +82,13 @@ namespace ValnoVo.Configuration.Data
 		/// </summary>
 		public override int GetNext() 
 		{
-			SourceSetting data = (SourceSetting)PropertySheet.ReturnValue;
+			GadgetSelection data = (GadgetSelection)PropertySheet.ReturnValue;
 
 			SqlDataSource source = m_special.BuildDataSource();
 			if ( source == null )
 				return 0;
 
-			data.Source = source;
+			data.DataSource = source;
 		    return 1;	// Way out.
 		}
 

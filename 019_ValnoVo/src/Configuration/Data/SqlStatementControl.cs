@@ -28,8 +28,8 @@ namespace ValnoVo.Configuration.Data
             m_propSheet = sheet;
 
 			// Set the data source equal to something
-			SourceSetting data = (SourceSetting)sheet.ReturnValue;
-			SqlDataSource dataSource = data.Source as SqlDataSource;
+			GadgetSelection data = (GadgetSelection)sheet.ReturnValue;
+			SqlDataSource dataSource = data.DataSource as SqlDataSource;
 			if ( dataSource != null )
 				textStatement.Text = dataSource.Sql;
         }

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using ValnoVo.Resources;
+
 using ValnoVo.Data;
 
 namespace ValnoVo.Configuration.Data
@@ -14,11 +14,11 @@ namespace ValnoVo.Configuration.Data
 	{
 		private SqlStatementControl m_controlSQLStatement;
 
-		public override string Title
+		public override string HeaderTitle
 		{
 			get { return Resources.Database_Sql_Title; }
 		}
-		public override string Description
+		public override string HeaderSubtitle
 		{
 			get { return Resources.Database_Sql_Text; }
 		}
@@ -45,10 +45,10 @@ namespace ValnoVo.Configuration.Data
 
 		public override int GetNext()
 		{
-			SourceSetting data = (SourceSetting)PropertySheet.ReturnValue;
+			GadgetSelection data = (GadgetSelection)PropertySheet.ReturnValue;
 			// A direct cast: the connection page must already have stored a SqlDataSource, or this
 			// throws InvalidCastException.
-			SqlDataSource sqlDataSource = (SqlDataSource)data.Source;
+			SqlDataSource sqlDataSource = (SqlDataSource)data.DataSource;
 			m_controlSQLStatement.ApplyToDataSource( sqlDataSource );
 
 			// Test the statement 

@@ -31,12 +31,12 @@ namespace ValnoVo.Configuration.Data
 			// The cast requires the sheet's ReturnValue to be a GadgetSelection; its b member
 			// holds the current provider object, or null.
 			GadgetSelection settings = (GadgetSelection)(sheet.ReturnValue);
-			object providerInstance = settings.b;
+			object providerInstance = settings.DataSource;
 
 			IconSelectorItem[] items = new IconSelectorItem[this.entries.Length];
 
 			// When not empty, the dynamically created object should match the following type.
-			string matchingTypeName = providerInstance == null ? Shell.b("Provider", null, "DataSettings") : providerInstance.GetType().FullName;
+			string matchingTypeName = providerInstance == null ? AppHelpers.ReadUserSetting("Provider", null, "DataSettings") : providerInstance.GetType().FullName;
 
 			int selectedIndex = 0;
 			int firstEnabledIndex = -1;
@@ -54,7 +54,7 @@ namespace ValnoVo.Configuration.Data
 				}
 
 				// The PowerShell source is only available when PowerShell is supported.
-				if (page is PowerShellSourcePage && !Commands.CommandSupport.sn())
+				if (page is PowerShellSourcePage && !Commands.CommandSupport.IsPowerShellAvailable())
 				{
 					items[i].Enabled = false;
 
@@ -114,7 +114,7 @@ namespace ValnoVo.Configuration.Data
 			if (m_checkNoData.Checked)
 			{
 				GadgetSelection pro = (GadgetSelection)propertySheet.ReturnValue;
-				pro.b = null;
+				pro.DataSource = null;
 				return 1;
 			}
 

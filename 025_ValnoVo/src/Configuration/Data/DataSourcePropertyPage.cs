@@ -32,10 +32,10 @@ namespace ValnoVo.Configuration.Data
 			{
 				try
 				{
-					SettingsStore filterComposeWizard = new XmlSettingsStore(path2, true);
-					if (filterComposeWizard.a("PropertyPages"))
+					XmlPersistReader filterComposeWizard = new XmlPersistReader(path2, true);
+					if (filterComposeWizard.EnterChild("PropertyPages"))
 					{
-						int count = filterComposeWizard.d();
+						int count = filterComposeWizard.ChildCount();
 
 						if (count > 0)
 						{
@@ -43,10 +43,10 @@ namespace ValnoVo.Configuration.Data
 							entries = new DataSourceEntry[count];
 							for (int i = 0; i < count; i++)
 							{
-								filterComposeWizard.b(i);
-								filterComposeWizard.f(true);
+								filterComposeWizard.EnterChildAt(i);
+								filterComposeWizard.SetUsingAttributes(true);
 								((IPersistWrapper)filterComposeWizard).Serialize("Type", ref typeName);
-								filterComposeWizard.f(false);
+								filterComposeWizard.SetUsingAttributes(false);
 
 								// Type.GetType without an assembly name searches only this
 								// assembly and mscorlib. An unknown type, a missing parameterless
@@ -66,7 +66,7 @@ namespace ValnoVo.Configuration.Data
 
 								entries[i] = new DataSourceEntry(page);
 
-								filterComposeWizard.c();
+								filterComposeWizard.PopState();
 							}
 
 							flag = true;
@@ -99,7 +99,7 @@ namespace ValnoVo.Configuration.Data
 			}
 		}
 
-		public override string Title
+		public override string HeaderTitle
 		{
 			get
 			{
@@ -107,7 +107,7 @@ namespace ValnoVo.Configuration.Data
 			}
 		}
 
-		public override string Description
+		public override string HeaderSubtitle
 		{
 			get
 			{
@@ -144,7 +144,7 @@ namespace ValnoVo.Configuration.Data
 			enabled = shown;
 		}
 
-		public override Size PageSize
+		public override Size Size
 		{
 			get
 			{
@@ -159,7 +159,7 @@ namespace ValnoVo.Configuration.Data
 			return dataSourceControl.GetNextPage();
 		}
 
-		public override Control PageControl
+		public override Control QueryFocus
 		{
 			get
 			{

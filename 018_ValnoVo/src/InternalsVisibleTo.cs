@@ -1,0 +1,6 @@
+// The presenter and creator programs (018_ValnoVo/Presenter -> ValnoVo.Presenter.exe,
+// 025_ValnoVo/Creator -> ValnoVo.Creator.exe) start ValnoVo's own internal classes (ChartForm,
+// GlobalInfo, IpcHostForm, IpcChannel, GadgetDesignerForm); the tests reach them too.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.Presenter")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.Creator")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.Tests")]

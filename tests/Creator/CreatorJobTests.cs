@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ValnoVo.Configuration;
+using ValnoVo.Configuration.Data;
+using ValnoVo.Data;
+using Xunit;
+
+namespace ValnoVo.CreatorTests
+{
+	/// <summary>
+	/// The Creator's jobs through its real classes: the designer form (GadgetDesignerForm on
+	/// ConfigurationFormBase) opens a new gadget, saves it and opens the file again; the data
+	/// wizard holds the type page, the source chooser and each source's pages; the security dialog
+	/// keeps the chosen way of protecting passwords, and a protected password round-trips.
+	/// </summary>
+	[Collection("Creator")]
+	public class CreatorJobTests
+	{
+		public CreatorJobTests()
+		{
+			CreatorHost.EnterLicensed();
+		}
+
+		private static GadgetDesignerForm NewDesigner(string path)
+		{
+			GadgetFileEntry entry = path == null ? new GadgetFileEntry() : GadgetFileEntry.Parse(path);
+			entry.Actions |= PresenterActions.Config;
+			return new GadgetDesignerForm(entry);
+		}
+
+		[Fact]
+		public void ANewGadgetIsChangedSavedAndOpenedAgain()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "creator-" + Guid.NewGuid().ToString("N") + ".pgf");
+			try
+			{
+				using (GadgetDesignerForm designer = NewDesigner(null))
+				{
+					ConfigurationFormBase form = designer;
+					Assert.NotNull(form.CurrentItem);
+					Assert.Same(form.CurrentItem.m_control.Parent, CreatorHost.Field(designer, "m_designPanel").GetValue(designer));
+					form.GlobalInfo.Caption = "Sales by region";
+					CreatorHost.Field(designer, "m_fileName").SetValue(designer, path);
+					Assert.Equal(true, CreatorHost.Call(designer, "SaveFile"));
+				}
+				Assert.True(File.Exists(path));
+
+				using (GadgetDesignerForm designer = NewDesigner(path))
+				{
+					ConfigurationFormBase form = designer;
+					Assert.Equal("Sales by region", form.GlobalInfo.Caption);
+					Assert.Equal(1, form.GlobalInfo.NumCharts);
+					Assert.StartsWith(Path.GetFileNameWithoutExtension(path), designer.Text);
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void TheDataWizardHoldsTheTypePageTheChooserAndEachSourcesPages()
+		{
+			GlobalInfo info = new GlobalInfo();
+			PropertySheetHost sheet = new PropertySheetHost();
+			GadgetSelection selection = new GadgetSelection(info);
+			sheet.AddPage(new GadgetTypePage(false));
+			selection.AddPages(sheet);
+
+			IPropertySheet pages = sheet;
+			Assert.Same(selection, pages.ReturnValue);
+			Assert.Same(info, selection.Access());
+			Assert.Equal(Settings.ChartIdentifier, selection.ControlType);
+			// type page, chooser, PowerShell script, SQL connection and statement, web service
+			Assert.Equal(6, pages.Pages);
+		}
+
+		[Fact]
+		public void TheSqlPageOpensTheOdbcConnectionForAnOdbcSource()
+		{
+			GlobalInfo info = new GlobalInfo();
+			PropertySheetHost sheet = new PropertySheetHost();
+			GadgetSelection selection = new GadgetSelection(info);
+			((IPropertySheet)sheet).ReturnValue = selection;
+			SqlDataSource source = new SqlDataSource();
+			source.ConnectionString = "ODBC;DSN=valnovo";
+			selection.DataSource = source;
+
+			using (SqlServerSourceControl control = new SqlServerSourceControl(sheet))
+			{
+				object current = CreatorHost.Field(control, "m_currentIDatabaseControl").GetValue(control);
+				Assert.IsType<OdbcConnectionControl>(current);
+				Assert.Equal("valnovo", ((ISqlConfig)current).Editor.Text);
+			}
+		}
+
+		[Fact]
+		public void ThePowerShellPageBuildsASourceWhoseScriptReturnsTheRows()
+		{
+			PropertySheetHost sheet = new PropertySheetHost();
+			GadgetSelection selection = new GadgetSelection(new GlobalInfo());
+			((IPropertySheet)sheet).ReturnValue = selection;
+			using (PowerShellSourceControl control = new PowerShellSourceControl(sheet))
+			{
+				control.ScriptEditor.Text = "$a = 4; 3, $a, 5";
+				Assert.True(control.HasScript());
+				ValnoVo.Commands.PowershellSource source = control.BuildSource();
+				Assert.NotNull(source);
+				Assert.Equal("$a = 4; 3, $a, 5", source.PrevCommands);
+
+				DravoTec.WinForms.Internal.IDataProvider rows = (DravoTec.WinForms.Internal.IDataProvider)((IDataSource)source).GetData(null);
+				Assert.Equal(3, rows.Count);
+			}
+		}
+
+		[Fact]
+		public void TheOdbcPageConnectsToAPostgreSqlTableAndTheStatementReturnsItsRows()
+		{
+			SqlDataSource source = new SqlDataSource();
+			using (OdbcConnectionControl control = new OdbcConnectionControl(null))
+			{
+				((System.Windows.Forms.TextBox)CreatorHost.Field(control, "m_textSource").GetValue(control)).Text = PostgresServer.DriverString;
+				((System.Windows.Forms.TextBox)CreatorHost.Field(control, "m_textUser").GetValue(control)).Text = PostgresServer.User;
+				((System.Windows.Forms.TextBox)CreatorHost.Field(control, "m_textPassword").GetValue(control)).Text = PostgresServer.Password;
+				Assert.True(((ISqlConfig)control).IsConfigured());
+				Assert.True(((ISqlConfig)control).Validate());
+				((ISqlConfig)control).Apply(source, new Dictionary<string, string>());
+			}
+
+			PropertySheetHost sheet = new PropertySheetHost();
+			GadgetSelection selection = new GadgetSelection(new GlobalInfo());
+			selection.DataSource = source;
+			((IPropertySheet)sheet).ReturnValue = selection;
+			using (SqlStatementControl statement = new SqlStatementControl(sheet))
+			{
+				((System.Windows.Forms.TextBox)CreatorHost.Field(statement, "textStatement").GetValue(statement)).Text =
+					"select name, amount from regions order by amount";
+				statement.ApplyToDataSource(source);
+				DravoTec.WinForms.Internal.IDataProvider rows = (DravoTec.WinForms.Internal.IDataProvider)((IDataSource)source).GetData(null);
+				Assert.Equal(3, rows.Count);
+			}
+		}
+
+		[Fact]
+		public void AWebServiceSourceReadsItsRowsFromTheSoapServiceItsWsdlDescribes()
+		{
+			string csv = Path.Combine(Path.GetTempPath(), "sales-" + Guid.NewGuid().ToString("N") + ".csv");
+			File.WriteAllText(csv, "Name,Amount,Region\nNorth,12,EU\nSouth,7,US\nEast,9,EU\nWest,4,EU\n");
+			try
+			{
+				using (ValnoVo.SoapServer.SalesService service = new ValnoVo.SoapServer.SalesService(csv, 57000 + new Random().Next(2000)))
+				{
+					WebServiceSource source = new WebServiceSource();
+					source.Wsdl = service.Url + "?wsdl";
+					using (ComboBox methods = new ComboBox())
+					{
+						source.PopulateMethods(methods);
+						Assert.Contains("GetSales", methods.Items.Cast<object>().Select(o => o.ToString()));
+					}
+					source.Method = "GetSales";
+					// the page converts each typed input to its parameter's type
+					source.Parameters = new object[] { WebServiceSource.ConvertArgument("EU", typeof(string)), WebServiceSource.ConvertArgument("2", typeof(int)) };
+
+					DravoTec.WinForms.Internal.IDataProvider rows = (DravoTec.WinForms.Internal.IDataProvider)((IDataSource)source).GetData(null);
+					Assert.Equal(2, rows.Count);
+				}
+			}
+			finally
+			{
+				File.Delete(csv);
+			}
+		}
+
+		[Fact]
+		public void TheSecurityDialogKeepsTheChosenProtection()
+		{
+			GlobalInfo info = new GlobalInfo();
+			info.m_nextSecureText = new ClearText();
+			using (SecuritySettingsDialog dialog = new SecuritySettingsDialog(info))
+			{
+				IconSelector selector = (IconSelector)CreatorHost.Field(dialog, "selector").GetValue(dialog);
+				Assert.Equal(0, selector.SelectedIndex);
+				selector.SelectedIndex = 1;
+				CreatorHost.Call(dialog, "OnOkClick", dialog, EventArgs.Empty);
+			}
+			Assert.IsType<DpapiText>(info.NextSecureText);
+			Assert.Equal(typeof(DpapiText).FullName, AppHelpers.ReadUserSetting("Type", null, "SecuritySettings"));
+		}
+
+		[Fact]
+		public void AProtectedPasswordRoundTrips()
+		{
+			using (ISecureText text = new DpapiText())
+			{
+				string stored = text.Encrypt("s3cret!");
+				Assert.NotEqual("s3cret!", stored);
+				Assert.Equal("s3cret!", text.Decrypt(stored));
+				Assert.False(text.Errors);
+			}
+		}
+	}
+}

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using ValnoVo.Configuration;
+using ValnoVo.Configuration.Data;
+using ValnoVo.Data;
+using Xunit;
+
+namespace ValnoVo.CreatorTests
+{
+	/// <summary>
+	/// The rules under the Creator's data pages: the connection strings the ODBC and Access pages
+	/// build, what they keep for the next wizard (never the password), and how a source's
+	/// connection string picks its page.
+	/// </summary>
+	[Collection("Creator")]
+	public class CreatorRuleTests
+	{
+		private static void Fill(ConnectionControlBase control, string source, string user, string password)
+		{
+			((System.Windows.Forms.TextBox)CreatorHost.Field(control, "m_textSource").GetValue(control)).Text = source;
+			((System.Windows.Forms.TextBox)CreatorHost.Field(control, "m_textUser").GetValue(control)).Text = user;
+			((System.Windows.Forms.TextBox)CreatorHost.Field(control, "m_textPassword").GetValue(control)).Text = password;
+		}
+
+		[Fact]
+		public void AnOdbcDsnWithASignInBecomesAnOdbcConnectionString()
+		{
+			using (OdbcConnectionControl control = new OdbcConnectionControl(null))
+			{
+				Fill(control, "valnovo", "reader", "pw;x");
+				SqlDataSource source = new SqlDataSource();
+				Dictionary<string, string> kept = new Dictionary<string, string>();
+				((ISqlConfig)control).Apply(source, kept);
+
+				Assert.True(OdbcConnectionControl.IsODBC(source.ConnectionString));
+				System.Data.Odbc.OdbcConnectionStringBuilder built =
+					new System.Data.Odbc.OdbcConnectionStringBuilder(source.ConnectionString.Substring("ODBC;".Length));
+				Assert.Equal("valnovo", built.Dsn);
+				Assert.Equal("reader", built["UID"]);
+				// ';' inside a value is quoted the ODBC way, so the password stays one value
+				Assert.Contains("PWD={pw;x}", source.ConnectionString, System.StringComparison.OrdinalIgnoreCase);
+				Assert.Null(source.Server);
+
+				Assert.Equal("ODBC", kept["SqlProvider"]);
+				Assert.Equal("valnovo", kept["ODBCSource"]);
+				Assert.Equal("reader", kept["ODBCUser"]);
+				Assert.DoesNotContain("pw;x", kept.Values);
+			}
+		}
+
+		[Fact]
+		public void AnOdbcDriverStringIsKeptAsWrittenAndReadBackWithoutTheSignIn()
+		{
+			using (OdbcConnectionControl control = new OdbcConnectionControl(null))
+			{
+				Fill(control, "Driver={PostgreSQL Unicode};Server=localhost;Database=sales", "", "");
+				SqlDataSource source = new SqlDataSource();
+				((ISqlConfig)control).Apply(source, new Dictionary<string, string>());
+				Assert.DoesNotContain("UID", source.ConnectionString);
+
+				source.ConnectionString = source.ConnectionString + ";UID=a;PWD=b";
+				using (OdbcConnectionControl again = new OdbcConnectionControl(null))
+				{
+					again.Attach(source);
+					string shown = ((ISqlConfig)again).Editor.Text;
+					Assert.Contains("server=localhost", shown.ToLowerInvariant());
+					Assert.DoesNotContain("pwd", shown.ToLowerInvariant());
+				}
+			}
+		}
+
+		[Fact]
+		public void AnAccessFileIsOpenedThroughJet()
+		{
+			using (AccessConnectionControl control = new AccessConnectionControl(null))
+			{
+				Fill(control, "/data/sales.mdb", "", "");
+				SqlDataSource source = new SqlDataSource();
+				((ISqlConfig)control).Apply(source, new Dictionary<string, string>());
+				Assert.True(AccessConnectionControl.IsAccess(source.ConnectionString));
+				Assert.False(OdbcConnectionControl.IsODBC(source.ConnectionString));
+				Assert.Contains("/data/sales.mdb", source.ConnectionString);
+			}
+		}
+
+		[Fact]
+		public void TheWizardsChoicesAreKeptWhereThePagesReadThem()
+		{
+			GadgetSelection selection = new GadgetSelection(new GlobalInfo());
+			GadgetHelper.SetSetting(selection.PreferenceCollection, "WebServiceWSDL", "http://127.0.0.1:1/ws?wsdl");
+			selection.DataSource = new WebServiceSource();
+			selection.SaveSettings();
+			Assert.Equal("http://127.0.0.1:1/ws?wsdl", AppHelpers.ReadUserSetting("WebServiceWSDL", null, Settings.DataSettingsName));
+			Assert.Equal(typeof(WebServiceSource).FullName, AppHelpers.ReadUserSetting("Provider", null, Settings.DataSettingsName));
+		}
+	}
+}

@@ -1,0 +1,280 @@
+using System;
+using System.IO;
+using System.Xml;
+using ValnoVo.IPC;
+using Xunit;
+
+namespace ValnoVo.PresenterTests
+{
+	/// <summary>
+	/// The presenter's jobs, each through the real classes: Out-Chart (run by the PowerShell
+	/// stand-in) sends its spec over the "ValnoVo.Presenter" channel to a presenter the test
+	/// started; gadget files are saved and opened again.
+	/// </summary>
+	[Collection("Presenter")]
+	public class PresenterJobTests
+	{
+		private static string NewGroup()
+		{
+			return "g" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		}
+
+		[Fact]
+		public void AGadgetFromOutChartOpensInThePresenterAndASecondOfItsGroupJoinsIt()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group + " -Name first -Gallery Bar", "a", 1, "b", 5, "c", 3);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+
+			PresenterHost.Run("Out-Chart -Group " + group + " -Name second -Gallery Lines", "a", 2, "b", 4);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group).GetGlobalInfo().Items.Count == 2),
+				"the second gadget of the group did not join the window");
+			int windows = PresenterHost.OnUi(() => presenter.ChartHolders.FindAll(f => string.Compare(f.GetGlobalInfo().Group, group, true) == 0).Count);
+			Assert.Equal(1, windows);
+		}
+
+		[Fact]
+		public void TheWindowOptionsOfTheCommandReachTheGadgetWindow()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group + " -Size 420,300 -Location 130,140 -TopMost -Floating -Caption Sales", "a", 1, "b", 5);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			PresenterHost.OnUi(() =>
+			{
+				ChartForm form = PresenterHost.FindGroup(group);
+				GlobalInfo info = form.GetGlobalInfo();
+				Assert.True(info.TopMost);
+				Assert.True(form.TopMost);
+				Assert.Equal(new System.Drawing.Point(130, 140), form.Location);
+				Assert.Equal(new System.Drawing.Size(420, 300), info.FormSize);
+				// A floating gadget has no frame.
+				Assert.True(info.Floating);
+				Assert.Equal(System.Windows.Forms.FormBorderStyle.None, form.FormBorderStyle);
+				return true;
+			});
+		}
+
+		[Fact]
+		public void AGadgetHiddenFromAltTabOpensAsAToolWindow()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group + " -HideFromAltTab", "a", 1, "b", 5);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			Assert.True(PresenterHost.OnUi(() => PresenterHost.FindGroup(group) is ToolWindowForm));
+		}
+
+		[Fact]
+		public void AGaugeFromOutGaugeOpensInThePresenter()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Gauge -Group " + group + " -Value Value", "a", 42);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			Assert.True(PresenterHost.OnUi(() => PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo is GaugeInfo));
+		}
+
+		[Fact]
+		public void TwoGadgetsOfAGroupShowAsPagesAndTheSlideShowPlaysAndPauses()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group + " -Name one -Gallery Bar", "a", 1, "b", 2);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null));
+			PresenterHost.Run("Out-Chart -Group " + group + " -Name two -Gallery Lines", "a", 3, "b", 4);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group).GetGlobalInfo().Items.Count == 2));
+			PresenterHost.OnUi(() =>
+			{
+				GlobalInfo info = PresenterHost.FindGroup(group).GetGlobalInfo();
+				Assert.True(info.MultiUI is PaginationControl);
+				info.SlideShowInterval = TimeSpan.FromMilliseconds(200);
+				info.PlayPause();
+				Assert.True(info.IsPlaying);
+				return true;
+			});
+			int first = PresenterHost.OnUi(() => PresenterHost.FindGroup(group).GetGlobalInfo().CurrentChart);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group).GetGlobalInfo().CurrentChart != first), "the slide show did not move on");
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group).GetGlobalInfo().CurrentChart == first), "the slide show did not come round");
+			PresenterHost.OnUi(() =>
+			{
+				GlobalInfo info = PresenterHost.FindGroup(group).GetGlobalInfo();
+				info.PlayPause();
+				Assert.False(info.IsPlaying);
+				return true;
+			});
+		}
+
+		[Fact]
+		public void AMovedGroupGadgetComesBackWhereTheUserLeftIt()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group + " -Gallery Bar", "a", 1, "b", 2);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null));
+			PresenterHost.OnUi(() =>
+			{
+				ChartForm form = PresenterHost.FindGroup(group);
+				form.Location = new System.Drawing.Point(210, 220);
+				form.Close();
+				return true;
+			});
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) == null));
+			string personalization = BaseInfo.FixTemplatePath(group, SerializeFlags.Settings, null, false);
+			Assert.True(File.Exists(personalization), "no personalization at " + personalization);
+
+			PresenterHost.Run("Out-Chart -Group " + group + " -Gallery Bar", "a", 1, "b", 2);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null));
+			Assert.Equal(new System.Drawing.Point(210, 220), PresenterHost.OnUi(() => PresenterHost.FindGroup(group).Location));
+			File.Delete(personalization);
+		}
+
+		[Fact]
+		public void AGadgetFileIsSavedAndOpenedAgainWithTheSameContent()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group + " -Name saved -Gallery Bar", "x", 7, "y", 9);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null));
+
+			string file = Path.Combine(Path.GetTempPath(), group + Settings.GadgetExtension);
+			string saved = PresenterHost.OnUi(() =>
+			{
+				GlobalInfo info = PresenterHost.FindGroup(group).GetGlobalInfo();
+				info.SavePGF(file);
+				return info.SavePGF();
+			});
+			Assert.True(File.Exists(file));
+			XmlDocument doc = new XmlDocument();
+			doc.Load(file);
+			Assert.Equal("ValnoVo.File", doc.DocumentElement.Name);
+			Assert.NotNull(doc.DocumentElement["Items"]);
+
+			// Opening the file with the presenter program (as a double-clicked .pgf does): it hands
+			// the path, a spec too, to the presenter that runs, which opens a window of its own.
+			int before = PresenterHost.OnUi(() => presenter.ChartHolders.Count);
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono",
+				"\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValnoVo.Presenter.exe") + "\" \"" + file + "\"");
+			start.UseShellExecute = false;
+			using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(start))
+			{
+				Assert.True(program.WaitForExit(30000), "the presenter program did not hand the file on");
+				Assert.Equal(0, program.ExitCode);
+			}
+			Assert.True(PresenterHost.WaitFor(() => presenter.ChartHolders.Count == before + 1), "the gadget file did not open");
+			string reloaded = PresenterHost.OnUi(() =>
+			{
+				ChartForm opened = presenter.ChartHolders[presenter.ChartHolders.Count - 1];
+				Assert.Equal(group, opened.GetGlobalInfo().Group);
+				return opened.GetGlobalInfo().SavePGF();
+			});
+			Assert.Equal(Items(saved), Items(reloaded));
+			File.Delete(file);
+		}
+
+		[Fact]
+		public void ARefreshingGadgetRerunsTheEarlierCommandsAndShowsTheChangedData()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			string csv = Path.Combine(Path.GetTempPath(), group + ".csv");
+			File.WriteAllText(csv, "Name,Value\na,1\nb,2\nc,3\n");
+			PresenterHost.Run("Import-Csv '" + csv + "' | Out-Chart -Values Value -Label Name -Group " + group + " -Refresh 0:0:1");
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			Assert.True(PresenterHost.WaitFor(() => Values(group) == "1|2|3"), "first data: " + PresenterHost.OnUi(() => Values(group)));
+
+			File.WriteAllText(csv, "Name,Value\na,10\nb,20\nc,30\nd,40\n");
+			Assert.True(PresenterHost.WaitFor(() => Values(group) == "10|20|30|40"), "after the change: " + PresenterHost.OnUi(() => Values(group)));
+			File.Delete(csv);
+		}
+
+		[Fact]
+		public void ADoubleClickOnAPointRunsTheDrillDownScriptWithThePointsParameter()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			string folder = Path.Combine(Path.GetTempPath(), group);
+			Directory.CreateDirectory(folder);
+			string csv = Path.Combine(folder, "main.csv");
+			File.WriteAllText(csv, "Name,Value\na,1\nb,2\nc,3\n");
+			File.WriteAllText(Path.Combine(folder, "b.csv"), "Name,Value\nb1,5\nb2,6\n");
+			// The script ends with the point's parameter: ... -Output '<folder>/b.png' for point 1.
+			string picture = Path.Combine(folder, "b.png");
+			string script = "Import-Csv '" + Path.Combine(folder, "b.csv") + "' | Out-Chart -Values Value -Label Name -Output";
+			PresenterHost.Run("Import-Csv '" + csv + "' | Out-Chart -Values Value -Label Name -Group " + group
+				+ " -DrillDown_Script \"" + script + "\" -DrillDown_Parameter { '" + folder + "/' + $_.Name + '.png' }");
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			PresenterHost.OnUi(() =>
+			{
+				ChartInfo info = (ChartInfo)PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo;
+				DoubleClickPoint(info, 1);
+				return true;
+			});
+			Assert.True(PresenterHost.WaitFor(() => File.Exists(picture)), "the drill-down script did not run");
+		}
+
+		/// <summary>What a double click on a data point of the gadget's chart hands to ChartInfo.</summary>
+		private static void DoubleClickPoint(ChartInfo info, int point)
+		{
+			System.Type elementType = typeof(DravoTec.WinForms.Chart).Assembly.GetType("DravoTec.WinForms.PointHitElement", true);
+			object element = System.Activator.CreateInstance(elementType, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+				null, new object[] { info.m_chart, 0, point, true, false }, null);
+			DravoTec.WinForms.HitTestEventArgs hit = (DravoTec.WinForms.HitTestEventArgs)System.Activator.CreateInstance(typeof(DravoTec.WinForms.HitTestEventArgs),
+				new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 2, 10, 10, 0), info.m_chart, element });
+			typeof(ChartInfo).GetMethod("MouseDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.Invoke(info, new object[] { info.m_chart, hit });
+		}
+
+		/// <summary>The values of the first series of the group's current chart.</summary>
+		private static string Values(string group)
+		{
+			ChartInfo info = (ChartInfo)PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo;
+			DravoTec.WinForms.Chart chart = info.m_chart;
+			string text = "";
+			for (int i = 0; i < chart.Data.Points; i++)
+				text += (i == 0 ? "" : "|") + chart.Data[0, i].ToString(System.Globalization.CultureInfo.InvariantCulture);
+			return text;
+		}
+
+		[Fact]
+		public void ATemplateSavedFromAGadgetOpensInThePresenter()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group, "a", 1, "b", 5);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null));
+			string template = Path.Combine(Path.GetTempPath(), group + Settings.TemplateExtension);
+			PresenterHost.OnUi(() =>
+			{
+				PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo.ExportTemplate(template, null, 0);
+				return true;
+			});
+			XmlDocument doc = new XmlDocument();
+			doc.Load(template);
+			Assert.Equal("ValnoVo.Chart", doc.DocumentElement.Name);
+
+			int before = PresenterHost.OnUi(() => presenter.ChartHolders.Count);
+			Assert.Equal(string.Empty, PresenterHost.Send(template));
+			Assert.True(PresenterHost.WaitFor(() => presenter.ChartHolders.Count == before + 1), "the template did not open");
+			Assert.True(PresenterHost.OnUi(() => presenter.ChartHolders[presenter.ChartHolders.Count - 1].GetGlobalInfo().m_currBaseInfo is ChartInfo));
+			File.Delete(template);
+		}
+
+		/// <summary>
+		/// What the gadget file keeps of itself: the window settings and, for each item, its kind,
+		/// name and gallery. (The chart's data comes again from its source; the chart core's XML
+		/// import does not yet bring back a typed border, so the whole chart block is not compared.)
+		/// </summary>
+		private static string Items(string pgf)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(pgf);
+			XmlElement root = doc.DocumentElement;
+			string text = root["Group"].InnerText + ";" + root["Guid"].InnerText + ";" + root["GadgetMode"].InnerText;
+			foreach (XmlElement item in root["Items"].ChildNodes)
+				text += ";" + item.Name + ":" + item.GetAttribute("Name") + ":" + item["ALLSERIES"]["GALLERY"].InnerText;
+			return text;
+		}
+	}
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using DravoTec.Designer.Tests;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Maps;
+using Xunit;
+
+namespace DravoTec.Wizard.Tests
+{
+	/// <summary>
+	/// The chart wizard (DravoTec.Wizard, part 009) opened from the designer's smart-tag items on the
+	/// host example's design surface, as the designer's WizardHost opens it, and its preset
+	/// assemblies (parts 010 and 011). The wizard's configuration and presets are read from
+	/// bin/Wizard (the product folder is bin).
+	/// </summary>
+	public class WizardTests
+	{
+		static string BinFolder { get { return DesignedChart.BinFolder; } }
+
+		/// <summary>
+		/// Runs a smart-tag item; when the wizard shows, act(wizard, page) runs on it and the
+		/// wizard is accepted. Returns the name of the page type the wizard opened with.
+		/// </summary>
+		static string RunWizard(DesignedChart d, string smartTagItem, Action<Form, object> act)
+		{
+			string firstPage = null;
+			Modal.Run(() => d.Host.Invoke(d.Chart, smartTagItem), w =>
+			{
+				if (w.TypeName != "Wizard")
+					return false;
+				object page = DesignedChart.Field(w.Form, "currentPage");
+				firstPage = page == null ? null : page.GetType().Name;
+				if (page != null && act != null)
+					act(w.Form, page);
+				DesignedChart.Call(w.Form, "m_btnAccept_Click", null, null);
+				if (w.Form.DialogResult == DialogResult.None)
+					w.Form.DialogResult = DialogResult.Cancel;
+				return true;
+			}, 50);
+			return firstPage;
+		}
+
+		/// <summary>Picks a chart type in the gallery page's combo and one of its entries.</summary>
+		static void PickGallery(object page, string type, int entry)
+		{
+			ComboBox types = (ComboBox)DesignedChart.Field(page, "m_cmbChartTypes");
+			for (int i = 0; i < types.Items.Count; i++)
+				if (types.Items[i].ToString() == type)
+					types.SelectedIndex = i;
+			object view = DesignedChart.Field(page, "m_clvIcons");
+			view.GetType().GetProperty("SelectedIndex").SetValue(view, entry, null);
+			DesignedChart.Call(view, "OnSelectionChanged", EventArgs.Empty);
+		}
+
+		[Fact]
+		public void SelectGalleryAppliesTheChosenPresetToTheChart()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				string page = RunWizard(d, "SelectGallery", (wizard, p) => PickGallery(p, "Pie", 0));
+				Assert.Equal("GalleryPage", page);
+				Assert.Equal(Gallery.Pie, d.Chart.Gallery);
+			}
+		}
+
+		[Fact]
+		public void SelectGalleryStackedPresetSetsStacking()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				RunWizard(d, "SelectGallery", (wizard, p) => PickGallery(p, "Bar", 2));
+				Assert.Equal(Gallery.Bar, d.Chart.Gallery);
+				Assert.Equal(Stacked.Stacked100, d.Chart.AllSeries.Stacked);
+			}
+		}
+
+		[Theory]
+		[InlineData("DataWizard", "DataSourceColumnsPage")]
+		[InlineData("AutoFormat", "ColorPage")]
+		[InlineData("LegendTitlesLabels", "LegendsPage")]
+		[InlineData("EditChart", "EditChartPage")]
+		public void EachStartNodeOpensItsFirstPage(string smartTagItem, string expectedPage)
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				Assert.Equal(expectedPage, RunWizard(d, smartTagItem, null));
+			}
+		}
+
+		[Fact]
+		public void GalleryPresetAssemblyAppliesItsMethodsToAChart()
+		{
+			Chart.SetLicenseString(string.Empty);
+			Assembly presets = Assembly.LoadFrom(Path.Combine(BinFolder, "Wizard", "GalleryTypes.dll"));
+			object instance = presets.CreateInstance("EldevexDynamicAssembly");
+			Type type = presets.GetType("EldevexDynamicAssembly");
+			using (Chart chart = new Chart())
+			{
+				type.GetMethod("ThreeDExplodePie").Invoke(instance, new object[] { chart });
+				Assert.Equal(Gallery.Pie, chart.Gallery);
+				Assert.True(chart.View3D.Enabled);
+				type.GetMethod("ResetChart").Invoke(instance, new object[] { chart });
+				Assert.Equal(Gallery.Lines, chart.Gallery);
+				Assert.False(chart.View3D.Enabled);
+			}
+		}
+
+		[Fact]
+		public void MapPresetAssemblySetsTheMapSource()
+		{
+			Chart.SetLicenseString(string.Empty);
+			Assembly presets = Assembly.LoadFrom(Path.Combine(BinFolder, "Wizard", "MapTypes.Maps.dll"));
+			Assert.NotSame(Assembly.LoadFrom(Path.Combine(BinFolder, "Wizard", "GalleryTypes.dll")), presets);
+			object instance = presets.CreateInstance("EldevexDynamicAssembly");
+			using (Chart chart = new Chart())
+			{
+				Map map = new Map();
+				chart.Extensions.Add(map);
+				presets.GetType("EldevexDynamicAssembly").GetMethod("USAStatesAbrev").Invoke(instance, new object[] { chart });
+				Assert.Equal(@"US\USA-StatesAbrev.svg", map.MapSource);
+			}
+		}
+
+		[Fact]
+		public void ConfigurationNamesAPresetForEveryGalleryEntry()
+		{
+			System.Xml.XmlDocument config = new System.Xml.XmlDocument();
+			config.Load(Path.Combine(BinFolder, "Wizard", "DravoTec.Wizard.Config.xml"));
+			System.Xml.XmlElement page = config.DocumentElement["DravoTec.SelectGallery"]["GalleryTypes"];
+			Assembly presets = Assembly.LoadFrom(Path.Combine(BinFolder, "Wizard", "GalleryTypes.dll"));
+			Type type = presets.GetType("EldevexDynamicAssembly");
+			int entries = 0;
+			foreach (System.Xml.XmlElement item in page["Types"].GetElementsByTagName("ITEM"))
+			{
+				string func = item.GetAttribute("FUNC");
+				Assert.NotNull(type.GetMethod(func));
+				Assert.NotNull(page["Code"][func]);
+				entries++;
+			}
+			Assert.Equal(121, entries);
+			Assert.Equal(new Version(7, 0, 2755, 19355), presets.GetName().Version);
+		}
+	}
+}
