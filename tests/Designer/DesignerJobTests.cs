@@ -241,7 +241,8 @@ namespace DravoTec.Designer.Tests
 					if (w.TypeName != "ExtensionManager")
 						return false;
 					ListBox list = (ListBox)DesignedChart.Field(w.Form, "m_extensionList");
-					for (int i = 0; i < 100 && list.Items.Count < offered.Count + 1; i++)
+					// the service's entries come after the extensions installed here
+					for (int i = 0; i < 100 && !offered.All(x => list.Items.Cast<object>().Any(o => o.ToString() == x.Name)); i++)
 					{
 						Application.DoEvents();
 						System.Threading.Thread.Sleep(50);
