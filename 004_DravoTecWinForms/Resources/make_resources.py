@@ -78,15 +78,36 @@ ELEMENTS = [WHITE, PALE, WHITE, GRAY, GRAY, PALE, DARK, SOFT, BLACK, BLACK, DARK
             255, BLACK, WHITE, WHITE, BLACK, PALE, BLACK, SOFT, BLACK, LIGHT, WHITE,
             244, 243, 242, WHITE, SOFT]
 
-def palette(name):
+def palette(name, subs=None):
+    # A file holds one colour table and one or more named sub-palettes (series and element
+    # indexes into it); Palette.Load finds a sub-palette by name, GetSubPalettes lists them.
     colors = SERIES + EXTRA
     colors += [(255, 255, 255)] * (49 - len(colors))
     data = bytearray()
     for c in colors:
         data += bytes(c)
-    data += b' ' + name.encode('ascii') + b'.'
-    data += bytes(range(16)) + bytes(ELEMENTS)
+    for k, sub in enumerate(subs or [name]):
+        order = [(i + 3 * k) % 16 for i in range(16)]
+        data += b' ' + sub.encode('ascii') + b'.'
+        data += bytes(order) + bytes(ELEMENTS)
     return bytes(data)
+
+# The palette files the chart lists (Chart.InitializePalettes reads the sub-palettes of Default,
+# Schemes, Schemes2, DravoTec6, Schemes3 and HighContrast by position) and the names the
+# designer's scheme editor offers.
+PALETTES = {
+    'Default': ['Default'],
+    'Schemes': ['Colorful', 'Classic', 'Professional', 'Vivid'],
+    'Schemes2': ['Autumn', 'Oceanica', 'Brown Sugar', 'Slate'],
+    'Schemes3': ['Rainy Day', 'Snowy Pine', 'Lilacs in Mist'],
+    'Schemes4': ['Mocha'],
+    'DravoTec6': ['DravoTec6', 'EarthTones', 'ModernBusiness', 'Alternate'],
+    'DravoTec5': ['DravoTec5'],
+    'HighContrast': ['HighContrast'],
+    'Nature': ['Sky', 'Adventure'],
+    'Mesa': ['Mesa'],
+    'DarkPastels': ['Pastels', 'AltPastels'],
+}
 
 # ---------------------------------------------------------------- command table (CommandCollection)
 # Index i is command id 29440 + i (CommandId). Styles are CommandStyles bits; the code walks
@@ -373,9 +394,10 @@ def main():
     write('Images/RotateBalls.png', png(48, 16, lambda x, y: SERIES[x // 16] + (255,) if ((x % 16 - 8) ** 2 + (y - 8) ** 2) <= 36 else CLEAR))
     write('Images/Check.png', png(16, 16, lambda x, y: (0, 0, 0, 255) if (y == x + 4 and 3 <= x <= 6) or (y == 14 - x and 6 <= x <= 12) else CLEAR))
     write('Images/Commands.png', command_strip())
-    write('Palettes/Default.pal', palette('Default'))
+    for name, subs in PALETTES.items():
+        write('Palettes/%s.pal' % name, palette(name, subs))
     resx('Res.DravoTec.WinForms.resx', files=[
-        ('Default.pal', 'Palettes/Default.pal', BYTES),
+        ('%s.pal' % name, 'Palettes/%s.pal' % name, BYTES) for name in PALETTES] + [
         ('Watermark.png', 'Images/Watermark.png', BITMAP),
         ('Rotate.png', 'Images/Rotate.png', BITMAP),
         ('RotateBalls.png', 'Images/RotateBalls.png', BITMAP),

@@ -773,9 +773,9 @@ namespace DravoTec.WinForms {
         [NotifyParentProperty(true)]
         public HatchStyle Pattern {
             get {
-                // The pattern is stored as a short, both locally and by ResolveAttribute, so the
-                // getter unboxes a short before casting to HatchStyle.
-                return (HatchStyle) (short) GetAttribute(AttributeCode.Pattern, true);
+                // The pattern is stored as a short locally; the resolved default may come back
+                // as the enum itself, so the value is converted rather than unboxed.
+                return (HatchStyle) Convert.ToInt32(GetAttribute(AttributeCode.Pattern, true));
             }
             set {
                 // The cast through int and then short matches the short unboxing in the getter;

@@ -590,7 +590,8 @@ namespace DravoTec.Wizard {
 		/// </summary>
 		protected override void OnFormClosed(FormClosedEventArgs e) {
 			Owner = null;
-			previewWizard.PreviewForm.Visible = false;
+			if (previewWizard != null)
+				previewWizard.PreviewForm.Visible = false;
 			currentPage = null;
 			if (currentPageControl != null) {
 				Controls.Remove(currentPageControl);

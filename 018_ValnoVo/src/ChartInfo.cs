@@ -989,7 +989,7 @@ namespace ValnoVo {
       }
 
       if ((flag & ChartParts.Titles) != 0) {
-        ChartAxisConfigurator.ApplyAxisSettings(m_chart, m_supportedOptions, (flag & ChartParts.Ticks) != 0);
+        AxisAdjuster.ApplySmartSettings(m_chart, m_supportedOptions, (flag & ChartParts.Ticks) != 0);
       }
       ChartPointArgs args = new ChartPointArgs(m_chart, m_dataProvider);
       List<ItemChangedHandler> specs = GetAttrSpecs(args, tipFields, null);

@@ -24,7 +24,7 @@ namespace ValnoVo
     using System;
     using System.Drawing;
 
-    internal abstract class DataItem
+    internal abstract partial class DataItem
     {
         private object m_objBinding;
         private string m_Name;

@@ -88,8 +88,8 @@ namespace ValnoVo
         {
             
             AssemblyName name = new AssemblyName();
-			name.Name = "ValnoVo.SidebarPresenter";
-			name.CodeBase = "file://" + pathName + "ValnoVo.SidebarPresenter.dll";
+			name.Name = "ValnoVo";
+			name.CodeBase = "file://" + pathName + "ValnoVo.dll";
 
 			Assembly asm = Assembly.Load(name);
             if (asm == null)

@@ -23,7 +23,7 @@ namespace ValnoVo
                 // Skipped when there are fewer than two points or the series are stacked;
                 // otherwise AssignSecondaryAxes runs, and only a true result leads to a reload.
                 if (!(chart.Data.Points < 2 // Only multi-points and multi-series charts really need to be verified
-                    || chart.AllSeries.Stacked != Stacked.None  // chart is stacked so there will be only one axis
+                    || chart.AllSeries.Stacked != Stacked.No  // chart is stacked so there will be only one axis
                     || !SeriesAxisGroup.AssignSecondaryAxes(chart) // chart's data is all on the same order of scale
                     ))
                 {

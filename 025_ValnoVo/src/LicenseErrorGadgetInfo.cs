@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace ValnoVo
 {
-	internal class LicenseErrorGadgetInfo : BaseInfo
+	internal partial class LicenseErrorGadgetInfo : BaseInfo
 	{
 		/// <summary>
 		/// Passes null as the second base argument; the GlobalInfo is kept by the base as
@@ -23,7 +23,7 @@ namespace ValnoVo
 		{
 		}
 
-		public override void ReadData(object source, GadgetDataReader reader, DataContext context)
+		public override void ReadData(object source, NamedValueList reader, ChartParts context)
 		{
 		}
 
@@ -31,7 +31,7 @@ namespace ValnoVo
 		{
 		}
 
-		public override void Serialize(bool saving, Stream stream, GadgetInfo info, SerializationContext context)
+		public override void Serialize(bool saving, Stream stream, DataItem info, LoadFlags context)
 		{
 		}
 
@@ -59,11 +59,11 @@ namespace ValnoVo
 		{
 		}
 
-		protected override void ExportTemplateCore(Stream stream, TemplateData template)
+		protected override void ExportTemplateCore(Stream stream, SerializeFlags template)
 		{
 		}
 
-		protected override void ImportTemplateCore(Stream stream, TemplateData template)
+		protected override void ImportTemplateCore(Stream stream, SerializeFlags template)
 		{
 		}
 
@@ -83,24 +83,24 @@ namespace ValnoVo
 		{
 		}
 
-		public override GadgetCustomizer CreateCustomizer(bool readOnly)
+		public override IToolbarState CreateCustomizer(bool readOnly)
 		{
 			return null;
 		}
 
-		public override bool IsLocked()
+		public bool IsLocked()
 		{
 			return false;
 		}
 
-		public override MaskInfo PrepareForPaintMask(Rectangle bounds, out Control control)
+		public override Cookie PrepareForPaintMask(Rectangle bounds, out Control control)
 		{
-			// No control exists, because CreateControl builds none; only field a of the mask is
+			// No control exists, because CreateControl builds none; only the Value of the mask cookie is
 			// set.
 			control = null;
-			return new MaskInfo
+			return new Cookie
 			{
-				a = 30
+				Value = 30
 			};
 		}
 
@@ -117,21 +117,21 @@ namespace ValnoVo
 		{
 		}
 
-		public override bool IsSelected()
+		public bool IsSelected()
 		{
 			return false;
 		}
 
-		public override bool HasCustomizer()
+		public bool HasCustomizer()
 		{
 			return false;
 		}
 
-		public override void SetActive(bool active)
+		public void SetActive(bool active)
 		{
 		}
 
-		public override string GetTitle()
+		public string GetTitle()
 		{
 			return string.Empty;
 		}
@@ -143,12 +143,12 @@ namespace ValnoVo
 			return new LicenseErrorGadgetInfo(m_globalInfo);
 		}
 
-		public override GadgetInfo BuildMulti(string name)
+		public override DataItem BuildMulti(string name)
 		{
 			return null;
 		}
 
-		public override GadgetUI BuildUI(UIContext context)
+		public override IDataBinder BuildUI(IMenuBuilder context)
 		{
 			return null;
 		}
@@ -164,12 +164,12 @@ namespace ValnoVo
 			// real sidebar item bound to the presenter.
 			return new SidebarCurrentItem(this, presenter);
 		}
-		public override HitTestResult Detect(Point point, bool flag)
+		public override ItemSettings Detect(Point point, bool flag)
 		{
 			return null;
 		}
 
-		public override Size ApplyPredefined(PredefinedSize oldSize, PredefinedSize newSize, GadgetDefaults defaults)
+		public override Size ApplyPredefined(PredefinedSize oldSize, PredefinedSize newSize, ViewFlags defaults)
 		{
 			// No preferred dimensions exist, so every predefined size maps to Size.Empty.
 			return Size.Empty;

@@ -13,9 +13,9 @@ namespace ValnoVo
     public class SidebarItem
     {
         private GlobalInfo m_info;
-        private GadgetInfo m_def;
+        private DataItem m_def;
 
-        internal SidebarItem(GlobalInfo info, GadgetInfo def)
+        internal SidebarItem(GlobalInfo info, DataItem def)
         {
             m_info = info;
             m_def = def;

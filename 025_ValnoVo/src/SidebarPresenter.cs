@@ -14,7 +14,7 @@ namespace ValnoVo
     /// name; the public surface here is the contract that host relies on.
     /// </summary>
     [ClassInterface(ClassInterfaceType.AutoDispatch), ComVisible(true)]
-    public class SidebarPresenter : Control, IPresenterHost, IGadgetHost
+    public class SidebarPresenter : Control, IGadgetPresenter, IPanelLayout
     {
         private const int IDC_ARROW = 32512;
         private const int IDC_WAIT = 32514;
@@ -23,28 +23,28 @@ namespace ValnoVo
 		internal GlobalInfo globalInfo;
         bool m_interactive;
 
-        Customizer m_customizer;
+        IToolbarState m_customizer;
 		bool m_maskChanged = true;
 		private static SidebarRegistry m_registry;
         private ChartRenderer m_windowTemplate = new ChartRenderer();
         private int m_inLoadCount;
         private string m_currentPGF;
         private string m_originalPGF;
-        private DetectResult m_detector;
+        private ItemSettings m_detector;
         private bool m_dirty;
         private static string m_assemblyState;
         private Bitmap m_outBitmap;
         private Control m_container;
-        private RecentFileList m_pgfMRU;
+        private RecentFilesMenu m_pgfMRU;
         private GadgetNameMode m_gadgetNameMode = GadgetNameMode.Unnamed;
         private bool m_usePipes;
         internal bool restoreGroup;
         private bool m_isError;
         private int m_hoveringIndex = -1;
-        private IGadgetHost m_hoverHandler;
+        private IPanelLayout m_hoverHandler;
         private string m_flyoutResult;
         private bool m_isDisabled;
-        private LayoutManager m_layout;
+        private ChartPaintHandler m_layout;
         private bool m_ignoreLocal;
         private ApplyHandler m_applyHandler;
 
@@ -59,7 +59,7 @@ namespace ValnoVo
 		{
             // Runs once per process before any instance exists. A null result means licensing
             // passed; any other value is the error text, and every load path below checks it.
-            m_assemblyState = Licensing.Check(false);
+            m_assemblyState = ChartLicense.EnsureLicensed(false);
 		}
 
         internal static string LicenseError
@@ -67,7 +67,7 @@ namespace ValnoVo
             get { return m_assemblyState; }
         }
 
-        internal void Apply(ApplyRequest info, bool persist, bool storeFileName)
+        internal void Apply(PresenterSpec info, bool persist, bool storeFileName)
         {
             // Captured before loading because loading can replace m_baseInfo and its control; the
             // old control has to be taken out of the container later.
@@ -83,7 +83,7 @@ namespace ValnoVo
                 string curGroup = globalInfo.Group;
                 // A template that is still empty, or an explicit Reset, replaces every chart.
                 // Otherwise the request is appended as one more item of a multi-chart group.
-                if (wasEmpty || (info.m_action & PresenterActions.Reset) != 0)
+                if (wasEmpty || (info.Actions & PresenterActions.Reset) != 0)
                 {
                     // On failure the template is put back to empty and the method leaves at once,
                     // so no events fire and no settings are persisted.
@@ -92,7 +92,7 @@ namespace ValnoVo
                         m_windowTemplate.IsEmpty = true;
                         return;
                     }
-                    if (info.m_type == "File")
+                    if (info.Identifier == "File")
                     {
                         // Loading a file can overwrite the group name stored in it; the name the
                         // host already uses is put back so registry lookups and LocalPGF stay
@@ -100,7 +100,7 @@ namespace ValnoVo
                         globalInfo.Group = curGroup;
                         if (storeFileName)
                         {
-                            m_originalPGF = info.m_file;
+                            m_originalPGF = info.Source;
                             m_gadgetNameMode = GadgetNameMode.Named;
                             m_currentPGF = LocalPGF;
                             // The picked file is copied over the per-group local copy so later
@@ -119,7 +119,7 @@ namespace ValnoVo
                         m_dirty = true;
                         // An unnamed dynamic gadget treats its current file as its own origin, so
                         // later saves go to the local copy.
-                        if ((info.m_action & PresenterActions.Unnamed) != 0)
+                        if ((info.Actions & PresenterActions.Unnamed) != 0)
                         {
                             m_gadgetNameMode = GadgetNameMode.Unnamed;
                             m_originalPGF = m_currentPGF;
@@ -129,7 +129,7 @@ namespace ValnoVo
                 else
                 {
                     int index = globalInfo.AddFile(info, null);
-                    globalInfo.LoadMulti(index, LoadMode.Default);
+                    globalInfo.LoadMulti(index, 0);
                     // Index 1 means this is the second item, so the gadget has just become a group
                     // and the host must switch to the multi-chart UI. Later additions leave the UI
                     // unchanged.
@@ -170,7 +170,7 @@ namespace ValnoVo
             globalInfo.LoadDataIfNeeded();
         }
 
-        internal void ApplyDefault(ApplyRequest info)
+        internal void ApplyDefault(PresenterSpec info)
         {
             Apply(info, true, true);
         }
@@ -185,7 +185,7 @@ namespace ValnoVo
         /// Callers on worker threads must come through here, because Apply touches controls. Before
         /// the handle exists Invoke would throw, so the call runs directly.
         /// </summary>
-        internal void ApplyOnUiThread(ApplyRequest info)
+        internal void ApplyOnUiThread(PresenterSpec info)
         {
             if (IsHandleCreated)
             {
@@ -198,7 +198,7 @@ namespace ValnoVo
             ApplyDefault(info);
         }
 
-        internal bool TryApplyCharts(ApplyRequest info)
+        internal bool TryApplyCharts(PresenterSpec info)
         {
             // This reads globalInfo before the null check below, so on a first call with
             // globalInfo still null it throws. StateLow creates globalInfo only after this line.
@@ -262,7 +262,7 @@ namespace ValnoVo
         /// Builds the chart state for a request: creates globalInfo on first use, loads a file or a
         /// typed template, and initialises the renderer. Returns false only when a file load fails.
         /// </summary>
-        private bool  StateLow(ApplyRequest info)
+        private bool  StateLow(PresenterSpec info)
         {
             if (globalInfo == null)
             {
@@ -270,16 +270,16 @@ namespace ValnoVo
                 globalInfo.Personalizable = false;
                 // Running mode and thumbnail-only follow whether a parent control was given to
                 // CreateGadget. Without one, only a painted thumbnail is produced.
-                globalInfo.RunningMode = m_interactive ? RunningMode.SidebarInteractive : RunningMode.Sidebar;
+                globalInfo.RunningMode = m_interactive ? RunningMode.SidebarUndocked : RunningMode.Sidebar;
                 globalInfo.ThumbnailOnly = !m_interactive;
             }
-            if ((info.m_action & PresenterActions.NoData) != 0)
+            if ((info.Actions & PresenterActions.NoData) != 0)
                 globalInfo.UseData = false;
 
             if (m_assemblyState == null)
             {
-                string file = info.m_file;
-                if (info.m_type == "File")
+                string file = info.Source;
+                if (info.Identifier == "File")
                 {
                     // While the count is above zero, ModifyMask and SetInfos callbacks raised by
                     // the loader are ignored. Each load triggers those callbacks repeatedly, and
@@ -289,16 +289,16 @@ namespace ValnoVo
                     // A binary request carries previously saved data (see SaveData), so it is
                     // trusted to succeed and the current chart state is taken from globalInfo
                     // directly.
-                    if ((info.m_action & PresenterActions.Binary) != 0)
+                    if ((info.Actions & PresenterActions.Binary) != 0)
                     {
                         ok = true;
-                        globalInfo.LoadData(info.m_file, info.m_stream);
+                        globalInfo.LoadData(info.Source, info.DataStream);
                         globalInfo.ChartHolder = this;
                         m_baseInfo = globalInfo.m_currBaseInfo;
                         m_windowTemplate.Init(m_baseInfo);
                     }
                     else
-                        ok = globalInfo.LoadPGF(info.m_file, info.m_stream, false) != null;
+                        ok = globalInfo.LoadPGF(info.Source, info.DataStream, false) != null;
                     m_inLoadCount--;
                     if (!ok)
                         return false;
@@ -312,19 +312,19 @@ namespace ValnoVo
                 {
                     // Passes the previous info so BuildSpecific can reuse it when the type has not
                     // changed.
-                    m_baseInfo = BaseInfo.BuildSpecific(globalInfo, info.m_type, m_baseInfo);
+                    m_baseInfo = BaseInfo.BuildSpecific(globalInfo, info.Identifier, m_baseInfo);
                     m_baseInfo.CreateControl();
                     globalInfo.m_currBaseInfo = m_baseInfo;
                     globalInfo.ChartHolder = this;
                     m_windowTemplate.Init(m_baseInfo);
-                    if (!String.IsNullOrEmpty(file) || info.m_stream != null)
+                    if (!String.IsNullOrEmpty(file) || info.DataStream != null)
                     {
                         //not null
                         string curGroup = globalInfo.Group;
-                        if ((info.m_action & PresenterActions.Preview) != 0)
-                            m_baseInfo.ImportTemplate(info.m_stream, TemplateImport.All, null);
+                        if ((info.Actions & PresenterActions.Preview) != 0)
+                            m_baseInfo.ImportTemplate(info.DataStream, SerializeFlags.None, null);
                         else
-                            m_baseInfo.Load(file, info.m_stream, info.m_context, true, true);
+                            m_baseInfo.Load(file, info.DataStream, info.Name, true, true);
                         string nowGroup = globalInfo.Group;
                         // Restores the old name only when the two differ by case alone, such as
                         // "Sales" and "sales". A truly different name from the template is kept.
@@ -351,7 +351,7 @@ namespace ValnoVo
             {
                 // Without a license, a placeholder host is created so the renderer still has
                 // something to draw, which shows the error state.
-                m_baseInfo = new MultiChartHost(globalInfo);
+                m_baseInfo = new LicenseErrorGadgetInfo(globalInfo);
                 globalInfo.m_currBaseInfo = m_baseInfo;
                 m_windowTemplate.Init(m_baseInfo);
             }
@@ -404,7 +404,7 @@ namespace ValnoVo
             {
                 if (otherInfo != null && thisIndex >= 0)
                 {
-                    ChartItem item = globalInfo.Items[thisIndex];
+                    DataItem item = globalInfo.Items[thisIndex];
                     if (item.m_interactive)
                         thisInfo.MakeInteractive(false, false);
                 }
@@ -413,7 +413,7 @@ namespace ValnoVo
                     // -1 is a sentinel meaning use the chart globalInfo currently shows.
                     if (otherIndex == -1)
                         otherIndex = globalInfo.CurrentChart;
-                    ChartItem item = globalInfo.Items[otherIndex];
+                    DataItem item = globalInfo.Items[otherIndex];
                     thisInfo.MakeInteractive(true, !item.m_interactive);
                     // Recorded per item so that a later call knows the item was already made
                     // interactive.
@@ -440,20 +440,20 @@ namespace ValnoVo
             }
             m_container = parent;
             m_interactive = parent != null;
-            ApplyRequest info = ApplyRequest.FromString(loadGadget);
+            PresenterSpec info = PresenterSpec.Parse(loadGadget);
             StateLow(info);
             if (m_interactive)
             {
-                m_layout = new LayoutManager( parent );
-                m_layout.m_globalInfo = globalInfo;
+                m_layout = new ChartPaintHandler( parent );
+                m_layout.globalInfo = globalInfo;
             }
-            // Skipped under a license error, because MultiChartHost may not supply a control to
+            // Skipped under a license error, because LicenseErrorGadgetInfo may not supply a control to
             // lay out.
             if (m_assemblyState == null && parent != null)
             {
                 BaseInfo curr = globalInfo.m_currBaseInfo;
                 Control control = curr.m_control;
-                m_layout.SetTemplate(curr, control, parent.ClientRectangle, false);
+                m_layout.ArrangeControl(curr, control, parent.ClientRectangle, false);
 
                 // Forces the window handles to exist now, so later Invoke and IsHandleCreated
                 // checks work before the control is first shown.
@@ -606,17 +606,17 @@ namespace ValnoVo
             m_detector = m_baseInfo.Detect( origPt, isHovering);
             if (m_detector == null)
                 return null;
-            if (m_detector.Found == null)
+            if (m_detector.Title == null)
             {
                 // Even without a hit, a change in highlight needs a repaint.
-                if (isHovering && m_detector.Highlight)
+                if (isHovering && m_detector.IsDefault)
                     OnGadgetDirtyChanged(false);
                 return null;
             }
             // Repaints only for a hit with text, so an empty-string hit causes no flicker.
-            if (isHovering && m_detector.Found != string.Empty)
+            if (isHovering && m_detector.Title != string.Empty)
                 OnGadgetDirtyChanged(false);
-            return m_detector.Found;
+            return m_detector.Title;
         }
 
         public void PostFlyout( bool clear )
@@ -628,13 +628,13 @@ namespace ValnoVo
         {
             get
             {
-                return m_detector != null && m_detector.UsesImage;
+                return m_detector != null && m_detector.IsEnabled;
             }
         }
 
 		public bool ViewerOnly
 		{
-			get { return Licensing.IsViewerOnly(); }
+			get { return ChartLicense.IsLicensed(); }
 		}
 
         public string FlyoutResult
@@ -687,21 +687,21 @@ namespace ValnoVo
             // Binary action, so LoadData can restore it without parsing the gadget file again.
             string pgdFile = Path.GetTempFileName();
             globalInfo.SaveData(pgdFile, m_currentPGF);
-            return ApplyRequest.CopyData(globalInfo, null, pgdFile, PresenterActions.Binary);
+            return PresenterSpec.Serialize(globalInfo, null, pgdFile, PresenterActions.Binary);
         }
 
         public void LoadData(string name)
         {
-            ApplyRequest info = ApplyRequest.FromString(name);
+            PresenterSpec info = PresenterSpec.Parse(name);
             ReloadSource(info);
         }
 
-        internal void ReloadSource(ApplyRequest info)
+        internal void ReloadSource(PresenterSpec info)
         {
             bool prevTransparent;
-            if (info.m_type == "File")
+            if (info.Identifier == "File")
             {
-                string s = globalInfo.LoadData(info.m_file, info.m_stream);
+                string s = globalInfo.LoadData(info.Source, info.DataStream);
                 if (m_interactive)
                     globalInfo.ApplyPredefined(globalInfo.PredefinedSize, globalInfo.PredefinedSize, SizeOption.Settings );
                 PrepareFile(s);
@@ -720,8 +720,8 @@ namespace ValnoVo
                 // throws here first.
                 prevTransparent = m_baseInfo.TransparentInSidebar;
                 Control oldControl = m_baseInfo == null ? null : m_baseInfo.m_control;
-                m_baseInfo = BaseInfo.BuildSpecific(globalInfo, info.m_type, m_baseInfo);
-                m_baseInfo.Load(info.m_file, null, null, true, true);
+                m_baseInfo = BaseInfo.BuildSpecific(globalInfo, info.Identifier, m_baseInfo);
+                m_baseInfo.Load(info.Source, null, null, true, true);
                 m_baseInfo.AddCommands(true);
                 if (m_interactive)
                 {
@@ -756,7 +756,7 @@ namespace ValnoVo
             else
                 OnGadgetDirtyChanged(false);
             // Releases the file so the host can delete or overwrite it after loading.
-            Shell.ReleaseFile(info.m_file);
+            Shell.ReleaseFile(info.Source);
         }
 
         public string UndockedSizeInfo
@@ -1029,10 +1029,10 @@ namespace ValnoVo
                 wasPlaying = true;
                 globalInfo.PlayPause();
             }
-            ApplyRequest request = new ApplyRequest();
-            request.m_file = name;
-            request.m_type = "File";
-            request.m_action = PresenterActions.Reset;
+            PresenterSpec request = new PresenterSpec();
+            request.Source = name;
+            request.Identifier = "File";
+            request.Actions = PresenterActions.Reset;
             Apply(request, false, storeFileName);
             if (wasPlaying)
                 globalInfo.PlayPause();
@@ -1074,13 +1074,13 @@ namespace ValnoVo
                     byte[] buffer = new byte[nSize];
                     Marshal.Copy(data, buffer, 0, nSize);
                     MemoryStream stream = new MemoryStream(buffer);
-                    ApplyRequest request = new ApplyRequest();
+                    PresenterSpec request = new PresenterSpec();
                     // The stream is read to find the type, then rewound so the loader reads it
                     // from the start.
-                    request.m_type = BaseInfo.GetTypeFromTemplate(stream);
+                    request.Identifier = BaseInfo.GetTypeFromTemplate(stream);
                     stream.Position = 0;
-                    request.m_stream = stream;
-                    request.m_action = PresenterActions.Reset | PresenterActions.Preview | PresenterActions.NoData;
+                    request.DataStream = stream;
+                    request.Actions = PresenterActions.Reset | PresenterActions.Preview | PresenterActions.NoData;
                     Apply(request, false, false);
                 }
                 m_baseInfo.FakeLastKnownData();
@@ -1150,7 +1150,7 @@ namespace ValnoVo
         {
             // Out-of-range indices are ignored. The CurrentIndex setter does not check its value.
             if (index >= 0 && index < globalInfo.NumCharts)
-                globalInfo.LoadMulti(index, LoadMode.Default);
+                globalInfo.LoadMulti(index, 0);
         }
 
         public int ItemsCount
@@ -1171,7 +1171,7 @@ namespace ValnoVo
         public int CurrentIndex
         {
             get { return globalInfo.CurrentChart; }
-            set { globalInfo.LoadMulti(value, LoadMode.Default); }
+            set { globalInfo.LoadMulti(value, 0); }
         }
 
         public bool RemoveCurrent()
@@ -1230,7 +1230,7 @@ namespace ValnoVo
             BaseInfo current = globalInfo.m_currBaseInfo;
             if (current.m_customizer != null)
             {
-                current.m_customizer.Release(true);
+                current.m_customizer.SetEnabled(true);
                 current.m_customizer = null;
             }
             // Changes are saved before Close throws the info's state away.
@@ -1256,7 +1256,7 @@ namespace ValnoVo
             current.Close(true);
             current.CreateControl();
             globalInfo.m_currBaseInfo.Dirty = false;
-            globalInfo.LoadMulti(globalInfo.CurrentChart, LoadMode.Default);
+            globalInfo.LoadMulti(globalInfo.CurrentChart, 0);
             // A different chart or a change in transparency changes the mask. Otherwise a plain
             // repaint is enough.
             if (state.chartIndex != globalInfo.CurrentChart || state.wasTransparent || m_baseInfo.TransparentInSidebar)
@@ -1270,16 +1270,16 @@ namespace ValnoVo
 
         public void ShowConfig(string gadgetName, string fileName)
         {
-            if (Licensing.IsViewerOnly())
+            if (ChartLicense.IsLicensed())
             {
-                Shell.ShowViewerOnly(this);
+                AppHelpers.ShowViewer(this);
                 return;
             }
             // The multi items must be ready before capture, because capturing saves the current
             // item into them.
             globalInfo.InitMultiItems(false, null);
             ThumbnailState state = CaptureThumbnail();
-            globalInfo.LoadMulti(globalInfo.CurrentChart, LoadMode.Default);
+            globalInfo.LoadMulti(globalInfo.CurrentChart, 0);
             bool oldConfigure = globalInfo.Configure;
             globalInfo.Configure = true;
             bool named = gadgetName != null;
@@ -1314,17 +1314,17 @@ namespace ValnoVo
             if (oldSize == PredefinedSize.Icon)
                 globalInfo.m_predefSize = PredefinedSize.Smaller;
             globalInfo.m_floating = false;
-            DesktopForm form;
+            ChartForm form;
             if (globalInfo.HideFromAltTab)
-                form = new AltTabDesktopForm(globalInfo);
+                form = new ToolWindowForm(globalInfo);
             else
-                form = new DesktopForm(globalInfo);
+                form = new ChartForm(globalInfo);
             // The size is fixed by the predefined sizes, so resizing is turned off.
             form.Style = form.Style & ~WindowStyle.Resizable;
             globalInfo.Configure = false;
             globalInfo.RunningMode = RunningMode.SidebarMagnify;
             globalInfo.ChartHolder = form;
-            globalInfo.LoadMulti(globalInfo.CurrentChart, LoadMode.Default);
+            globalInfo.LoadMulti(globalInfo.CurrentChart, 0);
             globalInfo.AssignForm(form, false, true, true);
             ICustomizerActions actions = globalInfo.m_currBaseInfo.m_customizer as ICustomizerActions;
             if (actions != null)
@@ -1362,7 +1362,7 @@ namespace ValnoVo
         private void LoadPGFMRU()
         {
             if (m_pgfMRU == null)
-                m_pgfMRU = new RecentFileList(5, Settings.RegistryKeyName + "\\SidebarGadgets");
+                m_pgfMRU = new RecentFilesMenu(5, Settings.RegistryKeyName + "\\SidebarGadgets");
         }
 
         private void AddToPGFMRU(string file)
@@ -1371,19 +1371,19 @@ namespace ValnoVo
             if (IsLocalPGF(file))
                 return;
             LoadPGFMRU();
-            m_pgfMRU.Add(file);
-            m_pgfMRU.Save();
+            m_pgfMRU.AddFile(file);
+            m_pgfMRU.SaveToRegistry();
         }
 
         public bool BrowseForPGF()
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = Settings.GadgetFilter;
-            dialog.InitialDirectory = Shell.GetGadgetFolder(Shell.GetIniString("GadgetPath", null));
+            dialog.InitialDirectory = AppHelpers.GetExistingFolderOrDefault(AppHelpers.ReadUserSettingOrNull("GadgetPath", null));
             if (dialog.ShowDialog() != DialogResult.OK)
                 return false;
             string name = dialog.FileName;
-            Shell.SetIniString("GadgetPath", Path.GetDirectoryName(name));
+            AppHelpers.WriteUserSettingOrNull("GadgetPath", Path.GetDirectoryName(name));
             
             AddToPGFMRU(name);
             // Loading a user file must not rename this gadget, so the group is saved and put back.
@@ -1402,11 +1402,11 @@ namespace ValnoVo
         {
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = Settings.GadgetFilter;
-            dialog.InitialDirectory = Shell.GetGadgetFolder(Shell.GetIniString("GadgetPath", null));
+            dialog.InitialDirectory = AppHelpers.GetExistingFolderOrDefault(AppHelpers.ReadUserSettingOrNull("GadgetPath", null));
             if (dialog.ShowDialog() != DialogResult.OK)
                 return false;
             string name = dialog.FileName;
-            Shell.SetIniString("GadgetPath", Path.GetDirectoryName(name));
+            AppHelpers.WriteUserSettingOrNull("GadgetPath", Path.GetDirectoryName(name));
             AddToPGFMRU(name);
             globalInfo.SavePGF(name);
             m_gadgetNameMode = GadgetNameMode.Named;
@@ -1437,7 +1437,7 @@ namespace ValnoVo
             get 
             {
 				LoadPGFMRU();
-                return m_pgfMRU.Count;
+                return m_pgfMRU.GetCount();
 			}
         }
         /// <summary>
@@ -1451,7 +1451,7 @@ namespace ValnoVo
         public string FilesMRU(int index)
         {
 			LoadPGFMRU();
-            return m_pgfMRU.GetAt(index);
+            return m_pgfMRU.GetFileAt(index);
         }
 
         public GadgetNameMode NameMode
@@ -1497,13 +1497,13 @@ namespace ValnoVo
             NativeMethods.SetCursor(cursor);
         }
 
-        #region IPresenterHost Members
+        #region IGadgetPresenter Members
 
-        void IPresenterHost.PrepareMask()
+        void IGadgetPresenter.Initialize()
         {
         }
 
-        void IPresenterHost.PrepareDefault(bool flyoutMode)
+        void IGadgetPresenter.SetEnabledState(bool flyoutMode)
         {
             if (!m_interactive)
                 return;
@@ -1516,7 +1516,7 @@ namespace ValnoVo
             }
         }
 
-        void IPresenterHost.ApplyPredefined(PredefinedSize oldSize, PredefinedSize newSize, bool dirty)
+        void IGadgetPresenter.Resize(PredefinedSize oldSize, PredefinedSize newSize, bool dirty)
         {
             globalInfo.ApplyPredefined(oldSize, newSize, dirty ? SizeOption.Dirty : SizeOption.None);
 
@@ -1525,21 +1525,21 @@ namespace ValnoVo
 			OnGadgetResize();
         }
 
-        void IPresenterHost.SetContainer(Control container, Rectangle rect)
+        void IGadgetPresenter.PlaceControl(Control container, Rectangle rect)
         {
            if (m_layout != null)
-                m_layout.SetTemplate(m_baseInfo, container, rect, false);
+                m_layout.ArrangeControl(m_baseInfo, container, rect, false);
         }
 
-        void IPresenterHost.SetContainer2(BaseInfo baseInfo, bool flyout)
+        void IGadgetPresenter.ApplyInfo(BaseInfo baseInfo, bool flyout)
         {
         }
 
-        void IPresenterHost.Close()
+        void IGadgetPresenter.Close()
         {
         }
 
-        IGadgetHost IPresenterHost.GetHoverHandler()
+        IPanelLayout IGadgetPresenter.GetLayout()
         {
             if (m_interactive)
             {
@@ -1549,20 +1549,20 @@ namespace ValnoVo
                 // host; a handler set through DefaultGlobalInfo takes priority.
                 if( (globalInfo.PredefinedSize != PredefinedSize.Icon) )
                 {
-                    CarouselHost flyout = new CarouselHost( globalInfo, m_container );
+                    PaginationControl flyout = new PaginationControl( globalInfo, m_container );
                     return flyout;
                 }
             }
             return this;
         }
 
-        IGadgetHost IPresenterHost.DefaultGlobalInfo
+        IPanelLayout IGadgetPresenter.ActiveLayout
         {
             get { return m_hoverHandler; }
             set { m_hoverHandler = value; }
         }
 
-        Size IPresenterHost.Size
+        Size IGadgetPresenter.Size
         {
             get 
             {
@@ -1571,7 +1571,7 @@ namespace ValnoVo
             set { }
         }
 
-        Size IPresenterHost.ClientSize
+        Size IGadgetPresenter.ClientSize
         {
             get
             {
@@ -1579,7 +1579,7 @@ namespace ValnoVo
             }
         }
 
-        void IPresenterHost.ModifyMask()
+        void IGadgetPresenter.Reset()
         {
 			// Ignored during loads. StateLow calls ModifyMask itself once the load ends.
 			if (m_inLoadCount > 0)
@@ -1589,7 +1589,7 @@ namespace ValnoVo
 			OnGadgetDirtyChanged(m_baseInfo.ChangeMask);
         }
 
-        void IPresenterHost.SetMinSize(Size value)
+        void IGadgetPresenter.Resize(Size value)
         {
         }
 
@@ -1597,18 +1597,18 @@ namespace ValnoVo
         /// Called by globalInfo when the shown chart changes. Everything that holds the current
         /// info (layout, renderer, m_baseInfo) is switched together.
         /// </summary>
-        void IPresenterHost.SetInfos(ChangeFlags flags, BaseInfo thisInfo, int otherIndex, int thisIndex)
+        void IGadgetPresenter.PositionItem(ItemKind flags, BaseInfo thisInfo, int otherIndex, int thisIndex)
         {
             SetInfos(m_baseInfo, thisInfo, otherIndex, thisIndex);
             if (m_layout != null)
-                m_layout.BaseInfo = thisInfo;
+                m_layout.ArrangeDefault(thisInfo);
             m_baseInfo = thisInfo;
             if (m_windowTemplate != null)
             {
                 m_windowTemplate.Init(m_baseInfo);
                 m_windowTemplate.Customizer = m_customizer;
             }
-            bool isGroup = (flags & ChangeFlags.Group) != 0;
+            bool isGroup = (flags & ItemKind.Gadget) != 0;
             // The group strip is switched on here but never switched off in this method.
             if (isGroup && globalInfo.NumCharts > 1)
                 m_windowTemplate.SetMultiUI(true);
@@ -1627,7 +1627,7 @@ namespace ValnoVo
             }
         }
 
-        void IPresenterHost.ShowErrorChanged()
+        void IGadgetPresenter.Stop()
         {
             // Interactive mode shows errors in its control, except while the designer is open.
             if (m_interactive)
@@ -1651,54 +1651,50 @@ namespace ValnoVo
                 ErrorChanged(this, EventArgs.Empty);
         }
 
-        WindowStyle IPresenterHost.WindowStyle
+        Visibility IGadgetPresenter.Mode
         {
             get
             {
-                return WindowStyle.None;
+                return default(Visibility);
             }
         }
 
-        Control IPresenterHost.Window
+        Control IGadgetPresenter.Canvas
         {
             get { return this; }
         }
 
-        void IPresenterHost.PostCurrentGadgetChanged()
+        void IGadgetPresenter.Start()
         {
             RefreshRenderer();
         }
 
-        bool IPresenterHost.CanCutClipLeft
+        bool IGadgetPresenter.IsDocked
         {
             get { return true; }
-        }
-
-        bool IPresenterHost.TransparencyMode
-        {
             set { }
         }
         #endregion
 
-        #region IGadgetHost Members
+        #region IPanelLayout Members
 
-        void IGadgetHost.SetMinSize(Size value)
+        void IPanelLayout.SetSize(Size value)
         {
         }
 
-        void IGadgetHost.SetInfos(ChangeFlags flags, BaseInfo thisInfo, int otherIndex, int thisIndex)
+        void IPanelLayout.Place(ItemKind flags, BaseInfo thisInfo, int otherIndex, int thisIndex)
         {
         }
 
-        void IGadgetHost.AdjustBounds(ref Rectangle bounds)
+        void IPanelLayout.ApplyBounds(ref Rectangle bounds)
         {
         }
 
-        void IGadgetHost.PrepareMask()
+        void IPanelLayout.Apply()
         {
         }
 
-        void IGadgetHost.ModifyMask()
+        void IPanelLayout.Clear()
         {
         }
 
@@ -1714,6 +1710,6 @@ namespace ValnoVo
         /// Matches ApplyDefault so Control.Invoke can marshal it with the request as its only
         /// argument.
         /// </summary>
-        private delegate void ApplyHandler(ApplyRequest info);
+        private delegate void ApplyHandler(PresenterSpec info);
     }
 }

@@ -96,8 +96,8 @@ namespace ValnoVo
                 return GetSidebarNames(null);
             }
 
-            GroupQuery startupInfo;
-            startupInfo = GroupQuery.Parse(str);
+            PresenterSpec startupInfo;
+            startupInfo = PresenterSpec.Parse(str);
             foreach (SidebarPresenter presenter in m_registeredSidebars)
             {
                 if (presenter.IsDisabled) continue;
@@ -105,7 +105,7 @@ namespace ValnoVo
                 presentergroupname = presenter.globalInfo.Group;
                 // A presenter with an empty group accepts any request, so the first enabled one of
                 // these reached in list order takes it.
-                if (string.Compare(presentergroupname, startupInfo.GroupName, true) == 0 || string.IsNullOrEmpty(presentergroupname))
+                if (string.Compare(presentergroupname, startupInfo.Group, true) == 0 || string.IsNullOrEmpty(presentergroupname))
                 {
                     presenter.ApplyOnUiThread(startupInfo);
                     return string.Empty;
