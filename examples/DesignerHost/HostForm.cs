@@ -33,20 +33,31 @@ namespace DravoTec.Examples.DesignerHost
 			smartTag = new SmartTagPanel(host);
 
 			toolbox.Items.Add("Chart");
+			// The gauges of the gauge library, designed by the gauge designer (002).
+			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.RadialGauge));
+			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.HorizontalGauge));
+			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.VerticalGauge));
+			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.DigitalPanel));
+			toolbox.Format += delegate(object s, ListControlConvertEventArgs e) { e.Value = e.ListItem is Type ? ((Type)e.ListItem).Name : e.ListItem; };
 			toolbox.Dock = DockStyle.Left;
 			toolbox.Width = 110;
-			toolbox.DoubleClick += delegate { DropChart(new Point(24, 24)); };
+			toolbox.DoubleClick += delegate { DropTool(toolbox.SelectedItem, new Point(24, 24)); };
 			toolbox.MouseDown += delegate(object s, MouseEventArgs e)
 			{
-				if (e.Clicks == 1 && toolbox.IndexFromPoint(e.Location) == 0)
-					toolbox.DoDragDrop("Chart", DragDropEffects.Copy);
+				int index = toolbox.IndexFromPoint(e.Location);
+				if (e.Clicks == 1 && index >= 0)
+					toolbox.DoDragDrop(index.ToString(), DragDropEffects.Copy);
 			};
 
 			Control view = host.View;
 			view.Dock = DockStyle.Fill;
 			view.AllowDrop = true;
 			view.DragEnter += delegate(object s, DragEventArgs e) { e.Effect = DragDropEffects.Copy; };
-			view.DragDrop += delegate(object s, DragEventArgs e) { DropChart(host.RootForm.PointToClient(new Point(e.X, e.Y))); };
+			view.DragDrop += delegate(object s, DragEventArgs e)
+			{
+				object tool = toolbox.Items[int.Parse((string)e.Data.GetData(typeof(string)))];
+				DropTool(tool, host.RootForm.PointToClient(new Point(e.X, e.Y)));
+			};
 
 			right = new SplitContainer();
 			right.Orientation = Orientation.Horizontal;
@@ -94,6 +105,17 @@ namespace DravoTec.Examples.DesignerHost
 			base.OnShown(e);
 			// the property grid above, the smart-tag panel below with room for all its items
 			right.SplitterDistance = right.Height * 2 / 5;
+		}
+
+		void DropTool(object tool, Point location)
+		{
+			if (!(tool is Type))
+			{
+				DropChart(location);
+				return;
+			}
+			IComponent component = host.Drop((Type)tool, location);
+			status.Text = "Dropped " + component.Site.Name + " (designer: " + host.GetDesigner(component).GetType().FullName + ")";
 		}
 
 		public Chart DropChart(Point location)
