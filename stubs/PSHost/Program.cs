@@ -211,30 +211,20 @@ namespace ValnoVo.PSHost
     }
 
     /// <summary>
-    /// Rows of a CSV file as objects. The first row names the columns (a leading "#TYPE" line is
-    /// skipped); a row with fewer fields leaves the rest null, extra fields are dropped.
+    /// Rows of a CSV file as objects, read as Import-Csv reads them; typed turns number-like
+    /// values into numbers.
     /// </summary>
     private static List<object> ReadCsv(string file, char delimiter, bool typed)
     {
       List<object> rows = new List<object>();
       using (TextReader reader = Open(file))
       {
-        string[] header = null;
-        List<string> fields;
-        while ((fields = ReadRecord(reader, delimiter)) != null)
+        foreach (PSObject row in ImportCsvCommand.ReadRows(reader, delimiter))
         {
-          if (header == null)
+          if (typed)
           {
-            if (fields.Count > 0 && fields[0].StartsWith("#TYPE", StringComparison.OrdinalIgnoreCase)) continue;
-            header = fields.ToArray();
-            continue;
-          }
-          if (fields.Count == 1 && fields[0].Length == 0) continue;
-          PSObject row = new PSObject();
-          for (int i = 0; i < header.Length; i++)
-          {
-            string value = i < fields.Count ? fields[i] : null;
-            row.Properties.Add(new PSNoteProperty(header[i], typed ? Typed(value) : value));
+            foreach (PSPropertyInfo property in row.Properties)
+              property.Value = Typed((string)property.Value);
           }
           rows.Add(row);
         }
@@ -250,51 +240,6 @@ namespace ValnoVo.PSHost
       double number;
       if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) return number;
       return value;
-    }
-
-    /// <summary>One record: fields split at the delimiter, with "..." quoting (doubled quotes, line breaks inside).</summary>
-    private static List<string> ReadRecord(TextReader reader, char delimiter)
-    {
-      int ch = reader.Read();
-      if (ch < 0) return null;
-      List<string> fields = new List<string>();
-      StringBuilder field = new StringBuilder();
-      bool quoted = false;
-      while (true)
-      {
-        if (ch < 0)
-        {
-          fields.Add(field.ToString());
-          return fields;
-        }
-        char c = (char)ch;
-        if (quoted)
-        {
-          if (c == '"')
-          {
-            if (reader.Peek() == '"') { field.Append('"'); reader.Read(); }
-            else quoted = false;
-          }
-          else
-            field.Append(c);
-        }
-        else if (c == '"')
-          quoted = true;
-        else if (c == delimiter)
-        {
-          fields.Add(field.ToString());
-          field.Length = 0;
-        }
-        else if (c == '\r' || c == '\n')
-        {
-          if (c == '\r' && reader.Peek() == '\n') reader.Read();
-          fields.Add(field.ToString());
-          return fields;
-        }
-        else
-          field.Append(c);
-        ch = reader.Read();
-      }
     }
   }
 }

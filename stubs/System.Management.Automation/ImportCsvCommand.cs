@@ -3,6 +3,8 @@
 // property per column, each value a string, as PowerShell gives them. A gadget that re-runs the
 // earlier commands of its pipeline (Import-Csv data.csv | Out-Chart -Refresh ...) reads the file
 // again through it.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.PSHost")]
+
 namespace System.Management.Automation
 {
   using System;
@@ -30,22 +32,33 @@ namespace System.Management.Automation
       char delimiter = Delimiter == '\0' ? ',' : Delimiter;
       using (TextReader reader = new StreamReader(file))
       {
-        string[] header = null;
-        List<string> fields;
-        while ((fields = ReadRecord(reader, delimiter)) != null)
-        {
-          if (header == null)
-          {
-            if (fields.Count > 0 && fields[0].StartsWith("#TYPE", StringComparison.OrdinalIgnoreCase)) continue;
-            header = fields.ToArray();
-            continue;
-          }
-          if (fields.Count == 1 && fields[0].Length == 0) continue;
-          PSObject row = new PSObject();
-          for (int i = 0; i < header.Length; i++)
-            row.Properties.Add(new PSNoteProperty(header[i], i < fields.Count ? fields[i] : null));
+        foreach (PSObject row in ReadRows(reader, delimiter))
           WriteObject(row);
+      }
+    }
+
+    /// <summary>
+    /// The rows after the header row (a leading "#TYPE" line is skipped), one object each with a
+    /// note property per column; a row with fewer fields leaves the rest null. The host program
+    /// reads its --csv file through it too.
+    /// </summary>
+    internal static IEnumerable<PSObject> ReadRows(TextReader reader, char delimiter)
+    {
+      string[] header = null;
+      List<string> fields;
+      while ((fields = ReadRecord(reader, delimiter)) != null)
+      {
+        if (header == null)
+        {
+          if (fields.Count > 0 && fields[0].StartsWith("#TYPE", StringComparison.OrdinalIgnoreCase)) continue;
+          header = fields.ToArray();
+          continue;
         }
+        if (fields.Count == 1 && fields[0].Length == 0) continue;
+        PSObject row = new PSObject();
+        for (int i = 0; i < header.Length; i++)
+          row.Properties.Add(new PSNoteProperty(header[i], i < fields.Count ? fields[i] : null));
+        yield return row;
       }
     }
 
