@@ -181,7 +181,18 @@ namespace DravoTec.WinForms
 		protected override void OnMouseClick(MouseEventArgs e)
 		{
 			base.OnMouseClick(e);
-			((IChartControl)chart).MouseClick(CreateArgs(e, HitTest(e.X, e.Y)));
+			IHitTestElement element = HitTest(e.X, e.Y);
+			HitTestEventArgs args = CreateArgs(e, element);
+			((IChartControl)chart).MouseClick(args);
+			// An unhandled left click reaches the element under the mouse as the click command.
+			IUIObject uiObject = element as IUIObject;
+			if (!args.Handled && e.Button == MouseButtons.Left && uiObject != null)
+			{
+				bool changed = false;
+				CommandsEventArgs click = new CommandsEventArgs(CommandsEventArgs.ClickCommandId, 0);
+				click.uiObject = uiObject;
+				uiObject.OnCommandEvent(this, click, ref changed);
+			}
 		}
 
 		protected override void OnMouseDoubleClick(MouseEventArgs e)

@@ -64,13 +64,8 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				// On a log axis, ForceZero sets min to 0 and does not round it to a power of the
-				// base.
-				if (forceZero)
-				{
-					min = 0.0;
-				}
-				else
+				// A log axis has no zero: ForceZero does not apply and min is rounded down to a
+				// power of the base.
 				{
 					min = Math.Pow(logBase, GeometryMath.FloorWithTolerance(axis.ToScale(min)));
 				}
@@ -98,6 +93,25 @@ namespace DravoTec.WinForms
 				{
 					rounded = GeometryMath.CeilingWithTolerance(step / power) * power;
 				}
+			}
+			// The step is a round 1, 2 or 5 times a power of ten: the digit found above is raised
+			// to the next of 1, 2, 5 and 10.
+			if (step > 0.0)
+			{
+				power = Math.Pow(10.0, GeometryMath.FloorWithTolerance(Math.Log10(rounded)));
+				double mantissa = rounded / power;
+				if (mantissa > 5.0 + 1e-9)
+				{
+					mantissa = 1.0;
+					power *= 10.0;
+				}
+				else if (mantissa > 2.0 + 1e-9)
+					mantissa = 5.0;
+				else if (mantissa > 1.0 + 1e-9)
+					mantissa = 2.0;
+				else
+					mantissa = 1.0;
+				rounded = mantissa * power;
 			}
 			if ((axis.Style & AxisStyles.AutoMinorStep) != AxisStyles.AutoMinorStep)
 			{

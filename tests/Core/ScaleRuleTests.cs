@@ -105,5 +105,31 @@ namespace DravoTec.WinForms.Tests.Core
 				Assert.Equal("1.23E+004", format.FormatNumber(12345));
 			}
 		}
+
+		[Fact]
+		public void AutomaticStepIsOneTwoOrFiveTimesAPowerOfTen()
+		{
+			using (CoreChartHost host = new CoreChartHost(true, 400, 200))
+			{
+				host.SetData(new double[] { -32, 58, 97 });
+				host.Chart.Gallery = Gallery.Lines;
+				host.Render().Dispose();
+				double step = Math.Abs(host.Chart.AxisY.Step);
+				Assert.True(IsRoundStep(step), "step " + step);
+			}
+		}
+
+		[Fact]
+		public void LogarithmicMinimumIsAPowerOfTheBaseNotZero()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 3, 10, 100, 1000 });
+				host.Chart.Gallery = Gallery.Lines;
+				host.Chart.AxisY.LogBase = 10;
+				host.Render().Dispose();
+				Assert.Equal(1, host.Chart.AxisY.Min);
+			}
+		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using DravoTec.WinForms;
@@ -189,6 +190,24 @@ namespace DravoTec.WinForms.Maps.Tests
 
 				// What a click handler does with the region under the mouse.
 				region.DrillDownTo();
+				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
+			}
+		}
+
+		[Fact]
+		public void ALeftClickOnARegionDrillsIntoIt()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				PointF west;
+				using (Bitmap bitmap = host.Render())
+					west = MapHost.Centre(bitmap, MapHost.Series0);
+				// The mouse events the chart's drawing surface handles, as Windows Forms raises them.
+				Control surface = (Control)typeof(Chart).GetProperty("DrawWindow", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(host.Chart, null);
+				MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, (int)west.X, (int)west.Y, 0);
+				foreach (string name in new string[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
+					typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(surface, new object[] { e });
 				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
 			}
 		}
