@@ -64,12 +64,19 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Saves the chart in the given format to the file named by path.
+		/// Saves the chart in the given format to the file named by path; the picture of a .bmp
+		/// file is written as a Windows bitmap (the stream export writes PNG).
 		/// </summary>
 		public void Export(FileFormat format, string path)
 		{
 			using (FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write))
 			{
+				if (format == FileFormat.Bitmap && string.Equals(Path.GetExtension(path), ".bmp", System.StringComparison.OrdinalIgnoreCase))
+				{
+					using (Bitmap bitmap = CreateBitmap(null))
+						bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+					return;
+				}
 				ExportToStream(format, stream);
 			}
 		}

@@ -11,6 +11,7 @@
 //   --lines FILE      input: each line of FILE as a string ('-' reads standard input)
 //   --location DIR    the session's current location (default: the current folder)
 //   --script TEXT     the pipeline as one text, instead of the arguments after the options
+//   --install         write what ValnoVo's installer writes (HKLM PathName: this program's folder) and stop
 //   PIPELINE          commands and arguments as in PowerShell, e.g. Out-Chart -Gallery Bar -Output out.png;
 //                     an argument '|' starts the next command
 // Exit code: 0 when the pipeline ran, 1 when it stopped with an error, 2 for a usage error.
@@ -61,6 +62,7 @@ namespace ValnoVo.PSHost
             case "--location": location = Next(args, ref i); break;
             case "--script": script = Next(args, ref i); break;
             case "--help": Usage(Console.Out); return 0;
+            case "--install": Install(); return 0;
             default: throw new ArgumentException("Unknown option " + arg);
           }
         }
@@ -125,6 +127,20 @@ namespace ValnoVo.PSHost
         Console.Error.WriteLine(e);
         return 1;
       }
+    }
+
+    /// <summary>
+    /// Stands in for ValnoVo's installer: its registry value PathName under HKLM\Software\ValnoVo,
+    /// LLC\ValnoVo\1.0 (Settings.RegistryKeyName; Mono's registry here), the application folder
+    /// that ValnoVo reads at start (ChartLicense -> Settings.AppPath: its Maps folder, ValnoVo.psc1,
+    /// the wizard files). The folder is this program's, where the build puts ValnoVo.dll.
+    /// </summary>
+    private static void Install()
+    {
+      string folder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+      using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\ValnoVo, LLC\ValnoVo\1.0"))
+        key.SetValue("PathName", folder);
+      Console.WriteLine("ValnoVo installed in " + folder);
     }
 
     private static string Next(string[] args, ref int i)

@@ -78,12 +78,15 @@ namespace ValnoVo.Tests.Cmdlets
 		[Fact]
 		public void OutChartWritesABmpFile()
 		{
-			// the chart's own picture export (FileFormat.Bitmap), which the core encodes as PNG
+			// the chart's own picture export (FileFormat.Bitmap) to a .bmp file: a Windows bitmap
 			host.RunClean("Out-Chart -Values Sales -Label Region -Output chart.bmp", CmdletHost.Sales());
+			byte[] bytes = File.ReadAllBytes(host.PathOf("chart.bmp"));
+			Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(bytes, 0, 2));
 			using (Bitmap bmp = CmdletHost.Load(host.PathOf("chart.bmp")))
 			{
 				Assert.True(bmp.Width > 100);
-				Assert.True(CmdletHost.Colours(bmp) > 5);
+				// the bars, not the "No data" message of a chart left in its serializing state
+				Assert.True(CmdletHost.Count(bmp, Color.FromArgb(31, 119, 180)) > 5000, "no bars of the series colour in the picture");
 			}
 		}
 
@@ -114,6 +117,67 @@ namespace ValnoVo.Tests.Cmdlets
 					Assert.True(picture.Width > 100);
 					Assert.True(CmdletHost.Colours(picture) > 5);
 				}
+			}
+		}
+
+		[Fact]
+		public void AModalChartReturnsTheDoubleClickedPointsObjectToThePipeline()
+		{
+			// With a command after it, Out-Chart shows a modal window; a double click on a point
+			// closes it and hands that point's object on. A watcher double-clicks the second bar
+			// (or, failing that, closes the window so the test ends).
+			System.Threading.Thread watcher = new System.Threading.Thread(() =>
+			{
+				System.Windows.Forms.Form form = null;
+				for (int i = 0; i < 300 && form == null; i++)
+				{
+					System.Threading.Thread.Sleep(100);
+					form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f is ChartForm && f.Visible);
+				}
+				if (form == null)
+					return;
+				System.Threading.Thread.Sleep(500);
+				form.Invoke((Action)(() => DoubleClickPoint(form, 1)));
+				for (int i = 0; i < 30 && !form.IsDisposed && form.Visible; i++)
+					System.Threading.Thread.Sleep(100);
+				if (!form.IsDisposed && form.Visible)
+					form.BeginInvoke((Action)form.Close);
+			});
+			watcher.IsBackground = true;
+			watcher.Start();
+			string text = string.Concat(host.RunClean("Out-Chart -Values Sales -Label Region -Gallery Bar | Out-String", CmdletHost.Sales()));
+			watcher.Join(5000);
+			// the row of the second point alone: Region Middle, Sales 50
+			Assert.Contains("Middle", text);
+			Assert.Contains("50", text);
+			Assert.DoesNotContain("North", text);
+		}
+
+		/// <summary>A left double click of the mouse on the chart where it shows the given point of series 0.</summary>
+		private static void DoubleClickPoint(System.Windows.Forms.Control form, int point)
+		{
+			Chart chart = Descendants(form).OfType<Chart>().First();
+			System.Windows.Forms.Control surface = chart.Controls.Cast<System.Windows.Forms.Control>().First(c => c.GetType().Name == "ChartSurface");
+			for (int y = 0; y < surface.Height; y += 3)
+				for (int x = 0; x < surface.Width; x += 3)
+				{
+					HitTestEventArgs hit = chart.HitTest(x, y);
+					if (hit.HitType == HitType.Point && hit.Point == point)
+					{
+						typeof(System.Windows.Forms.Control).GetMethod("OnMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+							.Invoke(surface, new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 2, x, y, 0) });
+						return;
+					}
+				}
+		}
+
+		private static IEnumerable<System.Windows.Forms.Control> Descendants(System.Windows.Forms.Control parent)
+		{
+			foreach (System.Windows.Forms.Control child in parent.Controls)
+			{
+				yield return child;
+				foreach (System.Windows.Forms.Control grandChild in Descendants(child))
+					yield return grandChild;
 			}
 		}
 
@@ -202,6 +266,17 @@ namespace ValnoVo.Tests.Cmdlets
 			MapFolder.Prepare(host);
 			List<object> regions = host.RunClean("Out-Map -MapSource Test -ListObjects", CmdletHost.Sales());
 			Assert.Equal(new string[] { "Middle", "North", "South" }, regions.Select(r => r.ToString()).OrderBy(r => r).ToArray());
+		}
+
+		[Fact]
+		public void OutMapFindsItsBuiltInMapInTheMapsFolderOfTheInstallation()
+		{
+			// the installed layout is the build output (the PathName the installer writes): Out-Map
+			// without -MapSource takes the US states map from its Maps folder
+			typeof(Settings).GetField("appPath", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.GetDirectoryName(typeof(Settings).Assembly.Location));
+			MapGallery.DefaultBasePath = Settings.MapsPath;
+			List<object> regions = host.RunClean("Out-Map -ListObjects", CmdletHost.Sales());
+			Assert.Contains("TX", regions.Select(r => r.ToString()));
 		}
 
 		[Fact]

@@ -100,11 +100,11 @@ namespace ValnoVo.Tests.Cmdlets
 		[Fact]
 		public void ATemplateIsAppliedAndTheCommandsArgumentsWinOverIt()
 		{
-			// a template as ValnoVo writes one (BaseInfo.ExportTemplate, without the field mapping as
-			// for personal settings): a pie chart
+			// a template as ValnoVo's template designer writes one (BaseInfo.ExportTemplate with the
+			// field mapping): a pie chart of Sales by Region
 			host.RunClean("Probe-Chart -Values Sales -Label Region -Gallery Pie -Output first.png", CmdletHost.Sales());
 			string template = host.PathOf("pie.pgt");
-			ProbeChartCommand.Last.bi.ExportTemplate(template, null, SerializeFlags.NoFields);
+			ProbeChartCommand.Last.bi.ExportTemplate(template, null, SerializeFlags.None);
 			Assert.True(File.Exists(template));
 
 			// the template gives the gallery
@@ -114,11 +114,12 @@ namespace ValnoVo.Tests.Cmdlets
 			Assert.Equal(50.0, chart.Data[0, 1]);
 			Assert.Equal("Middle", chart.AxisX.Labels[1]);
 
-			// the command's own values and arguments win over the template's
+			// the command's own values and arguments win over the template's; its label fills the gap
 			host.RunClean("Probe-Chart -Values Cost -Template '" + template + "' -Gallery Lines -Output third.png", CmdletHost.Sales());
 			chart = ProbeChartCommand.Last.m_chart;
 			Assert.Equal(Gallery.Lines, chart.Gallery);
 			Assert.Equal(20.0, chart.Data[0, 1]);
+			Assert.Equal("Middle", chart.AxisX.Labels[1]);
 		}
 
 		[Fact]

@@ -558,7 +558,20 @@ namespace ValnoVo.Commands {
 			// defaults (no border unless given, UI font at 8 points, bar gallery), apply only when
 			// nothing was imported.
 			if ( bi.m_template != null ) {
+				// The template's fields fill gaps only (as LoadTemplateFields): values and a label
+				// given as parameters are kept, and the fields read are worked out again from both.
+				string[] valueFields = bi.m_valueFields;
+				string labelField = bi.m_labelField;
 				imported = m_chartInfo.ImportTemplate( bi.m_template, SerializeFlags.NoRealTimeData | SerializeFlags.NoSound | SerializeFlags.NoValueLabelText | SerializeFlags.NoDataSource, null );
+				if ( valueFields != null ) {
+					bi.m_valueFields = valueFields;
+				}
+				if ( labelField != null ) {
+					bi.m_labelField = labelField;
+				}
+				if ( valueFields != null || labelField != null ) {
+					bi.CalculateUsedFields();
+				}
 			}
 
 			if ( !imported ) {
