@@ -616,10 +616,12 @@ namespace DravoTec.WinForms
 					this.assemblyStack.Push(this.currentAssembly);
 					this.currentAssembly = NameEscaper.LoadAssemblyByName(assemblyName, ((this.flags & DravoTec.WinForms.Internal.PersFlags.PreInstalled) != 0));
 					assemblyPushed = true;
-					if ((value != null) && (value.GetType().FullName != typeName))
-					{
-						value = null;
-					}
+				}
+				// An object of another type than the one written is replaced, not read into
+				// (a SimpleBorder written over the chart's ImageBorder).
+				if ((value != null) && (typeName != null) && (value.GetType().FullName != typeName))
+				{
+					value = null;
 				}
 			}
 

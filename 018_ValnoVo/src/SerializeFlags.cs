@@ -12,7 +12,9 @@ namespace ValnoVo
         None = 0,
         Settings = 1,
         Hints = 2,
-        DataOnly = 4,
+        // the cached item templates of a gadget file (GlobalInfo.SavePGF) carry the item's data
+        // and are read back with IncludeData (BaseInfo.LoadItem): one bit under two names
+        DataOnly = IncludeData,
         FullSize = 8,
         IncludeData = 0x10,
         ExcludeGlobal = 0x20,

@@ -135,8 +135,11 @@ namespace ValnoVo.PresenterTests
 		{
 			Presenter presenter = PresenterHost.Presenter;
 			string group = NewGroup();
-			PresenterHost.Run("Out-Chart -Group " + group + " -Name saved -Gallery Bar", "x", 7, "y", 9);
+			string csv = Path.Combine(Path.GetTempPath(), group + ".csv");
+			File.WriteAllText(csv, "Name,Value\nx,7\ny,9\n");
+			PresenterHost.Run("Import-Csv '" + csv + "' | Out-Chart -Values Value -Label Name -Group " + group + " -Name saved -Gallery Bar -Refresh 1:0:0");
 			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null));
+			Assert.True(PresenterHost.WaitFor(() => Values(group) == "7|9"), "first data: " + PresenterHost.OnUi(() => Values(group)));
 
 			string file = Path.Combine(Path.GetTempPath(), group + Settings.GadgetExtension);
 			string saved = PresenterHost.OnUi(() =>
@@ -170,7 +173,10 @@ namespace ValnoVo.PresenterTests
 				return opened.GetGlobalInfo().SavePGF();
 			});
 			Assert.Equal(Items(saved), Items(reloaded));
+			// the reopened gadget reads its data again through the pipeline it keeps
+			Assert.True(PresenterHost.WaitFor(() => Values(presenter.ChartHolders[presenter.ChartHolders.Count - 1]) == "7|9"));
 			File.Delete(file);
+			File.Delete(csv);
 		}
 
 		[Fact]
@@ -229,7 +235,12 @@ namespace ValnoVo.PresenterTests
 		/// <summary>The values of the first series of the group's current chart.</summary>
 		private static string Values(string group)
 		{
-			ChartInfo info = (ChartInfo)PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo;
+			return Values(PresenterHost.FindGroup(group));
+		}
+
+		private static string Values(ChartForm form)
+		{
+			ChartInfo info = (ChartInfo)form.GetGlobalInfo().m_currBaseInfo;
 			DravoTec.WinForms.Chart chart = info.m_chart;
 			string text = "";
 			for (int i = 0; i < chart.Data.Points; i++)
@@ -263,8 +274,8 @@ namespace ValnoVo.PresenterTests
 
 		/// <summary>
 		/// What the gadget file keeps of itself: the window settings and, for each item, its kind,
-		/// name and gallery. (The chart's data comes again from its source; the chart core's XML
-		/// import does not yet bring back a typed border, so the whole chart block is not compared.)
+		/// name, gallery, border and its window block (fields, refresh, data source and the
+		/// pipeline it reruns). The chart's data comes again from its source.
 		/// </summary>
 		private static string Items(string pgf)
 		{
@@ -273,7 +284,8 @@ namespace ValnoVo.PresenterTests
 			XmlElement root = doc.DocumentElement;
 			string text = root["Group"].InnerText + ";" + root["Guid"].InnerText + ";" + root["GadgetMode"].InnerText;
 			foreach (XmlElement item in root["Items"].ChildNodes)
-				text += ";" + item.Name + ":" + item.GetAttribute("Name") + ":" + item["ALLSERIES"]["GALLERY"].InnerText;
+				text += ";" + item.Name + ":" + item.GetAttribute("Name") + ":" + item["ALLSERIES"]["GALLERY"].InnerText
+					+ ":" + item["BORDER"].GetAttribute("type") + ":" + item["Window"].InnerXml;
 			return text;
 		}
 	}
