@@ -264,6 +264,7 @@ namespace ValnoVo.PresenterTests
 			XmlDocument doc = new XmlDocument();
 			doc.Load(template);
 			Assert.Equal("ValnoVo.Chart", doc.DocumentElement.Name);
+			Assert.Equal("Bar", doc.DocumentElement["ALLSERIES"]["GALLERY"].InnerText);
 
 			int before = PresenterHost.OnUi(() => presenter.ChartHolders.Count);
 			Assert.Equal(string.Empty, PresenterHost.Send(template));

@@ -27,6 +27,29 @@ namespace ValnoVo.PresenterTests
 		}
 
 		[Fact]
+		public void RecentFilesComeBackFromTheUsersRegistryNewestFirst()
+		{
+			// the list of recently opened gadget files, kept under HKCU (Mono's registry here)
+			string key = Settings.RegistryKeyName + "\\RecentTest" + Guid.NewGuid().ToString("N");
+			try
+			{
+				ValnoVo.Configuration.RecentFilesMenu recent = new ValnoVo.Configuration.RecentFilesMenu(3, key);
+				foreach (string file in new string[] { "a.pgf", "b.pgf", "c.pgf", "a.pgf", "d.pgf" })
+					recent.AddFile(file);
+				recent.SaveToRegistry();
+
+				ValnoVo.Configuration.RecentFilesMenu read = new ValnoVo.Configuration.RecentFilesMenu(3, key);
+				Assert.Equal(3, read.GetCount());
+				// a second open moves a file to the top; the oldest falls out of a full list
+				Assert.Equal(new string[] { "d.pgf", "a.pgf", "c.pgf" }, new string[] { read.GetFileAt(0), read.GetFileAt(1), read.GetFileAt(2) });
+			}
+			finally
+			{
+				Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(key, false);
+			}
+		}
+
+		[Fact]
 		public void AFivePartSpecGivesGroupNameIdentifierSourceAndActions()
 		{
 			PresenterSpec spec = PresenterSpec.Parse("Sales|Q1|Chart|/tmp/x.tmp|Add, Tool");
