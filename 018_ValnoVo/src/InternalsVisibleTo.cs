@@ -1,6 +1,7 @@
 // The presenter and creator programs (018_ValnoVo/Presenter -> ValnoVo.Presenter.exe,
-// 025_ValnoVo/Creator -> ValnoVo.Creator.exe) start ValnoVo's own internal classes (ChartForm,
+// 025_ValnoVo/Creator -> ValnoVo.Creator.exe) and the mobile client's gadget server stand-in start ValnoVo's own internal classes (ChartForm,
 // GlobalInfo, IpcHostForm, IpcChannel, GadgetDesignerForm); the tests reach them too.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.Presenter")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.Creator")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.GadgetServer")]

@@ -1,0 +1,132 @@
+extern alias mobile;
+
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Xml;
+using ValnoVo;
+using ValnoVo.Tests.Cmdlets;
+using Xunit;
+using MobileGadget = mobile::ValnoVo.Gadget;
+using MobileSettings = mobile::ValnoVo.Settings;
+using DeviceSettings = mobile::ValnoVo.DeviceSettings;
+using GadgetEventArgs = mobile::ValnoVo.GadgetEventArgs;
+using ImageOutput = mobile::ValnoVo.ImageOutput;
+using PageMap = mobile::ValnoVo.PageMap;
+using PageMapItem = mobile::ValnoVo.PageMapItem;
+
+namespace MobileClientTests
+{
+    /// <summary>
+    /// The client against the gadget server stand-in (stubs/GadgetServer), which serves a folder
+    /// holding a gadget file made by ValnoVo and renders its page with ValnoVo's code.
+    /// </summary>
+    [Collection("MobileClient")]
+    public class GadgetServerTests : IDisposable
+    {
+        readonly string m_folder;
+        readonly string m_appData;
+
+        public GadgetServerTests()
+        {
+            m_folder = Path.Combine(Path.GetTempPath(), "gadget-server-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(m_folder, "reports"));
+            m_appData = Path.Combine(m_folder, "device");
+            Directory.CreateDirectory(m_appData);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_appData);
+            DeviceSettings.Initialize();
+            MobileSettings.UseMaps = true;
+            MobileSettings.AdjustDPI = 0;
+            MobileGadget.Load(new ArrayList());
+            LicensedValnoVo.Enter();
+            // a gadget of three bars from a script, built and saved as the Creator does
+            GlobalInfo info = new GlobalInfo(new PresenterSpec(), null);
+            ValnoVo.Commands.PowershellSource source = new ValnoVo.Commands.PowershellSource();
+            source.PrevCommands = "10, 40, 25";
+            info.Init("Chart", source);
+            info.SavePGF(Path.Combine(m_folder, "reports", "sales.pgf"));
+            File.Copy(Path.Combine(m_folder, "reports", "sales.pgf"), "/tmp/sales.pgf", true);
+        }
+
+        public void Dispose()
+        {
+            LicensedValnoVo.Leave();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+            try { Directory.Delete(m_folder, true); } catch (IOException) { }
+        }
+
+        static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void ClientBrowsesAddsAndViewsAGadgetRenderedByTheServer()
+        {
+            int port = FreePort();
+            using (new GadgetServer(m_folder, port, null, null))
+            {
+                string url = "http://localhost:" + port + "/reports";
+                GadgetEventArgs args = GadgetRequestTests.Run((owner, handler) => MobileGadget.BeginDownloadFolder(url, owner, handler));
+                Assert.Null(args.Exception);
+                XmlElement entry = (XmlElement)((XmlDocument)args.Result).DocumentElement.FirstChild;
+                Assert.Equal("sales.pgf", entry.GetAttribute("name"));
+                Assert.Equal("Chart", entry.GetAttribute("mainPage"));
+
+                MobileGadget gadget = new MobileGadget();
+                gadget.URL = url + "/sales.pgf";
+                args = GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler));
+                Assert.Null(args.Exception);
+                Assert.Equal("Sales", gadget.Caption);
+                Assert.Equal("Chart", gadget.Pages[0].Type);
+                gadget.UpdateID();
+                MobileGadget.Add(gadget);
+
+                args = GadgetRequestTests.Run((owner, handler) => gadget.BeginGetImage(0, new Size(240, 200), false, 96, owner, handler, null));
+                Assert.Null(args.Exception);
+                ImageOutput output = (ImageOutput)args.Result;
+                Assert.Equal(new Size(240, 200), output.Image.Size);
+                // the tallest bar's tool tip is found where the page shows it
+                output.Image.Save("/tmp/srv.png");
+                Console.WriteLine("maps " + (output.Maps == null ? -1 : output.Maps.Count));
+                PageMapItem tallest = null;
+                foreach (PageMap map in output.Maps)
+                    for (int y = 0; y < 200 && tallest == null; y += 2)
+                        for (int x = 0; x < 240 && tallest == null; x += 2)
+                        {
+                            PageMapItem item = map.Detect(new Point(x, y), 0);
+                            if (item != null && item.Title.Contains("40"))
+                                tallest = item;
+                        }
+                Assert.NotNull(tallest);
+            }
+        }
+
+        [Fact]
+        public void ServerWithAUserAsksForCredentials()
+        {
+            int port = FreePort();
+            using (new GadgetServer(m_folder, port, "ann", "secret"))
+            {
+                MobileGadget gadget = new MobileGadget();
+                gadget.URL = "http://localhost:" + port + "/reports/sales.pgf";
+                GadgetEventArgs args = GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler));
+                WebException refused = Assert.IsType<WebException>(args.Exception);
+                Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
+
+                gadget.User = "ann";
+                gadget.Password = "secret";
+                args = GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler));
+                Assert.Null(args.Exception);
+                Assert.Equal("Chart", gadget.Pages[0].Type);
+            }
+        }
+    }
+}
