@@ -749,8 +749,10 @@ namespace DravoTec.WinForms
 			Rectangle rect = new Rectangle(Point.Empty, size);
 			// The frame lays the chart out for the output rectangle (as the printer does), paints
 			// the border, background and bars, then the plot; EndPaint returns to the screen layout.
+			// Everything is drawn in the output's own coordinates (Offset: absolute), so a gradient
+			// background keeps one run across the frame and the plot.
 			PaintBar paintBar = PaintBar.Frame | PaintBar.Content | PaintBar.Back | PaintBar.Background | PaintBar.Border |
-				PaintBar.Area | PaintBar.HighQuality | PaintBar.Export;
+				PaintBar.Area | PaintBar.HighQuality | PaintBar.Export | PaintBar.Offset;
 			LayoutFlag layoutPaint, layoutReset;
 			// A pending recalculation is done now against the screen, so that the layout pass of
 			// BeginPaint (PaintLayout) keeps the output rectangle instead of laying out the screen.
@@ -1013,6 +1015,11 @@ namespace DravoTec.WinForms
 
 		Color IAmbientDisplay.GetElementColor(ElementColor element)
 		{
+			// The colours set on the chart (BackColor, PlotAreaColor) stand for their elements.
+			if (element == BackElementColor && !ambientBackColor.IsFromAmbient)
+				return ambientBackColor.Get(this);
+			if (element == ForeElementColor && !ambientForeColor.IsFromAmbient)
+				return ambientForeColor.Get(this);
 			return chartPalette.GetElementColor(element);
 		}
 
