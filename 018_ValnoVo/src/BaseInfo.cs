@@ -13,7 +13,7 @@ namespace ValnoVo {
 
     using ValnoVo.Data;
 
-    internal abstract class BaseInfo : IDataSourceHost {
+    internal abstract partial class BaseInfo : IDataSourceHost {
         private string m_caption;
         private string m_modelessName;
         private TimeSpan m_refreshInterval;

@@ -91,8 +91,8 @@ namespace ValnoVo
 							return "ValnoVo Trial License has Expired";
 						}
 					}
-					// Full use is granted only when the Viewer extension is not of the MSN type; a
-					// valid unexpired trial can still leave licensed false.
+					// 'licensed' is the viewer mode (IsLicensed: viewer only): a licence without a
+					// valid Viewer extension (MSN = full) only views gadgets, it does not design them.
 					exists = containerX.CheckExtension("Viewer", out path);
 					if (exists != DravoTec.WinForms.Internal.LicenseTypes.MSN)
 					{

@@ -88,8 +88,8 @@ namespace ValnoVo
         {
             
             AssemblyName name = new AssemblyName();
-			name.Name = "ValnoVo";
-			name.CodeBase = "file://" + pathName + "ValnoVo.dll";
+			name.Name = "ValnoVo.SidebarPresenter";
+			name.CodeBase = "file://" + pathName + "ValnoVo.SidebarPresenter.dll";
 
 			Assembly asm = Assembly.Load(name);
             if (asm == null)

@@ -26,7 +26,7 @@ namespace ValnoVo
         IToolbarState m_customizer;
 		bool m_maskChanged = true;
 		private static SidebarRegistry m_registry;
-        private ChartRenderer m_windowTemplate = new ChartRenderer();
+        private GadgetPanel m_windowTemplate = new GadgetPanel();
         private int m_inLoadCount;
         private string m_currentPGF;
         private string m_originalPGF;
@@ -75,7 +75,7 @@ namespace ValnoVo
 
             // Taken before anything is applied, so GadgetVisible is raised only on the first
             // successful apply.
-            bool wasEmpty = m_windowTemplate.IsEmpty;
+            bool wasEmpty = m_windowTemplate.GetShowPlaceholder();
             // With a license error, nothing is loaded and the gadget is only marked dirty so the
             // host repaints.
             if (m_assemblyState == null)
@@ -89,7 +89,7 @@ namespace ValnoVo
                     // so no events fire and no settings are persisted.
                     if (!TryApplyCharts(info))
                     {
-                        m_windowTemplate.IsEmpty = true;
+                        m_windowTemplate.SetShowPlaceholder(true);
                         return;
                     }
                     if (info.Identifier == "File")
@@ -145,7 +145,7 @@ namespace ValnoVo
             else
                 OnGadgetDirtyChanged(true);
 
-            m_windowTemplate.IsEmpty = false;
+            m_windowTemplate.SetShowPlaceholder(false);
             if (wasEmpty && GadgetVisible != null)
                 GadgetVisible(null, EventArgs.Empty);
 
@@ -206,7 +206,7 @@ namespace ValnoVo
             if (globalInfo != null)
                 globalInfo.Reset();
 
-            m_windowTemplate.SetMultiUI(false);
+            m_windowTemplate.SetExpanded(false);
 			if (!StateLow(info))
 				return false;
             int numCharts = globalInfo.NumCharts;
@@ -295,7 +295,7 @@ namespace ValnoVo
                         globalInfo.LoadData(info.Source, info.DataStream);
                         globalInfo.ChartHolder = this;
                         m_baseInfo = globalInfo.m_currBaseInfo;
-                        m_windowTemplate.Init(m_baseInfo);
+                        m_windowTemplate.SetInfo(m_baseInfo);
                     }
                     else
                         ok = globalInfo.LoadPGF(info.Source, info.DataStream, false) != null;
@@ -316,7 +316,7 @@ namespace ValnoVo
                     m_baseInfo.CreateControl();
                     globalInfo.m_currBaseInfo = m_baseInfo;
                     globalInfo.ChartHolder = this;
-                    m_windowTemplate.Init(m_baseInfo);
+                    m_windowTemplate.SetInfo(m_baseInfo);
                     if (!String.IsNullOrEmpty(file) || info.DataStream != null)
                     {
                         //not null
@@ -353,16 +353,16 @@ namespace ValnoVo
                 // something to draw, which shows the error state.
                 m_baseInfo = new LicenseErrorGadgetInfo(globalInfo);
                 globalInfo.m_currBaseInfo = m_baseInfo;
-                m_windowTemplate.Init(m_baseInfo);
+                m_windowTemplate.SetInfo(m_baseInfo);
             }
 
-            m_windowTemplate.ModifyMask();
+            m_windowTemplate.UpdateSnapshot();
             return true;
         }
 
         internal void RefreshRenderer()
         {
-            m_windowTemplate.ModifyMask();
+            m_windowTemplate.UpdateSnapshot();
         }
 
 		/// <summary>
@@ -371,12 +371,12 @@ namespace ValnoVo
 		/// </summary>
 		internal void RefreshAfterLoad(bool uiChanged)
 		{
-            m_windowTemplate.Init(m_baseInfo);
+            m_windowTemplate.SetInfo(m_baseInfo);
             if (uiChanged && !m_interactive)
             {
                 DisplayInit(false);
             }
-            m_windowTemplate.ModifyMask();
+            m_windowTemplate.UpdateSnapshot();
 		}
 
         private void DisplayInit(bool modify)
@@ -387,7 +387,7 @@ namespace ValnoVo
                 m_baseInfo.m_customizer = m_customizer;
             // m_windowTemplate is assigned in its declaration and never set to null in the shown
             // code, so this guard never blocks.
-            if (m_windowTemplate != null) m_windowTemplate.Customizer = m_customizer;
+            if (m_windowTemplate != null) m_windowTemplate.SetOverlay(m_customizer);
             if (modify)
                 OnGadgetDirtyChanged(true);
         }
@@ -473,14 +473,14 @@ namespace ValnoVo
         /// <param name="flags">painting flags</param>
         public void PaintGadget(IntPtr hdc, int x, int y, int w, int h, int flags)
         {
-            if (m_windowTemplate == null || m_windowTemplate.IsEmpty)
+            if (m_windowTemplate == null || m_windowTemplate.GetShowPlaceholder())
                 return;
 
             // With the multi-chart strip off, the image is centred vertically and clipped to its
             // own height. For example, h 200 with an image of 150 gives y += 25 and h = 150.
             if (DisableMultiUI)
             {
-                int imageHeight = m_windowTemplate.ImageHeight;
+                int imageHeight = m_windowTemplate.CalculateHeight();
                 if (h > imageHeight)
                 {
                     y += (h - imageHeight) / 2;
@@ -498,7 +498,7 @@ namespace ValnoVo
                 }
                 else
                 {
-                    m_windowTemplate.OnPaint(g, new Rectangle(x, y, w, h), flags, globalInfo.IsPlaying, m_hoveringIndex);
+                    m_windowTemplate.Paint(g, new Rectangle(x, y, w, h), flags, globalInfo.IsPlaying, m_hoveringIndex);
                 }
             }
             catch
@@ -522,13 +522,13 @@ namespace ValnoVo
         public int GadgetMouseDown(int x, int y)
         {
             // The hit index is kept so PaintGadget can draw the pressed or hovered state.
-            m_hoveringIndex = m_windowTemplate.HitTest(x, y);
+            m_hoveringIndex = m_windowTemplate.ComputeLabelWidth(x, y);
             return m_hoveringIndex;
         }
 
         public int GadgetMouseUp(int x, int y)
         {
-            m_hoveringIndex = m_windowTemplate.HitTest(x, y);
+            m_hoveringIndex = m_windowTemplate.ComputeLabelWidth(x, y);
             // Strip hit indices: 0 is previous, 1 is play/pause, 2 is next. Any other value,
             // including -1 for no hit, does nothing.
             switch (m_hoveringIndex)
@@ -561,7 +561,7 @@ namespace ValnoVo
 
         public int GadgetMouseMove(int x, int y)
         {
-            int retVal = m_windowTemplate.HitTest(x, y);
+            int retVal = m_windowTemplate.ComputeLabelWidth(x, y);
             SetHovering(retVal);
             return retVal;
         }
@@ -587,7 +587,7 @@ namespace ValnoVo
             globalInfo.CleanupFiles();
             if (m_baseInfo != null)
                 m_baseInfo.Close(true);
-            m_windowTemplate.Close();
+            m_windowTemplate.ClearCache();
             if (m_registry != null)
                 m_registry.Unregister(this);
 		}
@@ -601,7 +601,7 @@ namespace ValnoVo
         {
             if (m_baseInfo == null)
                 return null;
-            Point pt = m_windowTemplate.Offset;
+            Point pt = m_windowTemplate.GetLocation();
             Point origPt = new Point(x - pt.X, y - pt.Y);
             m_detector = m_baseInfo.Detect( origPt, isHovering);
             if (m_detector == null)
@@ -703,7 +703,7 @@ namespace ValnoVo
             {
                 string s = globalInfo.LoadData(info.Source, info.DataStream);
                 if (m_interactive)
-                    globalInfo.ApplyPredefined(globalInfo.PredefinedSize, globalInfo.PredefinedSize, SizeOption.Settings );
+                    globalInfo.ApplyPredefined(globalInfo.PredefinedSize, globalInfo.PredefinedSize, ViewFlags.Gridlines | ViewFlags.Tooltip );
                 PrepareFile(s);
                 m_currentPGF = s;
                 m_baseInfo = globalInfo.m_currBaseInfo;
@@ -736,8 +736,8 @@ namespace ValnoVo
                 }
                 else
                 {
-                    if (m_baseInfo != m_windowTemplate.BaseInfo)
-                        m_windowTemplate.Init(m_baseInfo);
+                    if (m_baseInfo != m_windowTemplate.GetInfo())
+                        m_windowTemplate.SetInfo(m_baseInfo);
                     DisplayInit( false );
                 }
                 // Index 0 with thisIndex -1 makes the first chart interactive without turning any
@@ -745,12 +745,12 @@ namespace ValnoVo
                 SetInfos(null, m_baseInfo, 0, -1);
             }
 
-            m_windowTemplate.IsEmpty = false;
+            m_windowTemplate.SetShowPlaceholder(false);
             // A change to or from transparency alters the mask shape, so the mask is rebuilt and
             // flagged. Otherwise only a plain repaint is requested.
             if (prevTransparent || m_baseInfo.TransparentInSidebar)
             {
-                m_windowTemplate.ModifyMask();
+                m_windowTemplate.UpdateSnapshot();
                 OnGadgetDirtyChanged(true);
             }
             else
@@ -768,7 +768,7 @@ namespace ValnoVo
 				// the flag is put back straight after.
 				bool oldThumbnailOnly = globalInfo.ThumbnailOnly;
 				globalInfo.ThumbnailOnly = false;
-				Size imageSize = globalInfo.ApplyPredefined( ps, ps, SizeOption.Default );
+				Size imageSize = globalInfo.ApplyPredefined( ps, ps, ViewFlags.None );
 				globalInfo.ThumbnailOnly = oldThumbnailOnly;
                 string masksFolder = Path.Combine(Settings.AppPath, "Sidebar\\Masks");
 				// Only an icon-sized group gets the group mask and extra height. A single chart,
@@ -807,13 +807,13 @@ namespace ValnoVo
 				// per change and then m_maskChanged is cleared.
 				if (!m_maskChanged)
 					return "";
-				string s = m_windowTemplate.Mask;
+				string s = m_windowTemplate.GetTempImagePath();
                 if (s == null)
                 {
                     string masksFolder = Path.Combine(Settings.AppPath, "Sidebar\\Masks");
                     // Fallback border mask chosen by error state and group mode, for example
                     // "AxisBorderError-Multi.png".
-                    string multi = m_windowTemplate.IsMultiUI ? "-Multi" : "";
+                    string multi = m_windowTemplate.IsExpanded() ? "-Multi" : "";
                     string error = m_baseInfo.LastReadError != null ? "Error" : "";
                     s = Path.Combine(masksFolder, String.Format("AxisBorder1{0}{1}.png", error, multi));
                 }
@@ -839,18 +839,18 @@ namespace ValnoVo
 
         public string RequiredHeight
         {
-            get { return m_windowTemplate.RequiredHeight + "px"; }
+            get { return m_windowTemplate.GetHeight() + "px"; }
         }
 
         public void ShowEmpty()
         {
-            m_windowTemplate.IsEmpty = false;
+            m_windowTemplate.SetShowPlaceholder(false);
         }
 
         public bool PaintMask
         {
-            get { return m_windowTemplate.PaintMask; }
-            set { m_windowTemplate.PaintMask = value; }
+            get { return m_windowTemplate.GetHighlighted(); }
+            set { m_windowTemplate.SetHighlighted(value); }
         }
 
         public bool ParentShouldPaint
@@ -1066,10 +1066,10 @@ namespace ValnoVo
                 {
                     // PaintMask already on means an earlier preview was loaded, so its state is
                     // cleared first.
-                    if (m_windowTemplate.PaintMask)
+                    if (m_windowTemplate.GetHighlighted())
                         globalInfo.PrepareForLoading();
-                    m_windowTemplate.PaintMask = true;
-                    m_windowTemplate.Opaque = opaque;
+                    m_windowTemplate.SetHighlighted(true);
+                    m_windowTemplate.SetVisible(opaque);
                     globalInfo.RunningMode = RunningMode.Preview;
                     byte[] buffer = new byte[nSize];
                     Marshal.Copy(data, buffer, 0, nSize);
@@ -1095,13 +1095,13 @@ namespace ValnoVo
                 else if (!m_baseInfo.TransparentInSidebar)
                 {
                     paintFlags |= 4;
-                    m_windowTemplate.Opaque = true;
+                    m_windowTemplate.SetVisible(true);
                 }
                 int chartWidth = 130;
                 int width = chartWidth;
                 int prevWidth = 0;
                 int arrowTop = 0;
-                int height = m_windowTemplate.ImageHeight;
+                int height = m_windowTemplate.CalculateHeight();
                 int nextWidth = 0;
                 int numCharts = globalInfo.NumCharts;
                 // A group widens the image by both arrow widths around a fixed 130 px chart, and
@@ -1123,7 +1123,7 @@ namespace ValnoVo
                     g.DrawImageUnscaled(current != 0 ? Resources.GadgetPrev : Resources.GadgetPrevDisabled, 0, arrowTop);
                     g.DrawImageUnscaled(current < numCharts - 1 ? Resources.GadgetNext : Resources.GadgetNextDisabled, width - nextWidth, arrowTop);
                 }
-                m_windowTemplate.OnPaint(g, new Rectangle(prevWidth, 0, chartWidth, height), paintFlags, globalInfo.IsPlaying, -1);
+                m_windowTemplate.Paint(g, new Rectangle(prevWidth, 0, chartWidth, height), paintFlags, globalInfo.IsPlaying, -1);
                 g.Dispose();
                 MemoryStream output = new MemoryStream();
                 bitmap.Save(output, ImageFormat.Png);
@@ -1185,7 +1185,7 @@ namespace ValnoVo
 
         public void MakeEmpty()
         {
-            m_windowTemplate.IsEmpty = true;
+            m_windowTemplate.SetShowPlaceholder(true);
             Shell.ReleaseFile(m_currentPGF);
             m_currentPGF = null;
             m_originalPGF = null;
@@ -1205,8 +1205,8 @@ namespace ValnoVo
 
         public bool DisableMultiUI
         {
-            get { return m_windowTemplate.DisableMultiUI; }
-            set { m_windowTemplate.DisableMultiUI = value; }
+            get { return m_windowTemplate.GetHovered(); }
+            set { m_windowTemplate.SetHovered(value); }
         }
 
         /// <summary>
@@ -1222,10 +1222,10 @@ namespace ValnoVo
             // Detached first, so closing the chart cannot send repaint callbacks to this
             // presenter.
             globalInfo.ChartHolder = null;
-            Size size = new Size(130, m_windowTemplate.RequiredHeight);
+            Size size = new Size(130, m_windowTemplate.GetHeight());
             m_outBitmap = new Bitmap(size.Width, size.Height);
             Graphics g = Graphics.FromImage(m_outBitmap);
-            m_windowTemplate.OnPaint(g, new Rectangle(new Point(0, 0), size), 1, false, -1);
+            m_windowTemplate.Paint(g, new Rectangle(new Point(0, 0), size), 1, false, -1);
             g.Dispose();
             BaseInfo current = globalInfo.m_currBaseInfo;
             if (current.m_customizer != null)
@@ -1319,16 +1319,19 @@ namespace ValnoVo
                 form = new ToolWindowForm(globalInfo);
             else
                 form = new ChartForm(globalInfo);
-            // The size is fixed by the predefined sizes, so resizing is turned off.
-            form.Style = form.Style & ~WindowStyle.Resizable;
             globalInfo.Configure = false;
             globalInfo.RunningMode = RunningMode.SidebarMagnify;
             globalInfo.ChartHolder = form;
             globalInfo.LoadMulti(globalInfo.CurrentChart, 0);
             globalInfo.AssignForm(form, false, true, true);
-            ICustomizerActions actions = globalInfo.m_currBaseInfo.m_customizer as ICustomizerActions;
+            // The size is fixed by the predefined sizes, so resizing is turned off (after
+            // AssignForm, whose ApplyInfo gives a docked form the sizable border).
+            if (form.FormBorderStyle == FormBorderStyle.Sizable)
+                form.FormBorderStyle = FormBorderStyle.FixedSingle;
+            // Shows the size customizer on the form (SidebarChartPanel/ChartSizeManager).
+            IToolbarState actions = globalInfo.m_currBaseInfo.m_customizer;
             if (actions != null)
-                actions.Activate();
+                actions.SetVisible(true);
             form.ShowDialog();
             m_hoveringIndex = -1;
             globalInfo.Configure = false;
@@ -1512,13 +1515,13 @@ namespace ValnoVo
             {
                 PredefinedSize ps = globalInfo.PredefinedSize;
                 if (ps != PredefinedSize.Large)
-                    globalInfo.m_currBaseInfo.ApplyPredefined(ps, PredefinedSize.Large, SizeOption.Settings | SizeOption.Default);
+                    globalInfo.m_currBaseInfo.ApplyPredefined(ps, PredefinedSize.Large, ViewFlags.Gridlines | ViewFlags.Tooltip);
             }
         }
 
         void IGadgetPresenter.Resize(PredefinedSize oldSize, PredefinedSize newSize, bool dirty)
         {
-            globalInfo.ApplyPredefined(oldSize, newSize, dirty ? SizeOption.Dirty : SizeOption.None);
+            globalInfo.ApplyPredefined(oldSize, newSize, dirty ? ViewFlags.Gridlines : ViewFlags.None);
 
             OnGadgetDirtyChanged(false);
 
@@ -1566,7 +1569,7 @@ namespace ValnoVo
         {
             get 
             {
-                return m_interactive ? m_container.Size : m_windowTemplate.Size;
+                return m_interactive ? m_container.Size : m_windowTemplate.GetPanelSize();
             }
             set { }
         }
@@ -1575,7 +1578,7 @@ namespace ValnoVo
         {
             get
             {
-                return m_interactive ? m_container.ClientSize : m_windowTemplate.Size;
+                return m_interactive ? m_container.ClientSize : m_windowTemplate.GetPanelSize();
             }
         }
 
@@ -1605,13 +1608,13 @@ namespace ValnoVo
             m_baseInfo = thisInfo;
             if (m_windowTemplate != null)
             {
-                m_windowTemplate.Init(m_baseInfo);
-                m_windowTemplate.Customizer = m_customizer;
+                m_windowTemplate.SetInfo(m_baseInfo);
+                m_windowTemplate.SetOverlay(m_customizer);
             }
             bool isGroup = (flags & ItemKind.Gadget) != 0;
             // The group strip is switched on here but never switched off in this method.
             if (isGroup && globalInfo.NumCharts > 1)
-                m_windowTemplate.SetMultiUI(true);
+                m_windowTemplate.SetExpanded(true);
 			if (m_inLoadCount > 0)
 				return;
             if (!m_interactive)
@@ -1621,7 +1624,7 @@ namespace ValnoVo
                 DisplayInit(!isGroup);
                 if (isGroup)
                 {
-                    m_windowTemplate.ModifyMask();
+                    m_windowTemplate.UpdateSnapshot();
                     OnGadgetDirtyChanged(true);
                 }
             }
@@ -1643,7 +1646,7 @@ namespace ValnoVo
             if (isError != m_isError)
             {
                 m_isError = isError;
-                m_windowTemplate.ModifyMask();
+                m_windowTemplate.UpdateSnapshot();
                 OnGadgetDirtyChanged(true);
             }
 
