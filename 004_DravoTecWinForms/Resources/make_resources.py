@@ -283,6 +283,10 @@ CFX_STRINGS = [
     ('GalleryInconsistency', 'The chart types of the series cannot be shown together'),
     ('LegMask.Series', 'Series {0}'),
     ('LegMask.Values', '{0}'),
+    # the default tool tip masks of Chart.FormatInfoString (%s series, %l label, %v value, ...)
+    ('Mask.Default', '%s\n%l: %v'), ('Mask.Between', '%s\n%l'), ('Mask.Percentage', '%l: %v (%p%%)'),
+    ('Mask.XY', '%s\nX: %x\nY: %v'), ('Mask.Ini', '%s\n%l: %i - %v'),
+    ('Mask.OHLC', '%l\n%v1 %v2 %v3 %v4'), ('Mask.HLC', '%l\n%v1 %v2 %v3'),
     ('XAxis', 'X Axis'), ('YAxis', 'Y Axis'),
     ('ImportFilter', 'Chart Files (*.chart)|*.chart|Text Files (*.txt)|*.txt|XML Files (*.xml)|*.xml'),
     ('ExportFilter', 'Chart Files (*.chart)|*.chart|Text Files (*.txt)|*.txt|XML Files (*.xml)|*.xml|Bitmap Files (*.bmp)|*.bmp|Metafiles (*.emf)|*.emf'),

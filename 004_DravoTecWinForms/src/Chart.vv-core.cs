@@ -54,11 +54,12 @@ namespace DravoTec.WinForms
 
 		/// <summary>
 		/// Expands the info-string masks (%v, %s, %l ...) of format for one point, as a tooltip shows
-		/// them; between tells a hit between two points.
+		/// them; between tells a hit between two points. A null format takes the default mask, as
+		/// the tooltip does.
 		/// </summary>
 		public string ExpandMacros(string format, int series, int point, bool between)
 		{
-			if (string.IsNullOrEmpty(format) || format.IndexOf('%') < 0)
+			if (format != null && format.IndexOf('%') < 0)
 				return format;
 			return GetInfoString(format, between ? HitType.Between : HitType.Point, series, point, GetInfoStringFlag.None);
 		}

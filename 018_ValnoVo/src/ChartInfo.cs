@@ -44,8 +44,8 @@ namespace ValnoVo {
     const ChartStyles BackgroundStyle = (ChartStyles)1024;
     const ChartStyles Flat3DStyle = (ChartStyles)2;
     const ChartStyles DefaultExtraStyle = (ChartStyles)134217728;
-    const HitType PointHit = (HitType)3;
-    const HitType BetweenHit = (HitType)4;
+    const HitType PointHit = (HitType)4;
+    const HitType BetweenHit = (HitType)3;
     const HitType ToolBarHit = (HitType)14;
     const SimpleBorderType NoBorder = (SimpleBorderType)0;
     const SimpleBorderType ColorBorder = (SimpleBorderType)1;

@@ -69,6 +69,7 @@ namespace ValnoVo
                 }
                 catch (Exception e)
                 {
+                    Console.Error.WriteLine(e);
                     Send(context, HttpStatusCode.InternalServerError, "text/plain", Encoding.UTF8.GetBytes(e.Message));
                 }
             }

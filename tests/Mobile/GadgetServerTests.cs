@@ -48,7 +48,6 @@ namespace MobileClientTests
             source.PrevCommands = "10, 40, 25";
             info.Init("Chart", source);
             info.SavePGF(Path.Combine(m_folder, "reports", "sales.pgf"));
-            File.Copy(Path.Combine(m_folder, "reports", "sales.pgf"), "/tmp/sales.pgf", true);
         }
 
         public void Dispose()
@@ -94,8 +93,6 @@ namespace MobileClientTests
                 ImageOutput output = (ImageOutput)args.Result;
                 Assert.Equal(new Size(240, 200), output.Image.Size);
                 // the tallest bar's tool tip is found where the page shows it
-                output.Image.Save("/tmp/srv.png");
-                Console.WriteLine("maps " + (output.Maps == null ? -1 : output.Maps.Count));
                 PageMapItem tallest = null;
                 foreach (PageMap map in output.Maps)
                     for (int y = 0; y < 200 && tallest == null; y += 2)
