@@ -12,8 +12,6 @@ namespace ValnoVo
         None = 0,
         Settings = 1,
         Hints = 2,
-        // the cached item templates of a gadget file (GlobalInfo.SavePGF) carry the item's data
-        // and are read back with IncludeData (BaseInfo.LoadItem): one bit under two names
         DataOnly = IncludeData,
         FullSize = 8,
         IncludeData = 0x10,

@@ -11,7 +11,10 @@
 //   --lines FILE      input: each line of FILE as a string ('-' reads standard input)
 //   --location DIR    the session's current location (default: the current folder)
 //   --script TEXT     the pipeline as one text, instead of the arguments after the options
-//   --install         write what ValnoVo's installer writes (HKLM PathName: this program's folder) and stop
+//   --install         write what ValnoVo's and PowerShell's installers write (HKLM: ValnoVo's PathName, this
+//                     program's folder; PowerShell's console path, this program) and stop
+//   -NoExit           as powershell.exe -NoExit (a drill-down's new console): after the pipeline, run each
+//                     line read from standard input as another pipeline, until its end
 //   PIPELINE          commands and arguments as in PowerShell, e.g. Out-Chart -Gallery Bar -Output out.png;
 //                     an argument '|' starts the next command
 // Exit code: 0 when the pipeline ran, 1 when it stopped with an error, 2 for a usage error.
@@ -39,6 +42,7 @@ namespace ValnoVo.PSHost
       bool typed = false;
       string location = null;
       string script = null;
+      bool noExit = false;
       List<string> pipelineArgs = new List<string>();
       try
       {
@@ -47,6 +51,7 @@ namespace ValnoVo.PSHost
         {
           string arg = args[i];
           if (arg == "--") { i++; break; }
+          if (arg == "-NoExit") { noExit = true; continue; }
           if (!arg.StartsWith("--", StringComparison.Ordinal)) break;
           switch (arg)
           {
@@ -111,6 +116,24 @@ namespace ValnoVo.PSHost
             pipeline.Commands.Add("Out-Default");
             pipeline.Invoke(input);
           }
+          string line;
+          while (noExit && (line = Console.In.ReadLine()) != null)
+          {
+            if (line.Trim().Length == 0) continue;
+            using (Pipeline next = runspace.CreatePipeline())
+            {
+              next.Commands.AddScript(line);
+              next.Commands.Add("Out-Default");
+              try
+              {
+                next.Invoke();
+              }
+              catch (RuntimeException e)
+              {
+                Console.Error.WriteLine(e.ErrorRecord.ToString());
+              }
+            }
+          }
         }
         return 0;
       }
@@ -133,13 +156,17 @@ namespace ValnoVo.PSHost
     /// Stands in for ValnoVo's installer: its registry value PathName under HKLM\Software\ValnoVo,
     /// LLC\ValnoVo\1.0 (Settings.RegistryKeyName; Mono's registry here), the application folder
     /// that ValnoVo reads at start (ChartLicense -> Settings.AppPath: its Maps folder, ValnoVo.psc1,
-    /// the wizard files). The folder is this program's, where the build puts ValnoVo.dll.
+    /// the wizard files). The folder is this program's, where the build puts ValnoVo.dll. Also
+    /// PowerShell's installer's value: the console program's path (this program).
     /// </summary>
     private static void Install()
     {
       string folder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
       using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\ValnoVo, LLC\ValnoVo\1.0"))
         key.SetValue("PathName", folder);
+      // PowerShell's console, which a drill-down starts for its script (PowershellSource.DrillDown)
+      using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\PowerShell\1\ShellIds\Microsoft.PowerShell"))
+        key.SetValue("Path", Assembly.GetEntryAssembly().Location);
       Console.WriteLine("ValnoVo installed in " + folder);
     }
 
