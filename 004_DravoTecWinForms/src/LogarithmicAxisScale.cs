@@ -48,7 +48,8 @@ namespace DravoTec.WinForms
 					{
 						double power = Math.Pow(10.0, (double)exponent);
 						newMax = GeometryMath.CeilingWithTolerance(max / power) * power;
-						if (!forceZero)
+						// ForceZero keeps a zero minimum; a negative one is rounded like any other.
+						if (!forceZero || min < 0.0)
 						{
 							newMin = GeometryMath.FloorWithTolerance(min / power) * power;
 						}

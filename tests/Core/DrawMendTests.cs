@@ -48,5 +48,20 @@ namespace DravoTec.WinForms.Tests.Core
 				}
 			}
 		}
+
+		[Fact]
+		public void WithForceZeroANegativeMinimumIsRoundedToAStep()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { -37, 20, 45, 12 });
+				host.Chart.Gallery = Gallery.Bar;
+				host.Render().Dispose();
+				Axis y = host.Chart.AxisY;
+				Assert.True(y.ForceZero);
+				Assert.Equal(-40, y.Min, 6);
+				Assert.Equal(0, Math.IEEERemainder(y.Min, y.Step), 6);
+			}
+		}
 	}
 }
