@@ -574,9 +574,15 @@ namespace DravoTec.WinForms
 			size.Height = t;
 		}
 
+		/// <summary>
+		/// The rectangle turned a quarter round its centre (the text drawn into it rotates about
+		/// that centre).
+		/// </summary>
 		internal static void Transpose(ref Rectangle r)
 		{
 			int t = r.Width;
+			r.X += (r.Width - r.Height) / 2;
+			r.Y += (r.Height - r.Width) / 2;
 			r.Width = r.Height;
 			r.Height = t;
 		}

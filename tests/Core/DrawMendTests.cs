@@ -63,5 +63,27 @@ namespace DravoTec.WinForms.Tests.Core
 				Assert.Equal(0, Math.IEEERemainder(y.Min, y.Step), 6);
 			}
 		}
+
+		[Fact]
+		public void TheValueAxisTitleStandsUprightBesideTheAxisMiddle()
+		{
+			Color red = Color.FromArgb(220, 20, 20);
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 3, 5, 2, 6 });
+				host.Chart.LegendBox.Visible = false;
+				host.Chart.AxisY.Title.Text = "Values of the series";
+				host.Chart.AxisY.Title.TextColor = red;
+				using (Bitmap bitmap = host.Render())
+				{
+					Rectangle title = Pixels.Bounds(bitmap, red, 40);
+					Assert.False(title.IsEmpty, "the title is drawn");
+					Assert.True(title.Height > 2 * title.Width, "upright: " + title);
+					Assert.True(title.Right < bitmap.Width / 6, "left of the labels: " + title);
+					int middle = title.Top + title.Height / 2;
+					Assert.InRange(middle, bitmap.Height / 3, bitmap.Height * 2 / 3);
+				}
+			}
+		}
 	}
 }
