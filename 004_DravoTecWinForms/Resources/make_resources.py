@@ -78,16 +78,17 @@ ELEMENTS = [WHITE, PALE, WHITE, GRAY, GRAY, PALE, DARK, SOFT, BLACK, BLACK, DARK
             255, BLACK, WHITE, WHITE, BLACK, PALE, BLACK, SOFT, BLACK, LIGHT, WHITE,
             244, 243, 242, WHITE, SOFT]
 
-def palette(name, subs=None):
+def palette(name, subs=None, shift=0):
     # A file holds one colour table and one or more named sub-palettes (series and element
     # indexes into it); Palette.Load finds a sub-palette by name, GetSubPalettes lists them.
+    # Each file starts its series colours at its own place (shift), so palettes differ.
     colors = SERIES + EXTRA
     colors += [(255, 255, 255)] * (49 - len(colors))
     data = bytearray()
     for c in colors:
         data += bytes(c)
     for k, sub in enumerate(subs or [name]):
-        order = [(i + 3 * k) % 16 for i in range(16)]
+        order = [(i + shift + 3 * k) % 16 for i in range(16)]
         data += b' ' + sub.encode('ascii') + b'.'
         data += bytes(order) + bytes(ELEMENTS)
     return bytes(data)
@@ -394,8 +395,8 @@ def main():
     write('Images/RotateBalls.png', png(48, 16, lambda x, y: SERIES[x // 16] + (255,) if ((x % 16 - 8) ** 2 + (y - 8) ** 2) <= 36 else CLEAR))
     write('Images/Check.png', png(16, 16, lambda x, y: (0, 0, 0, 255) if (y == x + 4 and 3 <= x <= 6) or (y == 14 - x and 6 <= x <= 12) else CLEAR))
     write('Images/Commands.png', command_strip())
-    for name, subs in PALETTES.items():
-        write('Palettes/%s.pal' % name, palette(name, subs))
+    for f, (name, subs) in enumerate(PALETTES.items()):
+        write('Palettes/%s.pal' % name, palette(name, subs, 5 * f))
     resx('Res.DravoTec.WinForms.resx', files=[
         ('%s.pal' % name, 'Palettes/%s.pal' % name, BYTES) for name in PALETTES] + [
         ('Watermark.png', 'Images/Watermark.png', BITMAP),

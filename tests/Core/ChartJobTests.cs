@@ -337,8 +337,10 @@ namespace DravoTec.WinForms.Tests.Core
 			{
 				host.SetData(new double[] { 10, 20 }, new double[] { 15, 25 });
 				host.Chart.Gallery = Gallery.Bar;
-				host.Chart.Palette = "Default";
+				Color standard = host.Chart.Series[0].Color;
+				host.Chart.Palette = "Nature.Sky";
 				Color first = host.Chart.Series[0].Color;
+				Assert.NotEqual(standard.ToArgb(), first.ToArgb());
 				Color second = host.Chart.Series[1].Color;
 				Assert.NotEqual(first.ToArgb(), second.ToArgb());
 				using (Bitmap bitmap = host.Render())
