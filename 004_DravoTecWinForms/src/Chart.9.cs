@@ -866,8 +866,8 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// What the legend box lists: the series (or the points for one-series galleries), then
-		/// the custom items and the conditional attributes.
+		/// What the legend box lists: the series (or the points for one-series galleries), the
+		/// gallery's own items, then the custom items and the conditional attributes.
 		/// </summary>
 		ILegendItemCollection[] IAmbient.LegendBoxItems
 		{
@@ -877,6 +877,9 @@ namespace DravoTec.WinForms
 				{
 					ArrayList list = new ArrayList();
 					list.Add(Series);
+					// A gallery with a legend of its own (Surface: its colour bands) lists it.
+					if (globalAttributes.GalleryType is ILegendItemCollection)
+						list.Add(globalAttributes.GalleryType);
 					list.Add(AxisX);
 					if (legend != null)
 						list.Add(legend.CustomItems);

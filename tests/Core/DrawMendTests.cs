@@ -85,5 +85,29 @@ namespace DravoTec.WinForms.Tests.Core
 				}
 			}
 		}
+
+		[Fact]
+		public void SurfaceLegendListsItsColourBands()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 12, 19, 15, 24, 17 }, new double[] { 8, 11, 17, 13, 21 }, new double[] { 5, 7, 9, 6, 10 });
+				host.Chart.Gallery = Gallery.Surface;
+				host.Chart.LegendBox.Dock = DockArea.Left;
+				using (Bitmap bitmap = host.Render())
+				{
+					// The legend left of the axis holds one coloured key per band of values.
+					var keys = new System.Collections.Generic.HashSet<int>();
+					for (int y = 0; y < bitmap.Height; y++)
+						for (int x = 0; x < bitmap.Width / 6; x++)
+						{
+							Color c = bitmap.GetPixel(x, y);
+							if (Math.Abs(c.B - c.R) > 40)
+								keys.Add(c.ToArgb());
+						}
+					Assert.True(keys.Count >= 4, "band colours in the legend: " + keys.Count);
+				}
+			}
+		}
 	}
 }
