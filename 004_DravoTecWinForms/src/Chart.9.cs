@@ -1028,7 +1028,8 @@ namespace DravoTec.WinForms
 
 		void IAmbientDisplay.RecalcLayout()
 		{
-			ApplyRepaintFlags(RepaintFlags.Layout);
+			// Window: OnPaint lays the frame out again only with it pending (a bar shown, hidden or docked).
+			ApplyRepaintFlags(RepaintFlags.Layout | RepaintFlags.Window);
 		}
 
 		void IFrameAmbient.UpdateMargin(RepaintFlags margins)

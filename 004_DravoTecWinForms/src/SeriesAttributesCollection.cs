@@ -309,16 +309,19 @@ namespace DravoTec.WinForms
 			// On rotated charts that are stacked or horizontal, the legend order is flipped so
 			// that it matches how the series are drawn.
 			if (isRotated && (paintInfo.m_attributesThis.stacked != 0 || paintInfo.m_scaleInfo.m_bHorizontal)) reverse = !reverse;
+			// The legend's window may paint before the chart recalculates its scale after a change
+			// of the series count: only series both know of are listed.
+			int seriesCount = Math.Min(Count, paintInfo.m_scaleInfo.m_seriesCount);
 			if (reverse)
 			{
-				paintInfo.m_firstSeries = paintInfo.m_scaleInfo.m_seriesCount-1;
+				paintInfo.m_firstSeries = seriesCount-1;
 				paintInfo.m_lastSeries = 0;
 				paintInfo.m_seriesSign = -1;
 			} 
 			else 
 			{
 				paintInfo.m_firstSeries = 0;
-				paintInfo.m_lastSeries = paintInfo.m_scaleInfo.m_seriesCount-1;
+				paintInfo.m_lastSeries = seriesCount-1;
 				paintInfo.m_seriesSign = 1;
 			}
 			// The cursor starts one step before the first series, because NextText advances it
