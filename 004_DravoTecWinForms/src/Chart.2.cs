@@ -181,10 +181,15 @@ namespace DravoTec.WinForms
 			{
 				if (mainToolBar == null)
 				{
-					mainToolBar = new ToolBar(this);
-					AddDockableBar(mainToolBar);
+					// The commands are built first: extensions add their buttons to this bar while
+					// they are built, and the bar must have the chart's commands by then.
 					UpdateCommands(false, false, false);
-					ChartCommands.Copy2ToolBar(commands, mainToolBar, false, InteractiveImage);
+					if (mainToolBar == null)
+					{
+						mainToolBar = new ToolBar(this);
+						AddDockableBar(mainToolBar);
+						ChartCommands.Copy2ToolBar(commands, mainToolBar, false, InteractiveImage);
+					}
 				}
 				return mainToolBar;
 			}

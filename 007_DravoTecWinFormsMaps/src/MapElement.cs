@@ -502,9 +502,12 @@ namespace DravoTec.WinForms.Maps
 			return null;
 		}
 
+		/// <summary>
+		/// A right click on a region opens the map's menu (drill down, cancel, zoom, detail level).
+		/// </summary>
 		int IUIObject.GetCommandMenu()
 		{
-			return -1;
+			return mapGallery != null ? mapGallery.MenuCommandIndex : -1;
 		}
 
 		/// <summary>

@@ -300,14 +300,33 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
 
     private void OnInternalCommand(object sender, CommandUIEventArgs e)
     {
-        if (e.CommandId == firstCommand + 4)
+        // The map's own commands are handled here, so the chart does not go on with them; the
+        // menu's zoom and drill-down commands act on the region the menu was opened on.
+        int offset = e.CommandId - firstCommand;
+        if (firstCommand != 0 && offset >= (int)MapCommandId.Zoom && offset <= (int)MapCommandId.MoreDetail)
         {
-            DecreaseDetailLevel();
-            return;
-        }
-        if (e.CommandId == firstCommand + 5)
-        {
-            IncreaseDetailLevel();
+            MapElement element = e.Object as MapElement;
+            switch ((MapCommandId)offset)
+            {
+            case MapCommandId.LessDetail:
+                DecreaseDetailLevel();
+                break;
+            case MapCommandId.MoreDetail:
+                IncreaseDetailLevel();
+                break;
+            case MapCommandId.CancelDrillDown:
+                NotifyDrillDown(null);
+                break;
+            case MapCommandId.DrillDown:
+                if (element != null)
+                    element.DrillDownTo();
+                break;
+            case MapCommandId.Zoom:
+                if (element != null)
+                    element.ZoomTo();
+                break;
+            }
+            e.Handled = true;
             return;
         }
         if (e.CommandId == 29554)

@@ -63,5 +63,18 @@ namespace DravoTec.WinForms.Maps
 			if (elements != null)
 				elements.ForceApplyDefaultAttributes = true;
 		}
+
+		/// <summary>
+		/// Index in the chart's commands of the map's menu command, -1 while none is registered.
+		/// </summary>
+		internal int MenuCommandIndex
+		{
+			get
+			{
+				if (firstCommand == 0 || commands == null)
+					return -1;
+				return ((Internal.ICommandCollection)commands).GetCommandIndexFromID(firstCommand + (int)MapCommandId.Menu);
+			}
+		}
 	}
 }

@@ -294,6 +294,14 @@ namespace DravoTec.WinForms.Statistical
 		/// Each marker grabs a 4-pixel-wide band centered on it; the left marker is tested first
 		/// when they overlap.
 		/// </summary>
+		/// <summary>
+		/// True while this gallery is active: the extension then passes the mouse to it.
+		/// </summary>
+		private bool IsMouseHandler
+		{
+			get { return this.statistics != null && this.statistics.MouseHandler == (IMouseX)this; }
+		}
+
 		private LimitsStatus IsInLimits(MouseEventArgs e) 
 		{
 			int ipixelFrom = AxisX.ValueToPixel(this.MinData + this.m_upperLimitIndex * this.IntervalSize);
@@ -321,9 +329,10 @@ namespace DravoTec.WinForms.Statistical
 		/// <returns>True if event was successfully handled.</returns>
 		bool IMouseX.MouseDown(MouseEventArgs e) 
 		{
-			// Markers cannot be dragged when hidden or when the chart is cumulative.
+			// Markers cannot be dragged when hidden or when the chart is cumulative, nor while
+			// this gallery is not the active one (the chart passes the mouse to every extension).
 			if
-				(!this.m_showLimits || this.Cumulative) 
+				(!this.m_showLimits || this.Cumulative || !IsMouseHandler)
 			{
 				return false;
 			}
@@ -352,6 +361,8 @@ namespace DravoTec.WinForms.Statistical
 			Cursor pc;
 			Control bw;
 
+			if (!IsMouseHandler)
+				return false;
 			// With no marker held, only the cursor is updated to show whether a marker is under
 			// the mouse.
 			if (this.m_sLimitSelected == LimitsStatus.Altro)

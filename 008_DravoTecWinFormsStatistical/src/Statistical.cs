@@ -11,6 +11,7 @@ namespace DravoTec.WinForms.Statistical
     {
         const double DefaultTension = 0.2;
         double[][] curves;
+        double[][] curvesX;
         double[][] weights;
         double[][] residuals;
         double tension;
@@ -35,6 +36,7 @@ namespace DravoTec.WinForms.Statistical
         protected override void CalculateCurve()
         {
             curves = new double[SeriesCount][];
+            curvesX = new double[SeriesCount][];
             weights = new double[SeriesCount][];
             residuals = new double[SeriesCount][];
             for (int i = 0; i < SeriesCount; i++)
@@ -53,6 +55,7 @@ namespace DravoTec.WinForms.Statistical
                 // Zero robustness iterations and delta 0 give one plain fit. Smooth may still
                 // raise delta for large series.
                 Smooth(dataX, data, count, tension, 0, 0.0, curves[i], weights[i], residuals[i]);
+                curvesX[i] = dataX;
             }
         }
 
@@ -276,9 +279,9 @@ namespace DravoTec.WinForms.Statistical
             CalculateCurveIfDirty();
             for (int i = 0; i < SeriesCount; i++)
             {
-                // The curve is drawn against the unsorted DataX while curves[i] follows sorted x
-                // order; the two line up only when DataX is already ascending.
-                Paint(gx, r, printing, logX, logY, Calculators[i].DataX, curves[i]);
+                // The calculators keep their data sorted by value, so the curve is drawn against
+                // the x values it was smoothed over, in ascending order.
+                Paint(gx, r, printing, logX, logY, curvesX[i], curves[i]);
             }
             return false;
         }

@@ -369,6 +369,8 @@ namespace DravoTec.WinForms.Statistical
 				case StatisticsCommandId.LegendBox:
 				{
 					LegendBox.Visible = !LegendBox.Visible;
+					// The extension's own command: the chart does not go on with it.
+					e.Handled = true;
 					break;
 				}
 			}

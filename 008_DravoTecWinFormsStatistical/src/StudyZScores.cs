@@ -35,6 +35,10 @@ namespace DravoTec.WinForms.Statistical {
 				// The axis range follows the study's own axis when one is set, otherwise the
 				// chart's main Y axis.
 				Axis a = (this.Statistics.Axis == null) ? this.Statistics.Chart.AxisY : this.Statistics.Axis;
+				// The reference maximum is read from the chart's current scale, which new data
+				// have not reached before the chart recalculates it.
+				if (a.AutoScale)
+					this.Statistics.Chart.RecalculateScale();
 
 				axis.Grids.Major.Visible = true;
 				axis.Grids.Major.Color = Color;

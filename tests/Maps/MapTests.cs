@@ -132,9 +132,49 @@ namespace DravoTec.WinForms.Maps.Tests
 				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(more, 0));
 				Assert.Equal(1, host.Map.DetailLevel);
 				Assert.Equal(4, host.Map.VisibleMapRegions.Count);
-				less = host.Map.GetMapCommandID(MapCommandId.LessDetail);
+				// The map handles its command itself: the chart does not go on to save its
+				// defaults (which detaches and re-attaches the map under new command ids).
+				Assert.Equal(less, host.Map.GetMapCommandID(MapCommandId.LessDetail));
 				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(less, 0));
 				Assert.Equal(0, host.Map.DetailLevel);
+			}
+		}
+
+		[Fact]
+		public void TheRegionMenuDrillsZoomsAndCancels()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				host.Render().Dispose();
+				MapRegion west = host.Map.FindMapRegion("West");
+				DravoTec.WinForms.Internal.IUIObject element = (DravoTec.WinForms.Internal.IUIObject)west;
+				DravoTec.WinForms.Internal.ICommandCollection commands = host.Chart.Commands;
+				// A right click on the region opens the map's menu.
+				Command menu = commands.GetCommandFromIndex(element.GetCommandMenu());
+				int drill = host.Map.GetMapCommandID(MapCommandId.DrillDown);
+				int cancel = host.Map.GetMapCommandID(MapCommandId.CancelDrillDown);
+				int zoom = host.Map.GetMapCommandID(MapCommandId.Zoom);
+				Assert.Equal(host.Map.GetMapCommandID(MapCommandId.Menu), menu.ID);
+				Assert.True(menu.SubCommands.IndexOf(drill) >= 0 && menu.SubCommands.IndexOf(cancel) >= 0 && menu.SubCommands.IndexOf(zoom) >= 0);
+
+				// What choosing an item of that menu sends through the chart's commands.
+				DravoTec.WinForms.Internal.CommandsEventArgs args = new DravoTec.WinForms.Internal.CommandsEventArgs(zoom, 0);
+				args.uiObject = element;
+				int before = MapHost.Count(host.Render(), MapHost.Series0);
+				commands.OnCommandEvent(args);
+				Assert.True(MapHost.Count(host.Render(), MapHost.Series0) > before * 1.5, "zoomed to West");
+				host.Map.CancelZoom();
+
+				args = new DravoTec.WinForms.Internal.CommandsEventArgs(drill, 0);
+				args.uiObject = element;
+				commands.OnCommandEvent(args);
+				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
+				args = new DravoTec.WinForms.Internal.CommandsEventArgs(cancel, 0);
+				args.uiObject = element;
+				commands.OnCommandEvent(args);
+				Assert.Null(host.Map.DrillDownMapRegion);
+				Assert.Equal(2, host.Map.VisibleMapRegions.Count);
 			}
 		}
 

@@ -48,5 +48,59 @@ namespace DravoTec.WinForms.Tests.Statistical
 				Assert.Equal("Statistics Legend", commands[id].Text);
 			}
 		}
+
+		[Fact]
+		public void TheToolbarButtonShowsAndHidesTheLegendBox()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Statistics.Studies.Add(Analysis.Mean);
+				// The toolbar is asked for before the chart's commands exist: it gets them (and the
+				// extension's button) and lays out when shown.
+				host.Chart.ToolBar.Visible = true;
+				host.Chart.Refresh();
+				System.Windows.Forms.Application.DoEvents();
+				int id = host.Statistics.GetCommandID(StatisticsCommandId.LegendBox);
+				ToolBarItem item = null;
+				for (int i = 0; i < host.Chart.ToolBar.Length; i++)
+					if (host.Chart.ToolBar[i].CommandId == id)
+						item = host.Chart.ToolBar[i];
+				Assert.NotNull(item);
+				Assert.False(item.Rect.IsEmpty, "the button is laid out");
+				Assert.True(host.Chart.ToolBar.Length > 5, "the chart's own buttons are there too");
+
+				// What a click on the button sends through the chart's commands.
+				DravoTec.WinForms.Internal.ICommandCollection commands = host.Chart.Commands;
+				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(id, 0));
+				Assert.True(host.Statistics.LegendBox.Visible);
+				using (System.Drawing.Bitmap bitmap = host.Render())
+					Assert.True(StatisticsHost.CountPixels(bitmap, System.Drawing.Color.White) > 5000);
+				// The same id still works: the extension handled the command itself.
+				Assert.Equal(id, host.Statistics.GetCommandID(StatisticsCommandId.LegendBox));
+				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(id, 0));
+				Assert.False(host.Statistics.LegendBox.Visible);
+			}
+		}
+
+		[Fact]
+		public void TheMouseOverTheChartReachesOnlyTheActiveGallery()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Render().Dispose();
+				// The chart passes the mouse to every extension; the statistical galleries that
+				// are not shown leave it alone.
+				System.Windows.Forms.MouseEventArgs e = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.None, 0, 100, 100, 0);
+				foreach (object extension in host.Chart.Extensions)
+				{
+					DravoTec.WinForms.Internal.IMouseX mouse = extension as DravoTec.WinForms.Internal.IMouseX;
+					if (mouse != null)
+					{
+						Assert.False(mouse.MouseMove(e));
+						Assert.False(mouse.MouseDown(e));
+					}
+				}
+			}
+		}
 	}
 }

@@ -141,6 +141,43 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void LowessCurveFollowsTheX()
+		{
+			// Values far from their x order: the smoothed curve is drawn left to right, one line
+			// over each column (drawn in the calculator's value order it runs right along the
+			// even points and back left along the odd ones: two lines).
+			using (StatisticsHost host = new StatisticsHost(new double[] { 10, 1, 9, 2, 8, 3, 7, 4, 6, 5 }))
+			{
+				StudyLowess lowess = (StudyLowess)host.Statistics.Studies.Add(Analysis.Lowess);
+				lowess.Color = Color.FromArgb(0, 200, 0);
+				host.Render().Dispose();
+				using (Bitmap bitmap = host.Render())
+				{
+					int columns = 0, twoLines = 0;
+					for (int x = 0; x < bitmap.Width; x++)
+					{
+						int runs = 0;
+						bool inside = false;
+						for (int y = 0; y < bitmap.Height; y++)
+						{
+							Color c = bitmap.GetPixel(x, y);
+							bool green = c.G > 150 && c.R < 120 && c.B < 120;
+							if (green && !inside)
+								runs++;
+							inside = green;
+						}
+						if (runs > 0)
+							columns++;
+						if (runs > 1)
+							twoLines++;
+					}
+					Assert.True(columns > 200, "curve width " + columns);
+					Assert.True(twoLines < columns / 10, "columns crossed twice: " + twoLines + " of " + columns);
+				}
+			}
+		}
+
+		[Fact]
 		public void ZScoresAddAnAxis()
 		{
 			using (StatisticsHost host = new StatisticsHost(A))
@@ -149,7 +186,12 @@ namespace DravoTec.WinForms.Tests.Statistical
 				Study z = host.Statistics.Studies.Add(Analysis.ZScores);
 				Assert.Equal(axes + 1, host.Chart.AxesY.Count);
 				AxisY axis = host.Chart.AxesY[axes];
-				Assert.Equal(-5 / Math.Sqrt(32.0 / 7), axis.Min, 10);
+				// From the z-score of 0 to that of the chart's Y maximum for the data (not the
+				// maximum of an empty chart's scale).
+				double sd = Math.Sqrt(32.0 / 7);
+				Assert.Equal(-5 / sd, axis.Min, 10);
+				Assert.Equal((host.Chart.AxisY.Max - 5) / sd, axis.Max, 10);
+				Assert.True(host.Chart.AxisY.Max < 20, "Y maximum " + host.Chart.AxisY.Max);
 				host.Statistics.Studies.Remove(z);
 				Assert.Equal(axes, host.Chart.AxesY.Count);
 			}
