@@ -56,7 +56,9 @@ namespace DravoTec.WinForms
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			Rectangle rect = ClientRectangle;
-			if (rect.Width <= 0 || rect.Height <= 0)
+			// Not while a load holds the frame's layout (the chart is half loaded; Mono paints at
+			// once when the load takes the windows out of a disabled chart); the load repaints.
+			if (rect.Width <= 0 || rect.Height <= 0 || chart.Frame.IgnoreLayout > 0)
 				return;
 			IGraphicsEx gx = new GraphicsEx(e.Graphics);
 			((IFrameClient)chart).PaintClient(PaintBar.Background | PaintBar.Area | PaintBar.HighQuality, gx, ref rect);

@@ -570,7 +570,8 @@ namespace DravoTec.WinForms
 		internal void PaintBarContent(IGraphicsEx gx, PaintBar paint)
 		{
 			Rectangle r = ClientRectangle;
-			if (r.Width <= 0 || r.Height <= 0)
+			// (as the chart's surface: not while a load holds the frame's layout)
+			if (r.Width <= 0 || r.Height <= 0 || IgnoreLayout > 0)
 				return;
 
 			PaintInfo pi = new PaintInfo();

@@ -84,6 +84,7 @@ namespace DravoTec.Designer.Tests
 
 		[Theory]
 		[InlineData("SelectGallery", "DravoTec.SelectGallery")]
+		[InlineData("DataWizard", "DravoTec.DataWizard")]
 		[InlineData("AutoFormat", "DravoTec.AutoFormat")]
 		[InlineData("LegendTitlesLabels", "DravoTec.LegendTitlesLabels")]
 		[InlineData("EditChart", "DravoTec.EditChart")]

@@ -58,6 +58,7 @@ namespace DravoTec.Designer.Tests
 					}
 					else if (++age[f] >= closeAfterTicks && !f.IsDisposed)
 					{
+						ForgetUnboundGrids(f);
 						if (f.DialogResult == DialogResult.None)
 							f.DialogResult = DialogResult.Cancel;
 						f.Close();
@@ -75,6 +76,33 @@ namespace DravoTec.Designer.Tests
 				timer.Dispose();
 			}
 			return seen;
+		}
+
+		/// <summary>
+		/// Mono's DataGrid.OnLeave ends the edit of its list manager, which a grid without a data
+		/// source lacks (NullReferenceException; .NET checks for it). The wizard's data page leaves
+		/// its column grid unbound for a chart without a data source, and closing the wizard
+		/// takes the focus off it: so that no Leave reaches such a grid, the containers forget it
+		/// as their active control (Mono's field) before the window closes.
+		/// </summary>
+		public static void ForgetUnboundGrids(Control parent)
+		{
+			List<ContainerControl> chain = new List<ContainerControl>();
+			Control active = parent;
+			while (active is ContainerControl)
+			{
+				chain.Add((ContainerControl)active);
+				active = ((ContainerControl)active).ActiveControl;
+			}
+			System.Windows.Forms.DataGrid grid = active as System.Windows.Forms.DataGrid;
+			if (grid != null && grid.DataSource == null)
+			{
+				FieldInfo field = typeof(ContainerControl).GetField("active_control", BindingFlags.Instance | BindingFlags.NonPublic);
+				foreach (ContainerControl container in chain)
+					field.SetValue(container, null);
+			}
+			foreach (Control child in parent.Controls)
+				ForgetUnboundGrids(child);
 		}
 
 		static List<Form> OpenForms()

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.Designer.Tests;
+using DravoTec.Examples.DesignerHost;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Maps;
 using Xunit;
@@ -27,10 +28,9 @@ namespace DravoTec.Wizard.Tests
 		static string RunWizard(DesignedChart d, string smartTagItem, Action<Form, object> act)
 		{
 			string firstPage = null;
-			// The wizard's preview chart (disabled, ComponentPreview) can fail to paint after an
-			// import (a core fault reported to the core team: NullReferenceException in the
-			// SeriesPainter constructor); the paint failures are collected here instead of opening
-			// the runtime's exception dialog, which would block the wizard.
+			// Failures inside the wizard's message loop (a paint of its disabled preview chart in
+			// the middle of an import was one) are collected here instead of opening the runtime's
+			// exception dialog, which would block the wizard, and fail the test.
 			List<Exception> paintFailures = new List<Exception>();
 			System.Threading.ThreadExceptionEventHandler onPaintFailure = (sender, e) => paintFailures.Add(e.Exception);
 			Application.ThreadException += onPaintFailure;
@@ -42,6 +42,7 @@ namespace DravoTec.Wizard.Tests
 			{
 				Application.ThreadException -= onPaintFailure;
 			}
+			Assert.Empty(paintFailures);
 			return firstPage;
 		}
 
@@ -56,6 +57,7 @@ namespace DravoTec.Wizard.Tests
 				shown = page == null ? null : page.GetType().Name;
 				if (page != null && act != null)
 					act(w.Form, page);
+				Modal.ForgetUnboundGrids(w.Form);
 				DesignedChart.Call(w.Form, "m_btnAccept_Click", null, null);
 				if (w.Form.DialogResult == DialogResult.None)
 					w.Form.DialogResult = DialogResult.Cancel;
@@ -98,7 +100,53 @@ namespace DravoTec.Wizard.Tests
 			}
 		}
 
+		/// <summary>Clicks the wizard's Next; the page it shows after.</summary>
+		static object Next(Form wizard)
+		{
+			DesignedChart.Call(wizard, "m_btnNext_Click", null, null);
+			return DesignedChart.Field(wizard, "currentPage");
+		}
+
+		[Fact]
+		public void DataPagesBindTheChosenColumnsOfTheDataSource()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				System.Data.DataTable table = new System.Data.DataTable("Sales");
+				table.Columns.Add("Month", typeof(string));
+				table.Columns.Add("Amount", typeof(double));
+				table.Columns.Add("Cost", typeof(double));
+				table.Rows.Add("Jan", 10.0, 3.0);
+				table.Rows.Add("Feb", 12.5, 4.0);
+				table.Rows.Add("Mar", 11.5, 5.0);
+				SmartTagItem source = d.Host.FindSmartTagItem(d.Chart, "DataSource");
+				source.Property.SetValue(source.List, table);
+				string second = null;
+				string page = RunWizard(d, "DataWizard", (wizard, columns) =>
+				{
+					// untick Cost in the page's column list
+					System.Data.DataTable list = (System.Data.DataTable)DesignedChart.Field(columns, "m_userVisibleColumnData");
+					foreach (System.Data.DataRow row in list.Rows)
+						if ((string)row["ColumnName"] == "Cost")
+							row["SelectedIndex"] = "0";
+					second = Next(wizard).GetType().Name;
+				});
+				Assert.Equal("DataSourceColumnsPage", page);
+				Assert.Equal("DataSimplePage", second);
+				Dictionary<string, FieldUsage> usage = new Dictionary<string, FieldUsage>();
+				foreach (FieldMap field in d.Chart.DataSourceSettings.Fields)
+					usage[field.Name] = field.Usage;
+				Assert.Equal(FieldUsage.Label, usage["Month"]);
+				Assert.Equal(FieldUsage.Value, usage["Amount"]);
+				Assert.True(!usage.ContainsKey("Cost") || usage["Cost"] == FieldUsage.NotUsed);
+				Assert.Equal(1, d.Chart.Data.Series);
+				Assert.Equal(12.5, d.Chart.Data[0, 1]);
+				Assert.Equal("Feb", d.Chart.AxisX.Labels[1]);
+			}
+		}
+
 		[Theory]
+		[InlineData("DataWizard", "DataSourceColumnsPage")]
 		[InlineData("AutoFormat", "ColorPage")]
 		[InlineData("LegendTitlesLabels", "LegendsPage")]
 		[InlineData("EditChart", "EditChartPage")]
