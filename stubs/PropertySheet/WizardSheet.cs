@@ -5,6 +5,8 @@
 // and enabled (Buttons); Next asks the page for the offset of the next page (GetNext, 0 stays);
 // Back returns to the page the last Next or MoveToPage came from; Finish closes with OK unless the
 // page's GetNext returns 0. Each page's content (BuildContent) is built once, when it is first shown.
+// As the sheet measures its dialog units in the sheet font, page sizes (given for a 6x13 font) are
+// scaled by the font as the pages' own controls are (AutoScaleMode.Font).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -19,6 +21,7 @@ namespace ValnoVo.PropertySheet
 		private readonly Dictionary<int, Control> contents = new Dictionary<int, Control>();
 		private readonly Stack<int> stack = new Stack<int>();
 		private int index;
+		private SizeF scale = new SizeF(1f, 1f);
 		private PSWIZB shown;
 		private Form form;
 		private Label title;
@@ -97,7 +100,7 @@ namespace ValnoVo.PropertySheet
 			{
 				content = page.BuildContent();
 				content.Location = Point.Empty;
-				content.Size = page.Size;
+				content.Size = Scaled(page.Size);
 				contents[index] = content;
 				body.Controls.Add(content);
 			}
@@ -154,10 +157,16 @@ namespace ValnoVo.PropertySheet
 
 		private Form BuildForm(string caption, Icon icon)
 		{
-			Size pageSize = new Size(500, 324);
+			using (ContainerControl probe = new ContainerControl())
+			{
+				probe.AutoScaleMode = AutoScaleMode.Font;
+				SizeF font = probe.CurrentAutoScaleDimensions;
+				scale = new SizeF(Math.Max(1f, font.Width / 6f), Math.Max(1f, font.Height / 13f));
+			}
+			Size pageSize = Scaled(new Size(500, 324));
 			foreach (PropertyPage page in pages)
 			{
-				Size s = page.Size;
+				Size s = Scaled(page.Size);
 				pageSize = new Size(Math.Max(pageSize.Width, s.Width), Math.Max(pageSize.Height, s.Height));
 			}
 
@@ -206,6 +215,11 @@ namespace ValnoVo.PropertySheet
 			f.CancelButton = cancel;
 			f.ClientSize = new Size(pageSize.Width + 24, y + 23 + 12);
 			return f;
+		}
+
+		private Size Scaled(Size size)
+		{
+			return new Size((int)Math.Ceiling(size.Width * scale.Width), (int)Math.Ceiling(size.Height * scale.Height));
 		}
 
 		private static Button MakeButton(string text, ref int right, int y)

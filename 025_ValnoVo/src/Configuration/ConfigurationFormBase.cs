@@ -180,6 +180,16 @@ namespace ValnoVo.Configuration
 
         #region Item placement
         /// <summary>
+        /// The design panel fills what the menus, the tool strip and the property pane (docked by
+        /// the derived form's layout) leave free, so it is docked last.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            m_designPanel.BringToFront();
+            base.OnLoad(e);
+        }
+
+        /// <summary>
         /// The current item's control goes onto the design panel (not onto the form), and the
         /// panes follow the new item.
         /// </summary>
