@@ -70,7 +70,14 @@ namespace ValnoVo
                 catch (Exception e)
                 {
                     Console.Error.WriteLine(e);
-                    Send(context, HttpStatusCode.InternalServerError, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+                    // a client that went away leaves no response to send the error on
+                    try
+                    {
+                        Send(context, HttpStatusCode.InternalServerError, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 }
             }
         }

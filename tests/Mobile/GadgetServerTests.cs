@@ -6,6 +6,9 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
 using ValnoVo;
 using ValnoVo.Tests.Cmdlets;
@@ -15,6 +18,7 @@ using MobileSettings = mobile::ValnoVo.Settings;
 using DeviceSettings = mobile::ValnoVo.DeviceSettings;
 using GadgetEventArgs = mobile::ValnoVo.GadgetEventArgs;
 using ImageOutput = mobile::ValnoVo.ImageOutput;
+using DisplayForm = mobile::ValnoVo.MobileClient.DisplayForm;
 using PageMap = mobile::ValnoVo.PageMap;
 using PageMapItem = mobile::ValnoVo.PageMapItem;
 
@@ -104,6 +108,64 @@ namespace MobileClientTests
                         }
                 Assert.NotNull(tallest);
             }
+        }
+
+        [Fact]
+        public void TheGadgetWindowShowsTheServersPageAndATapShowsThePointsToolTip()
+        {
+            int port = FreePort();
+            using (new GadgetServer(m_folder, port, null, null))
+            {
+                MobileGadget gadget = new MobileGadget();
+                gadget.URL = "http://localhost:" + port + "/reports/sales.pgf";
+                Assert.Null(GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler)).Exception);
+                gadget.UpdateID();
+                MobileGadget.Add(gadget);
+                using (DisplayForm form = new DisplayForm(gadget))
+                {
+                    form.Show();
+                    Assert.True(Pump(() => Field(form, "m_image") != null), "the page did not come");
+                    Image page = (Image)Field(form, "m_image");
+                    Assert.Equal(form.ClientSize, page.Size);
+                    // a tap on the tallest bar (the highest coloured pixel of the plot) shows its tool tip
+                    Point top = TallestBar((Bitmap)page);
+                    MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
+                    MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic);
+                    MouseEventArgs tap = new MouseEventArgs(MouseButtons.Left, 1, top.X, top.Y + 3, 0);
+                    down.Invoke(form, new object[] { tap });
+                    up.Invoke(form, new object[] { tap });
+                    Assert.True(Pump(() => Field(form, "m_tooltip") != null), "no tool tip");
+                    Assert.Contains("40", (string)Field(form, "m_tooltip"));
+                }
+            }
+        }
+
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        static bool Pump(Func<bool> done)
+        {
+            DateTime limit = DateTime.Now.AddSeconds(20);
+            while (!done() && DateTime.Now < limit)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        static Point TallestBar(Bitmap page)
+        {
+            for (int y = 0; y < page.Height; y++)
+                for (int x = 0; x < page.Width * 2 / 3; x++)
+                {
+                    Color c = page.GetPixel(x, y);
+                    if (c.B > 150 && c.R < 100)
+                        return new Point(x, y);
+                }
+            throw new InvalidOperationException("no bar");
         }
 
         [Fact]
