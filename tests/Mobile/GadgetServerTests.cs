@@ -2,6 +2,7 @@ extern alias mobile;
 
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Net;
@@ -19,6 +20,8 @@ using DeviceSettings = mobile::ValnoVo.DeviceSettings;
 using GadgetEventArgs = mobile::ValnoVo.GadgetEventArgs;
 using ImageOutput = mobile::ValnoVo.ImageOutput;
 using DisplayForm = mobile::ValnoVo.MobileClient.DisplayForm;
+using AddForm = mobile::ValnoVo.MobileClient.AddForm;
+using DravoTec.Designer.Tests;
 using PageMap = mobile::ValnoVo.PageMap;
 using PageMapItem = mobile::ValnoVo.PageMapItem;
 
@@ -169,22 +172,33 @@ namespace MobileClientTests
         }
 
         [Fact]
-        public void ServerWithAUserAsksForCredentials()
+        public void AddingAGadgetOfAServerWithAUserAsksForTheUserThenLoadsIt()
         {
             int port = FreePort();
+            // the client's main form takes the screen's DPI before it opens any other
+            if (MobileSettings.DPI == 0)
+                using (Bitmap screen = new Bitmap(1, 1))
+                using (Graphics g = Graphics.FromImage(screen))
+                    MobileSettings.DPI = g.DpiY;
             using (new GadgetServer(m_folder, port, "ann", "secret"))
+            using (AddForm form = new AddForm())
             {
-                MobileGadget gadget = new MobileGadget();
-                gadget.URL = "http://localhost:" + port + "/reports/sales.pgf";
-                GadgetEventArgs args = GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler));
-                WebException refused = Assert.IsType<WebException>(args.Exception);
-                Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
+                form.Show();
+                MethodInfo next = typeof(AddForm).GetMethod("OnNext", BindingFlags.Instance | BindingFlags.NonPublic);
+                ((TextBox)Field(form, "m_textboxURL")).Text = "http://localhost:" + port + "/reports/sales.pgf";
+                List<SeenWindow> seen = Modal.Run(() =>
+                {
+                    next.Invoke(form, new object[] { form, EventArgs.Empty });
+                    Assert.True(Pump(() => ((TextBox)Field(form, "m_textUser")).Visible), "the user was not asked for");
+                });
+                Assert.Contains(seen, w => w.Message == "Please provide User Info");
 
-                gadget.User = "ann";
-                gadget.Password = "secret";
-                args = GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler));
-                Assert.Null(args.Exception);
-                Assert.Equal("Chart", gadget.Pages[0].Type);
+                ((TextBox)Field(form, "m_textUser")).Text = "ann";
+                ((TextBox)Field(form, "m_textPassword")).Text = "secret";
+                next.Invoke(form, new object[] { form, EventArgs.Empty });
+                Assert.True(Pump(() => ((TextBox)Field(form, "m_textName")).Visible), "the gadget did not load");
+                Assert.Equal("Chart", form.Item.Pages[0].Type);
+                Assert.Equal("Sales", ((TextBox)Field(form, "m_textName")).Text);
             }
         }
     }

@@ -22,11 +22,10 @@ namespace MobileClientTests
 
         public PersistenceTests()
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("ValnoVo"))
-            {
-                for (int i = 0; i < SettingNames.Length; i++)
-                    m_savedSettings[i] = key.GetValue(SettingNames[i]);
-            }
+            // left open: on Mono, closing a key closes the client's own handle on it too
+            RegistryKey key = Registry.CurrentUser.CreateSubKey("ValnoVo");
+            for (int i = 0; i < SettingNames.Length; i++)
+                m_savedSettings[i] = key.GetValue(SettingNames[i]);
             m_appData = Path.Combine(Path.GetTempPath(), "mobile-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(m_appData);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_appData);
@@ -35,15 +34,13 @@ namespace MobileClientTests
 
         public void Dispose()
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("ValnoVo"))
+            RegistryKey key = Registry.CurrentUser.CreateSubKey("ValnoVo");
+            for (int i = 0; i < SettingNames.Length; i++)
             {
-                for (int i = 0; i < SettingNames.Length; i++)
-                {
-                    if (m_savedSettings[i] == null)
-                        key.DeleteValue(SettingNames[i], false);
-                    else
-                        key.SetValue(SettingNames[i], m_savedSettings[i]);
-                }
+                if (m_savedSettings[i] == null)
+                    key.DeleteValue(SettingNames[i], false);
+                else
+                    key.SetValue(SettingNames[i], m_savedSettings[i]);
             }
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
             try { Directory.Delete(m_appData, true); } catch (IOException) { }
