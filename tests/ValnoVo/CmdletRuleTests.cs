@@ -123,6 +123,21 @@ namespace ValnoVo.Tests.Cmdlets
 		}
 
 		[Fact]
+		public void APaletteIsNamedAsOnTheCommandLineAndStandsForTheGaugesOwn()
+		{
+			// "Mocha" (the command-line form of the palette list's names) is the gauge palette
+			// "BrownSugar": the gauge's face changes colour and the binder reports no unknown name
+			host.RunClean("Out-Gauge -Value CPU -Output plain.png", new object[] { CmdletHost.Row("CPU", 42) });
+			host.RunClean("Out-Gauge -Value CPU -Palette Mocha -Output mocha.png", new object[] { CmdletHost.Row("CPU", 42) });
+			using (Bitmap plain = CmdletHost.Load(host.PathOf("plain.png")))
+			using (Bitmap mocha = CmdletHost.Load(host.PathOf("mocha.png")))
+			{
+				Point face = new Point(plain.Width / 4, plain.Height / 2);
+				Assert.NotEqual(plain.GetPixel(face.X, face.Y).ToArgb(), mocha.GetPixel(face.X, face.Y).ToArgb());
+			}
+		}
+
+		[Fact]
 		public void ColourStepsRunFromTheFirstColourToTheSecond()
 		{
 			ColorBlender blender = new ColorBlender(Color.Red, Color.Blue, 3);

@@ -215,7 +215,9 @@ namespace ValnoVo.Commands
 
 			if (inputs != null)
 			{
-				object paletteObj = inputs["Palette"];
+				// taken out of the inputs (as Out-Chart does), so the binder does not set the
+				// display name on the gauge a second time
+				object paletteObj = inputs.TakeValue("Palette");
 				if (paletteObj != null)
 					SetPaletteForObj(paletteObj);
 
