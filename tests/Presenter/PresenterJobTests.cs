@@ -67,6 +67,63 @@ namespace ValnoVo.PresenterTests
 		}
 
 		[Fact]
+		public void CtrlShiftAOnAGadgetShowsTheAboutBoxWithTheTrialDaysLeft()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group, "a", 1, "b", 5);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			// what a trial licence gives the About box to show (here set by the test alone)
+			System.Type license = typeof(PresenterSpec).Assembly.GetType("ValnoVo.ChartLicense", true);
+			System.Reflection.FieldInfo days = license.GetField("daysRemaining", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			object oldDays = days.GetValue(null);
+			days.SetValue(null, 12);
+			System.Drawing.Bitmap about = null;
+			System.Threading.Thread watcher = new System.Threading.Thread(() =>
+			{
+				System.Windows.Forms.Form form = null;
+				for (int i = 0; i < 100 && form == null; i++)
+				{
+					System.Threading.Thread.Sleep(100);
+					form = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<AboutForm>(System.Windows.Forms.Application.OpenForms));
+				}
+				if (form == null)
+					return;
+				System.Threading.Thread.Sleep(300);
+				form.Invoke((Action)(() =>
+				{
+					about = new System.Drawing.Bitmap(form.Width, form.Height);
+					form.DrawToBitmap(about, new System.Drawing.Rectangle(0, 0, form.Width, form.Height));
+					form.Close();
+				}));
+			});
+			watcher.IsBackground = true;
+			watcher.Start();
+			try
+			{
+				PresenterHost.OnUi(() =>
+				{
+					BaseInfo info = PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo;
+					info.OnKeyDown(info.m_control, new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.A));
+					return true;
+				});
+			}
+			finally
+			{
+				days.SetValue(null, oldDays);
+			}
+			watcher.Join(5000);
+			Assert.NotNull(about);
+			// the trial notice, in its red
+			int red = 0;
+			for (int y = 0; y < about.Height; y++)
+				for (int x = 0; x < about.Width; x++)
+					if (about.GetPixel(x, y).ToArgb() == System.Drawing.Color.FromArgb(214, 86, 86).ToArgb())
+						red++;
+			Assert.True(red > 10, "no trial notice in the About box");
+		}
+
+		[Fact]
 		public void AGaugeFromOutGaugeOpensInThePresenter()
 		{
 			Presenter presenter = PresenterHost.Presenter;
