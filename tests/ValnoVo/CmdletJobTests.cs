@@ -115,7 +115,8 @@ namespace ValnoVo.Tests.Cmdlets
 				using (Bitmap picture = MailTests.ImagePart(message.Data))
 				{
 					Assert.True(picture.Width > 100);
-					Assert.True(CmdletHost.Colours(picture) > 5);
+					// the bars of the data, in the series colour
+					Assert.True(CmdletHost.Count(picture, Color.FromArgb(31, 119, 180)) > 5000, "no bars in the mailed picture");
 				}
 			}
 		}
