@@ -133,6 +133,30 @@ namespace ValnoVo.PresenterTests
 			Assert.True(PresenterHost.OnUi(() => PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo is GaugeInfo));
 		}
 
+		[Fact(Skip = "a chart whose gallery is an extension's (the map) is saved with GALLERY None and the Map extension's CURRENTGALLERY False: the gadget comes back as a line chart (binary), the XML import throws IndexOutOfRange in GlobalAttributes.GetStoredGalleryType")]
+		public void AMapFromOutMapOpensInThePresenterWithTheRegionsOfItsSvg()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			// the application folder as installed (the build output, with its Maps folder)
+			typeof(Settings).GetField("appPath", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+				.SetValue(null, Path.GetDirectoryName(typeof(Settings).Assembly.Location));
+			string svg = Path.Combine(Path.GetTempPath(), group + ".svg");
+			File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 300 200\"><g>"
+				+ "<g id=\"a\"><path d=\"M10 10 H290 V90 H10 z\"/><text transform=\"matrix(1 0 0 1 150 50)\"><tspan x=\"0\" y=\"0\">a</tspan></text></g>"
+				+ "<g id=\"b\"><path d=\"M10 110 H290 V190 H10 z\"/><text transform=\"matrix(1 0 0 1 150 150)\"><tspan x=\"0\" y=\"0\">b</tspan></text></g>"
+				+ "</g></svg>");
+			PresenterHost.Run("Out-Map -Values Value -Label Name -Group " + group + " -MapSource '" + svg + "'", "a", 1, "b", 5);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.OnUi(() =>
+			{
+				ChartInfo info = (ChartInfo)PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo;
+				DravoTec.WinForms.Maps.Map map = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<DravoTec.WinForms.Maps.Map>(info.m_chart.Extensions));
+				return map != null && map.FindMapRegion("a") != null && map.FindMapRegion("b") != null;
+			})), "the gadget has no map of the SVG's regions");
+			File.Delete(svg);
+		}
+
 		[Fact]
 		public void TwoGadgetsOfAGroupShowAsPagesAndTheSlideShowPlaysAndPauses()
 		{
