@@ -96,7 +96,10 @@ namespace DravoTec.Wizard
 			drawInfo	= new CommandPaint();
 			drawInfo.brushBack	= Brushes.Transparent;
 
-			if(m_commands != null)
+			// The wizard keeps its pages for the next showing while the preview chart (and with
+			// it the commands' painter) is disposed when the dialog ends; until Init hands the
+			// next preview in, there is nothing to paint.
+			if(m_commands != null && !m_chart.IsDisposed)
 			{
 				flags	= CommandPaintFlags.Outline|CommandPaintFlags.Indent;
 				if(!this.Enabled)

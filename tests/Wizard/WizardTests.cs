@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.Designer.Tests;
@@ -27,6 +28,11 @@ namespace DravoTec.Wizard.Tests
 		/// </summary>
 		static string RunWizard(DesignedChart d, string smartTagItem, Action<Form, object> act)
 		{
+			return RunWizard(d, () => d.Host.Invoke(d.Chart, smartTagItem), act);
+		}
+
+		static string RunWizard(DesignedChart d, Action open, Action<Form, object> act)
+		{
 			string firstPage = null;
 			// Failures inside the wizard's message loop (a paint of its disabled preview chart in
 			// the middle of an import was one) are collected here instead of opening the runtime's
@@ -36,7 +42,7 @@ namespace DravoTec.Wizard.Tests
 			Application.ThreadException += onPaintFailure;
 			try
 			{
-				RunWizardCore(d, smartTagItem, act, ref firstPage);
+				RunWizardCore(open, act, ref firstPage);
 			}
 			finally
 			{
@@ -46,10 +52,10 @@ namespace DravoTec.Wizard.Tests
 			return firstPage;
 		}
 
-		static void RunWizardCore(DesignedChart d, string smartTagItem, Action<Form, object> act, ref string firstPage)
+		static void RunWizardCore(Action open, Action<Form, object> act, ref string firstPage)
 		{
 			string shown = null;
-			Modal.Run(() => d.Host.Invoke(d.Chart, smartTagItem), w =>
+			Modal.Run(open, w =>
 			{
 				if (w.TypeName != "Wizard")
 					return false;
@@ -142,6 +148,73 @@ namespace DravoTec.Wizard.Tests
 				Assert.Equal(1, d.Chart.Data.Series);
 				Assert.Equal(12.5, d.Chart.Data[0, 1]);
 				Assert.Equal("Feb", d.Chart.AxisX.Labels[1]);
+			}
+		}
+
+		/// <summary>Selects the list entry whose field of the given name holds the value.</summary>
+		static void Choose(ListBox list, string field, string value)
+		{
+			for (int i = 0; i < list.Items.Count; i++)
+				if (list.Items[i] != null && value.Equals(DesignedChart.Field(list.Items[i], field)))
+					list.SelectedIndex = i;
+		}
+
+		[Fact]
+		public void AutoFormatPagesSetThePaletteAndBorder()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				List<string> pages = new List<string>();
+				RunWizard(d, "AutoFormat", (wizard, colors) =>
+				{
+					Choose((ListBox)DesignedChart.Field(colors, "m_listPalettes"), "Name", "Nature.Sky");
+					object background = Next(wizard);
+					pages.Add(background.GetType().Name);
+					object borders = Next(wizard);
+					pages.Add(borders.GetType().Name);
+					((ListBox)DesignedChart.Field(borders, "m_listBorders")).SelectedIndex = 1;
+				});
+				Assert.Equal(new[] { "BackgroundPage", "BordersPage" }, pages);
+				Assert.Equal("Nature.Sky", d.Chart.Palette);
+				Assert.IsType<DravoTec.WinForms.Adornments.SimpleBorder>(d.Chart.Border);
+			}
+		}
+
+		[Fact]
+		public void LegendTitlesAndLabelsPagesSetTheChartsTitle()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				string next = null;
+				string page = RunWizard(d, "LegendTitlesLabels", (wizard, legends) =>
+				{
+					object titles = Next(wizard);
+					next = titles.GetType().Name;
+					((TextBox)DesignedChart.Field(titles, "m_titleText")).Text = "Quarterly sales";
+				});
+				Assert.Equal("LegendsPage", page);
+				Assert.Equal("TitlePage", next);
+				Assert.Contains(d.Chart.Titles.Cast<TitleDockable>(), t => t.Text == "Quarterly sales");
+			}
+		}
+
+		[Fact]
+		public void EditChartPageLetsTheChartBeEditedInPlace()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				bool enabled = false, personalize = true;
+				RunWizard(d, "EditChart", (wizard, page) =>
+				{
+					Chart preview = ((IWizardComponentPreview)DesignedChart.Field(wizard, "previewWizard")).Chart;
+					enabled = preview.Enabled;
+					personalize = preview.Personalize.Enabled;
+					// an edit on the preview, as the user makes it there
+					preview.Gallery = Gallery.Area;
+				});
+				Assert.True(enabled);
+				Assert.False(personalize);
+				Assert.Equal(Gallery.Area, d.Chart.Gallery);
 			}
 		}
 
