@@ -16,8 +16,9 @@ namespace ValnoVo {
 			return text;
 		}
 		object ISerializer.LoadStream(Stream fileStream) {                            
-			// The stream is copied to a temporary file and its result is returned in place of the
-			// stream.
+			// The stream is copied, from its start (the exporters leave it at its end), to a
+			// temporary file and its result is returned in place of the stream.
+			fileStream.Position = 0L;
 			return AppHelpers.SaveStreamToTempFile(fileStream);
 		}
 	}

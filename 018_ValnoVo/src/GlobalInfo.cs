@@ -1274,7 +1274,7 @@ namespace ValnoVo
                 current.WriteTo(m_dataHandler);
                 MemoryStream newStream = new MemoryStream();
                 m_currBaseInfo.ExportTemplate(null, newStream, SerializeFlags.DataOnly | SerializeFlags.FullSize);
-                current.CachedData = newStream.ToArray();
+                current.CachedData = m_dataHandler.LoadStream(newStream);
                 current.ApplyInfo(m_currBaseInfo, true);
                 m_currBaseInfo.Dirty = false;
             }

@@ -108,7 +108,7 @@ namespace ValnoVo
                             // still pointing m_currentPGF at the local path.
                             if (!m_ignoreLocal)
                                 System.IO.File.Copy(m_originalPGF, m_currentPGF, true);
-                            AddToPGFMRU(m_currentPGF);
+                            AddToPGFMRU(m_originalPGF);
                         }
                         m_dirty = false;
                         OnMultiUIChanged();

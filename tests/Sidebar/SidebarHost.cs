@@ -20,6 +20,9 @@ namespace ValnoVo.SidebarTests
 	internal static class SidebarHost
 	{
 		private static Form window;
+
+		/// <summary>The exceptions the UI thread's handlers threw.</summary>
+		internal static readonly List<Exception> Errors = new List<Exception>();
 		private static readonly object sync = new object();
 
 		internal static void Enter()
@@ -52,6 +55,9 @@ namespace ValnoVo.SidebarTests
 						ManualResetEvent ready = new ManualResetEvent(false);
 						Thread thread = new Thread(delegate()
 						{
+							// as a host does, an exception in a paint or event handler is kept and the
+							// window lives on (Errors)
+							Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
 							window = new Form();
 							window.BackColor = Color.FromArgb(40, 48, 64);
 							window.ClientSize = new Size(400, 400);

@@ -26,7 +26,7 @@ namespace ValnoVo.SidebarTests
 			gadget = SidebarHost.Create();
 			SidebarPresenter presenter = (SidebarPresenter)gadget.Presenter;
 			SidebarHost.OnUi(() => { presenter.OnDock(name); return true; });
-			SidebarHost.Run("Out-Chart -Sidebar " + name + " -Gallery Bar", "a", 10, "b", 50, "c", 30);
+			SidebarHost.Run("Out-Chart -Sidebar " + name + " -Name first -Gallery Bar", "a", 10, "b", 50, "c", 30);
 			Assert.True(SidebarHost.WaitFor(() => presenter.ItemsCount == 1 && presenter.GadgetIdentifier == "Chart"), "the chart did not reach the gadget");
 			return presenter;
 		}
@@ -71,6 +71,167 @@ namespace ValnoVo.SidebarTests
 				// the gadget paints the bars
 				Bitmap bitmap = SidebarHost.Paint(presenter, 130, 120);
 				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) > 2000);
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+	
+		[Fact]
+		public void TheGadgetResizesAndAnswersClicksAndFlyout()
+		{
+			SidebarHost.Enter();
+			ActiveGadget gadget;
+			SidebarPresenter presenter = GadgetWithChart(NewName(), out gadget);
+			try
+			{
+				// the flyout: the text of the bar under the mouse (the tallest, met first from the
+				// top), then the host's PostFlyout
+				string text = SidebarHost.OnUi(() =>
+				{
+					gadget.Refresh();
+					System.Windows.Forms.Application.DoEvents();
+					for (int y = 10; y < 120; y += 5)
+						for (int x = 10; x < 130; x += 5)
+						{
+							string t = presenter.Detect(x, y, true);
+							if (!string.IsNullOrEmpty(t))
+								return t;
+						}
+					return null;
+				});
+				Assert.Contains("50", text);
+				SidebarHost.OnUi(() => { presenter.PostFlyout(false); return true; });
+
+				int resized = 0;
+				gadget.GadgetResize += delegate { resized++; };
+				string before = SidebarHost.OnUi(() => presenter.UndockedSizeInfo);
+				SidebarHost.OnUi(() => { presenter.globalInfo.PredefinedSize = PredefinedSize.Medium; return true; });
+				Assert.Equal(1, resized);
+				Assert.NotEqual(before, SidebarHost.OnUi(() => presenter.UndockedSizeInfo));
+
+				// the play button of the strip (index 1) starts and stops the slide show
+				bool playing = presenter.IsPlaying;
+				Assert.Equal(1, SidebarHost.OnUi(() => presenter.GadgetMouseUp(42, 70)));
+				Assert.NotEqual(playing, presenter.IsPlaying);
+				Assert.Equal(-1, SidebarHost.OnUi(() => presenter.GadgetMouseMove(5, 5)));
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
+		public void TwoChartsMakeASlideShowThatMovesAndPlays()
+		{
+			SidebarHost.Enter();
+			string name = NewName();
+			ActiveGadget gadget;
+			SidebarPresenter presenter = GadgetWithChart(name, out gadget);
+			try
+			{
+				SidebarHost.Run("Out-Chart -Sidebar " + name + " -Name second -Gallery Lines", "a", 1, "b", 2);
+				Assert.True(SidebarHost.WaitFor(() => presenter.ItemsCount == 2), "the second chart did not join");
+				Assert.True(presenter.IsGadgetGroup);
+				// the new chart shows; moving on from the last wraps to the first
+				Assert.Equal(1, presenter.CurrentIndex);
+				Assert.Equal(0, SidebarHost.OnUi(() => presenter.MoveCurrent(1)));
+				Assert.Equal(0, presenter.CurrentIndex);
+				// the group's strip sits at the bottom (24 px); its previous button goes back (from
+				// the first to the last)
+				int strip = int.Parse(presenter.RequiredHeight.Replace("px", "")) - 20;
+				Assert.Equal(0, SidebarHost.OnUi(() => presenter.GadgetMouseUp(20, strip)));
+				Assert.Equal(1, presenter.CurrentIndex);
+				presenter.SlideShowSeconds = 7;
+				Assert.Equal(7, presenter.SlideShowSeconds);
+				SidebarHost.OnUi(() => { presenter.PlayPause(); return true; });
+				Assert.True(presenter.IsPlaying);
+				SidebarHost.OnUi(() => { presenter.PlayPause(); return true; });
+				Assert.False(presenter.IsPlaying);
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
+		public void ASavedGadgetLoadsInANewGadgetAndIsARecentFile()
+		{
+			SidebarHost.Enter();
+			ActiveGadget gadget, second = null;
+			SidebarPresenter presenter = GadgetWithChart(NewName(), out gadget);
+			string file = Path.Combine(Path.GetTempPath(), NewName() + ".pgf");
+			try
+			{
+				presenter.OnModified();
+				string local = SidebarHost.OnUi(() => presenter.GetPersistentName());
+				Assert.True(File.Exists(local));
+				File.Copy(local, file);
+
+				second = SidebarHost.Create();
+				SidebarPresenter loaded = (SidebarPresenter)second.Presenter;
+				SidebarHost.OnUi(() => { loaded.OnDock(NewName()); return loaded.LoadPersistentName(null, file, true); });
+				Assert.Equal(1, loaded.ItemsCount);
+				Assert.Equal("Chart", loaded.GadgetIdentifier);
+				Assert.Equal(file, loaded.OriginalFile);
+				Assert.NotEqual(file, loaded.CurrentFile);
+				Assert.Equal(GadgetNameMode.Named, loaded.NameMode);
+				Assert.Equal(file, SidebarHost.OnUi(() => loaded.FilesMRU(0)));
+				Bitmap bitmap = SidebarHost.Paint(loaded, 130, 120);
+				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) > 2000);
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				if (second != null)
+					SidebarHost.Close(second);
+				File.Delete(file);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
+		public void TheSettingsOpenTheDesignerOnTheGadget()
+		{
+			SidebarHost.Enter();
+			string name = NewName();
+			ActiveGadget gadget;
+			SidebarPresenter presenter = GadgetWithChart(name, out gadget);
+			try
+			{
+				string seen = SidebarHost.OnUi(() =>
+				{
+					string title = null;
+					System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+					timer.Interval = 500;
+					// closes the dialogs from the top: the designer's first-gadget prompt, then the designer
+					timer.Tick += delegate
+					{
+						System.Windows.Forms.Form top = null;
+						foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms)
+						{
+							if (f is ValnoVo.Configuration.GadgetDesignerForm)
+								title = f.Text;
+							if (f.Modal)
+								top = f;
+						}
+						if (top != null)
+							top.Close();
+					};
+					timer.Start();
+					presenter.ShowConfig(name, null);
+					timer.Stop();
+					return title;
+				});
+				Assert.Equal(name, seen);
+				// the chart is back in the gadget afterwards
+				Assert.Equal(1, presenter.ItemsCount);
 			}
 			finally
 			{
