@@ -40,6 +40,9 @@ namespace ValnoVo.SidebarTests
 		private static void SetState(string error)
 		{
 			RuntimeHelpers.RunClassConstructor(typeof(SidebarPresenter).TypeHandle);
+			// the install folder the registry names (PathName), here the build output
+			if (Settings.AppPath == null)
+				Settings.Load(System.IO.Path.GetDirectoryName(typeof(SidebarPresenter).Assembly.Location), 0);
 			typeof(SidebarPresenter).GetField("m_assemblyState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, error);
 		}
 
