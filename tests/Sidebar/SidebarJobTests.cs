@@ -182,6 +182,13 @@ namespace ValnoVo.SidebarTests
 				Assert.Equal(file, loaded.OriginalFile);
 				Assert.NotEqual(file, loaded.CurrentFile);
 				Assert.Equal(GadgetNameMode.Named, loaded.NameMode);
+				// the loaded file changed the mask: its URL once (a transparent chart's mask is the
+				// PNG the painter made of it), then "" until the next change
+				string mask = SidebarHost.OnUi(() => loaded.MaskUrl);
+				Assert.StartsWith("url('file://", mask);
+				using (Image image = Image.FromFile(mask.Substring(12, mask.Length - 14)))
+					Assert.Equal(130, image.Width);
+				Assert.Equal("", SidebarHost.OnUi(() => loaded.MaskUrl));
 				Assert.Equal(file, SidebarHost.OnUi(() => loaded.FilesMRU(0)));
 				Bitmap bitmap = SidebarHost.Paint(loaded, 130, 120);
 				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) > 2000);
