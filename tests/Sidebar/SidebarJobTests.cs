@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Linq;
 using ValnoVo.Commands;
 using Xunit;
 
@@ -41,13 +40,14 @@ namespace ValnoVo.SidebarTests
 				SidebarPresenter presenter = (SidebarPresenter)gadget.Presenter;
 				SidebarHost.OnUi(() => { presenter.ShowEmpty(); return true; });
 				Bitmap bitmap = SidebarHost.Paint(presenter, 130, 120);
-				// the message is drawn in white on the sidebar's colour
+				// the message alone is drawn, in white, on the sidebar's colour (no chart fills it)
 				int white = 0;
 				for (int x = 0; x < bitmap.Width; x++)
 					for (int y = 0; y < bitmap.Height; y++)
 						if (bitmap.GetPixel(x, y).GetBrightness() > 0.9f)
 							white++;
 				Assert.True(white > 50, "no message painted: " + white);
+				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) < 130 * 120 / 4);
 				Assert.Equal(0, presenter.ItemsCount);
 			}
 			finally
