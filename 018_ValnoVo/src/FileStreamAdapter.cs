@@ -4,6 +4,9 @@ using DravoTec.WinForms;
 namespace ValnoVo {
 	class FileStreamAdapter : ISerializer {
 		Stream ISerializer.ReadStream(object path) {
+			// No file is no stream (as ByteArrayStreamSource answers; SavePGF then exports the item).
+			if (path == null)
+				return null;
 			return File.OpenRead((string)path);
 		}
 		/// <summary>

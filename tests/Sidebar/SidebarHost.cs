@@ -124,6 +124,35 @@ namespace ValnoVo.SidebarTests
 			});
 		}
 
+		/// <summary>Runs show (which opens modal windows) on the UI thread while a timer closes the
+		/// topmost modal window each half second; returns the last of what look said of a window.</summary>
+		internal static string ShowModal(Action show, Func<Form, string> look)
+		{
+			return OnUi(() =>
+			{
+				string seen = null;
+				using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+				{
+					timer.Interval = 500;
+					timer.Tick += delegate
+					{
+						Form top = null;
+						foreach (Form f in Application.OpenForms)
+						{
+							seen = look(f) ?? seen;
+							if (f.Modal)
+								top = f;
+						}
+						if (top != null)
+							top.Close();
+					};
+					timer.Start();
+					show();
+				}
+				return seen;
+			});
+		}
+
 		internal static int CountNot(Bitmap bitmap, Color background)
 		{
 			int n = 0;

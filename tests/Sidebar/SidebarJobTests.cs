@@ -212,33 +212,38 @@ namespace ValnoVo.SidebarTests
 			SidebarPresenter presenter = GadgetWithChart(name, out gadget);
 			try
 			{
-				string seen = SidebarHost.OnUi(() =>
-				{
-					string title = null;
-					System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-					timer.Interval = 500;
-					// closes the dialogs from the top: the designer's first-gadget prompt, then the designer
-					timer.Tick += delegate
-					{
-						System.Windows.Forms.Form top = null;
-						foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms)
-						{
-							if (f is ValnoVo.Configuration.GadgetDesignerForm)
-								title = f.Text;
-							if (f.Modal)
-								top = f;
-						}
-						if (top != null)
-							top.Close();
-					};
-					timer.Start();
-					presenter.ShowConfig(name, null);
-					timer.Stop();
-					return title;
-				});
+				// the designer's first-gadget prompt comes first, then the designer
+				string seen = SidebarHost.ShowModal(() => presenter.ShowConfig(name, null),
+					f => f is ValnoVo.Configuration.GadgetDesignerForm ? f.Text : null);
 				Assert.Equal(name, seen);
 				// the chart is back in the gadget afterwards
 				Assert.Equal(1, presenter.ItemsCount);
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+			[Fact]
+		public void TheDesktopViewOpensTheChartInAFixedSizeWindow()
+		{
+			SidebarHost.Enter();
+			ActiveGadget gadget;
+			SidebarPresenter presenter = GadgetWithChart(NewName(), out gadget);
+			try
+			{
+				string seen = SidebarHost.ShowModal(() => presenter.OpenDesktop(), f =>
+				{
+					ChartForm form = f as ChartForm;
+					if (form == null || !form.Modal)
+						return null;
+					return form.FormBorderStyle + " " + (form.GetGlobalInfo().m_currBaseInfo.m_control.Parent == form);
+				});
+				Assert.Equal("FixedSingle True", seen);
+				// the chart is back in the gadget afterwards
+				Bitmap bitmap = SidebarHost.Paint(presenter, 130, 120);
+				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) > 2000);
 			}
 			finally
 			{
