@@ -6,7 +6,9 @@
 //
 //   ValnoVo.SidebarHost [--name GADGET] [--file GADGET.pgf] [--png OUT.png] [--settings] [--exit]
 //
-// --png paints the gadget into OUT.png; --settings opens the gadget's designer (ShowConfig);
+// The window holds the control (the undocked, interactive gadget: a chart control of Large size)
+// and below it the docked sidebar's picture of the gadget, which the presenter paints
+// (PaintGadget). --png saves that picture to OUT.png; --settings opens the gadget's designer (ShowConfig);
 // --exit closes the window after the calls, otherwise it stays until closed. While it is open,
 // `Out-Chart -Sidebar GADGET` sends a chart to it.
 using System;
@@ -38,6 +40,19 @@ static class Program
         Console.WriteLine("{0} := {1}", name, value);
     }
 
+    static Bitmap Paint(Size size, Color back)
+    {
+        Bitmap bitmap = new Bitmap(size.Width, size.Height);
+        using (Graphics g = Graphics.FromImage(bitmap))
+        {
+            g.Clear(back);
+            IntPtr hdc = g.GetHdc();
+            Call("PaintGadget", hdc, 0, 0, size.Width, size.Height, 5);
+            g.ReleaseHdc(hdc);
+        }
+        return bitmap;
+    }
+
     [STAThread]
     static void Main(string[] args)
     {
@@ -62,7 +77,7 @@ static class Program
         Form sidebar = new Form();
         sidebar.Text = "Sidebar";
         sidebar.BackColor = Color.FromArgb(40, 48, 64);
-        sidebar.ClientSize = new Size(160, 200);
+        sidebar.ClientSize = new Size(160, 280);
 
         // The HTML gadget's <object classid=...>: the control creates the presenter.
         ActiveGadget gadget = new ActiveGadget();
@@ -70,8 +85,13 @@ static class Program
         gadget.Location = new Point(15, 10);
         gadget.Size = new Size(130, 120);
         sidebar.Controls.Add(gadget);
+        // the docked sidebar's picture of the gadget, painted by the presenter (PaintGadget)
+        PictureBox docked = new PictureBox();
+        docked.Location = new Point(15, 150);
+        docked.Size = new Size(130, 120);
+        sidebar.Controls.Add(docked);
         presenter.GetType().GetEvent("GadgetDirty").AddEventHandler(presenter,
-            new EventHandler(delegate { gadget.Invalidate(true); }));
+            new EventHandler(delegate { gadget.Invalidate(true); docked.Image = Paint(docked.Size, sidebar.BackColor); }));
         gadget.GadgetResize += delegate { Console.WriteLine("GadgetResize"); };
 
         sidebar.Load += delegate
@@ -89,17 +109,10 @@ static class Program
             string height = (string)Call("RequiredHeight");
             gadget.Height = int.Parse(height.Replace("px", ""));
 
-            // paint, as ActiveGadget.OnPaint does it, into a bitmap
-            Bitmap bitmap = new Bitmap(gadget.Width, gadget.Height);
-            using (Graphics g = Graphics.FromImage(bitmap))
-            {
-                g.Clear(sidebar.BackColor);
-                IntPtr hdc = g.GetHdc();
-                Call("PaintGadget", hdc, 0, 0, gadget.Width, gadget.Height, 5);
-                g.ReleaseHdc(hdc);
-            }
+            // paint, as ActiveGadget.OnPaint does it, into the docked picture
+            docked.Image = Paint(docked.Size, sidebar.BackColor);
             if (png != null)
-                bitmap.Save(png, ImageFormat.Png);
+                docked.Image.Save(png, ImageFormat.Png);
 
             // mouse: over and on the strip's buttons (previous, play, next), then out
             Call("GadgetMouseMove", 20, 70);
@@ -120,11 +133,14 @@ static class Program
             Call("GadgetName");
             Set("SlideShowSeconds", 5);
             Call("FilesMRUCount");
-            if (settings)
-                Call("ShowConfig", Call("GadgetName"), Call("CurrentFile"));
-            // the gadget's file the sidebar keeps in its settings (none while nothing is loaded)
+            // the designer and the gadget's file the sidebar keeps in its settings, once a chart
+            // is loaded
             if ((int)Call("ItemsCount") > 0)
+            {
+                if (settings)
+                    Call("ShowConfig", Call("GadgetName"), Call("CurrentFile"));
                 Call("GetPersistentName");
+            }
 
             if (exit)
                 sidebar.BeginInvoke(new MethodInvoker(sidebar.Close));
