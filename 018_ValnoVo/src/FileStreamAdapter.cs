@@ -4,6 +4,9 @@ using DravoTec.WinForms;
 namespace ValnoVo {
 	class FileStreamAdapter : ISerializer {
 		Stream ISerializer.ReadStream(object path) {
+			// No file is no stream (as ByteArrayStreamSource answers; SavePGF then exports the item).
+			if (path == null)
+				return null;
 			return File.OpenRead((string)path);
 		}
 		/// <summary>
@@ -16,8 +19,9 @@ namespace ValnoVo {
 			return text;
 		}
 		object ISerializer.LoadStream(Stream fileStream) {                            
-			// The stream is copied to a temporary file and its result is returned in place of the
-			// stream.
+			// The stream is copied, from its start (the exporters leave it at its end), to a
+			// temporary file and its result is returned in place of the stream.
+			fileStream.Position = 0L;
 			return AppHelpers.SaveStreamToTempFile(fileStream);
 		}
 	}

@@ -20,6 +20,9 @@ namespace ValnoVo.SidebarTests
 	internal static class SidebarHost
 	{
 		private static Form window;
+
+		/// <summary>The exceptions the UI thread's handlers threw.</summary>
+		internal static readonly List<Exception> Errors = new List<Exception>();
 		private static readonly object sync = new object();
 
 		internal static void Enter()
@@ -37,6 +40,9 @@ namespace ValnoVo.SidebarTests
 		private static void SetState(string error)
 		{
 			RuntimeHelpers.RunClassConstructor(typeof(SidebarPresenter).TypeHandle);
+			// the install folder the registry names (PathName), here the build output
+			if (Settings.AppPath == null)
+				Settings.Load(System.IO.Path.GetDirectoryName(typeof(SidebarPresenter).Assembly.Location), 0);
 			typeof(SidebarPresenter).GetField("m_assemblyState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, error);
 		}
 
@@ -52,6 +58,9 @@ namespace ValnoVo.SidebarTests
 						ManualResetEvent ready = new ManualResetEvent(false);
 						Thread thread = new Thread(delegate()
 						{
+							// as a host does, an exception in a paint or event handler is kept and the
+							// window lives on (Errors)
+							Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
 							window = new Form();
 							window.BackColor = Color.FromArgb(40, 48, 64);
 							window.ClientSize = new Size(400, 400);
@@ -112,6 +121,35 @@ namespace ValnoVo.SidebarTests
 					g.ReleaseHdc(hdc);
 				}
 				return bitmap;
+			});
+		}
+
+		/// <summary>Runs show (which opens modal windows) on the UI thread while a timer closes the
+		/// topmost modal window each half second; returns the last of what look said of a window.</summary>
+		internal static string ShowModal(Action show, Func<Form, string> look)
+		{
+			return OnUi(() =>
+			{
+				string seen = null;
+				using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+				{
+					timer.Interval = 500;
+					timer.Tick += delegate
+					{
+						Form top = null;
+						foreach (Form f in Application.OpenForms)
+						{
+							seen = look(f) ?? seen;
+							if (f.Modal)
+								top = f;
+						}
+						if (top != null)
+							top.Close();
+					};
+					timer.Start();
+					show();
+				}
+				return seen;
 			});
 		}
 

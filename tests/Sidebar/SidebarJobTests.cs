@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Linq;
 using ValnoVo.Commands;
 using Xunit;
 
@@ -26,7 +25,7 @@ namespace ValnoVo.SidebarTests
 			gadget = SidebarHost.Create();
 			SidebarPresenter presenter = (SidebarPresenter)gadget.Presenter;
 			SidebarHost.OnUi(() => { presenter.OnDock(name); return true; });
-			SidebarHost.Run("Out-Chart -Sidebar " + name + " -Gallery Bar", "a", 10, "b", 50, "c", 30);
+			SidebarHost.Run("Out-Chart -Sidebar " + name + " -Name first -Gallery Bar", "a", 10, "b", 50, "c", 30);
 			Assert.True(SidebarHost.WaitFor(() => presenter.ItemsCount == 1 && presenter.GadgetIdentifier == "Chart"), "the chart did not reach the gadget");
 			return presenter;
 		}
@@ -41,13 +40,14 @@ namespace ValnoVo.SidebarTests
 				SidebarPresenter presenter = (SidebarPresenter)gadget.Presenter;
 				SidebarHost.OnUi(() => { presenter.ShowEmpty(); return true; });
 				Bitmap bitmap = SidebarHost.Paint(presenter, 130, 120);
-				// the message is drawn in white on the sidebar's colour
+				// the message alone is drawn, in white, on the sidebar's colour (no chart fills it)
 				int white = 0;
 				for (int x = 0; x < bitmap.Width; x++)
 					for (int y = 0; y < bitmap.Height; y++)
 						if (bitmap.GetPixel(x, y).GetBrightness() > 0.9f)
 							white++;
 				Assert.True(white > 50, "no message painted: " + white);
+				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) < 130 * 120 / 4);
 				Assert.Equal(0, presenter.ItemsCount);
 			}
 			finally
@@ -69,6 +69,179 @@ namespace ValnoVo.SidebarTests
 				string[] names = BaseCommand.TabCompletion("Out-Chart", "Out-Chart -Sidebar ", "");
 				Assert.Contains(name, names);
 				// the gadget paints the bars
+				Bitmap bitmap = SidebarHost.Paint(presenter, 130, 120);
+				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) > 2000);
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+	
+		[Fact]
+		public void TheGadgetResizesAndAnswersClicksAndFlyout()
+		{
+			SidebarHost.Enter();
+			ActiveGadget gadget;
+			SidebarPresenter presenter = GadgetWithChart(NewName(), out gadget);
+			try
+			{
+				// the flyout: the text of the bar under the mouse (the tallest, met first from the
+				// top), then the host's PostFlyout
+				string text = SidebarHost.OnUi(() =>
+				{
+					gadget.Refresh();
+					System.Windows.Forms.Application.DoEvents();
+					for (int y = 10; y < 120; y += 5)
+						for (int x = 10; x < 130; x += 5)
+						{
+							string t = presenter.Detect(x, y, true);
+							if (!string.IsNullOrEmpty(t))
+								return t;
+						}
+					return null;
+				});
+				Assert.Contains("50", text);
+				SidebarHost.OnUi(() => { presenter.PostFlyout(false); return true; });
+
+				int resized = 0;
+				gadget.GadgetResize += delegate { resized++; };
+				string before = SidebarHost.OnUi(() => presenter.UndockedSizeInfo);
+				SidebarHost.OnUi(() => { presenter.globalInfo.PredefinedSize = PredefinedSize.Medium; return true; });
+				Assert.Equal(1, resized);
+				Assert.NotEqual(before, SidebarHost.OnUi(() => presenter.UndockedSizeInfo));
+
+				// the play button of the strip (index 1) starts and stops the slide show
+				bool playing = presenter.IsPlaying;
+				Assert.Equal(1, SidebarHost.OnUi(() => presenter.GadgetMouseUp(42, 70)));
+				Assert.NotEqual(playing, presenter.IsPlaying);
+				Assert.Equal(-1, SidebarHost.OnUi(() => presenter.GadgetMouseMove(5, 5)));
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
+		public void TwoChartsMakeASlideShowThatMovesAndPlays()
+		{
+			SidebarHost.Enter();
+			string name = NewName();
+			ActiveGadget gadget;
+			SidebarPresenter presenter = GadgetWithChart(name, out gadget);
+			try
+			{
+				SidebarHost.Run("Out-Chart -Sidebar " + name + " -Name second -Gallery Lines", "a", 1, "b", 2);
+				Assert.True(SidebarHost.WaitFor(() => presenter.ItemsCount == 2), "the second chart did not join");
+				Assert.True(presenter.IsGadgetGroup);
+				// the new chart shows; moving on from the last wraps to the first
+				Assert.Equal(1, presenter.CurrentIndex);
+				Assert.Equal(0, SidebarHost.OnUi(() => presenter.MoveCurrent(1)));
+				Assert.Equal(0, presenter.CurrentIndex);
+				// the group's strip sits at the bottom (24 px); its previous button goes back (from
+				// the first to the last)
+				int strip = int.Parse(presenter.RequiredHeight.Replace("px", "")) - 20;
+				Assert.Equal(0, SidebarHost.OnUi(() => presenter.GadgetMouseUp(20, strip)));
+				Assert.Equal(1, presenter.CurrentIndex);
+				presenter.SlideShowSeconds = 7;
+				Assert.Equal(7, presenter.SlideShowSeconds);
+				SidebarHost.OnUi(() => { presenter.PlayPause(); return true; });
+				Assert.True(presenter.IsPlaying);
+				SidebarHost.OnUi(() => { presenter.PlayPause(); return true; });
+				Assert.False(presenter.IsPlaying);
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
+		public void ASavedGadgetLoadsInANewGadgetAndIsARecentFile()
+		{
+			SidebarHost.Enter();
+			ActiveGadget gadget, second = null;
+			SidebarPresenter presenter = GadgetWithChart(NewName(), out gadget);
+			string file = Path.Combine(Path.GetTempPath(), NewName() + ".pgf");
+			try
+			{
+				presenter.OnModified();
+				string local = SidebarHost.OnUi(() => presenter.GetPersistentName());
+				Assert.True(File.Exists(local));
+				File.Copy(local, file);
+
+				second = SidebarHost.Create();
+				SidebarPresenter loaded = (SidebarPresenter)second.Presenter;
+				SidebarHost.OnUi(() => { loaded.OnDock(NewName()); return loaded.LoadPersistentName(null, file, true); });
+				Assert.Equal(1, loaded.ItemsCount);
+				Assert.Equal("Chart", loaded.GadgetIdentifier);
+				Assert.Equal(file, loaded.OriginalFile);
+				Assert.NotEqual(file, loaded.CurrentFile);
+				Assert.Equal(GadgetNameMode.Named, loaded.NameMode);
+				// the loaded file changed the mask: its URL once (a transparent chart's mask is the
+				// PNG the painter made of it), then "" until the next change
+				string mask = SidebarHost.OnUi(() => loaded.MaskUrl);
+				Assert.StartsWith("url('file://", mask);
+				using (Image image = Image.FromFile(mask.Substring(12, mask.Length - 14)))
+					Assert.Equal(130, image.Width);
+				Assert.Equal("", SidebarHost.OnUi(() => loaded.MaskUrl));
+				Assert.Equal(file, SidebarHost.OnUi(() => loaded.FilesMRU(0)));
+				Bitmap bitmap = SidebarHost.Paint(loaded, 130, 120);
+				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) > 2000);
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				if (second != null)
+					SidebarHost.Close(second);
+				File.Delete(file);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
+		public void TheSettingsOpenTheDesignerOnTheGadget()
+		{
+			SidebarHost.Enter();
+			string name = NewName();
+			ActiveGadget gadget;
+			SidebarPresenter presenter = GadgetWithChart(name, out gadget);
+			try
+			{
+				// the designer's first-gadget prompt comes first, then the designer
+				string seen = SidebarHost.ShowModal(() => presenter.ShowConfig(name, null),
+					f => f is ValnoVo.Configuration.GadgetDesignerForm ? f.Text : null);
+				Assert.Equal(name, seen);
+				// the chart is back in the gadget afterwards
+				Assert.Equal(1, presenter.ItemsCount);
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+			[Fact]
+		public void TheDesktopViewOpensTheChartInAFixedSizeWindow()
+		{
+			SidebarHost.Enter();
+			ActiveGadget gadget;
+			SidebarPresenter presenter = GadgetWithChart(NewName(), out gadget);
+			try
+			{
+				string seen = SidebarHost.ShowModal(() => presenter.OpenDesktop(), f =>
+				{
+					ChartForm form = f as ChartForm;
+					if (form == null || !form.Modal)
+						return null;
+					return form.FormBorderStyle + " " + (form.GetGlobalInfo().m_currBaseInfo.m_control.Parent == form);
+				});
+				Assert.Equal("FixedSingle True", seen);
+				// the chart is back in the gadget afterwards
 				Bitmap bitmap = SidebarHost.Paint(presenter, 130, 120);
 				Assert.True(SidebarHost.CountNot(bitmap, Color.FromArgb(40, 48, 64)) > 2000);
 			}
