@@ -220,13 +220,18 @@ SLOTS = {1: (0, 0), 2: (8, 0), 3: (16, 0), 4: (0, 8), 5: (16, 8), 6: (0, 16), 7:
 # Slots 9..26 (docked bar edges, inner rectangle pieces, outer corners) are one transparent
 # pixel from the middle of the bitmap: they exist but draw nothing.
 EMPTY_SLOTS = range(9, 27)
+# Rounded kinds paint the outside of their corners in the page colour (ExternalCorners): slots
+# 23..26 of the mask table are 3x3 tiles below the frame tiles, white outside the rounding (the
+# painter tints them with the external colour), black (transparent) elsewhere.
+EXTERNAL_CORNERS = 0x80
+CORNER_SLOTS = {23: (0, 24), 24: (3, 24), 25: (6, 24), 26: (9, 24)}
 
 def rects(r):
     return struct.pack('<iiii', *r)
 
 def border_file(name, rounded):
     d = bytearray()
-    d += s7('0')                       # PainterFlags: none
+    d += s7(str(EXTERNAL_CORNERS) if rounded else '0')  # PainterFlags
     d += s7(name) + s7(name)           # Name, Caption
     d += rects((0, 0, 0, 0))           # OuterRect: no margin fill
     d += rects((TILE, TILE, TILE, TILE))  # InnerRect: client inset by the frame
@@ -241,13 +246,16 @@ def border_file(name, rounded):
     d += struct.pack('<i', 0)          # Segments: none
     d += rects((0, 0, 0, 0))           # MarginRect
     d += struct.pack('<i', 0)          # Items: none
-    for _ in range(2):                 # tile tables of ImgBorder.bmp and ImgMask.bmp
+    for mask in (False, True):         # tile tables of ImgBorder.bmp and ImgMask.bmp
         d += struct.pack('<ii', 27, len(SLOTS) + len(EMPTY_SLOTS))
         for slot in sorted(SLOTS):
             x, y = SLOTS[slot]
             d += struct.pack('<i', slot) + rects((x, y, TILE, TILE))
         for slot in EMPTY_SLOTS:
-            d += struct.pack('<i', slot) + rects((12, 12, 1, 1))
+            if mask and rounded and slot in CORNER_SLOTS:
+                d += struct.pack('<i', slot) + rects(CORNER_SLOTS[slot] + (3, 3))
+            else:
+                d += struct.pack('<i', slot) + rects((12, 12, 1, 1))
     return base64.b64encode(bytes(d)).decode('ascii')
 
 def border_image(rounded):
@@ -263,8 +271,20 @@ def border_image(rounded):
     return png(24, 24, pixel)
 
 def mask_image():
-    # All black: ImgMask is made transparent on black, so no tinted layer shows.
-    return png(24, 24, lambda x, y: (0, 0, 0, 255))
+    # Black: ImgMask is made transparent on black, so no tinted layer shows under the frame.
+    # Below the frame tiles, the four outer corner tiles (CORNER_SLOTS) are white outside the
+    # rounding the border image cuts (cx + cy < 2, as in border_image).
+    def pixel(x, y):
+        if y >= 24 and x < 12:
+            cx, cy = x % 3, y - 24
+            if (x // 3) in (1, 3):
+                cx = 2 - cx
+            if (x // 3) in (2, 3):
+                cy = 2 - cy
+            if cx + cy < 2:
+                return (255, 255, 255, 255)
+        return (0, 0, 0, 255)
+    return png(24, 27, pixel)
 
 BORDER_FOLDERS = {
     'Embed': ['Embed'], 'Emboss': ['Emboss'],

@@ -28,6 +28,22 @@ namespace DravoTec.WinForms.Tests.Core
 		}
 
 		[Fact]
+		public void TheDefaultRoundedBorderFillsItsCornersWithThePageColour()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 3, 5, 2, 6 });
+				host.Chart.Parent.BackColor = Color.LightGreen;
+				using (Bitmap bitmap = host.Render())
+				{
+					Assert.True(Pixels.Near(bitmap.GetPixel(0, 0), Color.LightGreen, 3), "top left: " + bitmap.GetPixel(0, 0));
+					Assert.True(Pixels.Near(bitmap.GetPixel(bitmap.Width - 1, bitmap.Height - 1), Color.LightGreen, 3), "bottom right");
+					Assert.Equal(255, bitmap.GetPixel(bitmap.Width - 1, 0).A);
+				}
+			}
+		}
+
+		[Fact]
 		public void BackColorAndPlotAreaColorFillTheirAreas()
 		{
 			Color back = Color.FromArgb(250, 240, 170);
