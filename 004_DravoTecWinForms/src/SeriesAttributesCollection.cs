@@ -309,16 +309,18 @@ namespace DravoTec.WinForms
 			// On rotated charts that are stacked or horizontal, the legend order is flipped so
 			// that it matches how the series are drawn.
 			if (isRotated && (paintInfo.m_attributesThis.stacked != 0 || paintInfo.m_scaleInfo.m_bHorizontal)) reverse = !reverse;
+			// The items run over the series just synced with the data: the scales may not have
+			// been recalculated yet when the legend paints in its own window.
 			if (reverse)
 			{
-				paintInfo.m_firstSeries = paintInfo.m_scaleInfo.m_seriesCount-1;
+				paintInfo.m_firstSeries = Count-1;
 				paintInfo.m_lastSeries = 0;
 				paintInfo.m_seriesSign = -1;
 			} 
 			else 
 			{
 				paintInfo.m_firstSeries = 0;
-				paintInfo.m_lastSeries = paintInfo.m_scaleInfo.m_seriesCount-1;
+				paintInfo.m_lastSeries = Count-1;
 				paintInfo.m_seriesSign = 1;
 			}
 			// The cursor starts one step before the first series, because NextText advances it

@@ -125,5 +125,31 @@ namespace DravoTec.WinForms.Tests.Core
 				}
 			}
 		}
+
+		[Fact]
+		public void FewerSeriesSetAfterTheFormShowsPaintWithoutAnError()
+		{
+			Exception error = null;
+			System.Threading.ThreadExceptionEventHandler handler = (sender, e) => error = e.Exception;
+			System.Windows.Forms.Application.ThreadException += handler;
+			try
+			{
+				using (CoreChartHost host = new CoreChartHost())
+				{
+					// The new chart shows three series of its own; the program gives it one.
+					host.SetData(new double[] { 3, 5, 4 });
+					for (int i = 0; i < 5; i++)
+					{
+						System.Windows.Forms.Application.DoEvents();
+						System.Threading.Thread.Sleep(20);
+					}
+				}
+			}
+			finally
+			{
+				System.Windows.Forms.Application.ThreadException -= handler;
+			}
+			Assert.Null(error);
+		}
 	}
 }
