@@ -88,7 +88,8 @@ namespace DravoTec.WinForms
 				g.IntersectClip(new Rectangle(Point.Empty, bounds.Size));
 				IGraphicsEx gx = new GraphicsEx(g);
 				Rectangle rect = new Rectangle(Point.Empty, bounds.Size);
-				PaintBar paintBar = PaintBar.Frame | PaintBar.Content | PaintBar.Area | PaintBar.HighQuality | PaintBar.Export;
+				// Absolute coordinates (Offset), as in PaintChart.
+				PaintBar paintBar = PaintBar.Frame | PaintBar.Content | PaintBar.Area | PaintBar.HighQuality | PaintBar.Export | PaintBar.Offset;
 				if ((style & PaintStyles.Background) != 0)
 					paintBar |= PaintBar.Back | PaintBar.Background | PaintBar.Border;
 				LayoutFlag layoutPaint, layoutReset;

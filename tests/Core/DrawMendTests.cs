@@ -28,6 +28,23 @@ namespace DravoTec.WinForms.Tests.Core
 		}
 
 		[Fact]
+		public void PaintIntoAGraphicsRunsOneGradientUnderThePlot()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 3, 5, 2, 6 });
+				host.Chart.LegendBox.Visible = false;
+				using (Bitmap bitmap = new Bitmap(420, 320))
+				{
+					using (Graphics g = Graphics.FromImage(bitmap))
+						host.Chart.Paint(g, new Rectangle(10, 10, 400, 300), PaintStyles.Background);
+					for (int y = 300; y < 307; y++)
+						Assert.True(Pixels.Near(bitmap.GetPixel(13, y), bitmap.GetPixel(210, y), 3), "row " + y);
+				}
+			}
+		}
+
+		[Fact]
 		public void TheDefaultRoundedBorderFillsItsCornersWithThePageColour()
 		{
 			using (CoreChartHost host = new CoreChartHost())
