@@ -28,6 +28,39 @@ namespace DravoTec.WinForms.Tests.Core
 		}
 
 		[Fact]
+		public void PaintIntoAGraphicsRunsOneGradientUnderThePlot()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 3, 5, 2, 6 });
+				host.Chart.LegendBox.Visible = false;
+				using (Bitmap bitmap = new Bitmap(420, 320))
+				{
+					using (Graphics g = Graphics.FromImage(bitmap))
+						host.Chart.Paint(g, new Rectangle(10, 10, 400, 300), PaintStyles.Background);
+					for (int y = 300; y < 307; y++)
+						Assert.True(Pixels.Near(bitmap.GetPixel(13, y), bitmap.GetPixel(210, y), 3), "row " + y);
+				}
+			}
+		}
+
+		[Fact]
+		public void TheDefaultRoundedBorderFillsItsCornersWithThePageColour()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 3, 5, 2, 6 });
+				host.Chart.Parent.BackColor = Color.LightGreen;
+				using (Bitmap bitmap = host.Render())
+				{
+					Assert.True(Pixels.Near(bitmap.GetPixel(0, 0), Color.LightGreen, 3), "top left: " + bitmap.GetPixel(0, 0));
+					Assert.True(Pixels.Near(bitmap.GetPixel(bitmap.Width - 1, bitmap.Height - 1), Color.LightGreen, 3), "bottom right");
+					Assert.Equal(255, bitmap.GetPixel(bitmap.Width - 1, 0).A);
+				}
+			}
+		}
+
+		[Fact]
 		public void BackColorAndPlotAreaColorFillTheirAreas()
 		{
 			Color back = Color.FromArgb(250, 240, 170);
@@ -107,6 +140,48 @@ namespace DravoTec.WinForms.Tests.Core
 						}
 					Assert.True(keys.Count >= 4, "band colours in the legend: " + keys.Count);
 				}
+			}
+		}
+
+		[Fact]
+		public void FewerSeriesSetAfterTheFormShowsPaintWithoutAnError()
+		{
+			Exception error = null;
+			System.Threading.ThreadExceptionEventHandler handler = (sender, e) => error = e.Exception;
+			System.Windows.Forms.Application.ThreadException += handler;
+			try
+			{
+				using (CoreChartHost host = new CoreChartHost())
+				{
+					// The new chart shows three series of its own; the program gives it one.
+					host.SetData(new double[] { 3, 5, 4 });
+					for (int i = 0; i < 5; i++)
+					{
+						System.Windows.Forms.Application.DoEvents();
+						System.Threading.Thread.Sleep(20);
+					}
+				}
+			}
+			finally
+			{
+				System.Windows.Forms.Application.ThreadException -= handler;
+			}
+			Assert.Null(error);
+		}
+
+		[Fact]
+		public void DataSetAfterTheFormShowsRescalesTheAxisOnScreen()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 3, 5, 4 });
+				// Only the window paints (no export, which recalculates on its own).
+				for (int i = 0; i < 10; i++)
+				{
+					System.Windows.Forms.Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				Assert.InRange(host.Chart.AxisY.Max, 5, 10);
 			}
 		}
 	}
