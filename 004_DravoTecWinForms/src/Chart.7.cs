@@ -736,10 +736,11 @@ namespace DravoTec.WinForms
 						// SaveSmall writes little-endian UTF-16 without a byte-order mark, which
 						// matches the Encoding.Unicode used to decode the buffer.
 						SaveSmall(ms, new UnicodeEncoding(false, false));
-						char[] chars = Encoding.Unicode.GetChars(ms.GetBuffer());
+						// Only the written bytes: GetBuffer also holds the stream's unused capacity.
+						char[] chars = Encoding.Unicode.GetChars(ms.GetBuffer(), 0, (int)ms.Length);
 						StringBuilder text = new StringBuilder(chars.Length);
 						text.Append(chars);
-						DataObject o = new DataObject(DataFormats.UnicodeText, text);
+						DataObject o = new DataObject(DataFormats.UnicodeText, text.ToString());
 						Clipboard.SetDataObject(o, true);
 						ms.Close();
 					}

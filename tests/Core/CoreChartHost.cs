@@ -69,6 +69,9 @@ namespace DravoTec.WinForms.Tests.Core
 		{
 			form.Close();
 			form.Dispose();
+			// Under Mono a close left in the queue otherwise reaches the next form made (and
+			// disposes its chart).
+			Application.DoEvents();
 			if (licensed)
 				LicensedChart.Leave();
 		}

@@ -40,6 +40,8 @@ namespace DravoTec.WinForms.Data.Tests
 		{
 			form.Close();
 			form.Dispose();
+			// Under Mono a close left in the queue otherwise reaches the next form made.
+			Application.DoEvents();
 		}
 	}
 }

@@ -18,10 +18,11 @@ namespace DravoTec.WinForms
 		m					= 0x000080,
 		Disposed			= 0x010000,
 		Disposing			= 0x020000,
-		LayoutSuspended		= 0x040000,
+		// Set by DetachSizeHandler, cleared by AttachSizeHandler as 0x800000 (Chart_ISerializable).
+		LayoutSuspended		= 0x800000,
 		RepaintDeferred		= 0x080000,
 		UnmanagedCode		= 0x100000,
 		q					= 0x200000,
-		r					= 0x800000,
+		r					= 0x040000,
 	}
 }
