@@ -643,6 +643,8 @@ namespace DravoTec.WinForms
 			{
 				m_pendingUpdates &= ~RepaintFlags.DataSource;
 				m_chart.DataSourceSettings.ReadData();
+				// Without a provider to read, sample data asked for (RandomData) is still made.
+				data.RandomIfNeeded(RandomFlags.None);
 				changed = true;
 			}
 			else

@@ -19,7 +19,9 @@ namespace DravoTec.WinForms.Internal
 		DataChanged			= ChangedEvent,
 		DelayReadToBind		= 0x004,
 		HasRandomData		= 0x008,
-		IsColumnItems		= 0x010,
+		// Random data shaped by a field map names its columns too: DataSourceSettings.ApplyLabels
+		// reads the columns it posts (PostColumnItems) only under ColumnNames.
+		IsColumnItems		= ColumnNames,
 		PostColumnItems		= IsColumnItems,
 		RequiredDataSize	= 0x020,
 		ForEach				= 0x040,
