@@ -616,10 +616,12 @@ namespace DravoTec.WinForms
 					this.assemblyStack.Push(this.currentAssembly);
 					this.currentAssembly = NameEscaper.LoadAssemblyByName(assemblyName, ((this.flags & DravoTec.WinForms.Internal.PersFlags.PreInstalled) != 0));
 					assemblyPushed = true;
-					if ((value != null) && (value.GetType().FullName != typeName))
-					{
-						value = null;
-					}
+				}
+				// An element typed other than the object in place is read into a new object of
+				// its type (with or without an assembly: the adornments share the core's).
+				if ((typeName != null) && (value != null) && (value.GetType().FullName != typeName))
+				{
+					value = null;
 				}
 			}
 

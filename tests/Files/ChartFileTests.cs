@@ -6,6 +6,7 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Windows.Forms;
 using DravoTec.WinForms;
+using DravoTec.WinForms.Adornments;
 using DravoTec.WinForms.Tests.Core;
 using Xunit;
 
@@ -72,6 +73,7 @@ namespace DravoTec.WinForms.Tests.Files
 			using (CoreChartHost host = new CoreChartHost())
 			{
 				Fill(host);
+				host.Chart.Border = new SimpleBorder(SimpleBorderType.Color, Color.Empty);
 				file = Exported(host.Chart, FileFormat.Xml);
 			}
 			string xml = new StreamReader(new MemoryStream(file.ToArray())).ReadToEnd();
@@ -83,6 +85,7 @@ namespace DravoTec.WinForms.Tests.Files
 				Assert.Equal(Red.ToArgb(), host.Chart.Series[0].Color.ToArgb());
 				Assert.Equal(Blue.ToArgb(), host.Chart.Series[1].Color.ToArgb());
 				Assert.Equal("Sales", host.Chart.Titles[0].Text);
+				Assert.IsType<SimpleBorder>(host.Chart.Border);
 			}
 		}
 
