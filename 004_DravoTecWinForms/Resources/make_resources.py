@@ -293,7 +293,11 @@ CFX_STRINGS = [
     ('General', 'General'), ('Series', 'Series'), ('AllSeries', 'All Series'),
     ('Border', 'Border'), ('Line', 'Line'), ('Chart', 'Chart'), ('Warning', 'Warning'),
     ('ChangeGlobalProp', 'This change applies to all series. Do you want to continue?'),
-    ('None', 'None'), ('Dark', 'Dark'), ('Opposite', 'Opposite'), ('Raised', 'Raised'),
+    ('None', 'None'), ('Dark', 'Dark'), ('Opposite', 'Opposite'), ('Raised', 'Raised'), ('Sunken', 'Sunken'),
+    # the axis page of the properties dialog: label angles (index 0 = 0, 1 = 90, 2 = 45 degrees), formats
+    ('Label0', 'Horizontal'), ('Label1', 'Vertical'), ('Label2', 'Slanted'), ('Auto', 'Auto'),
+    ('Number', 'Number'), ('Currency', 'Currency'), ('Scientific', 'Scientific'), ('Percentage', 'Percentage'),
+    ('Date', 'Date'), ('LongDate', 'Long date'), ('Time', 'Time'), ('DateTime', 'Date and time'),
     ('DevStudioLink', 'Please visit {0}'),
     ('DevStudioMsg', 'This chart was created with {0}.'),
     ('DevStudioUse', 'Click here for more information.'),
@@ -327,6 +331,13 @@ PROPERTY_FRAME = [
     ('lbGallery.Text', 'Chart type:'), ('lbGapWidth.Text', 'Gap width:'),
     ('lbMarkerShape.Text', 'Shape:'), ('lbMarkerSize.Text', 'Size:'), ('lbPattern.Text', 'Pattern:'),
     ('lbScheme.Text', 'Scheme:'), ('lbSeries.Text', 'Series:'),
+    # the axis page (AxisEditorPage)
+    ('groupGridlines.Text', 'Grid lines'), ('groupScale.Text', 'Scale'), ('groupLabels.Text', 'Labels'),
+    ('checkGridlines.Text', 'Grid lines'), ('checkInterlaced.Text', 'Interlaced'), ('checkLog.Text', 'Logarithmic'),
+    ('check2Levels.Text', 'Two levels'), ('lbTickmark.Text', 'Tick marks:'), ('lbGridColor.Text', 'Color:'),
+    ('lbGridStyle.Text', 'Style:'), ('lbGridWeight.Text', 'Weight:'), ('lbInterlacedColor.Text', 'Interlaced:'),
+    ('lbStep.Text', 'Step:'), ('lbMin.Text', 'Minimum:'), ('lbMax.Text', 'Maximum:'),
+    ('lbDecimals.Text', 'Decimals:'), ('lbFormat.Text', 'Format:'), ('lbLabelAngle.Text', 'Angle:'),
 ]
 
 def layout(entries):
@@ -370,7 +381,15 @@ PROPERTY_LAYOUT = layout([
   + rows(8, 18, [('lbFillColor', 'cbFillColor'), ('lbScheme', 'cbScheme'), ('lbPattern', 'cbPattern'), ('lbAlternateColor', 'cbAlternateColor')])
   + rows(8, 44, [('lbBorderColor', 'cbBorderColor'), ('lbBorderStyle', 'cbBorderStyle'), ('lbBorderWeight', 'cbBorderWeight'), ('lbBorderEffect', 'cbBorderEffect')])
   + rows(8, 18, [('lbMarkerShape', 'cbMarkerShape')]) + rows(8, 44, [('lbMarkerSize', 'udMarkerSize')], field=60, fieldHeight=20)
-  + rows(8, 18, [('lbGapWidth', 'udGapWidth')], field=60, fieldHeight=20))
+  + rows(8, 18, [('lbGapWidth', 'udGapWidth')], field=60, fieldHeight=20)
+  # the axis page: grid lines on the left, scale on the right, labels under the scale
+  + [('groupGridlines', 8, 8, 185, 200), ('groupScale', 200, 8, 185, 200), ('groupLabels', 200, 212, 185, 80),
+     ('checkGridlines', 8, 18, 160, 20), ('checkInterlaced', 8, 148, 160, 20), ('checkLog', 8, 174, 160, 20),
+     ('check2Levels', 8, 18, 160, 20)]
+  + rows(8, 42, [('lbTickmark', 'cbTickmark'), ('lbGridColor', 'cbGridColor'), ('lbGridStyle', 'cbGridStyle'), ('lbGridWeight', 'cbGridWeight')])
+  + rows(8, 170, [('lbInterlacedColor', 'cbInterlacedColor')])
+  + rows(8, 18, [('lbStep', 'textStep'), ('lbMin', 'textMin'), ('lbMax', 'textMax'), ('lbDecimals', 'udDecimals'), ('lbFormat', 'cbFormat')], fieldHeight=20)
+  + rows(8, 44, [('lbLabelAngle', 'cbLabelAngle')]))
 
 DEVSTUDIO_LAYOUT = layout([
     ('$this', 0, 0, 292, 200),

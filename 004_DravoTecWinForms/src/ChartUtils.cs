@@ -868,18 +868,21 @@ namespace DravoTec.WinForms
 		internal static void a(ComboBox combo, Type enumType)
 		{
 			combo.Items.Clear();
+			// One name per value (the first of its synonyms), so that an item's index is its value.
 			foreach (string name in Enum.GetNames(enumType))
-				combo.Items.Add(name);
+				if (Convert.ToInt32(Enum.Parse(enumType, name), CultureInfo.InvariantCulture) == combo.Items.Count)
+					combo.Items.Add(name);
 		}
 
 		/// <summary>
-		/// Fills the combo box with the numbers from..to.
+		/// Fills the combo box with the numbers from..to (as numbers: the axis page reads its
+		/// format items back as AxisFormat values).
 		/// </summary>
 		internal static void a(ComboBox combo, int from, int to)
 		{
 			combo.Items.Clear();
 			for (int i = from; i <= to; i++)
-				combo.Items.Add(i.ToString(CultureInfo.CurrentCulture));
+				combo.Items.Add(i);
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Internal;
@@ -86,7 +87,7 @@ namespace DravoTec.WinForms.Tests.Interaction
 			for (int i = 0; i < 3; i++)
 			{
 				Application.DoEvents();
-				System.Threading.Thread.Sleep(20);
+				Thread.Sleep(20);
 			}
 		}
 
@@ -101,6 +102,68 @@ namespace DravoTec.WinForms.Tests.Interaction
 			if (!string.IsNullOrEmpty(dump))
 				bitmap.Save(System.IO.Path.Combine(dump, new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().Name + "-screen-" + Environment.TickCount + ".png"));
 			return bitmap;
+		}
+
+		/// <summary>
+		/// Runs open (which shows a modal dialog) while act works the dialog's controls once it is
+		/// up; the dialog is closed afterwards in any case. Errors inside the dialog's message loop
+		/// (its painting, act itself) are handed back to the test.
+		/// </summary>
+		public static void WithDialog(Action open, Action<Form> act)
+		{
+			Exception error = null;
+			ThreadExceptionEventHandler caught = delegate(object sender, ThreadExceptionEventArgs e) { if (error == null) error = e.Exception; };
+			Application.ThreadException += caught;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 200;
+			int ticks = 0;
+			timer.Tick += delegate
+			{
+				Form dialog = null;
+				foreach (Form f in Application.OpenForms)
+					if (f.Modal)
+						dialog = f;
+				if (dialog == null && ++ticks < 50)
+					return;
+				timer.Stop();
+				try
+				{
+					if (dialog != null)
+						act(dialog);
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+				if (dialog != null && dialog.Visible)
+					dialog.Close();
+			};
+			timer.Start();
+			try
+			{
+				open();
+			}
+			finally
+			{
+				timer.Dispose();
+				Application.ThreadException -= caught;
+			}
+			if (error != null)
+				throw new Exception("in the dialog: " + error.Message, error);
+		}
+
+		/// <summary>The control of that name inside a form or control.</summary>
+		public static T Find<T>(Control parent, string name) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c.Name == name && c is T)
+					return (T)c;
+				T found = Find<T>(c, name);
+				if (found != null)
+					return found;
+			}
+			return null;
 		}
 
 		public static object Get(object o, string name)

@@ -28,7 +28,8 @@ namespace DravoTec.WinForms
 		HideText					= 0x0004000,
 		HighlightValues				= 0x0008000,
 		IgnoreLabels				= 0x0010000,
-		Layout90					= 0x0020000,
+		// What LabelAngle and Staggered clear: a set angle ends the automatic label layout.
+		Layout90					= AutoLabelLayout,
 		Inverted					= 0x0040000,
 		LeftAligned					= 0x0080000,
 		NotClipped					= 0x0100000,

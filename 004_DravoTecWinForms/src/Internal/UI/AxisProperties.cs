@@ -352,6 +352,8 @@ namespace DravoTec.WinForms.Internal.UI {
 			this.DrawItemBackground (sender, e);
 			StringFormat q = new StringFormat ();
 			q.LineAlignment = StringAlignment.Center;
+			if (e.Index < 0)
+				return;
 			AxisFormat format = (AxisFormat)formatCombo.Items[e.Index];
 			e.Graphics.DrawString (ambient.GetStringFromTable (format.ToString ()), e.Font, SystemBrushes.WindowText, e.Bounds, q);
 		}

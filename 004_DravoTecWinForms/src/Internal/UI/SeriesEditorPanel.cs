@@ -483,6 +483,10 @@ namespace DravoTec.WinForms.Internal.UI
         private void OnBorderEffectDrawItem(object sender, DrawItemEventArgs e)
         {
             this.DrawItemBackground(sender, e);
+            if (e.Index < 0)
+            {
+                return;
+            }
             StringFormat format = new StringFormat();
             format.LineAlignment = StringAlignment.Center;
             e.Graphics.DrawString(this.ambient.GetStringFromTable(this.cbBorderEffect.Items[e.Index].ToString()), e.Font, SystemBrushes.WindowText, (RectangleF)e.Bounds, format);
