@@ -283,6 +283,11 @@ CFX_STRINGS = [
     ('GalleryInconsistency', 'The chart types of the series cannot be shown together'),
     ('LegMask.Series', 'Series {0}'),
     ('LegMask.Values', '{0}'),
+    # info strings (tooltips) by gallery and data: %s series, %l point label, %v value, %x X value,
+    # %i start value, %p percent of the series total, %vN the N-th series of a group
+    ('Mask.Default', '%s\n%l\n%v'), ('Mask.XY', '%s\nX: %x\nY: %v'), ('Mask.Between', '%s\n%l'),
+    ('Mask.Ini', '%s\n%l\n%i - %v'), ('Mask.Percentage', '%l\n%v (%p%%)'),
+    ('Mask.OHLC', '%l\n%v1\n%v2\n%v3\n%v4'), ('Mask.HLC', '%l\n%v1\n%v2\n%v3'),
     ('XAxis', 'X Axis'), ('YAxis', 'Y Axis'),
     ('ImportFilter', 'Chart Files (*.chart)|*.chart|Text Files (*.txt)|*.txt|XML Files (*.xml)|*.xml'),
     ('ExportFilter', 'Chart Files (*.chart)|*.chart|Text Files (*.txt)|*.txt|XML Files (*.xml)|*.xml|Bitmap Files (*.bmp)|*.bmp|Metafiles (*.emf)|*.emf'),

@@ -20,6 +20,13 @@ namespace DravoTec.WinForms
 		private IHitTestElement downElement;
 		private ToolTip toolTip;
 		private string toolTipText;
+		/// <summary>
+		/// Where a zoom drag began (the chart in zoom mode, pressed off the axes); the box dragged
+		/// from there is shown as a reversible frame and zoomed into on release.
+		/// </summary>
+		private Point zoomStart;
+		private Rectangle zoomFrame;
+		private bool zooming;
 
 		internal ChartSurface(Chart chart)
 		{
@@ -123,7 +130,14 @@ namespace DravoTec.WinForms
 			((IChartControl)chart).MouseDown(args);
 			if (args.Handled)
 				return;
-			if (e.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left && chart.Zoom && !(downElement is Axis))
+			{
+				zooming = true;
+				zoomStart = e.Location;
+				zoomFrame = Rectangle.Empty;
+				Capture = true;
+			}
+			else if (e.Button == MouseButtons.Left)
 			{
 				trackObject = downElement as IUIObjectTrack;
 				if (trackObject != null)
@@ -142,6 +156,14 @@ namespace DravoTec.WinForms
 			if (trackObject != null)
 			{
 				trackObject.MouseTracking(e.X, e.Y);
+				return;
+			}
+			if (zooming)
+			{
+				if (!zoomFrame.IsEmpty)
+					ControlPaint.DrawReversibleFrame(zoomFrame, Color.Black, FrameStyle.Dashed);
+				zoomFrame = RectangleToScreen(Rectangle.FromLTRB(Math.Min(zoomStart.X, e.X), Math.Min(zoomStart.Y, e.Y), Math.Max(zoomStart.X, e.X), Math.Max(zoomStart.Y, e.Y)));
+				ControlPaint.DrawReversibleFrame(zoomFrame, Color.Black, FrameStyle.Dashed);
 				return;
 			}
 			IHitTestElement element = HitTest(e.X, e.Y);
@@ -170,6 +192,16 @@ namespace DravoTec.WinForms
 				trackObject.EndMouseTrack(e.X, e.Y);
 				trackObject = null;
 				Capture = false;
+			}
+			if (zooming)
+			{
+				zooming = false;
+				Capture = false;
+				if (!zoomFrame.IsEmpty)
+					ControlPaint.DrawReversibleFrame(zoomFrame, Color.Black, FrameStyle.Dashed);
+				// A box too small to mean a range (a plain click) zooms nothing.
+				if (Math.Abs(e.X - zoomStart.X) > 3 && Math.Abs(e.Y - zoomStart.Y) > 3)
+					chart.ZoomRange(zoomStart.X, zoomStart.Y, e.X, e.Y);
 			}
 			HitTestEventArgs args = CreateArgs(e, downElement);
 			((IChartControl)chart).MouseUp(args);

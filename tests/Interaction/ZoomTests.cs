@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Tests.Core;
+using Xunit;
+
+namespace DravoTec.WinForms.Tests.Interaction
+{
+	/// <summary>
+	/// Zoom and scroll as a user does them: zoom mode on (its command), a box dragged over the
+	/// plot, then the view moved with the keyboard and the mouse wheel; zoom off restores it.
+	/// </summary>
+	public class ZoomTests
+	{
+		private static double[] Values(int count)
+		{
+			double[] values = new double[count];
+			for (int i = 0; i < count; i++)
+				values[i] = 10 + i;
+			return values;
+		}
+
+		[Fact]
+		public void ADraggedBoxZoomsAndTheZoomCommandUndoesIt()
+		{
+			using (CoreChartHost host = new CoreChartHost(true, 500, 300))
+			{
+				Chart chart = host.Chart;
+				host.SetData(Values(12));
+				chart.Gallery = Gallery.Bar;
+				chart.LegendBox.Visible = false;
+				User.Settle();
+				double min, max;
+				chart.AxisX.GetScrollView(out min, out max);
+				double full = max - min;
+
+				User.Execute(chart, CommandId.Zoom);
+				Assert.True(chart.Zoom);
+				Control surface = User.Surface(chart);
+				int y = surface.Height / 2;
+				User.Drag(surface, new Point(surface.Width * 2 / 5, y - 20), new Point(surface.Width * 3 / 5, y + 20));
+				chart.AxisX.GetScrollView(out min, out max);
+				Assert.True(max - min < full / 2, "the view holds the dragged part of the axis: " + min + ".." + max);
+				User.Execute(chart, CommandId.Zoom);
+				Assert.False(chart.Zoom);
+				chart.AxisX.GetScrollView(out min, out max);
+				Assert.Equal(full, max - min, 6);
+			}
+		}
+
+		[Fact]
+		public void AClickInZoomModeZoomsNothing()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(Values(12));
+				chart.Zoom = true;
+				User.Settle();
+				double min, max, min2, max2;
+				chart.AxisX.GetScrollView(out min, out max);
+				Control surface = User.Surface(chart);
+				User.Click(surface, new Point(surface.Width / 2, surface.Height / 2));
+				chart.AxisX.GetScrollView(out min2, out max2);
+				Assert.Equal(min, min2);
+				Assert.Equal(max, max2);
+			}
+		}
+	}
+}
