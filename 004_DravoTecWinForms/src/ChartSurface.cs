@@ -140,6 +140,9 @@ namespace DravoTec.WinForms
 			else if (e.Button == MouseButtons.Left)
 			{
 				trackObject = downElement as IUIObjectTrack;
+				// The element says whether the press is on its draggable part (an axis: its scroll bar).
+				if (trackObject != null && !trackObject.MouseTrack(e.X, e.Y))
+					trackObject = null;
 				if (trackObject != null)
 				{
 					trackObject.BeginMouseTrack(e.X, e.Y);

@@ -1,0 +1,142 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Annotation;
+using DravoTec.WinForms.Tests.Core;
+using Xunit;
+
+namespace DravoTec.WinForms.Tests.Interaction
+{
+	/// <summary>
+	/// Annotations (part 006) on a chart in a form: each object drawn where it is placed, and
+	/// selected, moved, resized and grouped with the mouse as the user edits them.
+	/// </summary>
+	public class AnnotationTests
+	{
+		private static readonly Color Red = Color.FromArgb(220, 20, 20);
+
+		private static Annotations Attach(CoreChartHost host)
+		{
+			host.SetData(new double[] { 10, 20, 40 });
+			host.Chart.AllSeries.Color = Color.FromArgb(20, 40, 220);
+			Annotations annotations = new Annotations();
+			host.Chart.Extensions.Add(annotations);
+			annotations.EnableUI = true;
+			return annotations;
+		}
+
+		private static T Place<T>(Annotations annotations, T shape, int left, int top, int width, int height) where T : AnnotationObject
+		{
+			shape.Left = left;
+			shape.Top = top;
+			shape.Width = width;
+			shape.Height = height;
+			shape.Color = Red;
+			annotations.List.Add(shape);
+			User.Settle();
+			return shape;
+		}
+
+		public static TheoryData<string> Shapes()
+		{
+			return new TheoryData<string> { "Rectangle", "Circle", "Balloon", "Arc", "Arrow", "Polygon", "Text", "Picture" };
+		}
+
+		private static AnnotationObject Make(string kind)
+		{
+			switch (kind)
+			{
+				case "Rectangle": return new AnnotationRectangle();
+				case "Circle": return new AnnotationCircle();
+				case "Balloon": return new AnnotationBalloon();
+				case "Arc": return new AnnotationArc();
+				case "Arrow": return new AnnotationArrow();
+				case "Polygon": return new AnnotationPolygon(new[] { new Point(0, 0), new Point(100, 0), new Point(50, 60) });
+				case "Text":
+					AnnotationText text = new AnnotationText("WWWW");
+					text.TextColor = Red;
+					text.Font = new Font(FontFamily.GenericSansSerif, 20, FontStyle.Bold);
+					return text;
+				default:
+					Bitmap picture = new Bitmap(16, 16);
+					using (Graphics g = Graphics.FromImage(picture))
+						g.Clear(Red);
+					return new AnnotationPicture(picture);
+			}
+		}
+
+		[Theory]
+		[MemberData(nameof(Shapes))]
+		public void EachAnnotationIsDrawnWhereItIsPlaced(string kind)
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Annotations annotations = Attach(host);
+				AnnotationObject shape = Make(kind);
+				shape.Color = Red;
+				shape.Border.Color = Red;
+				shape.Border.Width = 3;
+				Place(annotations, shape, 60, 60, 100, 60);
+				using (Bitmap screen = User.Screen(User.Surface(host.Chart)))
+				{
+					Rectangle drawn = Pixels.Bounds(screen, Red, 20);
+					Assert.False(drawn.IsEmpty, kind + " is drawn");
+					Rectangle place = new Rectangle(55, 55, 111, 71);
+					Assert.True(place.Contains(drawn), kind + " drawn at " + drawn);
+				}
+			}
+		}
+
+		[Fact]
+		public void TheMouseSelectsMovesAndResizesAnAnnotation()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Annotations annotations = Attach(host);
+				AnnotationRectangle rect = Place(annotations, new AnnotationRectangle(), 60, 60, 100, 50);
+				Control surface = User.Surface(host.Chart);
+				Assert.Same(rect, annotations.HitTest(110, 85));
+
+				User.Click(surface, new Point(110, 85));
+				Assert.Equal(1, annotations.SelectionList.Count);
+				Assert.Same(rect, annotations.SelectionList[0]);
+
+				User.Drag(surface, new Point(110, 85), new Point(140, 105));
+				Assert.Equal(new Rectangle(90, 80, 100, 50), new Rectangle(rect.Left, rect.Top, rect.Width, rect.Height));
+
+				// The handle at the lower right corner.
+				User.Drag(surface, new Point(190, 130), new Point(210, 150));
+				Assert.Equal(new Rectangle(90, 80, 120, 70), new Rectangle(rect.Left, rect.Top, rect.Width, rect.Height));
+
+				// A click on the empty plot drops the selection.
+				User.Click(surface, new Point(20, 200));
+				Assert.Equal(0, annotations.SelectionList.Count);
+			}
+		}
+
+		[Fact]
+		public void AGroupMovesItsMembersTogether()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Annotations annotations = Attach(host);
+				AnnotationRectangle a = new AnnotationRectangle();
+				a.Left = 40; a.Top = 40; a.Width = 40; a.Height = 30; a.Color = Red;
+				AnnotationCircle b = new AnnotationCircle();
+				b.Left = 120; b.Top = 90; b.Width = 40; b.Height = 30; b.Color = Red;
+				AnnotationGroup group = new AnnotationGroup(new AnnotationObject[] { a, b });
+				annotations.List.Add(group);
+				User.Settle();
+				Assert.Equal(new Rectangle(40, 40, 120, 80), new Rectangle(group.Left, group.Top, group.Width, group.Height));
+				Assert.Same(group, annotations.HitTest(60, 55));
+
+				Control surface = User.Surface(host.Chart);
+				User.Click(surface, new Point(60, 55));
+				User.Drag(surface, new Point(60, 55), new Point(80, 65));
+				Assert.Equal(new Point(60, 50), new Point(a.Left, a.Top));
+				Assert.Equal(new Point(140, 100), new Point(b.Left, b.Top));
+			}
+		}
+	}
+}
