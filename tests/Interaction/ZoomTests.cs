@@ -22,7 +22,7 @@ namespace DravoTec.WinForms.Tests.Interaction
 		}
 
 		[Fact]
-		public void ADraggedBoxZoomsAndTheZoomCommandUndoesIt()
+		public void ADraggedBoxZoomsTheKeysWheelAndScrollBarMoveTheView()
 		{
 			using (CoreChartHost host = new CoreChartHost(true, 500, 300))
 			{
@@ -42,6 +42,27 @@ namespace DravoTec.WinForms.Tests.Interaction
 				User.Drag(surface, new Point(surface.Width * 2 / 5, y - 20), new Point(surface.Width * 3 / 5, y + 20));
 				chart.AxisX.GetScrollView(out min, out max);
 				Assert.True(max - min < full / 2, "the view holds the dragged part of the axis: " + min + ".." + max);
+				double start = min;
+				Assert.True(chart.AxisX.ScrollSize > 0);
+
+				User.Key(chart, Keys.Right);
+				chart.AxisX.GetScrollView(out min, out max);
+				Assert.Equal(start + 1, min, 6);
+				typeof(Control).GetMethod("OnMouseWheel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+					.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.None, 0, 0, 0, 120) });
+				User.Settle();
+				chart.AxisX.GetScrollView(out min, out max);
+				Assert.Equal(start, min, 6);
+
+				// The scroll bar under the X axis: its thumb dragged to the right.
+				object scrollBar = User.Get(chart.AxisX, "scrollBar");
+				Rectangle thumb = (Rectangle)User.Get(scrollBar, "thumbRect");
+				Assert.False(thumb.IsEmpty);
+				Point grip = new Point(thumb.X + thumb.Width / 2, thumb.Y + thumb.Height / 2);
+				User.Drag(surface, grip, new Point(grip.X + surface.Width / 4, grip.Y));
+				chart.AxisX.GetScrollView(out min, out max);
+				Assert.True(min > start + 1, "the thumb moved the view on: " + min);
+
 				User.Execute(chart, CommandId.Zoom);
 				Assert.False(chart.Zoom);
 				chart.AxisX.GetScrollView(out min, out max);

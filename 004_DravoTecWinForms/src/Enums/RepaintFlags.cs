@@ -20,7 +20,8 @@ namespace DravoTec.WinForms.Internal
 		Layout						= SHADOW_LAYOUT,
 		RecalcLayout				= SHADOW_LAYOUT,
 		FromChangeOfObjSizes		= SHADOW_LAYOUT,
-		MustOnMeasure				= SHADOW_LAYOUT,
+		// The axis changes that ask for it (SetScrollView, ZoomOff) need the scale measured again.
+		MustOnMeasure				= SHADOW_LAYOUT | Scale,
 		RethinkSurfaceLayout		= SHADOW_LAYOUT,
 		DesignTimeLayout			= SHADOW_LAYOUT,
 
