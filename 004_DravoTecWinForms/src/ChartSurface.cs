@@ -46,6 +46,16 @@ namespace DravoTec.WinForms
 			base.Dispose(disposing);
 		}
 
+		/// <summary>
+		/// The plot is a target of the chart's highlighting, as the legend and the data grid are:
+		/// it paints again when an element is highlighted or the highlight ends.
+		/// </summary>
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			((IAmbient)chart).HighlightManager.Highlighted += delegate { Invalidate(); };
+		}
+
 		internal void SetControlStyle(ControlStyles style, bool value)
 		{
 			SetStyle(style, value);
