@@ -73,5 +73,23 @@ namespace DravoTec.WinForms.Tests.Interaction
 				Assert.True(host.Chart.Commands[(int)CommandId.Line + (int)gallery - 1].Checked);
 			}
 		}
+	
+		[Fact]
+		public void DraggingTheLegendsEdgeMakesItWider()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 });
+				User.Settle();
+				Control legend = User.Window(chart.LegendBox);
+				Assert.Equal(DockArea.Right, chart.LegendBox.Dock);
+				int width = legend.Width, plot = User.Surface(chart).Width;
+				// The legend's inner edge, pulled 40 pixels towards the plot.
+				User.Drag(legend, new Point(1, legend.Height / 2), new Point(-39, legend.Height / 2));
+				Assert.InRange(legend.Width, width + 35, width + 45);
+				Assert.True(User.Surface(chart).Width < plot);
+			}
+		}
 	}
 }
