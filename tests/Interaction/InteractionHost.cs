@@ -180,4 +180,52 @@ namespace DravoTec.WinForms.Tests.Interaction
 			throw new MissingMemberException(o.GetType().Name, name);
 		}
 	}
+
+	/// <summary>
+	/// Keeps the context menu the chart builds when the user asks for one: the chart's own menu
+	/// UI builds it (CommandCollection.CmdUI is the chart's hook for the menu UI), and the test
+	/// picks its items as a user clicks them. Mono's popup is not shown (with it up, Mono's menu
+	/// loop holds the X display in these tests).
+	/// </summary>
+	internal sealed class MenuRecorder : ICommandUI, IDisposable
+	{
+		private readonly ICommandUI original;
+
+		public MenuRecorder(Chart chart)
+		{
+			// The chart sets up its commands, and with them the menu UI, on first use.
+			chart.Commands.ToString();
+			original = CommandCollection.CmdUI;
+			CommandCollection.CmdUI = this;
+		}
+
+		public ContextMenu Menu { get; private set; }
+
+		/// <summary>The item of a command in a menu (the items are drawn by the chart, so they carry no text).</summary>
+		public static MenuItem Item(Menu menu, int commandId)
+		{
+			foreach (MenuItem item in menu.MenuItems)
+			{
+				ICommand command = (ICommand)User.Get(item, "command");
+				if (command != null && command.ID == commandId)
+					return item;
+			}
+			return null;
+		}
+
+		Font ICommandUI.MenuFont { get { return original.MenuFont; } }
+		Size ICommandUI.MenuCheckSize { get { return original.MenuCheckSize; } }
+		bool ICommandUI.IsClient { get { return original.IsClient; } }
+
+		void ICommandUI.ShowMenu(object window, Point pt, ICommandCollection commands, ICommand root, CommandEventHandler entry, CommandMenuFlags flags, CommandEventHandler notify, IUIObject uiObject)
+		{
+			MethodInfo build = original.GetType().GetMethod("BuildCtxMenu", BindingFlags.Static | BindingFlags.NonPublic);
+			Menu = (ContextMenu)build.Invoke(null, new object[] { commands, root, entry, flags, notify, uiObject });
+		}
+
+		public void Dispose()
+		{
+			CommandCollection.CmdUI = original;
+		}
+	}
 }

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Tests.Core;
+using Xunit;
+
+namespace DravoTec.WinForms.Tests.Interaction
+{
+	/// <summary>
+	/// The context menus of chart elements: a right click on a bar opens the menu of its series,
+	/// and its items change that series only.
+	/// </summary>
+	public class ContextMenuTests
+	{
+		private static readonly Color Red = Color.FromArgb(220, 20, 20);
+		private static readonly Color Blue = Color.FromArgb(20, 40, 220);
+
+		private static Point Centre(Control surface, Color color, int index)
+		{
+			List<Rectangle> bars = new List<Rectangle>();
+			using (Bitmap screen = User.Screen(surface))
+				foreach (Rectangle run in Pixels.Columns(screen, color))
+					if (run.Width > 4 && run.Height > 4)
+						bars.Add(run);
+			return new Point(bars[index].X + bars[index].Width / 2, bars[index].Y + bars[index].Height / 2);
+		}
+
+		private static void RightClick(Control surface, Point p)
+		{
+			User.Mouse(surface, "OnMouseDown", MouseButtons.Right, p);
+			User.Mouse(surface, "OnMouseUp", MouseButtons.Right, p);
+		}
+
+		[Fact]
+		public void TheMenuOfABarChangesItsSeries()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 }, new double[] { 30, 15, 25 });
+				chart.Gallery = Gallery.Bar;
+				chart.Series[0].Color = Red;
+				chart.Series[1].Color = Blue;
+				chart.LegendBox.Visible = false;
+				User.Settle();
+				Control surface = User.Surface(chart);
+				using (MenuRecorder menus = new MenuRecorder(chart))
+				{
+					RightClick(surface, Centre(surface, Blue, 1));
+					MenuItem colors = MenuRecorder.Item(menus.Menu, (int)CommandId.Color);
+					Assert.NotNull(colors);
+					colors.MenuItems[3].PerformClick();
+					Color chosen = ((IAmbient)chart).GetPaletteColor(3);
+					Assert.Equal(chosen.ToArgb(), chart.Series[1].Color.ToArgb());
+					Assert.Equal(Red.ToArgb(), chart.Series[0].Color.ToArgb());
+
+					RightClick(surface, Centre(surface, chosen, 1));
+					MenuItem lines = MenuRecorder.Item(MenuRecorder.Item(menus.Menu, (int)CommandId.Gallery), (int)CommandId.Line);
+					lines.PerformClick();
+					Assert.Equal(Gallery.Lines, chart.Series[1].Gallery);
+					Assert.Equal(Gallery.Bar, chart.Series[0].Gallery);
+				}
+			}
+		}
+
+		[Fact]
+		public void TheBackgroundsMenuOpensTheProperties()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				User.Settle();
+				Control surface = User.Surface(chart);
+				using (MenuRecorder menus = new MenuRecorder(chart))
+				{
+					RightClick(surface, new Point(3, 3));
+					MenuItem properties = MenuRecorder.Item(menus.Menu, (int)CommandId.Options);
+					Assert.NotNull(properties);
+					bool opened = false;
+					User.WithDialog(() => properties.PerformClick(), dialog => opened = dialog.Text == "Properties");
+					Assert.True(opened);
+				}
+			}
+		}
+	}
+}
