@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Internal;
@@ -86,7 +87,7 @@ namespace DravoTec.WinForms.Tests.Interaction
 			for (int i = 0; i < 3; i++)
 			{
 				Application.DoEvents();
-				System.Threading.Thread.Sleep(20);
+				Thread.Sleep(20);
 			}
 		}
 
@@ -103,6 +104,68 @@ namespace DravoTec.WinForms.Tests.Interaction
 			return bitmap;
 		}
 
+		/// <summary>
+		/// Runs open (which shows a modal dialog) while act works the dialog's controls once it is
+		/// up; the dialog is closed afterwards in any case. Errors inside the dialog's message loop
+		/// (its painting, act itself) are handed back to the test.
+		/// </summary>
+		public static void WithDialog(Action open, Action<Form> act)
+		{
+			Exception error = null;
+			ThreadExceptionEventHandler caught = delegate(object sender, ThreadExceptionEventArgs e) { if (error == null) error = e.Exception; };
+			Application.ThreadException += caught;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 200;
+			int ticks = 0;
+			timer.Tick += delegate
+			{
+				Form dialog = null;
+				foreach (Form f in Application.OpenForms)
+					if (f.Modal)
+						dialog = f;
+				if (dialog == null && ++ticks < 50)
+					return;
+				timer.Stop();
+				try
+				{
+					if (dialog != null)
+						act(dialog);
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+				if (dialog != null && dialog.Visible)
+					dialog.Close();
+			};
+			timer.Start();
+			try
+			{
+				open();
+			}
+			finally
+			{
+				timer.Dispose();
+				Application.ThreadException -= caught;
+			}
+			if (error != null)
+				throw new Exception("in the dialog: " + error.Message, error);
+		}
+
+		/// <summary>The control of that name inside a form or control.</summary>
+		public static T Find<T>(Control parent, string name) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c.Name == name && c is T)
+					return (T)c;
+				T found = Find<T>(c, name);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
 		public static object Get(object o, string name)
 		{
 			for (Type t = o.GetType(); t != null; t = t.BaseType)
@@ -115,6 +178,54 @@ namespace DravoTec.WinForms.Tests.Interaction
 					return f.GetValue(o);
 			}
 			throw new MissingMemberException(o.GetType().Name, name);
+		}
+	}
+
+	/// <summary>
+	/// Keeps the context menu the chart builds when the user asks for one: the chart's own menu
+	/// UI builds it (CommandCollection.CmdUI is the chart's hook for the menu UI), and the test
+	/// picks its items as a user clicks them. Mono's popup is not shown (with it up, Mono's menu
+	/// loop holds the X display in these tests).
+	/// </summary>
+	internal sealed class MenuRecorder : ICommandUI, IDisposable
+	{
+		private readonly ICommandUI original;
+
+		public MenuRecorder(Chart chart)
+		{
+			// The chart sets up its commands, and with them the menu UI, on first use.
+			chart.Commands.ToString();
+			original = CommandCollection.CmdUI;
+			CommandCollection.CmdUI = this;
+		}
+
+		public ContextMenu Menu { get; private set; }
+
+		/// <summary>The item of a command in a menu (the items are drawn by the chart, so they carry no text).</summary>
+		public static MenuItem Item(Menu menu, int commandId)
+		{
+			foreach (MenuItem item in menu.MenuItems)
+			{
+				ICommand command = (ICommand)User.Get(item, "command");
+				if (command != null && command.ID == commandId)
+					return item;
+			}
+			return null;
+		}
+
+		Font ICommandUI.MenuFont { get { return original.MenuFont; } }
+		Size ICommandUI.MenuCheckSize { get { return original.MenuCheckSize; } }
+		bool ICommandUI.IsClient { get { return original.IsClient; } }
+
+		void ICommandUI.ShowMenu(object window, Point pt, ICommandCollection commands, ICommand root, CommandEventHandler entry, CommandMenuFlags flags, CommandEventHandler notify, IUIObject uiObject)
+		{
+			MethodInfo build = original.GetType().GetMethod("BuildCtxMenu", BindingFlags.Static | BindingFlags.NonPublic);
+			Menu = (ContextMenu)build.Invoke(null, new object[] { commands, root, entry, flags, notify, uiObject });
+		}
+
+		public void Dispose()
+		{
+			CommandCollection.CmdUI = original;
 		}
 	}
 }
