@@ -1136,6 +1136,7 @@ namespace DravoTec.WinForms
 				conditionalAttributes.Recalculate();
 			legendItems = null;
 			InvalidateChart((RepaintFlags)0x102020);
+			NotifyDataExtensions(data);
 		}
 
 		void IDataAmbient.DataSizeChanged(IDataEx data)

@@ -53,8 +53,28 @@ namespace DravoTec.WinForms
 		/// Brings the value range of the painted data up to date (after a gallery filled its own
 		/// data store).
 		/// </summary>
+		/// <summary>
+		/// Tells the IDataX extensions (statistics) that the chart's own data changed; a gallery's
+		/// data store (dual data) is not the chart's data.
+		/// </summary>
+		internal void NotifyDataExtensions(IDataEx data)
+		{
+			if (!object.ReferenceEquals(data, dataValues) || !ShouldSerializeExtensions())
+				return;
+			foreach (object extension in Extensions)
+			{
+				IDataX dataX = extension as IDataX;
+				if (dataX != null)
+					dataX.DataChanged();
+			}
+		}
+
 		void IDualData.RecalculateScaleIfNeeded()
 		{
+			// The pending recalculation is done here and not again at the next paint, so the
+			// limits a gallery then widens the scale to (SPC control limits) stay.
+			if (scaleInfo != null)
+				scaleInfo.m_pendingUpdates &= ~RepaintFlags.RecalculateScale;
 			((IDataEx)dataValues2).RecalculateScale();
 		}
 

@@ -16,7 +16,7 @@ using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms
 {
-	internal sealed class ChartScaleInfo : ScaleInfoBase
+	internal sealed partial class ChartScaleInfo : ScaleInfoBase
 	{
 		/// <summary>
 		/// Multiplies wall thickness and depth ratios when the view is not rotated, giving the
@@ -54,6 +54,7 @@ namespace DravoTec.WinForms
 
 		internal void Render(IGraphicsEx gx, bool printing, ref Rectangle rect)
 		{
+			CommitPendingData();
 			if ((m_pendingUpdates & RepaintFlags.Scale) != 0)
 			{
 				InternalRecalc(gx, ref rect, printing);
@@ -281,8 +282,9 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal void Update()
 		{
-			CommitData();
+			bool changed = CommitData();
 			AutoLoadPersonalization();
+			NotifyExtensions(changed);
 			RecalcScale();
 		}
 

@@ -677,10 +677,12 @@ namespace DravoTec.WinForms
 		
 		/// <summary>
 		/// A true answer from the ambient means the axis scale must change; h makes CommitChanges
-		/// call AdjustAxesScale.
+		/// call AdjustAxesScale. A changed value leaves a change to commit (i), so the next commit
+		/// tells the ambient that the data changed.
 		/// </summary>
 		void IDataEx.FitNewValue(int series, int point, bool isX, double value)
 		{
+			this.flags |= ResourceMarker.i;
 			if (this.suspendCount != 0)
 			{
 				return;

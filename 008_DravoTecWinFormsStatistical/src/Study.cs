@@ -269,6 +269,11 @@ namespace DravoTec.WinForms.Statistical
 
 			stat.AttachDataSource();
 			UpdateChart();
+
+			// Adding a study turns on the legend box whenever it is serialized (not every
+			// recalculation, which would undo the user's hiding it).
+			if (_stat.ShouldSerializLegendBox())
+				_stat.LegendBox.Visible = true;
 		}
 
 		internal virtual void UpdateDisplay()
@@ -299,10 +304,6 @@ namespace DravoTec.WinForms.Statistical
 					_series = 1;
 					break;
 			}
-
-			// Adding a study turns on the legend box whenever it is serialized.
-			if (_stat.ShouldSerializLegendBox())
-				_stat.LegendBox.Visible = true;
 
 			UpdateValue();
 		}

@@ -72,12 +72,19 @@ namespace DravoTec.WinForms.Tests.Statistical
 				// What a click on the button sends through the chart's commands.
 				DravoTec.WinForms.Internal.ICommandCollection commands = host.Chart.Commands;
 				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(id, 0));
-				Assert.True(host.Statistics.LegendBox.Visible);
+				Assert.True(host.Statistics.LegendBox.Visible, "shown");
 				using (System.Drawing.Bitmap bitmap = host.Render())
-					Assert.True(StatisticsHost.CountPixels(bitmap, System.Drawing.Color.White) > 5000);
+				{
+					int white = StatisticsHost.CountPixels(bitmap, System.Drawing.Color.White);
+					Assert.True(white > 5000, "legend box " + white);
+				}
 				// The same id still works: the extension handled the command itself.
 				Assert.Equal(id, host.Statistics.GetCommandID(StatisticsCommandId.LegendBox));
 				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(id, 0));
+				Assert.False(host.Statistics.LegendBox.Visible);
+				// Hidden it stays hidden when the studies are recalculated for new data.
+				host.Chart.Data[0, 0] = 3;
+				host.Render().Dispose();
 				Assert.False(host.Statistics.LegendBox.Visible);
 			}
 		}

@@ -157,6 +157,9 @@ namespace DravoTec.WinForms.Tests.Statistical
 				Assert.Equal(3.5, x.MeanStudy.Value, 10);
 				Assert.Equal(3.5 + 3 * sigma, x.UclStudy.Value, 10);
 				AssertDraws(host, before, 500);
+				// The Y axis is widened to show both control limits (the data alone reach 4.5).
+				Assert.True(host.Chart.AxisY.Max >= x.Ucl && host.Chart.AxisY.Min <= x.Lcl,
+					"axis " + host.Chart.AxisY.Min + " to " + host.Chart.AxisY.Max);
 			}
 		}
 

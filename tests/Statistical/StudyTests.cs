@@ -141,6 +141,28 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void StudiesAndGalleriesFollowTheChartsData()
+		{
+			using (StatisticsHost host = new StatisticsHost(A))
+			{
+				Study mean = host.Statistics.Studies.Add(Analysis.Mean);
+				host.Render().Dispose();
+				// A value edited after the extension is attached: the mean of A goes from 5 to 6.
+				host.Chart.Data[0, 0] = 10;
+				host.Render().Dispose();
+				Assert.Equal(6.0, host.Statistics.Calculators[0].Get(Analysis.Mean), 10);
+				Assert.Equal((6.0).ToString("N4", host.Statistics.Culture), Shown(mean, 0));
+				Assert.Equal(6.0, ((StudyConstant)mean).CustomGridLines[0].Value, 10);
+
+				// An active gallery converts the edited data again: the X-bar point is the mean.
+				host.Statistics.Gallery.Current = DravoTec.WinForms.Statistical.Galleries.Gallery.XChart;
+				host.Chart.Data[0, 0] = 18;
+				host.Render().Dispose();
+				Assert.Equal(7.0, host.PaintedData.Y[0, 0], 10);
+			}
+		}
+
+		[Fact]
 		public void LowessCurveFollowsTheX()
 		{
 			// Values far from their x order: the smoothed curve is drawn left to right, one line

@@ -1,0 +1,33 @@
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms
+{
+	/// <summary>
+	/// The active gallery that paints its own data store (IGalleryTypeEx with dual data: the
+	/// statistical galleries, maps) converts the chart's data into it when the data changed or
+	/// the scale is to be recalculated, and so recalculates the scale with what it needs (SPC
+	/// control limits), before the pending scale recalculation.
+	/// </summary>
+	internal sealed partial class ChartScaleInfo
+	{
+		/// <summary>
+		/// Data edited since the last commit (values, sizes) are committed before the chart is
+		/// drawn, which tells the chart and its extensions that the data changed.
+		/// </summary>
+		private void CommitPendingData()
+		{
+			IDataEx rawData = ((IDualData)m_chart).RawData;
+			NotifyExtensions(rawData != null && rawData.CommitChanges());
+		}
+
+		private void NotifyExtensions(bool changed)
+		{
+			IGalleryTypeEx galleryEx = m_chart.AllSeries.GalleryTypeEx;
+			if (galleryEx != null && ((IDualData)m_chart).DualData
+				&& (changed || (m_pendingUpdates & RepaintFlags.RecalculateScale) != 0))
+			{
+				galleryEx.ConvertData(-1);
+			}
+		}
+	}
+}
