@@ -139,7 +139,16 @@ namespace DravoTec.Examples.DesignerHost
 			ToolboxItem item = null;
 			ToolboxItemAttribute named = (ToolboxItemAttribute)TypeDescriptor.GetAttributes(type)[typeof(ToolboxItemAttribute)];
 			if (named != null && named.ToolboxItemType != null)
-				item = (ToolboxItem)Activator.CreateInstance(named.ToolboxItemType, new object[] { type });
+			{
+				// A toolbox item without a (Type) constructor is made empty and given the type.
+				if (named.ToolboxItemType.GetConstructor(new Type[] { typeof(Type) }) != null)
+					item = (ToolboxItem)Activator.CreateInstance(named.ToolboxItemType, new object[] { type });
+				else
+				{
+					item = (ToolboxItem)Activator.CreateInstance(named.ToolboxItemType, true);
+					item.Initialize(type);
+				}
+			}
 			IComponent[] created = item != null ? item.CreateComponents(Host) : new IComponent[] { Host.CreateComponent(type) };
 			IComponent component = created[0];
 			Control control = component as Control;
