@@ -1249,11 +1249,13 @@ namespace ValnoVo
        internal void SavePGF(XmlWriter xmlWriter)
         {
             // A pending secure text replaces the current one only at save time, so NextSecureText
-            // returns the pending value until a save commits it.
+            // returns the pending value until a save commits it. The current item writes its
+            // template below with it too, as each item's template names the secure text it holds.
             if ((object)m_nextSecureText != null)
             {
                 m_secureText = m_nextSecureText;
                 m_nextSecureText = null;
+                m_currBaseInfo.SecureText = m_secureText;
             }
 
             // The group is captured before serializing and put back at the end, so writing the

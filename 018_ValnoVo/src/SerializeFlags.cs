@@ -12,7 +12,7 @@ namespace ValnoVo
         None = 0,
         Settings = 1,
         Hints = 2,
-        DataOnly = 4,
+        DataOnly = IncludeData,
         FullSize = 8,
         IncludeData = 0x10,
         ExcludeGlobal = 0x20,

@@ -192,14 +192,46 @@ namespace ValnoVo.CreatorTests
 		}
 
 		[Fact]
-		public void AProtectedPasswordRoundTrips()
+		public void APasswordProtectedForTheUserRoundTripsThroughTheGadgetFile()
 		{
-			using (ISecureText text = new DpapiText())
+			string path = Path.Combine(Path.GetTempPath(), "creator-" + Guid.NewGuid().ToString("N") + ".pgf");
+			try
 			{
-				string stored = text.Encrypt("s3cret!");
-				Assert.NotEqual("s3cret!", stored);
-				Assert.Equal("s3cret!", text.Decrypt(stored));
-				Assert.False(text.Errors);
+				using (GadgetDesignerForm designer = NewDesigner(null))
+				{
+					ConfigurationFormBase form = designer;
+					SqlDataSource source = new SqlDataSource();
+					source.Server = "127.0.0.1,1";
+					source.Database = "sales";
+					source.User = "reader";
+					source.Password = "s3cret;x";
+					source.Sql = "select name, amount from regions";
+					form.ApplyDataSource(source);
+					CreatorHost.Field(designer, "m_fileName").SetValue(designer, path);
+					Assert.Equal(true, CreatorHost.Call(designer, "SaveFile"));
+
+					// the protection is changed after a first save, as a user does from File > Security Settings
+					using (SecuritySettingsDialog dialog = new SecuritySettingsDialog(form.GlobalInfo))
+					{
+						((IconSelector)CreatorHost.Field(dialog, "selector").GetValue(dialog)).SelectedIndex = 1;
+						CreatorHost.Call(dialog, "OnOkClick", dialog, EventArgs.Empty);
+					}
+					Assert.Equal(true, CreatorHost.Call(designer, "SaveFile"));
+				}
+				string text = File.ReadAllText(path);
+				Assert.Contains("<SecureText>" + typeof(DpapiText).FullName, text);
+				Assert.DoesNotContain("s3cret", text);
+
+				using (GadgetDesignerForm designer = NewDesigner(path))
+				{
+					SqlDataSource source = Assert.IsType<SqlDataSource>(((ConfigurationFormBase)designer).CurrentItem.DataSource);
+					Assert.Equal("reader", source.User);
+					Assert.Equal("s3cret;x", source.Password);
+				}
+			}
+			finally
+			{
+				File.Delete(path);
 			}
 		}
 	}
