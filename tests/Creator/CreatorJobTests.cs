@@ -63,6 +63,30 @@ namespace ValnoVo.CreatorTests
 		}
 
 		[Fact]
+		public void TheChartIsDesignedInTheTaskPaneWithItsWizardAndFilteredProperties()
+		{
+			using (GadgetDesignerForm designer = NewDesigner(null))
+			{
+				ConfigurationFormBase form = designer;
+				Control chart = form.CurrentItem.m_control;
+				Assert.True(chart.Site.DesignMode);
+				TaskPane pane = ((Control)CreatorHost.Field(designer, "m_propertyGridForm").GetValue(designer)).Controls.OfType<TaskPane>().Single();
+				WizardPanel wizard = Assert.IsType<WizardPanel>(pane.CurrentPanel);
+				Assert.Contains(wizard.TaskControls, c => (string)c.Tag == "SelectGallery");
+
+				// the grid shows what the designer and the host's hidden names leave, and the
+				// item's name (a property of the gadget item) under the chart's Name
+				System.ComponentModel.PropertyDescriptorCollection shown = System.ComponentModel.TypeDescriptor.GetProperties(chart);
+				Assert.NotNull(shown.Find("Series", false));
+				Assert.Null(shown.Find("AccessibleName", false));
+				Assert.Null(shown.Find("TabIndex", false));
+				shown.Find("Name", false).SetValue(chart, "Sales by region");
+				Assert.Equal("Sales by region", form.CurrentItem.Name);
+				Assert.NotEqual("Sales by region", chart.Name);
+			}
+		}
+
+		[Fact]
 		public void TheDataWizardHoldsTheTypePageTheChooserAndEachSourcesPages()
 		{
 			GlobalInfo info = new GlobalInfo();

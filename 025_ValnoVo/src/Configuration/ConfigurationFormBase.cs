@@ -17,7 +17,7 @@ namespace ValnoVo.Configuration
     using CAPICOM;
     using ValnoVo.Data;
 
-    internal class ConfigurationFormBase : ChartForm
+    internal class ConfigurationFormBase : ChartForm, ISettingsStore
     {
         private const int PropertyPaneWidth = 294;
 
@@ -605,20 +605,43 @@ namespace ValnoVo.Configuration
         #region Property bindings
         /// <summary>
         /// When the component's properties include one named propertyName that the source object
-        /// has too, the property is bound to source.
+        /// has too, the grid shows source's property under that name (read and written on source).
         /// </summary>
         protected static void AssignValuesToEqualProperties(Type componentType, object source, IDictionary targets,
             string propertyName, PropertyDescriptorCollection properties)
         {
-            if (properties == null || source == null)
-                return;
-            PropertyDescriptor property = properties.Find(propertyName, false);
-            if (property == null)
+            if (properties == null || source == null || properties.Find(propertyName, false) == null)
                 return;
             PropertyDescriptor sourceProperty = TypeDescriptor.GetProperties(source).Find(propertyName, false);
-            if (sourceProperty == null || sourceProperty.PropertyType != property.PropertyType)
-                return;
-            targets[propertyName] = source;
+            if (sourceProperty != null)
+                targets[propertyName] = new InstancePropertyDescriptor(componentType, source, sourceProperty);
+        }
+
+        // The design host's settings store: the grid's edits mark the gadget changed, and the
+        // properties it shows (already filtered by the designer and the hidden names) are bound.
+        void ISettingsStore.Load(object source)
+        {
+        }
+
+        void ISettingsStore.LoadFrom(string path)
+        {
+        }
+
+        void ISettingsStore.Save()
+        {
+        }
+
+        bool ISettingsStore.IsDirty()
+        {
+            return MarkDirty();
+        }
+
+        void ISettingsStore.Bind(IComponent component, IDictionary values)
+        {
+            PropertyDescriptor[] shown = new PropertyDescriptor[values.Count];
+            values.Values.CopyTo(shown, 0);
+            ApplyPropertyBindings(component, values, new PropertyDescriptorCollection(shown),
+                TypeDescriptor.GetProperties(component.GetType()));
         }
         #endregion
 
