@@ -296,7 +296,17 @@ namespace ValnoVo.Configuration
 		private void InvokeObjectMethod(string tag)
 		{
 			DesignerActionMethodItem method = this.FindActionItem(tag) as DesignerActionMethodItem;
-			method.Invoke();
+			// DesignerActionMethodItem.Invoke calls the method of that name on the action list the
+			// item was made for; Mono does not implement it, so the call is made here.
+			try
+			{
+				myLists[0].GetType().GetMethod(method.MemberName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+					null, Type.EmptyTypes, null).Invoke(myLists[0], null);
+			}
+			catch (TargetInvocationException e)
+			{
+				throw e.InnerException;
+			}
 
 			// An action may change the properties behind the check boxes, so their state is read
 			// back afterwards.

@@ -15,9 +15,10 @@ namespace ValnoVo.Configuration
     using System.IO;
     using System.Windows.Forms;
     using CAPICOM;
+    using DravoTec.Designer;
     using ValnoVo.Data;
 
-    internal class ConfigurationFormBase : ChartForm, ISettingsStore
+    internal class ConfigurationFormBase : ChartForm, ISettingsStore, ISFXDesignerHostService
     {
         private const int PropertyPaneWidth = 294;
 
@@ -642,6 +643,58 @@ namespace ValnoVo.Configuration
             values.Values.CopyTo(shown, 0);
             ApplyPropertyBindings(component, values, new PropertyDescriptorCollection(shown),
                 TypeDescriptor.GetProperties(component.GetType()));
+        }
+        #endregion
+
+        #region Designer host service
+        // The chart designer's host service (through the design host's site): its wizard reads
+        // its pages from the Wizard folder of the installation; the rest is the designer's own
+        // neutral answer.
+        private readonly ISFXDesignerHostService m_neutralHost = new ELDEVEXDesignerHostEmpty();
+
+        string ISFXDesignerHostService.BasePath
+        {
+            get { return Settings.AppPath; }
+        }
+
+        string ISFXDesignerHostService.AssemblyFolder
+        {
+            get { return Settings.AppPath; }
+        }
+
+        System.Data.DataTable ISFXDesignerHostService.BuildDesignHostDataTable(object id)
+        {
+            return m_neutralHost.BuildDesignHostDataTable(id);
+        }
+
+        TypeConverter ISFXDesignerHostService.GetDataSourceTypeConverter(out bool createNew, out bool allowNone)
+        {
+            return m_neutralHost.GetDataSourceTypeConverter(out createNew, out allowNone);
+        }
+
+        LicenseInfo ISFXDesignerHostService.ReadLicense()
+        {
+            return m_neutralHost.ReadLicense();
+        }
+
+        DesignerHostStyles ISFXDesignerHostService.Style
+        {
+            get { return m_neutralHost.Style; }
+        }
+
+        Point ISFXDesignerHostService.ModifyWizardLocation(Point p)
+        {
+            return m_neutralHost.ModifyWizardLocation(p);
+        }
+
+        void ISFXDesignerHostService.OnCreatedPreviewControl(Control control)
+        {
+            m_neutralHost.OnCreatedPreviewControl(control);
+        }
+
+        string ISFXDesignerHostService.ProjectPath
+        {
+            get { return m_neutralHost.ProjectPath; }
         }
         #endregion
 
