@@ -54,22 +54,30 @@ namespace DravoTec.WinForms
 
 		/// <summary>
 		/// Expands the info-string masks (%v, %s, %l ...) of format for one point, as a tooltip shows
-		/// them; between tells a hit between two points.
+		/// them; between tells a hit between two points. A null format takes the default mask, as
+		/// the tooltip does.
 		/// </summary>
 		public string ExpandMacros(string format, int series, int point, bool between)
 		{
-			if (string.IsNullOrEmpty(format) || format.IndexOf('%') < 0)
+			if (format != null && format.IndexOf('%') < 0)
 				return format;
 			return GetInfoString(format, between ? HitType.Between : HitType.Point, series, point, GetInfoStringFlag.None);
 		}
 
 		/// <summary>
-		/// Saves the chart in the given format to the file named by path.
+		/// Saves the chart in the given format to the file named by path; the picture of a .bmp
+		/// file is written as a Windows bitmap (the stream export writes PNG).
 		/// </summary>
 		public void Export(FileFormat format, string path)
 		{
 			using (FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write))
 			{
+				if (format == FileFormat.Bitmap && string.Equals(Path.GetExtension(path), ".bmp", System.StringComparison.OrdinalIgnoreCase))
+				{
+					using (Bitmap bitmap = CreateBitmap(null))
+						bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+					return;
+				}
 				ExportToStream(format, stream);
 			}
 		}
