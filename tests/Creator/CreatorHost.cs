@@ -23,6 +23,37 @@ namespace ValnoVo.CreatorTests
 				Settings.Load(Path.GetDirectoryName(typeof(PresenterSpec).Assembly.Location), 0);
 		}
 
+		/// <summary>
+		/// Puts the user's settings under the given section (HKCU, ValnoVo's key) back as they were
+		/// when disposed, so a test's choices do not become the next Creator's defaults.
+		/// </summary>
+		internal static IDisposable KeepUserSettings(string section)
+		{
+			string name = Settings.RegistryKeyName + "\\" + section;
+			System.Collections.Generic.Dictionary<string, object> kept = new System.Collections.Generic.Dictionary<string, object>();
+			using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(name))
+				foreach (string value in key.GetValueNames())
+					kept[value] = key.GetValue(value);
+			return new Restorer(delegate
+			{
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(name))
+				{
+					foreach (string value in key.GetValueNames())
+						if (!kept.ContainsKey(value))
+							key.DeleteValue(value);
+					foreach (System.Collections.Generic.KeyValuePair<string, object> pair in kept)
+						key.SetValue(pair.Key, pair.Value);
+				}
+			});
+		}
+
+		private sealed class Restorer : IDisposable
+		{
+			private readonly Action restore;
+			internal Restorer(Action restore) { this.restore = restore; }
+			public void Dispose() { restore(); }
+		}
+
 		/// <summary>Calls a method of the object or one of its bases, public or not.</summary>
 		internal static object Call(object target, string name, params object[] args)
 		{

@@ -17,11 +17,21 @@ namespace ValnoVo.CreatorTests
 	/// keeps the chosen way of protecting passwords, and a protected password round-trips.
 	/// </summary>
 	[Collection("Creator")]
-	public class CreatorJobTests
+	public class CreatorJobTests : IDisposable
 	{
+		private readonly IDisposable dataSettings, securitySettings;
+
 		public CreatorJobTests()
 		{
 			CreatorHost.EnterLicensed();
+			dataSettings = CreatorHost.KeepUserSettings(Settings.DataSettingsName);
+			securitySettings = CreatorHost.KeepUserSettings(Settings.SecuritySettingsName);
+		}
+
+		public void Dispose()
+		{
+			dataSettings.Dispose();
+			securitySettings.Dispose();
 		}
 
 		private static GadgetDesignerForm NewDesigner(string path)

@@ -82,15 +82,29 @@ namespace ValnoVo.CreatorTests
 			}
 		}
 
+		[Theory]
+		[InlineData("7", typeof(int), 7)]
+		[InlineData("", typeof(int), 0)]
+		[InlineData("", typeof(bool), false)]
+		[InlineData("", typeof(string), "")]
+		[InlineData("EU", typeof(string), "EU")]
+		public void AWebServiceParameterTypedOnThePageTakesTheParametersType(string typed, System.Type type, object expected)
+		{
+			Assert.Equal(expected, WebServiceSource.ConvertArgument(typed, type));
+		}
+
 		[Fact]
 		public void TheWizardsChoicesAreKeptWhereThePagesReadThem()
 		{
-			GadgetSelection selection = new GadgetSelection(new GlobalInfo());
-			GadgetHelper.SetSetting(selection.PreferenceCollection, "WebServiceWSDL", "http://127.0.0.1:1/ws?wsdl");
-			selection.DataSource = new WebServiceSource();
-			selection.SaveSettings();
-			Assert.Equal("http://127.0.0.1:1/ws?wsdl", AppHelpers.ReadUserSetting("WebServiceWSDL", null, Settings.DataSettingsName));
-			Assert.Equal(typeof(WebServiceSource).FullName, AppHelpers.ReadUserSetting("Provider", null, Settings.DataSettingsName));
+			using (CreatorHost.KeepUserSettings(Settings.DataSettingsName))
+			{
+				GadgetSelection selection = new GadgetSelection(new GlobalInfo());
+				GadgetHelper.SetSetting(selection.PreferenceCollection, "WebServiceWSDL", "http://127.0.0.1:1/ws?wsdl");
+				selection.DataSource = new WebServiceSource();
+				selection.SaveSettings();
+				Assert.Equal("http://127.0.0.1:1/ws?wsdl", AppHelpers.ReadUserSetting("WebServiceWSDL", null, Settings.DataSettingsName));
+				Assert.Equal(typeof(WebServiceSource).FullName, AppHelpers.ReadUserSetting("Provider", null, Settings.DataSettingsName));
+			}
 		}
 	}
 }

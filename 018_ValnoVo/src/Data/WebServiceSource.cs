@@ -174,6 +174,9 @@ namespace ValnoVo.Data
 			if (value == null || type.IsInstanceOfType(value))
 				return value;
 			string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+			// A value-type parameter left empty on the page is sent as its type's default (0, false).
+			if (text.Length == 0 && type.IsValueType)
+				return Activator.CreateInstance(type);
 			if (type.IsEnum)
 				return Enum.Parse(type, text);
 			TypeConverter converter = TypeDescriptor.GetConverter(type);
