@@ -97,6 +97,39 @@ namespace ValnoVo.CreatorTests
 		}
 
 		[Fact]
+		public void WithAViewerOnlyLicenceTheCreatorShowsOnlyTheViewerMessage()
+		{
+			System.Reflection.Assembly creator = System.Reflection.Assembly.LoadFrom(
+				Path.Combine(Path.GetDirectoryName(typeof(PresenterSpec).Assembly.Location), "ValnoVo.Creator.exe"));
+			System.Reflection.FieldInfo viewerOnly = typeof(PresenterSpec).Assembly.GetType("ValnoVo.ChartLicense", true)
+				.GetField("licensed", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			List<string> shown = new List<string>();
+			Timer closer = new Timer();
+			closer.Interval = 200;
+			closer.Tick += delegate
+			{
+				foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+				{
+					shown.Add(open.GetType().Name);
+					open.Close();
+				}
+			};
+			viewerOnly.SetValue(null, true);
+			try
+			{
+				closer.Start();
+				creator.GetType("ValnoVo.Program", true).GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+					.Invoke(null, new object[] { new string[0] });
+			}
+			finally
+			{
+				closer.Dispose();
+				viewerOnly.SetValue(null, false);
+			}
+			Assert.Equal(new[] { "ViewerForm" }, shown);
+		}
+
+		[Fact]
 		public void TheDataWizardHoldsTheTypePageTheChooserAndEachSourcesPages()
 		{
 			GlobalInfo info = new GlobalInfo();
