@@ -243,6 +243,45 @@ namespace ValnoVo.CreatorTests
 		}
 
 		[Fact]
+		public void AGadgetSavedWithTheChosenCertificateIsSigned()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "creator-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			try
+			{
+				// a publisher certificate with its key, as the certificate dialog lists them
+				System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("sh", "-c \"openssl req -x509 -newkey rsa:2048 -nodes"
+					+ " -keyout k.pem -out c.pem -subj /CN=Creator-Publisher -days 2 && openssl pkcs12 -export -out c.pfx -inkey k.pem -in c.pem"
+					+ " -passout pass:t -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1\"");
+				start.WorkingDirectory = folder;
+				start.UseShellExecute = false;
+				start.RedirectStandardError = true;
+				using (System.Diagnostics.Process openssl = System.Diagnostics.Process.Start(start))
+				{
+					openssl.StandardError.ReadToEnd();
+					openssl.WaitForExit();
+				}
+				var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(Path.Combine(folder, "c.pfx"), "t");
+
+				string path = Path.Combine(folder, "signed.pgf");
+				using (GadgetDesignerForm designer = NewDesigner(null))
+				{
+					CreatorHost.Field(designer, "m_gadgetCert").SetValue(designer, new CAPICOM.CertificateClass(certificate));
+					CreatorHost.Field(designer, "m_fileName").SetValue(designer, path);
+					Assert.Equal(true, CreatorHost.Call(designer, "SaveFile"));
+				}
+				object signer;
+				string subject;
+				// the signature holds (a plain save is Unsigned); the publisher's root is not trusted here
+				Assert.Equal(SignatureStatus.Unknown, AppHelpers.VerifySignature(path, out signer, out subject));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
 		public void TheSecurityDialogKeepsTheChosenProtection()
 		{
 			GlobalInfo info = new GlobalInfo();
