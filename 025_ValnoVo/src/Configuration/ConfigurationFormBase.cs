@@ -418,6 +418,12 @@ namespace ValnoVo.Configuration
                 return;
             toolStrip.RenderMode = ToolStripRenderMode.System;
             toolStrip.GripStyle = ToolStripGripStyle.Hidden;
+            // Buttons the form gives no picture show their text.
+            foreach (ToolStripItem item in toolStrip.Items)
+            {
+                if (item is ToolStripButton && item.Image == null)
+                    item.DisplayStyle = ToolStripItemDisplayStyle.Text;
+            }
         }
         #endregion
 
