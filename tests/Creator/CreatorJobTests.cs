@@ -17,11 +17,21 @@ namespace ValnoVo.CreatorTests
 	/// keeps the chosen way of protecting passwords, and a protected password round-trips.
 	/// </summary>
 	[Collection("Creator")]
-	public class CreatorJobTests
+	public class CreatorJobTests : IDisposable
 	{
+		private readonly IDisposable dataSettings, securitySettings;
+
 		public CreatorJobTests()
 		{
 			CreatorHost.EnterLicensed();
+			dataSettings = CreatorHost.KeepUserSettings(Settings.DataSettingsName);
+			securitySettings = CreatorHost.KeepUserSettings(Settings.SecuritySettingsName);
+		}
+
+		public void Dispose()
+		{
+			dataSettings.Dispose();
+			securitySettings.Dispose();
 		}
 
 		private static GadgetDesignerForm NewDesigner(string path)
@@ -60,6 +70,63 @@ namespace ValnoVo.CreatorTests
 			{
 				File.Delete(path);
 			}
+		}
+
+		[Fact]
+		public void TheChartIsDesignedInTheTaskPaneWithItsWizardAndFilteredProperties()
+		{
+			using (GadgetDesignerForm designer = NewDesigner(null))
+			{
+				ConfigurationFormBase form = designer;
+				Control chart = form.CurrentItem.m_control;
+				Assert.True(chart.Site.DesignMode);
+				TaskPane pane = ((Control)CreatorHost.Field(designer, "m_propertyGridForm").GetValue(designer)).Controls.OfType<TaskPane>().Single();
+				WizardPanel wizard = Assert.IsType<WizardPanel>(pane.CurrentPanel);
+				Assert.Contains(wizard.TaskControls, c => (string)c.Tag == "SelectGallery");
+
+				// the grid shows what the designer and the host's hidden names leave, and the
+				// item's name (a property of the gadget item) under the chart's Name
+				System.ComponentModel.PropertyDescriptorCollection shown = System.ComponentModel.TypeDescriptor.GetProperties(chart);
+				Assert.NotNull(shown.Find("Series", false));
+				Assert.Null(shown.Find("AccessibleName", false));
+				Assert.Null(shown.Find("TabIndex", false));
+				shown.Find("Name", false).SetValue(chart, "Sales by region");
+				Assert.Equal("Sales by region", form.CurrentItem.Name);
+				Assert.NotEqual("Sales by region", chart.Name);
+			}
+		}
+
+		[Fact]
+		public void WithAViewerOnlyLicenceTheCreatorShowsOnlyTheViewerMessage()
+		{
+			System.Reflection.Assembly creator = System.Reflection.Assembly.LoadFrom(
+				Path.Combine(Path.GetDirectoryName(typeof(PresenterSpec).Assembly.Location), "ValnoVo.Creator.exe"));
+			System.Reflection.FieldInfo viewerOnly = typeof(PresenterSpec).Assembly.GetType("ValnoVo.ChartLicense", true)
+				.GetField("licensed", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			List<string> shown = new List<string>();
+			Timer closer = new Timer();
+			closer.Interval = 200;
+			closer.Tick += delegate
+			{
+				foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+				{
+					shown.Add(open.GetType().Name);
+					open.Close();
+				}
+			};
+			viewerOnly.SetValue(null, true);
+			try
+			{
+				closer.Start();
+				creator.GetType("ValnoVo.Program", true).GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+					.Invoke(null, new object[] { new string[0] });
+			}
+			finally
+			{
+				closer.Dispose();
+				viewerOnly.SetValue(null, false);
+			}
+			Assert.Equal(new[] { "ViewerForm" }, shown);
 		}
 
 		[Fact]
@@ -176,6 +243,45 @@ namespace ValnoVo.CreatorTests
 		}
 
 		[Fact]
+		public void AGadgetSavedWithTheChosenCertificateIsSigned()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "creator-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			try
+			{
+				// a publisher certificate with its key, as the certificate dialog lists them
+				System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("sh", "-c \"openssl req -x509 -newkey rsa:2048 -nodes"
+					+ " -keyout k.pem -out c.pem -subj /CN=Creator-Publisher -days 2 && openssl pkcs12 -export -out c.pfx -inkey k.pem -in c.pem"
+					+ " -passout pass:t -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1\"");
+				start.WorkingDirectory = folder;
+				start.UseShellExecute = false;
+				start.RedirectStandardError = true;
+				using (System.Diagnostics.Process openssl = System.Diagnostics.Process.Start(start))
+				{
+					openssl.StandardError.ReadToEnd();
+					openssl.WaitForExit();
+				}
+				var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(Path.Combine(folder, "c.pfx"), "t");
+
+				string path = Path.Combine(folder, "signed.pgf");
+				using (GadgetDesignerForm designer = NewDesigner(null))
+				{
+					CreatorHost.Field(designer, "m_gadgetCert").SetValue(designer, new CAPICOM.CertificateClass(certificate));
+					CreatorHost.Field(designer, "m_fileName").SetValue(designer, path);
+					Assert.Equal(true, CreatorHost.Call(designer, "SaveFile"));
+				}
+				object signer;
+				string subject;
+				// the signature holds (a plain save is Unsigned); the publisher's root is not trusted here
+				Assert.Equal(SignatureStatus.Unknown, AppHelpers.VerifySignature(path, out signer, out subject));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
 		public void TheSecurityDialogKeepsTheChosenProtection()
 		{
 			GlobalInfo info = new GlobalInfo();
@@ -192,14 +298,46 @@ namespace ValnoVo.CreatorTests
 		}
 
 		[Fact]
-		public void AProtectedPasswordRoundTrips()
+		public void APasswordProtectedForTheUserRoundTripsThroughTheGadgetFile()
 		{
-			using (ISecureText text = new DpapiText())
+			string path = Path.Combine(Path.GetTempPath(), "creator-" + Guid.NewGuid().ToString("N") + ".pgf");
+			try
 			{
-				string stored = text.Encrypt("s3cret!");
-				Assert.NotEqual("s3cret!", stored);
-				Assert.Equal("s3cret!", text.Decrypt(stored));
-				Assert.False(text.Errors);
+				using (GadgetDesignerForm designer = NewDesigner(null))
+				{
+					ConfigurationFormBase form = designer;
+					SqlDataSource source = new SqlDataSource();
+					source.Server = "127.0.0.1,1";
+					source.Database = "sales";
+					source.User = "reader";
+					source.Password = "s3cret;x";
+					source.Sql = "select name, amount from regions";
+					form.ApplyDataSource(source);
+					CreatorHost.Field(designer, "m_fileName").SetValue(designer, path);
+					Assert.Equal(true, CreatorHost.Call(designer, "SaveFile"));
+
+					// the protection is changed after a first save, as a user does from File > Security Settings
+					using (SecuritySettingsDialog dialog = new SecuritySettingsDialog(form.GlobalInfo))
+					{
+						((IconSelector)CreatorHost.Field(dialog, "selector").GetValue(dialog)).SelectedIndex = 1;
+						CreatorHost.Call(dialog, "OnOkClick", dialog, EventArgs.Empty);
+					}
+					Assert.Equal(true, CreatorHost.Call(designer, "SaveFile"));
+				}
+				string text = File.ReadAllText(path);
+				Assert.Contains("<SecureText>" + typeof(DpapiText).FullName, text);
+				Assert.DoesNotContain("s3cret", text);
+
+				using (GadgetDesignerForm designer = NewDesigner(path))
+				{
+					SqlDataSource source = Assert.IsType<SqlDataSource>(((ConfigurationFormBase)designer).CurrentItem.DataSource);
+					Assert.Equal("reader", source.User);
+					Assert.Equal("s3cret;x", source.Password);
+				}
+			}
+			finally
+			{
+				File.Delete(path);
 			}
 		}
 	}

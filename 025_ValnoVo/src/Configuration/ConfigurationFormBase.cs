@@ -15,9 +15,10 @@ namespace ValnoVo.Configuration
     using System.IO;
     using System.Windows.Forms;
     using CAPICOM;
+    using DravoTec.Designer;
     using ValnoVo.Data;
 
-    internal class ConfigurationFormBase : ChartForm
+    internal class ConfigurationFormBase : ChartForm, ISettingsStore, ISFXDesignerHostService
     {
         private const int PropertyPaneWidth = 294;
 
@@ -417,6 +418,12 @@ namespace ValnoVo.Configuration
                 return;
             toolStrip.RenderMode = ToolStripRenderMode.System;
             toolStrip.GripStyle = ToolStripGripStyle.Hidden;
+            // Buttons the form gives no picture show their text.
+            foreach (ToolStripItem item in toolStrip.Items)
+            {
+                if (item is ToolStripButton && item.Image == null)
+                    item.DisplayStyle = ToolStripItemDisplayStyle.Text;
+            }
         }
         #endregion
 
@@ -605,20 +612,95 @@ namespace ValnoVo.Configuration
         #region Property bindings
         /// <summary>
         /// When the component's properties include one named propertyName that the source object
-        /// has too, the property is bound to source.
+        /// has too, the grid shows source's property under that name (read and written on source).
         /// </summary>
         protected static void AssignValuesToEqualProperties(Type componentType, object source, IDictionary targets,
             string propertyName, PropertyDescriptorCollection properties)
         {
-            if (properties == null || source == null)
-                return;
-            PropertyDescriptor property = properties.Find(propertyName, false);
-            if (property == null)
+            if (properties == null || source == null || properties.Find(propertyName, false) == null)
                 return;
             PropertyDescriptor sourceProperty = TypeDescriptor.GetProperties(source).Find(propertyName, false);
-            if (sourceProperty == null || sourceProperty.PropertyType != property.PropertyType)
-                return;
-            targets[propertyName] = source;
+            if (sourceProperty != null)
+                targets[propertyName] = new InstancePropertyDescriptor(componentType, source, sourceProperty);
+        }
+
+        // The design host's settings store: the grid's edits mark the gadget changed, and the
+        // properties it shows (already filtered by the designer and the hidden names) are bound.
+        void ISettingsStore.Load(object source)
+        {
+        }
+
+        void ISettingsStore.LoadFrom(string path)
+        {
+        }
+
+        void ISettingsStore.Save()
+        {
+        }
+
+        bool ISettingsStore.IsDirty()
+        {
+            return MarkDirty();
+        }
+
+        void ISettingsStore.Bind(IComponent component, IDictionary values)
+        {
+            PropertyDescriptor[] shown = new PropertyDescriptor[values.Count];
+            values.Values.CopyTo(shown, 0);
+            ApplyPropertyBindings(component, values, new PropertyDescriptorCollection(shown),
+                TypeDescriptor.GetProperties(component.GetType()));
+        }
+        #endregion
+
+        #region Designer host service
+        // The chart designer's host service (through the design host's site): its wizard reads
+        // its pages from the Wizard folder of the installation; the rest is the designer's own
+        // neutral answer.
+        private readonly ISFXDesignerHostService m_neutralHost = new ELDEVEXDesignerHostEmpty();
+
+        string ISFXDesignerHostService.BasePath
+        {
+            get { return Settings.AppPath; }
+        }
+
+        string ISFXDesignerHostService.AssemblyFolder
+        {
+            get { return Settings.AppPath; }
+        }
+
+        System.Data.DataTable ISFXDesignerHostService.BuildDesignHostDataTable(object id)
+        {
+            return m_neutralHost.BuildDesignHostDataTable(id);
+        }
+
+        TypeConverter ISFXDesignerHostService.GetDataSourceTypeConverter(out bool createNew, out bool allowNone)
+        {
+            return m_neutralHost.GetDataSourceTypeConverter(out createNew, out allowNone);
+        }
+
+        LicenseInfo ISFXDesignerHostService.ReadLicense()
+        {
+            return m_neutralHost.ReadLicense();
+        }
+
+        DesignerHostStyles ISFXDesignerHostService.Style
+        {
+            get { return m_neutralHost.Style; }
+        }
+
+        Point ISFXDesignerHostService.ModifyWizardLocation(Point p)
+        {
+            return m_neutralHost.ModifyWizardLocation(p);
+        }
+
+        void ISFXDesignerHostService.OnCreatedPreviewControl(Control control)
+        {
+            m_neutralHost.OnCreatedPreviewControl(control);
+        }
+
+        string ISFXDesignerHostService.ProjectPath
+        {
+            get { return m_neutralHost.ProjectPath; }
         }
         #endregion
 
