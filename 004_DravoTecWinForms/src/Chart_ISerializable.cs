@@ -361,7 +361,7 @@ namespace DravoTec.WinForms
 
 		private void AttachSizeHandler()
 		{
-			internalFlags &= (ChartFlags)~0x800000;
+			internalFlags &= ~ChartFlags.LayoutSuspended;
 			if (extensionItems != null)
 			{
 				extensionItems.AttachChart(this);

@@ -350,9 +350,9 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         }
         else
         {
-            zooming = false;
+            // As a region's zoom ends (ClearZoom): the scroll state of the zoomed view goes too.
+            ClearZoom();
             baseScale = 1d;
-            mapRectangle = Rectangle.Empty;
         }
     }
 

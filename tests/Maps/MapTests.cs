@@ -298,6 +298,41 @@ namespace DravoTec.WinForms.Maps.Tests
 		}
 
 		[Fact]
+		public void AZoomRectangleZoomsTheMapIntoIt()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				host.Render().Dispose();
+				int before;
+				PointF west;
+				using (Bitmap bitmap = host.Render())
+				{
+					before = MapHost.Count(bitmap, MapHost.Series0);
+					west = MapHost.Centre(bitmap, MapHost.Series0);
+				}
+				// What the chart does with a rectangle dragged in zoom mode (Chart.ZoomRange raises
+				// UserZooming, which the map handles): a small box round West's centre fills the
+				// plot with West; East is out of view.
+				host.Chart.Zoom = true;
+				typeof(Chart).GetMethod("ZoomRange", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(host.Chart,
+					new object[] { (int)west.X - 60, (int)west.Y - 40, (int)west.X + 60, (int)west.Y + 40 });
+				using (Bitmap bitmap = host.Render())
+				{
+					Assert.True(MapHost.Count(bitmap, MapHost.Series0) > before * 2, "West fills the plot");
+					// (the legend's marker of series 1 stays)
+					Assert.True(MapHost.Count(bitmap, MapHost.Series1) < 500, "East is out of view");
+				}
+				// The chart's zoom button, clicked again, leaves zoom mode and shows the whole map.
+				DravoTec.WinForms.Internal.ICommandCollection commands = host.Chart.Commands;
+				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs((int)CommandId.Zoom, 0));
+				Assert.False(host.Chart.Zoom);
+				using (Bitmap bitmap = host.Render())
+					Assert.Equal(before, MapHost.Count(bitmap, MapHost.Series0));
+			}
+		}
+
+		[Fact]
 		public void LabelLinksMatchDataTextToRegions()
 		{
 			using (MapHost host = new MapHost())
