@@ -96,37 +96,78 @@ namespace ValnoVo.CreatorTests
 			}
 		}
 
-		[Fact]
-		public void WithAViewerOnlyLicenceTheCreatorShowsOnlyTheViewerMessage()
+		/// <summary>
+		/// Runs the Creator's start (its Main) in this process; each window it opens is handed to
+		/// seen, then closed.
+		/// </summary>
+		private static void RunCreator(string[] args, Action<Form> seen)
 		{
 			System.Reflection.Assembly creator = System.Reflection.Assembly.LoadFrom(
 				Path.Combine(Path.GetDirectoryName(typeof(PresenterSpec).Assembly.Location), "ValnoVo.Creator.exe"));
+			using (Timer closer = new Timer())
+			{
+				closer.Interval = 300;
+				closer.Tick += delegate
+				{
+					foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+					{
+						seen(open);
+						// closed without the question whether to save
+						if (open is ConfigurationFormBase)
+							CreatorHost.Field(open, "m_dirty").SetValue(open, false);
+						open.Close();
+					}
+				};
+				closer.Start();
+				creator.GetType("ValnoVo.Program", true).GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+					.Invoke(null, new object[] { args });
+			}
+		}
+
+		[Fact]
+		public void WithAViewerOnlyLicenceTheCreatorShowsOnlyTheViewerMessage()
+		{
 			System.Reflection.FieldInfo viewerOnly = typeof(PresenterSpec).Assembly.GetType("ValnoVo.ChartLicense", true)
 				.GetField("licensed", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
 			List<string> shown = new List<string>();
-			Timer closer = new Timer();
-			closer.Interval = 200;
-			closer.Tick += delegate
-			{
-				foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
-				{
-					shown.Add(open.GetType().Name);
-					open.Close();
-				}
-			};
 			viewerOnly.SetValue(null, true);
 			try
 			{
-				closer.Start();
-				creator.GetType("ValnoVo.Program", true).GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-					.Invoke(null, new object[] { new string[0] });
+				RunCreator(new string[0], delegate (Form open) { shown.Add(open.GetType().Name); });
 			}
 			finally
 			{
-				closer.Dispose();
 				viewerOnly.SetValue(null, false);
 			}
 			Assert.Equal(new[] { "ViewerForm" }, shown);
+		}
+
+		[Fact]
+		public void TheChartOfOutChartConfigureOpensAsANewGadgetWithItsData()
+		{
+			// what BaseCommand hands the Creator for -Configure: the gadget saved to a file, in a spec
+			GlobalInfo cmdlet = new GlobalInfo();
+			cmdlet.Init();
+			ValnoVo.Commands.PowershellSource pipeline = new ValnoVo.Commands.PowershellSource();
+			pipeline.PrevCommands = "12, 7, 9";
+			cmdlet.m_currBaseInfo.DataSource = pipeline;
+			string saved = Path.GetTempFileName();
+			cmdlet.m_currBaseInfo.Save(saved, null);
+			string spec = PresenterSpec.Serialize(cmdlet, cmdlet.m_currBaseInfo, saved, PresenterActions.Config);
+
+			string title = null;
+			int points = -1;
+			RunCreator(new[] { "/namedpipes", spec }, delegate (Form open)
+			{
+				GadgetDesignerForm designer = open as GadgetDesignerForm;
+				if (designer == null)
+					return;
+				title = designer.Text;
+				points = ((DravoTec.WinForms.Chart)((ConfigurationFormBase)designer).CurrentItem.m_control).Data.Points;
+			});
+			File.Delete(saved);
+			Assert.StartsWith("Untitled", title);
+			Assert.Equal(3, points);
 		}
 
 		[Fact]

@@ -115,6 +115,19 @@ namespace ValnoVo.Configuration
             get { return m_propertyGridForm; }
         }
 
+        /// <summary>
+        /// The document's file; null for a new document (Save asks where).
+        /// </summary>
+        internal string FileName
+        {
+            get { return m_fileName; }
+            set
+            {
+                m_fileName = value;
+                UpdateFileTitle();
+            }
+        }
+
         internal GlobalInfo GlobalInfo
         {
             get { return m_globalInfo; }
