@@ -35,7 +35,10 @@ namespace ValnoVo
             GadgetDesignerForm form = new GadgetDesignerForm(entry);
             // The chart of a pipeline is a new document: Save asks where to keep it.
             if (cmdletItem)
+            {
                 form.FileName = null;
+                File.Delete(entry.Source);
+            }
             Application.Run(form);
         }
 
