@@ -184,5 +184,30 @@ namespace DravoTec.WinForms.Tests.Core
 				Assert.InRange(host.Chart.AxisY.Max, 5, 10);
 			}
 		}
+
+		[Fact]
+		public void AChartOnScreenDrawsNoRealTimeLoopMarker()
+		{
+			Color red = Color.FromArgb(220, 20, 20);
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 2, 3, 4 });
+				host.Chart.Gallery = Gallery.Bar;
+				host.Chart.LegendBox.Visible = false;
+				host.Chart.Series[0].Color = red;
+				System.Windows.Forms.Application.DoEvents();
+				System.Windows.Forms.Control surface = null;
+				foreach (System.Windows.Forms.Control child in host.Chart.Controls)
+					if (child.GetType().Name == "ChartSurface")
+						surface = child;
+				using (Bitmap bitmap = new Bitmap(surface.Width, surface.Height))
+				{
+					// The window's own paint (not an export), where the marker would be drawn.
+					surface.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+					// Three whole bars: no marker line splits the last one.
+					Assert.Equal(3, Pixels.Columns(bitmap, red).Count);
+				}
+			}
+		}
 	}
 }

@@ -2,9 +2,11 @@ using System;
 
 namespace DravoTec.WinForms
 {
+	// Scroll is 0, a chart's own default (018 ChartInfo sets (RealTimeMode)0 where its twin in 022
+	// sets RealTimeMode.Scroll); Loop draws the marker at the real-time head.
 	public enum RealTimeMode
 	{
-		Loop = 0,
-		Scroll = 1,
+		Scroll = 0,
+		Loop = 1,
 	}
 }
