@@ -209,5 +209,26 @@ namespace DravoTec.WinForms.Tests.Core
 				}
 			}
 		}
+
+		[Fact]
+		public void BarsOfAnAxisSpanningZeroStartAtZero()
+		{
+			Color red = Color.FromArgb(220, 20, 20);
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { -30, 20 });
+				host.Chart.Gallery = Gallery.Bar;
+				host.Chart.LegendBox.Visible = false;
+				host.Chart.Series[0].Color = red;
+				using (Bitmap bitmap = host.Render())
+				{
+					var bars = Pixels.Columns(bitmap, red);
+					Assert.Equal(2, bars.Count);
+					// The negative bar hangs from the zero line on which the positive one stands.
+					Assert.InRange(bars[0].Top - bars[1].Bottom, -2, 2);
+					Assert.InRange((double)bars[0].Height / bars[1].Height, 1.3, 1.7);
+				}
+			}
+		}
 	}
 }

@@ -36,7 +36,9 @@ namespace DravoTec.WinForms
 		RoundStep					= 0x0400000,
 		ShowIntermediateLogLabels	= 0x0800000,
 		SingleLine					= 0x1000000,
-		Default						= AutoScale | ForceZero | AutoFirstLabel | AutoLabelLayout | AutoMinorStep | AllowHalf | RoundStep,
+		// BreakZero too: bars and areas of an axis spanning zero start at zero (the wizard's
+		// negative/positive bar presets only give the data negative values).
+		Default						= AutoScale | ForceZero | AutoFirstLabel | AutoLabelLayout | AutoMinorStep | AllowHalf | RoundStep | BreakZero,
 		// Names the statistical extension (008) uses. The core paints without them.
 		AutoZero = 0x2000000,
 		ShowAsHistogram = 0x4000000,
