@@ -57,10 +57,6 @@ namespace DravoTec.WinForms
 			CommitPendingData();
 			if ((m_pendingUpdates & RepaintFlags.Scale) != 0)
 			{
-				// RecalculateScale is the same bit, which InternalRecalc clears: the data's
-				// automatic axis scales are worked out first (a surface painted before the chart's
-				// own Update kept the old scale).
-				RecalcScale();
 				InternalRecalc(gx, ref rect, printing);
 			}
 

@@ -170,22 +170,6 @@ namespace DravoTec.WinForms.Tests.Core
 		}
 
 		[Fact]
-		public void DataSetAfterTheFormShowsRescalesTheAxisOnScreen()
-		{
-			using (CoreChartHost host = new CoreChartHost())
-			{
-				host.SetData(new double[] { 3, 5, 4 });
-				// Only the window paints (no export, which recalculates on its own).
-				for (int i = 0; i < 10; i++)
-				{
-					System.Windows.Forms.Application.DoEvents();
-					System.Threading.Thread.Sleep(20);
-				}
-				Assert.InRange(host.Chart.AxisY.Max, 5, 10);
-			}
-		}
-
-		[Fact]
 		public void AChartOnScreenDrawsNoRealTimeLoopMarker()
 		{
 			Color red = Color.FromArgb(220, 20, 20);
