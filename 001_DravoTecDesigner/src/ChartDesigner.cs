@@ -341,9 +341,9 @@ namespace DravoTec.Designer
 					galleryAttributes,
 					new object[] { Convert.ToInt32(gallery) });
 
-				// Bit 4096 in the gallery properties decides whether the axes and panes wizard is
-				// offered for the current gallery type.
-				return ( (galleryWizard & 4096L) != 0L );
+				// The Axis bit in the gallery properties decides whether the axes and panes wizard is
+				// offered for the current gallery type (4096 is NoCrossTab: pie and the statistical galleries).
+				return ( (galleryWizard & (long)DravoTec.WinForms.Internal.GalleryProp.Axis) != 0L );
 			}
 			#endregion
 

@@ -55,20 +55,31 @@ namespace DravoTec.Wizard.Tests
 		static void RunWizardCore(Action open, Action<Form, object> act, ref string firstPage)
 		{
 			string shown = null;
+			Exception failure = null;
 			Modal.Run(open, w =>
 			{
 				if (w.TypeName != "Wizard")
 					return false;
 				object page = DesignedChart.Field(w.Form, "currentPage");
 				shown = page == null ? null : page.GetType().Name;
-				if (page != null && act != null)
-					act(w.Form, page);
+				// (a failure in the timer's tick would stop the timer that closes the windows)
+				try
+				{
+					if (page != null && act != null)
+						act(w.Form, page);
+				}
+				catch (Exception e)
+				{
+					failure = e;
+				}
 				Modal.ForgetUnboundGrids(w.Form);
 				DesignedChart.Call(w.Form, "m_btnAccept_Click", null, null);
 				if (w.Form.DialogResult == DialogResult.None)
 					w.Form.DialogResult = DialogResult.Cancel;
 				return true;
 			}, 50);
+			if (failure != null)
+				throw new InvalidOperationException("in the wizard's page " + shown, failure);
 			firstPage = shown;
 		}
 
@@ -215,6 +226,34 @@ namespace DravoTec.Wizard.Tests
 				Assert.True(enabled);
 				Assert.False(personalize);
 				Assert.Equal(Gallery.Area, d.Chart.Gallery);
+			}
+		}
+
+		[Fact]
+		public void AxesAndPanesPagesPutASeriesOnTheSecondYAxis()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				d.Chart.Data.Series = 2;
+				// a line chart has axes: the smart tag offers the item (a pie has none)
+				Assert.NotNull(d.Host.FindSmartTagItem(d.Chart, "AxisPanes"));
+				List<string> pages = new List<string>();
+				string first = RunWizard(d, "AxisPanes", (wizard, selector) =>
+				{
+					DesignedChart.Call(selector, "TwoYAxesSelected", null, EventArgs.Empty);
+					pages.Add(Next(wizard).GetType().Name);
+					// the second series to the secondary axis, as the page's axis column sets it
+					Chart preview = ((IWizardComponentPreview)DesignedChart.Field(wizard, "previewWizard")).Chart;
+					preview.Series[1].AxisY = preview.AxisY2;
+					pages.Add(Next(wizard).GetType().Name);
+				});
+				Assert.Equal("AxesPanesSelectorPage", first);
+				Assert.Equal(new[] { "SeriesToYAxisPage", "XAxisPage" }, pages);
+				Assert.Same(d.Chart.AxisY, d.Chart.Series[0].AxisY);
+				Assert.Same(d.Chart.AxisY2, d.Chart.Series[1].AxisY);
+				Assert.True(d.Chart.AxisY2.Visible);
+				d.Chart.Gallery = Gallery.Pie;
+				Assert.Null(d.Host.FindSmartTagItem(d.Chart, "AxisPanes"));
 			}
 		}
 
