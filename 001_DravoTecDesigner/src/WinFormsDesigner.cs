@@ -45,6 +45,13 @@ namespace DravoTec.Designer {
 			get { return chartDesigner; }
 		}
 
+		/// <summary>The chart's wizard (kept between showings) goes with the designer.</summary>
+		protected override void Dispose(bool disposing) {
+			if (disposing && chartDesigner != null)
+				((ChartDesigner)chartDesigner).WizardHandler.DisposeWizard();
+			base.Dispose(disposing);
+		}
+
 		public override DesignerVerbCollection Verbs {
 			get { return chartDesigner.Verbs; }
 		}

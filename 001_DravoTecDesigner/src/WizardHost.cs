@@ -510,7 +510,7 @@ namespace DravoTec.Designer
 			}
 		}
 
-		private void DisposeWizard()
+		internal void DisposeWizard()
 		{
 			lock (locker)
 			{

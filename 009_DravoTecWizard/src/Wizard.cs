@@ -124,6 +124,9 @@ namespace DravoTec.Wizard {
 				if (this.previewWizard != null) {
 					previewWizard.Dispose();
 				}
+				// the controls cached in the page entries (removed from the form when left or closed)
+				foreach (PageInfo page in pages)
+					if (page.Control != null) page.Control.Dispose();
 			}
 
 			base.Dispose(disposing);
@@ -585,8 +588,8 @@ namespace DravoTec.Wizard {
 		}
 
 		/// <summary>
-		/// Clears ownership and removes the page control so a later showing begins without a page;
-		/// controls cached in page entries remain.
+		/// Clears ownership and hides and removes the page control (as a page left is) so a later
+		/// showing begins without a page; controls cached in page entries remain.
 		/// </summary>
 		protected override void OnFormClosed(FormClosedEventArgs e) {
 			Owner = null;
@@ -594,6 +597,7 @@ namespace DravoTec.Wizard {
 				previewWizard.PreviewForm.Visible = false;
 			currentPage = null;
 			if (currentPageControl != null) {
+				currentPageControl.Visible = false;
 				Controls.Remove(currentPageControl);
 				currentPageControl = null;
 			}

@@ -152,20 +152,6 @@ namespace DravoTec.Designer.Tests
 
 		public void Dispose()
 		{
-			// The wizard keeps the pages it showed (on the preview chart disposed when it
-			// closed) for its next showing; under Mono such a page still paints in a later
-			// message loop and fails there. The test disposes them with the wizard.
-			object loader = Field(Field(Designer.ExternalDesigner, "wizardHandler"), "wizard");
-			object wizard = loader == null ? null : Field(loader, "instance");
-			if (wizard != null)
-			{
-				foreach (object page in (System.Collections.IEnumerable)Field(wizard, "pages"))
-				{
-					Control control = (Control)Field(page, "control");
-					if (control != null)
-						control.Dispose();
-				}
-			}
 			Host.Dispose();
 		}
 

@@ -271,6 +271,24 @@ namespace DravoTec.Wizard.Tests
 		}
 
 		[Fact]
+		public void PagesOfAClosedWizardAreHiddenAndGoWithTheDesigner()
+		{
+			List<Control> controls = new List<Control>();
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				RunWizard(d, "AutoFormat", (wizard, colors) => Next(wizard));
+				object loader = DesignedChart.Field(DesignedChart.Field(d.Designer.ExternalDesigner, "wizardHandler"), "wizard");
+				foreach (object page in (System.Collections.IEnumerable)DesignedChart.Field(DesignedChart.Field(loader, "instance"), "pages"))
+					if (DesignedChart.Field(page, "control") != null)
+						controls.Add((Control)DesignedChart.Field(page, "control"));
+				Assert.Equal(2, controls.Count);
+				// a page left visible outside the closed wizard is still painted (on its disposed preview chart)
+				Assert.All(controls, c => Assert.False(c.Visible));
+			}
+			Assert.All(controls, c => Assert.True(c.IsDisposed));
+		}
+
+		[Fact]
 		public void GalleryPresetAssemblyAppliesItsMethodsToAChart()
 		{
 			Chart.SetLicenseString(string.Empty);
