@@ -69,6 +69,9 @@ namespace DravoTec.Designer.Maps
             this.dataGrid.DrawShowSelected = true;
             this.dataGrid.MakeIntegralHeight(this.rowHeight);
             this.scrollBar = EmbeddedScrollBar.AttachToDataGrid(this.dataGrid, this, 7);
+            // Mono's DataGrid takes a current cell only once it has its window, and LoadState
+            // sets one before the wizard puts the page on its form.
+            IntPtr gridWindow = this.dataGrid.Handle;
             this.pageInfo.NextEnabled = PageInfo.Next.Forward;
             this.pageInfo.AcceptEnabled = true;
         }
@@ -85,8 +88,12 @@ namespace DravoTec.Designer.Maps
             this.CreateDataSet();
             this.BindGrid();
             this.CreateTableStyle();
-            this.dataGrid.CurrentRowIndex = 0;
-            this.LoadCurrentItem();
+            // (an empty list has no current row: .NET's grid ignores the row and reports -1, Mono's throws)
+            if (this.chart.ConditionalAttributes.Count > 0)
+            {
+                this.dataGrid.CurrentRowIndex = 0;
+                this.LoadCurrentItem();
+            }
             base.ResumeLayout();
             return true;
         }

@@ -189,7 +189,7 @@ namespace DravoTec.Designer.Tests
 						}
 						catch (TargetInvocationException e)
 						{
-							throw e.InnerException;
+							System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 						}
 					}
 				}

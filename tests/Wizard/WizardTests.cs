@@ -83,13 +83,15 @@ namespace DravoTec.Wizard.Tests
 			firstPage = shown;
 		}
 
-		/// <summary>Picks a chart type in the gallery page's combo and one of its entries.</summary>
+		/// <summary>Picks a chart type in the gallery page's combo and one of its entries (none: -1).</summary>
 		static void PickGallery(object page, string type, int entry)
 		{
 			ComboBox types = (ComboBox)DesignedChart.Field(page, "m_cmbChartTypes");
 			for (int i = 0; i < types.Items.Count; i++)
 				if (types.Items[i].ToString() == type)
 					types.SelectedIndex = i;
+			if (entry < 0)
+				return;
 			object view = DesignedChart.Field(page, "m_clvIcons");
 			view.GetType().GetProperty("SelectedIndex").SetValue(view, entry, null);
 			DesignedChart.Call(view, "OnSelectionChanged", EventArgs.Empty);
@@ -286,6 +288,91 @@ namespace DravoTec.Wizard.Tests
 				Assert.All(controls, c => Assert.False(c.Visible));
 			}
 			Assert.All(controls, c => Assert.True(c.IsDisposed));
+		}
+
+		/// <summary>A designed chart carrying the maps extension (the wizard merges the maps' pages for it).</summary>
+		static Map AddMap(DesignedChart d)
+		{
+			Map map = new Map();
+			d.Chart.Extensions.Add(map);
+			map.MapSource = @"US\USA-StatesAbrev.svg";
+			return map;
+		}
+
+		[Fact]
+		public void MapsDataPagesSetLabelLinksAndEqualIntervalColourBands()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				AddMap(d);
+				System.Data.DataTable table = new System.Data.DataTable("States");
+				table.Columns.Add("State", typeof(string));
+				table.Columns.Add("Sales", typeof(double));
+				table.Rows.Add("CA", 25.0);
+				table.Rows.Add("TX", 12.0);
+				table.Rows.Add("NY", 3.0);
+				SmartTagItem source = d.Host.FindSmartTagItem(d.Chart, "DataSource");
+				source.Property.SetValue(source.List, table);
+				string linkFile = Path.Combine(Path.GetTempPath(), "designer-labellinks.xml");
+				List<string> pages = new List<string>();
+				ConditionalAttributes fromGrid = null;
+				System.Drawing.Color[] colours = null;
+				RunWizard(d, "DataWizard", (wizard, columns) =>
+				{
+					object links = Next(wizard);
+					pages.Add(links.GetType().Name);
+					// the region IDs of the map in the page's grid; a label link file chosen
+					((RadioButton)DesignedChart.Field(links, "m_userPreConfig")).Checked = true;
+					((TextBox)DesignedChart.Field(links, "m_txtFilePath")).Text = linkFile;
+					object grid = Next(wizard);
+					pages.Add(grid.GetType().Name);
+					DesignedChart.Call(grid, "OnAddNewClick", null, EventArgs.Empty);
+					((TextBox)DesignedChart.Field(grid, "txtLabel")).Text = "Top";
+					((TextBox)DesignedChart.Field(grid, "txtFrom")).Text = "20";
+					((TextBox)DesignedChart.Field(grid, "txtTo")).Text = "30";
+					Chart preview = ((IWizardComponentPreview)DesignedChart.Field(wizard, "previewWizard")).Chart;
+					fromGrid = preview.ConditionalAttributes[0];
+					object bands = Next(wizard);
+					pages.Add(bands.GetType().Name);
+					((TextBox)DesignedChart.Field(bands, "m_txtMin")).Text = "0";
+					((TextBox)DesignedChart.Field(bands, "m_txtMax")).Text = "30";
+					// the first and last colours picked from the palette
+					ColorPicker first = (ColorPicker)DesignedChart.Field(bands, "m_firstColor"), last = (ColorPicker)DesignedChart.Field(bands, "m_lastColor");
+					first.SelectedIndex = 1;
+					last.SelectedIndex = 3;
+					colours = new[] { first.SelectedColor, last.SelectedColor };
+					((NumericUpDown)DesignedChart.Field(bands, "m_Intervals")).Value = 3;
+				});
+				Assert.Equal(new[] { "LabelLinkPage", "ConditionalAttributesPage", "MultiSeriesConditionalAttributesPage" }, pages);
+				Assert.Equal("Top", fromGrid.Text);
+				Assert.Equal(20.0, fromGrid.Condition.From);
+				Assert.Equal(30.0, fromGrid.Condition.To);
+				Map map = (Map)d.Chart.Extensions.Find(typeof(Map));
+				Assert.Equal(linkFile, map.LabelLinkFile);
+				Assert.Equal(3, d.Chart.ConditionalAttributes.Count);
+				Assert.Equal(new[] { "0-10", "10-20", "20-30" }, d.Chart.ConditionalAttributes.Cast<ConditionalAttributes>().Select(c => c.Text).ToArray());
+				Assert.Equal(30.0, d.Chart.ConditionalAttributes[2].Condition.To);
+				Assert.NotEqual(colours[0], colours[1]);
+				Assert.Equal(colours[0].ToArgb(), d.Chart.ConditionalAttributes[0].Color.ToArgb());
+				Assert.Equal(colours[1].ToArgb(), d.Chart.ConditionalAttributes[2].Color.ToArgb());
+			}
+		}
+
+		[Fact]
+		public void SelectGalleryOfAMapChartAppliesAMapPreset()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				Map map = AddMap(d);
+				string page = RunWizard(d, "SelectGallery", (wizard, p) =>
+				{
+					// the map groups list their maps by name (TYPE ShowTextOnly)
+					PickGallery(p, "World", -1);
+					((ListBox)DesignedChart.Field(p, "m_lbxTexts")).SelectedIndex = 0;
+				});
+				Assert.Equal("GalleryPage", page);
+				Assert.Equal(@"World\WorldCountries.svg", ((Map)d.Chart.Extensions.Find(typeof(Map))).MapSource);
+			}
 		}
 
 		[Fact]
