@@ -601,6 +601,8 @@ namespace DravoTec.Wizard {
 				Controls.Remove(currentPageControl);
 				currentPageControl = null;
 			}
+			// (Mono's Form enables here the forms ShowDialog disabled, the designer's among them)
+			base.OnFormClosed(e);
 		}
 
     /// <summary>

@@ -105,8 +105,19 @@ namespace DravoTec.Wizard
 				hti.Type == HitTestType.RowResize
 				)
 				return;
-			else
-				base.OnMouseDown(e);
+			// Columns that fill the cells exactly are one too wide for Mono's grid: it scrolls a
+			// press on the last column to that column's start through a horizontal bar it never
+			// ranged (ArgumentOutOfRangeException). The last column gives up a pixel.
+			DataGridTableStyle style = TableStyles.Count > 0 ? TableStyles[0] : null;
+			if (style != null && style.GridColumnStyles.Count > 0)
+			{
+				int width = 0;
+				foreach (DataGridColumnStyle column in style.GridColumnStyles)
+					width += column.Width;
+				if (width == ClientSize.Width - (style.RowHeadersVisible ? style.RowHeaderWidth : 0))
+					style.GridColumnStyles[style.GridColumnStyles.Count - 1].Width--;
+			}
+			base.OnMouseDown(e);
 		}
 
 		/// <summary>

@@ -273,12 +273,21 @@ namespace DravoTec.Wizard.Tests
 		}
 
 		[Fact]
-		public void PagesOfAClosedWizardAreHiddenAndGoWithTheDesigner()
+		public void AClosedWizardGivesBackTheFormsAndItsPagesGoWithTheDesigner()
 		{
 			List<Control> controls = new List<Control>();
 			using (DesignedChart d = new DesignedChart(BinFolder))
 			{
-				RunWizard(d, "AutoFormat", (wizard, colors) => Next(wizard));
+				List<Form> disabled = new List<Form>();
+				RunWizard(d, "AutoFormat", (wizard, colors) =>
+				{
+					disabled.AddRange(Application.OpenForms.Cast<Form>().Where(f => f != wizard && !f.Enabled));
+					Next(wizard);
+				});
+				// the forms the modal wizard disabled (the designer's window among them) are enabled again
+				Assert.NotEmpty(disabled);
+				Assert.All(disabled, f => Assert.True(f.Enabled));
+				Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "Wizard");
 				object loader = DesignedChart.Field(DesignedChart.Field(d.Designer.ExternalDesigner, "wizardHandler"), "wizard");
 				foreach (object page in (System.Collections.IEnumerable)DesignedChart.Field(DesignedChart.Field(loader, "instance"), "pages"))
 					if (DesignedChart.Field(page, "control") != null)
