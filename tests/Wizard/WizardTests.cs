@@ -243,7 +243,13 @@ namespace DravoTec.Wizard.Tests
 				string first = RunWizard(d, "AxisPanes", (wizard, selector) =>
 				{
 					DesignedChart.Call(selector, "TwoYAxesSelected", null, EventArgs.Empty);
-					pages.Add(Next(wizard).GetType().Name);
+					object axes = Next(wizard);
+					pages.Add(axes.GetType().Name);
+					// a press on the second series' axis cell (the grid's columns fill it)
+					System.Windows.Forms.DataGrid grid = (System.Windows.Forms.DataGrid)DesignedChart.Field(axes, "m_dataGrid");
+					System.Drawing.Rectangle cell = grid.GetCellBounds(1, 1);
+					DesignedChart.Call(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 4, cell.Y + 4, 0));
+					Assert.Equal(new DataGridCell(1, 1), grid.CurrentCell);
 					// the second series to the secondary axis, as the page's axis column sets it
 					Chart preview = ((IWizardComponentPreview)DesignedChart.Field(wizard, "previewWizard")).Chart;
 					preview.Series[1].AxisY = preview.AxisY2;
