@@ -55,30 +55,43 @@ namespace DravoTec.Wizard.Tests
 		static void RunWizardCore(Action open, Action<Form, object> act, ref string firstPage)
 		{
 			string shown = null;
+			Exception failure = null;
 			Modal.Run(open, w =>
 			{
 				if (w.TypeName != "Wizard")
 					return false;
 				object page = DesignedChart.Field(w.Form, "currentPage");
 				shown = page == null ? null : page.GetType().Name;
-				if (page != null && act != null)
-					act(w.Form, page);
+				// (a failure in the timer's tick would stop the timer that closes the windows)
+				try
+				{
+					if (page != null && act != null)
+						act(w.Form, page);
+				}
+				catch (Exception e)
+				{
+					failure = e;
+				}
 				Modal.ForgetUnboundGrids(w.Form);
 				DesignedChart.Call(w.Form, "m_btnAccept_Click", null, null);
 				if (w.Form.DialogResult == DialogResult.None)
 					w.Form.DialogResult = DialogResult.Cancel;
 				return true;
 			}, 50);
+			if (failure != null)
+				throw new InvalidOperationException("in the wizard's page " + shown, failure);
 			firstPage = shown;
 		}
 
-		/// <summary>Picks a chart type in the gallery page's combo and one of its entries.</summary>
+		/// <summary>Picks a chart type in the gallery page's combo and one of its entries (none: -1).</summary>
 		static void PickGallery(object page, string type, int entry)
 		{
 			ComboBox types = (ComboBox)DesignedChart.Field(page, "m_cmbChartTypes");
 			for (int i = 0; i < types.Items.Count; i++)
 				if (types.Items[i].ToString() == type)
 					types.SelectedIndex = i;
+			if (entry < 0)
+				return;
 			object view = DesignedChart.Field(page, "m_clvIcons");
 			view.GetType().GetProperty("SelectedIndex").SetValue(view, entry, null);
 			DesignedChart.Call(view, "OnSelectionChanged", EventArgs.Empty);
@@ -218,6 +231,40 @@ namespace DravoTec.Wizard.Tests
 			}
 		}
 
+		[Fact]
+		public void AxesAndPanesPagesPutASeriesOnTheSecondYAxis()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				d.Chart.Data.Series = 2;
+				// a line chart has axes: the smart tag offers the item (a pie has none)
+				Assert.NotNull(d.Host.FindSmartTagItem(d.Chart, "AxisPanes"));
+				List<string> pages = new List<string>();
+				string first = RunWizard(d, "AxisPanes", (wizard, selector) =>
+				{
+					DesignedChart.Call(selector, "TwoYAxesSelected", null, EventArgs.Empty);
+					object axes = Next(wizard);
+					pages.Add(axes.GetType().Name);
+					// a press on the second series' axis cell (the grid's columns fill it)
+					System.Windows.Forms.DataGrid grid = (System.Windows.Forms.DataGrid)DesignedChart.Field(axes, "m_dataGrid");
+					System.Drawing.Rectangle cell = grid.GetCellBounds(1, 1);
+					DesignedChart.Call(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 4, cell.Y + 4, 0));
+					Assert.Equal(new DataGridCell(1, 1), grid.CurrentCell);
+					// the second series to the secondary axis, as the page's axis column sets it
+					Chart preview = ((IWizardComponentPreview)DesignedChart.Field(wizard, "previewWizard")).Chart;
+					preview.Series[1].AxisY = preview.AxisY2;
+					pages.Add(Next(wizard).GetType().Name);
+				});
+				Assert.Equal("AxesPanesSelectorPage", first);
+				Assert.Equal(new[] { "SeriesToYAxisPage", "XAxisPage" }, pages);
+				Assert.Same(d.Chart.AxisY, d.Chart.Series[0].AxisY);
+				Assert.Same(d.Chart.AxisY2, d.Chart.Series[1].AxisY);
+				Assert.True(d.Chart.AxisY2.Visible);
+				d.Chart.Gallery = Gallery.Pie;
+				Assert.Null(d.Host.FindSmartTagItem(d.Chart, "AxisPanes"));
+			}
+		}
+
 		[Theory]
 		[InlineData("DataWizard", "DataSourceColumnsPage")]
 		[InlineData("AutoFormat", "ColorPage")]
@@ -228,6 +275,118 @@ namespace DravoTec.Wizard.Tests
 			using (DesignedChart d = new DesignedChart(BinFolder))
 			{
 				Assert.Equal(expectedPage, RunWizard(d, smartTagItem, null));
+			}
+		}
+
+		[Fact]
+		public void AClosedWizardGivesBackTheFormsAndItsPagesGoWithTheDesigner()
+		{
+			List<Control> controls = new List<Control>();
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				List<Form> disabled = new List<Form>();
+				RunWizard(d, "AutoFormat", (wizard, colors) =>
+				{
+					disabled.AddRange(Application.OpenForms.Cast<Form>().Where(f => f != wizard && !f.Enabled));
+					Next(wizard);
+				});
+				// the forms the modal wizard disabled (the designer's window among them) are enabled again
+				Assert.NotEmpty(disabled);
+				Assert.All(disabled, f => Assert.True(f.Enabled));
+				Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "Wizard");
+				object loader = DesignedChart.Field(DesignedChart.Field(d.Designer.ExternalDesigner, "wizardHandler"), "wizard");
+				foreach (object page in (System.Collections.IEnumerable)DesignedChart.Field(DesignedChart.Field(loader, "instance"), "pages"))
+					if (DesignedChart.Field(page, "control") != null)
+						controls.Add((Control)DesignedChart.Field(page, "control"));
+				Assert.Equal(2, controls.Count);
+				// a page left visible outside the closed wizard is still painted (on its disposed preview chart)
+				Assert.All(controls, c => Assert.False(c.Visible));
+			}
+			Assert.All(controls, c => Assert.True(c.IsDisposed));
+		}
+
+		/// <summary>A designed chart carrying the maps extension (the wizard merges the maps' pages for it).</summary>
+		static Map AddMap(DesignedChart d)
+		{
+			Map map = new Map();
+			d.Chart.Extensions.Add(map);
+			map.MapSource = @"US\USA-StatesAbrev.svg";
+			return map;
+		}
+
+		[Fact]
+		public void MapsDataPagesSetLabelLinksAndEqualIntervalColourBands()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				AddMap(d);
+				System.Data.DataTable table = new System.Data.DataTable("States");
+				table.Columns.Add("State", typeof(string));
+				table.Columns.Add("Sales", typeof(double));
+				table.Rows.Add("CA", 25.0);
+				table.Rows.Add("TX", 12.0);
+				table.Rows.Add("NY", 3.0);
+				SmartTagItem source = d.Host.FindSmartTagItem(d.Chart, "DataSource");
+				source.Property.SetValue(source.List, table);
+				string linkFile = Path.Combine(Path.GetTempPath(), "designer-labellinks.xml");
+				List<string> pages = new List<string>();
+				ConditionalAttributes fromGrid = null;
+				System.Drawing.Color[] colours = null;
+				RunWizard(d, "DataWizard", (wizard, columns) =>
+				{
+					object links = Next(wizard);
+					pages.Add(links.GetType().Name);
+					// the region IDs of the map in the page's grid; a label link file chosen
+					((RadioButton)DesignedChart.Field(links, "m_userPreConfig")).Checked = true;
+					((TextBox)DesignedChart.Field(links, "m_txtFilePath")).Text = linkFile;
+					object grid = Next(wizard);
+					pages.Add(grid.GetType().Name);
+					DesignedChart.Call(grid, "OnAddNewClick", null, EventArgs.Empty);
+					((TextBox)DesignedChart.Field(grid, "txtLabel")).Text = "Top";
+					((TextBox)DesignedChart.Field(grid, "txtFrom")).Text = "20";
+					((TextBox)DesignedChart.Field(grid, "txtTo")).Text = "30";
+					Chart preview = ((IWizardComponentPreview)DesignedChart.Field(wizard, "previewWizard")).Chart;
+					fromGrid = preview.ConditionalAttributes[0];
+					object bands = Next(wizard);
+					pages.Add(bands.GetType().Name);
+					((TextBox)DesignedChart.Field(bands, "m_txtMin")).Text = "0";
+					((TextBox)DesignedChart.Field(bands, "m_txtMax")).Text = "30";
+					// the first and last colours picked from the palette
+					ColorPicker first = (ColorPicker)DesignedChart.Field(bands, "m_firstColor"), last = (ColorPicker)DesignedChart.Field(bands, "m_lastColor");
+					first.SelectedIndex = 1;
+					last.SelectedIndex = 3;
+					colours = new[] { first.SelectedColor, last.SelectedColor };
+					((NumericUpDown)DesignedChart.Field(bands, "m_Intervals")).Value = 3;
+				});
+				Assert.Equal(new[] { "LabelLinkPage", "ConditionalAttributesPage", "MultiSeriesConditionalAttributesPage" }, pages);
+				Assert.Equal("Top", fromGrid.Text);
+				Assert.Equal(20.0, fromGrid.Condition.From);
+				Assert.Equal(30.0, fromGrid.Condition.To);
+				Map map = (Map)d.Chart.Extensions.Find(typeof(Map));
+				Assert.Equal(linkFile, map.LabelLinkFile);
+				Assert.Equal(3, d.Chart.ConditionalAttributes.Count);
+				Assert.Equal(new[] { "0-10", "10-20", "20-30" }, d.Chart.ConditionalAttributes.Cast<ConditionalAttributes>().Select(c => c.Text).ToArray());
+				Assert.Equal(30.0, d.Chart.ConditionalAttributes[2].Condition.To);
+				Assert.NotEqual(colours[0], colours[1]);
+				Assert.Equal(colours[0].ToArgb(), d.Chart.ConditionalAttributes[0].Color.ToArgb());
+				Assert.Equal(colours[1].ToArgb(), d.Chart.ConditionalAttributes[2].Color.ToArgb());
+			}
+		}
+
+		[Fact]
+		public void SelectGalleryOfAMapChartAppliesAMapPreset()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				Map map = AddMap(d);
+				string page = RunWizard(d, "SelectGallery", (wizard, p) =>
+				{
+					// the map groups list their maps by name (TYPE ShowTextOnly)
+					PickGallery(p, "World", -1);
+					((ListBox)DesignedChart.Field(p, "m_lbxTexts")).SelectedIndex = 0;
+				});
+				Assert.Equal("GalleryPage", page);
+				Assert.Equal(@"World\WorldCountries.svg", ((Map)d.Chart.Extensions.Find(typeof(Map))).MapSource);
 			}
 		}
 
