@@ -1,7 +1,7 @@
 // Stands in for the gadget web server of the mobile client (017), which is not in the repository.
 // It serves the gadget files (.pgf) of one folder over HTTP and answers the client's three requests:
 // "<folder>/__browse.pgf?global=yes" lists the folder, "<file>.pgf?global=yes" gives the gadget's
-// definition (one page per chart of the file), and "<file>.pgf?page=n&W=&H=..." renders that page
+// definition (one page per chart of the file, with the chart's refresh interval), and "<file>.pgf?page=n&W=&H=..." renders that page
 // with ValnoVo's own code (GlobalInfo.LoadPGF and LoadDataIfNeeded, BaseInfo.PaintToBitmap) as a PNG, or, when the
 // client asks for maps, as XML holding the image and the tap map that BaseInfo.Detect gives.
 using System;
@@ -201,6 +201,12 @@ namespace ValnoVo
                 XmlElement page = doc.CreateElement("Page" + i.ToString(CultureInfo.InvariantCulture));
                 pages.AppendChild(page);
                 Add(page, "Type", info.m_currBaseInfo.Identifier);
+                // the item's own refresh (BaseInfo.RefreshEnabled/RefreshInterval) is the page's, in milliseconds
+                if (info.m_currBaseInfo.RefreshEnabled && info.m_currBaseInfo.RefreshInterval > TimeSpan.Zero)
+                {
+                    Add(page, "RefreshEnabled", "true");
+                    Add(page, "RefreshInterval", ((int)info.m_currBaseInfo.RefreshInterval.TotalMilliseconds).ToString(CultureInfo.InvariantCulture));
+                }
                 if (info.NumCharts > 0 && info.Items[i].Name != null)
                     Add(page, "PageTitle", info.Items[i].Name);
                 XmlElement items = doc.CreateElement("PageItems");
