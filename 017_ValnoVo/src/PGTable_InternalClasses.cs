@@ -357,6 +357,9 @@ namespace ValnoVo
 			m_handler = handler;
 			m_owner = owner;
 			m_owner.Disposed += OnOwnerDisposed;
+			// On the device a control has its window from construction; on the desktop it is made
+			// here, so a reply that comes before the form shows can be handed to it.
+			GC.KeepAlive(owner.Handle);
 
 			m_request = request;
 		}
@@ -373,14 +376,16 @@ namespace ValnoVo
 		}
 
 		/// <summary>
-		/// Runs the handler synchronously on the owner's UI thread. If the owner was disposed,
-		/// nothing is called.
+		/// Runs the handler synchronously on the owner's UI thread. If the owner was closed or
+		/// disposed, nothing is called.
 		/// </summary>
 		internal void Notify()
 		{
-			if (m_owner != null)
+			// a closed owner (its window gone, not yet disposed) is treated as disposed
+			Control owner = m_owner;
+			if (owner != null && owner.IsHandleCreated)
 			{
-				m_owner.Invoke(m_handler, new object[]{this, m_args});
+				owner.Invoke(m_handler, new object[]{this, m_args});
 			}
 		}
 

@@ -127,9 +127,11 @@ namespace ValnoVo
             info.LoadDataIfNeeded();
             BaseInfo item = info.m_currBaseInfo;
             MemoryStream png = new MemoryStream();
-            using (Bitmap bitmap = item.PaintToBitmap(width, height, false))
+            // a rotated page is drawn on its side (height by width) and turned to fill the screen
+            bool rotate = context.Request.QueryString["rotate"] == "yes";
+            using (Bitmap bitmap = rotate ? item.PaintToBitmap(height, width, false) : item.PaintToBitmap(width, height, false))
             {
-                if (context.Request.QueryString["rotate"] == "yes")
+                if (rotate)
                     bitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
                 bitmap.Save(png, ImageFormat.Png);
             }
@@ -142,7 +144,7 @@ namespace ValnoVo
             // maps go in the XML form, which the client reads whichever form it asked for
             XmlDocument reply = Definition(info, path);
             XmlElement maps = reply.CreateElement("Maps");
-            maps.AppendChild(Map(reply, item, position, width, height));
+            maps.AppendChild(Map(reply, item, position, width, height, rotate));
             reply.DocumentElement.AppendChild(maps);
             Add(reply.DocumentElement, "Image", Convert.ToBase64String(png.ToArray()));
             SendXml(context, reply);
@@ -221,13 +223,16 @@ namespace ValnoVo
         /// The page's tap map: the page is probed on a grid with the item's own hit test, and each
         /// tool tip it gives becomes the rectangle that bounds the points where it was found.
         /// </summary>
-        private static XmlElement Map(XmlDocument doc, BaseInfo item, int position, int width, int height)
+        private static XmlElement Map(XmlDocument doc, BaseInfo item, int position, int width, int height, bool rotate)
         {
             List<string> titles = new List<string>();
             List<Rectangle> bounds = new List<Rectangle>();
-            for (int y = 0; y < height; y += MapStep)
+            // the page drawn on its side is probed as drawn; its rectangles turn with it below
+            int drawnWidth = rotate ? height : width;
+            int drawnHeight = rotate ? width : height;
+            for (int y = 0; y < drawnHeight; y += MapStep)
             {
-                for (int x = 0; x < width; x += MapStep)
+                for (int x = 0; x < drawnWidth; x += MapStep)
                 {
                     ItemSettings hit = item.Detect(new Point(x, y), false);
                     if (hit == null || string.IsNullOrEmpty(hit.Title))
@@ -251,6 +256,9 @@ namespace ValnoVo
             map.SetAttribute("height", height.ToString(CultureInfo.InvariantCulture));
             for (int i = 0; i < titles.Count; i++)
             {
+                // a quarter turn clockwise: the drawn (x, y) shows at (drawnHeight - y, x)
+                if (rotate)
+                    bounds[i] = new Rectangle(drawnHeight - bounds[i].Bottom, bounds[i].Left, bounds[i].Height, bounds[i].Width);
                 XmlElement rect = doc.CreateElement("rect");
                 rect.SetAttribute("title", titles[i].Replace("<br/>", "\n"));
                 rect.SetAttribute("l", bounds[i].Left.ToString(CultureInfo.InvariantCulture));

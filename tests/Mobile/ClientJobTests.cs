@@ -116,10 +116,10 @@ namespace MobileClientTests
             return source;
         }
 
-        MobileGadget AddGadget()
+        MobileGadget AddGadget(string file = "sales.pgf")
         {
             MobileGadget gadget = new MobileGadget();
-            gadget.URL = m_url + "reports/sales.pgf";
+            gadget.URL = m_url + "reports/" + file;
             Assert.Null(GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler)).Exception);
             gadget.UpdateID();
             MobileGadget.Add(gadget);
@@ -259,6 +259,247 @@ namespace MobileClientTests
                 Assert.True(Pump(() => Page(form) != null));
                 Assert.Equal(1, (int)Field(form, "m_position"));
             }
+        }
+
+        /// <summary>The longest run of bar-coloured pixels down any column and across any row.</summary>
+        static Size LongestBarRuns(Image image)
+        {
+            Bitmap bitmap = (Bitmap)image;
+            int down = 0, across = 0;
+            for (int x = 0; x < bitmap.Width; x++)
+                for (int y = 0, run = 0; y < bitmap.Height; y++)
+                {
+                    Color c = bitmap.GetPixel(x, y);
+                    run = c.B > 150 && c.R < 100 ? run + 1 : 0;
+                    down = Math.Max(down, run);
+                }
+            for (int y = 0; y < bitmap.Height; y++)
+                for (int x = 0, run = 0; x < bitmap.Width; x++)
+                {
+                    Color c = bitmap.GetPixel(x, y);
+                    run = c.B > 150 && c.R < 100 ? run + 1 : 0;
+                    across = Math.Max(across, run);
+                }
+            return new Size(across, down);
+        }
+
+        [Fact]
+        public void RotateShowsThePageTurnedAtTheScreensSizeAndKeepsIt()
+        {
+            MobileGadget gadget = AddGadget();
+            using (DisplayForm form = new DisplayForm(gadget))
+            {
+                form.Show();
+                Assert.True(Pump(() => Page(form) != null), "the page did not come");
+                Size upright = LongestBarRuns(Page(form));
+                Assert.True(upright.Height > upright.Width, "the bars do not stand");
+                Image before = Page(form);
+                Menu(form, "OnRotate");
+                Assert.True(Pump(() => Page(form) != before), "the turned page did not come");
+                Assert.Equal(form.ClientSize, Page(form).Size);
+                Size turned = LongestBarRuns(Page(form));
+                Assert.True(turned.Width > turned.Height, "the bars do not lie");
+                Assert.True(File.Exists(CacheFile(gadget, "0PR")));
+                form.Close();
+            }
+            Assert.True(gadget.Rotate);
+            Assert.Contains("<Rotate>True</Rotate>", File.ReadAllText(Path.Combine(m_appData, "ValnoVo", "gadget" + gadget.ID + ".xml")), StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void PreloadFetchesTheTurnedPageWhichThenShowsWithoutTheServer()
+        {
+            MobileSettings.Preload = PreloadStyle.Rotation;
+            MobileGadget gadget = AddGadget();
+            using (DisplayForm form = new DisplayForm(gadget))
+            {
+                form.Show();
+                Assert.True(Pump(() => Page(form) != null), "the page did not come");
+                Assert.True(Pump(() => File.Exists(CacheFile(gadget, "0PR"))), "the turned page was not preloaded");
+                Thread.Sleep(200);
+                m_server.Dispose();
+                Image before = Page(form);
+                Menu(form, "OnRotate");
+                Assert.True(Pump(() => Page(form) != before), "the preloaded page did not show");
+                Assert.Null(Field(form, "m_errorMessage"));
+                Assert.True(LongestBarRuns(Page(form)).Width > LongestBarRuns(Page(form)).Height);
+            }
+        }
+
+        [Fact]
+        public void AGadgetOpenedAgainShowsItsCachedPage()
+        {
+            MobileGadget gadget = AddGadget();
+            int bars;
+            using (DisplayForm form = new DisplayForm(gadget))
+            {
+                form.Show();
+                Assert.True(Pump(() => Page(form) != null), "the page did not come");
+                bars = BluePixels(Page(form));
+                form.Close();
+            }
+            m_server.Dispose();
+            using (DisplayForm form = new DisplayForm(gadget))
+            {
+                form.Show();
+                Assert.True(Pump(() => Page(form) != null), "the cached page did not show");
+                Pump(() => false, 1);
+                Assert.Null(Field(form, "m_errorMessage"));
+                Assert.Equal(bars, BluePixels(Page(form)));
+            }
+        }
+
+        [Fact]
+        public void TheRefreshTimerOfTheChartReloadsThePage()
+        {
+            SaveGadget(Path.Combine(m_folder, "reports", "live.pgf"), TimeSpan.FromSeconds(2));
+            MobileGadget gadget = AddGadget("live.pgf");
+            Assert.True(gadget.Pages[0].RefreshEnabled);
+            Assert.Equal(2000, gadget.Pages[0].RefreshMilliseconds);
+            using (DisplayForm form = new DisplayForm(gadget))
+            {
+                form.Show();
+                Assert.True(Pump(() => Page(form) != null), "the page did not come");
+                System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)Field(form, "m_timer");
+                Assert.Equal(2000, timer.Interval);
+                Image before = Page(form);
+                Assert.True(Pump(() => Page(form) != before, 10), "the timer did not reload the page");
+            }
+        }
+
+        [Fact]
+        public void ATapAwayFromThePointsShowsTheStatusAndASecondTapHidesIt()
+        {
+            MobileGadget gadget = AddGadget();
+            using (DisplayForm form = new DisplayForm(gadget))
+            {
+                form.Show();
+                Assert.True(Pump(() => Page(form) != null), "the page did not come");
+                Tap(form, form.ClientSize.Width - 3, 3);
+                Assert.True(Pump(() => (bool)Field(form, "m_showingStatus"), 5), "no status");
+                Assert.Null(Field(form, "m_tooltip"));
+                using (Bitmap screen = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(screen))
+                        Call(form, "OnPaintBackground", new PaintEventArgs(g, form.ClientRectangle));
+                    Assert.Equal(DeviceSettings.Instance.StatusBackground.ToArgb(), screen.GetPixel(2, 2).ToArgb());
+                }
+                Tap(form, form.ClientSize.Width - 3, 3);
+                Assert.True(Pump(() => !(bool)Field(form, "m_showingStatus"), 5), "the status stayed");
+            }
+        }
+
+        [Fact]
+        public void KeysPageTheGadgetAndAKeyedInCodeReloadsIt()
+        {
+            MobileGadget gadget = AddGadget();
+            using (DisplayForm form = new DisplayForm(gadget))
+            {
+                form.Show();
+                Assert.True(Pump(() => Page(form) != null), "the page did not come");
+                Call(form, "OnKeyDown", new KeyEventArgs(Keys.Right));
+                Assert.True(Pump(() => Page(form) != null), "the next page did not come");
+                Assert.Equal("Costs", form.Text);
+                Call(form, "OnKeyDown", new KeyEventArgs(Keys.Left));
+                Assert.True(Pump(() => Page(form) != null), "the previous page did not come");
+                Assert.Equal("Sales", form.Text);
+                // digits ended by Return, as a scanner or the keypad gives them
+                Image before = Page(form);
+                foreach (Keys key in new[] { Keys.D4, Keys.D2, Keys.Return })
+                    Call(form, "OnKeyDown", new KeyEventArgs(key));
+                Assert.True(Pump(() => Page(form) != before), "the keyed-in code did not reload the page");
+            }
+        }
+
+        [Fact]
+        public void EditRenamesAGadgetAndDeleteRemovesTheCheckedOneWithItsFiles()
+        {
+            MobileGadget kept = AddGadget();
+            MobileGadget dropped = AddGadget();
+            kept.Caption = "Sales";
+            dropped.Caption = "Old sales";
+            MobileGadget.SaveList();
+            string folder = Path.Combine(m_appData, "ValnoVo");
+            Assert.True(File.Exists(Path.Combine(folder, "gadget" + dropped.ID + ".xml")));
+            using (Form1 main = new Form1())
+            {
+                main.Show();
+                var list = (mobile::ValnoVo.MobileClient.GadgetListBox)Field(main, "m_gadgetList");
+                Assert.Equal(2, list.Items.Count);
+                Menu(main, "OnEdit");
+                // a tap on the check mark of the second row checks it, Delete removes it
+                Rectangle row = list.GetItemBounds(1);
+                Call(list, "OnTappedItem", 1, new Point(row.Right - 2, row.Top + row.Height / 2));
+                Menu(main, "OnList");
+                Assert.Single(list.Items);
+                // a tap on the row while editing opens the gadget's settings; its caption's ok keeps the new name
+                Menu(main, "OnEdit");
+                list.SelectedIndex = 0;
+                Modal.Run(() => Call(list, "OnTappedItem", 0, new Point(2, list.GetItemBounds(0).Top + 2)), w =>
+                {
+                    if (!(w.Form is AddForm))
+                        return false;
+                    ((TextBox)Field(w.Form, "m_textName")).Text = "Sales by region";
+                    w.Form.DialogResult = DialogResult.OK;
+                    return true;
+                });
+                Menu(main, "OnOptions");
+                main.Close();
+            }
+            string saved = File.ReadAllText(Path.Combine(folder, "gadgets.xml"));
+            Assert.Contains("<Caption>Sales by region</Caption>", saved);
+            Assert.DoesNotContain("Old sales", saved);
+            Assert.False(File.Exists(Path.Combine(folder, "gadget" + dropped.ID + ".xml")));
+            ArrayList listed = new ArrayList();
+            MobileGadget.Load(listed);
+            Assert.Equal("Sales by region", ((MobileGadget)Assert.Single(listed)).Caption);
+        }
+
+        [Fact]
+        public void TheSettingsFormKeepsItsValuesInTheRegistry()
+        {
+            MobileSettings.AdjustDPI = 1;
+            MobileSettings.RefreshIfOlder = 300;
+            MobileSettings.Preload = PreloadStyle.Rotation;
+            Modal.Run(() => { using (SettingsForm form = new SettingsForm()) form.ShowDialog(); }, w =>
+            {
+                if (!(w.Form is SettingsForm))
+                    return false;
+                List<Control> values = (List<Control>)Field(Field(w.Form, "m_paramUI"), "m_values");
+                ((TrackBar)values[0]).Value = 50;
+                ((MobileComboBox)values[1]).SelectedIndex = 3;
+                ((MobileComboBox)values[2]).SelectedIndex = 2;
+                w.Form.DialogResult = DialogResult.OK;
+                return true;
+            });
+            RegistryKey key = Registry.CurrentUser.CreateSubKey("ValnoVo");
+            Assert.Equal("0.5", key.GetValue("AdjustDPI"));
+            Assert.Equal("1800", key.GetValue("RefreshIfOlder"));
+            Assert.Equal("RotationAndNavigation", key.GetValue("Preload"));
+            MobileSettings.Preload = PreloadStyle.Never;
+            MobileSettings.Load();
+            Assert.Equal(0.5f, MobileSettings.AdjustDPI);
+            Assert.Equal(1800, MobileSettings.RefreshIfOlder);
+            Assert.Equal(PreloadStyle.RotationAndNavigation, MobileSettings.Preload);
+        }
+
+        [Fact]
+        public void TheAboutFormShowsTheLinesOfAboutXmlAndTheVersion()
+        {
+            Directory.CreateDirectory(Path.Combine(m_appData, "ValnoVo"));
+            File.WriteAllText(Path.Combine(m_appData, "ValnoVo", "about.xml"),
+                "<About><Line>Northwind field office</Line><Line>Help desk 555-0100</Line></About>");
+            List<string> texts = new List<string>();
+            using (AboutForm form = new AboutForm())
+            {
+                form.Show();
+                foreach (Control c in form.Controls)
+                    if (c is Label)
+                        texts.Add(c.Text);
+            }
+            Assert.Equal("Northwind field office", texts[0]);
+            Assert.Equal("Help desk 555-0100", texts[1]);
+            Assert.Contains(typeof(AboutForm).Assembly.GetName().Version.ToString(), texts);
         }
     }
 }

@@ -771,7 +771,8 @@ namespace ValnoVo.MobileClient
 
         private void ChangeParameter(string s)
         {
-            foreach (Parameter parameter in m_gadget.Parameters)
+            // a gadget without parameters (none sent by the server) has none to change
+            foreach (Parameter parameter in m_gadget.Parameters ?? new List<Parameter>())
             {
                 Type type = parameter.Type;
                 // A scanned code is applied to every string, int or long parameter of the gadget,
