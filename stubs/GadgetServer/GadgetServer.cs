@@ -142,9 +142,11 @@ namespace ValnoVo
                 return;
             }
             // maps go in the XML form, which the client reads whichever form it asked for
+            // (the map is probed first: the definition goes through every chart of the gadget)
+            XmlElement map = Map(new XmlDocument(), item, position, width, height, rotate);
             XmlDocument reply = Definition(info, path);
             XmlElement maps = reply.CreateElement("Maps");
-            maps.AppendChild(Map(reply, item, position, width, height, rotate));
+            maps.AppendChild(reply.ImportNode(map, true));
             reply.DocumentElement.AppendChild(maps);
             Add(reply.DocumentElement, "Image", Convert.ToBase64String(png.ToArray()));
             SendXml(context, reply);

@@ -283,6 +283,25 @@ namespace MobileClientTests
             return new Size(across, down);
         }
 
+        static Point LongestRowMiddle(Image image)
+        {
+            Bitmap bitmap = (Bitmap)image;
+            Point best = Point.Empty;
+            int longest = 0;
+            for (int y = 0; y < bitmap.Height; y++)
+                for (int x = 0, run = 0; x < bitmap.Width; x++)
+                {
+                    Color c = bitmap.GetPixel(x, y);
+                    run = c.B > 150 && c.R < 100 ? run + 1 : 0;
+                    if (run > longest)
+                    {
+                        longest = run;
+                        best = new Point(x - run / 2, y);
+                    }
+                }
+            return best;
+        }
+
         [Fact]
         public void RotateShowsThePageTurnedAtTheScreensSizeAndKeepsIt()
         {
@@ -299,6 +318,11 @@ namespace MobileClientTests
                 Assert.Equal(form.ClientSize, Page(form).Size);
                 Size turned = LongestBarRuns(Page(form));
                 Assert.True(turned.Width > turned.Height, "the bars do not lie");
+                // the tap map turned with the page: a tap on the longest lying bar gives its value
+                Point tip = LongestRowMiddle(Page(form));
+                Tap(form, tip.X, tip.Y);
+                Assert.True(Pump(() => Field(form, "m_tooltip") != null, 5), "no tool tip");
+                Assert.Contains("40", (string)Field(form, "m_tooltip"));
                 Assert.True(File.Exists(CacheFile(gadget, "0PR")));
                 form.Close();
             }
