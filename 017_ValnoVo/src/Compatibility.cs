@@ -75,6 +75,20 @@ namespace ValnoVo
             return new Font(lf.FaceName, emSize, style, GraphicsUnit.Pixel);
         }
 
+        /// <summary>
+        /// Text in a font of escapement 2700 (DeviceSettings.FontVertical): the device's font turns
+        /// it a quarter turn clockwise about its point. A desktop GDI+ font has no escapement, so
+        /// the drawing is turned about that point instead.
+        /// </summary>
+        internal static void DrawStringVertical(Graphics g, string text, Font font, Brush brush, float x, float y, StringFormat format)
+        {
+            System.Drawing.Drawing2D.GraphicsState state = g.Save();
+            g.TranslateTransform(x, y);
+            g.RotateTransform(90);
+            g.DrawString(text, font, brush, 0, 0, format);
+            g.Restore(state);
+        }
+
         internal static void ShowMessageBox(string message, string title)
         {
             MessageBox.Show(message, title);

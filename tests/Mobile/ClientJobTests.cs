@@ -323,6 +323,23 @@ namespace MobileClientTests
                 Tap(form, tip.X, tip.Y);
                 Assert.True(Pump(() => Field(form, "m_tooltip") != null, 5), "no tool tip");
                 Assert.Contains("40", (string)Field(form, "m_tooltip"));
+                // away from the points, the status runs down the right edge in turned text
+                Tap(form, 3, form.ClientSize.Height - 3);
+                Assert.True(Pump(() => Field(form, "m_tooltip") == null, 5), "the tool tip stayed");
+                Tap(form, 3, form.ClientSize.Height - 3);
+                Assert.True(Pump(() => (bool)Field(form, "m_showingStatus"), 5), "no status");
+                using (Bitmap screen = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(screen))
+                        Call(form, "OnPaintBackground", new PaintEventArgs(g, form.ClientRectangle));
+                    Rectangle text = Rectangle.Empty;
+                    Color fore = DeviceSettings.Instance.StatusForeground;
+                    for (int y = 0; y < screen.Height; y++)
+                        for (int x = screen.Width - (int)(MobileSettings.DPI * 0.4f) + 2; x < screen.Width; x++)
+                            if (screen.GetPixel(x, y).ToArgb() == fore.ToArgb())
+                                text = text.IsEmpty ? new Rectangle(x, y, 1, 1) : Rectangle.Union(text, new Rectangle(x, y, 1, 1));
+                    Assert.True(text.Height > 3 * MobileSettings.DPI * 0.4f && text.Width < MobileSettings.DPI * 0.4f, "the status text is not turned: " + text);
+                }
                 Assert.True(File.Exists(CacheFile(gadget, "0PR")));
                 form.Close();
             }

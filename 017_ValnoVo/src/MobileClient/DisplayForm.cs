@@ -402,7 +402,7 @@ namespace ValnoVo.MobileClient
             {
                 Size size = g.MeasureString(message, DeviceSettings.Font).ToSize();
                 stringFormat.FormatFlags |= StringFormatFlags.NoClip;
-                g.DrawString(message, DeviceSettings.FontVertical, foreBrush, width - (height - size.Height) / 2, (ClientSize.Height - size.Width) / 2, stringFormat);
+                Compatibility.DrawStringVertical(g, message, DeviceSettings.FontVertical, foreBrush, width - (height - size.Height) / 2, (ClientSize.Height - size.Width) / 2, stringFormat);
                 g.DrawLine(pen, width - height, 0, width - height, rect.Height);
             }
             else
@@ -613,7 +613,7 @@ namespace ValnoVo.MobileClient
                 int Add = (sizeText.Width - (pad * 2)) / parts.Length;
                 foreach (string part in parts)
                 {
-                    g.DrawString(part, DeviceSettings.FontSmallVertical, fore, X, Y, stringFormat);
+                    Compatibility.DrawStringVertical(g, part, DeviceSettings.FontSmallVertical, fore, X, Y, stringFormat);
                     X -= Add;
                 }
                 stringFormat.Dispose();
