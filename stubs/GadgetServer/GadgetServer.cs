@@ -1,7 +1,7 @@
 // Stands in for the gadget web server of the mobile client (017), which is not in the repository.
 // It serves the gadget files (.pgf) of one folder over HTTP and answers the client's three requests:
 // "<folder>/__browse.pgf?global=yes" lists the folder, "<file>.pgf?global=yes" gives the gadget's
-// definition (one page per chart of the file), and "<file>.pgf?page=n&W=&H=..." renders that page
+// definition (one page per chart of the file, with the chart's refresh interval), and "<file>.pgf?page=n&W=&H=..." renders that page
 // with ValnoVo's own code (GlobalInfo.LoadPGF and LoadDataIfNeeded, BaseInfo.PaintToBitmap) as a PNG, or, when the
 // client asks for maps, as XML holding the image and the tap map that BaseInfo.Detect gives.
 using System;
@@ -127,9 +127,11 @@ namespace ValnoVo
             info.LoadDataIfNeeded();
             BaseInfo item = info.m_currBaseInfo;
             MemoryStream png = new MemoryStream();
-            using (Bitmap bitmap = item.PaintToBitmap(width, height, false))
+            // a rotated page is drawn on its side (height by width) and turned to fill the screen
+            bool rotate = context.Request.QueryString["rotate"] == "yes";
+            using (Bitmap bitmap = rotate ? item.PaintToBitmap(height, width, false) : item.PaintToBitmap(width, height, false))
             {
-                if (context.Request.QueryString["rotate"] == "yes")
+                if (rotate)
                     bitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
                 bitmap.Save(png, ImageFormat.Png);
             }
@@ -140,9 +142,11 @@ namespace ValnoVo
                 return;
             }
             // maps go in the XML form, which the client reads whichever form it asked for
+            // (the map is probed first: the definition goes through every chart of the gadget)
+            XmlElement map = Map(new XmlDocument(), item, position, width, height, rotate);
             XmlDocument reply = Definition(info, path);
             XmlElement maps = reply.CreateElement("Maps");
-            maps.AppendChild(Map(reply, item, position, width, height));
+            maps.AppendChild(reply.ImportNode(map, true));
             reply.DocumentElement.AppendChild(maps);
             Add(reply.DocumentElement, "Image", Convert.ToBase64String(png.ToArray()));
             SendXml(context, reply);
@@ -201,6 +205,12 @@ namespace ValnoVo
                 XmlElement page = doc.CreateElement("Page" + i.ToString(CultureInfo.InvariantCulture));
                 pages.AppendChild(page);
                 Add(page, "Type", info.m_currBaseInfo.Identifier);
+                // the item's own refresh (BaseInfo.RefreshEnabled/RefreshInterval) is the page's, in milliseconds
+                if (info.m_currBaseInfo.RefreshEnabled && info.m_currBaseInfo.RefreshInterval > TimeSpan.Zero)
+                {
+                    Add(page, "RefreshEnabled", "true");
+                    Add(page, "RefreshInterval", ((int)info.m_currBaseInfo.RefreshInterval.TotalMilliseconds).ToString(CultureInfo.InvariantCulture));
+                }
                 if (info.NumCharts > 0 && info.Items[i].Name != null)
                     Add(page, "PageTitle", info.Items[i].Name);
                 XmlElement items = doc.CreateElement("PageItems");
@@ -215,13 +225,16 @@ namespace ValnoVo
         /// The page's tap map: the page is probed on a grid with the item's own hit test, and each
         /// tool tip it gives becomes the rectangle that bounds the points where it was found.
         /// </summary>
-        private static XmlElement Map(XmlDocument doc, BaseInfo item, int position, int width, int height)
+        private static XmlElement Map(XmlDocument doc, BaseInfo item, int position, int width, int height, bool rotate)
         {
             List<string> titles = new List<string>();
             List<Rectangle> bounds = new List<Rectangle>();
-            for (int y = 0; y < height; y += MapStep)
+            // the page drawn on its side is probed as drawn; its rectangles turn with it below
+            int drawnWidth = rotate ? height : width;
+            int drawnHeight = rotate ? width : height;
+            for (int y = 0; y < drawnHeight; y += MapStep)
             {
-                for (int x = 0; x < width; x += MapStep)
+                for (int x = 0; x < drawnWidth; x += MapStep)
                 {
                     ItemSettings hit = item.Detect(new Point(x, y), false);
                     if (hit == null || string.IsNullOrEmpty(hit.Title))
@@ -245,6 +258,9 @@ namespace ValnoVo
             map.SetAttribute("height", height.ToString(CultureInfo.InvariantCulture));
             for (int i = 0; i < titles.Count; i++)
             {
+                // a quarter turn clockwise: the drawn (x, y) shows at (drawnHeight - y, x)
+                if (rotate)
+                    bounds[i] = new Rectangle(drawnHeight - bounds[i].Bottom, bounds[i].Left, bounds[i].Height, bounds[i].Width);
                 XmlElement rect = doc.CreateElement("rect");
                 rect.SetAttribute("title", titles[i].Replace("<br/>", "\n"));
                 rect.SetAttribute("l", bounds[i].Left.ToString(CultureInfo.InvariantCulture));

@@ -402,7 +402,7 @@ namespace ValnoVo.MobileClient
             {
                 Size size = g.MeasureString(message, DeviceSettings.Font).ToSize();
                 stringFormat.FormatFlags |= StringFormatFlags.NoClip;
-                g.DrawString(message, DeviceSettings.FontVertical, foreBrush, width - (height - size.Height) / 2, (ClientSize.Height - size.Width) / 2, stringFormat);
+                Compatibility.DrawStringVertical(g, message, DeviceSettings.FontVertical, foreBrush, width - (height - size.Height) / 2, (ClientSize.Height - size.Width) / 2, stringFormat);
                 g.DrawLine(pen, width - height, 0, width - height, rect.Height);
             }
             else
@@ -613,7 +613,7 @@ namespace ValnoVo.MobileClient
                 int Add = (sizeText.Width - (pad * 2)) / parts.Length;
                 foreach (string part in parts)
                 {
-                    g.DrawString(part, DeviceSettings.FontSmallVertical, fore, X, Y, stringFormat);
+                    Compatibility.DrawStringVertical(g, part, DeviceSettings.FontSmallVertical, fore, X, Y, stringFormat);
                     X -= Add;
                 }
                 stringFormat.Dispose();
@@ -771,7 +771,8 @@ namespace ValnoVo.MobileClient
 
         private void ChangeParameter(string s)
         {
-            foreach (Parameter parameter in m_gadget.Parameters)
+            // a gadget without parameters (none sent by the server) has none to change
+            foreach (Parameter parameter in m_gadget.Parameters ?? new List<Parameter>())
             {
                 Type type = parameter.Type;
                 // A scanned code is applied to every string, int or long parameter of the gadget,
