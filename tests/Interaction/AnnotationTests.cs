@@ -138,5 +138,30 @@ namespace DravoTec.WinForms.Tests.Interaction
 				Assert.Equal(new Point(140, 100), new Point(b.Left, b.Top));
 			}
 		}
+
+		[Theory]
+		[InlineData(FileFormat.Binary)]
+		[InlineData(FileFormat.Xml)]
+		public void AnnotationsComeBackWithTheSavedChart(FileFormat format)
+		{
+			System.IO.MemoryStream stream = new System.IO.MemoryStream();
+			Rectangle drawn;
+			using (CoreChartHost source = new CoreChartHost())
+			{
+				Place(Attach(source), new AnnotationRectangle(), 60, 60, 100, 50);
+				using (Bitmap screen = User.Screen(User.Surface(source.Chart)))
+					drawn = Pixels.Bounds(screen, Red, 20);
+				source.Chart.Export(format, stream);
+			}
+			stream.Position = 0;
+			using (CoreChartHost target = new CoreChartHost())
+			{
+				target.Chart.Import(format, stream);
+				Annotations loaded = (Annotations)target.Chart.Extensions[0];
+				Assert.Equal(1, loaded.List.Count);
+				using (Bitmap screen = User.Screen(User.Surface(target.Chart)))
+					Assert.Equal(drawn, Pixels.Bounds(screen, Red, 20));
+			}
+		}
 	}
 }

@@ -476,11 +476,12 @@ namespace DravoTec.WinForms.Annotation
 
 		/// <summary>
 		/// Stores the settings of the annotation toolbar (dock, visibility, size) with the
-		/// extension; its buttons are rebuilt from the commands, so they are not stored.
+		/// extension; its buttons are rebuilt from the commands, so they are not stored. A bar
+		/// whose commands were never added (a ToolBar reads its commands back) is not stored.
 		/// </summary>
 		internal void SerializeToolBar(bool saving, IPersistBase persist)
 		{
-			ToolBar loaded = (ToolBar)persist.Serialize("ToolBar", toolBar, "ToolBar", ObjFlags.Reuse);
+			ToolBar loaded = (ToolBar)persist.Serialize("ToolBar", saving && commands == null ? null : toolBar, "ToolBar", ObjFlags.Reuse);
 			if (loaded != null && loaded != toolBar && !saving)
 			{
 				ToolBar old = toolBar;
