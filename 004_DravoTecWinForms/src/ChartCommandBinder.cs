@@ -776,7 +776,8 @@ namespace DravoTec.WinForms
 			{
 				if (id == CommandId.Color)
 				{
-					color = (Color)selection.GetValue(DravoTec.WinForms.Internal.UIValue.Color);
+					// With nothing selected (the background's menu) Color is the chart's back colour.
+					color = selection == null ? this.chart.BackColor : (Color)selection.GetValue(DravoTec.WinForms.Internal.UIValue.Color);
 				}
 				else if (id == CommandId.TextColor)
 				{

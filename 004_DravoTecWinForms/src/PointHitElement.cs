@@ -213,6 +213,8 @@ namespace DravoTec.WinForms
                     return(point);
                 case UIValue.Color:
 					return( (Color)GetAttributeValue( AttributeCode.Color ) );
+                case UIValue.TextColor:
+					return( (Color)GetAttributeValue( AttributeCode.PointLabels_TextColor ) );
                 case UIValue.LinkInfo:
                     return((Link)GetAttributeValue(AttributeCode.Link));
 				default:

@@ -85,5 +85,49 @@ namespace DravoTec.WinForms.Tests.Interaction
 				}
 			}
 		}
+
+
+		/// <summary>
+		/// The item of a command as Windows Forms asks an owner-drawn menu item to paint itself;
+		/// a colour item shows the colour it would change.
+		/// </summary>
+		private static Bitmap Paint(MenuItem item)
+		{
+			Bitmap canvas = new Bitmap(200, 24);
+			using (Graphics g = Graphics.FromImage(canvas))
+			{
+				g.Clear(Color.White);
+				typeof(MenuItem).GetMethod("OnDrawItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+					.Invoke(item, new object[] { new DrawItemEventArgs(g, SystemFonts.MenuFont, new Rectangle(0, 0, 200, 24), item.Index, DrawItemState.None) });
+			}
+			return canvas;
+		}
+
+		[Fact]
+		public void TheColourItemsOfAPointAndOfTheBackgroundShowTheirColours()
+		{
+			Color green = Color.FromArgb(20, 200, 40), violet = Color.FromArgb(160, 30, 200);
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 }, new double[] { 30, 15, 25 });
+				chart.Gallery = Gallery.Bar;
+				chart.Series[1].Color = Blue;
+				chart.Series[1].PointLabels.TextColor = green;
+				chart.BackColor = violet;
+				chart.LegendBox.Visible = false;
+				User.Settle();
+				Control surface = User.Surface(chart);
+				using (MenuRecorder menus = new MenuRecorder(chart))
+				{
+					RightClick(surface, Centre(surface, Blue, 1));
+					using (Bitmap item = Paint(MenuRecorder.Item(menus.Menu, (int)CommandId.TextColor)))
+						Assert.True(Pixels.Count(item, green) > 20, "the point's label colour");
+					RightClick(surface, new Point(3, 3));
+					using (Bitmap item = Paint(MenuRecorder.Item(menus.Menu, (int)CommandId.Color)))
+						Assert.True(Pixels.Count(item, violet) > 20, "the chart's back colour");
+				}
+			}
+		}
 	}
 }
