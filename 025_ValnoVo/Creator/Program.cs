@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using ValnoVo.Configuration;
+using ValnoVo.IPC;
 
 namespace ValnoVo
 {
@@ -27,7 +30,19 @@ namespace ValnoVo
                 return;
             }
             Application.EnableVisualStyles();
-            GadgetFileEntry entry = args.Length > 0 ? GadgetFileEntry.Parse(args[args.Length - 1]) : new GadgetFileEntry();
+            // Out-Chart -Configure sends its spec to a running Creator over the channel named after
+            // the program ("ValnoVo.Creator") and starts the program only when none serves it.
+            Creator creator = Creator.Start(typeof(Program).Assembly.GetName().Name);
+            creator.OpenDesigner(args.Length > 0 ? args[args.Length - 1] : null);
+            Application.Run();
+        }
+
+        /// <summary>
+        /// The designer on a presenter spec or gadget file, or on a new gadget (null).
+        /// </summary>
+        internal static GadgetDesignerForm CreateDesigner(string spec)
+        {
+            GadgetFileEntry entry = spec != null ? GadgetFileEntry.Parse(spec) : new GadgetFileEntry();
             entry.Actions |= PresenterActions.Config;
             bool cmdletItem = entry.Source != null && string.Compare(entry.Identifier, Settings.FileIdentifier, true) != 0;
             if (cmdletItem)
@@ -39,7 +54,7 @@ namespace ValnoVo
                 form.FileName = null;
                 File.Delete(entry.Source);
             }
-            Application.Run(form);
+            return form;
         }
 
         /// <summary>
@@ -64,6 +79,85 @@ namespace ValnoVo
             info.SavePGF(file);
             entry.Identifier = Settings.FileIdentifier;
             return file;
+        }
+    }
+
+    /// <summary>
+    /// The designer windows of one Creator process and the channel that feeds them, as the
+    /// presenter's: each spec received opens another designer; the process ends with its last
+    /// window, or on "/Close".
+    /// </summary>
+    internal sealed class Creator : IIpcHandler
+    {
+        // Main may run more than once in a process (the tests run it in theirs); the channel is
+        // registered once and serves the latest start.
+        private static Creator running;
+        private IpcHostForm host;
+        private int count;
+
+        internal static Creator Start(string channel)
+        {
+            bool register = running == null;
+            Creator creator = new Creator();
+            creator.host = new IpcHostForm(new IpcCallback(creator.AddDesigner));
+            // Requests arrive on channel threads and are invoked on the host's thread.
+            IntPtr handle = creator.host.Handle;
+            running = creator;
+            if (register)
+                IpcChannel.RegisterService(creator, channel);
+            return creator;
+        }
+
+        string IIpcHandler.OnCallback(string str)
+        {
+            IIpcClient client = running.host;
+            if (str == Settings.CloseArgument)
+            {
+                client.Close();
+                return null;
+            }
+            return client.NewChart(str);
+        }
+
+        void IIpcHandler.OnPeekMessage()
+        {
+        }
+
+        internal void OpenDesigner(string spec)
+        {
+            GadgetDesignerForm form = Program.CreateDesigner(spec);
+            count++;
+            form.FormClosed += delegate
+            {
+                if (--count == 0)
+                    AddDesigner(string.Empty);
+            };
+            form.Show();
+        }
+
+        /// <summary>
+        /// Runs on the UI thread: an empty spec closes every window and ends the process; otherwise
+        /// the spec opens a designer and the reply is empty (taken).
+        /// </summary>
+        private string AddDesigner(string spec)
+        {
+            if (string.IsNullOrEmpty(spec))
+            {
+                foreach (Form form in new List<Form>(Application.OpenForms.OfType<GadgetDesignerForm>()))
+                    form.Close();
+                host.Dispose();
+                Application.ExitThread();
+                return null;
+            }
+            try
+            {
+                OpenDesigner(spec);
+            }
+            catch (Exception e)
+            {
+                AppHelpers.ShowError(null, null, e, Settings.CreatorName);
+            }
+            return string.Empty;
         }
     }
 }

@@ -102,6 +102,12 @@ namespace ValnoVo.CreatorTests
 		/// </summary>
 		private static void RunCreator(string[] args, Action<Form> seen)
 		{
+			RunCreator(args, delegate (Form open) { seen(open); return true; });
+		}
+
+		/// <summary>As above; a window for which seen answers false stays open till a later tick.</summary>
+		private static void RunCreator(string[] args, Func<Form, bool> seen)
+		{
 			System.Reflection.Assembly creator = System.Reflection.Assembly.LoadFrom(
 				Path.Combine(Path.GetDirectoryName(typeof(PresenterSpec).Assembly.Location), "ValnoVo.Creator.exe"));
 			using (Timer closer = new Timer())
@@ -111,7 +117,8 @@ namespace ValnoVo.CreatorTests
 				{
 					foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
 					{
-						seen(open);
+						if (!seen(open))
+							continue;
 						// closed without the question whether to save
 						if (open is ConfigurationFormBase)
 							CreatorHost.Field(open, "m_dirty").SetValue(open, false);
@@ -142,18 +149,27 @@ namespace ValnoVo.CreatorTests
 			Assert.Equal(new[] { "ViewerForm" }, shown);
 		}
 
-		[Fact]
-		public void TheChartOfOutChartConfigureOpensAsANewGadgetWithItsData()
+		/// <summary>
+		/// What BaseCommand hands the Creator for -Configure: the gadget (here on the script
+		/// "12, 7, 9") saved to a file, in a spec.
+		/// </summary>
+		private static string CmdletSpec(out string saved)
 		{
-			// what BaseCommand hands the Creator for -Configure: the gadget saved to a file, in a spec
 			GlobalInfo cmdlet = new GlobalInfo();
 			cmdlet.Init();
 			ValnoVo.Commands.PowershellSource pipeline = new ValnoVo.Commands.PowershellSource();
 			pipeline.PrevCommands = "12, 7, 9";
 			cmdlet.m_currBaseInfo.DataSource = pipeline;
-			string saved = Path.GetTempFileName();
+			saved = Path.GetTempFileName();
 			cmdlet.m_currBaseInfo.Save(saved, null);
-			string spec = PresenterSpec.Serialize(cmdlet, cmdlet.m_currBaseInfo, saved, PresenterActions.Config);
+			return PresenterSpec.Serialize(cmdlet, cmdlet.m_currBaseInfo, saved, PresenterActions.Config);
+		}
+
+		[Fact]
+		public void TheChartOfOutChartConfigureOpensAsANewGadgetWithItsData()
+		{
+			string saved;
+			string spec = CmdletSpec(out saved);
 
 			string title = null;
 			int points = -1;
@@ -168,6 +184,63 @@ namespace ValnoVo.CreatorTests
 			File.Delete(saved);
 			Assert.StartsWith("Untitled", title);
 			Assert.Equal(3, points);
+		}
+
+		[Fact]
+		public void ASecondOutChartConfigureOpensInTheRunningCreator()
+		{
+			// the Creator runs on a chart a cmdlet saved; Out-Chart -Configure then finds its
+			// channel, sends its chart there and starts no second Creator (nor waits for one)
+			string saved;
+			string spec = CmdletSpec(out saved);
+
+			System.Threading.Thread cmdlet = null;
+			Exception error = null;
+			TimeSpan took = TimeSpan.Zero;
+			List<string> values = new List<string>();
+			DateTime start = DateTime.Now;
+			RunCreator(new[] { "/namedpipes", spec }, delegate (Form open)
+			{
+				if (cmdlet == null)
+				{
+					cmdlet = new System.Threading.Thread(delegate ()
+					{
+						System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+						try
+						{
+							using (ValnoVo.Tests.Cmdlets.CmdletHost host = new ValnoVo.Tests.Cmdlets.CmdletHost())
+								host.RunClean("Out-Chart -Values Sales -Label Region -Gallery Area -Configure", ValnoVo.Tests.Cmdlets.CmdletHost.Sales());
+						}
+						catch (Exception e)
+						{
+							error = e;
+						}
+						took = watch.Elapsed;
+					});
+					cmdlet.IsBackground = true;
+					cmdlet.Start();
+				}
+				// -Configure first shows the chart's settings on the cmdlet's thread
+				if (open.InvokeRequired)
+				{
+					open.BeginInvoke(new MethodInvoker(open.Close));
+					return false;
+				}
+				if (cmdlet.IsAlive && DateTime.Now - start < TimeSpan.FromSeconds(30))
+					return false;
+				GadgetDesignerForm designer = open as GadgetDesignerForm;
+				if (designer != null)
+				{
+					DravoTec.WinForms.Chart chart = (DravoTec.WinForms.Chart)((ConfigurationFormBase)designer).CurrentItem.m_control;
+					values.Add(chart.Gallery.ToString());
+				}
+				return true;
+			});
+			File.Delete(saved);
+			Assert.Null(error);
+			values.Sort();
+			Assert.Equal(new[] { "Area", "Bar" }, values);
+			Assert.True(took < TimeSpan.FromSeconds(4), "Out-Chart -Configure took " + took);
 		}
 
 		[Fact]
