@@ -1176,7 +1176,7 @@ namespace ValnoVo
             {
                 string name = setInfo.Caption;
                 persist.Serialize(null, ref name);
-                setInfo.SerializeState(true, (IPersistWrapperEx)persist);
+                setInfo.SerializeState(true, (IPersistWrapperEx)persist, m_dataHandler);
                 transparent |= setInfo.IsTransparent;
             }
             persist.Serialize(null, ref transparent, false);
@@ -1211,7 +1211,7 @@ namespace ValnoVo
                 // share it.
                 baseContol = BaseInfo.BuildSpecific(this, name, baseContol);
                 DataItem setInfo = baseContol.BuildMulti(null);
-                setInfo.SerializeState(false, (IPersistWrapperEx)persist);
+                setInfo.SerializeState(false, (IPersistWrapperEx)persist, m_dataHandler);
 
                 m_items.Add(setInfo);
             }

@@ -23,6 +23,7 @@ namespace ValnoVo
     using ValnoVo.Data;
     using System;
     using System.Drawing;
+    using System.IO;
 
     internal abstract partial class DataItem
     {
@@ -223,7 +224,7 @@ namespace ValnoVo
         /// and the archive call order is the format, so loading must mirror storing field for
         /// field.
         /// </summary>
-        internal void SerializeState(bool storing, IPersistWrapperEx archive)
+        internal void SerializeState(bool storing, IPersistWrapperEx archive, ISerializer handler)
         {
             byte[] data;
             archive.Serialize(null, ref this.m_Name);
@@ -236,10 +237,17 @@ namespace ValnoVo
             if (storing)
             {
                 // Only one of binding and cached data is persisted: the binding when present,
-                // otherwise the cached data. Whichever is chosen must be a byte array or null, or
-                // the cast throws when storing.
+                // otherwise the cached data, read through the gadget's data handler (bytes, or
+                // temporary files in the sidebar).
                 object source = fHasBinding ? this.m_objBinding : this.m_CachedData;
-                data = (byte[])source;
+                data = null;
+                using (Stream stream = handler.ReadStream(source))
+                    if (stream != null)
+                    {
+                        MemoryStream bytes = new MemoryStream();
+                        stream.CopyTo(bytes);
+                        data = bytes.ToArray();
+                    }
             }
             else
             {
@@ -253,13 +261,14 @@ namespace ValnoVo
             {
                 // On load the bytes go back to the field chosen by the stored flag, never to both;
                 // the other field keeps its current value.
+                object value = data == null ? null : handler.LoadStream(new MemoryStream(data));
                 if (fHasBinding)
                 {
-                    this.m_objBinding = data;
+                    this.m_objBinding = value;
                 }
                 else
                 {
-                    this.m_CachedData = data;
+                    this.m_CachedData = value;
                 }
             }
         }

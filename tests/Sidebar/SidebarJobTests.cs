@@ -204,6 +204,35 @@ namespace ValnoVo.SidebarTests
 		}
 
 		[Fact]
+		public void SavedDataLoadsIntoANewGadget()
+		{
+			SidebarHost.Enter();
+			ActiveGadget gadget, second = null;
+			SidebarPresenter presenter = GadgetWithChart(NewName(), out gadget);
+			try
+			{
+				// the gadget's file is named (as the host asks it first), then its data saved
+				SidebarHost.OnUi(() => presenter.GetPersistentName());
+				string saved = SidebarHost.OnUi(() => presenter.SaveData());
+				second = SidebarHost.Create();
+				SidebarPresenter loaded = (SidebarPresenter)second.Presenter;
+				SidebarHost.OnUi(() => { loaded.OnDock(NewName()); loaded.LoadData(saved); return true; });
+				Assert.Equal(1, loaded.ItemsCount);
+				Assert.Equal("Chart", loaded.GadgetIdentifier);
+				DravoTec.WinForms.Chart chart = ((ChartInfo)loaded.globalInfo.m_currBaseInfo).m_chart;
+				Assert.Equal(DravoTec.WinForms.Gallery.Bar, chart.Gallery);
+				Assert.Equal("10|50|30", string.Join("|", new[] { chart.Data[0, 0], chart.Data[0, 1], chart.Data[0, 2] }));
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				if (second != null)
+					SidebarHost.Close(second);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
 		public void TheSettingsOpenTheDesignerOnTheGadget()
 		{
 			SidebarHost.Enter();
