@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Adornments;
@@ -63,6 +64,26 @@ namespace DravoTec.WinForms.Tests.Files
 				Assert.Equal("Sales", host.Chart.Titles[0].Text);
 				using (Bitmap bitmap = host.Render())
 					Assert.Equal(3, Pixels.Columns(bitmap, Blue).Count);
+			}
+		}
+
+		[Fact]
+		public void SerializedChartComesBackWithItsData()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Fill(host);
+				BinaryFormatter formatter = new BinaryFormatter();
+				MemoryStream stream = new MemoryStream();
+				formatter.Serialize(stream, host.Chart);
+				stream.Position = 0;
+				using (Chart copy = (Chart)formatter.Deserialize(stream))
+				{
+					Assert.Equal(3, copy.Data.Points);
+					Assert.Equal(25, copy.Data[1, 2]);
+					Assert.Equal(Gallery.Bar, copy.Gallery);
+					Assert.Equal("South", copy.Series[1].Text);
+				}
 			}
 		}
 
