@@ -227,6 +227,7 @@ namespace DravoTec.WinForms.Tests.Files
 		[Fact]
 		public void PrintPreviewRendersThePage()
 		{
+			PrintQueue.Ensure();
 			using (CoreChartHost host = new CoreChartHost())
 			{
 				Fill(host);
