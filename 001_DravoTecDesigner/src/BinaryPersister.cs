@@ -11,6 +11,7 @@ using System.Windows.Forms.Design;
 using System.Drawing.Design;
 using System.Collections;
 
+using DravoTec.WinForms;
 using DravoTec.WinForms.Internal;
 
 namespace DravoTec.Designer
@@ -38,7 +39,7 @@ namespace DravoTec.Designer
 
 		private string GetAssemblyName(Assembly assembly)
 		{
-			return TypeHelpers.GetAssemblyFullName(assembly, (flags & PersFlags.FullName) != 0);
+			return NameEscaper.GetAssemblyName(assembly, (flags & PersFlags.FullName) != 0);
 		}
 
 		/// <summary>
@@ -140,10 +141,14 @@ namespace DravoTec.Designer
 				}
 				catch (ArgumentException)
 				{
+					// The PNG replaces what the failed save left in the stream.
+					str.SetLength(0);
 					value.Save(str, ImageFormat.Png);
 				}
 				catch (System.Runtime.InteropServices.COMException)
 				{
+					// The PNG replaces what the failed save left in the stream.
+					str.SetLength(0);
 					value.Save(str, ImageFormat.Png);
 				}
 
@@ -487,7 +492,7 @@ namespace DravoTec.Designer
 
 			case TypeCode.DateTime:
 				DateTime tm = (DateTime)value;
-				writer.Write(AssemblyFilter.EncodeDate(tm));
+				writer.Write(tm.ToOADate());
 				return;
 
 			case TypeCode.String:

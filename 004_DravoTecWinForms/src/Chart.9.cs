@@ -689,7 +689,7 @@ namespace DravoTec.WinForms
 			{
 			case FileFormat.Binary:
 			case FileFormat.BinaryTemplate:
-				ExportTo(new BinarySerializer(stream), format == FileFormat.BinaryTemplate ? templateContents : defaultContents);
+				ExportTo(new DravoTec.Designer.BinaryPersister(stream), format == FileFormat.BinaryTemplate ? templateContents : defaultContents);
 				break;
 			case FileFormat.Xml:
 				ExportTo(new XmlWritePersist(stream, CultureInfo.InvariantCulture, PersFlags.Xml), defaultContents);
@@ -1230,7 +1230,7 @@ namespace DravoTec.WinForms
 
 		IPersistBase IContainerX.CreateBinaryWriter(Stream stream)
 		{
-			return new BinarySerializer(stream);
+			return new DravoTec.Designer.BinaryPersister(stream);
 		}
 
 		/// <summary>

@@ -202,7 +202,7 @@ namespace DravoTec.Designer.Tests
 		public void TheDesignersBinaryWriterWritesTheChartsFormat()
 		{
 			MemoryStream stream = new MemoryStream();
-			using (BinaryPersister writer = new BinaryPersister(stream))
+			using (IPersistBase writer = ((IContainerX)NewChart()).CreateBinaryWriter(stream))
 				Write(Designed(), writer);
 			byte[] bytes = stream.ToArray();
 			Assert.Equal("CFX7", Encoding.ASCII.GetString(bytes, 0, 4));
