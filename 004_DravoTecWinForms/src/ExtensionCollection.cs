@@ -199,11 +199,6 @@ namespace DravoTec.WinForms
 			entry.galleryType = galleryType;
 			entry.index = index;
 			galleries[commandId] = entry;
-			// An extension gallery made the chart's gallery before the commands were built got no
-			// gallery value (None, which the chart's files cannot load); it takes this one now.
-			int order;
-			if (chart != null && index == 0 && chart.GalleryAttributes == galleryType && a((int)chart.Gallery, out order) != galleryType)
-				chart.AllSeries.ActivateGalleryType((Gallery)commandId, index, galleryType, galleryType as IGalleryTypeEx, true);
 		}
 
 		/// <summary>
@@ -393,29 +388,21 @@ namespace DravoTec.WinForms
 		{
 			int count = items.Count;
 			pers.Serialize("Count", ref count, 0);
-			// Each entry has a name of its own (the XML reader finds an element by its name).
-			// Every extension stands in this list on its own (an extension's gallery too): the
-			// License bit tells an extension so (the map then keeps its gallery out of its own
-			// entry and takes it from the list, with its regions read again, when attached).
-			PersFlags flags = pers.Flags;
-			pers.Flags |= PersFlags.License;
 			if (saving)
 			{
 				for (int i = 0; i < count; i++)
 				{
-					pers.Serialize("Extension" + i, items[i], null, ObjFlags.Dynamic);
+					pers.Serialize("Extension", items[i], null, ObjFlags.Dynamic);
 				}
-				pers.Flags = flags;
 				return;
 			}
 			ArrayList loaded = new ArrayList();
 			for (int i = 0; i < count; i++)
 			{
-				object o = pers.Serialize("Extension" + i, null, null, ObjFlags.Dynamic);
+				object o = pers.Serialize("Extension", null, null, ObjFlags.Dynamic);
 				if (o != null)
 					loaded.Add(o);
 			}
-			pers.Flags = flags;
 			foreach (object o in loaded)
 			{
 				if (!items.Contains(o))
