@@ -12,7 +12,7 @@ namespace DravoTec.WinForms
     internal sealed class BinaryDeserializer : PersistenceBase, IPersistBase
     {
         private BinaryReader reader;
-        private ObjectIdMap objectMap;
+        private DravoTec.Designer.ObjectCache objectMap;
         private string savedAssemblyName;
         private string currentNamespace;
         private string savedNamespace;
@@ -22,7 +22,7 @@ namespace DravoTec.WinForms
         public BinaryDeserializer(Stream stream)
         {
             this.reader = new BinaryReader(stream);
-            this.objectMap = new ObjectIdMap();
+            this.objectMap = new DravoTec.Designer.ObjectCache();
         }
 
         public bool Serialize(string name, ref bool value, bool defaultValue)
@@ -183,7 +183,7 @@ namespace DravoTec.WinForms
             }
             else
             {
-                this.reader = new PersistBinaryReader(this.reader.BaseStream);
+                this.reader = new DravoTec.Designer.CompactBinaryReader(this.reader.BaseStream);
                 this.flags |= PersFlags.ExtendedHeader;
                 this.extendedFormat = true;
             }

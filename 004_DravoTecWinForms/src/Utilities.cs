@@ -332,13 +332,13 @@ namespace DravoTec.WinForms
     /// <summary>
     /// Objects already visited, keyed by hash code, so each is walked once.
     /// </summary>
-    private ObjectIdMap objectMap;
+    private DravoTec.Designer.ObjectCache objectMap;
 
     internal DefaultPersister(Internal.PersFlags flags)
     {
       this.culture = CultureInfo.InvariantCulture;
       this.flags = flags;
-      this.objectMap = new ObjectIdMap();
+      this.objectMap = new DravoTec.Designer.ObjectCache();
     }
 
     public bool Serialize(string name, ref bool aBool, bool defValue)
