@@ -1279,7 +1279,12 @@ namespace ValnoVo {
         }
         index = mapRegion.Point;
       }
+      DrillDownPoint(index);
+    }
 
+    /// <summary>Drills down into the data behind a point, as a double click on it does (the gadget
+    /// server drills with the values a mobile client sends).</summary>
+    internal void DrillDownPoint(int index) {
       ValnoVo.Data.DrillDownFlags drillFlags = m_dataSource.DrillDownFlags;
       if ((drillFlags & ValnoVo.Data.DrillDownFlags.UpOnError) != 0) {
         // A snapshot is pushed only when UpOnError is set; OnAfterDrillDown pops it on error, and
@@ -1314,7 +1319,8 @@ namespace ValnoVo {
       // real-time appending.
       ReadData(drillDownData, null, ChartParts.Titles | ChartParts.Ticks);
       m_chart.LegendBox.SizeToFit();
-      m_back.Enabled = true;
+      // a gadget drawn without a window (the gadget server's page) has no back command
+      if (m_back != null) m_back.Enabled = true;
       ChangeCursor(Cursors.Default);
     }
 

@@ -3,7 +3,12 @@
 // "<folder>/__browse.pgf?global=yes" lists the folder, "<file>.pgf?global=yes" gives the gadget's
 // definition (one page per chart of the file, with the chart's refresh interval), and "<file>.pgf?page=n&W=&H=..." renders that page
 // with ValnoVo's own code (GlobalInfo.LoadPGF and LoadDataIfNeeded, BaseInfo.PaintToBitmap) as a PNG, or, when the
-// client asks for maps, as XML holding the image and the tap map that BaseInfo.Detect gives.
+// client asks for maps, as XML holding the image and the tap map that BaseInfo.Detect gives (or, asked for
+// binary maps, the client's binary form, which carries the points' drill-down values).
+// A PowerShell gadget that drills down in place (-DrillDown_Parameter without -DrillDown_Script: its own
+// command runs again with the point's values) is served as the client's "Refresh" drill-down: its
+// drill-down parameters are the gadget's parameters, each map item holds its point's values, and the
+// values the client sends back (p_<name>=) are drilled with by ChartInfo.DrillDownPoint.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -14,6 +19,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Xml;
+using ValnoVo.Commands;
 
 namespace ValnoVo
 {
@@ -126,9 +132,26 @@ namespace ValnoVo
             // the data are read as a gadget window reads them once it shows
             info.LoadDataIfNeeded();
             BaseInfo item = info.m_currBaseInfo;
+            string[] names = DrillParameters(item);
+            string[] values = names == null ? null : new string[names.Length];
+            bool drill = false;
+            for (int i = 0; values != null && i < values.Length; i++)
+            {
+                values[i] = context.Request.QueryString["p_" + names[i]];
+                drill |= values[i] != null;
+            }
             MemoryStream png = new MemoryStream();
             // a rotated page is drawn on its side (height by width) and turned to fill the screen
             bool rotate = context.Request.QueryString["rotate"] == "yes";
+            // the values are drilled with as a double click on a point that held them does (the
+            // drill-down reads the values of row 0)
+            if (drill)
+            {
+                PowershellSource.DataBlob2 blob = (PowershellSource.DataBlob2)item.m_dataSource.DataBlob;
+                blob.DrillDownValues = values;
+                item.m_dataSource.DataBlob = blob;
+                ((ChartInfo)item).DrillDownPoint(0);
+            }
             using (Bitmap bitmap = rotate ? item.PaintToBitmap(height, width, false) : item.PaintToBitmap(width, height, false))
             {
                 if (rotate)
@@ -141,9 +164,22 @@ namespace ValnoVo
                 Send(context, HttpStatusCode.OK, "image/png", png.ToArray());
                 return;
             }
-            // maps go in the XML form, which the client reads whichever form it asked for
-            // (the map is probed first: the definition goes through every chart of the gadget)
+            // the binary form: the image's length and bytes, then each map after the tag 1, then 0
             XmlElement map = Map(new XmlDocument(), item, position, width, height, rotate);
+            if (context.Request.QueryString["map"] == "binary")
+            {
+                MemoryStream binary = new MemoryStream();
+                BinaryWriter writer = new BinaryWriter(binary);
+                writer.Write((int)png.Length);
+                writer.Write(png.ToArray());
+                writer.Write(1);
+                WriteMap(writer, map, names);
+                writer.Write(0);
+                writer.Flush();
+                Send(context, HttpStatusCode.OK, "application/octet-stream", binary.ToArray());
+                return;
+            }
+            // the XML form (the map is probed first: the definition goes through every chart of the gadget)
             XmlDocument reply = Definition(info, path);
             XmlElement maps = reply.CreateElement("Maps");
             maps.AppendChild(reply.ImportNode(map, true));
@@ -196,6 +232,8 @@ namespace ValnoVo
             Add(root, "Modified", File.GetLastWriteTimeUtc(path).Ticks.ToString(CultureInfo.InvariantCulture));
             XmlElement pages = doc.CreateElement("Pages");
             root.AppendChild(pages);
+            // the gadget's parameters: the drill-down parameters of its pages, each name once
+            List<string> parameters = new List<string>();
             int count = Math.Max(1, info.NumCharts);
             Add(pages, "Count", count.ToString(CultureInfo.InvariantCulture));
             for (int i = 0; i < count; i++)
@@ -213,22 +251,60 @@ namespace ValnoVo
                 }
                 if (info.NumCharts > 0 && info.Items[i].Name != null)
                     Add(page, "PageTitle", info.Items[i].Name);
+                string[] names = DrillParameters(info.m_currBaseInfo) ?? new string[0];
+                Add(page, "ParameterCount", names.Length.ToString(CultureInfo.InvariantCulture));
+                for (int n = 0; n < names.Length; n++)
+                {
+                    if (!parameters.Contains(names[n]))
+                        parameters.Add(names[n]);
+                    Add(page, "Parameter" + n.ToString(CultureInfo.InvariantCulture), parameters.IndexOf(names[n]).ToString(CultureInfo.InvariantCulture));
+                }
                 XmlElement items = doc.CreateElement("PageItems");
                 page.AppendChild(items);
                 Add(items, "Count", "1");
-                Add(Add(items, "PageItem0", null), "id", i.ToString(CultureInfo.InvariantCulture));
+                XmlElement pageItem = Add(items, "PageItem0", null);
+                Add(pageItem, "id", i.ToString(CultureInfo.InvariantCulture));
+                // a double tap on a point gives its values to these parameters and asks again
+                if (names.Length > 0)
+                {
+                    Add(pageItem, "DrillDownStyle", "Refresh");
+                    XmlElement drill = Add(pageItem, "DrillDownParameters", null);
+                    Add(drill, "Count", names.Length.ToString(CultureInfo.InvariantCulture));
+                    for (int n = 0; n < names.Length; n++)
+                    {
+                        XmlElement parameter = Add(drill, "DrillDownParameter" + n.ToString(CultureInfo.InvariantCulture), null);
+                        Add(parameter, "Name", names[n]);
+                        Add(parameter, "Value", names[n]);
+                    }
+                }
+            }
+            if (parameters.Count > 0)
+            {
+                XmlElement list = doc.CreateElement("Parameters");
+                root.InsertBefore(list, pages);
+                Add(list, "Count", parameters.Count.ToString(CultureInfo.InvariantCulture));
+                for (int n = 0; n < parameters.Count; n++)
+                {
+                    XmlElement parameter = Add(list, "Parameter" + n.ToString(CultureInfo.InvariantCulture), null);
+                    Add(parameter, "Name", parameters[n]);
+                    Add(parameter, "Type", typeof(string).FullName);
+                }
             }
             return doc;
         }
 
         /// <summary>
         /// The page's tap map: the page is probed on a grid with the item's own hit test, and each
-        /// tool tip it gives becomes the rectangle that bounds the points where it was found.
+        /// tool tip of a chart point it gives becomes the rectangle that bounds the places where it
+        /// was found, holding the point's drill-down values.
         /// </summary>
         private static XmlElement Map(XmlDocument doc, BaseInfo item, int position, int width, int height, bool rotate)
         {
             List<string> titles = new List<string>();
             List<Rectangle> bounds = new List<Rectangle>();
+            // the point of each tool tip, whose drill-down values its rectangle carries
+            List<int> points = new List<int>();
+            ChartInfo chart = item as ChartInfo;
             // the page drawn on its side is probed as drawn; its rectangles turn with it below
             int drawnWidth = rotate ? height : width;
             int drawnHeight = rotate ? width : height;
@@ -240,11 +316,16 @@ namespace ValnoVo
                     if (hit == null || string.IsNullOrEmpty(hit.Title))
                         continue;
                     Rectangle cell = new Rectangle(x, y, MapStep, MapStep);
-                    int i = titles.IndexOf(hit.Title);
+                    // points of the same tool tip keep their own rectangles (and drill-down values)
+                    int point = chart == null ? -1 : chart.m_chart.HitTest(x, y, true).Point;
+                    int i = titles.Count - 1;
+                    while (i >= 0 && (titles[i] != hit.Title || points[i] != point))
+                        i--;
                     if (i < 0)
                     {
                         titles.Add(hit.Title);
                         bounds.Add(cell);
+                        points.Add(point);
                     }
                     else
                         bounds[i] = Rectangle.Union(bounds[i], cell);
@@ -267,9 +348,98 @@ namespace ValnoVo
                 rect.SetAttribute("t", bounds[i].Top.ToString(CultureInfo.InvariantCulture));
                 rect.SetAttribute("w", bounds[i].Width.ToString(CultureInfo.InvariantCulture));
                 rect.SetAttribute("h", bounds[i].Height.ToString(CultureInfo.InvariantCulture));
+                foreach (string value in DrillValues(item, points[i]))
+                    Add(rect, "drill", value);
                 map.AppendChild(rect);
             }
             return map;
+        }
+
+        /// <summary>
+        /// The client names of the item's drill-down parameters when it drills down in place with
+        /// them (PowershellSource: -DrillDown_Parameter without -DrillDown_Script); else null. A
+        /// parameter "$_.Region" is named Region, any other script Parameter1, Parameter2, ...
+        /// </summary>
+        private static string[] DrillParameters(BaseInfo item)
+        {
+            PowershellSource source = item.m_dataSource as PowershellSource;
+            if (!(item is ChartInfo) || source == null || source.DrillDownParameters == null || source.DrillDownScript != null)
+                return null;
+            string[] names = new string[source.DrillDownParameters.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                string name = source.DrillDownParameters[i].Trim().TrimStart('{').TrimEnd('}').Trim();
+                bool simple = name.StartsWith("$_.", StringComparison.Ordinal) && name.Length > 3;
+                for (int c = 3; simple && c < name.Length; c++)
+                    simple = char.IsLetterOrDigit(name[c]) || name[c] == '_';
+                names[i] = simple ? name.Substring(3) : "Parameter" + (i + 1).ToString(CultureInfo.InvariantCulture);
+            }
+            return names;
+        }
+
+        /// <summary>The drill-down values of a point, as the data source keeps them for each row ("" where it has none).</summary>
+        private static string[] DrillValues(BaseInfo item, int point)
+        {
+            string[] names = DrillParameters(item);
+            if (names == null)
+                return new string[0];
+            string[] rows = ((PowershellSource.DataBlob2)item.m_dataSource.DataBlob).DrillDownValues;
+            string[] values = new string[names.Length];
+            for (int i = 0; i < values.Length; i++)
+            {
+                int index = point * names.Length + i;
+                values[i] = rows != null && point >= 0 && index < rows.Length && rows[index] != null ? rows[index] : "";
+            }
+            return values;
+        }
+
+        /// <summary>One map in the client's binary form (its BinLoadPersist): a package with the map's
+        /// place and drill-down names, the item count, then each rectangle (type 1) in its package.</summary>
+        private static void WriteMap(BinaryWriter writer, XmlElement map, string[] names)
+        {
+            names = names ?? new string[0];
+            WritePackage(writer, package =>
+            {
+                WriteString(package, map.GetAttribute("id"));
+                foreach (string side in new[] { "left", "top", "width", "height" })
+                    package.Write(int.Parse(map.GetAttribute(side), CultureInfo.InvariantCulture));
+                package.Write((byte)names.Length);
+                foreach (string name in names)
+                    WriteString(package, name);
+            });
+            XmlNodeList rects = map.SelectNodes("rect");
+            writer.Write(rects.Count);
+            foreach (XmlElement rect in rects)
+            {
+                writer.Write((byte)1);
+                WritePackage(writer, package =>
+                {
+                    WriteString(package, rect.GetAttribute("title"));
+                    XmlNodeList drill = rect.SelectNodes("drill");
+                    package.Write((byte)drill.Count);
+                    foreach (XmlElement value in drill)
+                        WriteString(package, value.InnerText);
+                    foreach (string side in new[] { "l", "t", "w", "h" })
+                        package.Write(int.Parse(rect.GetAttribute(side), CultureInfo.InvariantCulture));
+                });
+            }
+        }
+
+        private static void WriteString(BinaryWriter writer, string text)
+        {
+            writer.Write(text == null);
+            if (text != null)
+                writer.Write(text);
+        }
+
+        private static void WritePackage(BinaryWriter writer, Action<BinaryWriter> fill)
+        {
+            MemoryStream package = new MemoryStream();
+            BinaryWriter inner = new BinaryWriter(package);
+            fill(inner);
+            inner.Flush();
+            writer.Write((int)package.Length);
+            writer.Write(package.ToArray());
         }
 
         private static XmlElement Add(XmlElement parent, string name, string text)

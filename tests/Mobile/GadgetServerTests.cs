@@ -55,6 +55,13 @@ namespace MobileClientTests
             source.PrevCommands = "10, 40, 25";
             info.Init("Chart", source);
             info.SavePGF(Path.Combine(m_folder, "reports", "sales.pgf"));
+            // a gadget that drills down in place: its script runs again with the point's value
+            info = new GlobalInfo(new PresenterSpec(), null);
+            source = new ValnoVo.Commands.PowershellSource();
+            source.PrevCommands = "& { (10, 40, 25) + $args }";
+            source.DrillDownParameters = new[] { "$_" };
+            info.Init("Chart", source);
+            info.SavePGF(Path.Combine(m_folder, "reports", "drill.pgf"));
         }
 
         public void Dispose()
@@ -110,7 +117,89 @@ namespace MobileClientTests
                                 tallest = item;
                         }
                 Assert.NotNull(tallest);
+                // the core's default mask: an empty point label leaves no separator behind
+                Assert.Equal("Value\n40", tallest.Title);
             }
+        }
+
+        /// <summary>A gadget of the server, added and shown in the gadget window once its page came.</summary>
+        static DisplayForm ShowGadget(int port, string file)
+        {
+            MobileSettings.BinaryMaps = true;
+            MobileGadget gadget = new MobileGadget();
+            gadget.URL = "http://localhost:" + port + "/reports/" + file;
+            Assert.Null(GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler)).Exception);
+            gadget.UpdateID();
+            MobileGadget.Add(gadget);
+            DisplayForm form = new DisplayForm(gadget);
+            form.Show();
+            Assert.True(Pump(() => Field(form, "m_image") != null), "the page did not come");
+            return form;
+        }
+
+        static List<string> Titles(DisplayForm form)
+        {
+            List<string> titles = new List<string>();
+            List<PageMap> maps = (List<PageMap>)Field(form, "m_maps");
+            if (maps != null)
+                foreach (PageMap map in maps)
+                    foreach (PageMapItem item in (IEnumerable<PageMapItem>)typeof(PageMap).GetField("m_items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map))
+                        titles.Add(item.Title);
+            titles.Sort();
+            return titles;
+        }
+
+        [Fact]
+        public void ADoubleTapOnAPointDrillsDownWithItsValue()
+        {
+            int port = FreePort();
+            using (new GadgetServer(m_folder, port, null, null))
+            using (DisplayForm form = ShowGadget(port, "drill.pgf"))
+            {
+                TapTallestBar(form, 2);
+                // the script ran again with the tapped point's value: 10, 40, 25 and 40
+                Assert.True(Pump(() => Titles(form).Count == 4), "no drill-down: " + string.Join("|", Titles(form)));
+                Assert.Equal(new[] { "Value\n10", "Value\n25", "Value\n40", "Value\n40" }, Titles(form));
+                Assert.Equal("40", ((MobileGadget)Field(form, "m_gadget")).Parameters[0].CurrentValue);
+            }
+        }
+
+        [Fact]
+        public void AParameterSetInTheParametersFormChangesTheServedPage()
+        {
+            int port = FreePort();
+            using (new GadgetServer(m_folder, port, null, null))
+            using (DisplayForm form = ShowGadget(port, "drill.pgf"))
+            {
+                Assert.Equal(3, Titles(form).Count);
+                // the client's main form takes the screen's DPI before it opens any other
+                if (MobileSettings.DPI == 0)
+                    using (Bitmap screen = new Bitmap(1, 1))
+                    using (Graphics g = Graphics.FromImage(screen))
+                        MobileSettings.DPI = g.DpiY;
+                MethodInfo parameters = typeof(DisplayForm).GetMethod("OnParameters", BindingFlags.Instance | BindingFlags.NonPublic);
+                Modal.Run(() => parameters.Invoke(form, new object[] { form, EventArgs.Empty }), w =>
+                {
+                    TextBox box = Find<TextBox>(w.Form);
+                    box.Text = "7";
+                    w.Form.DialogResult = DialogResult.OK;
+                    w.Form.Close();
+                    return true;
+                });
+                Assert.True(Pump(() => Titles(form).Count == 4), "the page did not change: " + string.Join("|", Titles(form)));
+                Assert.Contains("Value\n7", Titles(form));
+            }
+        }
+
+        static T Find<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                T found = child as T ?? Find<T>(child);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         [Fact]
@@ -119,24 +208,12 @@ namespace MobileClientTests
             int port = FreePort();
             using (new GadgetServer(m_folder, port, null, null))
             {
-                MobileGadget gadget = new MobileGadget();
-                gadget.URL = "http://localhost:" + port + "/reports/sales.pgf";
-                Assert.Null(GadgetRequestTests.Run((owner, handler) => gadget.BeginUpdate(owner, handler)).Exception);
-                gadget.UpdateID();
-                MobileGadget.Add(gadget);
-                using (DisplayForm form = new DisplayForm(gadget))
+                using (DisplayForm form = ShowGadget(port, "sales.pgf"))
                 {
-                    form.Show();
-                    Assert.True(Pump(() => Field(form, "m_image") != null), "the page did not come");
                     Image page = (Image)Field(form, "m_image");
                     Assert.Equal(form.ClientSize, page.Size);
-                    // a tap on the tallest bar (the highest coloured pixel of the plot) shows its tool tip
-                    Point top = TallestBar((Bitmap)page);
-                    MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
-                    MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic);
-                    MouseEventArgs tap = new MouseEventArgs(MouseButtons.Left, 1, top.X, top.Y + 3, 0);
-                    down.Invoke(form, new object[] { tap });
-                    up.Invoke(form, new object[] { tap });
+                    // a tap on the tallest bar shows its tool tip
+                    TapTallestBar(form, 1);
                     Assert.True(Pump(() => Field(form, "m_tooltip") != null), "no tool tip");
                     Assert.Contains("40", (string)Field(form, "m_tooltip"));
                 }
@@ -157,6 +234,20 @@ namespace MobileClientTests
                 Thread.Sleep(10);
             }
             return done();
+        }
+
+        /// <summary>Taps the tallest bar of the page shown (its highest coloured pixel) once or twice.</summary>
+        static void TapTallestBar(DisplayForm form, int taps)
+        {
+            Point top = TallestBar((Bitmap)Field(form, "m_image"));
+            MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
+            MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic);
+            MouseEventArgs tap = new MouseEventArgs(MouseButtons.Left, 1, top.X, top.Y + 3, 0);
+            for (int i = 0; i < taps; i++)
+            {
+                down.Invoke(form, new object[] { tap });
+                up.Invoke(form, new object[] { tap });
+            }
         }
 
         static Point TallestBar(Bitmap page)
