@@ -213,6 +213,21 @@ namespace DravoTec.Designer.Tests
 		}
 
 		[Fact]
+		public void TheAboutBoxShowsTheVersionTheChartNamesForItsAssemblies()
+		{
+			string named = (string)typeof(Chart).GetField("DesignerAssemblyName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			string shown = null;
+			using (DesignedChart d = new DesignedChart())
+				Modal.Run(() => d.Host.InvokeVerb(d.Chart, "About DravoTec..."), w =>
+				{
+					if (w.TypeName == "AboutForm")
+						shown = ((Label)DesignedChart.Field(w.Form, "versionLabel")).Text;
+					return false;
+				});
+			Assert.Equal(new System.Reflection.AssemblyName(named).Version.ToString(), shown);
+		}
+
+		[Fact]
 		public void CheckForUpdatesBuildsTheQueryOfTheChartsAssembly()
 		{
 			using (DesignedChart d = new DesignedChart())
