@@ -33,7 +33,7 @@ namespace ValnoVo {
     const ObjFlags InlineObjFlags = (ObjFlags)160;
     const PersFlags VersionFlags = (PersFlags)1;
     const FileFormat BinaryFormat = (FileFormat)0;
-    const FileFormat TemplateFormat = FileFormat.Xml;
+    const FileFormat TemplateFormat = (FileFormat)2;
     const FileFormat PngFormat = (FileFormat)4;
     const FileFormat GifFormat = (FileFormat)5;
     const FileContents TemplateExtraContents = (FileContents)2621440;
