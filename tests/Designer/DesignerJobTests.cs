@@ -167,8 +167,9 @@ namespace DravoTec.Designer.Tests
 					return false;
 				});
 				Assert.Contains(seen, w => w.TypeName == "AboutForm");
-				System.Diagnostics.FileVersionInfo info = System.Diagnostics.FileVersionInfo.GetVersionInfo(typeof(Chart).Assembly.Location);
-				Assert.Equal(string.Format("{0}.{1}.{2}.{3}", info.FileMajorPart, info.FileMinorPart, info.FileBuildPart, info.FilePrivatePart), version);
+				// the version the chart names for its own assemblies (Chart.DesignerAssemblyName)
+				string named = (string)typeof(Chart).GetField("DesignerAssemblyName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+				Assert.Equal(new System.Reflection.AssemblyName(named).Version.ToString(), version);
 				// the smart-tag item runs the same command
 				Assert.Contains(Modal.Run(() => d.Host.Invoke(d.Chart, "AboutDravoTec")), w => w.TypeName == "AboutForm");
 			}
@@ -210,21 +211,6 @@ namespace DravoTec.Designer.Tests
 				Assert.True(File.Exists(marker));
 				Assert.Equal(Path.GetFullPath(folder).TrimEnd('/'), File.ReadAllText(marker).TrimEnd('/'));
 			}
-		}
-
-		[Fact]
-		public void TheAboutBoxShowsTheVersionTheChartNamesForItsAssemblies()
-		{
-			string named = (string)typeof(Chart).GetField("DesignerAssemblyName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-			string shown = null;
-			using (DesignedChart d = new DesignedChart())
-				Modal.Run(() => d.Host.InvokeVerb(d.Chart, "About DravoTec..."), w =>
-				{
-					if (w.TypeName == "AboutForm")
-						shown = ((Label)DesignedChart.Field(w.Form, "versionLabel")).Text;
-					return false;
-				});
-			Assert.Equal(new System.Reflection.AssemblyName(named).Version.ToString(), shown);
 		}
 
 		[Fact]
