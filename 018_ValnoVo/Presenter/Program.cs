@@ -136,6 +136,26 @@ namespace ValnoVo
                 ChartForm chartForm;
                 if (string.Compare(spec.Identifier, Settings.FileIdentifier, true) == 0)
                 {
+                    // A gadget file runs the data sources it holds: under the execution policy
+                    // AllSigned (the default) one that no trusted publisher signed shows the trust
+                    // error (unsigned, unknown publisher, changed since signed). Its Close refuses
+                    // the file; Review (not for a changed file) opens it without running its data.
+                    // A publisher is trusted when its certificate is in the user's Root and
+                    // TrustedPublisher stores (AppHelpers.VerifySignature).
+                    object signer;
+                    string subject;
+                    SignatureStatus status;
+                    if (Settings.ExecutionPolicy == ExecutionPolicy.AllSigned && spec.Source != null
+                        && (status = AppHelpers.VerifySignature(spec.Source, out signer, out subject)) != SignatureStatus.Trusted)
+                    {
+                        using (TrustErrorForm error = new TrustErrorForm(status, spec.Source, subject, status != SignatureStatus.Invalid))
+                        {
+                            error.ShowDialog();
+                            if (!error.ReviewRequested)
+                                return string.Empty;
+                        }
+                        spec.Actions |= PresenterActions.NoData;
+                    }
                     if (tool)
                     {
                         chartForm = new ToolWindowForm();

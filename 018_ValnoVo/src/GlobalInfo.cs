@@ -100,6 +100,8 @@ namespace ValnoVo
 
             if ((presenterAction.Actions & PresenterActions.Interactive) != 0)
                 m_runningMode = RunningMode.DesktopInteractive;
+            if ((presenterAction.Actions & PresenterActions.NoData) != 0)
+                m_useData = false;
 
             if (presenterAction.Source != null)
             {

@@ -29,6 +29,9 @@ namespace ValnoVo.PresenterTests
 			license.GetField("licenseChecked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
 			license.GetField("licenseError", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			license.GetField("licensed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+			// the settings the program's start reads (ChartLicense's static constructor: policy,
+			// user folders), with the build output as the application folder
+			Settings.Load(System.IO.Path.GetDirectoryName(typeof(PresenterSpec).Assembly.Location), 0);
 		}
 
 		/// <summary>The running presenter; started on first use.</summary>

@@ -237,6 +237,10 @@ namespace ValnoVo.PresenterTests
 
 			// Opening the file with the presenter program (as a double-clicked .pgf does): it hands
 			// the path, a spec too, to the presenter that runs, which opens a window of its own.
+			// The user's own unsigned file opens under the policy RemoteSigned (set as the registry
+			// value ExecutionPolicy would at the presenter's start; AllSigned shows the trust error).
+			System.Reflection.FieldInfo policy = typeof(Settings).GetField("executionPolicy", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			policy.SetValue(null, ExecutionPolicy.RemoteSigned);
 			int before = PresenterHost.OnUi(() => presenter.ChartHolders.Count);
 			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono",
 				"\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValnoVo.Presenter.exe") + "\" \"" + file + "\"");
@@ -253,6 +257,7 @@ namespace ValnoVo.PresenterTests
 				Assert.Equal(group, opened.GetGlobalInfo().Group);
 				return opened.GetGlobalInfo().SavePGF();
 			});
+			policy.SetValue(null, ExecutionPolicy.AllSigned);
 			Assert.Equal(Items(saved), Items(reloaded));
 			// the reopened gadget reads its data again through the pipeline it keeps
 			Assert.True(PresenterHost.WaitFor(() => Values(presenter.ChartHolders[presenter.ChartHolders.Count - 1]) == "7|9"));
