@@ -199,6 +199,11 @@ namespace DravoTec.WinForms
 			entry.galleryType = galleryType;
 			entry.index = index;
 			galleries[commandId] = entry;
+			// An extension gallery made the chart's gallery before the commands were built got no
+			// gallery value (None, which the chart's files cannot load); it takes this one now.
+			int order;
+			if (chart != null && index == 0 && chart.GalleryAttributes == galleryType && a((int)chart.Gallery, out order) != galleryType)
+				chart.AllSeries.ActivateGalleryType((Gallery)commandId, index, galleryType, galleryType as IGalleryTypeEx, true);
 		}
 
 		/// <summary>
@@ -388,29 +393,50 @@ namespace DravoTec.WinForms
 		{
 			int count = items.Count;
 			pers.Serialize("Count", ref count, 0);
+			// Each entry has a name of its own (the XML reader finds an element by its name).
+			// When an extension's gallery stands in this list on its own (the map's, when the map
+			// was given the chart), the License bit tells the extensions so: the map then keeps
+			// its gallery out of its own entry and takes it from the list, with its regions read
+			// again, when attached. A map only added to the list keeps its gallery in its entry.
+			bool galleries = false;
+			foreach (object o in items)
+				galleries |= o is IGalleryType;
+			pers.Serialize("Galleries", ref galleries, false);
+			PersFlags flags = pers.Flags;
+			if (galleries)
+				pers.Flags |= PersFlags.License;
 			if (saving)
 			{
 				for (int i = 0; i < count; i++)
 				{
-					pers.Serialize("Extension", items[i], null, ObjFlags.Dynamic);
+					pers.Serialize("Extension" + i, items[i], null, ObjFlags.Dynamic);
 				}
+				pers.Flags = flags;
 				return;
 			}
 			ArrayList loaded = new ArrayList();
 			for (int i = 0; i < count; i++)
 			{
-				object o = pers.Serialize("Extension", null, null, ObjFlags.Dynamic);
+				object o = pers.Serialize("Extension" + i, null, null, ObjFlags.Dynamic);
 				if (o != null)
 					loaded.Add(o);
 			}
+			pers.Flags = flags;
+			// Every new entry stands in the list before any is attached: the map takes its
+			// gallery, a later entry, from the list when attached.
+			ArrayList added = new ArrayList();
 			foreach (object o in loaded)
 			{
 				if (!items.Contains(o))
 				{
 					items.Add(o);
-					if (chart != null)
-						AttachItem(o, chart);
+					added.Add(o);
 				}
+			}
+			if (chart != null)
+			{
+				foreach (object o in added)
+					AttachItem(o, chart);
 			}
 		}
 

@@ -133,7 +133,7 @@ namespace ValnoVo.PresenterTests
 			Assert.True(PresenterHost.OnUi(() => PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo is GaugeInfo));
 		}
 
-		[Fact(Skip = "a chart whose gallery is an extension's (the map) is saved with GALLERY None and the Map extension's CURRENTGALLERY False: the gadget comes back as a line chart (binary), the XML import throws IndexOutOfRange in GlobalAttributes.GetStoredGalleryType")]
+		[Fact]
 		public void AMapFromOutMapOpensInThePresenterWithTheRegionsOfItsSvg()
 		{
 			Presenter presenter = PresenterHost.Presenter;
@@ -152,8 +152,9 @@ namespace ValnoVo.PresenterTests
 			{
 				ChartInfo info = (ChartInfo)PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo;
 				DravoTec.WinForms.Maps.Map map = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<DravoTec.WinForms.Maps.Map>(info.m_chart.Extensions));
-				return map != null && map.FindMapRegion("a") != null && map.FindMapRegion("b") != null;
-			})), "the gadget has no map of the SVG's regions");
+				return map != null && map.FindMapRegion("a") != null && map.FindMapRegion("b") != null
+					&& info.m_chart.GalleryAttributes is DravoTec.WinForms.Maps.MapGallery;
+			})), "the gadget is not a map of the SVG's regions");
 			File.Delete(svg);
 		}
 
