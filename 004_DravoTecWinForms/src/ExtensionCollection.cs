@@ -437,6 +437,11 @@ namespace DravoTec.WinForms
 			{
 				foreach (object o in added)
 					AttachItem(o, chart);
+				// The chart's gallery, read before this list, may be the released extension's
+				// (a template's map): it goes over to the loaded gallery of its type.
+				object gallery = chart.GalleryAttributes;
+				if (gallery is IGalleryType && !items.Contains(gallery) && Find(gallery.GetType()) != null)
+					chart.GalleryAttributes = Find(gallery.GetType());
 			}
 		}
 

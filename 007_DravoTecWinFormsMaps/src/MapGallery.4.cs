@@ -152,7 +152,8 @@ namespace DravoTec.WinForms.Maps
 			originalLegends = new string[labelsCache.Length];
 			labelsCache.CopyTo(originalLegends, 0);
 
-			nPoints = Math.Min(nPoints, labelLinks.IsDirty ? Labels.Count : labelsCache.Length);
+			// Nothing cached yet reads the labels themselves, as ConvertData does.
+			nPoints = Math.Min(nPoints, (labelLinks.IsDirty || labelsCache == null) ? Labels.Count : labelsCache.Length);
 
 			for (int nRow = 0; nRow < nPoints && Labels.Count > 0; ++nRow)
 			{
@@ -310,11 +311,12 @@ namespace DravoTec.WinForms.Maps
 			if (MaxDetailLevel > 0)
 				elements.ProcessTopLevelElements();
 
-			nPoints = Math.Min(nPoints, labelLinks.IsDirty ? Labels.Count : labelsCache.Length);
+			// Nothing cached yet reads the labels themselves, as ConvertData does.
+			nPoints = Math.Min(nPoints, (labelLinks.IsDirty || labelsCache == null) ? Labels.Count : labelsCache.Length);
 
 			for (int i = 0; i < nPoints && Labels.Count > 0; ++i)
 			{
-				string label = labelLinks.IsDirty ? Labels[i] : labelsCache[i];
+				string label = (!labelLinks.IsDirty && labelsCache != null) ? labelsCache[i] : Labels[i];
 
 				int pos = elements.FindIndexByText(label, Culture);
 				if (pos < 0)

@@ -360,6 +360,37 @@ namespace ValnoVo.PresenterTests
 			File.Delete(template);
 		}
 
+		[Fact]
+		public void AMapSavedAsATemplateOpensInThePresenterAsAMap()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			string svg = Path.Combine(Path.GetTempPath(), group + ".svg");
+			File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 300 200\"><g>"
+				+ "<g id=\"a\"><path d=\"M10 10 H290 V90 H10 z\"/><text transform=\"matrix(1 0 0 1 150 50)\"><tspan x=\"0\" y=\"0\">a</tspan></text></g>"
+				+ "<g id=\"b\"><path d=\"M10 110 H290 V190 H10 z\"/><text transform=\"matrix(1 0 0 1 150 150)\"><tspan x=\"0\" y=\"0\">b</tspan></text></g>"
+				+ "</g></svg>");
+			PresenterHost.Run("Out-Map -Values Value -Label Name -Group " + group + " -MapSource '" + svg + "'", "a", 1, "b", 5);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			string template = Path.Combine(Path.GetTempPath(), group + Settings.TemplateExtension);
+			PresenterHost.OnUi(() =>
+			{
+				PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo.ExportTemplate(template, null, 0);
+				return true;
+			});
+			int before = PresenterHost.OnUi(() => presenter.ChartHolders.Count);
+			Assert.Equal(string.Empty, PresenterHost.Send(template));
+			Assert.True(PresenterHost.WaitFor(() => presenter.ChartHolders.Count == before + 1), "the template did not open");
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.OnUi(() =>
+			{
+				DravoTec.WinForms.Chart chart = ((ChartInfo)presenter.ChartHolders[presenter.ChartHolders.Count - 1].GetGlobalInfo().m_currBaseInfo).m_chart;
+				DravoTec.WinForms.Maps.Map map = (DravoTec.WinForms.Maps.Map)chart.Extensions.Find(typeof(DravoTec.WinForms.Maps.Map));
+				return map != null && chart.GalleryAttributes is DravoTec.WinForms.Maps.MapGallery && map.FindMapRegion("b") != null;
+			})), "the template is not a map of the SVG's regions");
+			File.Delete(template);
+			File.Delete(svg);
+		}
+
 		/// <summary>
 		/// What the gadget file keeps of itself: the window settings and, for each item, its kind,
 		/// name, gallery, border and its window block (fields, refresh, data source and the
