@@ -141,12 +141,7 @@ namespace ValnoVo.PresenterTests
 			// the application folder as installed (the build output, with its Maps folder)
 			typeof(Settings).GetField("appPath", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(null, Path.GetDirectoryName(typeof(Settings).Assembly.Location));
-			string svg = Path.Combine(Path.GetTempPath(), group + ".svg");
-			File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 300 200\"><g>"
-				+ "<g id=\"a\"><path d=\"M10 10 H290 V90 H10 z\"/><text transform=\"matrix(1 0 0 1 150 50)\"><tspan x=\"0\" y=\"0\">a</tspan></text></g>"
-				+ "<g id=\"b\"><path d=\"M10 110 H290 V190 H10 z\"/><text transform=\"matrix(1 0 0 1 150 150)\"><tspan x=\"0\" y=\"0\">b</tspan></text></g>"
-				+ "</g></svg>");
-			PresenterHost.Run("Out-Map -Values Value -Label Name -Group " + group + " -MapSource '" + svg + "'", "a", 1, "b", 5);
+			string svg = OutMapOfTwoRegions(group);
 			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
 			Assert.True(PresenterHost.WaitFor(() => PresenterHost.OnUi(() =>
 			{
@@ -360,17 +355,24 @@ namespace ValnoVo.PresenterTests
 			File.Delete(template);
 		}
 
-		[Fact]
-		public void AMapSavedAsATemplateOpensInThePresenterAsAMap()
+		/// <summary>Out-Map of the group on a map of two regions, a and b; returns the SVG's path.</summary>
+		private static string OutMapOfTwoRegions(string group)
 		{
-			Presenter presenter = PresenterHost.Presenter;
-			string group = NewGroup();
 			string svg = Path.Combine(Path.GetTempPath(), group + ".svg");
 			File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 300 200\"><g>"
 				+ "<g id=\"a\"><path d=\"M10 10 H290 V90 H10 z\"/><text transform=\"matrix(1 0 0 1 150 50)\"><tspan x=\"0\" y=\"0\">a</tspan></text></g>"
 				+ "<g id=\"b\"><path d=\"M10 110 H290 V190 H10 z\"/><text transform=\"matrix(1 0 0 1 150 150)\"><tspan x=\"0\" y=\"0\">b</tspan></text></g>"
 				+ "</g></svg>");
 			PresenterHost.Run("Out-Map -Values Value -Label Name -Group " + group + " -MapSource '" + svg + "'", "a", 1, "b", 5);
+			return svg;
+		}
+
+		[Fact]
+		public void AMapSavedAsATemplateOpensInThePresenterAsAMap()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			string svg = OutMapOfTwoRegions(group);
 			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
 			string template = Path.Combine(Path.GetTempPath(), group + Settings.TemplateExtension);
 			PresenterHost.OnUi(() =>
