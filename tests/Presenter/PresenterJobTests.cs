@@ -133,7 +133,7 @@ namespace ValnoVo.PresenterTests
 			Assert.True(PresenterHost.OnUi(() => PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo is GaugeInfo));
 		}
 
-		[Fact(Skip = "a chart whose gallery is an extension's (the map) is saved with GALLERY None and the Map extension's CURRENTGALLERY False: the gadget comes back as a line chart (binary), the XML import throws IndexOutOfRange in GlobalAttributes.GetStoredGalleryType")]
+		[Fact]
 		public void AMapFromOutMapOpensInThePresenterWithTheRegionsOfItsSvg()
 		{
 			Presenter presenter = PresenterHost.Presenter;
@@ -141,19 +141,15 @@ namespace ValnoVo.PresenterTests
 			// the application folder as installed (the build output, with its Maps folder)
 			typeof(Settings).GetField("appPath", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
 				.SetValue(null, Path.GetDirectoryName(typeof(Settings).Assembly.Location));
-			string svg = Path.Combine(Path.GetTempPath(), group + ".svg");
-			File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 300 200\"><g>"
-				+ "<g id=\"a\"><path d=\"M10 10 H290 V90 H10 z\"/><text transform=\"matrix(1 0 0 1 150 50)\"><tspan x=\"0\" y=\"0\">a</tspan></text></g>"
-				+ "<g id=\"b\"><path d=\"M10 110 H290 V190 H10 z\"/><text transform=\"matrix(1 0 0 1 150 150)\"><tspan x=\"0\" y=\"0\">b</tspan></text></g>"
-				+ "</g></svg>");
-			PresenterHost.Run("Out-Map -Values Value -Label Name -Group " + group + " -MapSource '" + svg + "'", "a", 1, "b", 5);
+			string svg = OutMapOfTwoRegions(group);
 			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
 			Assert.True(PresenterHost.WaitFor(() => PresenterHost.OnUi(() =>
 			{
 				ChartInfo info = (ChartInfo)PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo;
 				DravoTec.WinForms.Maps.Map map = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<DravoTec.WinForms.Maps.Map>(info.m_chart.Extensions));
-				return map != null && map.FindMapRegion("a") != null && map.FindMapRegion("b") != null;
-			})), "the gadget has no map of the SVG's regions");
+				return map != null && map.FindMapRegion("a") != null && map.FindMapRegion("b") != null
+					&& info.m_chart.GalleryAttributes is DravoTec.WinForms.Maps.MapGallery;
+			})), "the gadget is not a map of the SVG's regions");
 			File.Delete(svg);
 		}
 
@@ -237,6 +233,10 @@ namespace ValnoVo.PresenterTests
 
 			// Opening the file with the presenter program (as a double-clicked .pgf does): it hands
 			// the path, a spec too, to the presenter that runs, which opens a window of its own.
+			// The user's own unsigned file opens under the policy RemoteSigned (set as the registry
+			// value ExecutionPolicy would at the presenter's start; AllSigned shows the trust error).
+			System.Reflection.FieldInfo policy = typeof(Settings).GetField("executionPolicy", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			policy.SetValue(null, ExecutionPolicy.RemoteSigned);
 			int before = PresenterHost.OnUi(() => presenter.ChartHolders.Count);
 			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono",
 				"\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValnoVo.Presenter.exe") + "\" \"" + file + "\"");
@@ -253,6 +253,7 @@ namespace ValnoVo.PresenterTests
 				Assert.Equal(group, opened.GetGlobalInfo().Group);
 				return opened.GetGlobalInfo().SavePGF();
 			});
+			policy.SetValue(null, ExecutionPolicy.AllSigned);
 			Assert.Equal(Items(saved), Items(reloaded));
 			// the reopened gadget reads its data again through the pipeline it keeps
 			Assert.True(PresenterHost.WaitFor(() => Values(presenter.ChartHolders[presenter.ChartHolders.Count - 1]) == "7|9"));
@@ -352,6 +353,44 @@ namespace ValnoVo.PresenterTests
 			Assert.True(PresenterHost.WaitFor(() => presenter.ChartHolders.Count == before + 1), "the template did not open");
 			Assert.True(PresenterHost.OnUi(() => presenter.ChartHolders[presenter.ChartHolders.Count - 1].GetGlobalInfo().m_currBaseInfo is ChartInfo));
 			File.Delete(template);
+		}
+
+		/// <summary>Out-Map of the group on a map of two regions, a and b; returns the SVG's path.</summary>
+		private static string OutMapOfTwoRegions(string group)
+		{
+			string svg = Path.Combine(Path.GetTempPath(), group + ".svg");
+			File.WriteAllText(svg, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 300 200\"><g>"
+				+ "<g id=\"a\"><path d=\"M10 10 H290 V90 H10 z\"/><text transform=\"matrix(1 0 0 1 150 50)\"><tspan x=\"0\" y=\"0\">a</tspan></text></g>"
+				+ "<g id=\"b\"><path d=\"M10 110 H290 V190 H10 z\"/><text transform=\"matrix(1 0 0 1 150 150)\"><tspan x=\"0\" y=\"0\">b</tspan></text></g>"
+				+ "</g></svg>");
+			PresenterHost.Run("Out-Map -Values Value -Label Name -Group " + group + " -MapSource '" + svg + "'", "a", 1, "b", 5);
+			return svg;
+		}
+
+		[Fact]
+		public void AMapSavedAsATemplateOpensInThePresenterAsAMap()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			string svg = OutMapOfTwoRegions(group);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			string template = Path.Combine(Path.GetTempPath(), group + Settings.TemplateExtension);
+			PresenterHost.OnUi(() =>
+			{
+				PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo.ExportTemplate(template, null, 0);
+				return true;
+			});
+			int before = PresenterHost.OnUi(() => presenter.ChartHolders.Count);
+			Assert.Equal(string.Empty, PresenterHost.Send(template));
+			Assert.True(PresenterHost.WaitFor(() => presenter.ChartHolders.Count == before + 1), "the template did not open");
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.OnUi(() =>
+			{
+				DravoTec.WinForms.Chart chart = ((ChartInfo)presenter.ChartHolders[presenter.ChartHolders.Count - 1].GetGlobalInfo().m_currBaseInfo).m_chart;
+				DravoTec.WinForms.Maps.Map map = (DravoTec.WinForms.Maps.Map)chart.Extensions.Find(typeof(DravoTec.WinForms.Maps.Map));
+				return map != null && chart.GalleryAttributes is DravoTec.WinForms.Maps.MapGallery && map.FindMapRegion("b") != null;
+			})), "the template is not a map of the SVG's regions");
+			File.Delete(template);
+			File.Delete(svg);
 		}
 
 		/// <summary>
