@@ -64,6 +64,8 @@ namespace ValnoVo.CreatorTests
 					Assert.Equal("Sales by region", form.GlobalInfo.Caption);
 					Assert.Equal(1, form.GlobalInfo.NumCharts);
 					Assert.StartsWith(Path.GetFileNameWithoutExtension(path), designer.Text);
+					// opened without edits: nothing to save
+					Assert.Equal(false, CreatorHost.Call(designer, "NeedsToSave"));
 				}
 			}
 			finally
@@ -173,17 +175,26 @@ namespace ValnoVo.CreatorTests
 
 			string title = null;
 			int points = -1;
+			bool unsaved = false;
+			List<double> values = new List<double>();
 			RunCreator(new[] { "/namedpipes", spec }, delegate (Form open)
 			{
 				GadgetDesignerForm designer = open as GadgetDesignerForm;
 				if (designer == null)
 					return;
 				title = designer.Text;
-				points = ((DravoTec.WinForms.Chart)((ConfigurationFormBase)designer).CurrentItem.m_control).Data.Points;
+				DravoTec.WinForms.Chart chart = (DravoTec.WinForms.Chart)((ConfigurationFormBase)designer).CurrentItem.m_control;
+				points = chart.Data.Points;
+				for (int i = 0; i < points; i++)
+					values.Add(chart.Data[0, i]);
+				unsaved = (bool)CreatorHost.Call(designer, "NeedsToSave");
 			});
 			File.Delete(saved);
 			Assert.StartsWith("Untitled", title);
 			Assert.Equal(3, points);
+			// the pipeline's values, not random data; a new document, not saved yet
+			Assert.Equal(new[] { 12.0, 7.0, 9.0 }, values);
+			Assert.True(unsaved);
 		}
 
 		[Fact]

@@ -124,6 +124,8 @@ namespace ValnoVo.Configuration
             set
             {
                 m_fileName = value;
+                // a document given no file (a cmdlet's chart) is not saved yet
+                m_dirty |= value == null;
                 UpdateFileTitle();
             }
         }

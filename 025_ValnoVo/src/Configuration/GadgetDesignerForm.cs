@@ -66,6 +66,10 @@ namespace ValnoVo.Configuration
             // Complete the initialization
             //
             this.Start();
+
+            // A gadget opened from its file starts unchanged (Init marks a new gadget changed).
+            if (!m_loaded)
+                SetDirty(false);
         }
 
         //-----------------------------------------------------
