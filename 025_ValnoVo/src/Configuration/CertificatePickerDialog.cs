@@ -84,15 +84,16 @@ namespace ValnoVo.Configuration
             return new X509Certificate2(m_certificate).GetNameInfo(X509NameType.SimpleName, false);
         }
 
-        private void OnOkClick(object sender, EventArgs e)
+        /// <summary>The certificate selected in the list, or null.</summary>
+        protected X509Certificate2 Chosen
         {
-            if (m_list.SelectedIndices.Count == 0)
-            {
-                m_certificate = IntPtr.Zero;
-                return;
-            }
-            X509Certificate2 chosen = m_certificates[m_list.SelectedIndices[0]];
-            m_certificate = chosen.Handle == IntPtr.Zero
+            get { return m_list.SelectedIndices.Count == 0 ? null : m_certificates[m_list.SelectedIndices[0]]; }
+        }
+
+        protected virtual void OnOkClick(object sender, EventArgs e)
+        {
+            X509Certificate2 chosen = Chosen;
+            m_certificate = chosen == null || chosen.Handle == IntPtr.Zero
                 ? IntPtr.Zero
                 : NativeMethods.CertDuplicateCertificateContext(chosen.Handle);
         }
@@ -105,49 +106,54 @@ namespace ValnoVo.Configuration
             m_buttonCancel = new Button();
             SuspendLayout();
 
-            m_label.AutoSize = true;
-            m_label.Location = new Point(12, 9);
             m_label.Text = "Choose the certificate that signs the gadget:";
 
-            m_list.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             m_list.Columns.Add("Issued to", 150);
             m_list.Columns.Add("Issued by", 150);
             m_list.Columns.Add("Expires", 80);
             m_list.FullRowSelect = true;
             m_list.HideSelection = false;
-            m_list.Location = new Point(12, 28);
             m_list.MultiSelect = false;
             m_list.Size = new Size(400, 200);
             m_list.View = View.Details;
 
-            m_buttonOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            m_buttonOK.DialogResult = DialogResult.OK;
-            m_buttonOK.Location = new Point(256, 238);
-            m_buttonOK.Size = new Size(75, 23);
-            m_buttonOK.Text = "OK";
             m_buttonOK.Click += new EventHandler(OnOkClick);
-
-            m_buttonCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            m_buttonCancel.DialogResult = DialogResult.Cancel;
-            m_buttonCancel.Location = new Point(337, 238);
-            m_buttonCancel.Size = new Size(75, 23);
-            m_buttonCancel.Text = "Cancel";
-
-            AcceptButton = m_buttonOK;
-            CancelButton = m_buttonCancel;
-            ClientSize = new Size(424, 273);
-            Controls.Add(m_label);
-            Controls.Add(m_list);
-            Controls.Add(m_buttonOK);
-            Controls.Add(m_buttonCancel);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            LayOut(this, m_label, m_list, m_buttonOK, m_buttonCancel);
             Text = "Select Certificate";
             ResumeLayout(false);
             PerformLayout();
+        }
+
+        /// <summary>
+        /// The layout the pickers share: the label over the list, OK and Cancel under its right
+        /// edge, a fixed dialog around them.
+        /// </summary>
+        internal static void LayOut(Form form, Label label, Control list, Button ok, Button cancel)
+        {
+            label.AutoSize = true;
+            label.Location = new Point(12, 9);
+            list.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            list.Location = new Point(12, 28);
+            ok.DialogResult = DialogResult.OK;
+            cancel.DialogResult = DialogResult.Cancel;
+            ok.Text = "OK";
+            cancel.Text = "Cancel";
+            cancel.Location = new Point(list.Right - 75, list.Bottom + 10);
+            ok.Location = new Point(cancel.Left - 81, cancel.Top);
+            foreach (Button button in new Button[] { ok, cancel })
+            {
+                button.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+                button.Size = new Size(75, 23);
+            }
+            form.AcceptButton = ok;
+            form.CancelButton = cancel;
+            form.ClientSize = new Size(list.Right + 12, ok.Bottom + 12);
+            form.Controls.AddRange(new Control[] { label, list, ok, cancel });
+            form.FormBorderStyle = FormBorderStyle.FixedDialog;
+            form.MaximizeBox = false;
+            form.MinimizeBox = false;
+            form.ShowInTaskbar = false;
+            form.StartPosition = FormStartPosition.CenterParent;
         }
     }
 }

@@ -78,39 +78,12 @@ namespace ValnoVo.Configuration.Data
 			m_buttonCancel = new Button();
 			SuspendLayout();
 
-			m_label.AutoSize = true;
-			m_label.Location = new Point(12, 9);
 			m_label.Text = "Snap-ins loaded before the script runs:";
 
 			m_list.CheckOnClick = true;
-			m_list.Location = new Point(12, 28);
 			m_list.Size = new Size(300, 184);
-			m_list.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 
-			m_buttonOK.DialogResult = DialogResult.OK;
-			m_buttonOK.Location = new Point(156, 222);
-			m_buttonOK.Size = new Size(75, 23);
-			m_buttonOK.Text = "OK";
-			m_buttonOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-
-			m_buttonCancel.DialogResult = DialogResult.Cancel;
-			m_buttonCancel.Location = new Point(237, 222);
-			m_buttonCancel.Size = new Size(75, 23);
-			m_buttonCancel.Text = "Cancel";
-			m_buttonCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-
-			AcceptButton = m_buttonOK;
-			CancelButton = m_buttonCancel;
-			ClientSize = new Size(324, 257);
-			Controls.Add(m_label);
-			Controls.Add(m_list);
-			Controls.Add(m_buttonOK);
-			Controls.Add(m_buttonCancel);
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
+			CertificatePickerDialog.LayOut(this, m_label, m_list, m_buttonOK, m_buttonCancel);
 			Text = "PowerShell Snap-ins";
 			ResumeLayout(false);
 			PerformLayout();
