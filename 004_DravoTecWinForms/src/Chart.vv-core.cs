@@ -37,6 +37,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The secondary Y axis of the main pane (on the far side); added the first time it is asked for.
 		/// </summary>
+		[System.ComponentModel.DesignerSerializationVisibility(System.ComponentModel.DesignerSerializationVisibility.Content)]
 		public AxisY AxisY2
 		{
 			get
@@ -50,6 +51,12 @@ namespace DravoTec.WinForms
 				}
 				return axes[1];
 			}
+		}
+
+		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+		public bool ShouldSerializeAxisY2()
+		{
+			return AxesY.Count > 1;
 		}
 
 		/// <summary>

@@ -362,7 +362,6 @@ namespace DravoTec.WinForms {
             }
         }
 
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         [Browsable(false)]
         public AxisY AxisY {
             get {
@@ -388,6 +387,12 @@ namespace DravoTec.WinForms {
             set {
                 this.AxisY = value != null ? value.AxisY : null;
             }
+        }
+
+        /// <summary>A series put on an axis of its own (the secondary Y axis, a pane's axis) writes it.</summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public bool ShouldSerializeAxisY() {
+            return GetAttribute(AttributeCode.AxisY, false) is AxisY;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

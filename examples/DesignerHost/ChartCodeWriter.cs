@@ -27,6 +27,9 @@ namespace DravoTec.Examples.DesignerHost
 	{
 		const int MaxDepth = 8;
 		readonly IDesignerHost host;
+		// the expression each written object was reached by: a property that refers to one of them
+		// (a series' AxisY to the chart's AxisY2) is written as that expression, as a designer does
+		readonly Dictionary<object, CodeExpression> expressions = new Dictionary<object, CodeExpression>(new ReferenceComparer());
 
 		public ChartCodeWriter(IDesignerHost host)
 		{
@@ -153,6 +156,7 @@ namespace DravoTec.Examples.DesignerHost
 		{
 			if (depth > MaxDepth || !written.Add(value))
 				return;
+			expressions[value] = target;
 			// by name, as a forms designer writes them (AllSeries.Gallery before GalleryAttributes)
 			foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(value, new Attribute[] { DesignOnlyAttribute.No }).Sort())
 			{
@@ -225,7 +229,9 @@ namespace DravoTec.Examples.DesignerHost
 
 		void WriteAssignment(IDesignerSerializationManager m, CodeStatementCollection statements, CodeExpression member, object value, Type declared, HashSet<object> written, int depth)
 		{
-			CodeExpression expression = ValueExpression(value);
+			CodeExpression expression;
+			if (value == null || !expressions.TryGetValue(value, out expression))
+				expression = ValueExpression(value);
 			if (expression != null)
 			{
 				statements.Add(new CodeAssignStatement(member, expression));

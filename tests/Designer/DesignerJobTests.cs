@@ -433,6 +433,24 @@ namespace DravoTec.Designer.Tests
 		}
 
 		[Fact]
+		public void ASeriesOnTheSecondaryYAxisIsWrittenToCodeAndReadBack()
+		{
+			using (DesignedChart d = new DesignedChart())
+			{
+				d.Chart.Data.Series = 2;
+				d.Chart.Series[1].AxisY = d.Chart.AxisY2;
+				string code = d.Host.WriteCode("Form1");
+				Assert.Contains("this.chart1.Series[1].AxisY = this.chart1.AxisY2;", code);
+				using (Form form = ChartCodeWriter.ReadBack(code, "DesignedForms.Form1"))
+				{
+					Chart chart = form.Controls.OfType<Chart>().Single();
+					Assert.Same(chart.AxisY, chart.Series[0].AxisY);
+					Assert.Same(chart.AxisY2, chart.Series[1].AxisY);
+				}
+			}
+		}
+
+		[Fact]
 		public void TheDesignerWritesTheChartForTheWizardAndReadsItBack()
 		{
 			using (DesignedChart d = new DesignedChart())
