@@ -269,8 +269,9 @@ namespace DravoTec.WinForms
 			}
 			conditionalAttributes = (ConditionalAttributesCollection)pb.Serialize("ConditionalAttributes", conditionalAttributes, "ConditionalAttributesCollection", (ObjFlags)4);
 			// Unless persistence flag bit 1 is set, global attributes are reset to their defaults
-			// before "AllSeries" is read over them.
-			if (!bSaving && ((int)pb.Flags & 1) == 0)
+			// before "AllSeries" is read over them; a file without the General contents (a
+			// data-only file) holds no gallery or looks to read, so the chart keeps its own.
+			if (!bSaving && ((int)pb.Flags & 1) == 0 && (fileContents & FileContents.General) != 0)
 			{
 				ChartUtils.CheckObject(globalAttributes);
 				globalAttributes.InitializeAttributes(this);

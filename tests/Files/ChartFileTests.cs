@@ -44,6 +44,28 @@ namespace DravoTec.WinForms.Tests.Files
 		}
 
 		[Fact]
+		public void ADataOnlyImportTakesTheDataAndKeepsTheChartsLooks()
+		{
+			MemoryStream file;
+			using (CoreChartHost other = new CoreChartHost())
+			{
+				other.SetData(new double[] { 1, 2, 3 }, new double[] { 4, 5, 6 });
+				other.Chart.FileContents = FileContents.Data;
+				file = Exported(other.Chart, FileFormat.Binary);
+			}
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Fill(host);
+				host.Chart.AllSeries.MarkerSize = 7;
+				host.Chart.Import(FileFormat.Binary, file);
+				Assert.Equal(1, host.Chart.Data[0, 0]);
+				Assert.Equal(Gallery.Bar, host.Chart.Gallery);
+				Assert.Equal(7, host.Chart.AllSeries.MarkerSize);
+				Assert.Equal(Red, host.Chart.Series[0].Color);
+			}
+		}
+
+		[Fact]
 		public void BinaryExportImportsIntoANewChartWithDataAndLooks()
 		{
 			MemoryStream file;
