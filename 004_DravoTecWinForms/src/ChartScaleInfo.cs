@@ -404,9 +404,9 @@ namespace DravoTec.WinForms
 						m_nSideBySide = groups;
 					else
 						m_nSideBySide = 1;
-
-					countLayers = false;
 				}
+				// Both cases set the rows and slots themselves (the clustered one a row per group).
+				countLayers = false;
 			}
 
 			if (countLayers)

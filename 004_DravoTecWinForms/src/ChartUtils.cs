@@ -110,11 +110,13 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Depth of the front of series in a chart of count series, each zDist deep.
+		/// Extra depth of series, on top of its row (PaintMarkBase.m_p3DMarker.z = row * zDist), in
+		/// connected-depth galleries: one series further back lies zDist + zDist / count + 1
+		/// deeper, which is where Surface puts the back edge of a cell.
 		/// </summary>
 		internal static int GetZ(int zDist, int series, int count)
 		{
-			return zDist * series;
+			return series * (zDist / count + 1);
 		}
 
 		/// <summary>

@@ -214,5 +214,63 @@ namespace DravoTec.WinForms.Tests.Core
 				}
 			}
 		}
+
+		[Fact]
+		public void TheContourMapFillsThePlotAboveTheXAxisLabels()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 12, 19, 15, 24, 17 }, new double[] { 8, 11, 17, 13, 21 }, new double[] { 5, 7, 9, 6, 10 }, new double[] { 3, 9, 14, 8, 4 });
+				host.Chart.Gallery = Gallery.Contour;
+				host.Chart.LegendBox.Visible = false;
+				using (Bitmap bitmap = host.Render())
+				{
+					// The coloured bands, seen from above, take the plot's height down to the labels.
+					Rectangle map = Rectangle.Empty;
+					for (int y = 0; y < bitmap.Height; y++)
+						for (int x = 0; x < bitmap.Width; x++)
+						{
+							Color c = bitmap.GetPixel(x, y);
+							if (c.B - c.R > 60)
+								map = map.IsEmpty ? new Rectangle(x, y, 1, 1) : Rectangle.Union(map, new Rectangle(x, y, 1, 1));
+						}
+					Assert.True(map.Height > bitmap.Height * 7 / 10, "map: " + map);
+					Assert.InRange(map.Bottom, bitmap.Height * 8 / 10, bitmap.Height - 15);
+				}
+			}
+		}
+
+		[Fact]
+		public void A3DSurfaceLeavesNoGapsBetweenItsPatches()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 12, 19, 15, 24, 17 }, new double[] { 8, 11, 17, 13, 21 }, new double[] { 5, 7, 9, 6, 10 }, new double[] { 3, 9, 14, 8, 4 });
+				host.Chart.Gallery = Gallery.Surface;
+				host.Chart.View3D.Enabled = true;
+				host.Chart.LegendBox.Visible = false;
+				using (Bitmap bitmap = host.Render())
+				{
+					// A gap is a pixel much lighter than the surface on both sides of it.
+					int gaps = 0;
+					Point[] across = { new Point(1, 0), new Point(0, 1), new Point(1, 1), new Point(1, -1) };
+					for (int y = 1; y < bitmap.Height - 1; y++)
+						for (int x = 1; x < bitmap.Width - 1; x++)
+						{
+							Color c = bitmap.GetPixel(x, y);
+							foreach (Point d in across)
+							{
+								Color a = bitmap.GetPixel(x - d.X, y - d.Y), b = bitmap.GetPixel(x + d.X, y + d.Y);
+								if (a.B - a.R > 60 && b.B - b.R > 60 && c.R > Math.Max(a.R, b.R) + 40)
+								{
+									gaps++;
+									break;
+								}
+							}
+						}
+					Assert.True(gaps <= 5, "gap pixels: " + gaps);
+				}
+			}
+		}
 	}
 }

@@ -61,6 +61,13 @@ namespace DravoTec.WinForms.Galleries
 
 		private static Point3D Intersect(Point3D a, Point3D b, int y)
 		{
+			// The same edge gives the same point from either neighbouring cell (no rounding gap).
+			if (a.y > b.y || (a.y == b.y && (a.x > b.x || (a.x == b.x && a.z > b.z))))
+			{
+				Point3D t0 = a;
+				a = b;
+				b = t0;
+			}
 			if (a.y == b.y)
 				return new Point3D(a.x, y, a.z);
 			double t = (double)(y - a.y) / (b.y - a.y);
