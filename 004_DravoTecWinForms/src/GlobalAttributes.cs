@@ -469,7 +469,8 @@ namespace DravoTec.WinForms
 			Gallery oldGallery = attributes.Gallery;
 			IGalleryType oldGt = attributes.GalleryType;
 			GalleryProp oldProp = oldGt.GetProperties((int) oldGallery);
-			RepaintFlags repaintFlags = RepaintFlags.BarsLine | RepaintFlags.DrawValues | RepaintFlags.DrawVertValues;
+			// The scale info keeps the gallery's properties (axes or none) until it is recalculated.
+			RepaintFlags repaintFlags = RepaintFlags.BarsLine | RepaintFlags.DrawValues | RepaintFlags.DrawVertValues | RepaintFlags.RecalculateScale;
 			if (series == -1)
 			{
 				// A chart-wide change never regroups series, which also makes the legend repaint

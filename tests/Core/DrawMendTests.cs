@@ -272,5 +272,42 @@ namespace DravoTec.WinForms.Tests.Core
 				}
 			}
 		}
+
+		[Fact]
+		public void APieMadeCurrentOnAShownChartPaintsOnScreen()
+		{
+			Color red = Color.FromArgb(220, 20, 20);
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 10, 20, 40 });
+				host.Chart.LegendBox.Visible = false;
+				host.Chart.Points[0].Color = red;
+				System.Windows.Forms.Application.DoEvents();
+				host.Chart.Gallery = Gallery.Pie;
+				System.Windows.Forms.Control surface = null;
+				foreach (System.Windows.Forms.Control child in host.Chart.Controls)
+					if (child.GetType().Name == "ChartSurface")
+						surface = child;
+				// The window's own paint; a paint that never ends is stopped after 20 s.
+				System.Threading.Thread test = System.Threading.Thread.CurrentThread;
+				var painted = new System.Threading.ManualResetEvent(false);
+				new System.Threading.Thread(() => { if (!painted.WaitOne(20000)) test.Abort(); }) { IsBackground = true }.Start();
+				try
+				{
+					using (Bitmap bitmap = new Bitmap(surface.Width, surface.Height))
+					{
+						surface.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+						painted.Set();
+						// The first slice (a seventh of the pie) is drawn.
+						Assert.InRange(Pixels.Count(bitmap, red), 1000, 20000);
+					}
+				}
+				catch (System.Threading.ThreadAbortException)
+				{
+					System.Threading.Thread.ResetAbort();
+					Assert.Fail("the pie's paint did not end");
+				}
+			}
+		}
 	}
 }
