@@ -342,7 +342,7 @@ namespace DravoTec.Designer
 					new object[] { Convert.ToInt32(gallery) });
 
 				// The Axis bit in the gallery properties decides whether the axes and panes wizard is
-				// offered for the current gallery type (4096 is UseIniValues: bars, areas, pie and the statistical galleries).
+				// offered for the current gallery type (4096 is NoCrossTab: pie and the statistical galleries).
 				return ( (galleryWizard & (long)DravoTec.WinForms.Internal.GalleryProp.Axis) != 0L );
 			}
 			#endregion

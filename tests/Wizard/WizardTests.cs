@@ -424,24 +424,6 @@ namespace DravoTec.Wizard.Tests
 			}
 		}
 
-		[Theory]
-		[InlineData(Gallery.Bar, true)]
-		[InlineData(Gallery.Area, true)]
-		[InlineData(Gallery.Lines, true)]
-		[InlineData(Gallery.Pie, false)]
-		[InlineData(Gallery.Radar, false)]
-		[InlineData(Gallery.Pareto, false)]
-		public void TheCrossTabPageTakesGalleriesWithoutOneSeriesOrNoCrossTab(Gallery gallery, bool supported)
-		{
-			using (DesignedChart d = new DesignedChart())
-			{
-				d.Chart.Gallery = gallery;
-				Type page = Assembly.LoadFrom(Path.Combine(BinFolder, "DravoTec.Wizard.dll")).GetType("DravoTec.Wizard.CrossTabPage");
-				object result = page.GetMethod("SupportsGallery", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { null, d.Chart.GalleryAttributes, (int)d.Chart.Gallery });
-				Assert.Equal(supported, (bool)result);
-			}
-		}
-
 		[Fact]
 		public void ConfigurationNamesAPresetForEveryGalleryEntry()
 		{

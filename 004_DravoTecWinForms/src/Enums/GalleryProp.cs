@@ -5,12 +5,11 @@ namespace DravoTec.WinForms.Internal
 	/// <summary>
 	/// What a gallery (chart type) supports and needs, as returned by IGalleryType.GetProperties.
 	/// 64-bit (the code compares masks with 0L). Stackable is the same bit as Stacked. Numeric sets
-	/// in the galleries fix these bits: Pie 0x28021001 = OneSeries | UseIniValues | Percentage |
+	/// in the galleries fix these bits: Pie 0x28021001 = OneSeries | NoCrossTab | Percentage |
 	/// NoCluster | NoDetect, stacked 0x2008 = Stacked | AcumScale, unstacked 0x800000 = AcumSeries;
-	/// the statistical histogram 0x04011808 = Stacked | Cylinder | UseIniValues | Axis | Horz, the
+	/// the statistical histogram 0x04011808 = Stacked | Cylinder | NoCrossTab | Axis | Horz, the
 	/// frequency polygon 0x0401144E and the ogive 0x04011446 = NeedPen | Connected | Marker |
-	/// Centered | UseIniValues | Axis | Horz (the polygon also Stacked). The wizard's crosstab page
-	/// refuses OneSeries | NoCrossTab as 0x80000001 (radar, Pareto and maps set NoCrossTab).
+	/// Centered | NoCrossTab | Axis | Horz (the polygon also Stacked).
 	/// </summary>
 	[Flags]
 	public enum GalleryProp : long
@@ -29,7 +28,7 @@ namespace DravoTec.WinForms.Internal
 		CustomLegend = 1L << 9,
 		Centered = 1L << 10,
 		Cylinder = 1L << 11,
-		UseIniValues = 1L << 12,
+		NoCrossTab = 1L << 12,
 		AcumScale = 1L << 13,
 		ForcePointLabel = 1L << 14,
 		ForcesZoom = 1L << 15,
@@ -48,7 +47,7 @@ namespace DravoTec.WinForms.Internal
 		SecDim = 1L << 28,
 		NoDetect = 1L << 29,
 		SideBySide = 1L << 30,
-		NoCrossTab = 1L << 31,
+		UseIniValues = 1L << 31,
 		XY = 1L << 32,
 		// Names the maps extension (007) uses: no crosstab, no 3D, no multiple galleries, no
 		// cluster, no gallery detection, no clipping (the map paints all series at once).
