@@ -207,6 +207,10 @@ namespace DravoTec.WinForms
 					secondaryToolBar = new ToolBar(this);
 					AddDockableBar(secondaryToolBar);
 					UpdateCommands(false, false, false);
+					// The menu bar takes the compact list (File, Copy, View, Chart, Tools), as after a load,
+					// shown as text (NoGlyphs: its buttons open top menus).
+					secondaryToolBar.ShowImages = false;
+					ChartCommands.Copy2ToolBar(commands, secondaryToolBar, true, InteractiveImage);
 				}
 				return secondaryToolBar;
 			}

@@ -61,6 +61,34 @@ namespace DravoTec.WinForms.Tests.Interaction
 			}
 		}
 
+		/// <summary>The chart's menu bar: shown above the plot, its menus open and their items run.</summary>
+		[Fact]
+		public void TheMenuBarsMenusSwitchTheLegendAndTheGallery()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 });
+				chart.MenuBar.Visible = true;
+				User.Settle();
+				Control bar = User.Window(chart.MenuBar);
+				Assert.True(bar.Visible && bar.Height > 20 && bar.Bottom <= User.Surface(chart).Top);
+				using (MenuRecorder menus = new MenuRecorder(chart))
+				{
+					User.Click(bar, User.Button(chart.MenuBar, (CommandId)29471));
+					MenuRecorder.Item(menus.Menu, (int)CommandId.LegendBox).PerformClick();
+					User.Settle();
+					Assert.False(chart.LegendBox.Visible);
+					Assert.False(User.Window(chart.LegendBox).Visible);
+
+					User.Click(bar, User.Button(chart.MenuBar, (CommandId)29458));
+					MenuItem galleries = MenuRecorder.Item(menus.Menu, (int)CommandId.Gallery);
+					MenuRecorder.Item(galleries, (int)CommandId.Line + (int)Gallery.Bar - 1).PerformClick();
+					Assert.Equal(Gallery.Bar, chart.Gallery);
+				}
+			}
+		}
+
 		[Theory]
 		[InlineData(Gallery.Bar)]
 		[InlineData(Gallery.Area)]
