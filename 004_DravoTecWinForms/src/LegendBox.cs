@@ -250,8 +250,9 @@ namespace DravoTec.WinForms
 		protected override Size GetCompactDisplaySizeAndLayout(
 			IGraphicsEx gx, Rectangle r, out ContentLayout layout)
 		{
-			if ((m_recalcFlags & LegendDirtyFlags.Layout) != 0)
-				CalcLayout(gx, ref r, false);
+			// Measured in the area the frame offers, as BestSize does: a layout made while painting
+			// fitted the items into the bar's old size (items added since then were cut off).
+			CalcLayout(gx, ref r, false);
 
 			layout = m_contentLayout;
 			return CalcFrame(m_columns, m_rows);

@@ -119,5 +119,25 @@ namespace DravoTec.WinForms.Tests.Interaction
 				Assert.True(User.Surface(chart).Width < plot);
 			}
 		}
+
+		[Fact]
+		public void TheLegendGrowsWhenSeriesAreAddedToAShownChart()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 });
+				User.Settle();
+				Control legend = User.Window(chart.LegendBox);
+				int height = legend.Height;
+				host.SetData(new double[] { 10, 20, 40 }, new double[] { 11, 21, 41 }, new double[] { 12, 22, 42 }, new double[] { 13, 23, 43 });
+				User.Settle();
+				Color last = Color.FromArgb(220, 20, 20);
+				chart.Series[3].Color = last;
+				Assert.True(legend.Height > 3 * height, "room for four items");
+				using (Bitmap screen = User.Screen(legend))
+					Assert.True(Pixels.Count(screen, last, 40) > 10, "the fourth item is shown");
+			}
+		}
 	}
 }
