@@ -61,6 +61,34 @@ namespace DravoTec.WinForms.Tests.Interaction
 			}
 		}
 
+		/// <summary>The chart's menu bar: shown above the plot, its menus open and their items run.</summary>
+		[Fact]
+		public void TheMenuBarsMenusSwitchTheLegendAndTheGallery()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 });
+				chart.MenuBar.Visible = true;
+				User.Settle();
+				Control bar = User.Window(chart.MenuBar);
+				Assert.True(bar.Visible && bar.Height > 20 && bar.Bottom <= User.Surface(chart).Top);
+				using (MenuRecorder menus = new MenuRecorder(chart))
+				{
+					User.Click(bar, User.Button(chart.MenuBar, (CommandId)29471));
+					MenuRecorder.Item(menus.Menu, (int)CommandId.LegendBox).PerformClick();
+					User.Settle();
+					Assert.False(chart.LegendBox.Visible);
+					Assert.False(User.Window(chart.LegendBox).Visible);
+
+					User.Click(bar, User.Button(chart.MenuBar, (CommandId)29458));
+					MenuItem galleries = MenuRecorder.Item(menus.Menu, (int)CommandId.Gallery);
+					MenuRecorder.Item(galleries, (int)CommandId.Line + (int)Gallery.Bar - 1).PerformClick();
+					Assert.Equal(Gallery.Bar, chart.Gallery);
+				}
+			}
+		}
+
 		[Theory]
 		[InlineData(Gallery.Bar)]
 		[InlineData(Gallery.Area)]
@@ -89,6 +117,26 @@ namespace DravoTec.WinForms.Tests.Interaction
 				User.Drag(legend, new Point(1, legend.Height / 2), new Point(-39, legend.Height / 2));
 				Assert.InRange(legend.Width, width + 35, width + 45);
 				Assert.True(User.Surface(chart).Width < plot);
+			}
+		}
+
+		[Fact]
+		public void TheLegendGrowsWhenSeriesAreAddedToAShownChart()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 });
+				User.Settle();
+				Control legend = User.Window(chart.LegendBox);
+				int height = legend.Height;
+				host.SetData(new double[] { 10, 20, 40 }, new double[] { 11, 21, 41 }, new double[] { 12, 22, 42 }, new double[] { 13, 23, 43 });
+				User.Settle();
+				Color last = Color.FromArgb(220, 20, 20);
+				chart.Series[3].Color = last;
+				Assert.True(legend.Height > 3 * height, "room for four items");
+				using (Bitmap screen = User.Screen(legend))
+					Assert.True(Pixels.Count(screen, last, 40) > 10, "the fourth item is shown");
 			}
 		}
 	}
