@@ -322,6 +322,8 @@ namespace ValnoVo.CreatorTests
 				Assert.True(((ISqlConfig)control).Validate());
 				((ISqlConfig)control).Apply(source, new Dictionary<string, string>());
 			}
+			// the sign-in is not in the saved string; opening the source adds it (';' quoted the ODBC way)
+			Assert.DoesNotContain("pwd", source.ConnectionString.ToLowerInvariant());
 
 			PropertySheetHost sheet = new PropertySheetHost();
 			GadgetSelection selection = new GadgetSelection(new GlobalInfo());

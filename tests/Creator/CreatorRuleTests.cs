@@ -35,9 +35,10 @@ namespace ValnoVo.CreatorTests
 				System.Data.Odbc.OdbcConnectionStringBuilder built =
 					new System.Data.Odbc.OdbcConnectionStringBuilder(source.ConnectionString.Substring("ODBC;".Length));
 				Assert.Equal("valnovo", built.Dsn);
-				Assert.Equal("reader", built["UID"]);
-				// ';' inside a value is quoted the ODBC way, so the password stays one value
-				Assert.Contains("PWD={pw;x}", source.ConnectionString, System.StringComparison.OrdinalIgnoreCase);
+				// the sign-in stays out of the saved string: the password is saved protected
+				Assert.False(built.ContainsKey("UID") || built.ContainsKey("PWD"));
+				Assert.Equal("reader", source.User);
+				Assert.Equal("pw;x", source.Password);
 				Assert.Null(source.Server);
 
 				Assert.Equal("ODBC", kept["SqlProvider"]);

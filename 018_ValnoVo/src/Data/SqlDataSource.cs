@@ -150,8 +150,16 @@ namespace ValnoVo.Data
 				{
 					OdbcConnection	odbcConnection;
 
-					// "ODBC;" only marks the string as ODBC; the driver manager gets what follows.
-					odbcConnection = new OdbcConnection(connectionString.Substring("ODBC;".Length));
+					// "ODBC;" only marks the string as ODBC; the driver manager gets what follows, with
+					// User and Password as UID/PWD when a user is set.
+					OdbcConnectionStringBuilder builder = new OdbcConnectionStringBuilder(connectionString.Substring("ODBC;".Length));
+					if (user != null)
+					{
+						builder["UID"] = user;
+						if (password != null)
+							builder["PWD"] = password;
+					}
+					odbcConnection = new OdbcConnection(builder.ConnectionString);
 					odbcConnection.Open();
 					this.connection = odbcConnection;
 				}

@@ -55,6 +55,11 @@ namespace ValnoVo.Configuration.Data
 			get { return m_textUser.Text; }
 		}
 
+		protected string PasswordText
+		{
+			get { return m_textPassword.Text; }
+		}
+
 		private void TellParentValidateChanged()
 		{
 			if (m_parent != null)

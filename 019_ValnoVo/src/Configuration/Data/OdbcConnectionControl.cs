@@ -6,8 +6,8 @@ namespace ValnoVo.Configuration.Data
 {
 	/// <summary>
 	/// An ODBC data source: a DSN name or a driver connection string. SqlDataSource recognises
-	/// its connection strings by the "ODBC;" prefix and opens them as they are, so the sign-in goes
-	/// into the string (UID/PWD).
+	/// its connection strings by the "ODBC;" prefix; the sign-in stays in its User/Password (the
+	/// password is saved protected) and is added as UID/PWD when the connection is opened.
 	/// </summary>
 	internal class OdbcConnectionControl : ConnectionControlBase
 	{
@@ -35,7 +35,7 @@ namespace ValnoVo.Configuration.Data
 
 		protected override string BuildConnectionString(string source, string user, string password)
 		{
-			return Prefix + DriverString(source, user, password);
+			return Prefix + DriverString(source, null, null);
 		}
 
 		private static string DriverString(string source, string user, string password)
@@ -66,7 +66,8 @@ namespace ValnoVo.Configuration.Data
 
 		protected override DbConnection CreateConnection(string connectionString)
 		{
-			return new OdbcConnection(IsODBC(connectionString) ? connectionString.Substring(Prefix.Length) : connectionString);
+			return new OdbcConnection(DriverString(IsODBC(connectionString) ? connectionString.Substring(Prefix.Length) : connectionString,
+				UserName.Length != 0 ? UserName : null, PasswordText.Length != 0 ? PasswordText : null));
 		}
 
 		protected override void OnBrowse()
