@@ -12,12 +12,19 @@ namespace DravoTec.WinForms
 	{
 		/// <summary>
 		/// Data edited since the last commit (values, sizes) are committed before the chart is
-		/// drawn, which tells the chart and its extensions that the data changed.
+		/// drawn, which tells the chart and its extensions that the data changed; the data's scale
+		/// is then recalculated (the paint clears the shared Scale bit before Update would see it).
 		/// </summary>
 		private void CommitPendingData()
 		{
 			IDataEx rawData = ((IDualData)m_chart).RawData;
-			NotifyExtensions(rawData != null && rawData.CommitChanges());
+			bool changed = rawData != null && rawData.CommitChanges();
+			NotifyExtensions(changed);
+			if (changed)
+			{
+				m_pendingUpdates |= RepaintFlags.RecalculateScale;
+				RecalcScale();
+			}
 		}
 
 		private void NotifyExtensions(bool changed)
