@@ -45,14 +45,20 @@ namespace ValnoVo
             GadgetFileEntry entry = spec != null ? GadgetFileEntry.Parse(spec) : new GadgetFileEntry();
             entry.Actions |= PresenterActions.Config;
             bool cmdletItem = entry.Source != null && string.Compare(entry.Identifier, Settings.FileIdentifier, true) != 0;
+            MemoryStream data = null;
             if (cmdletItem)
-                entry.Source = ToGadgetFile(entry);
+                entry.Source = ToGadgetFile(entry, out data);
             GadgetDesignerForm form = new GadgetDesignerForm(entry);
             // The chart of a pipeline is a new document: Save asks where to keep it.
             if (cmdletItem)
             {
                 form.FileName = null;
                 File.Delete(entry.Source);
+                // The gadget file holds the chart's template, not the piped values: they come
+                // from the data section of the cmdlet's chart, which the presenter reads.
+                DravoTec.WinForms.Chart chart = ((ConfigurationFormBase)form).CurrentItem.m_control as DravoTec.WinForms.Chart;
+                if (data != null && chart != null)
+                    chart.Import(DravoTec.WinForms.FileFormat.Binary, data);
             }
             return form;
         }
@@ -60,9 +66,9 @@ namespace ValnoVo
         /// <summary>
         /// A single gadget a cmdlet saved (Out-Chart -Configure: identifier Chart, Map or a gauge
         /// type), or a template, is loaded into a new gadget as the presenter loads it, and handed
-        /// to the designer as a gadget file.
+        /// to the designer as a gadget file; data holds the chart's values (its binary data section).
         /// </summary>
-        private static string ToGadgetFile(GadgetFileEntry entry)
+        private static string ToGadgetFile(GadgetFileEntry entry, out MemoryStream data)
         {
             string source = entry.Source;
             entry.Source = null;
@@ -75,6 +81,17 @@ namespace ValnoVo
                 item.ImportTemplate(source, 0);
             else
                 item.Load(source, null, entry.Name, true, true);
+            data = null;
+            DravoTec.WinForms.Chart chart = item.m_control as DravoTec.WinForms.Chart;
+            if (chart != null)
+            {
+                DravoTec.WinForms.FileContents contents = chart.FileContents;
+                chart.FileContents = DravoTec.WinForms.FileContents.Data;
+                data = new MemoryStream();
+                chart.Export(DravoTec.WinForms.FileFormat.Binary, data);
+                data.Position = 0;
+                chart.FileContents = contents;
+            }
             string file = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(source) + Settings.GadgetExtension);
             info.SavePGF(file);
             entry.Identifier = Settings.FileIdentifier;

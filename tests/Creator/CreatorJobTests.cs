@@ -243,14 +243,18 @@ namespace ValnoVo.CreatorTests
 				if (designer != null)
 				{
 					DravoTec.WinForms.Chart chart = (DravoTec.WinForms.Chart)((ConfigurationFormBase)designer).CurrentItem.m_control;
-					values.Add(chart.Gallery.ToString());
+					// each chart with its values: the script's, and the objects piped to Out-Chart
+					string line = chart.Gallery.ToString();
+					for (int i = 0; i < chart.Data.Points; i++)
+						line += " " + chart.Data[0, i];
+					values.Add(line);
 				}
 				return true;
 			});
 			File.Delete(saved);
 			Assert.Null(error);
 			values.Sort();
-			Assert.Equal(new[] { "Area", "Bar" }, values);
+			Assert.Equal(new[] { "Area 30 50 20", "Bar 12 7 9" }, values);
 			Assert.True(took < TimeSpan.FromSeconds(4), "Out-Chart -Configure took " + took);
 		}
 
