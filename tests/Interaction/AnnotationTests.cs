@@ -88,6 +88,34 @@ namespace DravoTec.WinForms.Tests.Interaction
 			}
 		}
 
+		/// <summary>Each drawing tool of the annotation toolbar makes one shape of the dragged size.</summary>
+		[Fact]
+		public void TheToolBarsToolsDrawShapesOfTheDraggedSize()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Annotations annotations = Attach(host);
+				User.Settle();
+				System.Collections.Generic.List<AnnotationObject> created = new System.Collections.Generic.List<AnnotationObject>();
+				annotations.ObjectCreated += delegate(object sender, AnnotationEventArgs e) { created.Add(e.Object); };
+				Control surface = User.Surface(host.Chart);
+				// The toolbar's buttons: Select, Text, Rectangle, Circle, Arc, Arrow, Balloon, ...
+				int[] tools = { 2, 3, 1, 5, 6 };
+				for (int i = 0; i < tools.Length; i++)
+				{
+					ToolBar bar = annotations.ToolBar;
+					User.Click(User.Window(bar), User.Button(bar, (CommandId)bar[tools[i]].CommandId));
+					User.Drag(surface, new Point(40 + 10 * i, 30 + 10 * i), new Point(160 + 10 * i, 110 + 10 * i));
+					Assert.Equal(i + 1, created.Count);
+					AnnotationObject shape = created[i];
+					Assert.Equal(new Rectangle(40 + 10 * i, 30 + 10 * i, 120, 80), new Rectangle(shape.Left, shape.Top, shape.Width, shape.Height));
+					Assert.Null(annotations.NewObjectType);
+				}
+				Assert.Equal(new[] { typeof(AnnotationRectangle), typeof(AnnotationCircle), typeof(AnnotationText), typeof(AnnotationArrow), typeof(AnnotationBalloon) },
+					created.ConvertAll(o => o.GetType()).ToArray());
+			}
+		}
+
 		[Fact]
 		public void TheMouseSelectsMovesAndResizesAnAnnotation()
 		{

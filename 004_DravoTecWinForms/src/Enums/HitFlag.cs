@@ -8,7 +8,9 @@ namespace DravoTec.WinForms
 	/// 4 and 5 the diagonals, 6 cross, 7 I-beam): Hit is the size-all cursor, OverText the I-beam,
 	/// and handles OR in their cursor code. The masks in the code fix the rest: the start handle
 	/// of an arrow is 1350 (SizeLeft | SizeUp | Handle | cross), the end handle 2630 (SizeRight |
-	/// SizeDown | Handle | cross) and a new shape starts as 2662 (the end handle, captured).
+	/// SizeDown | Handle | cross) and a new shape starts as 2662 (the end handle, selected on the
+	/// press; Capture, which holds the gesture over several presses, is ORed in by a polygon).
+	/// HitResize is the bottom-right resize that CreateAnnotation gives a shape of its given size.
 	/// MoveAll and InArea are the names the base object's hit test uses for Move and Modify (it
 	/// adds them for the Move and Modify permissions, as the text object adds Move and Modify).
 	/// </summary>
@@ -21,9 +23,9 @@ namespace DravoTec.WinForms
 		OverText	= 0x00007,
 		Move		= 0x00010,
 		MoveAll		= Move,
-		Capture		= 0x00020,
+		Capture		= 0x00080,
 		Handle		= 0x00040,
-		Select		= 0x00080,
+		Select		= 0x00020,
 		SizeUp		= 0x00100,
 		SizeDown	= 0x00200,
 		SizeLeft	= 0x00400,
@@ -32,7 +34,7 @@ namespace DravoTec.WinForms
 		InArea		= Modify,
 		Multi		= 0x02000,
 		Activate	= 0x04000,
-		HitResize	= 0x08000,
+		HitResize	= SizeRight | SizeDown,
 		HitVertex0	= 0x10000,
 	}
 }

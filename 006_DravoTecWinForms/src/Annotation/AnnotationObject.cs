@@ -30,6 +30,7 @@ namespace DravoTec.WinForms.Annotation
 		internal AnchorStyles AnchorValue;
 		private IUIObject externalUIObject;
 		private string indexText;
+		private bool refreshing;
 
 		protected abstract void IntPaint(IGraphicsEx gx, bool hitTest, Rectangle r);
 
@@ -565,11 +566,16 @@ namespace DravoTec.WinForms.Annotation
 			Rectangle window = Rectangle.Intersect(rct2, bounds);
 			if(GeometryUtil.IsDegenerate(window)) return;
 			// On OS major version 6 and later the control is repainted and a plain rectangle is
-			// drawn. Older systems use reversible XOR lines in screen coordinates, and an edge is
-			// drawn only when it lies inside the control.
+			// drawn (the repaint paints this object again, which then only draws the rectangle).
+			// Older systems use reversible XOR lines in screen coordinates, and an edge is drawn
+			// only when it lies inside the control.
 			if(Environment.OSVersion.Version.Major >= 6)
 			{
-				ctl.Refresh();
+				if(!refreshing)
+				{
+					refreshing = true;
+					try { ctl.Refresh(); } finally { refreshing = false; }
+				}
 				A_0.DrawRectangle(Pens.Black, rct2);
 				return;
 			}
