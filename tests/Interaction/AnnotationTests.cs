@@ -116,6 +116,27 @@ namespace DravoTec.WinForms.Tests.Interaction
 			}
 		}
 
+		/// <summary>Clicks on the chart's own toolbar leave the annotation toolbar and its toggle in place.</summary>
+		[Fact]
+		public void TheAnnotationToolBarStaysThroughChartToolBarClicks()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.Chart.ToolBar.Visible = true;
+				Annotations annotations = Attach(host);
+				User.Settle();
+				Control bar = User.Window(host.Chart.ToolBar);
+				foreach (CommandId id in new[] { CommandId.LegendBox, CommandId.Show3D, CommandId.Zoom, CommandId.Zoom, CommandId.Show3D })
+				{
+					User.Click(bar, User.Button(host.Chart.ToolBar, id));
+					Assert.True(User.Window(annotations.ToolBar).Visible, "annotation toolbar after " + id);
+					// The toggle is the twenty-first command of the annotations' block, which Select opens.
+					int toggle = annotations.ToolBar[0].CommandId + 20;
+					Assert.True(host.Chart.ToolBar.FindCommand((CommandId)toggle) >= 0, "toggle after " + id);
+				}
+			}
+		}
+
 		[Fact]
 		public void TheMouseSelectsMovesAndResizesAnAnnotation()
 		{

@@ -136,10 +136,20 @@ namespace DravoTec.WinForms.Annotation
 			if (chart == null)
 				return;
 
+			// A chart detaches its extensions while it saves itself (as on the first toolbar click,
+			// which keeps the personalize defaults): the commands come back at once, and a bar
+			// hidden through the toggle stays hidden.
+			bool hidden = uiEnabled && !toolBar.Visible;
 			chart.InternalCommand += commandHandler;
 			((IContainerX)chart).AddBar(toolBar, false);
 			toolBarDocked = true;
 			toolBar.Visible = owner.EnableUI && commandBase != 0;
+			UpdateCommandStates();
+			if (hidden && toolBar.Visible)
+			{
+				toolBar.Visible = false;
+				UpdateCommandStates();
+			}
 		}
 
 		internal void DetachFromContainer()
