@@ -624,10 +624,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public void Export(string path)
 		{
-			using (FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write))
-			{
-				ExportToStream(FormatFromExtension(path), stream);
-			}
+			Export(FormatFromExtension(path), path);
 		}
 
 		private static FileFormat FormatFromExtension(string path)

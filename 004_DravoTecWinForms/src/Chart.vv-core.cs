@@ -72,17 +72,20 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Saves the chart in the given format to the file named by path; the picture of a .bmp
-		/// file is written as a Windows bitmap (the stream export writes PNG).
+		/// Saves the chart in the given format to the file named by path; the picture of a .bmp,
+		/// .jpg or .gif file is written in that file's format (the stream export writes PNG).
 		/// </summary>
 		public void Export(FileFormat format, string path)
 		{
 			using (FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write))
 			{
-				if (format == FileFormat.Bitmap && string.Equals(Path.GetExtension(path), ".bmp", System.StringComparison.OrdinalIgnoreCase))
+				string extension = Path.GetExtension(path).ToLowerInvariant();
+				System.Drawing.Imaging.ImageFormat picture = extension == ".bmp" ? System.Drawing.Imaging.ImageFormat.Bmp
+					: extension == ".jpg" ? System.Drawing.Imaging.ImageFormat.Jpeg : extension == ".gif" ? System.Drawing.Imaging.ImageFormat.Gif : null;
+				if (format == FileFormat.Bitmap && picture != null)
 				{
 					using (Bitmap bitmap = CreateBitmap(null))
-						bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+						bitmap.Save(stream, picture);
 					return;
 				}
 				ExportToStream(format, stream);

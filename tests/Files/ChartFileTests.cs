@@ -186,19 +186,24 @@ namespace DravoTec.WinForms.Tests.Files
 					Assert.Equal(new Size(320, 200), bitmap.Size);
 					Assert.Equal(3, Pixels.Columns(bitmap, Red).Count);
 				}
-				string path = Path.Combine(Path.GetTempPath(), "files-test-" + Guid.NewGuid().ToString("N") + ".png");
-				try
+				// Each picture file is in the format its name asks for.
+				foreach (ImageFormat format in new[] { ImageFormat.Png, ImageFormat.Bmp, ImageFormat.Jpeg })
 				{
-					host.Chart.Export(path);
-					using (Bitmap saved = new Bitmap(path))
+					string path = Path.Combine(Path.GetTempPath(), "files-test-" + Guid.NewGuid().ToString("N") + (format == ImageFormat.Jpeg ? ".jpg" : "." + format.ToString().ToLowerInvariant()));
+					try
 					{
-						Assert.Equal(new Size(320, 200), saved.Size);
-						Assert.Equal(3, Pixels.Columns(saved, Blue).Count);
+						host.Chart.Export(path);
+						using (Bitmap saved = new Bitmap(path))
+						{
+							Assert.Equal(format.Guid, saved.RawFormat.Guid);
+							Assert.Equal(new Size(320, 200), saved.Size);
+							Assert.Equal(3, Pixels.Columns(saved, Blue).Count);
+						}
 					}
-				}
-				finally
-				{
-					File.Delete(path);
+					finally
+					{
+						File.Delete(path);
+					}
 				}
 			}
 		}
