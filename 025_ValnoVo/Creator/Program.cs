@@ -55,7 +55,7 @@ namespace ValnoVo
                 form.FileName = null;
                 File.Delete(entry.Source);
                 // The gadget file holds the chart's template, not the piped values: they come
-                // from the data section of the cmdlet's chart, which the presenter reads.
+                // from the data and text (the axis labels) sections of the cmdlet's chart.
                 DravoTec.WinForms.Chart chart = ((ConfigurationFormBase)form).CurrentItem.m_control as DravoTec.WinForms.Chart;
                 if (data != null && chart != null)
                     chart.Import(DravoTec.WinForms.FileFormat.Binary, data);
@@ -66,7 +66,7 @@ namespace ValnoVo
         /// <summary>
         /// A single gadget a cmdlet saved (Out-Chart -Configure: identifier Chart, Map or a gauge
         /// type), or a template, is loaded into a new gadget as the presenter loads it, and handed
-        /// to the designer as a gadget file; data holds the chart's values (its binary data section).
+        /// to the designer as a gadget file; data holds the chart's values and labels (binary).
         /// </summary>
         private static string ToGadgetFile(GadgetFileEntry entry, out MemoryStream data)
         {
@@ -86,7 +86,7 @@ namespace ValnoVo
             if (chart != null)
             {
                 DravoTec.WinForms.FileContents contents = chart.FileContents;
-                chart.FileContents = DravoTec.WinForms.FileContents.Data;
+                chart.FileContents = DravoTec.WinForms.FileContents.Data | DravoTec.WinForms.FileContents.Text;
                 data = new MemoryStream();
                 chart.Export(DravoTec.WinForms.FileFormat.Binary, data);
                 data.Position = 0;

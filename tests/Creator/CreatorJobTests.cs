@@ -246,7 +246,7 @@ namespace ValnoVo.CreatorTests
 					// each chart with its values: the script's, and the objects piped to Out-Chart
 					string line = chart.Gallery.ToString();
 					for (int i = 0; i < chart.Data.Points; i++)
-						line += " " + chart.Data[0, i];
+						line += " " + chart.AxisX.Labels[i] + chart.Data[0, i];
 					values.Add(line);
 				}
 				return true;
@@ -254,7 +254,7 @@ namespace ValnoVo.CreatorTests
 			File.Delete(saved);
 			Assert.Null(error);
 			values.Sort();
-			Assert.Equal(new[] { "Area 30 50 20", "Bar 12 7 9" }, values);
+			Assert.Equal(new[] { "Area North30 Middle50 South20", "Bar 12 7 9" }, values);
 			Assert.True(took < TimeSpan.FromSeconds(4), "Out-Chart -Configure took " + took);
 		}
 
@@ -365,6 +365,25 @@ namespace ValnoVo.CreatorTests
 
 					DravoTec.WinForms.Internal.IDataProvider rows = (DravoTec.WinForms.Internal.IDataProvider)((IDataSource)source).GetData(null);
 					Assert.Equal(2, rows.Count);
+
+					// the page opened again on the source: Finish is on; the WSDL edited, the
+					// method is picked again (twice) and the page keeps it
+					PropertySheetHost sheet = new PropertySheetHost();
+					GadgetSelection selection = new GadgetSelection(new GlobalInfo());
+					selection.DataSource = source;
+					((IPropertySheet)sheet).ReturnValue = selection;
+					using (WebServiceSourceControl page = new WebServiceSourceControl(sheet))
+					{
+						Assert.True(page.IsComplete());
+						TextBox wsdl = (TextBox)CreatorHost.Field(page, "m_textWSDL").GetValue(page);
+						ComboBox method = (ComboBox)CreatorHost.Field(page, "m_comboMethod").GetValue(page);
+						wsdl.Text = service.Url + "?WSDL";
+						Assert.False(page.IsComplete());
+						method.SelectedIndex = -1;
+						method.SelectedIndex = method.Items.IndexOf("GetSales");
+						Assert.True(page.IsComplete());
+						Assert.Equal("GetSales", page.BuildSource().Method);
+					}
 				}
 			}
 			finally
@@ -426,6 +445,58 @@ namespace ValnoVo.CreatorTests
 			}
 			Assert.IsType<DpapiText>(info.NextSecureText);
 			Assert.Equal(typeof(DpapiText).FullName, AppHelpers.ReadUserSetting("Type", null, "SecuritySettings"));
+		}
+
+		[Fact]
+		public void EachNewGadgetOfASessionSavesItsPasswordProtectedAsTheDefaultSays()
+		{
+			// no protection chosen yet: the code's default (DPAPI) applies
+			using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Settings.RegistryKeyName + "\\" + Settings.SecuritySettingsName))
+				key.DeleteValue("Type", false);
+			string first = Path.GetTempFileName(), second = Path.GetTempFileName();
+			List<string> shown = new List<string>();
+			try
+			{
+				using (GadgetDesignerForm designer = NewDesigner(null))
+				using (Timer closer = new Timer())
+				{
+					foreach (string path in new[] { first, second })
+					{
+						if (path == second)
+						{
+							// File > New; the wizard (and any error) is closed
+							closer.Interval = 300;
+							closer.Tick += delegate
+							{
+								foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != designer).ToArray())
+								{
+									shown.Add(open.GetType().Name);
+									open.Close();
+								}
+							};
+							closer.Start();
+							CreatorHost.Call(designer, "OnNewFileMenuClick", null, EventArgs.Empty);
+						}
+						SqlDataSource source = new SqlDataSource();
+						source.ConnectionString = "ODBC;Driver={PostgreSQL Unicode};Server=localhost;Port=1;Database=sales";
+						source.User = "reader";
+						source.Password = "s3cret-" + Path.GetFileName(path);
+						source.Sql = "select name, amount from regions";
+						((ConfigurationFormBase)designer).ApplyDataSource(source);
+						CreatorHost.Field(designer, "m_fileName").SetValue(designer, path);
+						Assert.Equal(true, CreatorHost.Call(designer, "SaveFile"));
+						string text = File.ReadAllText(path);
+						Assert.Contains("<SecureText>" + typeof(DpapiText).FullName, text);
+						Assert.DoesNotContain("s3cret", text);
+					}
+				}
+				Assert.DoesNotContain(shown, name => name.Contains("Message"));
+			}
+			finally
+			{
+				File.Delete(first);
+				File.Delete(second);
+			}
 		}
 
 		[Fact]

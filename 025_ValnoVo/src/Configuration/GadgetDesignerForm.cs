@@ -58,6 +58,8 @@ namespace ValnoVo.Configuration
             // Start initializing the form
             //
             m_globalInfo = new GlobalInfo(globalInfo, this);
+            if (m_loaded)
+                ApplySecureTextSetting();
 
             // The certificate must be applied after m_globalInfo exists, because ReadCertificate
             // sets UseData on it and ApplyCertificate may refresh the current item.
@@ -566,6 +568,23 @@ namespace ValnoVo.Configuration
             // afterwards, so items scale from a known base.
             m_globalInfo.PredefinedSize = PredefinedSize.Large;
 
+            ApplySecureTextSetting();
+
+            if (originalSize != PredefinedSize.Large)
+            {
+                // Converts from Large back to the size the gadget had before building.
+                m_globalInfo.Size = m_globalInfo.ApplyPredefined(PredefinedSize.Large, originalSize, ViewFlags.None);
+            }
+
+            return base.BuildGadget(useDefault);
+        }
+
+        //-----------------------------------------------------
+        /// <summary>
+        /// A new gadget, and its first item, protect passwords as the user's security settings say.
+        /// </summary>
+        private void ApplySecureTextSetting()
+        {
             // The secure text implementation is chosen by a type name stored in the registry.
             // Type.GetType returns null for a name it cannot resolve.
             string typeName = AppHelpers.ReadUserSetting("Type", "ValnoVo.DpapiText", "SecuritySettings");
@@ -583,14 +602,7 @@ namespace ValnoVo.Configuration
             }
 
             m_globalInfo.SecureText = secureText;
-
-            if (originalSize != PredefinedSize.Large)
-            {
-                // Converts from Large back to the size the gadget had before building.
-                m_globalInfo.Size = m_globalInfo.ApplyPredefined(PredefinedSize.Large, originalSize, ViewFlags.None);
-            }
-
-            return base.BuildGadget(useDefault);
+            m_globalInfo.m_currBaseInfo.SecureText = secureText;
         }
 
         //-----------------------------------------------------

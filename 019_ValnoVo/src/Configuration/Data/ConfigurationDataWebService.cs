@@ -63,6 +63,9 @@ namespace ValnoVo.Configuration.Data
 
 		public WebServiceSourceControl(IPropertySheet ps): this() {
 			propertySheet = ps;
+			// Sets the method list's state for an empty WSDL; a WSDL set below does it through
+			// TextChanged, before its methods are loaded, so Finish follows the saved method.
+			RecalcControlsState(null, EventArgs.Empty);
 			GadgetSelection data = (GadgetSelection)propertySheet.ReturnValue;
 
 			WebServiceSource wss = data.DataSource as WebServiceSource;
@@ -103,9 +106,6 @@ namespace ValnoVo.Configuration.Data
 					}
 				}
 			}
-			// Also clears populated, so the Finish button stays disabled until the method list is
-			// loaded again.
-			RecalcControlsState(null, EventArgs.Empty);
 		}
 
 		#endregion
@@ -159,13 +159,15 @@ namespace ValnoVo.Configuration.Data
 			}
 
 			webServiceSource.Wsdl = m_textWSDL.Text;
+			// Set first: filling the list selects the method again, which must not load it anew.
+			populated = true;
 			try {
 				webServiceSource.PopulateMethods(m_comboMethod);
 			} catch (Exception ex) {
+				populated = false;
 				MessageBox.Show(ex.Message, "ValnoVo Creator", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
-			populated = true;
 		}
 
 		void m_comboMethod_SelectedIndexChanged(object sender, EventArgs e) {
