@@ -78,6 +78,22 @@ namespace DravoTec.WinForms.Statistical {
 				this.stats.InvalidateStudies();
 			}
 		}
+		/// <summary>
+		/// The hooks above run before the list changes; the statistics toolbar button follows the
+		/// number of studies once it has changed.
+		/// </summary>
+		protected override void OnInsertComplete(int index, Object value) {
+			base.OnInsertComplete(index, value);
+			if (this.stats != null) this.stats.UpdateTools();
+		}
+		protected override void OnRemoveComplete(int index, Object value) {
+			base.OnRemoveComplete(index, value);
+			if (this.stats != null) this.stats.UpdateTools();
+		}
+		protected override void OnClearComplete() {
+			base.OnClearComplete();
+			if (this.stats != null) this.stats.UpdateTools();
+		}
 
 		/// <summary>
 		/// Adds an study

@@ -54,7 +54,6 @@ namespace DravoTec.WinForms.Tests.Statistical
 		{
 			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
 			{
-				host.Statistics.Studies.Add(Analysis.Mean);
 				// The toolbar is asked for before the chart's commands exist: it gets them (and the
 				// extension's button) and lays out when shown.
 				host.Chart.ToolBar.Visible = true;
@@ -69,10 +68,20 @@ namespace DravoTec.WinForms.Tests.Statistical
 				Assert.False(item.Rect.IsEmpty, "the button is laid out");
 				Assert.True(host.Chart.ToolBar.Length > 5, "the chart's own buttons are there too");
 
-				// What a click on the button sends through the chart's commands.
-				DravoTec.WinForms.Internal.ICommandCollection commands = host.Chart.Commands;
-				commands.OnCommandEvent(new DravoTec.WinForms.Internal.CommandsEventArgs(id, 0));
+				// The button is enabled by a study added after the commands exist, and a click on
+				// it hides and shows the legend box; with the studies cleared it is disabled again.
+				System.Windows.Forms.Control bar = Interaction.User.Window(host.Chart.ToolBar);
+				System.Drawing.Point button = Interaction.User.Button(host.Chart.ToolBar, (CommandId)id);
+				Study mean = host.Statistics.Studies.Add(Analysis.Mean);
+				Assert.True(host.Statistics.LegendBox.Visible, "a study shows the legend box");
+				Interaction.User.Click(bar, button);
+				Assert.False(host.Statistics.LegendBox.Visible, "hidden by the button");
+				Interaction.User.Click(bar, button);
 				Assert.True(host.Statistics.LegendBox.Visible, "shown");
+				host.Statistics.Studies.Clear();
+				Assert.False(host.Chart.Commands[id].Enabled, "no studies");
+				host.Statistics.Studies.Add(mean);
+				DravoTec.WinForms.Internal.ICommandCollection commands = host.Chart.Commands;
 				using (System.Drawing.Bitmap bitmap = host.Render())
 				{
 					int white = StatisticsHost.CountPixels(bitmap, System.Drawing.Color.White);
