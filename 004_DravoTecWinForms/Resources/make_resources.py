@@ -221,10 +221,15 @@ SLOTS = {1: (0, 0), 2: (8, 0), 3: (16, 0), 4: (0, 8), 5: (16, 8), 6: (0, 16), 7:
 # pixel from the middle of the bitmap: they exist but draw nothing.
 EMPTY_SLOTS = range(9, 27)
 # Rounded kinds paint the outside of their corners in the page colour (ExternalCorners): slots
-# 23..26 of the mask table are 3x3 tiles below the frame tiles, white outside the rounding (the
-# painter tints them with the external colour), black (transparent) elsewhere.
+# 23..26 of the mask table are 3x3 tiles, white outside the rounding (the painter tints them with
+# the external colour), black (transparent) elsewhere. The mask is drawn tinted through
+# ImageAttributes with WrapMode.Tile, and Mono's libgdiplus then paints the whole rest of the
+# bitmap right of and below a tile's origin, not the tile alone: so the corner tiles stand in a
+# staircase (none right of and below another's origin) and every other slot of the mask table is
+# the black square MASK_TILE right of and below them all.
 EXTERNAL_CORNERS = 0x80
-CORNER_SLOTS = {23: (0, 24), 24: (3, 24), 25: (6, 24), 26: (9, 24)}
+CORNER_SLOTS = {23: (9, 0), 24: (6, 3), 25: (3, 6), 26: (0, 9)}
+MASK_TILE = (12, 12)
 
 def rects(r):
     return struct.pack('<iiii', *r)
@@ -249,13 +254,13 @@ def border_file(name, rounded):
     for mask in (False, True):         # tile tables of ImgBorder.bmp and ImgMask.bmp
         d += struct.pack('<ii', 27, len(SLOTS) + len(EMPTY_SLOTS))
         for slot in sorted(SLOTS):
-            x, y = SLOTS[slot]
+            x, y = MASK_TILE if mask else SLOTS[slot]
             d += struct.pack('<i', slot) + rects((x, y, TILE, TILE))
         for slot in EMPTY_SLOTS:
             if mask and rounded and slot in CORNER_SLOTS:
                 d += struct.pack('<i', slot) + rects(CORNER_SLOTS[slot] + (3, 3))
             else:
-                d += struct.pack('<i', slot) + rects((12, 12, 1, 1))
+                d += struct.pack('<i', slot) + rects(MASK_TILE + (1, 1) if mask else (12, 12, 1, 1))
     return base64.b64encode(bytes(d)).decode('ascii')
 
 def border_image(rounded):
@@ -272,19 +277,21 @@ def border_image(rounded):
 
 def mask_image():
     # Black: ImgMask is made transparent on black, so no tinted layer shows under the frame.
-    # Below the frame tiles, the four outer corner tiles (CORNER_SLOTS) are white outside the
+    # The four outer corner tiles (CORNER_SLOTS, in slot order 23..26) are white outside the
     # rounding the border image cuts (cx + cy < 2, as in border_image).
     def pixel(x, y):
-        if y >= 24 and x < 12:
-            cx, cy = x % 3, y - 24
-            if (x // 3) in (1, 3):
-                cx = 2 - cx
-            if (x // 3) in (2, 3):
-                cy = 2 - cy
-            if cx + cy < 2:
-                return (255, 255, 255, 255)
+        for i, slot in enumerate(sorted(CORNER_SLOTS)):
+            left, top = CORNER_SLOTS[slot]
+            if left <= x < left + 3 and top <= y < top + 3:
+                cx, cy = x - left, y - top
+                if i in (1, 3):
+                    cx = 2 - cx
+                if i in (2, 3):
+                    cy = 2 - cy
+                if cx + cy < 2:
+                    return (255, 255, 255, 255)
         return (0, 0, 0, 255)
-    return png(24, 27, pixel)
+    return png(MASK_TILE[0] + TILE, MASK_TILE[1] + TILE, pixel)
 
 BORDER_FOLDERS = {
     'Embed': ['Embed'], 'Emboss': ['Emboss'],

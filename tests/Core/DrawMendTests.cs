@@ -56,6 +56,11 @@ namespace DravoTec.WinForms.Tests.Core
 					Assert.True(Pixels.Near(bitmap.GetPixel(0, 0), Color.LightGreen, 3), "top left: " + bitmap.GetPixel(0, 0));
 					Assert.True(Pixels.Near(bitmap.GetPixel(bitmap.Width - 1, bitmap.Height - 1), Color.LightGreen, 3), "bottom right");
 					Assert.Equal(255, bitmap.GetPixel(bitmap.Width - 1, 0).A);
+					// Inside the frame by the top-left corner only the background shows (no stray
+					// pieces of the border's mask bitmap).
+					for (int y = 1; y < 30; y++)
+						for (int x = 2; x < 12; x++)
+							Assert.True(Pixels.Near(bitmap.GetPixel(x, y), bitmap.GetPixel(20, y), 3), x + "," + y + ": " + bitmap.GetPixel(x, y));
 				}
 			}
 		}
