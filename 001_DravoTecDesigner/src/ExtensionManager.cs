@@ -739,6 +739,14 @@ namespace DravoTec.Designer
 
       foreach (ExtensionService.ExtensionInfo extInfo in extensions)
       {
+        // An extension kept in the registry from an earlier answer is listed once: its key name
+        // matches without regard to case, as registry key names do.
+        bool listed = false;
+        foreach (ExtensionEntry item in m_extensionList.Items)
+          listed |= string.Equals(item.Name, extInfo.name, StringComparison.OrdinalIgnoreCase);
+        if (listed)
+          continue;
+
         ExtensionEntry entry = new ExtensionEntry();
         entry.Name = extInfo.name;
         entry.AssemblyName = extInfo.assemblyName;

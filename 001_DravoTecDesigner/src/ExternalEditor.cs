@@ -102,12 +102,13 @@ namespace DravoTec.Designer {
 				control.Visible = true;
 				service.DropDownControl(control);
 				object currentValue = editor.GetCurrentValue(context, provider, value);
-				// For these two properties the child editor returns a type name string, or null
-				// when the selection did not change, in which case the old object is kept.
-				if ((stcomponentName == "Border") || (stcomponentName == "Background")) {
-					if (currentValue == null)
-						return value;
+				// A child editor returns null when the selection did not change (Gallery, Border,
+				// Background): the old value is kept.
+				if (currentValue == null)
+					return value;
 
+				// For these two properties the child editor returns a type name string.
+				if ((stcomponentName == "Border") || (stcomponentName == "Background")) {
 					string typeName = (string)currentValue;
 					IComponent comp = context.Instance as IComponent;
 					ICustomTypeDescriptor customTypeDescriptor = context.Instance as ICustomTypeDescriptor;

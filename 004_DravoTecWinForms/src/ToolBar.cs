@@ -144,6 +144,9 @@ namespace DravoTec.WinForms
 			// A stored InPopup flag would make OnMouseUp and OnMouseLeave ignore input, so it is
 			// cleared.
 			barFlags &= ~ToolBarFlags.InPopup;
+			// The settings (XML) file holds no commands: the chart hands the bar its own after
+			// loading (ChartCommands.Copy2ToolBar sets Commands).
+			if (commands == null) return;
 			commands.CommandChange += new CommandEventHandler (this.CommandList_Change);
 			CommandList_Change ();
 		}

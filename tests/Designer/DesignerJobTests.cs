@@ -231,6 +231,12 @@ namespace DravoTec.Designer.Tests
 			string root = DravoTec.Stubs.ExtensionService.Setup.ProductKey + @"\Extensions";
 			Registry.LocalMachine.DeleteSubKeyTree(root, false);
 			DravoTec.Stubs.ExtensionService.Setup.Install(DesignedChart.BinFolder, url, null);
+			// an extension an earlier answer left in the registry, which the service offers again
+			using (RegistryKey maps = Registry.LocalMachine.CreateSubKey(root + @"\Maps"))
+			{
+				maps.SetValue("Assembly", "Maps");
+				maps.SetValue("ClassName", "Maps.Map");
+			}
 			List<DravoTec.Stubs.ExtensionService.OfferedExtension> offered = DravoTec.Stubs.ExtensionService.ExtensionServer.Load(Path.Combine(DesignedChart.BinFolder, "ExtensionService.extensions.xml"));
 			using (DravoTec.Stubs.ExtensionService.ExtensionServer server = new DravoTec.Stubs.ExtensionService.ExtensionServer(url, offered))
 			using (DesignedChart d = new DesignedChart())
@@ -243,7 +249,7 @@ namespace DravoTec.Designer.Tests
 						return false;
 					ListBox list = (ListBox)DesignedChart.Field(w.Form, "m_extensionList");
 					// the service's entries come after the extensions installed here
-					for (int i = 0; i < 100 && !offered.All(x => list.Items.Cast<object>().Any(o => o.ToString() == x.Name)); i++)
+					for (int i = 0; i < 100 && !offered.All(x => list.Items.Cast<object>().Any(o => string.Equals(o.ToString(), x.Name, StringComparison.OrdinalIgnoreCase))); i++)
 					{
 						Application.DoEvents();
 						System.Threading.Thread.Sleep(50);
@@ -263,7 +269,9 @@ namespace DravoTec.Designer.Tests
 				// (Mono's registry gives subkey names in lower case)
 				Assert.Contains(listed, n => string.Equals(n, "Annotations", StringComparison.OrdinalIgnoreCase));
 				foreach (var x in offered)
-					Assert.Contains(x.Name, listed);
+					Assert.Contains(x.Name, listed, StringComparer.OrdinalIgnoreCase);
+				// each extension once, however the registry spells its key
+				Assert.Equal(listed.Count, listed.Distinct(StringComparer.OrdinalIgnoreCase).Count());
 				Assert.Contains(d.Host.Host.Container.Components.Cast<IComponent>(), c => c.GetType().FullName == "DravoTec.WinForms.Annotation.Annotations");
 				Assert.Contains(d.Host.TypeResolution.References, n => n.Name == "DravoTec.WinForms.Annotation");
 				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(root))
@@ -295,6 +303,10 @@ namespace DravoTec.Designer.Tests
 				editors.Pick = c => Choose(c, "Pie");
 				d.Host.EditProperty(d.Chart, "Gallery");
 				Assert.Equal(Gallery.Pie, d.Chart.Gallery);
+				// the drop-down closed without a choice keeps the gallery
+				editors.Pick = null;
+				d.Host.EditProperty(d.Chart, "Gallery");
+				Assert.Equal(Gallery.Pie, d.Chart.Gallery);
 				editors.Pick = c => Choose(c, "Area");
 				d.Host.EditProperty(d.Chart, "GalleryAttributes");
 				Assert.Equal(Gallery.Area, d.Chart.Gallery);
@@ -302,7 +314,7 @@ namespace DravoTec.Designer.Tests
 				// the scheme the editor hands back is set on the chart (which keeps its default
 				// palette when that scheme's palette file is not among its resources)
 				Assert.Equal("Nature.Sky", d.Host.EditProperty(d.Chart, "Palette"));
-				Assert.Equal(5, editors.DropDowns);
+				Assert.Equal(6, editors.DropDowns);
 				Assert.Equal(5, editors.Closed);
 			}
 		}

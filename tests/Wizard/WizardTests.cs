@@ -194,6 +194,29 @@ namespace DravoTec.Wizard.Tests
 		}
 
 		[Fact]
+		public void ADesignedChartSavedAndOpenedInBothFormatsKeepsItsGalleryAndPalette()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				RunWizard(d, "SelectGallery", (wizard, p) => PickGallery(p, "Area", 1));
+				RunWizard(d, "AutoFormat", (wizard, colors) => Choose((ListBox)DesignedChart.Field(colors, "m_listPalettes"), "Name", "Mesa.Mesa"));
+				SmartTagItem toolBar = d.Host.FindSmartTagItem(d.Chart, "ToolBar");
+				toolBar.Property.SetValue(toolBar.List, true);
+				foreach (string file in new[] { "designed.bin", "designed.xml" })
+				{
+					string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + file);
+					d.Chart.Export(path);
+					Chart opened = d.Host.DropChart(new System.Drawing.Point(0, 0));
+					opened.Import(path);
+					File.Delete(path);
+					Assert.Equal(Gallery.Area, opened.Gallery);
+					Assert.Equal(Stacked.Normal, opened.AllSeries.Stacked);
+					Assert.Equal("Mesa.Mesa", opened.Palette);
+				}
+			}
+		}
+
+		[Fact]
 		public void LegendTitlesAndLabelsPagesSetTheChartsTitle()
 		{
 			using (DesignedChart d = new DesignedChart(BinFolder))
