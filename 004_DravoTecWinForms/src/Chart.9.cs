@@ -56,10 +56,9 @@ namespace DravoTec.WinForms
 			get
 			{
 				if (seriesAttributes == null)
-				{
 					seriesAttributes = new SeriesAttributesCollection(this);
-					seriesAttributes.SyncWithData(dataValues2);
-				}
+				// The data's series count changes at once; the collection follows it here, not at the next paint.
+				seriesAttributes.SyncWithData(dataValues2);
 				return seriesAttributes;
 			}
 		}

@@ -189,7 +189,12 @@ namespace DravoTec.WinForms
 				IUIObject uiObject = element as IUIObject;
 				string text = null;
 				if (uiObject != null)
-					text = uiObject.GetString(UIString.ToolTipInfo);
+				{
+					// A program's GetTip handler may change the text made for the element.
+					GetTipEventArgs tip = new GetTipEventArgs(args.HitType, args.Series, args.Point, uiObject.GetString(UIString.ToolTipInfo));
+					chart.OnGetTip(tip);
+					text = tip.Text;
+				}
 				if (string.IsNullOrEmpty(text))
 					m();
 				else
@@ -285,7 +290,11 @@ namespace DravoTec.WinForms
 		internal void a(string text)
 		{
 			if (toolTip == null)
+			{
 				toolTip = new ToolTip();
+				// As the bars' tips (BarToolTipController): Mono shows a tip only in the active form otherwise.
+				toolTip.ShowAlways = true;
+			}
 			if (text == toolTipText)
 				return;
 			toolTipText = text;

@@ -21,6 +21,9 @@ internal sealed class CommandMenuItem : MenuItem
 	{
 		this.item = A_1;
 		OwnerDraw = true;
+		// Mono asks an owner-drawn item for its size (OnMeasureItem) only when a MeasureItem handler
+		// is attached; otherwise it sizes the item by its empty Text.
+		MeasureItem += delegate { };
 
 		// An index of -1 marks a padding slot in a grid layout; it gets no command and stays
 		// disabled.

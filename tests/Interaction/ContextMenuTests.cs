@@ -66,6 +66,56 @@ namespace DravoTec.WinForms.Tests.Interaction
 			}
 		}
 
+		/// <summary>
+		/// A right click on a bar opens its menu as the chart shows it (Mono's popup): the items are
+		/// as wide as the chart measures them and show their text beside the icons. Once the popup
+		/// is up, the screen is read and the popup closed as Escape closes it (Mono's menu tracker).
+		/// </summary>
+		[Fact]
+		public void TheShownMenuOfABarShowsTheItemsText()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 }, new double[] { 30, 15, 25 });
+				chart.Gallery = Gallery.Bar;
+				chart.Series[1].Color = Blue;
+				chart.LegendBox.Visible = false;
+				User.Settle();
+				Control surface = User.Surface(chart);
+				System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+				Rectangle popup = Rectangle.Empty;
+				int text = 0;
+				// Mono's menu loop runs no timer; a call handed to the form's thread reaches it.
+				System.Threading.Thread waiter = new System.Threading.Thread(delegate ()
+				{
+					System.Threading.Thread.Sleep(1500);
+					surface.BeginInvoke((MethodInvoker)delegate
+					{
+						object tracker = typeof(Control).GetProperty("ActiveTracker", any).GetValue(surface.FindForm(), null);
+						if (tracker == null)
+							return;
+						Menu menu = (Menu)tracker.GetType().GetField("TopMenu", any).GetValue(tracker);
+						Control window = (Control)typeof(Menu).GetField("Wnd", any).GetValue(menu);
+						popup = window.RectangleToScreen(window.ClientRectangle);
+						using (Bitmap shown = new Bitmap(popup.Width, popup.Height))
+						{
+							using (Graphics g = Graphics.FromImage(shown))
+								g.CopyFromScreen(popup.Location, Point.Empty, shown.Size);
+							// Text stands right of the icon column.
+							text = Pixels.Count(shown, Color.Black, new Rectangle(32, 0, shown.Width - 32, shown.Height), 60);
+						}
+						tracker.GetType().GetMethod("Deactivate", any).Invoke(tracker, null);
+					});
+				});
+				waiter.Start();
+				RightClick(surface, Centre(surface, Blue, 1));
+				waiter.Join();
+				Assert.True(popup.Width > 70, "the popup is as wide as its measured items, not " + popup.Width);
+				Assert.True(text > 100, "the items' text is shown");
+			}
+		}
+
 		[Fact]
 		public void TheBackgroundsMenuOpensTheProperties()
 		{

@@ -76,11 +76,31 @@ namespace DravoTec.WinForms.Tests.Interaction
 			using (CoreChartHost host = BarChart())
 			{
 				host.Chart.Series[0].Text = "North";
+				GetTipEventArgs asked = null;
+				host.Chart.GetTip += delegate(object sender, GetTipEventArgs e) { asked = e; e.Text = "Changed " + e.Text; };
 				Control surface = User.Surface(host.Chart);
 				Rectangle bar = Bars(surface, Red)[2];
-				User.Mouse(surface, "OnMouseMove", MouseButtons.None, Centre(bar), 0);
+				// The pointer moves onto the bar and rests there until the tip window is up.
+				Point screen = surface.PointToScreen(Centre(bar));
+				Cursor.Position = screen;
+				Rectangle below = new Rectangle(screen.X - 20, screen.Y, 260, 80);
+				int shown = 0;
+				for (int i = 0; i < 40 && shown < 200; i++)
+				{
+					User.Settle();
+					using (Bitmap area = new Bitmap(below.Width, below.Height))
+					{
+						using (Graphics g = Graphics.FromImage(area))
+							g.CopyFromScreen(below.Location, Point.Empty, area.Size);
+						shown = Pixels.Count(area, SystemColors.Info, 4);
+					}
+				}
+				Assert.True(shown >= 200, "the tip window is shown under the pointer");
 				string tip = (string)User.Get(surface, "toolTipText");
-				Assert.NotNull(tip);
+				Assert.NotNull(asked);
+				Assert.Equal(0, asked.Series);
+				Assert.Equal(2, asked.Point);
+				Assert.StartsWith("Changed ", tip);
 				Assert.Contains("North", tip);
 				Assert.Contains("40", tip);
 				User.Mouse(surface, "OnMouseMove", MouseButtons.None, new Point(Centre(bar).X, bar.Top - 20), 0);

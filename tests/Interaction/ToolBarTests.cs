@@ -13,6 +13,23 @@ namespace DravoTec.WinForms.Tests.Interaction
 	/// </summary>
 	public class ToolBarTests
 	{
+		private static readonly Color Red = Color.FromArgb(220, 20, 20);
+
+		/// <summary>Pixels of the plot in a darker or lighter red than the bars' faces (their borders, and the sides and tops of 3D bars).</summary>
+		private static int Shaded(Control surface)
+		{
+			int shaded = 0;
+			using (Bitmap screen = User.Screen(surface))
+				for (int y = 0; y < screen.Height; y++)
+					for (int x = 0; x < screen.Width; x++)
+					{
+						Color c = screen.GetPixel(x, y);
+						if (c.R > 60 && c.G < c.R / 3 && c.B < c.R / 3 && !Pixels.Near(c, Red))
+							shaded++;
+					}
+			return shaded;
+		}
+
 		[Fact]
 		public void ClickingToolBarButtonsSwitchesTheLegendAnd3D()
 		{
@@ -20,6 +37,8 @@ namespace DravoTec.WinForms.Tests.Interaction
 			{
 				Chart chart = host.Chart;
 				host.SetData(new double[] { 10, 20, 40 });
+				chart.Gallery = Gallery.Bar;
+				chart.Series[0].Color = Red;
 				chart.ToolBar.Visible = true;
 				User.Settle();
 				Control bar = User.Window(chart.ToolBar);
@@ -33,11 +52,15 @@ namespace DravoTec.WinForms.Tests.Interaction
 				Assert.True(User.Surface(chart).Width > surfaceWidth, "the plot takes the legend's place");
 
 				Assert.False(chart.View3D.Enabled);
+				int flat = Shaded(User.Surface(chart));
 				User.Click(bar, User.Button(chart.ToolBar, CommandId.Show3D));
 				Assert.True(chart.View3D.Enabled);
 				Assert.True(chart.Commands[CommandId.Show3D].Checked);
+				// The plot is drawn again at once (the pointer stays on the toolbar).
+				Assert.True(Shaded(User.Surface(chart)) > flat + 1000, "the bars are drawn in 3D");
 				User.Click(bar, User.Button(chart.ToolBar, CommandId.Show3D));
 				Assert.False(chart.View3D.Enabled);
+				Assert.Equal(flat, Shaded(User.Surface(chart)));
 			}
 		}
 
@@ -131,9 +154,10 @@ namespace DravoTec.WinForms.Tests.Interaction
 				Control legend = User.Window(chart.LegendBox);
 				int height = legend.Height;
 				host.SetData(new double[] { 10, 20, 40 }, new double[] { 11, 21, 41 }, new double[] { 12, 22, 42 }, new double[] { 13, 23, 43 });
-				User.Settle();
+				// The series are there before the chart paints again.
 				Color last = Color.FromArgb(220, 20, 20);
 				chart.Series[3].Color = last;
+				User.Settle();
 				Assert.True(legend.Height > 3 * height, "room for four items");
 				using (Bitmap screen = User.Screen(legend))
 					Assert.True(Pixels.Count(screen, last, 40) > 10, "the fourth item is shown");

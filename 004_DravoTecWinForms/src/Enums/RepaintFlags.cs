@@ -99,7 +99,9 @@ namespace DravoTec.WinForms.Internal
 		RebuildLegend				= AllLegendChanged,
 
 		SHADOW_SHAPE				= 0x00010000,
-		View3DAttrib				= SHADOW_SHAPE,
+		// A 3D setting (Enabled, Cluster, Rotated) is applied in the scale's recalculation
+		// (ChartScaleInfo.SetView3DAttributes), which redraws the plot.
+		View3DAttrib				= SHADOW_SHAPE | Scale,
 		SwitchMode					= SHADOW_SHAPE,
 		ChangedGalleryAttr			= SHADOW_SHAPE,
 		RebuildAlgorthim			= SHADOW_SHAPE,
