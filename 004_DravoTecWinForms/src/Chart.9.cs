@@ -448,10 +448,12 @@ namespace DravoTec.WinForms
 		#region Update batching and repainting
 
 		/// <summary>
-		/// Starts a batch of changes; the chart is not repainted until the matching EndUpdate.
+		/// Starts a batch of changes; the chart is not laid out or repainted until the matching
+		/// EndUpdate (the frame's IgnoreLayout counts the batches).
 		/// </summary>
 		public void BeginUpdate()
 		{
+			if (frame != null) { frame.IgnoreLayout++; }
 			if (updateCount++ == 0)
 			{
 				internalFlags |= ChartFlags.RepaintDeferred;
@@ -466,6 +468,7 @@ namespace DravoTec.WinForms
 		{
 			if (updateCount == 0)
 				return;
+			if (frame != null) { frame.IgnoreLayout--; }
 			if (--updateCount != 0)
 				return;
 			internalFlags &= ~ChartFlags.RepaintDeferred;
@@ -481,6 +484,7 @@ namespace DravoTec.WinForms
 		{
 			if (updateCount == 0)
 				return;
+			if (frame != null) { frame.IgnoreLayout--; }
 			if (--updateCount == 0)
 			{
 				internalFlags &= ~ChartFlags.RepaintDeferred;
@@ -751,13 +755,7 @@ namespace DravoTec.WinForms
 			PaintBar paintBar = PaintBar.Frame | PaintBar.Content | PaintBar.Back | PaintBar.Background | PaintBar.Border |
 				PaintBar.Area | PaintBar.HighQuality | PaintBar.Export | PaintBar.Offset;
 			LayoutFlag layoutPaint, layoutReset;
-			// A pending recalculation is done now against the screen, so that the layout pass of
-			// BeginPaint (PaintLayout) keeps the output rectangle instead of laying out the screen.
-			if (((int)scaleInfo.m_pendingUpdates & PendingRecalc) != 0)
-			{
-				RecalculateLayout(gx, false);
-				scaleInfo.m_pendingUpdates &= ~(RepaintFlags)PendingRecalc;
-			}
+			RecalculatePendingLayout(gx);
 			frame.BeginPaint(gx, ref rect, paintBar, out layoutPaint, out layoutReset);
 			try
 			{
@@ -768,6 +766,20 @@ namespace DravoTec.WinForms
 				frame.EndPaint(gx, layoutReset);
 			}
 			ApplyRepaintFlags(RepaintFlags.Layout | RepaintFlags.Window);
+		}
+
+		/// <summary>
+		/// Does a pending recalculation now against the screen, so that the layout pass of the
+		/// frame's BeginPaint (PaintLayout) keeps the output rectangle (export, print) instead of
+		/// laying out the screen.
+		/// </summary>
+		internal void RecalculatePendingLayout(IGraphicsEx gx)
+		{
+			if (((int)scaleInfo.m_pendingUpdates & PendingRecalc) != 0)
+			{
+				RecalculateLayout(gx, false);
+				scaleInfo.m_pendingUpdates &= ~(RepaintFlags)PendingRecalc;
+			}
 		}
 
 		/// <summary>

@@ -278,6 +278,7 @@ namespace DravoTec.WinForms
 				m_chart.InvalidateChart(RepaintFlags.AllContent | RepaintFlags.RestoreHotSpot);
 
 				// print incremental layout
+				m_chart.RecalculatePendingLayout(gr);
 				m_chart.Frame.BeginPaint(gr, ref r, paintbar, out m_layoutFlag, out m_repaintFlag);
 
 				// update total number of pages for this document

@@ -255,17 +255,34 @@ namespace DravoTec.WinForms.Tests.Files
 		public void PrintPreviewRendersThePage()
 		{
 			PrintQueue.Ensure();
-			using (CoreChartHost host = new CoreChartHost())
-			{
-				Fill(host);
-				PreviewPrintController controller = new PreviewPrintController();
-				host.Chart.Printer.Document.PrintController = controller;
-				host.Chart.Printer.Print();
-				PreviewPageInfo[] pages = controller.GetPreviewPageInfo();
-				Assert.NotEmpty(pages);
-				using (Bitmap page = new Bitmap(pages[0].Image))
-					Assert.Equal(3, Pixels.Columns(page, Red).Count);
-			}
+			foreach (int margin in new[] { 50, 200 })
+				using (CoreChartHost host = new CoreChartHost())
+				{
+					Fill(host);
+					host.Chart.LegendBox.Visible = true;
+					host.Chart.Printer.Margins = new System.Drawing.Printing.Margins(margin, margin, margin, margin);
+					PreviewPrintController controller = new PreviewPrintController();
+					host.Chart.Printer.Document.PrintController = controller;
+					host.Chart.Printer.Print();
+					PreviewPageInfo[] pages = controller.GetPreviewPageInfo();
+					Assert.NotEmpty(pages);
+					using (Bitmap page = new Bitmap(pages[0].Image))
+					{
+						// The chart's border line runs along the margins (the preview is in
+						// hundredths of an inch, as the margins are); its shadow shows below.
+						Rectangle inside = Rectangle.Inflate(new Rectangle(Point.Empty, page.Size), -margin, -margin);
+						Rectangle border = Pixels.Bounds(page, Color.FromArgb(150, 150, 150), 2);
+						Assert.Equal(inside.Location, border.Location);
+						Assert.Equal(inside.Width, border.Width);
+						Assert.InRange(border.Bottom, inside.Bottom, inside.Bottom + 4);
+						// Nothing of the border (its corners) is drawn above the chart.
+						Assert.Equal(page.Width * margin, Pixels.Count(page, Color.White, new Rectangle(0, 0, page.Width, margin)));
+						// The three bars and, to their right, the legend's marker, all on the page's chart.
+						var red = Pixels.Columns(page, Red);
+						Assert.Equal(4, red.Count);
+						Assert.True(inside.Contains(Rectangle.Union(red[0], red[3])));
+					}
+				}
 		}
 	}
 }

@@ -267,9 +267,9 @@ namespace DravoTec.WinForms.Adornments {
             Graphics gx=pi.gx;
             // Corner tiles are anchored to the four corners of rectAll at drawing-surface
             // coordinates.
-            drawRectangle(gx,RenderOption.Baseline,new Point(0,0),ia);
-            drawRectangle(gx,RenderOption.Burst,new Point(rectAll.Right,0),ia);
-            drawRectangle(gx,RenderOption.Bundle,new Point(0,rectAll.Bottom),ia);
+            drawRectangle(gx,RenderOption.Baseline,new Point(rectAll.Left,rectAll.Top),ia);
+            drawRectangle(gx,RenderOption.Burst,new Point(rectAll.Right,rectAll.Top),ia);
+            drawRectangle(gx,RenderOption.Bundle,new Point(rectAll.Left,rectAll.Bottom),ia);
             drawRectangle(gx,RenderOption.Busy,new Point(rectAll.Right,rectAll.Bottom),ia);
             ia.Dispose();
         }
