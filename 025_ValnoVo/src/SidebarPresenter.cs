@@ -128,6 +128,8 @@ namespace ValnoVo
                 }
                 else
                 {
+                    // a gadget shown empty (ShowEmpty) holds its chart outside the items until now
+                    globalInfo.InitMultiItems(false, null);
                     int index = globalInfo.AddFile(info, null);
                     globalInfo.LoadMulti(index, 0);
                     // Index 1 means this is the second item, so the gadget has just become a group

@@ -80,6 +80,29 @@ namespace ValnoVo.SidebarTests
 		}
 	
 		[Fact]
+		public void OutChartSidebarJoinsAGadgetShownEmpty()
+		{
+			SidebarHost.Enter();
+			string name = NewName();
+			ActiveGadget gadget = SidebarHost.Create();
+			SidebarPresenter presenter = (SidebarPresenter)gadget.Presenter;
+			try
+			{
+				// the host started without a file shows the empty chart, then the chart is sent
+				SidebarHost.OnUi(() => { presenter.OnDock(name); presenter.ShowEmpty(); return true; });
+				SidebarHost.Run("Out-Chart -Sidebar " + name + " -Gallery Bar", "a", 10, "b", 50, "c", 30);
+				Assert.True(SidebarHost.WaitFor(() => presenter.ItemsCount == 2 && presenter.CurrentIndex == 1), "the chart did not reach the gadget");
+				DravoTec.WinForms.Chart chart = ((ChartInfo)presenter.globalInfo.m_currBaseInfo).m_chart;
+				Assert.Equal("10|50|30", string.Join("|", new[] { chart.Data[0, 0], chart.Data[0, 1], chart.Data[0, 2] }));
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
 		public void TheGadgetResizesAndAnswersClicksAndFlyout()
 		{
 			SidebarHost.Enter();
