@@ -8,8 +8,9 @@
 //
 // The window holds the control (the undocked, interactive gadget: a chart control of Large size)
 // and below it the docked sidebar's picture of the gadget, which the presenter paints
-// (PaintGadget). --png saves that picture to OUT.png; --settings opens the gadget's designer (ShowConfig);
-// --exit closes the window after the calls, otherwise it stays until closed. While it is open,
+// (PaintGadget). --png saves that picture to OUT.png once the gadget has its data; --settings opens the
+// gadget's designer (ShowConfig); --exit closes the window after the calls and the data, otherwise it
+// stays until closed. While it is open,
 // `Out-Chart -Sidebar GADGET` sends a chart to it.
 using System;
 using System.Drawing;
@@ -90,8 +91,23 @@ static class Program
         docked.Location = new Point(15, 150);
         docked.Size = new Size(130, 120);
         sidebar.Controls.Add(docked);
+        // --png and --exit wait for the gadget's data: the presenter's repaint (GadgetDirty) after
+        // the calls below, or ten seconds when none comes (a gadget whose file holds its data)
+        Timer waitForData = new Timer();
+        waitForData.Interval = 10000;
+        EventHandler finish = delegate
+        {
+            if (!waitForData.Enabled)
+                return;
+            waitForData.Stop();
+            if (png != null)
+                docked.Image.Save(png, ImageFormat.Png);
+            if (exit)
+                sidebar.BeginInvoke(new MethodInvoker(sidebar.Close));
+        };
+        waitForData.Tick += finish;
         presenter.GetType().GetEvent("GadgetDirty").AddEventHandler(presenter,
-            new EventHandler(delegate { gadget.Invalidate(true); docked.Image = Paint(docked.Size, sidebar.BackColor); }));
+            new EventHandler(delegate { gadget.Invalidate(true); docked.Image = Paint(docked.Size, sidebar.BackColor); finish(null, null); }));
         gadget.GadgetResize += delegate { Console.WriteLine("GadgetResize"); };
 
         sidebar.Load += delegate
@@ -111,8 +127,6 @@ static class Program
 
             // paint, as ActiveGadget.OnPaint does it, into the docked picture
             docked.Image = Paint(docked.Size, sidebar.BackColor);
-            if (png != null)
-                docked.Image.Save(png, ImageFormat.Png);
 
             // mouse: over and on the strip's buttons (previous, play, next), then out
             Call("GadgetMouseMove", 20, 70);
@@ -142,8 +156,8 @@ static class Program
                 Call("GetPersistentName");
             }
 
-            if (exit)
-                sidebar.BeginInvoke(new MethodInvoker(sidebar.Close));
+            if (png != null || exit)
+                waitForData.Start();
         };
         sidebar.FormClosed += delegate { Call("CloseGadget"); };
         Application.Run(sidebar);

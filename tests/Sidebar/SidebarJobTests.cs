@@ -1,6 +1,9 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Win32;
 using ValnoVo.Commands;
 using Xunit;
 
@@ -98,6 +101,61 @@ namespace ValnoVo.SidebarTests
 			finally
 			{
 				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
+		public void TheHostSavesThePictureOnceTheGadgetHasItsData()
+		{
+			SidebarHost.Enter();
+			string folder = Path.Combine(Path.GetTempPath(), NewName());
+			Directory.CreateDirectory(folder);
+			string file = Path.Combine(folder, "script.pgf"), png = Path.Combine(folder, "out.png");
+			// the host records the install folder, as the installer does; what was there is put back
+			const string install = "Software\\ValnoVo, LLC\\ValnoVo\\1.0";
+			RegistryKey before = Registry.LocalMachine.OpenSubKey(install);
+			object pathName = before == null ? null : before.GetValue("PathName");
+			try
+			{
+				// a gadget whose three bars come from a script, saved as the Creator does
+				GlobalInfo info = new GlobalInfo(new PresenterSpec(), null);
+				PowershellSource source = new PowershellSource();
+				source.PrevCommands = "10, 40, 25";
+				info.Init("Chart", source);
+				info.SavePGF(file);
+				// the host example as `ValnoVo.SidebarHost --file script.pgf --png out.png --exit` starts it
+				Assembly host = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(SidebarPresenter).Assembly.Location), "ValnoVo.SidebarHost.exe"));
+				Exception error = null;
+				Thread thread = new Thread(delegate()
+				{
+					try { host.EntryPoint.Invoke(null, new object[] { new[] { "--name", NewName(), "--file", file, "--png", png, "--exit" } }); }
+					catch (Exception e) { error = e; }
+				});
+				thread.SetApartmentState(ApartmentState.STA);
+				thread.Start();
+				Assert.True(thread.Join(60000), "the host did not exit");
+				Assert.Null(error);
+				// the picture holds the blue bars, not the "Waiting for data..." message
+				int blue = 0;
+				using (Bitmap bitmap = new Bitmap(png))
+					for (int x = 0; x < bitmap.Width; x++)
+						for (int y = 0; y < bitmap.Height; y++)
+							if (bitmap.GetPixel(x, y).B > bitmap.GetPixel(x, y).R + 80)
+								blue++;
+				Assert.True(blue > 200, "no bars in the picture: " + blue);
+			}
+			finally
+			{
+				if (before == null)
+					Registry.LocalMachine.DeleteSubKeyTree(install, false);
+				else
+					using (RegistryKey key = Registry.LocalMachine.CreateSubKey(install))
+						if (pathName == null)
+							key.DeleteValue("PathName", false);
+						else
+							key.SetValue("PathName", pathName);
+				Directory.Delete(folder, true);
 				SidebarHost.Leave();
 			}
 		}
