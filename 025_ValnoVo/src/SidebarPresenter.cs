@@ -1285,7 +1285,8 @@ namespace ValnoVo
             bool oldConfigure = globalInfo.Configure;
             globalInfo.Configure = true;
             bool named = gadgetName != null;
-            GadgetDesignerForm form = new GadgetDesignerForm(globalInfo, named);
+            // the designer of the gadget; the first-gadget prompt only for a gadget that shows none
+            GadgetDesignerForm form = new GadgetDesignerForm(globalInfo, m_windowTemplate.GetShowPlaceholder());
             if (named)
                 form.Text = gadgetName;
             else

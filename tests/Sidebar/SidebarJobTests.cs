@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -322,12 +323,14 @@ namespace ValnoVo.SidebarTests
 			SidebarPresenter presenter = GadgetWithChart(name, out gadget);
 			try
 			{
-				// the designer's first-gadget prompt comes first, then the designer
-				string seen = SidebarHost.ShowModal(() => presenter.ShowConfig(name, null),
-					f => f is ValnoVo.Configuration.GadgetDesignerForm ? f.Text : null);
-				Assert.Equal(name, seen);
-				// the chart is back in the gadget afterwards
+				// the designer opens on the gadget, without the new gadget's prompt
+				List<string> seen = new List<string>();
+				SidebarHost.ShowModal(() => presenter.ShowConfig(name, null),
+					f => { if (f.Modal && !seen.Contains(f.Text)) seen.Add(f.Text); return null; });
+				Assert.Equal(name, string.Join("|", seen));
+				// the chart is back in the gadget afterwards, with its bars
 				Assert.Equal(1, presenter.ItemsCount);
+				Assert.True(SidebarHost.CountNot(SidebarHost.Paint(presenter, 130, 120), Color.FromArgb(40, 48, 64)) > 2000);
 			}
 			finally
 			{
