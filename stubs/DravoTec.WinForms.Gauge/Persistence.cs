@@ -247,8 +247,9 @@ namespace DravoTec.WinForms.Gauge
 					return Convert.ToBase64String(png.ToArray());
 				}
 			}
+			// an empty colour (an indicator's: the palette's) stays empty, not transparent black
 			if (value is Color)
-				return ((Color)value).ToArgb().ToString(CultureInfo.InvariantCulture);
+				return ((Color)value).IsEmpty ? string.Empty : ((Color)value).ToArgb().ToString(CultureInfo.InvariantCulture);
 			if (value is PointF)
 				return string.Format(CultureInfo.InvariantCulture, "{0};{1}", ((PointF)value).X, ((PointF)value).Y);
 			if (value is SizeF)
@@ -295,7 +296,7 @@ namespace DravoTec.WinForms.Gauge
 			if (typeof(Image).IsAssignableFrom(type))
 				return new Bitmap(new MemoryStream(Convert.FromBase64String(text)));
 			if (type == typeof(Color))
-				return Color.FromArgb(int.Parse(text, CultureInfo.InvariantCulture));
+				return text.Length == 0 ? Color.Empty : Color.FromArgb(int.Parse(text, CultureInfo.InvariantCulture));
 			if (type == typeof(PointF))
 			{
 				string[] parts = text.Split(';');

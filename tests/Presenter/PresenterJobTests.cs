@@ -131,6 +131,22 @@ namespace ValnoVo.PresenterTests
 			PresenterHost.Run("Out-Gauge -Group " + group + " -Value Value", "a", 42);
 			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
 			Assert.True(PresenterHost.OnUi(() => PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo is GaugeInfo));
+			// the shown gauge draws its needle (the palette's orange red, as -Output draws it)
+			int needle = PresenterHost.OnUi(() =>
+			{
+				System.Windows.Forms.Control gauge = ((GaugeInfo)PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo).gauge;
+				int n = 0;
+				using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(gauge.Width, gauge.Height))
+				{
+					gauge.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, gauge.Width, gauge.Height));
+					for (int x = 0; x < bitmap.Width; x++)
+						for (int y = 0; y < bitmap.Height; y++)
+							if (bitmap.GetPixel(x, y).ToArgb() == System.Drawing.Color.FromArgb(255, 69, 0).ToArgb())
+								n++;
+				}
+				return n;
+			});
+			Assert.True(needle > 20, "no needle: " + needle);
 		}
 
 		[Fact]
