@@ -115,6 +115,8 @@ namespace ValnoVo
                     if (parameter2.Type == typeof(void))
                     {
                         label2.Text = parameter2.DisplayName;
+                        // a line of text takes the size of the font the form applies after this
+                        label2.AutoSize = true;
                     }
                     else
                     {

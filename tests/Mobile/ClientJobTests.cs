@@ -536,7 +536,20 @@ namespace MobileClientTests
                 form.Show();
                 foreach (Control c in form.Controls)
                     if (c is Label)
+                    {
                         texts.Add(c.Text);
+                        // each line is drawn, in the large font the form applies (light on dark)
+                        int light = 0;
+                        using (Bitmap bitmap = new Bitmap(c.Width, c.Height))
+                        {
+                            c.DrawToBitmap(bitmap, new Rectangle(0, 0, c.Width, c.Height));
+                            for (int x = 0; x < bitmap.Width; x++)
+                                for (int y = 0; y < bitmap.Height; y++)
+                                    if (bitmap.GetPixel(x, y).GetBrightness() > 0.6f)
+                                        light++;
+                        }
+                        Assert.True(light > 20, "no text drawn: " + c.Text);
+                    }
             }
             Assert.Equal("Northwind field office", texts[0]);
             Assert.Equal("Help desk 555-0100", texts[1]);
