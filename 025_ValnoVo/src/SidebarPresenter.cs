@@ -128,6 +128,8 @@ namespace ValnoVo
                 }
                 else
                 {
+                    // a gadget shown empty (ShowEmpty) holds its chart outside the items until now
+                    globalInfo.InitMultiItems(false, null);
                     int index = globalInfo.AddFile(info, null);
                     globalInfo.LoadMulti(index, 0);
                     // Index 1 means this is the second item, so the gadget has just become a group
@@ -1283,7 +1285,8 @@ namespace ValnoVo
             bool oldConfigure = globalInfo.Configure;
             globalInfo.Configure = true;
             bool named = gadgetName != null;
-            GadgetDesignerForm form = new GadgetDesignerForm(globalInfo, named);
+            // the designer of the gadget; the first-gadget prompt only for a gadget that shows none
+            GadgetDesignerForm form = new GadgetDesignerForm(globalInfo, m_windowTemplate.GetShowPlaceholder());
             if (named)
                 form.Text = gadgetName;
             else

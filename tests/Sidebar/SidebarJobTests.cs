@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Win32;
 using ValnoVo.Commands;
 using Xunit;
 
@@ -79,6 +83,84 @@ namespace ValnoVo.SidebarTests
 			}
 		}
 	
+		[Fact]
+		public void OutChartSidebarJoinsAGadgetShownEmpty()
+		{
+			SidebarHost.Enter();
+			string name = NewName();
+			ActiveGadget gadget = SidebarHost.Create();
+			SidebarPresenter presenter = (SidebarPresenter)gadget.Presenter;
+			try
+			{
+				// the host started without a file shows the empty chart, then the chart is sent
+				SidebarHost.OnUi(() => { presenter.OnDock(name); presenter.ShowEmpty(); return true; });
+				SidebarHost.Run("Out-Chart -Sidebar " + name + " -Gallery Bar", "a", 10, "b", 50, "c", 30);
+				Assert.True(SidebarHost.WaitFor(() => presenter.ItemsCount == 2 && presenter.CurrentIndex == 1), "the chart did not reach the gadget");
+				DravoTec.WinForms.Chart chart = ((ChartInfo)presenter.globalInfo.m_currBaseInfo).m_chart;
+				Assert.Equal("10|50|30", string.Join("|", new[] { chart.Data[0, 0], chart.Data[0, 1], chart.Data[0, 2] }));
+			}
+			finally
+			{
+				SidebarHost.Close(gadget);
+				SidebarHost.Leave();
+			}
+		}
+
+		[Fact]
+		public void TheHostSavesThePictureOnceTheGadgetHasItsData()
+		{
+			SidebarHost.Enter();
+			string folder = Path.Combine(Path.GetTempPath(), NewName());
+			Directory.CreateDirectory(folder);
+			string file = Path.Combine(folder, "script.pgf"), png = Path.Combine(folder, "out.png");
+			// the host records the install folder, as the installer does; what was there is put back
+			const string install = "Software\\ValnoVo, LLC\\ValnoVo\\1.0";
+			RegistryKey before = Registry.LocalMachine.OpenSubKey(install);
+			object pathName = before == null ? null : before.GetValue("PathName");
+			try
+			{
+				// a gadget whose three bars come from a script, saved as the Creator does
+				GlobalInfo info = new GlobalInfo(new PresenterSpec(), null);
+				PowershellSource source = new PowershellSource();
+				source.PrevCommands = "10, 40, 25";
+				info.Init("Chart", source);
+				info.SavePGF(file);
+				// the host example as `ValnoVo.SidebarHost --file script.pgf --png out.png --exit` starts it
+				Assembly host = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(SidebarPresenter).Assembly.Location), "ValnoVo.SidebarHost.exe"));
+				Exception error = null;
+				Thread thread = new Thread(delegate()
+				{
+					try { host.EntryPoint.Invoke(null, new object[] { new[] { "--name", NewName(), "--file", file, "--png", png, "--exit" } }); }
+					catch (Exception e) { error = e; }
+				});
+				thread.SetApartmentState(ApartmentState.STA);
+				thread.Start();
+				Assert.True(thread.Join(60000), "the host did not exit");
+				Assert.Null(error);
+				// the picture holds the blue bars, not the "Waiting for data..." message
+				int blue = 0;
+				using (Bitmap bitmap = new Bitmap(png))
+					for (int x = 0; x < bitmap.Width; x++)
+						for (int y = 0; y < bitmap.Height; y++)
+							if (bitmap.GetPixel(x, y).B > bitmap.GetPixel(x, y).R + 80)
+								blue++;
+				Assert.True(blue > 200, "no bars in the picture: " + blue);
+			}
+			finally
+			{
+				if (before == null)
+					Registry.LocalMachine.DeleteSubKeyTree(install, false);
+				else
+					using (RegistryKey key = Registry.LocalMachine.CreateSubKey(install))
+						if (pathName == null)
+							key.DeleteValue("PathName", false);
+						else
+							key.SetValue("PathName", pathName);
+				Directory.Delete(folder, true);
+				SidebarHost.Leave();
+			}
+		}
+
 		[Fact]
 		public void TheGadgetResizesAndAnswersClicksAndFlyout()
 		{
@@ -241,12 +323,14 @@ namespace ValnoVo.SidebarTests
 			SidebarPresenter presenter = GadgetWithChart(name, out gadget);
 			try
 			{
-				// the designer's first-gadget prompt comes first, then the designer
-				string seen = SidebarHost.ShowModal(() => presenter.ShowConfig(name, null),
-					f => f is ValnoVo.Configuration.GadgetDesignerForm ? f.Text : null);
-				Assert.Equal(name, seen);
-				// the chart is back in the gadget afterwards
+				// the designer opens on the gadget, without the new gadget's prompt
+				List<string> seen = new List<string>();
+				SidebarHost.ShowModal(() => presenter.ShowConfig(name, null),
+					f => { if (f.Modal && !seen.Contains(f.Text)) seen.Add(f.Text); return null; });
+				Assert.Equal(name, string.Join("|", seen));
+				// the chart is back in the gadget afterwards, with its bars
 				Assert.Equal(1, presenter.ItemsCount);
+				Assert.True(SidebarHost.CountNot(SidebarHost.Paint(presenter, 130, 120), Color.FromArgb(40, 48, 64)) > 2000);
 			}
 			finally
 			{
