@@ -33,7 +33,10 @@ namespace DravoTec.WinForms
 			if (galleryEx != null && ((IDualData)m_chart).DualData
 				&& (changed || (m_pendingUpdates & RepaintFlags.RecalculateScale) != 0))
 			{
-				galleryEx.ConvertData(-1);
+				// What the gallery writes (map labels) is drawn by this paint: it asks for no other.
+				m_chart.BeginUpdate();
+				try { galleryEx.ConvertData(-1); }
+				finally { m_chart.CancelUpdate(); }
 			}
 		}
 	}

@@ -191,7 +191,16 @@ namespace DravoTec.WinForms.Maps.Tests
 				host.Map.CancellingDrillDown += delegate { cancelling++; };
 				host.Map.CancelledDrillDown += delegate { cancelled++; };
 
+				// The shown form answers after the drill-down: its paint asks for no further paint
+				// (past 20 paints the chart is hidden, which ends the loop).
+				int paints = 0;
+				host.Chart.PostPaint += delegate { if (++paints > 20) host.Chart.Hide(); };
+				Application.DoEvents();
 				host.Map.FindMapRegion("West").DrillDownTo();
+				Application.DoEvents();
+				host.Render().Dispose();
+				Application.DoEvents();
+				Assert.True(paints < 10, paints + " paints");
 				Assert.Equal("West", drilling);
 				Assert.Equal(1, drilled);
 				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
