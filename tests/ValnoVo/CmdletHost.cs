@@ -208,6 +208,27 @@ namespace ValnoVo.Tests.Cmdlets
 		}
 	}
 
+	/// <summary>
+	/// Begins behind the licence check in a host process of its own (test code only, loaded with
+	/// the host's --assembly): enters as LicensedValnoVo does and passes its input on.
+	/// </summary>
+	[Cmdlet("Enter", "Licensed")]
+	public class EnterLicensedCommand : Cmdlet
+	{
+		[Parameter(ValueFromPipeline = true)]
+		public PSObject InputObject { get; set; }
+
+		protected override void BeginProcessing()
+		{
+			LicensedValnoVo.Enter();
+		}
+
+		protected override void ProcessRecord()
+		{
+			WriteObject(InputObject);
+		}
+	}
+
 	/// <summary>Out-Map as the host runs it, keeping the command object (test code only).</summary>
 	[Cmdlet("Probe", "Map")]
 	public class ProbeMapCommand : OutMapCommand

@@ -281,6 +281,38 @@ namespace ValnoVo.Tests.Cmdlets
 		}
 
 		[Fact]
+		public void OutMapColoursTheBuiltInMapsStatesAsTheReadmeStartsIt()
+		{
+			// The README's commands in the environment its Programs section exports (not the
+			// test run's own): --install, then Out-Map on the built-in US map in a host process.
+			string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono") { UseShellExecute = false, WorkingDirectory = root };
+			start.EnvironmentVariables.Remove("MONO_IOMAP");
+			string readme = File.ReadAllText(Path.Combine(root, "README.md"));
+			string programs = readme.Substring(readme.IndexOf("## Programs"));
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(programs.Substring(0, programs.IndexOf("\n## ", 3)), @"export (\w+)=(\S+?)`"))
+				start.EnvironmentVariables[m.Groups[1].Value] = m.Groups[2].Value;
+			string csv = host.Write("states.csv", "State,Sales\nTX,30\nCA,50\nNY,20\n");
+			foreach (string arguments in new string[] { "bin/ValnoVo.PSHost.exe --install",
+				"bin/ValnoVo.PSHost.exe --assembly bin/ValnoVo.dll --assembly bin/ValnoVo.Tests.dll --csv " + csv + " --typed Enter-Licensed | Out-Map -Values Sales -Label State -ColorFrom Red -ColorTo Blue -Steps 3 -Output " + host.PathOf("m.png") })
+			{
+				start.Arguments = arguments;
+				using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(start))
+				{
+					Assert.True(process.WaitForExit(120000), arguments);
+					Assert.Equal(0, process.ExitCode);
+				}
+			}
+			Assert.True(File.Exists(host.PathOf("m.png")), "no picture");
+			using (Bitmap png = CmdletHost.Load(host.PathOf("m.png")))
+			{
+				// CA (50) blue, NY (20) red
+				Assert.True(CmdletHost.Count(png, Color.FromArgb(0, 0, 255)) > 500, "CA is not coloured");
+				Assert.True(CmdletHost.Count(png, Color.FromArgb(255, 0, 0)) > 100, "NY is not coloured");
+			}
+		}
+
+		[Fact]
 		public void OutMapWritesALabelLinkFile()
 		{
 			MapFolder.Prepare(host);
