@@ -42,6 +42,17 @@ namespace DravoTec.WinForms.Maps.Tests
 					Assert.True(MapHost.Count(bitmap, MapHost.Series0) > 5000, "West is drawn");
 					Assert.True(MapHost.Count(bitmap, MapHost.Series1) > 5000, "East is drawn");
 					Assert.True(west.X < east.X, "West lies left of East");
+					// Region labels follow the point labels (off by default): shown, their text is drawn.
+					host.Chart.AllSeries.PointLabels.Visible = true;
+					using (Bitmap labelled = host.Render())
+					{
+						int changed = 0;
+						for (int y = 0; y < bitmap.Height; y++)
+							for (int x = 0; x < bitmap.Width; x++)
+								if (labelled.GetPixel(x, y) != bitmap.GetPixel(x, y))
+									changed++;
+						Assert.True(changed > 50, "region labels are drawn " + changed);
+					}
 				}
 			}
 		}
