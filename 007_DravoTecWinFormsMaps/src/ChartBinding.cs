@@ -42,7 +42,9 @@ namespace DravoTec.WinForms.Maps
 			int series = data.Series;
 			int points = data.Points;
 			double digest = series * 7919d + points;
-			for (int s = 0; s < series; s++)
+			// Sample data is saved as its counts alone, so a chart just loaded may have counts
+			// before values (the values are made on its next paint).
+			for (int s = 0; s < series && data.Y.HasData; s++)
 				for (int p = 0; p < points; p++)
 					digest = digest * 1.000003d + data[s, p] * (1 + ((s * 31 + p) % 97));
 			return digest;

@@ -33,6 +33,8 @@ namespace DravoTec.Examples.DesignerHost
 			smartTag = new SmartTagPanel(host);
 
 			toolbox.Items.Add("Chart");
+			// A chart with the map extension, made by the map's toolbox item.
+			toolbox.Items.Add(typeof(DravoTec.WinForms.Maps.Map));
 			// The gauges of the gauge library, designed by the gauge designer (002).
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.RadialGauge));
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.HorizontalGauge));

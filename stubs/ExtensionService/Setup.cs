@@ -1,8 +1,8 @@
 // Stand-in for the product installer's registry entries that the chart designer's extension
 // manager reads (001 ExtensionManager.cs): under HKLM\Software\Example Vendor\DravoTec for .NET\7.0
-// (ProductInfo.RegistryPath) the value PathName, and the key Extensions with the service URL
-// (ServiceUrl, CheckForNew) and one subkey per installed extension (Description, Assembly,
-// ClassName, Platform, Combinable, NewControl). The installed extensions are found in a folder: the
+// (ProductInfo.RegistryPath) the value PathName (also under the core's key), and the key
+// Extensions with the service URL (ServiceUrl, CheckForNew) and one subkey per installed
+// extension (Description, Assembly, ClassName, Platform, Combinable, NewControl). The installed extensions are found in a folder: the
 // chart assemblies holding public component classes that implement the chart's IExtensionX.
 using System;
 using System.Collections.Generic;
@@ -17,6 +17,11 @@ namespace DravoTec.Stubs.ExtensionService
 	{
 		/// <summary>The product key (DravoTec.Designer.ProductInfo.RegistryPath).</summary>
 		public const string ProductKey = @"Software\Example Vendor\DravoTec for .NET\7.0";
+		/// <summary>
+		/// The chart core's product key (DravoTec.WinForms.Internal.ProductInfo.RegistryPath): the chart
+		/// and its extensions read the install folder (PathName) there, the maps their library.
+		/// </summary>
+		public const string CoreProductKey = @"Software\SysaVo, Inc.\DravoTec for .NET\7.0";
 		const string ExtensionInterface = "DravoTec.WinForms.Internal.IExtensionX";
 		const string Namespace = "DravoTec.WinForms.";
 
@@ -88,7 +93,11 @@ namespace DravoTec.Stubs.ExtensionService
 			using (RegistryKey product = Registry.LocalMachine.CreateSubKey(ProductKey))
 			{
 				if (pathName != null)
+				{
 					product.SetValue("PathName", pathName);
+					using (RegistryKey core = Registry.LocalMachine.CreateSubKey(CoreProductKey))
+						core.SetValue("PathName", pathName);
+				}
 				using (RegistryKey root = product.CreateSubKey("Extensions"))
 				{
 					if (serviceUrl != null)

@@ -414,6 +414,48 @@ namespace DravoTec.Wizard.Tests
 		}
 
 		[Fact]
+		public void SelectAMapAfterAnotherChartsWizardOpensAndTheMapDrawsItsRegions()
+		{
+			// the install folder, as the host's run.sh records it: the map library is found through it at design time
+			DravoTec.Stubs.ExtensionService.Setup.Install(null, null, BinFolder);
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			using (Form shown = new Form())
+			{
+				d.Host.View.Dock = DockStyle.Fill;
+				shown.Controls.Add(d.Host.View);
+				shown.Show();
+				RunWizard(d, "SelectGallery", (wizard, p) => PickGallery(p, "Bar", 0));
+				// a chart from the Map toolbox item, painted on the surface (its sample data is saved
+				// as counts alone), then its Select a Map
+				Chart mapChart = (Chart)d.Host.Drop(typeof(Map), new System.Drawing.Point(0, 0));
+				Application.DoEvents();
+				string page = RunWizard(d, () => d.Host.Invoke(mapChart, "SelectGallery"), (wizard, p) =>
+				{
+					PickGallery(p, "US", -1);
+					((ListBox)DesignedChart.Field(p, "m_lbxTexts")).SelectedIndex = 1;
+				});
+				Assert.Empty(d.Host.UI.Messages);
+				Assert.Equal("GalleryPage", page);
+				Assert.Equal(@"US\Continental-USA-StatesAbrev.svg", ((Map)mapChart.Extensions.Find(typeof(Map))).MapSource);
+				DravoTec.WinForms.Tests.LicensedChart.Enter();
+				try
+				{
+					MemoryStream stream = new MemoryStream();
+					mapChart.Export(FileFormat.Bitmap, stream);
+					// the regions' outlines
+					Assert.True(DravoTec.WinForms.Maps.Tests.MapHost.Count(new System.Drawing.Bitmap(stream), System.Drawing.Color.Gray) > 300);
+				}
+				finally
+				{
+					DravoTec.WinForms.Tests.LicensedChart.Leave();
+					foreach (string product in new[] { DravoTec.Stubs.ExtensionService.Setup.ProductKey, DravoTec.Stubs.ExtensionService.Setup.CoreProductKey })
+						using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(product))
+							key.DeleteValue("PathName", false);
+				}
+			}
+		}
+
+		[Fact]
 		public void GalleryPresetAssemblyAppliesItsMethodsToAChart()
 		{
 			Chart.SetLicenseString(string.Empty);
