@@ -335,11 +335,13 @@ namespace DravoTec.WinForms.Maps
 			if (MapSvgSize.IsEmpty)
 			{
 				PaintAnnotations(pm, dimensions.GetScale().m_rcControl, (int)dimensions.GetScale().m_nLogX, (int)dimensions.GetScale().m_nLogY);
+				map.Chart.CancelUpdate();
 				return;
 			}
 
 			if (dimensions.GetZoomLevel() <= 0)
 			{
+				map.Chart.CancelUpdate();
 				return;
 			}
 

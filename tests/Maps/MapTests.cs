@@ -492,6 +492,30 @@ namespace DravoTec.WinForms.Maps.Tests
 		}
 
 		[Fact]
+		public void AMapShownBeforeItsSourceDrawsItOnceTheSourceIsSet()
+		{
+			using (MapHost host = new MapHost())
+			{
+				// The shown chart paints the map gallery while it has no map yet.
+				host.Chart.Refresh();
+				Application.DoEvents();
+				host.LoadNested();
+				for (int i = 0; i < 20; i++)
+				{
+					System.Threading.Thread.Sleep(20);
+					Application.DoEvents();
+				}
+				Rectangle shown = host.Chart.RectangleToScreen(host.Chart.ClientRectangle);
+				using (Bitmap screen = new Bitmap(shown.Width, shown.Height))
+				{
+					using (Graphics g = Graphics.FromImage(screen))
+						g.CopyFromScreen(shown.Location, Point.Empty, shown.Size);
+					Assert.True(MapHost.Count(screen, MapHost.Series0) > 5000, "the regions are drawn on screen");
+				}
+			}
+		}
+
+		[Fact]
 		public void TheDefaultMapShipsWhereTheLoaderLooks()
 		{
 			string bin = AppDomain.CurrentDomain.BaseDirectory;
