@@ -104,12 +104,13 @@ namespace DravoTec.WinForms.Internal {
 		Clean = Collection,
 		NoLinks = None,
 		NoNotify = Reuse,
-		// Names the statistical extension (008) uses.
-		Object_Nullable = CanBeNull,
+		// Names the statistical extension (008) uses; a null object needs no bit (its id is 0),
+		// and Object_Nullable stands on objects that are not arrays.
+		Object_Nullable = None,
 		Optional = CanBeNull,
 		Dynamic_Array = Array,
 		AbstractClass = ItemType,
-		AlwaysPersist = Defaults,
+		AlwaysPersist = None,
 		Default = None,
 		Embedded = None,
 		Serialize_InvariantContents = None,

@@ -56,6 +56,7 @@ namespace DravoTec.WinForms
 	{
 		XmlDocument document;
 		XmlNode currentNode;
+		Hashtable opened = new Hashtable();
 
 	#region Methods
 		/// <summary>
@@ -93,11 +94,19 @@ namespace DravoTec.WinForms
 			else
 				element += name;
 
+			// Elements of one name are read in turn (the command list's Command elements): one
+			// already opened gives way to the next of its name, and is found again when it is the last.
+			XmlNode found = null;
 			foreach(XmlNode node in currentNode.ChildNodes)
 				if(String.Compare(element, node.Name, true, ((IPersistBase)this).Culture) == 0)
-					return node;
+				{
+					if(!opened.Contains(node))
+						return node;
+					if(found == null)
+						found = node;
+				}
 
-			return null;
+			return found;
 		}
 
 		protected override string ReadValue(string name)
@@ -118,6 +127,7 @@ namespace DravoTec.WinForms
 		protected override object GetChildObject(object element)
 		{
 			object old = currentNode;
+			opened[element] = true;
 
 			currentNode = (XmlNode)element;
 			return old;

@@ -71,7 +71,8 @@ namespace DravoTec.WinForms.Statistical
 			ArrayList values = new ArrayList(points);
 			ArrayList xValues = new ArrayList(points);
 
-			for (int i = 0; i < points; i++)
+			// A chart just loaded with sample data has its counts before its values (ChartBinding).
+			for (int i = 0; i < points && y.HasData; i++)
 			{
 				double value = y[series, i];
 				if (double.IsNaN(value) || value == Chart.Hidden || data.IsHidden(series, i))

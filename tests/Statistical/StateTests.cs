@@ -24,5 +24,32 @@ namespace DravoTec.WinForms.Tests.Statistical
 				Assert.Equal(4.5, other.Statistics.Calculators[0].Get(Analysis.Median), 10);
 			}
 		}
+
+		/// <summary>A chart with the extension and a study saves and opens again, binary and XML (its command is in both files).</summary>
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void AChartWithStatisticsSavesAndOpensAgain(bool values)
+		{
+			// Without values the shown chart paints sample data, which is saved as its counts alone.
+			using (StatisticsHost host = values ? new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }) : new StatisticsHost())
+			{
+				host.Chart.Refresh();
+				host.Chart.ToolBar.Visible = true;
+				host.Statistics.Studies.Add(Analysis.Mean);
+				foreach (FileFormat format in new FileFormat[] { FileFormat.Binary, FileFormat.Xml })
+				{
+					MemoryStream stream = new MemoryStream();
+					host.Chart.Export(format, stream);
+					stream.Position = 0;
+					Chart opened = new Chart();
+					opened.Import(format, stream);
+					Statistics statistics = null;
+					foreach (object extension in opened.Extensions)
+						statistics = extension as Statistics ?? statistics;
+					Assert.True(statistics != null, format + " file opens with the extension");
+				}
+			}
+		}
 	}
 }

@@ -30,7 +30,8 @@ namespace DravoTec.WinForms.Tests.Statistical
 			Chart.Dock = DockStyle.Fill;
 			form.Controls.Add(Chart);
 			form.Show();
-			SetData(Chart, series);
+			if (series.Length > 0)
+				SetData(Chart, series);
 			Statistics = new Statistics();
 			Statistics.Chart = Chart;
 		}
