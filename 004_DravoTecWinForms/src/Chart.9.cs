@@ -452,7 +452,8 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public void BeginUpdate()
 		{
-			if (frame != null) { frame.IgnoreLayout++; }
+			if (frame != null)
+				frame.IgnoreLayout++;
 			if (updateCount++ == 0)
 			{
 				internalFlags |= ChartFlags.RepaintDeferred;
@@ -467,7 +468,8 @@ namespace DravoTec.WinForms
 		{
 			if (updateCount == 0)
 				return;
-			if (frame != null) { frame.IgnoreLayout--; }
+			if (frame != null)
+				frame.IgnoreLayout--;
 			if (--updateCount != 0)
 				return;
 			internalFlags &= ~ChartFlags.RepaintDeferred;
@@ -483,7 +485,8 @@ namespace DravoTec.WinForms
 		{
 			if (updateCount == 0)
 				return;
-			if (frame != null) { frame.IgnoreLayout--; }
+			if (frame != null)
+				frame.IgnoreLayout--;
 			if (--updateCount == 0)
 			{
 				internalFlags &= ~ChartFlags.RepaintDeferred;

@@ -2,8 +2,9 @@
 // manager reads (001 ExtensionManager.cs): under HKLM\Software\Example Vendor\DravoTec for .NET\7.0
 // (ProductInfo.RegistryPath) the value PathName (also under the core's key), and the key
 // Extensions with the service URL (ServiceUrl, CheckForNew) and one subkey per installed
-// extension (Description, Assembly, ClassName, Platform, Combinable, NewControl). The installed extensions are found in a folder: the
-// chart assemblies holding public component classes that implement the chart's IExtensionX.
+// extension (Description, Assembly, ClassName, Platform, Combinable, NewControl). The installed
+// extensions are found in a folder: the chart assemblies holding public component classes that
+// implement the chart's IExtensionX.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
