@@ -739,7 +739,7 @@ namespace DravoTec.Designer
 
       foreach (ExtensionService.ExtensionInfo extInfo in extensions)
       {
-        // An extension kept in the registry from an earlier answer is listed once: its key name
+        // An extension installed or kept in the registry from an earlier answer is listed once: its key name
         // matches without regard to case, as registry key names do.
         bool listed = false;
         foreach (ExtensionEntry item in m_extensionList.Items)

@@ -71,7 +71,8 @@ namespace DravoTec.Stubs.ExtensionService
 					if (!assemblyName.StartsWith(Namespace) || !type.FullName.StartsWith(Namespace))
 						continue;
 					InstalledExtension x = new InstalledExtension();
-					x.Name = type.Name;
+					// named as the service names the extension (and its ExtensionInfo.Name): by its assembly
+					x.Name = assemblyName.Substring(Namespace.Length);
 					x.Assembly = assemblyName.Substring(Namespace.Length);
 					x.ClassName = type.FullName.Substring(Namespace.Length);
 					DescriptionAttribute description = (DescriptionAttribute)Attribute.GetCustomAttribute(type, typeof(DescriptionAttribute));

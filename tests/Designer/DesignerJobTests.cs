@@ -50,7 +50,7 @@ namespace DravoTec.Designer.Tests
 					if (w.TypeName != "ExtensionManager")
 						return false;
 					foreach (object entry in ((ListBox)DesignedChart.Field(w.Form, "m_extensionList")).Items)
-						entry.GetType().GetField("IsUsed").SetValue(entry, string.Equals(entry.ToString(), "Annotations", StringComparison.OrdinalIgnoreCase));
+						entry.GetType().GetField("IsUsed").SetValue(entry, string.Equals(entry.ToString(), "Annotation", StringComparison.OrdinalIgnoreCase));
 					w.Form.DialogResult = DialogResult.OK;
 					w.Form.Close();
 					return true;
@@ -248,8 +248,8 @@ namespace DravoTec.Designer.Tests
 					if (w.TypeName != "ExtensionManager")
 						return false;
 					ListBox list = (ListBox)DesignedChart.Field(w.Form, "m_extensionList");
-					// the service's entries come after the extensions installed here
-					for (int i = 0; i < 100 && !offered.All(x => list.Items.Cast<object>().Any(o => string.Equals(o.ToString(), x.Name, StringComparison.OrdinalIgnoreCase))); i++)
+					// until the service's answer is in the list (which moves the last check on from its default)
+					for (int i = 0; i < 100 && ((DateTime)DesignedChart.Field(w.Form, "m_lastInfoFromService")).Year == 2005; i++)
 					{
 						Application.DoEvents();
 						System.Threading.Thread.Sleep(50);
@@ -257,7 +257,7 @@ namespace DravoTec.Designer.Tests
 					listed = list.Items.Cast<object>().Select(o => o.ToString()).ToList();
 					foreach (object entry in list.Items)
 					{
-						if (string.Equals(entry.ToString(), "Annotations", StringComparison.OrdinalIgnoreCase))
+						if (string.Equals(entry.ToString(), "Annotation", StringComparison.OrdinalIgnoreCase))
 							entry.GetType().GetField("IsUsed").SetValue(entry, true);
 					}
 					w.Form.DialogResult = DialogResult.OK;
@@ -267,7 +267,7 @@ namespace DravoTec.Designer.Tests
 				Assert.Equal(1, server.Requests);
 				Assert.Equal(new DateTime(2005, 1, 1), server.LastCheck);
 				// (Mono's registry gives subkey names in lower case)
-				Assert.Contains(listed, n => string.Equals(n, "Annotations", StringComparison.OrdinalIgnoreCase));
+				Assert.Contains(listed, n => string.Equals(n, "Annotation", StringComparison.OrdinalIgnoreCase));
 				foreach (var x in offered)
 					Assert.Contains(x.Name, listed, StringComparer.OrdinalIgnoreCase);
 				// each extension once, however the registry spells its key
@@ -283,6 +283,45 @@ namespace DravoTec.Designer.Tests
 						Assert.Equal("Maps", maps.GetValue("Assembly"));
 						Assert.Equal("Maps.Map", maps.GetValue("ClassName"));
 					}
+				}
+			}
+		}
+
+		[Fact]
+		public void ExtensionManagerListsAnInstalledExtensionTheServiceOffersOnce()
+		{
+			// a clean registry as examples/DesignerHost/run.sh sets it up; the manager opened, OK, opened again
+			string url = "http://127.0.0.1:" + (18000 + new Random().Next(2000)) + "/ExtensionService/WebService.asmx";
+			Registry.LocalMachine.DeleteSubKeyTree(DravoTec.Stubs.ExtensionService.Setup.ProductKey + @"\Extensions", false);
+			DravoTec.Stubs.ExtensionService.Setup.Install(DesignedChart.BinFolder, url, null);
+			List<DravoTec.Stubs.ExtensionService.OfferedExtension> offered = DravoTec.Stubs.ExtensionService.ExtensionServer.Load(Path.Combine(DesignedChart.BinFolder, "ExtensionService.extensions.xml"));
+			using (DravoTec.Stubs.ExtensionService.ExtensionServer server = new DravoTec.Stubs.ExtensionService.ExtensionServer(url, offered))
+			using (DesignedChart d = new DesignedChart())
+			{
+				server.Start();
+				for (int open = 1; open <= 2; open++)
+				{
+					List<object> listed = null;
+					DateTime opened = DateTime.UtcNow;
+					Modal.Run(() => d.Host.Invoke(d.Chart, "ExtensionManager"), w =>
+					{
+						if (w.TypeName != "ExtensionManager")
+							return false;
+						// until the service's answer is in the list (which moves the last check on)
+						for (int i = 0; i < 100 && (DateTime)DesignedChart.Field(w.Form, "m_lastInfoFromService") < opened; i++)
+						{
+							Application.DoEvents();
+							System.Threading.Thread.Sleep(50);
+						}
+						listed = ((ListBox)DesignedChart.Field(w.Form, "m_extensionList")).Items.Cast<object>().ToList();
+						w.Form.DialogResult = DialogResult.OK;
+						w.Form.Close();
+						return true;
+					}, 200);
+					List<string> classes = listed.Select(e => (string)e.GetType().GetField("ClassName").GetValue(e)).ToList();
+					Assert.Equal(classes.Count, classes.Distinct().Count());
+					foreach (var x in offered)
+						Assert.Contains(x.Name, listed.Select(e => e.ToString()), StringComparer.OrdinalIgnoreCase);
 				}
 			}
 		}
