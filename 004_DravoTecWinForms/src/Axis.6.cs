@@ -70,7 +70,10 @@ namespace DravoTec.WinForms {
             if (!this.IsVisible() || this.step == 0d) {
                 return AxisPaint.None;
             } else {
-                this.isInitialized = false;
+                // A hit test leaves the view that SetScrollView keeps for the next layout.
+                if (!context.m_bDetecting) {
+                    this.isInitialized = false;
+                }
                 DravoTec.WinForms.Internal.ScaleInfoBase scaleInfo = context.m_scaleInfo;
                 DravoTec.WinForms.Internal.IGraphicsEx gx = context.m_gx;
                 bool show3D = context.IsFlag(AttributesFlags.Show3D);

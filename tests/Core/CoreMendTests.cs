@@ -201,5 +201,27 @@ namespace DravoTec.WinForms.Tests.Core
 				Assert.Equal(!legend, chart.LegendBox.Visible);
 			}
 		}
+
+		[Fact]
+		public void AZoomBoxKeepsItsViewWhenTheMouseMovesBeforeThePaint()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(Enumerable.Range(1, 20).Select(i => (double)i).ToArray());
+				host.Chart.Zoom = true;
+				Tests.Interaction.User.Settle();
+				System.Windows.Forms.Control surface = Tests.Interaction.User.Surface(host.Chart);
+				Point from = new Point(surface.Width * 2 / 5, 60), to = new Point(surface.Width * 3 / 5, 120);
+				Tests.Interaction.User.Mouse(surface, "OnMouseDown", System.Windows.Forms.MouseButtons.Left, from);
+				Tests.Interaction.User.Mouse(surface, "OnMouseMove", System.Windows.Forms.MouseButtons.Left, to, 0);
+				Tests.Interaction.User.Mouse(surface, "OnMouseUp", System.Windows.Forms.MouseButtons.Left, to);
+				// Mono sends a plain move at the release point before the paint.
+				Tests.Interaction.User.Mouse(surface, "OnMouseMove", System.Windows.Forms.MouseButtons.None, to, 0);
+				Tests.Interaction.User.Settle();
+				double min, max;
+				host.Chart.AxisX.GetScrollView(out min, out max);
+				Assert.True(max - min < 10, "the painted view holds the dragged part: " + min + ".." + max);
+			}
+		}
 	}
 }
