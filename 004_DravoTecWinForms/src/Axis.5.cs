@@ -263,7 +263,8 @@ namespace DravoTec.WinForms
 			axisPaintInfo.hasLabels =!axisPaintInfo.pLabel.IsEmpty;
 			axisPaintInfo.labelPixels = axisPaintInfo.bHorz ? axisPaintInfo.szLabel.Height : axisPaintInfo.szLabel.Width;
 			axisPaintInfo.lastLabelIndex = -1;
-			axisPaintInfo.labelOffset = 0;
+			// The point axis counts its default labels on by the points real-time scrolling moved out.
+			axisPaintInfo.labelOffset = ShouldScroll(scaleInfoBase.m_bUseXData) ? scaleInfoBase.m_data.RealTimeLabelOffset : 0;
 			// Taking the smaller bound lets an inverted range still paint from its low end.
 			axisPaintInfo.paintMin = (logicalMin < currentValue) ? logicalMin : currentValue;
 			axisPaintInfo.yGap = axisPaintInfo.xGap = 0;

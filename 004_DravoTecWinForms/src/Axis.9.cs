@@ -123,7 +123,7 @@ namespace DravoTec.WinForms
 						y = pixel;
 					}
 					PaintLabelText(painter, ref info, x, y, ref major, value, n, pixel, ref putX, ref putY, false,
-						info.gridOffset, value, true);
+						info.gridOffset, value + info.labelOffset, true);
 					if (painter.m_bDetecting && painter.DetectCheck())
 					{
 						info.axisPaintRet |= AxisPaint.Detected;

@@ -131,5 +131,29 @@ namespace DravoTec.WinForms.Tests.Core
 				Assert.Equal(1, host.Chart.AxisY.Min);
 			}
 		}
+
+		[Fact]
+		public void RealTimeScrollAdvancesTheDefaultPointLabels()
+		{
+			using (CoreChartHost host = new CoreChartHost(true, 700, 300))
+			{
+				Chart chart = host.Chart;
+				chart.Data.Series = 1;
+				chart.Data.Points = 0;
+				chart.RealTime.BufferSize = 15;
+				for (int i = 1; i <= 24; i++)
+				{
+					chart.RealTime.BeginAddData(1, Internal.RealTimeAction.Append);
+					chart.Data[0, 0] = i;
+					chart.RealTime.EndAddData(true, false);
+				}
+				var labels = new System.Collections.Generic.List<string>();
+				chart.AxisX.Style |= AxisStyles.Notify;
+				chart.GetAxisLabel += (s, e) => { if (e.Axis == chart.AxisX && e.Text.Length > 0) labels.Add(e.Text); };
+				host.Render().Dispose();
+				Assert.Equal("10", labels.First());
+				Assert.Equal("24", labels.Last());
+			}
+		}
 	}
 }
