@@ -327,7 +327,9 @@ CFX_STRINGS = [
     ('Border', 'Border'), ('Line', 'Line'), ('Chart', 'Chart'), ('Warning', 'Warning'),
     ('ChangeGlobalProp', 'This change applies to all series. Do you want to continue?'),
     ('None', 'None'), ('Dark', 'Dark'), ('Opposite', 'Opposite'), ('Raised', 'Raised'), ('Sunken', 'Sunken'),
-    # the axis page of the properties dialog: label angles (index 0 = 0, 1 = 90, 2 = 45 degrees), formats
+    # the axis page of the properties dialog: label angles (index 0 = 0, 1 = 90, 2 = 45 degrees), formats,
+    # tick marks (TickMark names; None is above)
+    ('Outside', 'Outside'), ('Inside', 'Inside'), ('Cross', 'Cross'),
     ('Label0', 'Horizontal'), ('Label1', 'Vertical'), ('Label2', 'Slanted'), ('Auto', 'Auto'),
     ('Number', 'Number'), ('Currency', 'Currency'), ('Scientific', 'Scientific'), ('Percentage', 'Percentage'),
     ('Date', 'Date'), ('LongDate', 'Long date'), ('Time', 'Time'), ('DateTime', 'Date and time'),

@@ -80,5 +80,26 @@ namespace DravoTec.WinForms.Tests.Interaction
 				Assert.Equal(90, chart.AxisY.LabelAngle);
 			}
 		}
+
+		[Fact]
+		public void TheTickMarksComboShowsItsValue()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				int dark = 0;
+				User.WithDialog(() => User.Execute(host.Chart, CommandId.AxesOptionsDialog), dialog =>
+				{
+					ComboBox combo = User.Find<ComboBox>(dialog, "cbTickmark");
+					Assert.Equal("Outside", combo.Text);
+					// The item is drawn by the page: its text is dark pixels left of the arrow button.
+					using (Bitmap screen = User.Screen(combo))
+						for (int x = 4; x < combo.Width - 24; x++)
+							for (int y = 4; y < combo.Height - 4; y++)
+								if (screen.GetPixel(x, y).GetBrightness() < 0.4f)
+									dark++;
+				});
+				Assert.True(dark > 20, "dark pixels: " + dark);
+			}
+		}
 	}
 }
