@@ -36,7 +36,7 @@ namespace DravoTec.WinForms
 			persist.Serialize("UsePrinterResolution", ref m_bUsePrinterResolution, false);
 			persist.Serialize("Compress", ref m_bCompress, false);
 			m_orientation = (PageOrientation)persist.Serialize("Orientation", m_orientation, PageOrientation.Default);
-			m_margins = (PrintMargins)persist.Serialize("Margins", m_margins, "MyMargins", ObjFlags.NoBrowse);
+			m_margins = (PrintMargins)persist.Serialize("Margins", m_margins, "PrintMargins", ObjFlags.NoBrowse);
 			persist.Serialize("DrawBackground", ref m_bDrawBackground, false);
 		}
 

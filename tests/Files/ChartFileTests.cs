@@ -109,6 +109,25 @@ namespace DravoTec.WinForms.Tests.Files
 			}
 		}
 
+		/// <summary>A chart whose printer was used (its margins set, as Page Setup does) opens again from binary, margins and all.</summary>
+		[Fact]
+		public void BinaryExportOfAChartWithItsPrinterKeepsTheMargins()
+		{
+			MemoryStream file;
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Fill(host);
+				host.Chart.Printer.Margins = new System.Drawing.Printing.Margins(20, 30, 40, 60);
+				file = Exported(host.Chart, FileFormat.Binary);
+			}
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.Chart.Import(FileFormat.Binary, file);
+				Assert.Equal(new System.Drawing.Printing.Margins(20, 30, 40, 60), host.Chart.Printer.Margins);
+				Assert.Equal("Sales", host.Chart.Titles[0].Text);
+			}
+		}
+
 		[Fact]
 		public void XmlExportImportsTheSettingsIntoANewChart()
 		{
