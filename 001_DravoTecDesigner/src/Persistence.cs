@@ -105,7 +105,8 @@ namespace DravoTec.WinForms.Internal {
 		NoLinks = None,
 		NoNotify = Reuse,
 		// Names the statistical extension (008) uses; a null object needs no bit (its id is 0),
-		// and Object_Nullable stands on objects that are not arrays.
+		// and Object_Nullable stands on objects that are not arrays. Serializable |
+		// Serialize_InvariantContents writes a list with its items' own types, as the annotations' list is.
 		Object_Nullable = None,
 		Optional = CanBeNull,
 		Dynamic_Array = Array,
@@ -113,7 +114,7 @@ namespace DravoTec.WinForms.Internal {
 		AlwaysPersist = None,
 		Default = None,
 		Embedded = None,
-		Serialize_InvariantContents = None,
+		Serialize_InvariantContents = Collection | ItemType,
 	}
 
 	[Flags]

@@ -25,7 +25,7 @@ namespace DravoTec.WinForms.Tests.Statistical
 			}
 		}
 
-		/// <summary>A chart with the extension and a study saves and opens again, binary and XML (its command is in both files).</summary>
+		/// <summary>A chart with the extension and two studies saves and opens again, binary and XML (its command and studies are in both files).</summary>
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]
@@ -37,6 +37,7 @@ namespace DravoTec.WinForms.Tests.Statistical
 				host.Chart.Refresh();
 				host.Chart.ToolBar.Visible = true;
 				host.Statistics.Studies.Add(Analysis.Mean);
+				host.Statistics.Studies.Add(Analysis.Median).Decimals = 2;
 				foreach (FileFormat format in new FileFormat[] { FileFormat.Binary, FileFormat.Xml })
 				{
 					MemoryStream stream = new MemoryStream();
@@ -48,6 +49,11 @@ namespace DravoTec.WinForms.Tests.Statistical
 					foreach (object extension in opened.Extensions)
 						statistics = extension as Statistics ?? statistics;
 					Assert.True(statistics != null, format + " file opens with the extension");
+					// The studies come back with their kinds and settings.
+					Assert.Equal(2, statistics.Studies.Count);
+					Assert.Equal(host.Statistics.Studies[1].ID, statistics.Studies[1].ID);
+					Assert.IsType<StudyConstant>(statistics.Studies[1]);
+					Assert.Equal(2, statistics.Studies[1].Decimals);
 				}
 			}
 		}
