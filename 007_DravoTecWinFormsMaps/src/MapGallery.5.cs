@@ -15,8 +15,8 @@ namespace DravoTec.WinForms.Maps
 			int x = -1;
 			int y = -1;
 
-			// When zoomed, points are placed with the unzoomed base scale and offsets, unlike
-			// MapToChartRectangle, which always uses the current scale.
+			// When zoomed, points are placed with the zoomed view's base scale and offsets, unlike
+			// MapToChartRectangle, which always uses the scale of the whole map.
 			if (zooming == false)
 			{
 				x = (int)((p.X * scaleX) + offsetX + ScaleInfo.m_rcChart.left);

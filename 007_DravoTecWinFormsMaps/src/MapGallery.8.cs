@@ -26,17 +26,17 @@ namespace DravoTec.WinForms.Maps {
 
 			lvl = 0;
 
-			// Model point
-			if ( zooming ) {
-				// When zoomed, the model point is the mouse position minus the zoom offset and
-				// chart origin, divided by the zoom scale; e.g. x=250, offsetX=50, left=0, scale=2
-				// gives 100.
+			// Model point, with the scale and offsets the map was drawn with (LayoutMap)
+			if ( !zooming ) {
+				// When not zoomed, the model point is the mouse position minus the offset of the
+				// centred map and the chart origin, divided by the map's scale; e.g. x=250,
+				// offsetX=50, left=0, scale=2 gives 100.
 				pt = new Point( (int) ((x - offsetX - ScaleInfo.m_rcChart.left) / scaleX),
 								(int) ((y - offsetY - ScaleInfo.m_rcChart.top) / scaleX) );
 			}
 			else {
-				// When not zoomed, the base offset and base scale are used, and the scroll bar
-				// size is added on each axis where a scroll bar is shown.
+				// When zoomed, the base offset and base scale of the zoomed view are used, and the
+				// scroll bar size is added on each axis where a scroll bar is shown.
 				xData = x - ScaleInfo.m_rcChart.left - baseOffsetX;
 				if ( verticalScrollVisible ) xData += ScrollBarSize;
 				yData = y - ScaleInfo.m_rcChart.top - baseOffsetY;

@@ -8,8 +8,8 @@ namespace DravoTec.WinForms.Maps
 	public partial class MapGallery
 	{
 		/// <summary>
-		/// Scale and offsets of the whole map fitted into the chart, kept while zoomed (the zoomed
-		/// view uses scaleX, offsetX and offsetY). A base scale of 1 means no base layout yet.
+		/// Scale and offsets of the zoomed view (the whole map fitted into the chart uses scaleX,
+		/// offsetX and offsetY, kept while zoomed). A base scale of 1 means no zoomed layout.
 		/// </summary>
 		double baseScale = 1d;
 		double baseOffsetX;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -6,6 +7,8 @@ using System.Windows.Forms;
 using System.Xml;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Maps;
+using DravoTec.WinForms.Tests.Core;
+using DravoTec.WinForms.Tests.Interaction;
 using Xunit;
 
 namespace DravoTec.WinForms.Maps.Tests
@@ -237,18 +240,27 @@ namespace DravoTec.WinForms.Maps.Tests
 			using (MapHost host = new MapHost())
 			{
 				host.LoadNested();
-				PointF west, east;
-				using (Bitmap bitmap = host.Render())
+				// The map drawn at a scale other than 1 (about 1.4), its four sub-regions shown.
+				host.Chart.FindForm().ClientSize = new Size(900, 600);
+				host.Map.DetailLevel = 1;
+				// Each sub-region is a run of columns of its winner's colour on the screen: A and D
+				// of series 1, B and C of series 0 (the legend's markers are narrower).
+				List<Rectangle> runs = new List<Rectangle>();
+				using (Bitmap screen = User.Screen(User.Surface(host.Chart)))
+					foreach (Color color in new Color[] { MapHost.Series1, MapHost.Series0 })
+						runs.AddRange(Pixels.Columns(screen, color).FindAll(r => r.Width > 30));
+				string[] names = { "A", "D", "B", "C" };
+				Assert.Equal(4, runs.Count);
+				for (int i = 0; i < 4; i++)
 				{
-					west = MapHost.Centre(bitmap, MapHost.Series0);
-					east = MapHost.Centre(bitmap, MapHost.Series1);
+					HitTestEventArgs hit = host.Chart.HitTest(runs[i].X + runs[i].Width / 2, runs[i].Y + runs[i].Height / 2);
+					Assert.Equal(names[i], Assert.IsAssignableFrom<MapRegion>(hit.Object).DataText);
 				}
-				HitTestEventArgs hit = host.Chart.HitTest((int)west.X, (int)west.Y);
-				MapRegion region = Assert.IsAssignableFrom<MapRegion>(hit.Object);
-				Assert.Equal("West", region.DataText);
-				Assert.Equal("East", ((MapRegion)host.Chart.HitTest((int)east.X, (int)east.Y).Object).DataText);
 
-				// What a click handler does with the region under the mouse.
+				// What a click handler does with the region under the mouse: at level 0 A's middle
+				// is West's.
+				host.Map.DetailLevel = 0;
+				MapRegion region = (MapRegion)host.Chart.HitTest(runs[0].X + runs[0].Width / 2, runs[0].Y + runs[0].Height / 2).Object;
 				region.DrillDownTo();
 				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
 			}
@@ -260,12 +272,13 @@ namespace DravoTec.WinForms.Maps.Tests
 			using (MapHost host = new MapHost())
 			{
 				host.LoadNested();
-				PointF west;
-				using (Bitmap bitmap = host.Render())
-					west = MapHost.Centre(bitmap, MapHost.Series0);
-				// The mouse events the chart's drawing surface handles, as Windows Forms raises them.
-				Control surface = (Control)typeof(Chart).GetProperty("DrawWindow", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(host.Chart, null);
-				MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, (int)west.X, (int)west.Y, 0);
+				// The mouse events the chart's drawing surface handles, as Windows Forms raises them,
+				// on West's upper sub-region (West's middle is the gap between its two).
+				Control surface = User.Surface(host.Chart);
+				Rectangle west;
+				using (Bitmap screen = User.Screen(surface))
+					west = Pixels.Columns(screen, MapHost.Series0)[0];
+				MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, west.X + west.Width / 2, west.Y + west.Height / 4, 0);
 				foreach (string name in new string[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
 					typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(surface, new object[] { e });
 				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
