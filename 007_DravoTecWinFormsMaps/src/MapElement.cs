@@ -473,10 +473,18 @@ namespace DravoTec.WinForms.Maps
 
 		#region IUIObject
 
+		/// <summary>
+		/// Color and TextColor are the region's fill and its label's colour, which the colour items
+		/// of the region's menu show.
+		/// </summary>
 		object IUIObject.GetValue(UIValue index)
 		{
 			switch (index)
 			{
+				case UIValue.Color:
+					return boundary.Color;
+				case UIValue.TextColor:
+					return FirstText(text) != null ? FirstText(text).TextColor : Color.Empty;
 				case UIValue.SeriesIndex:
 					return winnerSeries;
 				case UIValue.PointIndex:

@@ -192,6 +192,40 @@ namespace DravoTec.WinForms.Maps.Tests
 			}
 		}
 
+		/// <summary>
+		/// A right click on a region opens the map's menu as the chart shows it: Windows Forms asks
+		/// each owner-drawn item to paint itself, and the Color item shows the region's colour.
+		/// </summary>
+		[Fact]
+		public void ARightClickOnARegionOpensTheMapsMenu()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				Control surface = User.Surface(host.Chart);
+				Rectangle west;
+				using (Bitmap screen = User.Screen(surface))
+					west = Pixels.Columns(screen, MapHost.Series0)[0];
+				using (MenuRecorder menus = new MenuRecorder(host.Chart))
+				{
+					Point p = new Point(west.X + west.Width / 2, west.Y + west.Height / 4);
+					User.Mouse(surface, "OnMouseDown", MouseButtons.Right, p);
+					User.Mouse(surface, "OnMouseUp", MouseButtons.Right, p);
+					Assert.NotNull(MenuRecorder.Item(menus.Menu, host.Map.GetMapCommandID(MapCommandId.DrillDown)));
+					MenuItem color = MenuRecorder.Item(menus.Menu, (int)CommandId.Color);
+					foreach (MenuItem item in menus.Menu.MenuItems)
+						using (Bitmap canvas = new Bitmap(200, 24))
+						{
+							using (Graphics g = Graphics.FromImage(canvas))
+								typeof(MenuItem).GetMethod("OnDrawItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item,
+									new object[] { new DrawItemEventArgs(g, SystemFonts.MenuFont, new Rectangle(0, 0, 200, 24), item.Index, DrawItemState.None) });
+							if (item == color)
+								Assert.True(Pixels.Count(canvas, MapHost.Series0) > 20, "the region's colour");
+						}
+				}
+			}
+		}
+
 		[Fact]
 		public void DrillsDownIntoARegionAndBack()
 		{
