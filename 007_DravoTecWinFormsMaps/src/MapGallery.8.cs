@@ -35,12 +35,10 @@ namespace DravoTec.WinForms.Maps {
 								(int) ((y - offsetY - ScaleInfo.m_rcChart.top) / scaleX) );
 			}
 			else {
-				// When zoomed, the base offset and base scale of the zoomed view are used, and the
-				// scroll bar size is added on each axis where a scroll bar is shown.
+				// When zoomed, the base offset and base scale of the zoomed view are used (the
+				// scroll bars at the right and bottom do not move the drawing).
 				xData = x - ScaleInfo.m_rcChart.left - baseOffsetX;
-				if ( verticalScrollVisible ) xData += ScrollBarSize;
 				yData = y - ScaleInfo.m_rcChart.top - baseOffsetY;
-				if ( horizontalScrollVisible ) yData += ScrollBarSize;
 				pt = new Point( (int) (xData / baseScale), (int) (yData / baseScale) );
 			}
 

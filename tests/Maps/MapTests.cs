@@ -297,6 +297,13 @@ namespace DravoTec.WinForms.Maps.Tests
 				MapRegion region = (MapRegion)host.Chart.HitTest(runs[0].X + runs[0].Width / 2, runs[0].Y + runs[0].Height / 2).Object;
 				region.DrillDownTo();
 				Assert.Equal("West", host.Map.DrillDownMapRegion.DataText);
+
+				// Drilled into West, the map is zoomed to it: a point just inside A's lower edge
+				// is A's.
+				Rectangle a;
+				using (Bitmap screen = User.Screen(User.Surface(host.Chart)))
+					a = Pixels.Columns(screen, MapHost.Series1).Find(r => r.Width > 30);
+				Assert.Equal("A", ((MapRegion)host.Chart.HitTest(a.X + a.Width / 2, a.Bottom - 4).Object).DataText);
 			}
 		}
 
