@@ -1291,6 +1291,7 @@ namespace ValnoVo
                 form.Text = gadgetName;
             else
                 form.Text = Path.GetFileNameWithoutExtension(fileName);
+            form.Load += new EventHandler(OnDesignerLoad);
             form.ShowDialog();
             globalInfo.Configure = oldConfigure;
             RestoreThumbnail(state);
@@ -1305,6 +1306,17 @@ namespace ValnoVo
                 m_dirty = false;
             }
             m_dirty = true;
+        }
+
+        /// <summary>
+        /// A read still running when the designer opens was cancelled by the capture (the item's
+        /// Close); the designer reads the data again once it has its window, as the desktop view's
+        /// form does on load (LoadDataIfNeeded, which reads nothing in configure mode).
+        /// </summary>
+        private void OnDesignerLoad(object sender, EventArgs e)
+        {
+            if (globalInfo.m_currBaseInfo.IsWaitingForData)
+                globalInfo.m_currBaseInfo.Refresh(-1, 0);
         }
 
         public void OpenDesktop()

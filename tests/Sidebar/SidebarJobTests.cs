@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Win32;
 using ValnoVo.Commands;
+using ValnoVo.Configuration;
 using Xunit;
 
 namespace ValnoVo.SidebarTests
@@ -106,8 +108,13 @@ namespace ValnoVo.SidebarTests
 			}
 		}
 
-		[Fact]
-		public void TheHostSavesThePictureOnceTheGadgetHasItsData()
+		/// <summary>
+		/// The host example as `ValnoVo.SidebarHost --file script.pgf --png out.png --exit [more]` starts
+		/// it, on a gadget whose three bars come from the script, saved as the Creator does. A designer
+		/// the host opens (--settings) is handed to designer five seconds after it shows, then closed.
+		/// Returns the blue pixels (the bars) of the picture the host saved.
+		/// </summary>
+		private static int HostBars(string script, Action<ConfigurationFormBase> designer, params string[] more)
 		{
 			SidebarHost.Enter();
 			string folder = Path.Combine(Path.GetTempPath(), NewName());
@@ -119,32 +126,39 @@ namespace ValnoVo.SidebarTests
 			object pathName = before == null ? null : before.GetValue("PathName");
 			try
 			{
-				// a gadget whose three bars come from a script, saved as the Creator does
 				GlobalInfo info = new GlobalInfo(new PresenterSpec(), null);
 				PowershellSource source = new PowershellSource();
-				source.PrevCommands = "10, 40, 25";
+				source.PrevCommands = script;
 				info.Init("Chart", source);
 				info.SavePGF(file);
-				// the host example as `ValnoVo.SidebarHost --file script.pgf --png out.png --exit` starts it
 				Assembly host = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(SidebarPresenter).Assembly.Location), "ValnoVo.SidebarHost.exe"));
 				Exception error = null;
 				Thread thread = new Thread(delegate()
 				{
-					try { host.EntryPoint.Invoke(null, new object[] { new[] { "--name", NewName(), "--file", file, "--png", png, "--exit" } }); }
+					try { host.EntryPoint.Invoke(null, new object[] { new[] { "--name", NewName(), "--file", file, "--png", png, "--exit" }.Concat(more).ToArray() }); }
 					catch (Exception e) { error = e; }
 				});
 				thread.SetApartmentState(ApartmentState.STA);
 				thread.Start();
-				Assert.True(thread.Join(60000), "the host did not exit");
+				DateTime shown = DateTime.MaxValue;
+				for (DateTime end = DateTime.Now.AddSeconds(60); !thread.Join(200) && DateTime.Now < end; )
+					foreach (System.Windows.Forms.Form form in new System.Collections.ArrayList(System.Windows.Forms.Application.OpenForms))
+						if (form is ConfigurationFormBase && form.Visible)
+						{
+							if (shown == DateTime.MaxValue)
+								shown = DateTime.Now;
+							else if (DateTime.Now - shown > TimeSpan.FromSeconds(5))
+								form.Invoke(new Action(delegate { designer((ConfigurationFormBase)form); form.Close(); }));
+						}
+				Assert.False(thread.IsAlive, "the host did not exit");
 				Assert.Null(error);
-				// the picture holds the blue bars, not the "Waiting for data..." message
 				int blue = 0;
 				using (Bitmap bitmap = new Bitmap(png))
 					for (int x = 0; x < bitmap.Width; x++)
 						for (int y = 0; y < bitmap.Height; y++)
 							if (bitmap.GetPixel(x, y).B > bitmap.GetPixel(x, y).R + 80)
 								blue++;
-				Assert.True(blue > 200, "no bars in the picture: " + blue);
+				return blue;
 			}
 			finally
 			{
@@ -159,6 +173,26 @@ namespace ValnoVo.SidebarTests
 				Directory.Delete(folder, true);
 				SidebarHost.Leave();
 			}
+		}
+
+		[Fact]
+		public void TheHostSavesThePictureOnceTheGadgetHasItsData()
+		{
+			// the picture holds the blue bars, not the "Waiting for data..." message
+			int blue = HostBars("10, 40, 25", null);
+			Assert.True(blue > 200, "no bars in the picture: " + blue);
+		}
+
+		[Fact]
+		public void SettingsOpenedWhileTheGadgetReadsItsDataShowTheData()
+		{
+			// --settings opens the designer while the host window loads, with the read still running
+			// (an Out-Chart -Configure gadget first looks up its session's snap-in; here the script
+			// takes its time): the designer, and the host after it, get the bars
+			bool waiting = true;
+			int blue = HostBars("1..200000 | Out-Null; 10, 40, 25", d => waiting = d.CurrentItem.IsWaitingForData, "--settings");
+			Assert.False(waiting, "the designer waits for data");
+			Assert.True(blue > 200, "no bars in the picture: " + blue);
 		}
 
 		[Fact]
