@@ -643,8 +643,10 @@ namespace DravoTec.WinForms
 			// synced and the counts are refreshed.
 			if ((m_pendingUpdates & RepaintFlags.DataSource) != 0)
 			{
-				m_pendingUpdates &= ~RepaintFlags.DataSource;
+				// The flag is cleared after the read: the labels it writes ask for a repaint of
+				// all, DataSource among it, which would read the data again in the next paint.
 				m_chart.DataSourceSettings.ReadData();
+				m_pendingUpdates &= ~RepaintFlags.DataSource;
 				// Without a provider to read, sample data asked for (RandomData) is still made.
 				data.RandomIfNeeded(RandomFlags.None);
 				changed = true;
