@@ -98,6 +98,14 @@ namespace DravoTec.Examples.DesignerHost
 			IComponentChangeService changes = (IComponentChangeService)host.Host.GetService(typeof(IComponentChangeService));
 			changes.ComponentChanged += delegate { ScheduleRebuild(); };
 			OnSelectionChanged();
+			// An exception a window lets out (a wizard page's) is shown as the designer reports
+			// errors; without a handler Mono ends the program (Application.Exit closes the host).
+			Application.ThreadException += OnThreadException;
+		}
+
+		void OnThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+		{
+			host.UI.ShowError(e.Exception);
 		}
 
 		public ChartDesignHost DesignHost { get { return host; } }
@@ -263,7 +271,10 @@ namespace DravoTec.Examples.DesignerHost
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
+			{
+				Application.ThreadException -= OnThreadException;
 				host.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 	}

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.Designer.Tests;
 using DravoTec.Examples.DesignerHost;
@@ -63,6 +65,48 @@ namespace DravoTec.WinForms.Maps.Tests
 				// the chart uncovered once while the wizard is open (its data read again in the paint)
 				Modal.Run(() => d.Host.Invoke(chart, "DataWizard"), w => { chart.Invalidate(); return false; }, 10);
 				Assert.InRange(paints, 1, 10);
+			}
+		}
+
+		/// <summary>A left click on the control as the display sends it (through the window's message queue).</summary>
+		static void Click(Control control)
+		{
+			Type xplat = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
+			Type msg = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
+			MethodInfo post = xplat.GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null, new Type[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null);
+			IntPtr at = (IntPtr)((4 << 16) | 4);
+			post.Invoke(null, new object[] { control.Handle, Enum.ToObject(msg, 0x201), (IntPtr)1, at });
+			post.Invoke(null, new object[] { control.Handle, Enum.ToObject(msg, 0x202), IntPtr.Zero, at });
+		}
+
+		[Fact]
+		public void NextOnTheColourRangePageWithoutARangeShowsTheErrorAndTheHostStaysUp()
+		{
+			Chart.SetLicenseString(string.Empty);
+			using (HostForm form = new HostForm())
+			{
+				form.DesignHost.HostService.BasePath = DesignedChart.BinFolder;
+				form.Show();
+				Chart chart = MapChartWithATable(form.DesignHost);
+				string wizardAfter = null;
+				List<SeenWindow> seen = Modal.Run(() => form.DesignHost.Invoke(chart, "DataWizard"), w =>
+				{
+					if (w.TypeName == "MessageBoxForm")
+						w.Form.Close();
+					if (w.TypeName == "Wizard")
+					{
+						// Next to the label links, Next to the ranges (none added), Next clicked to the colour range page
+						DesignedChart.Call(w.Form, "m_btnNext_Click", null, null);
+						DesignedChart.Call(w.Form, "m_btnNext_Click", null, null);
+						Click((Control)DesignedChart.Field(w.Form, "nextLinkLabel"));
+						w.Form.FormClosing += delegate { wizardAfter = w.Form.Enabled + " " + DesignedChart.Field(w.Form, "currentPage").GetType().Name; };
+					}
+					return w.TypeName == "MessageBoxForm";
+				}, 10);
+				Assert.Contains(seen, w => w.TypeName == "MessageBoxForm" && w.Message == "The number of steps must be greater than zero.");
+				Assert.True(form.Visible);
+				// the wizard, enabled again, stayed on the ranges page
+				Assert.Equal("True ConditionalAttributesPage", wizardAfter);
 			}
 		}
 	}
