@@ -371,6 +371,35 @@ namespace DravoTec.WinForms.Maps.Tests
 			}
 		}
 
+		/// <summary>
+		/// The bottom scroll bar of a zoomed map is a horizontal bar: a click in it right of its
+		/// thumb scrolls the map sideways.
+		/// </summary>
+		[Fact]
+		public void TheBottomScrollBarOfAZoomedMapScrollsItSideways()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				host.Map.FindMapRegion("West").ZoomTo();
+				Control surface = User.Surface(host.Chart);
+				Rectangle east, bar;
+				using (Bitmap screen = User.Screen(surface))
+				{
+					// East's left edge (the legend lies right of it), and the bar's box below the
+					// map, filled with the chart's back colour.
+					east = Pixels.Bounds(screen, MapHost.Series1);
+					int bottom = Pixels.Bounds(screen, MapHost.Series0).Bottom;
+					bar = Pixels.Bounds(screen, host.Chart.BackColor, new Rectangle(0, bottom, screen.Width, screen.Height - bottom), 0);
+				}
+				User.Click(surface, new Point(bar.Right - 12, bar.Y + bar.Height / 2));
+				Rectangle moved;
+				using (Bitmap screen = User.Screen(surface))
+					moved = Pixels.Bounds(screen, MapHost.Series1);
+				Assert.True(moved.X < east.X && moved.Y == east.Y, east + " -> " + moved);
+			}
+		}
+
 		[Fact]
 		public void AZoomRectangleZoomsTheMapIntoIt()
 		{
