@@ -520,7 +520,8 @@ namespace DravoTec.WinForms.Maps
 
 		/// <summary>
 		/// A click or the drill-down command drills into the region, the cancel command goes back
-		/// and the zoom command zooms to it.
+		/// and the zoom command zooms to it. The chart's commands of the menu (colour, text colour,
+		/// font, point labels) go to the chart's element of the region's point, as a bar's do.
 		/// </summary>
 		void IUIObject.OnCommandEvent(object sender, CommandsEventArgs e, ref bool handled)
 		{
@@ -542,6 +543,8 @@ namespace DravoTec.WinForms.Maps
 				ZoomTo();
 				handled = true;
 			}
+			else if (Chart != null && pointIndex >= 0 && winnerSeries >= 0)
+				((IPaintDCHost)Chart).BuildUIObject(new SeriesPointIndex(winnerSeries, pointIndex)).OnCommandEvent(sender, e, ref handled);
 		}
 
 		bool IUIObject.MouseTrack(int x, int y)

@@ -226,6 +226,33 @@ namespace DravoTec.WinForms.Maps.Tests
 			}
 		}
 
+		/// <summary>
+		/// Color in a region's menu colours the region, as it colours a bar: the point's command
+		/// reaches the chart's element of the region's point.
+		/// </summary>
+		[Fact]
+		public void TheColourChosenInARegionsMenuColoursTheRegion()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				Control surface = User.Surface(host.Chart);
+				Rectangle west;
+				using (Bitmap screen = User.Screen(surface))
+					west = Pixels.Columns(screen, MapHost.Series0)[0];
+				using (MenuRecorder menus = new MenuRecorder(host.Chart))
+				{
+					Point p = new Point(west.X + west.Width / 2, west.Y + west.Height / 4);
+					User.Mouse(surface, "OnMouseDown", MouseButtons.Right, p);
+					User.Mouse(surface, "OnMouseUp", MouseButtons.Right, p);
+					MenuRecorder.Item(menus.Menu, (int)CommandId.Color).MenuItems[3].PerformClick();
+				}
+				Color chosen = ((DravoTec.WinForms.Internal.IAmbient)host.Chart).GetPaletteColor(3);
+				using (Bitmap screen = User.Screen(surface))
+					Assert.True(Pixels.Count(screen, chosen, west, 0) > 5000, "West is drawn in the chosen colour");
+			}
+		}
+
 		[Fact]
 		public void DrillsDownIntoARegionAndBack()
 		{
