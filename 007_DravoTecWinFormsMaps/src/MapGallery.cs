@@ -148,9 +148,8 @@ namespace DravoTec.WinForms.Maps
             this.horizontalTrack = new MapGalleryScrollTrack(this);
             this.verticalTrack = new MapGalleryScrollTrack(this);
             this.horizontalScrollBar = new EmbeddedScrollBar(this.horizontalTrack);
-            // Only the horizontal bar gets the AutoRepaint flag, and the Horizontal flag that
-            // ConfigureScrollBar keeps: without it the bottom bar lays out and draws as a vertical one.
-            this.horizontalScrollBar.ScrollFlags |= EmbeddedScrollBar.Flags.AutoRepaint | EmbeddedScrollBar.Flags.Horizontal;
+            // Only the horizontal bar gets the AutoRepaint flag.
+            this.horizontalScrollBar.ScrollFlags |= EmbeddedScrollBar.Flags.AutoRepaint;
             this.verticalScrollBar = new EmbeddedScrollBar(this.verticalTrack);
             this.horizontalTrack.SetScrollBar(this.horizontalScrollBar);
             this.verticalTrack.SetScrollBar(this.verticalScrollBar);
