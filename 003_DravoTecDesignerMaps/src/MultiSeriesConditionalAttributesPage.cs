@@ -158,8 +158,8 @@ namespace DravoTec.Designer.Maps
             }
             m_ch.ConditionalAttributes.SuspendUpdate();
                
-            int min = int.Parse(m_txtMin.Text);
-            int max = int.Parse(m_txtMax.Text);
+            double min = double.Parse(m_txtMin.Text);
+            double max = double.Parse(m_txtMax.Text);
             
             // The width is truncated to an integer: min 0, max 10 and 3 intervals give width 3 and
             // ranges 0-3, 3-6, 6-9.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.Designer.Tests;
@@ -107,6 +108,39 @@ namespace DravoTec.WinForms.Maps.Tests
 				Assert.True(form.Visible);
 				// the wizard, enabled again, stayed on the ranges page
 				Assert.Equal("True ConditionalAttributesPage", wizardAfter);
+			}
+		}
+
+		[Fact]
+		public void TheColourRangePageSplitsARangeWithDecimalEnds()
+		{
+			Chart.SetLicenseString(string.Empty);
+			using (HostForm form = new HostForm())
+			{
+				form.DesignHost.HostService.BasePath = DesignedChart.BinFolder;
+				form.Show();
+				Chart chart = MapChartWithATable(form.DesignHost);
+				string bands = null;
+				Modal.Run(() => form.DesignHost.Invoke(chart, "DataWizard"), w =>
+				{
+					if (w.TypeName == "MessageBoxForm")
+						w.Form.Close();
+					if (w.TypeName == "Wizard")
+					{
+						// Next to the ranges page, a range 0.5 to 2.5 added there, Next clicked to the colour range page (one interval)
+						DesignedChart.Call(w.Form, "m_btnNext_Click", null, null);
+						DesignedChart.Call(w.Form, "m_btnNext_Click", null, null);
+						object ranges = DesignedChart.Field(w.Form, "currentPage");
+						DesignedChart.Call(ranges, "OnAddNewClick", null, EventArgs.Empty);
+						((TextBox)DesignedChart.Field(ranges, "txtFrom")).Text = "0.5";
+						((TextBox)DesignedChart.Field(ranges, "txtTo")).Text = "2.5";
+						Click((Control)DesignedChart.Field(w.Form, "nextLinkLabel"));
+						Chart preview = ((DravoTec.Wizard.IWizardComponentPreview)DesignedChart.Field(w.Form, "previewWizard")).Chart;
+						w.Form.FormClosing += delegate { bands = DesignedChart.Field(w.Form, "currentPage").GetType().Name + " " + string.Join(" ", preview.ConditionalAttributes.Cast<ConditionalAttributes>().Select(c => c.Text)); };
+					}
+					return w.TypeName == "MessageBoxForm";
+				}, 10);
+				Assert.Equal("MultiSeriesConditionalAttributesPage 0.5-2.5", bands);
 			}
 		}
 	}
