@@ -91,6 +91,8 @@ namespace DravoTec.Wizard
 			this.m_lbxTexts.Size = m_panelImages.Size;
 			this.m_lbxTexts.TabIndex = m_panelImages.TabIndex;
 			this.m_lbxTexts.SelectedIndexChanged += new System.EventHandler(OnGalleryChanged);
+			// the list shows each item by its name
+			this.m_lbxTexts.DisplayMember = "Text";
 			Controls.Add(this.m_lbxTexts);
 		}
 		#endregion

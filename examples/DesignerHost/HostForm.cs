@@ -40,6 +40,7 @@ namespace DravoTec.Examples.DesignerHost
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.HorizontalGauge));
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.VerticalGauge));
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.DigitalPanel));
+			toolbox.FormattingEnabled = true;
 			toolbox.Format += delegate(object s, ListControlConvertEventArgs e) { e.Value = e.ListItem is Type ? ((Type)e.ListItem).Name : e.ListItem; };
 			toolbox.Dock = DockStyle.Left;
 			toolbox.Width = 110;

@@ -406,7 +406,10 @@ namespace DravoTec.Wizard.Tests
 				{
 					// the map groups list their maps by name (TYPE ShowTextOnly)
 					PickGallery(p, "World", -1);
-					((ListBox)DesignedChart.Field(p, "m_lbxTexts")).SelectedIndex = 0;
+					ListBox maps = (ListBox)DesignedChart.Field(p, "m_lbxTexts");
+					maps.SelectedIndex = 0;
+					// each map is listed by its name
+					Assert.Equal(maps.Items[0].GetType().GetProperty("Text").GetValue(maps.Items[0]), maps.GetItemText(maps.Items[0]));
 				});
 				Assert.Equal("GalleryPage", page);
 				Assert.Equal(@"World\WorldCountries.svg", ((Map)d.Chart.Extensions.Find(typeof(Map))).MapSource);
