@@ -170,6 +170,11 @@ namespace DravoTec.WinForms.Statistical
 				else
 					m_gallery.Attach(this);
 
+				// Attached again after a detach (the chart detaches its extensions while it saves
+				// or loads itself): the command and toolbar button the detach removed come back.
+				if (m_chart.ShouldSerializeCommands())
+					InitCommands(m_chart.Commands);
+
 				// These handlers are removed again in detach_extension. Both must stay paired to
 				// avoid duplicate event delivery.
 				m_chart.InternalCommand += my_commandsink;

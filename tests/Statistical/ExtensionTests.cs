@@ -99,6 +99,32 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void TheToolbarButtonIsThereAfterTheChartIsSavedAndOpened()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Statistics.Studies.Add(Analysis.Mean);
+				host.Statistics.Studies.Add(Analysis.Median);
+				host.Chart.ToolBar.Visible = true;
+				Interaction.User.Settle();
+				// What File -> Save As and File -> Open do; the chart detaches its extensions
+				// while it writes and reads itself.
+				System.IO.MemoryStream file = new System.IO.MemoryStream();
+				host.Chart.Export(FileFormat.Binary, file);
+				file.Position = 0;
+				host.Chart.Import(FileFormat.Binary, file);
+				Interaction.User.Settle();
+				Statistics loaded = (Statistics)host.Chart.Extensions.Find(typeof(Statistics));
+				ToolBar bar = host.Chart.ToolBar;
+				int id = loaded.GetCommandID(StatisticsCommandId.LegendBox);
+				Assert.Equal(bar.Length - 1, bar.FindCommand(id));
+				Assert.True(host.Chart.Commands[id].Enabled, "two studies");
+				Interaction.User.Click(Interaction.User.Window(bar), Interaction.User.Button(bar, (CommandId)id));
+				Assert.False(loaded.LegendBox.Visible, "hidden by the button");
+			}
+		}
+
+		[Fact]
 		public void TheMouseOverTheChartReachesOnlyTheActiveGallery()
 		{
 			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
