@@ -58,7 +58,11 @@ namespace DravoTec.WinForms
 			if ((_flags & RealTimeFlags.AddingAtStart)!=0 && (_flags & RealTimeFlags.IsBufferFull)==0)
 				_data.ShiftData(_addedPoints);
 
-			_flags &= ~RealTimeFlags.IsBufferFull;
+			// Within an add session (a resize left pending by Series or Points, applied by its first
+			// value) the full state stays: BeginAddData capped the points by it, and the session's
+			// other values are placed by it.
+			if (!AddingValues)
+				_flags &= ~RealTimeFlags.IsBufferFull;
 		}
 
 

@@ -51,5 +51,23 @@ namespace DravoTec.WinForms.Tests.Interaction
 		{
 			Assert.Equal(new double[] { 6, 7, 8, 4, 5 }, Run(RealTimeMode.Loop, 8));
 		}
+
+		[Fact]
+		public void ValuesAddedRightAfterTheBufferShrinksAreKeptInEverySeries()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 1, 2, 3, 4, 5, 6, 7, 8 }, new double[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+				User.Settle();
+				chart.RealTime.BufferSize = 5;
+				chart.RealTime.BeginAddData(1, RealTimeAction.Append);
+				chart.Data[0, 0] = 10;
+				chart.Data[1, 0] = 20;
+				chart.RealTime.EndAddData(false, true);
+				User.Settle();
+				Assert.Equal(new double[] { 10, 20 }, new double[] { chart.Data[0, 4], chart.Data[1, 4] });
+			}
+		}
 	}
 }
