@@ -221,7 +221,12 @@ namespace DravoTec.WinForms
 					ControlPaint.DrawReversibleFrame(zoomFrame, Color.Black, FrameStyle.Dashed);
 				// A box too small to mean a range (a plain click) zooms nothing.
 				if (Math.Abs(e.X - zoomStart.X) > 3 && Math.Abs(e.Y - zoomStart.Y) > 3)
+				{
 					chart.ZoomRange(zoomStart.X, zoomStart.Y, e.X, e.Y);
+					// Painted at once: the move that follows the release (ending the capture sends
+					// one) comes before a queued paint and hit-tests the scales the paint lays out.
+					Update();
+				}
 			}
 			HitTestEventArgs args = CreateArgs(e, downElement);
 			((IChartControl)chart).MouseUp(args);

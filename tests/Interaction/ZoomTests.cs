@@ -71,6 +71,31 @@ namespace DravoTec.WinForms.Tests.Interaction
 		}
 
 		[Fact]
+		public void TheTipRightAfterTheZoomBoxIsReleasedNamesTheBarUnderThePointer()
+		{
+			using (CoreChartHost host = new CoreChartHost(true, 500, 300))
+			{
+				Chart chart = host.Chart;
+				host.SetData(Values(20));
+				chart.Gallery = Gallery.Bar;
+				chart.LegendBox.Visible = false;
+				chart.Zoom = true;
+				User.Settle();
+				Control surface = User.Surface(chart);
+				Point to = new Point(surface.Width * 3 / 5, chart.AxisY.ValueToPixel(0) - 5);
+				User.Mouse(surface, "OnMouseDown", MouseButtons.Left, new Point(surface.Width / 5, surface.Height / 4));
+				User.Mouse(surface, "OnMouseUp", MouseButtons.Left, to);
+				// The pointer's move after the release comes before the queued messages (the paint).
+				User.Mouse(surface, "OnMouseMove", MouseButtons.None, to, 0);
+				string first = (string)User.Get(surface, "toolTipText");
+				User.Settle();
+				User.Mouse(surface, "OnMouseMove", MouseButtons.None, to, 0);
+				Assert.NotNull(first);
+				Assert.Equal((string)User.Get(surface, "toolTipText"), first);
+			}
+		}
+
+		[Fact]
 		public void AClickInZoomModeZoomsNothing()
 		{
 			using (CoreChartHost host = new CoreChartHost())
