@@ -163,8 +163,10 @@ namespace DravoTec.WinForms
 			IGalleryType g = null;
 			// Values above Gantt are extension galleries. Their index and attribute object are
 			// kept only in the layout with the value-2 bit of io.Flags clear, and that object is
-			// then passed on to activation.
-			if (gallery > Gallery.Gantt)
+			// then passed on to activation. In the other layout the current type stays until the
+			// extensions are read, also for None (an extension gallery without a value, as a map
+			// held only in its own entry), which has no slot of its own.
+			if (gallery > Gallery.Gantt || (gallery == Gallery.None && ((int) io.Flags & 2) != 0))
 			{
 				if (((int) io.Flags & 2) == 0)
 				{

@@ -1151,6 +1151,15 @@ namespace DravoTec.WinForms.Maps
                 {
                     _gallery.AttachMap(this);
                 }
+                // A chart opened from a file whose gallery was this map's, held only in its own
+                // entry, has the gallery value None (no command gave it one): the map reads its
+                // regions again (the file holds only the source) and takes the gallery again, as
+                // InitializeCommands does once the commands are restored.
+                if (_chart.Gallery == Gallery.None && _chart.GalleryAttributes != _gallery)
+                {
+                    _gallery.MapSource = _gallery.MapSource;
+                    _chart.GalleryAttributes = _gallery;
+                }
                 RequestRepaint(RepaintFlags.Full);
                 return true;
             }

@@ -522,6 +522,38 @@ namespace DravoTec.WinForms.Maps.Tests
 			}
 		}
 
+		/// <summary>
+		/// A map only added to the chart's extensions keeps its gallery in its own entry (the
+		/// chart's gallery value is None): the chart's file, XML as binary, opens as that map.
+		/// </summary>
+		[Theory]
+		[InlineData(FileFormat.Xml)]
+		[InlineData(FileFormat.Binary)]
+		public void AMapAddedToTheExtensionsOpensFromTheChartsFileAsAMap(FileFormat format)
+		{
+			MemoryStream file = new MemoryStream();
+			using (MapHost maps = new MapHost())
+			{
+				maps.Write("nested.svg", MapHost.NestedSvg);
+				using (CoreChartHost host = new CoreChartHost())
+				{
+					Map map = new Map();
+					map.MapSourceBasePath = maps.Folder;
+					host.Chart.Extensions.Add(map);
+					map.MapSource = "nested.svg";
+					map.CurrentGallery = true;
+					host.Chart.Export(format, file);
+				}
+				file.Position = 0;
+				using (CoreChartHost host = new CoreChartHost())
+				{
+					host.Chart.Import(format, file);
+					Assert.IsType<MapGallery>(host.Chart.GalleryAttributes);
+					Assert.Equal(4, ((Map)host.Chart.Extensions.Find(typeof(Map))).MaxDetailRegions.Count);
+				}
+			}
+		}
+
 		[Fact]
 		public void DataSetAfterTheMapColoursTheRegions()
 		{
