@@ -268,11 +268,11 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// True when the axis scrolls by a fixed extent (AutoScroll) over the points of the data.
+		/// True when the axis scrolls by a fixed extent: AutoScroll, or the extent a zoom left (HasZoomRange).
 		/// </summary>
 		private bool UsesScrollExtent(ScaleInfoBase scaleInfo)
 		{
-			return autoScrollExtent != 0 && ShouldScroll(scaleInfo.m_bUseXData);
+			return HasZoomRange(scaleInfo);
 		}
 
 		/// <summary>

@@ -96,6 +96,28 @@ namespace DravoTec.WinForms.Tests.Interaction
 		}
 
 		[Fact]
+		public void TheBoxZoomOfTheYAxisOutlastsTheNextLayout()
+		{
+			using (CoreChartHost host = new CoreChartHost(true, 600, 400))
+			{
+				Chart chart = host.Chart;
+				host.SetData(Values(20));
+				chart.Gallery = Gallery.Bar;
+				chart.ToolBar.Visible = true;
+				User.Settle();
+				User.Click(User.Window(chart.ToolBar), User.Button(chart.ToolBar, CommandId.Zoom));
+				Control surface = User.Surface(chart);
+				User.Drag(surface, new Point(surface.Width / 4, surface.Height / 3), new Point(surface.Width * 3 / 5, surface.Height * 2 / 3));
+				// The user widens the window: the chart lays itself out again.
+				chart.FindForm().Width += 40;
+				User.Settle();
+				double min, max;
+				chart.AxisY.GetScrollView(out min, out max);
+				Assert.True(max - min < 20 && chart.AxisY.ScrollSize > 0, "the Y view holds the dragged part: " + min + ".." + max);
+			}
+		}
+
+		[Fact]
 		public void AClickInZoomModeZoomsNothing()
 		{
 			using (CoreChartHost host = new CoreChartHost())
