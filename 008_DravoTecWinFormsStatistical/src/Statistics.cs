@@ -104,6 +104,10 @@ namespace DravoTec.WinForms.Statistical
 		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
 			m_ambient = ambient;
+			// The chart gives the ambient after Attach: a legend box made before (or during the
+			// first Attach) takes it here.
+			if (m_legendbox != null)
+				m_legendbox.Initialize(this);
 		}
 
 		#endregion

@@ -125,6 +125,23 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void TheLegendBoxIsShownOnAChartWhoseToolbarWasThereBeforeTheExtension()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Statistics.Chart = null;
+				host.Chart.ToolBar.Visible = true;
+				Statistics statistics = new Statistics();
+				statistics.Chart = host.Chart;
+				statistics.Studies.Add(Analysis.Mean);
+				Interaction.User.Settle();
+				Assert.True(host.Chart.Commands[statistics.GetCommandID(StatisticsCommandId.LegendBox)].Checked, "the button is pressed");
+				Assert.True(Interaction.User.Window(statistics.LegendBox).Height > 0, "the legend box is shown");
+				statistics.Chart = null;
+			}
+		}
+
+		[Fact]
 		public void TheMouseOverTheChartReachesOnlyTheActiveGallery()
 		{
 			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
