@@ -851,6 +851,9 @@ namespace DravoTec.WinForms.Statistical
 				if (m_legendbox == null)
 				{
 					m_legendbox = new LegendBox(this);
+					// Made after studies were added (the chart's commands came later): shown, as
+					// adding them shows an existing legend box.
+					m_legendbox.Visible = m_studies != null && m_studies.Count > 0;
 					if (m_container != null)
 						m_container.AddBar(m_legendbox, false);
 				}

@@ -125,6 +125,21 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void StudiesAddedBeforeTheToolbarIsShownShowTheLegendBox()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Statistics.Studies.Add(Analysis.Mean);
+				host.Statistics.Studies.Add(Analysis.Median);
+				host.Chart.ToolBar.Visible = true;
+				Interaction.User.Settle();
+				int id = host.Statistics.GetCommandID(StatisticsCommandId.LegendBox);
+				Assert.True(host.Chart.Commands[id].Checked, "the button is pressed");
+				Assert.True(Interaction.User.Window(host.Statistics.LegendBox).Height > 0, "the legend box is shown");
+			}
+		}
+
+		[Fact]
 		public void TheLegendBoxIsShownOnAChartWhoseToolbarWasThereBeforeTheExtension()
 		{
 			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
