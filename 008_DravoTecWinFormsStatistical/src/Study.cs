@@ -269,11 +269,6 @@ namespace DravoTec.WinForms.Statistical
 
 			stat.AttachDataSource();
 			UpdateChart();
-
-			// Adding a study turns on the legend box whenever it is serialized (not every
-			// recalculation, which would undo the user's hiding it).
-			if (_stat.ShouldSerializLegendBox())
-				_stat.LegendBox.Visible = true;
 		}
 
 		internal virtual void UpdateDisplay()

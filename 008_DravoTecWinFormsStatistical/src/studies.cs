@@ -47,6 +47,12 @@ namespace DravoTec.WinForms.Statistical {
 				study.Attach(this.stats);
 			}
 			if (this.stats != null) {
+				// Adding a study turns on the legend box whenever it is serialized (not when the
+				// studies are attached again after a save or open, nor on every recalculation,
+				// which would undo the user's hiding it).
+				if (this.stats.ShouldSerializLegendBox()) {
+					this.stats.LegendBox.Visible = true;
+				}
 				this.stats.InvalidateStudies();
 			}
 		}

@@ -157,6 +157,21 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void ALegendBoxHiddenByTheButtonStaysHiddenWhenTheChartIsSaved()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Statistics.Studies.Add(Analysis.Mean);
+				ToolBar bar = host.Chart.ToolBar;
+				bar.Visible = true;
+				Interaction.User.Settle();
+				Interaction.User.Click(Interaction.User.Window(bar), Interaction.User.Button(bar, (CommandId)host.Statistics.GetCommandID(StatisticsCommandId.LegendBox)));
+				host.Chart.Export(FileFormat.Binary, new System.IO.MemoryStream());
+				Assert.False(host.Statistics.LegendBox.Visible);
+			}
+		}
+
+		[Fact]
 		public void TheMouseOverTheChartReachesOnlyTheActiveGallery()
 		{
 			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
