@@ -104,6 +104,10 @@ namespace DravoTec.WinForms.Statistical
 		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
 			m_ambient = ambient;
+			// The chart gives the ambient after Attach: a legend box made before (or during the
+			// first Attach) takes it here.
+			if (m_legendbox != null)
+				m_legendbox.Initialize(this);
 		}
 
 		#endregion
@@ -847,6 +851,9 @@ namespace DravoTec.WinForms.Statistical
 				if (m_legendbox == null)
 				{
 					m_legendbox = new LegendBox(this);
+					// Made after studies were added (the chart's commands came later): shown, as
+					// adding them shows an existing legend box.
+					m_legendbox.Visible = m_studies != null && m_studies.Count > 0;
 					if (m_container != null)
 						m_container.AddBar(m_legendbox, false);
 				}

@@ -125,6 +125,53 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void StudiesAddedBeforeTheToolbarIsShownShowTheLegendBox()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Statistics.Studies.Add(Analysis.Mean);
+				host.Statistics.Studies.Add(Analysis.Median);
+				host.Chart.ToolBar.Visible = true;
+				Interaction.User.Settle();
+				int id = host.Statistics.GetCommandID(StatisticsCommandId.LegendBox);
+				Assert.True(host.Chart.Commands[id].Checked, "the button is pressed");
+				Assert.True(Interaction.User.Window(host.Statistics.LegendBox).Height > 0, "the legend box is shown");
+			}
+		}
+
+		[Fact]
+		public void TheLegendBoxIsShownOnAChartWhoseToolbarWasThereBeforeTheExtension()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Statistics.Chart = null;
+				host.Chart.ToolBar.Visible = true;
+				Statistics statistics = new Statistics();
+				statistics.Chart = host.Chart;
+				statistics.Studies.Add(Analysis.Mean);
+				Interaction.User.Settle();
+				Assert.True(host.Chart.Commands[statistics.GetCommandID(StatisticsCommandId.LegendBox)].Checked, "the button is pressed");
+				Assert.True(Interaction.User.Window(statistics.LegendBox).Height > 0, "the legend box is shown");
+				statistics.Chart = null;
+			}
+		}
+
+		[Fact]
+		public void ALegendBoxHiddenByTheButtonStaysHiddenWhenTheChartIsSaved()
+		{
+			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
+			{
+				host.Statistics.Studies.Add(Analysis.Mean);
+				ToolBar bar = host.Chart.ToolBar;
+				bar.Visible = true;
+				Interaction.User.Settle();
+				Interaction.User.Click(Interaction.User.Window(bar), Interaction.User.Button(bar, (CommandId)host.Statistics.GetCommandID(StatisticsCommandId.LegendBox)));
+				host.Chart.Export(FileFormat.Binary, new System.IO.MemoryStream());
+				Assert.False(host.Statistics.LegendBox.Visible);
+			}
+		}
+
+		[Fact]
 		public void TheMouseOverTheChartReachesOnlyTheActiveGallery()
 		{
 			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
