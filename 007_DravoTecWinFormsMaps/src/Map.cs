@@ -1154,8 +1154,10 @@ namespace DravoTec.WinForms.Maps
                 // A chart opened from a file whose gallery was this map's, held only in its own
                 // entry, has the gallery value None (no command gave it one): the map reads its
                 // regions again (the file holds only the source) and takes the gallery again, as
-                // InitializeCommands does once the commands are restored.
-                if (_chart.Gallery == Gallery.None && _chart.GalleryAttributes != _gallery)
+                // InitializeCommands does once the commands are restored. Held in the list, it has
+                // its command's value, which the XML layout keeps with a built-in type in place of
+                // the gallery object.
+                if ((_chart.Gallery == Gallery.None || _chart.Gallery > Gallery.Gantt && _chart.GalleryAttributes.GetType().Assembly == typeof(Chart).Assembly) && _chart.GalleryAttributes != _gallery)
                 {
                     _gallery.MapSource = _gallery.MapSource;
                     _chart.GalleryAttributes = _gallery;

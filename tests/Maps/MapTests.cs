@@ -581,11 +581,14 @@ namespace DravoTec.WinForms.Maps.Tests
 		/// <summary>
 		/// A map only added to the chart's extensions keeps its gallery in its own entry (the
 		/// chart's gallery value is None): the chart's file, XML as binary, opens as that map.
+		/// A map given the chart has its gallery in the list with a gallery value, which the XML
+		/// layout keeps without the gallery object: it opens as that map too.
 		/// </summary>
 		[Theory]
-		[InlineData(FileFormat.Xml)]
-		[InlineData(FileFormat.Binary)]
-		public void AMapAddedToTheExtensionsOpensFromTheChartsFileAsAMap(FileFormat format)
+		[InlineData(FileFormat.Xml, false)]
+		[InlineData(FileFormat.Binary, false)]
+		[InlineData(FileFormat.Xml, true)]
+		public void AMapAddedToTheExtensionsOpensFromTheChartsFileAsAMap(FileFormat format, bool givenTheChart)
 		{
 			MemoryStream file = new MemoryStream();
 			using (MapHost maps = new MapHost())
@@ -595,7 +598,10 @@ namespace DravoTec.WinForms.Maps.Tests
 				{
 					Map map = new Map();
 					map.MapSourceBasePath = maps.Folder;
-					host.Chart.Extensions.Add(map);
+					if (givenTheChart)
+						map.Chart = host.Chart;
+					else
+						host.Chart.Extensions.Add(map);
 					map.MapSource = "nested.svg";
 					map.CurrentGallery = true;
 					host.Chart.Export(format, file);
