@@ -38,6 +38,10 @@ namespace DravoTec.WinForms.Maps
 
 			userChangesInfo = new ChartBinding(this.map.Chart, this);
 			((IExtensionX)annotations).Attach(this.map.Chart);
+			// Read from a file, the gallery has no commands yet, and the chart restores its own
+			// without the extensions': the gallery's are registered in the chart's.
+			if(IsPendingAttach && commands==null && map.Chart.ShouldSerializeCommands())
+				commands = map.Chart.Commands;
 			// Attached again after a detach (the chart detaches its extensions while it saves
 			// itself): the commands the detach removed are registered again.
 			if(firstCommand==0 && commands!=null)

@@ -616,6 +616,32 @@ namespace DravoTec.WinForms.Maps.Tests
 			}
 		}
 
+		/// <summary>
+		/// File > Open of a map chart's file: the chart restores its commands without the
+		/// extensions', and the map's detail buttons are on the toolbar again and work.
+		/// </summary>
+		[Fact]
+		public void TheDetailButtonsAreThereAfterTheMapChartIsOpened()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.LoadNested();
+				host.Chart.ToolBar.Visible = true;
+				User.Settle();
+				MemoryStream file = new MemoryStream();
+				host.Chart.Export(FileFormat.Binary, file);
+				file.Position = 0;
+				host.Chart.Import(FileFormat.Binary, file);
+				User.Settle();
+				Map map = (Map)host.Chart.Extensions.Find(typeof(Map));
+				int more = map.GetMapCommandID(MapCommandId.MoreDetail);
+				ToolBar bar = host.Chart.ToolBar;
+				Assert.Equal(bar.Length - 1, bar.FindCommand(more));
+				User.Click(User.Window(bar), User.Button(bar, (CommandId)more));
+				Assert.Equal(1, map.DetailLevel);
+			}
+		}
+
 		[Fact]
 		public void DataSetAfterTheMapColoursTheRegions()
 		{
