@@ -219,6 +219,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Legend Box properties
 		/// </summary>
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		public LegendBox LegendBox
 		{
 			get
@@ -235,6 +236,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Data grid properties
 		/// </summary>
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		public DataGrid DataGrid
 		{
 			get

@@ -502,6 +502,23 @@ namespace DravoTec.Designer.Tests
 		}
 
 		[Fact]
+		public void TheDataGridAndTheLegendBoxAreWrittenToCodeAndReadBack()
+		{
+			using (DesignedChart d = new DesignedChart())
+			{
+				SmartTagItem dataGrid = d.Host.FindSmartTagItem(d.Chart, "DataGrid");
+				dataGrid.Property.SetValue(dataGrid.List, true);
+				d.Chart.LegendBox.ContentLayout = ContentLayout.Near;
+				using (Form form = ChartCodeWriter.ReadBack(d.Host.WriteCode("Form1"), "DesignedForms.Form1"))
+				{
+					Chart chart = form.Controls.OfType<Chart>().Single();
+					Assert.True(chart.DataGrid.Visible);
+					Assert.Equal(ContentLayout.Near, chart.LegendBox.ContentLayout);
+				}
+			}
+		}
+
+		[Fact]
 		public void TheDesignerWritesTheChartForTheWizardAndReadsItBack()
 		{
 			using (DesignedChart d = new DesignedChart())
