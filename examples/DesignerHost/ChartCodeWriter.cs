@@ -215,11 +215,21 @@ namespace DravoTec.Examples.DesignerHost
 				PropertyInfo indexer = value.GetType().GetProperty("Item", new Type[] { typeof(int) });
 				if (indexer == null)
 					return;
+				bool add = value is ICollection && value.GetType().GetMethod("Add", new Type[] { indexer.PropertyType }) != null;
 				int index = 0;
 				foreach (object item in items)
 				{
 					if (item != null && !item.GetType().IsPrimitive && !(item is string))
-						WriteMembers(m, statements, item, new CodeIndexerExpression(member, new CodePrimitiveExpression(index)), written, depth + 1);
+					{
+						// an item a new object does not hold (a title the wizard added) is added first,
+						// and one of a derived type (TitleDockable) is written through a cast to it
+						Type type = item.GetType();
+						CodeExpression element = new CodeIndexerExpression(member, new CodePrimitiveExpression(index));
+						if (add && type.IsPublic && type.GetConstructor(Type.EmptyTypes) != null)
+							statements.Add(new CodeConditionStatement(new CodeBinaryOperatorExpression(new CodePropertyReferenceExpression(new CodeCastExpression(typeof(ICollection), member), "Count"), CodeBinaryOperatorType.LessThanOrEqual, new CodePrimitiveExpression(index)),
+								new CodeExpressionStatement(new CodeMethodInvokeExpression(member, "Add", new CodeObjectCreateExpression(type)))));
+						WriteMembers(m, statements, item, type == indexer.PropertyType ? element : new CodeCastExpression(type, element), written, depth + 1);
+					}
 					index++;
 				}
 				return;

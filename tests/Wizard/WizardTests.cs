@@ -235,6 +235,17 @@ namespace DravoTec.Wizard.Tests
 		}
 
 		[Fact]
+		public void ATitleSetInTheWizardIsWrittenToCodeAndReadBack()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				RunWizard(d, "LegendTitlesLabels", (wizard, legends) => ((TextBox)DesignedChart.Field(Next(wizard), "m_titleText")).Text = "Sales");
+				using (Form form = ChartCodeWriter.ReadBack(d.Host.WriteCode("Form1"), "DesignedForms.Form1"))
+					Assert.Equal("Sales", form.Controls.OfType<Chart>().Single().Titles[0].Text);
+			}
+		}
+
+		[Fact]
 		public void EditChartPageLetsTheChartBeEditedInPlace()
 		{
 			using (DesignedChart d = new DesignedChart(BinFolder))
