@@ -1647,7 +1647,8 @@ namespace ValnoVo
         [Category("Window")]
         public string Caption
         {
-            get { return m_caption == null ? "ValnoVo" : m_caption; }
+            // Without a caption of its own the gadget shows its current item's (Out-Chart -Caption)
+            get { return m_caption == null ? (m_currBaseInfo != null ? m_currBaseInfo.Caption : "ValnoVo") : m_caption; }
             set
             {
                 m_caption = value;

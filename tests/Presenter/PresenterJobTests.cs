@@ -49,6 +49,7 @@ namespace ValnoVo.PresenterTests
 				Assert.True(form.TopMost);
 				Assert.Equal(new System.Drawing.Point(130, 140), form.Location);
 				Assert.Equal(new System.Drawing.Size(420, 300), info.FormSize);
+				Assert.Equal("Sales", form.Text);
 				// A floating gadget has no frame.
 				Assert.True(info.Floating);
 				Assert.Equal(System.Windows.Forms.FormBorderStyle.None, form.FormBorderStyle);
