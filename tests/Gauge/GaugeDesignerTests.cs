@@ -42,8 +42,8 @@ namespace DravoTec.Designer.Gauge.Tests
 				RadialGauge template = host.Create<RadialGauge>();
 				template.Border.Style = new RadialBorderStyle("SemiCircularBorder07");
 				template.MainScale.Max = 250;
-				WinFormsGaugeControlDesigner designer = (WinFormsGaugeControlDesigner)host.Host.GetDesigner(gauge);
-				designer.Template = template;
+				// as the property grid sets it: the designer's Template property shown on the gauge
+				TypeDescriptor.GetProperties(gauge)["Template"].SetValue(gauge, template);
 				Assert.Equal("SemiCircularBorder07", gauge.Border.Style.Name);
 				Assert.Equal(250, gauge.MainScale.Max);
 			}

@@ -44,6 +44,7 @@ namespace DravoTec.Designer.Gauge
         protected override void PreFilterProperties(IDictionary properties)
         {
             base.PreFilterProperties(properties);
+            properties["Template"] = TypeDescriptor.CreateProperty(typeof(WinFormsGaugeControlDesigner), "Template", typeof(IComponent), new System.Attribute[0]);
         }
     }
 }
