@@ -137,6 +137,27 @@ namespace DravoTec.WinForms.Tests.Interaction
 		}
 
 
+		[Fact]
+		public void ARightClickOnALegendItemOpensTheLegendsMenu()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				host.SetData(new double[] { 10, 20, 40 }, new double[] { 30, 15, 25 });
+				chart.Series[0].Color = Red;
+				User.Settle();
+				Control legend = User.Window(chart.LegendBox);
+				Rectangle key;
+				using (Bitmap keys = User.Screen(legend))
+					key = Pixels.Bounds(keys, Red);
+				using (MenuRecorder menus = new MenuRecorder(chart))
+				{
+					RightClick(legend, new Point(key.X + key.Width / 2, key.Y + key.Height / 2));
+					Assert.NotNull(MenuRecorder.Item(menus.Menu, (int)CommandId.Font));
+				}
+			}
+		}
+
 		/// <summary>
 		/// The item of a command as Windows Forms asks an owner-drawn menu item to paint itself;
 		/// a colour item shows the colour it would change.

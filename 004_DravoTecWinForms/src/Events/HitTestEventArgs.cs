@@ -40,18 +40,12 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// The object under the pointer (toolbar, legend box, axis, title ...), as the hit-test
-		/// element reports it in its context data, or the element itself.
+		/// The object under the pointer (toolbar, legend box, axis, title ...): the hit-test element
+		/// itself, not its context data (a legend item's SeriesPointIndex, which highlighting reads).
 		/// </summary>
 		public object Object
 		{
-			get
-			{
-				if (hitElement == null)
-					return null;
-				object data = hitElement.ContextData;
-				return (data != null) ? data : hitElement;
-			}
+			get { return hitElement; }
 		}
 
 		/// <summary>Series index of the point under the pointer, -1 if no point was hit.</summary>
