@@ -164,6 +164,23 @@ namespace DravoTec.WinForms.Tests.Interaction
 			}
 		}
 
+		/// <summary>A click on the text of a text annotation opens its editor in place; a click away keeps what was typed.</summary>
+		[Fact]
+		public void AClickOnATextAnnotationEditsItInPlace()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Annotations annotations = Attach(host);
+				AnnotationText text = Place(annotations, new AnnotationText("Text"), 60, 60, 100, 40);
+				Control surface = User.Surface(host.Chart);
+				User.Click(surface, new Point(110, 80));
+				Assert.True(text.Active);
+				System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<TextBox>(surface.Controls)).Text = "Sales";
+				User.Click(surface, new Point(20, 200));
+				Assert.Equal("Sales", text.Text);
+			}
+		}
+
 		[Fact]
 		public void AGroupMovesItsMembersTogether()
 		{

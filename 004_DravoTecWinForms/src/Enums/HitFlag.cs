@@ -13,6 +13,8 @@ namespace DravoTec.WinForms
 	/// HitResize is the bottom-right resize that CreateAnnotation gives a shape of its given size.
 	/// MoveAll and InArea are the names the base object's hit test uses for Move and Modify (it
 	/// adds them for the Move and Modify permissions, as the text object adds Move and Modify).
+	/// OverText, the text object's hit on its text, also carries Select and Activate: BeginDrag
+	/// selects the object and opens its editor, or drags it when it was already selected.
 	/// </summary>
 	[Flags]
 	public enum HitFlag
@@ -20,7 +22,7 @@ namespace DravoTec.WinForms
 		NoHit		= 0,
 		None		= NoHit,
 		Hit			= 0x00001,
-		OverText	= 0x00007,
+		OverText	= 0x04027,
 		Move		= 0x00010,
 		MoveAll		= Move,
 		Capture		= 0x00080,
