@@ -1179,8 +1179,8 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Widens the axis to a new value when the axis scales itself; returns true when the
-		/// scale changed.
+		/// Widens the axis to a new value when the axis scales itself, and has the scale measured
+		/// again (AdjustScale asks for no measure); returns true when the scale changed.
 		/// </summary>
 		bool IDataAmbient.FitNewValue(Axis axis, int series, int point, double value)
 		{
@@ -1189,6 +1189,7 @@ namespace DravoTec.WinForms
 			if (!axis.ExpandRange(value))
 				return false;
 			axis.AdjustScale();
+			InvalidateChart(RepaintFlags.Scale);
 			return true;
 		}
 

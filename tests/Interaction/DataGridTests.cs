@@ -75,5 +75,54 @@ namespace DravoTec.WinForms.Tests.Interaction
 				Assert.Null(Editor(chart.DataGrid));
 			}
 		}
+
+		[Fact]
+		public void AValueTypedAboveTheScaleRedrawsTheChartOnTheNewScale()
+		{
+			// As a program sets up its chart: data, point labels and editable grid before the form
+			// is shown (no later layout then measures the scale again by chance).
+			LicensedChart.Enter();
+			Cursor.Position = Point.Empty;
+			Form form = new Form();
+			form.ClientSize = new Size(640, 480);
+			Chart chart = new Chart();
+			chart.Dock = DockStyle.Fill;
+			chart.Data.Series = 2;
+			chart.Data.Points = 4;
+			double[] values = { 12, 19, 15, 24, 8, 11, 17, 13 };
+			for (int i = 0; i < values.Length; i++)
+			{
+				chart.Data[i / 4, i % 4] = values[i];
+				chart.Data.Labels[i % 4] = "Q" + (i % 4 + 1);
+			}
+			chart.DataGrid.Visible = true;
+			chart.DataGrid.ReadOnly = false;
+			form.Controls.Add(chart);
+			try
+			{
+				form.Show();
+				User.Settle();
+				Control window = User.Window(chart.DataGrid);
+				Point cell = Cell(chart.DataGrid, 0, 0);
+				User.Mouse(window, "OnMouseDown", MouseButtons.Left, cell, 2);
+				User.Mouse(window, "OnMouseUp", MouseButtons.Left, cell, 2);
+				User.Settle();
+				TextBox editor = Editor(chart.DataGrid);
+				editor.Text = "30";
+				User.Key(editor, Keys.Return);
+				Assert.Equal(30, chart.AxisY.Max);
+				// The plot is drawn on the widened scale: the point typed is inside it.
+				Point typed = chart.MarkerToPixel(0, 0);
+				Bitmap screen = User.Screen(User.Surface(chart));
+				Assert.True(Pixels.Count(screen, chart.Series[0].Color, new Rectangle(typed.X - 4, typed.Y - 4, 9, 9), 40) > 0);
+			}
+			finally
+			{
+				form.Close();
+				form.Dispose();
+				Application.DoEvents();
+				LicensedChart.Leave();
+			}
+		}
 	}
 }
