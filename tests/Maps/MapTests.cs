@@ -194,10 +194,12 @@ namespace DravoTec.WinForms.Maps.Tests
 
 		/// <summary>
 		/// A right click on a region opens the map's menu as the chart shows it: Windows Forms asks
-		/// each owner-drawn item to paint itself, and the Color item shows the region's colour.
+		/// each owner-drawn item to paint itself, and the Color item shows the region's colour. A
+		/// colour chosen there colours the region, as it colours a bar: the point's command reaches
+		/// the chart's element of the region's point.
 		/// </summary>
 		[Fact]
-		public void ARightClickOnARegionOpensTheMapsMenu()
+		public void ARightClickOnARegionOpensTheMapsMenuAndItsColourColoursTheRegion()
 		{
 			using (MapHost host = new MapHost())
 			{
@@ -222,30 +224,7 @@ namespace DravoTec.WinForms.Maps.Tests
 							if (item == color)
 								Assert.True(Pixels.Count(canvas, MapHost.Series0) > 20, "the region's colour");
 						}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Color in a region's menu colours the region, as it colours a bar: the point's command
-		/// reaches the chart's element of the region's point.
-		/// </summary>
-		[Fact]
-		public void TheColourChosenInARegionsMenuColoursTheRegion()
-		{
-			using (MapHost host = new MapHost())
-			{
-				host.LoadNested();
-				Control surface = User.Surface(host.Chart);
-				Rectangle west;
-				using (Bitmap screen = User.Screen(surface))
-					west = Pixels.Columns(screen, MapHost.Series0)[0];
-				using (MenuRecorder menus = new MenuRecorder(host.Chart))
-				{
-					Point p = new Point(west.X + west.Width / 2, west.Y + west.Height / 4);
-					User.Mouse(surface, "OnMouseDown", MouseButtons.Right, p);
-					User.Mouse(surface, "OnMouseUp", MouseButtons.Right, p);
-					MenuRecorder.Item(menus.Menu, (int)CommandId.Color).MenuItems[3].PerformClick();
+					color.MenuItems[3].PerformClick();
 				}
 				Color chosen = ((DravoTec.WinForms.Internal.IAmbient)host.Chart).GetPaletteColor(3);
 				using (Bitmap screen = User.Screen(surface))

@@ -99,7 +99,7 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
-		public void TheToolbarButtonIsThereAfterTheChartIsSavedAndOpened()
+		public void TheLegendButtonIsThereOnAFreshChartAndAfterTheChartIsSavedAndOpened()
 		{
 			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
 			{
@@ -107,6 +107,9 @@ namespace DravoTec.WinForms.Tests.Statistical
 				host.Statistics.Studies.Add(Analysis.Median);
 				host.Chart.ToolBar.Visible = true;
 				Interaction.User.Settle();
+				// Studies added before the toolbar was shown: the button is pressed, the legend box shown.
+				Assert.True(host.Chart.Commands[host.Statistics.GetCommandID(StatisticsCommandId.LegendBox)].Checked, "the button is pressed");
+				Assert.True(Interaction.User.Window(host.Statistics.LegendBox).Height > 0, "the legend box is shown");
 				// What File -> Save As and File -> Open do; the chart detaches its extensions
 				// while it writes and reads itself.
 				System.IO.MemoryStream file = new System.IO.MemoryStream();
@@ -121,21 +124,9 @@ namespace DravoTec.WinForms.Tests.Statistical
 				Assert.True(host.Chart.Commands[id].Enabled, "two studies");
 				Interaction.User.Click(Interaction.User.Window(bar), Interaction.User.Button(bar, (CommandId)id));
 				Assert.False(loaded.LegendBox.Visible, "hidden by the button");
-			}
-		}
-
-		[Fact]
-		public void StudiesAddedBeforeTheToolbarIsShownShowTheLegendBox()
-		{
-			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
-			{
-				host.Statistics.Studies.Add(Analysis.Mean);
-				host.Statistics.Studies.Add(Analysis.Median);
-				host.Chart.ToolBar.Visible = true;
-				Interaction.User.Settle();
-				int id = host.Statistics.GetCommandID(StatisticsCommandId.LegendBox);
-				Assert.True(host.Chart.Commands[id].Checked, "the button is pressed");
-				Assert.True(Interaction.User.Window(host.Statistics.LegendBox).Height > 0, "the legend box is shown");
+				// Hidden by the button, it stays hidden when the chart is saved again.
+				host.Chart.Export(FileFormat.Binary, new System.IO.MemoryStream());
+				Assert.False(loaded.LegendBox.Visible, "hidden after the save");
 			}
 		}
 
@@ -153,21 +144,6 @@ namespace DravoTec.WinForms.Tests.Statistical
 				Assert.True(host.Chart.Commands[statistics.GetCommandID(StatisticsCommandId.LegendBox)].Checked, "the button is pressed");
 				Assert.True(Interaction.User.Window(statistics.LegendBox).Height > 0, "the legend box is shown");
 				statistics.Chart = null;
-			}
-		}
-
-		[Fact]
-		public void ALegendBoxHiddenByTheButtonStaysHiddenWhenTheChartIsSaved()
-		{
-			using (StatisticsHost host = new StatisticsHost(new double[] { 2, 4, 4, 4, 5, 5, 7, 9 }))
-			{
-				host.Statistics.Studies.Add(Analysis.Mean);
-				ToolBar bar = host.Chart.ToolBar;
-				bar.Visible = true;
-				Interaction.User.Settle();
-				Interaction.User.Click(Interaction.User.Window(bar), Interaction.User.Button(bar, (CommandId)host.Statistics.GetCommandID(StatisticsCommandId.LegendBox)));
-				host.Chart.Export(FileFormat.Binary, new System.IO.MemoryStream());
-				Assert.False(host.Statistics.LegendBox.Visible);
 			}
 		}
 
