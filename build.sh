@@ -9,6 +9,13 @@ export MONO_IOMAP=all
 dotnet build DravoTec.slnx -nologo -v quiet -clp:ErrorsOnly
 if [ "${1:-}" = "test" ]; then
   rm -f bin/test-results-*.xml
+  # The tests and the programs they start get a home of their own for the run: Mono's registry
+  # (the machine's hive where MONO_REGISTRY_PATH points, the user's under HOME) and the user's
+  # folders, so that the machine's are left as they were.
+  home=$(mktemp -d)
+  trap 'rm -rf "$home"' EXIT
+  export HOME=$home MONO_REGISTRY_PATH=$home/registry
+  unset XDG_CONFIG_HOME XDG_DATA_HOME
   status=0
   for dir in tests/*/; do
     area=$(basename "$dir")
