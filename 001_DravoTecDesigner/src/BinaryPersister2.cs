@@ -462,7 +462,7 @@ namespace DravoTec.Designer
 			}
 			else
 			{
-				elementType = null;
+				elementType = typeof(object);
 				elementTypeCode = TypeCode.Object;
 			}
 
