@@ -255,9 +255,10 @@ namespace DravoTec.Designer
 
     public static IComponent[] Launch(ITypeResolutionService typeResolution, IContainer container, Type componentType, bool newChart)
     {
-      ExtensionManager extensionManager = new ExtensionManager();
-
-      return extensionManager.LaunchDialog(typeResolution, container, componentType, newChart);
+      using (ExtensionManager extensionManager = new ExtensionManager())
+      {
+        return extensionManager.LaunchDialog(typeResolution, container, componentType, newChart);
+      }
     }
 
     private IComponent[] LaunchDialog(ITypeResolutionService typeResolution, IContainer container, Type componentType, bool newChart)
@@ -318,7 +319,17 @@ namespace DravoTec.Designer
       // Both the OK and the Cancel link close the dialog. Only OK (DialogResult.OK) goes on to
       // create components and save choices.
       if (ShowDialog() != DialogResult.OK)
+      {
+        m_imageNew.Dispose();
+
+        foreach (ExtensionEntry item in m_extensionList.Items)
+        {
+          if (item.Icon != null)
+            item.Icon.Dispose();
+        }
+
         return null;
+      }
 
       m_imageNew.Dispose();
       int newCount = m_extensionList.Items.Count;
@@ -599,7 +610,9 @@ namespace DravoTec.Designer
       {
         Stream fileStream = new MemoryStream(icon, false);
         // The stream is closed right after the Bitmap is built.
-        Bitmap bitmap = new Bitmap(fileStream);
+        Bitmap source = new Bitmap(fileStream);
+        Bitmap bitmap = new Bitmap(source);
+        source.Dispose();
         fileStream.Close();
 
         return bitmap;
@@ -683,8 +696,11 @@ namespace DravoTec.Designer
         count++;
       }
 
-      m_extensionList.SelectedIndex = selection;
-      this.OnSelectionChanged(this, EventArgs.Empty);
+      if (m_extensionList.Items.Count > 0)
+      {
+        m_extensionList.SelectedIndex = selection;
+        this.OnSelectionChanged(this, EventArgs.Empty);
+      }
 
       if (m_doNewInfoRequest)
       {

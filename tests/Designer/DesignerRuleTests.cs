@@ -128,6 +128,23 @@ namespace DravoTec.Designer.Tests
 			Assert.Empty(seen);
 		}
 
+		[Fact]
+		public void TheExtensionDialogOpensWhenNoExtensionIsForThisPlatform()
+		{
+			string root = Setup.ProductKey + @"\Extensions";
+			Registry.LocalMachine.DeleteSubKeyTree(root, false);
+			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(root))
+			{
+				key.SetValue("CheckForNew", "False");
+				using (RegistryKey k = key.CreateSubKey("WebOnly"))
+					k.SetValue("Platform", "WebForms");
+			}
+			IComponent[] added = new IComponent[0];
+			List<SeenWindow> seen = Modal.Run(() => added = ExtensionManager.Launch(new TypeResolutionService(), null, typeof(Chart), false));
+			Assert.Null(added);
+			Assert.Equal(new[] { "ExtensionManager" }, seen.Select(w => w.TypeName));
+		}
+
 		// ---- names and types ----
 
 		[Fact]
