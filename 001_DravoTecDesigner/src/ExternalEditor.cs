@@ -100,8 +100,14 @@ namespace DravoTec.Designer {
 				// drop-down.
 				editor.Init(context, service, value);
 				control.Visible = true;
-				service.DropDownControl(control);
-				object currentValue = editor.GetCurrentValue(context, provider, value);
+				object currentValue;
+				try {
+					service.DropDownControl(control);
+					currentValue = editor.GetCurrentValue(context, provider, value);
+				}
+				finally {
+					control.Dispose();
+				}
 				// A child editor returns null when the selection did not change (Gallery, Border,
 				// Background): the old value is kept.
 				if (currentValue == null)
