@@ -12,7 +12,7 @@ namespace DravoTec.Designer {
     private Assembly baseAssembly;
     private Assembly currentAssembly;
     private string baseName;
-    private Stack assemblies;
+    private Stack assemblies = new Stack();
     PersFlags flags;
     int fileContents;
     int fileVersion;
@@ -206,6 +206,7 @@ namespace DravoTec.Designer {
           val.Dispose();
         }
         val = Image.FromFile( s );
+        return true;
       }
       return false;
     }
@@ -224,6 +225,7 @@ namespace DravoTec.Designer {
       if( val != null ) {
         name = val.Name;
         bold = val.Bold;
+        italic = val.Italic;
         underline = val.Underline;
         strikeout = val.Strikeout;
         size = val.Size;

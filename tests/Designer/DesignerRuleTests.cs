@@ -288,6 +288,29 @@ namespace DravoTec.Designer.Tests
 			Assert.Equal("bin", ProductInfo.GetSubdirectory("bin"));
 		}
 
+		[Fact]
+		public void TheRegistryReaderLoadsAnObjectNamedByTypeAndAssembly()
+		{
+			string path = @"Software\DravoTecDesignerTests\Object" + Guid.NewGuid().ToString("N");
+			using (RegistryKey root = Registry.LocalMachine.CreateSubKey(path))
+			using (RegistryKey k = root.CreateSubKey("Background"))
+			{
+				k.SetValue("type", typeof(DravoTec.WinForms.Adornments.SolidBackground).FullName);
+				k.SetValue("assembly", typeof(Chart).Assembly.FullName);
+			}
+			try
+			{
+				IPersistBase reader = new RegistryPersistReader(Registry.LocalMachine, path);
+				Assert.True(reader.Start(null, null, PersFlags.User));
+				Assert.IsType<DravoTec.WinForms.Adornments.SolidBackground>(reader.Serialize("Background", null, null, ObjFlags.None));
+				reader.Dispose();
+			}
+			finally
+			{
+				Registry.LocalMachine.DeleteSubKeyTree(path, false);
+			}
+		}
+
 		// ---- gallery serializer ----
 
 		[Fact]
