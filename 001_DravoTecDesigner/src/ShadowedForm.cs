@@ -88,16 +88,16 @@ namespace DravoTec.Designer
 					uint xy = (uint)m.LParam.ToInt32();
 					// Screen coordinates are packed as two 16-bit halves; a caption font of height
 					// 13 gives a drag handle 17 pixels tall unless MovingHandleHeight is set.
-					int x = (int)(xy & 0xFFFF), y = (int)((xy >> 16) & 0xFFFF);
+					int x = (short)(xy & 0xFFFF), y = (short)((xy >> 16) & 0xFFFF);
 					Point pt = PointToClient(new Point(x, y));
 					// Points above the handle report a caption hit so Windows moves the window on
-					// drag; all else reports border, so the frame never starts a resize.
+					// drag; client points report client, and all else reports border, so the frame never starts a resize.
 					if (this._Moveable && pt.Y < handleHeight) 
 					{
 						m.Result = (IntPtr)2; //HTCAPTION
 						return;
 					}
-					m.Result = (IntPtr)18; //HTBORDER
+					m.Result = (IntPtr)(this.ClientRectangle.Contains(pt) ? HTCLIENT : 18); //HTBORDER
 					break;
 				}
 				case 0x85: //WM_NCPAINT
@@ -123,6 +123,8 @@ namespace DravoTec.Designer
 						fmt.LineAlignment = StringAlignment.Center;
 						bmgr.DrawString(Text, this.CaptionFont, Brushes.Black, bounds, fmt);
 						gr.DrawImageUnscaled(bmp, 0, 0);
+						bmgr.Dispose();
+						fmt.Dispose();
 						bmp.Dispose();
 						// Frames the caption strip so the line under it matches the outer border.
 						gr.DrawRectangle(DarkPen, 0, 0, entireSurface.Width, CaptionHeight + 1);
@@ -151,6 +153,7 @@ namespace DravoTec.Designer
 					}
 					// cleanup
 					DarkPen.Dispose();
+					gr.Dispose();
 					NativeMethods.ReleaseDC(m.HWnd, hDC);
 					m.Result = (IntPtr)0;
 					break;
