@@ -329,9 +329,9 @@ namespace DravoTec.Designer
 			}
 			catch (System.Exception e)
 			{
-				// This assumes a wizard was created earlier; failures before EnsureWizard leave it
-				// null here.
-				wizard.CloseComponentPreview();
+				// A wizard may not exist here, because failures before EnsureWizard leave it null.
+				if (wizard != null)
+					wizard.CloseComponentPreview();
 				dsgn.ReportError(e);
 			}
 			return false;
@@ -402,12 +402,14 @@ namespace DravoTec.Designer
 
 		internal void ReloadWizardPage()
 		{
-			wizard.ReloadCurrentPage();
+			if (wizard != null)
+				wizard.ReloadCurrentPage();
 		}
 
 		internal void ShowDefaultWizard()
 		{
-			PlaceWizard(Rectangle.Empty, false);
+			if (wizard != null)
+				PlaceWizard(Rectangle.Empty, false);
 		}
 
 		private IWin32Window PlaceWizard(Rectangle rect, bool isWinForms)
