@@ -138,14 +138,14 @@ internal partial class AboutBox : FormBase
 
     private void _tile(object sender, PaintEventArgs e)
     {
-        for (int x = 0; x < panelMain.ClientSize.Width; x += verticalRepeater.Width)
+        for (int x = 0; x < panelMain.ClientSize.Width; x += tileImage.Width)
         {
-            // Both loops step by verticalRepeater's size, so tiles cover panelMain edge to edge; a
+            // Both loops step by tileImage's size, so tiles cover panelMain edge to edge; a
             // zero-size image would never advance the loop.
-            for (int y = 0; y < panelMain.ClientSize.Height; y += verticalRepeater.Height)
+            for (int y = 0; y < panelMain.ClientSize.Height; y += tileImage.Height)
             {
-                e.Graphics.DrawImage(verticalRepeater,
-                    new RectangleF(new PointF(x, y), verticalRepeater.Size));
+                e.Graphics.DrawImage(tileImage,
+                    new RectangleF(new PointF(x, y), tileImage.Size));
             }
         }
     }
