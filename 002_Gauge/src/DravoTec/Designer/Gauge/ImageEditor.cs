@@ -62,8 +62,8 @@ namespace DravoTec.Designer.Gauge
                         // listed throws with the form's error message.
                         if (coreService.IsDesignTime && !coreService.IsReportingServices)
                         {
-                            ImageEditorDialog form = new ImageEditorDialog(frm);
-                            edSvc.ShowDialog(form);
+                            using (ImageEditorDialog form = new ImageEditorDialog(frm))
+                                edSvc.ShowDialog(form);
                         }
                         else
                         {
