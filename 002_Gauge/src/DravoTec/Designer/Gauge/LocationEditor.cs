@@ -112,11 +112,11 @@ namespace DravoTec.Designer.Gauge
         public override void PaintValue(PaintValueEventArgs e)
         {
             int bitmap;
-            // Numeric values get glyph 4, DateTime gets 5, and anything else gets 3. A null value
-            // throws here.
-            if ( GaugeDesignerHelpers.IsNumericType(e.Value.GetType()) )
+            // Numeric values get glyph 4, DateTime gets 5, and anything else, including a null
+            // value, gets 3.
+            if ( e.Value != null && GaugeDesignerHelpers.IsNumericType(e.Value.GetType()) )
                 bitmap=4;
-            else if ( e.Value.GetType() == typeof(DateTime) )
+            else if ( e.Value is DateTime )
                 bitmap=5;
             else
                 bitmap=3;
