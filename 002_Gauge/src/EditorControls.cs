@@ -174,6 +174,7 @@ using DravoTec.Designer.Gauge;
 			{
 				//Hide Scrollabr
 				this.vScrollBar.Visible = false;
+				this.vScrollBar.Maximum = this.vScrollBar.Minimum;
 			}
 
 			//Add Handler to Mouse Wheel
