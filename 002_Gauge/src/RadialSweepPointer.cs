@@ -54,8 +54,11 @@ internal class RadialSweepPointer : SliderCustomizer
         if ((anEnd < 45.0f) && (currentEnd > 315.0f))
         {
             this.direction *= -1;
-            this.sweepAngle -= 360.0f;
-            this.sweepAngle = GaugeDesignerHelpers.WrapDegrees(this.sweepAngle);
+            if (this.direction < 0)
+            {
+                this.sweepAngle -= 360.0f;
+                this.sweepAngle = GaugeDesignerHelpers.WrapDegrees(this.sweepAngle);
+            }
         }
         // A negative direction turns the sweep into its counterclockwise equivalent, for example
         // 90 becomes -270 before wrapping.
