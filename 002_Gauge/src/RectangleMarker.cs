@@ -27,9 +27,9 @@ internal class RectangleMarker : MarkerCustomizer
     public override void SetValue(object value, GaugeRenderer p)
     {
         SizeF ef = (SizeF) value;
-        // Both half sizes are offset from UserCenter.X.
+        // Each half size is offset from the matching UserCenter coordinate.
         float num = p.GetRenderingService().UserCenter.X + p.GetRenderingService().ToSystemWidth(ef.Width / 2f);
-        float num2 = p.GetRenderingService().UserCenter.X + p.GetRenderingService().ToSystemHeight(ef.Height / 2f);
+        float num2 = p.GetRenderingService().UserCenter.Y + p.GetRenderingService().ToSystemHeight(ef.Height / 2f);
         this.SetPosition(new PointF(num, num2));
     }
 
