@@ -44,7 +44,7 @@ internal class StartAngleScale : SliderCustomizer
         while (true)
         {
             allowableStartAngle -= 10.0f;
-            if (allowableStartAngle < (service.AllowableStartAngle + service.AllowableSweepAngle))
+            if (allowableStartAngle <= (service.AllowableStartAngle + service.AllowableSweepAngle))
             {
                 values.Add(GaugeDesignerHelpers.NormalizeAngleSingle(service.AllowableStartAngle + service.AllowableSweepAngle));
                 return (float[]) values.ToArray(typeof(float));
