@@ -756,8 +756,9 @@ namespace DravoTec.Designer.Maps
 			// AutoEllipsis may cut the label, so a tooltip shows the full path; the text box
 			// receives the value that Next stores.
 			m_lblHelpMeFilePath.Text = path;
-			ToolTip toolTip = new ToolTip();
-			toolTip.SetToolTip(m_lblHelpMeFilePath, m_lblHelpMeFilePath.Text);
+			if (m_toolTip == null)
+				m_toolTip = new ToolTip();
+			m_toolTip.SetToolTip(m_lblHelpMeFilePath, m_lblHelpMeFilePath.Text);
 			m_txtFilePath.Text = path;
 		}
 
@@ -768,7 +769,7 @@ namespace DravoTec.Designer.Maps
 		void OnSaveFileOk(object sender, CancelEventArgs e)
 		{
 			SaveFileDialog dialog = (SaveFileDialog)sender;
-			if (dialog.FileName.Contains(m_projectPath))
+			if (dialog.FileName.StartsWith(m_projectPath, StringComparison.OrdinalIgnoreCase))
 				return;
 
 			ErrorPopup popup = new ErrorPopup();
@@ -795,6 +796,7 @@ namespace DravoTec.Designer.Maps
 			popup.Font = this.Font;
 			popup.Message = "The file must be in the Project Directory";
 			popup.ShowDialog(this);
+			popup.Dispose();
 			e.Cancel = true;
 		}
 
@@ -880,6 +882,10 @@ namespace DravoTec.Designer.Maps
 		/// Template XML taken from the map on the first create-mode Browse click.
 		/// </summary>
 		private XmlDocument m_dummyLabelLinkFile;
+		/// <summary>
+		/// Shows the full path of the help-me label; created on the first Browse click.
+		/// </summary>
+		private ToolTip m_toolTip;
         /// <summary>
         /// Set on the first Browse click, then used as the dialogs' initial directory and as the
         /// base for relative paths.
