@@ -55,7 +55,7 @@ namespace DravoTec.WinForms
 			if ( calc && Ambient.ScaleInfo.m_nNumMark != Ambient.ScaleInfo.m_pointCount )
 			{
 				count = Ambient.ScaleInfo.m_nNumMark;
-				for ( int i = 0; i <= Ambient.ScaleInfo.m_nNumMark; i ++ )
+				for ( int i = 0; i < Ambient.ScaleInfo.m_nNumMark; i ++ )
 					if ( this.labelItems[ scrollBarPosition + i ].Length == 0 )
 						count --;
 				return count ;
