@@ -106,17 +106,21 @@ namespace DravoTec.WinForms
                 return;
 
             // Each kind from TwoLevels to Vertical2 is tried in enum order. A kind becomes best
-            // when its step is smaller than the step from the kind tried just before it.
+            // when its step is smaller than the smallest step found so far.
             AxisKind bestKind = AxisKind.Horizontal2;
+            double bestStep = Math.Abs(step);
             for (AxisKind kind = AxisKind.TwoLevels; kind <= AxisKind.Vertical2; kind++)
             {
-                double lastStep = Math.Abs(step);
                 ApplyLabelOrientation(kind);
                 ComputeLabelStep(scaleInfo, range, xyMarginSize, sz, hasLabels);
-                if (Math.Abs(step) < lastStep)
+                if (Math.Abs(step) < bestStep)
+                {
+                    bestStep = Math.Abs(step);
                     bestKind = kind;
+                }
             }
             ApplyLabelOrientation(bestKind);
+            ComputeLabelStep(scaleInfo, range, xyMarginSize, sz, hasLabels);
 
             if (axisStyles != lastStyles || labelAngle != lastAngle)
                 Repaint(repaintFlags);
@@ -360,7 +364,7 @@ namespace DravoTec.WinForms
             if (IsYAxis)
                 value = (xyPixel - scaleInfo.m_minYPix - scaleInfo.m_ySign * startPadding) / (pixelOffset * scaleInfo.m_ySign) + visibleMin;
             else
-                value = (xyPixel - scaleInfo.m_minXPix + scaleInfo.m_ySign * startPadding) / (pixelOffset * scaleInfo.m_xSign) + visibleMin;
+                value = (xyPixel - scaleInfo.m_minXPix - scaleInfo.m_xSign * startPadding) / (pixelOffset * scaleInfo.m_xSign) + visibleMin;
             return FromScale(value);
         }
 
