@@ -356,7 +356,7 @@ namespace DravoTec.WinForms
 			// The axis is hidden by the Hide style, or when either bound still holds the extreme
 			// value compared here.
 			if (((axisStyles & AxisStyles.Hide) != 0) 
-				|| (logicalMin == double.MaxValue) || (currentValue == -1.79769313486231E+308))
+				|| (logicalMin == double.MaxValue) || (currentValue == double.MinValue))
 			{
 				return false;
 			}
