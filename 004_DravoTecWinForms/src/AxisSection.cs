@@ -201,7 +201,7 @@ namespace DravoTec.WinForms {
         		return;
             }
 
-			Object oldObject = null;
+			Object oldObject = gr.m_gx.CurrentObject;
 
             gr.m_gx.CurrentObject = this;
             // The drawing axis becomes the parent, so menus and strings go through the axis the
@@ -220,7 +220,7 @@ namespace DravoTec.WinForms {
 			gr.FillAxisRange(backBrush, color, this.from, this.to, axis);
 
             backBrush.Dispose();
-            // CurrentObject is set back to null, not to the value it held before drawing.
+            // CurrentObject is set back to the value it held before drawing.
             gr.m_gx.CurrentObject = oldObject;
 		}
 
