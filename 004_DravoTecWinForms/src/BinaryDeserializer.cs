@@ -92,7 +92,14 @@ namespace DravoTec.WinForms
             if (length != 0)
             {
                 byte[] buffer = new byte[length];
-                this.reader.Read(buffer, 0, length);
+                int read = 0;
+                while (read < length)
+                {
+                    int count = this.reader.Read(buffer, read, length - read);
+                    if (count == 0)
+                        break;
+                    read += count;
+                }
                 MemoryStream stream = new MemoryStream(buffer);
                 value = Image.FromStream(stream);
             }
