@@ -29,11 +29,12 @@ namespace DravoTec.WinForms {
 			borderWidth= -1;
 		}
         /// <summary>
-        /// Only the ambient is stored here, so the other fields keep their type defaults: font
-        /// style is Regular and border width is 0.
+        /// The ambient is stored and font style starts at -1 ("not set"); the other fields keep
+        /// their type defaults, so border width is 0.
         /// </summary>
         public CellAttributes(IAmbient ambient) {
             this.ambient= ambient;
+            fontStyle= (FontStyle)(-1);
 		}
 		#endregion
 
@@ -55,7 +56,7 @@ namespace DravoTec.WinForms {
 			persist.Serialize("BorderColor", ref borderColor);
 			persist.Serialize("BorderWidth", ref borderWidth, -1);
 
-			fontStyle= (FontStyle)persist.Serialize("FontStyle", fontStyle, FontStyle- 1);
+			fontStyle= (FontStyle)persist.Serialize("FontStyle", fontStyle, (FontStyle)(-1));
 		}
 		#endregion
 

@@ -1568,7 +1568,7 @@ namespace DravoTec.WinForms {
 			if (attributes.TextColor != Color.Empty)
 				textColor = attributes.TextColor;
 
-			if (attributes.FontStyle != FontStyle.Regular)
+			if (attributes.FontStyle != FontStyle.Regular && attributes.FontStyle != (FontStyle)(-1))
 				font = new Font(font, attributes.FontStyle);
 
 			return true;
