@@ -89,6 +89,7 @@ namespace DravoTec.WinForms {
         /// Passes the new ambient on to every stored entry.
         /// </summary>
         void IRequiresAmbient.SetAmbient(IAmbient ambient) {
+			this.ambient= ambient;
 			foreach(DictionaryEntry de in attrsTable) {
 				((IRequiresAmbient)de.Value).SetAmbient(ambient);
 			}
