@@ -181,6 +181,7 @@ namespace DravoTec.WinForms
                         iniIndex = 0;
                         legendIndex = 0;
                         valuesLegendIndex = 0;
+                        seriesTotal = Hidden;
                     }
 
                     string labelText = null;
@@ -222,10 +223,9 @@ namespace DravoTec.WinForms
                             break;
                         case 'P':
                         case 'T':
-                            // The totals start as Hidden and are computed at most once per call.
-                            // This cache is not reset when a digit switches the series, so the
-                            // cached series total stays that of the first series that asked for
-                            // it.
+                            // The totals start as Hidden and are computed when first needed.
+                            // The series total is reset when a digit switches the series, while
+                            // the point total does not depend on the series and is kept.
                             if (DataValues.IsHiddenValue(pointTotal))
                             {
                                 pointTotal = data.GetPointTotal(pointIndex, out pointMin, out pointMax);
