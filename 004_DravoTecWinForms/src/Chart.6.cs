@@ -435,7 +435,7 @@ namespace DravoTec.WinForms
                 MemoryStream s = new MemoryStream();
                 this.Export(FileFormat.BinaryTemplate, s);
                 s.Flush();
-                byte[] buffer = s.GetBuffer();
+                byte[] buffer = s.ToArray();
 
                 // The template travels as a Base64 string so it can be data bound or stored as
                 // text.
