@@ -155,7 +155,7 @@ namespace DravoTec.WinForms
 
 		internal static void InitializeResources()
 		{
-			if (resourceManager != null)
+			if (resourceManager != null && defaultPalette != null)
 				return;
 			lock (eventKey)
 			{
@@ -576,7 +576,7 @@ namespace DravoTec.WinForms
 
 			SeriesAttributes attributes = globalAttributes;
 			if (seriesAttributes != null)
-				attributes = seriesAttributes.ItemAt(nIndex);
+				attributes = seriesAttributes.ItemAt(nIndex) ?? globalAttributes;
 
 			// For stacked series, the parent is the first index of its block; for example
 			// nParentMax 3 and nIndex 7 give 7 / 3 = 2, so parent index 6.
