@@ -185,10 +185,9 @@ namespace DravoTec.WinForms
 												break;
 				case AttributeCode.AlternateColor :	alternateColor = (Color)thisValue;
 												break;
-				// The value must be boxed as a short; unboxing a boxed HatchStyle or int here
-				// throws InvalidCastException, although GetAttribute returns the HatchStyle
-				// itself.
-				case AttributeCode.Pattern :	pattern = (HatchStyle)(short)thisValue;
+				// The value may be boxed as a short or as the HatchStyle that GetAttribute
+				// returns.
+				case AttributeCode.Pattern :	pattern = (HatchStyle)Convert.ToInt32(thisValue, System.Globalization.CultureInfo.InvariantCulture);
 												break;
 				case AttributeCode.Link :		link = (Link)thisValue;
 												break;
