@@ -96,12 +96,7 @@ namespace DravoTec.WinForms
 			if (((m_dwTypeProp & GalleryProp.Axis) != 0) && m_chart.ShouldSerializePanes())
 				panes = m_chart.Panes;
 
-			if (panes != null)
-				m_paneInfo = new PaneScaleInfo[panes.Count];
-			else
-				m_paneInfo = null;
-
-			bool disposeGx;
+			bool disposeGx = false;
 			SeriesPainter state;
 			// Each pass builds a fresh painter. The loop repeats only while the gallery's
 			// ScaleResize returns true, and it stops early once the plot area has no width or
@@ -115,7 +110,11 @@ namespace DravoTec.WinForms
 
 				m_rcControl = new RECT(rect.Left, rect.Top, rect.Right, rect.Bottom);
 
-				disposeGx = false;
+				if (panes != null)
+					m_paneInfo = new PaneScaleInfo[panes.Count];
+				else
+					m_paneInfo = null;
+
 				m_nNumMark = m_pointCount;
 				m_visibleSeriesCount = m_seriesCount;
 
