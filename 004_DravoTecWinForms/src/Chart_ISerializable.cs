@@ -179,6 +179,8 @@ namespace DravoTec.WinForms
 				// read.
 				if (serializedFileVersion > 6)
 				{
+					frame.IgnoreLayout = frame.IgnoreLayout - 1;
+					AttachSizeHandler();
 					throw new FormatException(GetMaskText("InvalidFileVersion"));
 				}
 				// updateDepth is written under the "CodePage" key; the key name must stay as it is
