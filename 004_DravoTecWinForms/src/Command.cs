@@ -97,7 +97,7 @@ internal sealed class CommandMenuItem : MenuItem
 			int index = xpose ? row * height + col : num;
 			// Reads the sub-command list at a computed index; a slot the list doesn't cover, or
 			// index equal to count, is meant to become a disabled blank item.
-			int next = (index <= count ? sc[index] : -1);
+			int next = (index < count ? sc[index] : -1);
 			Command c = null;
 			int id;
 			// Virtual lists and blank slots pass the raw value on as the item's index; other
@@ -405,6 +405,7 @@ internal sealed class CommandDropDown : Control
 	void OnMenuCommand(object A_0, CommandsEventArgs A_1)
 	{
 		selectedId = A_1.nID;
+		dropped = false;
 		Refresh();
 		RaiseSelectionChanged(EventArgs.Empty);
 	}
