@@ -607,7 +607,7 @@ namespace DravoTec.WinForms
 							// Child ids are mapped back to indices; the first checked child found
 							// is unchecked and recorded as the previous selection.
 							int childIndex = findIndex(childID);
-							ICommand child = commands[childIndex];
+							ICommand child = GetCommandAt(childIndex);
 							if ((child.State & CommandStates.Checked) != 0)
 							{
 								old_sel = childIndex;
@@ -890,8 +890,8 @@ namespace DravoTec.WinForms
 		/// </summary>
 		bool ICommandCollection.IsReserved(int id)
 		{
-			// Both ends are inclusive, from reserved up to next.
-			if ((id >= reserved) && (id <= next))
+			// From reserved inclusive up to next exclusive.
+			if ((id >= reserved) && (id < next))
 				return true;
 			return false;
 		}
