@@ -60,6 +60,7 @@ public class ConditionalAttributes : PointAttributes, IPersistable, IConditionOw
 		: this()
 	{
 		condition = new Condition(from, to);
+		condition.owner = this;
 		Color = color;
 	}
 
