@@ -107,9 +107,9 @@ namespace DravoTec.WinForms
                 if (result != HighlightState.Highlighted)
                 {
                     // Every cell that is not highlighted, including a dimmed one, gets its cell
-                    // style painted here. Its return value decides whether the font and color are
-                    // restored afterwards.
-                    resetStyle = this.owner.PaintCellStyle(this.graphics, column, row, bounds, ref this.font, ref this.textColor);
+                    // style painted here. Its return value can also require that the font and color
+                    // are restored afterwards.
+                    resetStyle |= this.owner.PaintCellStyle(this.graphics, column, row, bounds, ref this.font, ref this.textColor);
                 }
                 if (text != null)
                 {
@@ -191,7 +191,6 @@ namespace DravoTec.WinForms
                 if (this.normalText != null)
                 {
                     this.normalText.Dispose();
-                    this.normalText = null;
                 }
                 if (this.highlightText != null)
                 {
@@ -201,6 +200,7 @@ namespace DravoTec.WinForms
                     }
                     this.highlightText = null;
                 }
+                this.normalText = null;
             }
 
             /// <summary>
