@@ -643,6 +643,7 @@ namespace DravoTec.WinForms {
 			try {
 				txtBox.Hide();
 				txtBox.Parent.Controls.Remove(txtBox);
+				txtBox.Dispose();
 			} catch(System.Security.SecurityException) {}
 		}
 
@@ -907,7 +908,7 @@ namespace DravoTec.WinForms {
 		}
 
 		void IDockableBarMouse.OnMouseLeave() {
-			if (trackingScrollBar != null && verticalScroll.selectedIndex == -1)
+			if (trackingScrollBar == null && verticalScroll.selectedIndex == -1)
 				((HighlightLegendAttributes)highlight).HandleMouseLeave(this);
 		}
 
@@ -1072,7 +1073,10 @@ namespace DravoTec.WinForms {
 			// Records the series and point of the cell under the position and returns this grid as
 			// the hit element, with the pair as context data.
 			int row, column;
-			HitTestCell(x, y, out row, out column);
+			if (!HitTestCell(x, y, out row, out column)) {
+				hitIndex = null;
+				return this;
+			}
 			int series, point;
 			ComputeCellRange(row, column, out series, out point);
 			hitIndex = new SeriesPointIndex(series, point);
