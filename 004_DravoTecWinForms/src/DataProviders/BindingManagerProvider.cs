@@ -18,9 +18,6 @@ namespace DravoTec.WinForms.DataProviders
 
 			m_DataSourceOwner = dataSource;
 			m_ListChanged = new ListChangedEventHandler(OnListChanged);
-			IBindingList bl = GetDataOwner();
-			if (bl != null)
-				bl.ListChanged += m_ListChanged;
 		}
 
 		#region Private methods
@@ -126,8 +123,27 @@ namespace DravoTec.WinForms.DataProviders
 
 		event DataChangedEventHandler IDataProvider.DataChanged
 		{
-			add { m_DataChanged += value; }
-			remove { m_DataChanged -= value; }
+			add
+			{
+				if (m_DataChanged == null && value != null)
+				{
+					IBindingList bl = GetDataOwner();
+					if (bl != null)
+						bl.ListChanged += m_ListChanged;
+				}
+				m_DataChanged += value;
+			}
+			remove
+			{
+				bool hadHandlers = m_DataChanged != null;
+				m_DataChanged -= value;
+				if (hadHandlers && m_DataChanged == null)
+				{
+					IBindingList bl = GetDataOwner();
+					if (bl != null)
+						bl.ListChanged -= m_ListChanged;
+				}
+			}
 		}
 
 		#endregion
