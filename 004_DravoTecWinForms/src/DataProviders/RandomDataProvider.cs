@@ -81,7 +81,10 @@ namespace DravoTec.WinForms.DataProviders
 
 				int pointsFromDesign = this.design.DesiredPoints;
 				if (pointsFromDesign != -1)
+				{
 					this.points = pointsFromDesign;
+					this.xIterator.SetCount (this.points);
+				}
 			}
 			this.num = -1;
 		}
@@ -286,7 +289,11 @@ namespace DravoTec.WinForms.DataProviders
 		int Internal.IDataProviderEx.Points
 		{
 			get { return this.points; }
-			set { this.points = value; }
+			set
+			{
+				this.points = value;
+				this.xIterator.SetCount (value);
+			}
 		}
 
 		/// <summary>
@@ -338,7 +345,7 @@ namespace DravoTec.WinForms.DataProviders
 				}
 				else if (!FieldMapCollection.IsNullOrEmpty (fields) && IsFromCrossTabQuery)
 					props [i] = new ColumnDescriptor (String.Format (CultureInfo.CurrentCulture, "{0}{1}", CrossTabFieldName, i), typeof (double), i);
-				else if (i == 0 && (this.style & RandomDataStyles.Labels) != 0)
+				else if (i == ((this.style & RandomDataStyles.XValues) != 0 ? 1 : 0) && (this.style & RandomDataStyles.Labels) != 0)
 					props [i] = new ColumnDescriptor ("Label", typeof (string), i);
 				else
 					props [i] = new ColumnDescriptor (FieldName (i), typeof (double), i);
@@ -532,8 +539,8 @@ namespace DravoTec.WinForms.DataProviders
 					return random.NextDouble () * gen + start;
 
 				// A random walk: c and delta each lie in [0, region/5), so with region 100 a step
-				// moves by less than 20. A step that leaves the range has its delta undone instead
-				// of being clamped.
+				// moves by less than 20. A step that falls below the range has its delta undone,
+				// and one that rises above it has its rise c undone, instead of being clamped.
 				double c = this.region / 5 * random.NextDouble ();
 				double delta = this.region / 5 * random.NextDouble ();
 				double next = prev + c - delta;
@@ -541,7 +548,7 @@ namespace DravoTec.WinForms.DataProviders
 				if (next < this.min)
 					next += delta;
 				else if (next > this.max)
-					next -= delta;
+					next -= c;
 
 				return next;
 			}
@@ -571,6 +578,15 @@ namespace DravoTec.WinForms.DataProviders
 
 			public double MinimumValue { get { return this.min; } }
 			public double MaximumValue { get { return this.max; } }
+
+			public void SetCount (int n)
+			{
+				if (n != this.num)
+				{
+					this.num = n;
+					this.values = null;
+				}
+			}
 		}
 
 		class ColumnDescriptor : DravoTec.WinForms.Internal.TypedDescriptor
