@@ -206,5 +206,15 @@ namespace DravoTec.WinForms.Data.Tests
 				Assert.Throws<FormatException>(() => host.Chart.DataSourceSettings.DataSource = table);
 			}
 		}
+
+		[Fact]
+		public void CsvTextWithOnlyItsHeaderLineGivesSeriesWithoutPoints()
+		{
+			using (ChartHost host = new ChartHost())
+			{
+				host.Chart.DataSourceSettings.DataSource = new TextProvider(new StringReader("Month,North,South\r\n"));
+				Assert.Equal(0, host.Chart.Data.Points);
+			}
+		}
 	}
 }

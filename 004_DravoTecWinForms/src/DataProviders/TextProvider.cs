@@ -80,6 +80,8 @@ namespace DravoTec.WinForms.DataProviders
 		public void Open(string fileName)
 		{
             // Marks the reader as owned by this provider so it is closed when the data runs out.
+            if (deleteFile && reader != null)
+                reader.Close();
             reader = File.OpenText(fileName);
 			deleteFile = true;
 			this.Init();
@@ -157,7 +159,7 @@ namespace DravoTec.WinForms.DataProviders
 			// A leading separator means the first cell is empty, so the file is taken to have a
 			// header row plus a legend column at index 0. An empty file makes firstRecord null and
 			// this line throws.
-			char firstChar = firstRecord[0];
+			char firstChar = firstRecord.Length != 0 ? firstRecord[0] : '\0';
 			foreach (char sep in separators)
 			{
 				if (firstChar == sep)
@@ -202,7 +204,7 @@ namespace DravoTec.WinForms.DataProviders
 			if (allStrings || hasHeaders)
 			{
                 firstRecord = reader.ReadLine();
-				wordLength = firstRecord.Length;
+				wordLength = firstRecord != null ? firstRecord.Length : 0;
 				wordStart = 0;
 				i = 0;
 				if (hasLegend)
@@ -210,7 +212,7 @@ namespace DravoTec.WinForms.DataProviders
 					InternalReadWord(firstRecord, wordLength, ref wordStart, true);
 					++i;
 				}
-				while (i < columns)
+				while (firstRecord != null && i < columns)
 				{
 					flags = InternalReadWord(firstRecord, wordLength, ref wordStart, true);
 					Type theType = DataTypeFromFlags(flags);
@@ -252,7 +254,7 @@ namespace DravoTec.WinForms.DataProviders
             }
             // Only a reader this class opened from a file is closed at the end; a caller-supplied
             // TextReader is left open for its owner.
-            if (deleteFile == true)
+            if (deleteFile == true && reader != null)
             {
                 reader.Close();
                 reader = null;
@@ -302,7 +304,10 @@ namespace DravoTec.WinForms.DataProviders
 				if (currentChar == '\\')
 				{
 					if (insideQuote)
+					{
 						buffer.Append("\\");
+						++count;
+					}
 					else
 					{
 						escaped = !escaped;
