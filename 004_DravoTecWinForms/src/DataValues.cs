@@ -368,7 +368,7 @@ namespace DravoTec.WinForms
 					}
 					else
 					{
-						this.allocatedPoints *= 2;
+						this.allocatedPoints = Math.Max(this.allocatedPoints * 2, points);
 					}
 					resize = true;
 				}
@@ -1056,9 +1056,9 @@ namespace DravoTec.WinForms
 			int sourcePoints = this.source.Points;
 			Axis axisX = this.ambient.GlobalAttributes.axisX;
 			double start;
-			if (this.xValues.HasData)
+			if (this.source.xValues.HasData)
 			{
-				start = this.xValues[0, 0];
+				start = this.source.xValues[0, 0];
 			}
 			else
 			{
@@ -1272,7 +1272,7 @@ namespace DravoTec.WinForms
 					}
 					// X expands for every visible series, even when its Y value is hidden or its Y
 					// axis is not auto-scaled.
-					if (this.xValues.HasData)
+					if (this.xValues.HasData && !DataValues.IsHiddenValue(this.xValues[k, j]))
 					{
 						axisX.ExpandRange(this.xValues[k, j]);
 					}

@@ -223,5 +223,19 @@ namespace DravoTec.WinForms.Tests.Core
 				Assert.True(max - min < 10, "the painted view holds the dragged part: " + min + ".." + max);
 			}
 		}
+
+		[Fact]
+		public void AggressiveAllocationTakesAValueFarBeyondThePointsHeld()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.Chart.Data.AggressiveAllocation = true;
+				host.SetData(new double[] { 10, 20, 40 });
+				host.Chart.Data[0, 999] = 7;
+				Assert.Equal(1000, host.Chart.Data.Points);
+				Assert.Equal(7, host.Chart.Data[0, 999]);
+				Assert.Equal(40, host.Chart.Data[0, 2]);
+			}
+		}
 	}
 }
