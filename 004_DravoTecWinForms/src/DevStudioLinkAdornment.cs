@@ -157,7 +157,7 @@ namespace DravoTec.WinForms {
         internal void RestoreContainer() {
             DevStudioLinkAdornment.MoveControls(this.container, this.frame.Container);
             this.container.Dispose();
-            this.frame.Controls = this.frame.Controls;
+            DevStudioLinkAdornment.RestoreFrameControls(this.frame);
             this.frame.RecalcLayout(null, LayoutFlag.FullLayout);
         }
 
@@ -447,6 +447,9 @@ namespace DravoTec.WinForms {
                 DevStudioLinkAdornment.DrawCenteredText(graphics, rectangle2, num4, num5, string1, textColor);
                 // A top of -1 bottom-aligns the message within the bounds.
                 DevStudioLinkAdornment.DrawCenteredText(graphics, rectangle2, -1, messageSize, formatString, textColor);
+            }
+            if (!firstPass && attributes1 != null) {
+                attributes1.Dispose();
             }
             graphics.Graphics.ResetClip();
             return AdornmentFlags.Overlapping;
