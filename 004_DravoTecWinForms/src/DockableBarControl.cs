@@ -286,6 +286,7 @@ namespace DravoTec.WinForms
 		}
 		protected override void OnVisibleChanged (EventArgs e)
 		{
+			base.OnVisibleChanged (e);
 			if (bar != null)
 				bar.RecalcFrameLayout(true);
 		}
@@ -300,9 +301,10 @@ namespace DravoTec.WinForms
 
 		protected override void OnHandleDestroyed (EventArgs e)
 		{
-			// Set(-1, true) stops and disposes the timer and nulls it, so later timer calls are
-			// skipped.
-			tooltipSupport.StopTimer();
+			// Stops the timer with the initial delay loaded and hides the tooltip; the next mouse
+			// move starts the timer again.
+			tooltipSupport.Restart();
+			base.OnHandleDestroyed (e);
 		}
 		#endregion
 		#region properties
@@ -505,6 +507,7 @@ namespace DravoTec.WinForms
 			}
 			if (this.processor.IsToolTipEnabled ()) {
 				if (this.toolTipTimer != null) {
+					this.toolTipTimer.Set (-1, false);
 					this.toolTipTimer.Start ();
 				}
 				return false;
