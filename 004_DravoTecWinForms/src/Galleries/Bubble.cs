@@ -188,9 +188,9 @@ namespace DravoTec.WinForms.Galleries
         void Internal.IGalleryDesign.GetRandomData(double[] yValues, Random _random, int index, 
             int series, int totalSeries, int totalPoints)
         {
-          // The design-time sample size lies between the centre of the range and its width. For a
+          // The design-time sample size lies between the centre of the range and its maximum. For a
           // range of 0 to 100, that is 50 to 100.
-          double _value = _valueCenter + _random.NextDouble()*(_valueRange - _valueCenter);
+          double _value = _valueCenter + _random.NextDouble()*(_valueRange / 2);
           yValues[1] = _value;
         }
 
