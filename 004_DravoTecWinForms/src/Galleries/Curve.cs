@@ -225,19 +225,19 @@ namespace DravoTec.WinForms.Galleries {
 				try {
 					if ( paint.m_attributesThis.gallery == Gallery.CurveArea ) {
 						Point[] corners = new Point[4];
-						GraphicsPath path = new GraphicsPath();
-						if ( count > 1 || count < this.m_points.Length )
-							path.AddCurve( this.m_points, start, count, this.m_tension );
-						else
-							path.AddLine( this.m_points[start], this.m_points[start + count] );
-						corners[0] = this.m_points[start + count];
-						corners[1] = new Point( this.m_points[start + count].X, paint.m_xyZero );
-						corners[2] = new Point( this.m_points[start].X, paint.m_xyZero );
-						corners[3] = this.m_points[start];
-						path.AddLines( corners );
-						paint.m_gx.FillPath( paint.m_brushFill, path );
-						paint.m_gx.DrawPath( paint.m_penBorder, path );
-						path.Dispose();
+						using ( GraphicsPath path = new GraphicsPath() ) {
+							if ( count > 1 || count < this.m_points.Length )
+								path.AddCurve( this.m_points, start, count, this.m_tension );
+							else
+								path.AddLine( this.m_points[start], this.m_points[start + count] );
+							corners[0] = this.m_points[start + count];
+							corners[1] = new Point( this.m_points[start + count].X, paint.m_xyZero );
+							corners[2] = new Point( this.m_points[start].X, paint.m_xyZero );
+							corners[3] = this.m_points[start];
+							path.AddLines( corners );
+							paint.m_gx.FillPath( paint.m_brushFill, path );
+							paint.m_gx.DrawPath( paint.m_penBorder, path );
+						}
 						if ( paint.IsFlag( AttributesFlags.InternalBorder ) ) {
 							for ( int i = start; i < start + count; i++ )
 								paint.m_gx.DrawLine( paint.m_penBorder, this.m_points[i].X, this.m_points[i].Y, this.m_points[i].X, paint.m_xyZero );
