@@ -108,7 +108,7 @@ namespace DravoTec.WinForms.Galleries
 			{
 				if(x0 != x1 && (A_0.m_clippedFlagsLast & Outside.Vertical) == 0)
 					DrawSegmentFace(A_0,x1,y0,x0,y0);
-				if(y0 != y1 && (A_0.m_clippedFlags & Outside.Left) == 0)
+				if(y0 != y1 && (A_0.m_clippedFlags & Outside.Right) == 0)
 					DrawSegmentFace(A_0,x1,y1,x1,y0);
 			}
 		}
