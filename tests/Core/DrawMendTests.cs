@@ -314,5 +314,24 @@ namespace DravoTec.WinForms.Tests.Core
 				}
 			}
 		}
+
+		[Fact]
+		public void APieLabelTheGetPointLabelHandlerSuppressesIsNotDrawn()
+		{
+			Color text = Color.FromArgb(200, 0, 200);
+			using (CoreChartHost host = new CoreChartHost(true, 200, 150))
+			{
+				host.SetData(new double[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 });
+				host.Chart.Gallery = Gallery.Pie;
+				host.Chart.AllSeries.PointLabels.Visible = true;
+				host.Chart.AllSeries.PointLabels.TextColor = text;
+				host.Chart.AxisY.Style |= AxisStyles.Notify;
+				using (Bitmap bitmap = host.Render())
+					Assert.True(Pixels.Count(bitmap, text, 40) > 0, "the labels are drawn");
+				host.Chart.GetPointLabel += (sender, e) => e.Handled = true;
+				using (Bitmap bitmap = host.Render())
+					Assert.Equal(0, Pixels.Count(bitmap, text, 40));
+			}
+		}
 	}
 }

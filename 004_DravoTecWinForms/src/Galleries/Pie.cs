@@ -571,7 +571,7 @@ namespace DravoTec.WinForms.Galleries
 				string label = null;
 				if (pmb.m_attributesThis.pointLabels.visible) {
 					label = pmb.GetPercentageLabel(pli, percentage);
-					pmb.GetPointLabelFromEvent(pmb.m_axisY, label, pmb.m_currentSeries, pmb.m_currentPoint);
+					label = pmb.GetPointLabelFromEvent(pmb.m_axisY, label, pmb.m_currentSeries, pmb.m_currentPoint);
 				}
 
 				// rc and holeRect are passed without the explode offset; offsetX and offsetY carry
@@ -884,7 +884,7 @@ namespace DravoTec.WinForms.Galleries
 			// ones; from here the slices are walked by subtracting each sweep.
 			rotation = (!exploded && type3D && pmb.m_engine3D.Rotated) ? pmb.m_engine3D.AngleY : 0;
 
-			acumAngle = this.startAngle - rotation;
+			acumAngle = ((exploded && type3D && depth > 0) ? 90 : this.startAngle) - rotation;
 			GeometryMath.NormalizeAngle(ref acumAngle);
 
 			point = 0;
@@ -944,7 +944,7 @@ namespace DravoTec.WinForms.Galleries
 						return true;
 					}
 
-					if (!pmb.IsFlag(AttributesFlags.Show3D) || !(angle >= Math.PI))
+					if (!pmb.IsFlag(AttributesFlags.Show3D) || !(angle >= 180))
 						return false;
 
 					pmb.m_currentPoint = point;
