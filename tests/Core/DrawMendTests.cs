@@ -316,6 +316,27 @@ namespace DravoTec.WinForms.Tests.Core
 		}
 
 		[Fact]
+		public void APyramidWithAZeroValueDrawsEveryOtherSlice()
+		{
+			Color[] colours = { Color.FromArgb(220, 20, 20), Color.FromArgb(20, 160, 20), Color.FromArgb(30, 60, 220), Color.FromArgb(230, 200, 20) };
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 3, 0, 4, 5 });
+				host.Chart.Gallery = Gallery.Pyramid;
+				host.Chart.LegendBox.Visible = false;
+				for (int p = 0; p < 4; p++)
+					host.Chart.Points[0, p].Color = colours[p];
+				using (Bitmap bitmap = host.Render())
+				{
+					// The zero gets no slice; the points after it keep theirs.
+					Assert.Equal(0, Pixels.Count(bitmap, colours[1]));
+					foreach (int p in new[] { 0, 2, 3 })
+						Assert.True(Pixels.Count(bitmap, colours[p]) > 500, "slice of point " + p);
+				}
+			}
+		}
+
+		[Fact]
 		public void APieLabelTheGetPointLabelHandlerSuppressesIsNotDrawn()
 		{
 			Color text = Color.FromArgb(200, 0, 200);

@@ -164,8 +164,10 @@ namespace DravoTec.WinForms.Galleries
 				pmb.BeginLoop();
 
 				// Zero and hidden values are skipped, so they get no slice, label or hit test.
-				if (pmb.m_dMarkerValue == 0 || DataValues.IsHiddenValue(pmb.m_dMarkerValue))
+				if (pmb.m_dMarkerValue == 0 || DataValues.IsHiddenValue(pmb.m_dMarkerValue)) {
+					pmb.EndLoop(0, 1);
 					continue;
+				}
 
                 if (pmb.m_pointSign >= 0)
                 {
