@@ -180,9 +180,9 @@ namespace DravoTec.WinForms.Galleries
 				// firstHidden marks a hidden point 0, which later turns the closing segment into a
 				// marker-only call.
 				bool firstHidden = false;
-				int x = 0, y = 0;
+				int x = cx, y = cy;
 				int prevX = 0, prevY = 0;
-				int firstX = 0, firstY = 0;
+				int firstX = cx, firstY = cy;
 				double val = 0;
 				double min = pmb.m_minY;
 				double max = pmb.m_maxY;
@@ -390,9 +390,8 @@ namespace DravoTec.WinForms.Galleries
 			Color textColor = mono ? Color.Black : axis.TextColor;
 
 			double startAngle = (pmb.m_flags & PaintMarkFlags.UseXData) != 0 ? 0 : 270;
-			// The label step is 1 when automatic, otherwise the axis step taken as a whole number
-			// of sectors.
-			int labelStep = axis.IsAutoStep ? 1 : (int)axis.Step;
+			// The label step is 1 sector, since each sector is already one axis step wide.
+			int labelStep = 1;
 
 			Color shade = inside;
 			Brush nbt = s3;
