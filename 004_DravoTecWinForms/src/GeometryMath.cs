@@ -46,7 +46,7 @@ namespace DravoTec.WinForms
     /// <param name="dSemiAxisB">length of y semiaxis</param>
     /// <returns>
     /// radius of the ellipse in the direction of the point minus the distance of the point from the center;
-    /// the larger semiaxis when the point lies on one of the axes
+    /// the larger semiaxis when the point is the center
     /// </returns>
     public static double CalculateEllipseOffset(int x,int y,int dCenterX,int dCenterY,int dSemiAxisA,int dSemiAxisB)
     {
@@ -55,10 +55,10 @@ namespace DravoTec.WinForms
       y-=dCenterY;
       if(
         0==x
-        ||0==y)
+        &&0==y)
         return Math.Max(dSemiAxisA,dSemiAxisB);
 
-      // The axis case returned above keeps x nonzero here; Atan folds opposite quadrants together,
+      // A zero x gives an infinite tangent whose Atan is ±π/2; Atan folds opposite quadrants together,
       // which is harmless because only sin² and cos² are used.
       dTan=(double)y/x;
       dTan=Math.Atan(dTan);
