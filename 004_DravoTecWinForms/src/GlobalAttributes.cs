@@ -192,7 +192,7 @@ namespace DravoTec.WinForms
 			// The active type got its ambient just above; every other stored gallery type gets it
 			// here.
 			IGalleryType[] galleryArray = m_galleryArray;
-			for (int i = 0; i < galleryArray.Length; i++)
+			for (int i = 0; galleryArray != null && i < galleryArray.Length; i++)
 			{
 				IGalleryType g2 = galleryArray[i];
 				if (g2 != m_attributes.galleryType)
