@@ -205,7 +205,7 @@ namespace DravoTec.WinForms {
             // Avoids subscribing twice and waits until SetAmbient has supplied a manager;
             // subscribing also needs a non-null owner, because its OnHighlight becomes the
             // handler.
-            if (_highlightHandler != null || _highlight == null) return;
+            if (_highlightHandler != null || _highlight == null || _owner == null) return;
             _highlightHandler = new HighlightEventHandler (_owner.OnHighlight);
             _highlight.Highlighted += _highlightHandler;            
             SetMode (_highlight.Mode);
