@@ -238,9 +238,9 @@ namespace DravoTec.WinForms
             FlushPending();
 
             if (key == null)
-                LineAppend(string.Format(culture, "{0}", SecurityElement.Escape(val.ToString())));
+                LineAppend(string.Format(culture, "{0}", SecurityElement.Escape(Convert.ToString(val, culture))));
             else
-                LineAppend(string.Format(culture, "<{2}{0}>{1}</{2}{0}>", key.ToUpper(culture), SecurityElement.Escape(val.ToString()), prefix));
+                LineAppend(string.Format(culture, "<{2}{0}>{1}</{2}{0}>", key.ToUpper(culture), SecurityElement.Escape(Convert.ToString(val, culture)), prefix));
 
             return true;
         }

@@ -119,6 +119,35 @@ namespace DravoTec.WinForms.Tests.Core
 			}
 		}
 
+		[Fact]
+		public void XmlExportUnderACommaCultureReadsBackItsFractions()
+		{
+			MemoryStream stream = new MemoryStream();
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			using (CoreChartHost source = new CoreChartHost())
+			{
+				Fill(source.Chart);
+				source.Chart.AxisY.Min = 1.5;
+				source.Chart.AxisY.Max = 47.25;
+				System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+				try
+				{
+					source.Chart.Export(FileFormat.Xml, stream);
+				}
+				finally
+				{
+					System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+				}
+			}
+			stream.Position = 0;
+			using (CoreChartHost target = new CoreChartHost())
+			{
+				target.Chart.Import(FileFormat.Xml, stream);
+				Assert.Equal(1.5, target.Chart.AxisY.Min);
+				Assert.Equal(47.25, target.Chart.AxisY.Max);
+			}
+		}
+
 		/// <summary>An extension that paints a mark after the series and counts its calls.</summary>
 		private sealed class MarkExtension : IPaintX
 		{
