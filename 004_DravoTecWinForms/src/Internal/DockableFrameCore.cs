@@ -32,6 +32,7 @@ namespace DravoTec.WinForms.Internal {
 		private IAdornmentHost m_adornmentHost;
 		private IAdornment m_adornmentBorder;
 		private IAdornment m_adornmentBack;
+		private IAdornment m_adornmentBuiltin;
 		private Rectangle m_rOutsideBack;
 		/// <summary>
 		/// The background and draw rectangles set by RecalcLayoutCore, which Paint uses to fill the
@@ -80,6 +81,10 @@ namespace DravoTec.WinForms.Internal {
 			if (m_adornmentBack != null) {
 				((IDisposable)m_adornmentBack).Dispose();
 				m_adornmentBack = null;
+			}
+			if (m_adornmentBuiltin != null) {
+				((IDisposable)m_adornmentBuiltin).Dispose();
+				m_adornmentBuiltin = null;
 			}
 		}
 
@@ -458,7 +463,7 @@ namespace DravoTec.WinForms.Internal {
 					serializer.Serialize("_Pos", ref s, (short)0);
 					if (s == 0)
 						break;
-					IDockableBar objBar = (IDockableBar)serializer.Serialize("_DockableBar", null, null, ObjFlags.Root);
+					IDockableBar objBar = (IDockableBar)serializer.Serialize("_Contents", null, null, ObjFlags.Root);
 					Add(objBar, false);
 				}
 			}
@@ -526,11 +531,13 @@ namespace DravoTec.WinForms.Internal {
 		}
 
 		internal IAdornment CreateBorder() {
-			// A new border is made on each call and attached to the host; callers use it only for
-			// the current pass.
-			IAdornment a = new SimpleBorder();
-			a.Host = this.m_adornmentHost;
-			return a;
+			// The border is made on the first call, attached to the host and reused; callers use
+			// it only for the current pass.
+			if (m_adornmentBuiltin == null) {
+				m_adornmentBuiltin = new SimpleBorder();
+				m_adornmentBuiltin.Host = this.m_adornmentHost;
+			}
+			return m_adornmentBuiltin;
 		}
 
 		/// <summary>
