@@ -178,7 +178,7 @@ namespace DravoTec.WinForms.Internal
 		private void parseRichText(string text, Font font, IGraphicsEx gx)
 		{
 			// Reparsing is skipped when the cached fragments were built from the same text.
-			if (_cache != null && _cache.GetSourceText() == text)
+			if (_cache != null && _cache.GetSourceText() == text && _cache.GetSourceFont() == font)
 				return;
 			if (_cache != null)
 				_cache.ReleaseFragments();
@@ -205,8 +205,9 @@ namespace DravoTec.WinForms.Internal
 						break;
 				}
 
-				// Each fragment is placed explicitly, so the format is set to Near here; this
-				// assignment is never undone, so later calls on this instance also use Near.
+				// Each fragment is placed explicitly, so the format is set to Near here; the
+				// configured alignment is put back once the fragments are drawn.
+				StringAlignment alignment = _sf.Alignment;
 				_sf.Alignment = StringAlignment.Near;
 				Point loc = Point.Empty;
 				// With centre rotation, every fragment pivots about one shared point so the line
@@ -232,6 +233,7 @@ namespace DravoTec.WinForms.Internal
 					IDisposable disposable = ienum as IDisposable;
 					if (disposable != null)
 						disposable.Dispose();
+					_sf.Alignment = alignment;
 				}
 				// The cache is released after each draw, so the text-equality shortcut in
 				// parseRichText only helps GetTextBounds.
@@ -252,6 +254,7 @@ namespace DravoTec.WinForms.Internal
 				// laid out in left to right.
 				computeInflatedRect(pt, _cache.GetSize(), out r);
 
+				StringAlignment alignment = _sf.Alignment;
 				_sf.Alignment = StringAlignment.Near;
 				IEnumerator ienum = ((IEnumerable)_cache).GetEnumerator();
 				try
@@ -271,6 +274,7 @@ namespace DravoTec.WinForms.Internal
 					IDisposable disposable = ienum as IDisposable;
                     if (disposable != null)
                         disposable.Dispose();
+					_sf.Alignment = alignment;
 				}
 				_cache.ReleaseFragments();
 				_cache = null;
@@ -429,6 +433,8 @@ namespace DravoTec.WinForms.Internal
 
 			Font _font;
 
+			Brush _brush;
+
 			public RichTextFragments(string source, Brush sourceBrush, Font initialFont, IGraphicsEx gx)
 			{
 				// Wrapped in a root element so markup with several top-level nodes is well formed
@@ -436,6 +442,7 @@ namespace DravoTec.WinForms.Internal
 				XmlTextReader textReader = new XmlTextReader(new StringReader("<a>" + source + "</a>"));
 				Stack stack = new Stack();
 				_font = initialFont;
+				_brush = sourceBrush;
 				_text = source;
 				_textFragments = new ArrayList();
 				_size = new Size(0, 0);
@@ -537,6 +544,8 @@ namespace DravoTec.WinForms.Internal
 						// owned here; the caller's font is never disposed.
 						if (fragment.font != _font)
 							fragment.font.Dispose();
+						if (fragment.brush != _brush)
+							fragment.brush.Dispose();
 					}
 				}
 				_textFragments = null;
@@ -571,6 +580,9 @@ namespace DravoTec.WinForms.Internal
                 formats = graphics.MeasureCharacterRanges(text, initialFont, layoutRect, stringFormat);
 				
 				layoutRect = formats[0].GetBounds(graphics);
+				stringFormat.Dispose();
+				foreach (Region region in formats)
+					region.Dispose();
 				// Adds a pixel and truncates so the size covers the fractional bounds.
 				return new Size((int)(layoutRect.Right + 1), (int)(layoutRect.Bottom + 1));
 			}
@@ -581,6 +593,10 @@ namespace DravoTec.WinForms.Internal
 			public string GetSourceText()
 			{
 				return _text;
+			}
+			public Font GetSourceFont()
+			{
+				return _font;
 			}
 
 			System.Collections.IEnumerator IEnumerable.GetEnumerator()
