@@ -314,9 +314,9 @@ namespace DravoTec.WinForms.Internal
 			if (horizontal)
 			{
 				// Pixels moved are scaled to the range over the free travel length. Example: width
-				// 100, sbSize 20, size 77 gives a divisor of 77, so a 10-pixel move right adds 10;
+				// 100, sbSize 20, size 60 gives a divisor of 60, so a 10-pixel move right adds 10;
 				// integer division truncates toward zero.
-				num = trackBeginSize + (x - start.X) * size / (length - 3 - sbSize);
+				num = trackBeginSize + (x - start.X) * size / Math.Max(length - 2 * ArrowButton.ArrowSize - 2 - sbSize, 1);
 			}
 			else
 			{
@@ -325,7 +325,7 @@ namespace DravoTec.WinForms.Internal
 				int delta = start.Y - y;
 				if ((scrollFlags & Flags.Top2Bottom) != Flags.None)
 					delta = -delta;
-				num = trackBeginSize + delta * size / (length - 3 - sbSize);
+				num = trackBeginSize + delta * size / Math.Max(length - 2 * ArrowButton.ArrowSize - 2 - sbSize, 1);
 			}
 
 			// The position is clamped to 0..size so that a drag past either end stops at the
