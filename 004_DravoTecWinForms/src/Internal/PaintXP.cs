@@ -97,6 +97,11 @@ namespace DravoTec.WinForms.Internal
 			if (m_brushMenu != null) m_brushMenu.Dispose();
 			if (m_brushMenuBar != null) m_brushMenuBar.Dispose();
 			if (m_penSel != null) m_penSel.Dispose();
+			m_brushBack = null;
+			m_brushMenu = null;
+			m_brushMenuBar = null;
+			m_penSel = null;
+			m_synced = false;
 		}
 
 		/// <summary>
@@ -368,7 +373,7 @@ namespace DravoTec.WinForms.Internal
 				if (bList)
 				{
 					int xText = x + m_wIndentText;
-					Rectangle rIcon = new Rectangle(xText, y, w - xText + 1, h + 1);
+					Rectangle rIcon = new Rectangle(xText, y, w - m_wIndentText + 1, h + 1);
 					gx.FillRectangle(cmdPaint.brushBack, rIcon);
 					if ((flags & CommandPaintFlags.Text) != 0)
 						gx.DrawLine(cmdPaint.penSeparatorDark, x + cmdPaint.xGapText, y, r.Right, y);
