@@ -173,9 +173,6 @@ namespace DravoTec.WinForms.Internal
 						array = (byte[])ChartUtils.GetResourceObject(resourceSet, array2[1], true);
 						this.userPalette = true;
 					}
-
-					if (resourceSet != null)
-						resourceSet.Close();
 				}
 			}
 			catch (FileNotFoundException)
@@ -183,6 +180,11 @@ namespace DravoTec.WinForms.Internal
 			}
 			catch (InvalidCastException)
 			{
+			}
+			finally
+			{
+				if (resourceSet != null)
+					resourceSet.Close();
 			}
 			return array;
 		}
