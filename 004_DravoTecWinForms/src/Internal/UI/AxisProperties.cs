@@ -47,6 +47,7 @@ namespace DravoTec.WinForms.Internal.UI {
 		/// Controls are built lazily on first show. The Count check keeps this to once.
 		/// </summary>
 		protected override void OnVisibleChanged (EventArgs ev) {
+			base.OnVisibleChanged (ev);
 			if (Visible)
 				if (Controls.Count == 0)
 					CreateControls ();
@@ -54,8 +55,10 @@ namespace DravoTec.WinForms.Internal.UI {
 		protected override void OnHandleDestroyed (EventArgs e) {
 			base.OnHandleDestroyed (e);
 			// The brush exists only if the page was shown, hence the null check.
-			if (highlightBrush != null)
+			if (highlightBrush != null) {
 				highlightBrush.Dispose ();
+				highlightBrush = null;
+			}
 		}
 		private GroupBox gridlinesGroup;
 		private Label tickmarkLabel;
@@ -231,7 +234,7 @@ namespace DravoTec.WinForms.Internal.UI {
 			// MaxValue and -MaxValue mean "Auto" for min and max, so a field left as Auto keeps
 			// its sentinel and is not written back. A step of 0 also means Auto, as Refresh shows
 			// it.
-			double min = double.MaxValue, max = -double.MaxValue, step = 0;
+			double min = double.MaxValue, max = -double.MaxValue, step = double.MaxValue;
 			Compute (ref min, ref max, ref step);
 			if (step != double.MaxValue)
 				axis.Step = step;
@@ -313,6 +316,8 @@ namespace DravoTec.WinForms.Internal.UI {
 		private void DrawItemBackground (object sender, DrawItemEventArgs e) {
 			// Disabled combos are painted in the control colour, selected items with the
 			// translucent highlight, and the rest in the window colour.
+			if (highlightBrush == null)
+				highlightBrush = new SolidBrush (Color.FromArgb (64, SystemColors.Highlight.R, SystemColors.Highlight.G, SystemColors.Highlight.B));
 			e.Graphics.FillRectangle (((Control)sender).Enabled ? ((e.State & DrawItemState.Selected) != 0 ? highlightBrush : SystemBrushes.Window) : SystemBrushes.Control, e.Bounds);
 		}
 
@@ -356,18 +361,21 @@ namespace DravoTec.WinForms.Internal.UI {
 				return;
 			AxisFormat format = (AxisFormat)formatCombo.Items[e.Index];
 			e.Graphics.DrawString (ambient.GetStringFromTable (format.ToString ()), e.Font, SystemBrushes.WindowText, e.Bounds, q);
+			q.Dispose ();
 		}
 		private void OnDrawLabelAngleItem (object sender, DrawItemEventArgs e) {
 			this.DrawItemBackground (sender, e);
 			StringFormat q = new StringFormat ();
 			q.LineAlignment = StringAlignment.Center;
 			e.Graphics.DrawString (labelAngleCombo.Items[e.Index].ToString (), e.Font, SystemBrushes.WindowText, e.Bounds, q);
+			q.Dispose ();
 		}
 		private void OnDrawTickmarkItem (object sender, DrawItemEventArgs e) {
 			this.DrawItemBackground (sender, e);
 			StringFormat q = new StringFormat ();
 			q.LineAlignment = StringAlignment.Center;
 			e.Graphics.DrawString (ambient.GetStringFromTable (tickmarkCombo.Items[e.Index].ToString ()), e.Font, SystemBrushes.WindowText, e.Bounds, q);
+			q.Dispose ();
 		}
 		private void OnInterlacedChanged (object sender, EventArgs e) {
 			UpdateInterlacedColor ();
