@@ -189,6 +189,7 @@ namespace DravoTec.WinForms.Internal.UI
 		/// </summary>
 		override protected void OnLoad(EventArgs e)
 		{
+			base.OnLoad(e);
 			m_tabPages_SelectedIndexChanged(null, null);
 		}
 		#endregion
@@ -253,7 +254,10 @@ namespace DravoTec.WinForms.Internal.UI
 		private void btnOk_Click(object sender, System.EventArgs e)
 		{
 			if (ApplyChanges())
+			{
+				DialogResult = DialogResult.OK;
 				Close();
+			}
 		}
 
 		/// <summary>
