@@ -104,16 +104,18 @@ namespace DravoTec.WinForms.Internal.UI
             {
                 this.CreateControls();
             }
+            base.OnVisibleChanged(ev);
         }
 
         protected override void OnHandleDestroyed(EventArgs e)
         {
             base.OnHandleDestroyed(e);
-            // The highlight brush is made once in CreateControls and is released here when the
-            // handle goes away.
+            // The highlight brush is made in CreateControls and is released here when the
+            // handle goes away. It is made again on the next draw if needed.
             if (this.highlightBrush != null)
             {
                 this.highlightBrush.Dispose();
+                this.highlightBrush = null;
             }
         }
 
@@ -476,6 +478,10 @@ namespace DravoTec.WinForms.Internal.UI
 
         private void DrawItemBackground(object sender, DrawItemEventArgs e)
         {
+            if (this.highlightBrush == null)
+            {
+                this.highlightBrush = new SolidBrush(Color.FromArgb(0x40, SystemColors.Highlight));
+            }
             System.Drawing.Brush windowText = ((Control)sender).Enabled ? (((e.State & System.Windows.Forms.DrawItemState.Selected) != 0) ? this.highlightBrush : SystemBrushes.Window) : SystemBrushes.Control;
             e.Graphics.FillRectangle(windowText, e.Bounds);
         }
@@ -490,6 +496,7 @@ namespace DravoTec.WinForms.Internal.UI
             StringFormat format = new StringFormat();
             format.LineAlignment = StringAlignment.Center;
             e.Graphics.DrawString(this.ambient.GetStringFromTable(this.cbBorderEffect.Items[e.Index].ToString()), e.Font, SystemBrushes.WindowText, (RectangleF)e.Bounds, format);
+            format.Dispose();
         }
 
         private void OnPatternDrawItem(object sender, DrawItemEventArgs e)
