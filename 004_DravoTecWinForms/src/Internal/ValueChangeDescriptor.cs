@@ -79,7 +79,14 @@ namespace DravoTec.WinForms.Internal
         }
 		public override void SetValue(object component, object value)
         {
+            IList list = component as IList;
+            if (list != null)
+                list[this.index] = value;
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(this.item))
+                property.RemoveValueChanged(this.item, new EventHandler(this.OnItemValueChanged));
             this.item = value;
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(this.item))
+                property.AddValueChanged(this.item, new EventHandler(this.OnItemValueChanged));
         }
 
         public override bool CanResetValue(object component)
