@@ -114,7 +114,18 @@ namespace DravoTec.WinForms {
 			hasItems = false;
 
 			if (!this.cacheIsValid) {
-				GetCacheSize(gr, font);
+				if (gr == null) {
+					IGraphicsEx gx = ChartUtils.GetGx(Ambient);
+					try {
+						GetCacheSize(gx, font);
+					}
+					finally {
+						((IDisposable)gx).Dispose();
+					}
+				}
+				else {
+					GetCacheSize(gr, font);
+				}
 				hasItems = true;
 
 				// Only a caller that asks for it keeps the new extent; otherwise every call
