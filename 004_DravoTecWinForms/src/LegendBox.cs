@@ -531,7 +531,13 @@ namespace DravoTec.WinForms
 
 			if ((m_styles & LegendBoxStyles.HidePartial) != 0 &&
 				outputRect.Y + rowHeight - m_textHeight > bottom)
+			{
+				itemCollection.AfterLoop(pM);
+				pM.ReleaseResources();
+				if (groupFontCreated)
+					groupFont.Dispose();
 				return detected;
+			}
 
 			DrawText textDrawer = new DrawText(groupColor, alignment, lineAlignment, style);
 			DrawText keyDrawer = new DrawText(groupColor, StringAlignment.Near, StringAlignment.Near);
