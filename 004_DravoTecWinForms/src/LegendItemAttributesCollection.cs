@@ -121,9 +121,9 @@ namespace DravoTec.WinForms
 		/// <summary>
 		///  Copies the entire collection to a compatible one-dimensional <see cref="Array"/>, starting at the specified index of the target array.
 		/// </summary>
-		public void CopyTo (PointAttributes[] items, int index) 
+		public void CopyTo (LegendItemAttributes[] items, int index) 
 		{
-			this.hashtable.CopyTo (items, index);
+			this.hashtable.Values.CopyTo (items, index);
 		}
 
 		int IListPersist.GetIndexes (out string[] indexNames) 
