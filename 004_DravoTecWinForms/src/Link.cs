@@ -130,6 +130,7 @@ namespace DravoTec.WinForms
 				// Design-time format: the PostBack default is taken from HasPostBack, so a link
 				// created with forceCallback omits PostBack only while it stays on.
 				flags = ChartUtils.SerializeFlags(s, "PostBack", flags, (uint)LinkFlags.PostBackFlag, (this.flags & LinkFlags.HasPostBack) != 0, true);
+				this.flags = (LinkFlags)flags;
 				// Loaded settings may have replaced url without going through the Url setter, so
 				// the macro flag is recomputed here.
 				SetProperties();
