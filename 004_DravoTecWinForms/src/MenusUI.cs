@@ -40,8 +40,13 @@ namespace DravoTec.WinForms
 		{
 			ContextMenu menu = BuildCtxMenu (
 				commands, root, entry, flags, notify, uiObject);
-			// If window is not a Control, null is passed to Show.
-			menu.Show (window as Control, pt);
+			// A window handle is resolved to its Control; without a Control the menu is not shown.
+			Control control = window as Control;
+			if (control == null && window is System.IntPtr)
+				control = Control.FromHandle ((System.IntPtr) window);
+			if (control == null)
+				return;
+			menu.Show (control, pt);
 		}
 
 		Font ICommandUI.MenuFont
