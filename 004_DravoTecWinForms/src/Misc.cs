@@ -467,6 +467,8 @@ namespace DravoTec.WinForms
 		{
 			foreach (int subitem in classList)
 			{
+				if (subitem == -1)
+					continue;
 				ICommand menu = objParent[subitem];
 				menu.ParentIndex = parent;
 				menu.State |= CommandStates.GroupItem;
