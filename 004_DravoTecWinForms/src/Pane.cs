@@ -577,14 +577,14 @@ namespace DravoTec.WinForms
 						colorAxes = Color.Empty;
 					}
 
-					Axis axis = chart.m_axisX;
+					Axis axis = chart.m_axisY;
 					Pen pen = axis.Line.CreatePen(colorAxes);
 					// The first line is vertical at the side wall's x. It starts one pixel above
 					// the pane top.
 					chart.m_engine3D.DrawLine(chart.m_gx, pen, scaleInfo.m_xWall, rectangle.Y - 1, 0, scaleInfo.m_xWall, rectangle.Bottom, 0);
 					pen.Dispose();
 
-					axis = chart.m_axisY;
+					axis = chart.m_axisX;
 					pen = axis.Line.CreatePen(colorAxes);
 					// The bottom line runs across the pane at depth 0, then continues along the
 					// depth axis from 0 to m_zMax at the side wall's x.
@@ -1155,6 +1155,7 @@ namespace DravoTec.WinForms
 			set
 			{
 				this.m_title = value;
+				AmbientUtils.SetAmbient(this.m_title, this.m_ambient);
 				Repaint(RepaintFlags.PrepareData|RepaintFlags.PaintPrepared);
 			}
 		}
