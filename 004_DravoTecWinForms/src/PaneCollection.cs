@@ -135,7 +135,7 @@ namespace DravoTec.WinForms
 			// num5 is the length left over for proportional sharing once the fixed sizes are taken
 			// out; with length 400 and fixed sizes totalling 100, it is 300.
 			int num5 = length - num2;
-			if (length > 0)
+			if (length > 0 && num5 >= 0)
 			{
 				// num4 is the proportion not yet handed out; with proportions 1 and 2, the first
 				// pane is called with num4 = 3 and the second with num4 = 2.
