@@ -467,6 +467,9 @@ namespace DravoTec.WinForms {
                         }
                     }
                 }
+                if (this.attributesTable != null && this.attributesTable.Count == 0) {
+                    this.attributesTable = null;
+                }
             }
         }
 
@@ -583,9 +586,13 @@ namespace DravoTec.WinForms {
                     pane = axisY.Pane.Index;
                 }
             }
-            persistence.Serialize(name, ref index, 0);
-            persistence.Serialize("Pane", ref pane, 0);
+            bool found = persistence.Serialize(name, ref index, 0);
+            // Only an AxisY writes a pane, so its pane also shows a saved override at index 0.
+            found |= persistence.Serialize("Pane", ref pane, 0) && attributeType == typeof(AxisY);
             if (!saving) {
+                if (!found) {
+                    return false;
+                }
                 // The loaded placeholder puts the pane in the series slot and the axis index in
                 // the point slot. SetAmbient later swaps it for the real axis.
                 value = new SeriesPointIndex(pane, index);
