@@ -192,6 +192,7 @@ namespace DravoTec.WinForms
 				m_margins = new PrintMargins(settings.Margins);
 				m_orientation = settings.Landscape ? PageOrientation.Landscape : PageOrientation.Portrait;
 			}
+			pageSetupDlg.Dispose();
 			return result;
 		}
 
