@@ -97,7 +97,7 @@ namespace DravoTec.WinForms
 				if (isFullBuffer)
 					index = point;
 				else
-					index = _data.Points - point - 1;
+					index = _visibleSeriesCount + point;
 			}
 			else if ((_flags & RealTimeFlags.AddingAtStart)!=0 && isFullBuffer)
 			{
@@ -158,7 +158,7 @@ namespace DravoTec.WinForms
 			set
 			{
 				// Changing the size clears all data; the series count is kept and the point count
-				// is capped at the new size.
+				// is capped at a nonzero new size.
 				_bufferSize = value;
 
 				/* remember */
@@ -171,7 +171,7 @@ namespace DravoTec.WinForms
 
 				/* restore */
 				_data.Series = s;
-				_data.Points = System.Math.Min(p, _bufferSize);
+				_data.Points = _bufferSize == 0 ? p : System.Math.Min(p, _bufferSize);
 				_data.ResumeUpdate ();
 
 				/* finish */

@@ -69,5 +69,31 @@ namespace DravoTec.WinForms.Tests.Interaction
 				Assert.Equal(new double[] { 10, 20 }, new double[] { chart.Data[0, 4], chart.Data[1, 4] });
 			}
 		}
+
+		[Fact]
+		public void PointsAppendedTogetherFollowTheExistingOnesInOrder()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Chart chart = host.Chart;
+				chart.Data.Series = 1;
+				chart.Data.Points = 0;
+				chart.RealTime.BufferSize = 10;
+				chart.RealTime.BeginAddData(3, RealTimeAction.Append);
+				for (int p = 0; p < 3; p++)
+					chart.Data[0, p] = p + 1;
+				chart.RealTime.EndAddData(false, true);
+				User.Settle();
+				chart.RealTime.BeginAddData(2, RealTimeAction.Append);
+				chart.Data[0, 0] = 4;
+				chart.Data[0, 1] = 5;
+				chart.RealTime.EndAddData(false, true);
+				User.Settle();
+				double[] values = new double[chart.Data.Points];
+				for (int p = 0; p < values.Length; p++)
+					values[p] = chart.Data[0, p];
+				Assert.Equal(new double[] { 1, 2, 3, 4, 5 }, values);
+			}
+		}
 	}
 }
