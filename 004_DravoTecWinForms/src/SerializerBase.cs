@@ -41,8 +41,8 @@ namespace DravoTec.WinForms
 				this.namespacePrefix += ".";
 				this.currentAssembly = targetType.Assembly;
 				this.rootAssembly = this.currentAssembly;
-				this.assemblyStack = new System.Collections.Stack();
 			}
+			this.assemblyStack = new System.Collections.Stack();
 			this.flags = DravoTec.WinForms.Internal.PersFlags.Default | DravoTec.WinForms.Internal.PersFlags.SettingsFile;
 			this.elementStack = new System.Collections.Stack();
 			this.objects = new System.Collections.ArrayList();
@@ -232,6 +232,7 @@ namespace DravoTec.WinForms
 					value.Dispose();
 				}
 				value = System.Drawing.Image.FromFile(fileName);
+				return true;
 			}
 			return false;
 		}
