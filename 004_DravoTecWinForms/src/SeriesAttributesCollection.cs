@@ -275,9 +275,9 @@ namespace DravoTec.WinForms
 			if (hasEmpty && (s.m_visibleSeriesCount != s.m_seriesCount || Count != s.m_seriesCount))
 			{
 				int ret = s.m_visibleSeriesCount;
-				// The loop stops before m_lastSeries, so the last series in the range is never
+				// The loop runs through m_lastSeries, so the last series in the range is also
 				// tested here.
-				for (int iLab = s.m_firstSeries; iLab != s.m_lastSeries; iLab += s.m_seriesSign)
+				for (int iLab = s.m_firstSeries; iLab != s.m_lastSeries + s.m_seriesSign; iLab += s.m_seriesSign)
 				{
 					if (string.IsNullOrEmpty(this[iLab].Text))
 						ret--;
