@@ -46,8 +46,8 @@ namespace DravoTec.WinForms {
 				if(!IsMulti(MultiFlag.Gallery) && m_scaleInfo.m_visibleSeriesCount==l_series)
 				{
 					// With every series visible, the cell index maps to a series directly once
-					// divided by GetReqSeries().
-					m_currentSeries=l_serPick/activeAttributes.GetReqSeries();
+					// multiplied by GetReqSeries().
+					m_currentSeries=l_serPick*activeAttributes.GetReqSeries();
 				}
 				else
 				{
@@ -71,7 +71,7 @@ namespace DravoTec.WinForms {
 					m_currentSeries=l_xserie;
 				}
 				m_lastSeries=m_firstSeries=m_currentSeries;
-				if(m_currentSeries>=l_series)
+				if(m_currentSeries<0 || m_currentSeries>=l_series)
 					return null;
 				LayoutPane(l_xgall,l_serPick,(int)activeAttributes.volume);
 			}
