@@ -230,11 +230,11 @@ namespace DravoTec.WinForms {
 						val += .5;
 				}
 				else {
-					// On an inverted axis the index counts from ValidatedMax plus one, and
-					// centring subtracts the half step instead.
-					val = axisX.ValidatedMax + pIdx + 1.0;
+					// On an inverted axis the index's slot counts down from ValidatedMax, and
+					// centring adds the half step as above.
+					val = axisX.ValidatedMax - pIdx - 1.0;
 					if ((m_dwTypeProp & GalleryProp.Centered) != 0)
-						val -= .5;
+						val += .5;
 				}
 			}
 			return axisX.ValueToPixel(val);

@@ -354,5 +354,32 @@ namespace DravoTec.WinForms.Tests.Core
 					Assert.Equal(0, Pixels.Count(bitmap, text, 40));
 			}
 		}
+
+		[Fact]
+		public void AnInvertedXAxisDrawsTheBarsInReverseInsideThePlot()
+		{
+			Rectangle[] bars = new Rectangle[2];
+			for (int inverted = 0; inverted < 2; inverted++)
+			{
+				using (CoreChartHost host = new CoreChartHost())
+				{
+					host.SetData(new double[] { 3, 5, 2, 6 });
+					host.Chart.Gallery = Gallery.Bar;
+					host.Chart.LegendBox.Visible = false;
+					host.Chart.Series[0].Color = Color.Red;
+					host.Chart.AxisX.Inverted = inverted == 1;
+					using (Bitmap bitmap = host.Render())
+					{
+						System.Collections.Generic.List<Rectangle> columns = Pixels.Columns(bitmap, Color.Red);
+						Assert.Equal(4, columns.Count);
+						// The first point's bar (3): leftmost on the plain axis, rightmost on the inverted one.
+						bars[inverted] = inverted == 0 ? columns[0] : columns[3];
+						Assert.Equal(inverted == 0 ? columns[3].Height : columns[0].Height, System.Linq.Enumerable.Max(columns, c => c.Height));
+					}
+				}
+			}
+			// Mirrored: the first bar keeps its width and height, its slot the last one of the plot.
+			Assert.Equal(bars[0].Size, bars[1].Size);
+		}
 	}
 }
