@@ -278,7 +278,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
                     Size szSize = System.Drawing.Size.Empty;
                     if (info.m_nLabelCount != 0) {
                         bool hasPercentage;
-                        info.m_pLabel.GetTextExtent(graphics, m_labelFont, false, out hasPercentage);
+                        szSize = info.m_pLabel.GetTextExtent(graphics, m_labelFont, false, out hasPercentage);
                     }
                     else if (m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared) {
                         szSize = m_axisX.MeasureLabelArea(graphics, m_labelFont, true);
