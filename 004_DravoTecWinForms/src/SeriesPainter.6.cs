@@ -66,8 +66,8 @@ namespace DravoTec.WinForms
 			{
 				object dynamicSeries = m_attributesThis.galleryType.GetAttr(m_attributesThis.galleryIndex, GalleryAttribute.DynamicSeries, 0, this);
 				if (dynamicSeries == null
-					&& !object.ReferenceEquals(m_attributesThis.galleryType, attributes.galleryType)
-					&& m_attributesThis.galleryIndex != attributes.galleryIndex)
+					&& (!object.ReferenceEquals(m_attributesThis.galleryType, attributes.galleryType)
+					|| m_attributesThis.galleryIndex != attributes.galleryIndex))
 				{
 					dynamicSeries = attributes.galleryType.GetAttr(attributes.galleryIndex, GalleryAttribute.DynamicSeriesOnMainGallery, 0, this);
 				}
@@ -265,9 +265,12 @@ namespace DravoTec.WinForms
 				|| (accumulatedMultiMask & (MultiFlag.PointLabelBorderColor | MultiFlag.PointLabelBorderWidth)) != 0)
 			{
 				if (labelBorderPen != null && sharedLabelObjects == null)
+				{
 					labelBorderPen.Dispose();
+					labelBorderPen = null;
+				}
 
-				if (!m_attributesThis.pointLabels.backColor.IsEmpty)
+				if (!m_attributesThis.pointLabels.borderColor.IsEmpty)
 					labelBorderPen = ChartUtils.a(m_attributesThis.pointLabels.borderColor, (float)m_attributesThis.pointLabels.borderWidth);
 			}
 		}
