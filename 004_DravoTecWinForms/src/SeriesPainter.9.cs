@@ -454,7 +454,10 @@ namespace DravoTec.WinForms
                     bounds.Height += num;
                 }
             }
-            endColor = this.m_attributesThis.alternateColor;
+            if (endColor.IsEmpty)
+            {
+                endColor = this.m_attributesThis.alternateColor;
+            }
             return new LinearGradientBrush(bounds, startColor, endColor, m_scaleInfo.m_bHorizontal ? LinearGradientMode.Horizontal : LinearGradientMode.Vertical);
         }
 
