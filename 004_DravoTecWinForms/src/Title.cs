@@ -303,10 +303,11 @@ namespace DravoTec.WinForms
 		    ambient.SetFocus();
 		    try
 		    {
-		        // The box is hidden and removed from its parent, so each edit creates a new
+		        // The box is hidden, removed from its parent and disposed, so each edit creates a new
 		        // TextBox.
 		        textBox.Hide();
 		        textBox.Parent.Controls.Remove(textBox);
+		        textBox.Dispose();
 		    }
 		    catch (System.Security.SecurityException) {}
 		    // The host is notified at most once per edit, and the flag is reset for the next edit.
