@@ -127,7 +127,7 @@ namespace DravoTec.WinForms
 				
 				// Loaded items must point back to this bar before layout and painting read their
 				// commands.
-				if (! bFixup)
+				if (! bFixup && (this.items != null))
 				{
 					ToolBarItem[] list = this.items;
 					
@@ -468,7 +468,7 @@ namespace DravoTec.WinForms
 				);
 			
 			paint.painterBack			= this;
-			paint.brushBack = new SolidBrush (Color.Red);
+			paint.brushBack = new SolidBrush (BackColor);
 			paint.penSeparatorDark		= null;
 			paint.penSeparatorLight		= null;
 			paint.fontText				= this.Font;
