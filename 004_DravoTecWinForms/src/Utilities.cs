@@ -16,6 +16,7 @@ namespace DravoTec.WinForms
   using System.Drawing;
   using System.Globalization;
   using System.Reflection;
+  using System.Runtime.CompilerServices;
 
   internal static class NameEscaper
   {
@@ -427,8 +428,8 @@ namespace DravoTec.WinForms
     {
       if (obj == null)
         return null;
-      object obj1 = this.objectMap.GetObject((long) obj.GetHashCode());
-      if (obj1 != null)
+      object obj1 = this.objectMap.GetObject((long) RuntimeHelpers.GetHashCode(obj));
+      if (obj1 != null && object.ReferenceEquals(obj1, obj))
         return obj1;
       if ((flags & Internal.ObjFlags.Collection) != 0)
       {
@@ -446,7 +447,7 @@ namespace DravoTec.WinForms
           }
         }
       }
-      this.objectMap.SetObject(obj, (long) obj.GetHashCode());
+      this.objectMap.SetObject(obj, (long) RuntimeHelpers.GetHashCode(obj));
       Internal.IPersistable persistable = obj as Internal.IPersistable;
       // Passes false and this persister, so the object's members come back through the
       // default-giving overloads above.
