@@ -51,8 +51,8 @@ namespace DravoTec.WinForms.Adornments
 					return System.Drawing.Color.Transparent;
 				}
 				string[] parts = text.Split(new char[] { ',' });
-				// With three parts, alpha stays 0.
-				int alpha = 0;
+				// With three parts, alpha stays 255 (opaque).
+				int alpha = 255;
 				int index = 0;
 				if (parts.Length == 4)
 				{
