@@ -311,7 +311,7 @@ namespace DravoTec.WinForms.Adornments
 			if (tiled)
 			{
 				if ((option & RenderOption.ShowGrid) != 0)
-					sizeAligned.Width = 200;
+					sizeAligned.Width = 200 + size.Width - 200 % size.Width;
 				else if ((option & RenderOption.ShowIcon) != 0)
 					sizeAligned.Height = 200 + size.Height - 200 % size.Height;
 				else
