@@ -69,6 +69,9 @@ namespace DravoTec.WinForms.Adornments
 			// The loaded collections replace the current instances and default to null. Position
 			// and Factor being null is what selects the even-stop and EffectArea paths in Draw.
 			_colors = (ColorCollection)ps.Serialize( "Colors", _colors, null, ObjFlags.SerializeAll );
+			if (_colors == null)
+				_colors = new ColorCollection();
+			_colors.adornmentHost = _host;
 			_position = (FloatCollection)ps.Serialize( "Position", _position, null, ObjFlags.SerializeAll );
 			_factor = (FloatCollection)ps.Serialize( "Factor", _factor, null, ObjFlags.SerializeAll );
 		}
@@ -326,7 +329,7 @@ namespace DravoTec.WinForms.Adornments
 		Color IAdornment.Color
 		{
 			get { return _colors.ColorFrom; }
-			set { _colors.ColorTo = value; }
+			set { _colors.ColorFrom = value; }
 		}
 		#endregion
 			
