@@ -381,5 +381,25 @@ namespace DravoTec.WinForms.Tests.Core
 			// Mirrored: the first bar keeps its width and height, its slot the last one of the plot.
 			Assert.Equal(bars[0].Size, bars[1].Size);
 		}
+
+		[Fact]
+		public void ASimpleBorderEdgesATopLegendOnItsLowerSide()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				host.SetData(new double[] { 10, 20, 40 }, new double[] { 5, 15, 25 });
+				host.Chart.Border = new DravoTec.WinForms.Adornments.SimpleBorder(DravoTec.WinForms.Adornments.SimpleBorderType.Raised);
+				host.Chart.LegendBox.Dock = DockArea.Top;
+				host.Chart.LegendBox.Border = DockBorder.External;
+				using (Bitmap bitmap = host.Render())
+				{
+					// The bar's edge is a dark line across the legend, between it and the plot.
+					int longest = 0;
+					for (int y = 8; y < 48; y++)
+						longest = Math.Max(longest, Pixels.Count(bitmap, Color.FromArgb(64, 64, 64), new Rectangle(10, y, 380, 1), 4));
+					Assert.True(longest > 100, "longest dark row " + longest);
+				}
+			}
+		}
 	}
 }
