@@ -99,7 +99,7 @@ namespace DravoTec.WinForms.Adornments
 			{
 				m_host = value;
 
-				if (!m_color.IsEmpty)
+				if (m_host != null && !m_color.IsEmpty)
 				{
 					m_host.SetElementInfo(AdornmentElement.Color, m_color);
 				}
