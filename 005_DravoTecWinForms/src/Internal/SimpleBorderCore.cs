@@ -260,8 +260,8 @@ namespace DravoTec.WinForms.Internal
 						clr, shadow, darkShadow, highlight, softHighlight);
 				}
 			}
-			// gx is used here without a null check.
-			if ((wFlags & BorderCoreFlag.Middle) != 0)
+			// The middle is filled only when there is a graphics object.
+			if (gx != null && (wFlags & BorderCoreFlag.Middle) != 0)
 			{
 				Brush brush = new SolidBrush(clr);
 				gx.FillRectangle(brush, r);
