@@ -265,15 +265,17 @@ namespace DravoTec.WinForms.Annotation {
             this.restoreShadow = this.shadow;
             this.restoreArrowBounds = this.arrowBounds;
 
-            // The ratio is taken only when Y differs. Pure horizontal drags leave the radius, the
-            // shadow and the arrow unscaled. The X ratio still divides by p1.X, which may be zero.
-            if (p0.Y != p1.Y) {
+            // Each axis is scaled only when it differs and its divisor is not zero. The radius
+            // and the shadow follow the Y ratio.
+            if (p0.Y != p1.Y && p1.Y != 0) {
                 this.cornerRadius = this.cornerRadius * p0.Y / p1.Y;
                 this.shadow = this.shadow * p0.Y / p1.Y;
-                this.arrowBounds.X = this.arrowBounds.X * p0.X / p1.X;
                 this.arrowBounds.Y = this.arrowBounds.Y * p0.Y / p1.Y;
-                this.arrowBounds.Width = this.arrowBounds.Width * p0.X / p1.X;
                 this.arrowBounds.Height = this.arrowBounds.Height * p0.Y / p1.Y;
+            }
+            if (p0.X != p1.X && p1.X != 0) {
+                this.arrowBounds.X = this.arrowBounds.X * p0.X / p1.X;
+                this.arrowBounds.Width = this.arrowBounds.Width * p0.X / p1.X;
             }
 
             return base.ApplyDragDelta(p0, p1);
