@@ -205,6 +205,26 @@ namespace DravoTec.WinForms.Tests.Interaction
 			}
 		}
 
+		/// <summary>A group of shapes with no width, on one vertical, takes a new height without an error.</summary>
+		[Fact]
+		public void AGroupWithNoWidthTakesANewHeight()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				Annotations annotations = Attach(host);
+				AnnotationRectangle a = new AnnotationRectangle();
+				a.Left = 80; a.Top = 40; a.Width = 0; a.Height = 60; a.Color = Red;
+				AnnotationRectangle b = new AnnotationRectangle();
+				b.Left = 80; b.Top = 120; b.Width = 0; b.Height = 40; b.Color = Red;
+				AnnotationGroup group = new AnnotationGroup(new AnnotationObject[] { a, b });
+				annotations.List.Add(group);
+				User.Settle();
+				Assert.Equal(0, group.Width);
+				Assert.Null(Record.Exception(() => group.Height = 150));
+				Assert.Equal(new Point(80, 80), new Point(a.Left, b.Left));
+			}
+		}
+
 		[Theory]
 		[InlineData(FileFormat.Binary)]
 		[InlineData(FileFormat.Xml)]

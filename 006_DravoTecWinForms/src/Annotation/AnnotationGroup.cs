@@ -335,11 +335,11 @@ public sealed class AnnotationGroup : AnnotationObject
             rectangle = item.Rectangle;
             // Each member edge is scaled proportionally from the old rectangle into the new one.
             // Example: old X=0 and Width=100, new X=50 and Width=200, a member edge at 25 moves to
-            // 100. A zero old width or height would divide by zero.
-            int left = size.Width * (rectangle.Left - position.X) / size2.Width + point.X;
-            int right = size.Width * (rectangle.Right - position.X) / size2.Width + point.X;
-            int top = size.Height * (rectangle.Top - position.Y) / size2.Height + point.Y;
-            int bottom = size.Height * (rectangle.Bottom - position.Y) / size2.Height + point.Y;
+            // 100. A zero old width or height only moves the member along that axis.
+            int left = size2.Width == 0 ? rectangle.Left - position.X + point.X : size.Width * (rectangle.Left - position.X) / size2.Width + point.X;
+            int right = size2.Width == 0 ? rectangle.Right - position.X + point.X : size.Width * (rectangle.Right - position.X) / size2.Width + point.X;
+            int top = size2.Height == 0 ? rectangle.Top - position.Y + point.Y : size.Height * (rectangle.Top - position.Y) / size2.Height + point.Y;
+            int bottom = size2.Height == 0 ? rectangle.Bottom - position.Y + point.Y : size.Height * (rectangle.Bottom - position.Y) / size2.Height + point.Y;
             rectangle = Rectangle.FromLTRB(left, top, right, bottom);
             item.SetObjectBounds(rectangle, done);
         }
