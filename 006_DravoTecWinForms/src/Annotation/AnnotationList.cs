@@ -155,7 +155,7 @@ namespace DravoTec.WinForms.Annotation
             // Both flags stay false on the first paint, while the stored update rectangle is still
             // empty, so anchored objects are never shifted before a previous area is known.
             updateChanged = !this.rcUpdate.IsEmpty && !rcUpdate.Equals(this.rcUpdate);
-            plotChanged   = !this.rcUpdate.IsEmpty && !rcPlot.Equals(this.rcUpdate);
+            plotChanged   = !this.rcUpdate.IsEmpty && !new Rectangle(rcPlot.X - rcUpdate.X, rcPlot.Y - rcUpdate.Y, rcPlot.Width, rcPlot.Height).Equals(rcDrawRecalc);
 
             Rectangle rcNewUpdate = rcUpdate;
             Rectangle rcNewPlot   = rcPlot;
