@@ -493,8 +493,8 @@ namespace DravoTec.WinForms.Annotation
 		internal virtual HitFlag HitTestHandles(Point A_0)
 		{
 			if(!IsVisible || !Selected) return HitFlag.NoHit;
-			// Resize handles answer only when permission b is set.
-			if((Permissions & AnnotationPermissions.b) != AnnotationPermissions.b) return HitFlag.NoHit;
+			// Resize handles answer only when permission c is set.
+			if((Permissions & AnnotationPermissions.c) != AnnotationPermissions.c) return HitFlag.NoHit;
 			int dx = 4, dy = 5, horz = 2, vert = 3, hh, hw;
 			Rectangle rect = Rectangle.Empty;
 			// The half sizes come from the raw ObjectRect and may be negative, so on a flipped
