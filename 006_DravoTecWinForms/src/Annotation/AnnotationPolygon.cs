@@ -226,12 +226,12 @@ namespace DravoTec.WinForms.Annotation
 			base.FlipRect(isVertical, axis);
 
 			// Without an axis the mirror line is half the width and height, which is measured from
-			// zero rather than from the rect origin.
+			// the rect origin.
 			if (axis < 0)
 			{
 				bounds = ObjectRect;
-				center.X = bounds.Width / 2;
-				center.Y = bounds.Height / 2;
+				center.X = bounds.Left + bounds.Width / 2;
+				center.Y = bounds.Top + bounds.Height / 2;
 			}
 			else
 			{
