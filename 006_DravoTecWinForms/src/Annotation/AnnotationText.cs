@@ -11,6 +11,7 @@ namespace DravoTec.WinForms.Annotation
 	{
 		internal System.Drawing.Font CustomFont;
 		internal System.Drawing.Font BackupFont;
+		bool BackupFontSaved;
 		internal System.Windows.Forms.TextBox Editor;
 		internal string TextValue;
 		internal int RotationQuarters;
@@ -66,6 +67,7 @@ namespace DravoTec.WinForms.Annotation
 			// Base bounds are committed first so the editor follows the new text rectangle.
 			base.CommitBounds(reAttach);
 			UpdateEditorBounds();
+			BackupFontSaved = false;
 		}
 		
 		/// <summary>
@@ -273,15 +275,19 @@ namespace DravoTec.WinForms.Annotation
                     Editor.Parent.Controls.Remove( Editor );
 				}
 				catch(System.Security.SecurityException){}
+				Editor.Dispose();
 				// Cleared before focus moves, so Active reads false from here on and a second
 				// deactivation returns early.
 				Editor = null;
-				try
+				if(Container != null)
 				{
-					System.Windows.Forms.Control window = (System.Windows.Forms.Control)Container.Window;
-					window.Parent.Focus();
+					try
+					{
+						System.Windows.Forms.Control window = (System.Windows.Forms.Control)Container.Window;
+						window.Parent.Focus();
+					}
+					catch(System.Security.SecurityException){}
 				}
-				catch(System.Security.SecurityException){}
 				InvalidateObject();
 			}
 		}
@@ -325,7 +331,11 @@ namespace DravoTec.WinForms.Annotation
 					// 12pt is 16px, and a drag from Y=100 to Y=200 gives 8px.
 					Font newFont = new Font(mf.FontFamily, mf.SizeInPoints * 96.0f / 72.0f * start.Y / end.Y, mf.Style, GraphicsUnit.Pixel, mf.GdiCharSet, mf.GdiVerticalFont);
 					// Keeps the previous font so RestoreBounds can undo a cancelled drag.
-					BackupFont = CustomFont;
+					if(!BackupFontSaved)
+					{
+						BackupFont = CustomFont;
+						BackupFontSaved = true;
+					}
 					CustomFont = newFont;
 				}
 			}
@@ -334,11 +344,13 @@ namespace DravoTec.WinForms.Annotation
 		
 		internal override void RestoreBounds()
 		{
+			bool saved = BackupFontSaved;
 			base.RestoreBounds();
-			if(BackupFont != null)
+			if(saved)
 			{
 				CustomFont = BackupFont;
 				BackupFont = null;
+				BackupFontSaved = false;
 			}
 		}
 		
