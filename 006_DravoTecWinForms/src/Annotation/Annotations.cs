@@ -64,6 +64,7 @@ namespace DravoTec.WinForms.Annotation {
 			}
 
 			m_chart = null;
+			base.Dispose(disposing);
 		}
 		
 		/// <summary>
