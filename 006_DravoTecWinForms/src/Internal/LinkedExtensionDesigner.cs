@@ -26,7 +26,7 @@ namespace DravoTec.WinForms.Internal
 		{
 			// The Chart property is replaced below with the designer's own, so the editor and
 			// placeholder text apply.
-			base.PreFilterAttributes(properties);
+			base.PreFilterProperties(properties);
 			
 			if (showExtendedProperties) 
 			{
@@ -200,11 +200,11 @@ namespace DravoTec.WinForms.Internal
 				} 
 				catch {}
 			} 
-			// Types come through the project's type resolver, so the instances match the
-			// assemblies the form references.
-			Type chartType = tr.GetType(typeof(Chart).FullName);
+			// Types come through the project's type resolver when there is one, so the instances
+			// match the assemblies the form references.
+			Type chartType = (tr != null) ? tr.GetType(typeof(Chart).FullName) : typeof(Chart);
 			IComponent chart = (IComponent)chartType.GetConstructor(System.Type.EmptyTypes).Invoke(null);
-			extensionType = tr.GetType(extensionType.FullName);
+			extensionType = (tr != null) ? tr.GetType(extensionType.FullName) : extensionType;
 			IComponent extension = (IComponent)extensionType.GetConstructor(System.Type.EmptyTypes).Invoke(null);
 			try 
 			{
