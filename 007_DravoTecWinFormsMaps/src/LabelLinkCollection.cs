@@ -89,7 +89,9 @@ namespace DravoTec.WinForms.Maps {
 
             set {
                 BackFill(i);
-                List.Add(value);
+                List[i] = value;
+                IsDirty = true;
+                sorted = false;
                 value.owner = this;
                 if (!diffDisplayText)
                     diffDisplayText = value.DiffDisplayText;
@@ -297,11 +299,11 @@ namespace DravoTec.WinForms.Maps {
                 docEl = doc.DocumentElement;
                 if (docEl == null) return;
                 // A wrong or empty root element is ignored and nothing is loaded.
-                if (docEl.Name.ToUpper(culture) != "LABELLINKS") return;
+                if (docEl.Name.ToUpperInvariant() != "LABELLINKS") return;
                 if (!docEl.HasChildNodes) return;
                 //
                 foreach (XmlNode xNode in docEl.ChildNodes) {
-                    if (xNode.Name.ToUpper(culture) == "LABELLINK") {
+                    if (xNode.Name.ToUpperInvariant() == "LABELLINK") {
                         LoadLinkNode(xNode);
                     }
                 }
@@ -316,7 +318,7 @@ namespace DravoTec.WinForms.Maps {
             string displayText = null, svgText = null, dataText = null;
             bool add = false;
             foreach (XmlNode node in labelLinksNode.ChildNodes) {
-                string nodeName = node.Name.ToUpper(culture);
+                string nodeName = node.Name.ToUpperInvariant();
                 if (nodeName == "DISPLAYTEXT") {
                     // An empty DisplayText element stays null, so LookupDisplayText falls back to
                     // the search text.
