@@ -406,6 +406,10 @@ namespace DravoTec.WinForms.Maps
         {
             get
             {
+                if (!IsChartAttached)
+                {
+                    return _mapSettings.GetDetailLevel();
+                }
                 return _gallery.DetailLevel;
             }
             set
@@ -1204,7 +1208,7 @@ namespace DravoTec.WinForms.Maps
             // attach the maps gallery again upon restoring the commands
             if (_chart != null)
             {
-                if (_chart.GalleryAttributes != _gallery)
+                if (_isGallery && _chart.GalleryAttributes != _gallery)
                 {
                     _chart.GalleryAttributes = _gallery;
                     _chart.RandomData.Update();
@@ -1287,12 +1291,19 @@ namespace DravoTec.WinForms.Maps
         #region IDisposable Members
 
         /// <summary>
-        /// Only drops the chart reference. The handlers and extensions added on attach are left in
-        /// place.
+        /// Removes the handlers and extensions added on attach, drops the chart reference and
+        /// disposes the component.
         /// </summary>
         void IDisposable.Dispose()
         {
+            if (_chart != null)
+            {
+                DetachChartHandlers();
+                _chart.Extensions.Remove(_gallery);
+                _chart.Extensions.Remove(this);
+            }
             _chart = null;
+            base.Dispose();
         }
 
         #endregion
@@ -1344,8 +1355,7 @@ namespace DravoTec.WinForms.Maps
 
             /// <summary>
             /// Order follows the public setters. CurrentGallery is applied before the label link
-            /// file and map source so those go to an attached map. The label link file does not
-            /// mark the settings dirty, so on its own it is never applied.
+            /// file and map source so those go to an attached map.
             /// </summary>
             public void ApplyTo(Map value)
             {
@@ -1370,6 +1380,7 @@ namespace DravoTec.WinForms.Maps
             public void SetLabelLinkFile(string value)
             {
                 _labelLinkFile = value;
+                SetDirty(true);
             }
 
             public void SetCurrentGallery(bool value)
