@@ -29,10 +29,10 @@ namespace DravoTec.WinForms.Maps {
                 else
                     return null;
             }
-            // The setter ignores i and appends the value through List.Add. Assigning through an
-            // index never replaces an element.
+            // The setter replaces the element at position i and clears sorted.
             set {
-                this.List.Add(value);
+                this.List[i] = value;
+                sorted = false;
             }
         }
 
