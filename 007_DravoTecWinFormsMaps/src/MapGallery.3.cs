@@ -121,7 +121,7 @@ namespace DravoTec.WinForms.Maps {
 				if (type==typeof(AnnotationGroup) && parent.ShowRegion) {
 					StyleAnnotation(parent,parent.Text,attributes,true,parent.Level,true);
 				}
-				else if (type==typeof(AnnotationText) && element.ShowRegion) {
+				else if (type==typeof(AnnotationText) && parent.ShowRegion) {
 					AnnotationText label=(AnnotationText)parent.Text;
 					if (label.Visible==attributes.pointLabels.visible) {
 						ConfigureLabel(parent,label,attributes,parent.Level,parent.TextWithPath,true);
@@ -291,7 +291,10 @@ namespace DravoTec.WinForms.Maps {
 			if (attributes.pointLabels.font!=null) {
 				// A new Font is built from family, size and style, so the label never shares the
 				// attributes' Font instance.
-				label.Font=new Font(attributes.pointLabels.font.FontFamily,attributes.pointLabels.font.Size,attributes.pointLabels.font.Style);
+				Font font=attributes.pointLabels.font;
+				if (label.Font==null || !label.Font.FontFamily.Equals(font.FontFamily) || label.Font.Size!=font.Size || label.Font.Style!=font.Style) {
+					label.Font=new Font(font.FontFamily,font.Size,font.Style);
+				}
 			}
 		}
 		#endregion
