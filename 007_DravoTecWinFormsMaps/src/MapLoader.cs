@@ -138,7 +138,7 @@ namespace DravoTec.WinForms.Maps
 
     private void ReadMap(object path)
     {
-      StreamReader reader;
+      StreamReader reader = null;
       int n;
       char[] buffer;
       char[] target;
@@ -342,6 +342,11 @@ namespace DravoTec.WinForms.Maps
       {
         CleanupMemoryStream(fromStream);
       }
+      finally
+      {
+        if (reader != null)
+          reader.Close();
+      }
     }
 
     /// <summary>
@@ -361,7 +366,7 @@ namespace DravoTec.WinForms.Maps
 
     /// <summary>
     /// Copies the rest of the svg opening tag up to and including '&gt;', removing every attribute
-    /// that starts with "xmlns" so the document loads without a default namespace and element names
+    /// that starts with "xmlns=" so the document loads without a default namespace and element names
     /// match plain "g", "path" and so on. For example " width=1 xmlns=a&gt;" becomes " width=1
     /// &gt;".
     /// </summary>
@@ -376,9 +381,9 @@ namespace DravoTec.WinForms.Maps
       buffer = new StringBuilder();
       do
       {
-        // Reads until '>'; if the stream ends first the last character stays in last1 and this
-        // loop does not end.
-        source.Read(last1, 0, 1);
+        // Reads until '>' or until the stream ends.
+        if (source.Read(last1, 0, 1) == 0)
+          break;
         // copy line to total line
         buffer.Append(last1);
       }
@@ -386,7 +391,7 @@ namespace DravoTec.WinForms.Maps
 
       string str = buffer.ToString();
       string newStr = "";
-      int beginNameSpace = str.IndexOf("xmlns");
+      int beginNameSpace = str.IndexOf("xmlns=");
       int beginString = 0;
       while (beginNameSpace != -1)
       {
@@ -398,11 +403,15 @@ namespace DravoTec.WinForms.Maps
         newStr += str.Substring(beginString, beginNameSpace - beginString);
         if (endNameSpace != -1)
         {
-          // When neither a space nor '>' follows, beginString stays put and the same xmlns is
-          // found again.
           beginString = endNameSpace;
         }
-        beginNameSpace = str.IndexOf("xmlns", beginString);
+        else
+        {
+          // When neither a space nor '>' follows, the file ended inside the tag and the
+          // declaration runs to its end.
+          beginString = str.Length;
+        }
+        beginNameSpace = str.IndexOf("xmlns=", beginString);
       }
       newStr += str.Substring(beginString);
       destination.Write(newStr);
@@ -762,8 +771,10 @@ namespace DravoTec.WinForms.Maps
           // parent element.
           ParseMapObjectCollection(array, elementGroup.List, subGroupNode, subnode, parentSubCount + 1);
 
-          // shapeGroup and textContents are not reset here, so they carry into the next sibling
+          // Region state is reset here, so it does not carry into the next sibling
           // region.
+          shapeGroup = null;
+          textContents = null;
           textGroup = null;
           textObject = null;
           shapeObject = null;

@@ -75,6 +75,17 @@ namespace DravoTec.WinForms.Maps.Tests
 		}
 
 		[Fact]
+		public void APrefixedNamespaceOfTheSvgTagStaysDeclared()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.Write("m.svg", Map(Region("Box", "<path d=\"M0 0 H10 V10 H0 z\"/>", "Box")).Replace("<g id=", "<g xlink:title=\"Box\" id="));
+				host.Map.MapSource = "m.svg";
+				Assert.NotNull(host.Map.FindMapRegion("Box"));
+			}
+		}
+
+		[Fact]
 		public void TheTextIsTheKeyWhenTheRegionHasNoId()
 		{
 			using (MapHost host = new MapHost())
