@@ -42,7 +42,7 @@ namespace DravoTec.WinForms.Maps
 		/// </summary>
 		internal static bool EqualsUpperInCulture( string str1, string str2, System.Globalization.CultureInfo culture )
 		{
-			return ( str1.ToUpper(culture) == str2 );
+			return ( str1.ToUpper(System.Globalization.CultureInfo.InvariantCulture) == str2 );
 		}
 
 		internal bool EqualsUpper( string str1, string str2 )
@@ -524,9 +524,8 @@ namespace DravoTec.WinForms.Maps
 
 				strFonSize=strStyle.Substring(fontEnd, fontSizeLen);
 
-				// The size is parsed with the map's culture, not the invariant culture used for
-				// coordinates.
-				fontSize=(float)Double.Parse(strFonSize, map_.Culture);
+				// The size is parsed with the invariant culture, like the coordinates.
+				fontSize=(float)Double.Parse(strFonSize, invCul_);
 			}
 		}
 		
@@ -572,15 +571,10 @@ namespace DravoTec.WinForms.Maps
 
 			strPoints=strPoints.Trim();
 
-			// A trailing separator produces an empty last token, and the array is shortened by one
-			// to exclude it. Tokens without a comma are skipped.
+			// Tokens without a comma, including empty ones, are skipped.
 			string[] strs=strPoints.Split(' ');
 
-			Point[] points;
-			if(strs[strs.Length-1].Length!=0)
-				points=new Point[strs.Length];
-			else
-				points=new Point[strs.Length-1];
+			ArrayList pointList=new ArrayList(strs.Length);
 
 			for(int i=0; i<strs.Length; i++)
 			{
@@ -588,8 +582,10 @@ namespace DravoTec.WinForms.Maps
 
 				ParseCoordinatePair(strs[i].Trim(), out pos_x, out pos_y);
 
-				points[i]=new Point((int)pos_x, (int)pos_y);
+				pointList.Add(new Point((int)pos_x, (int)pos_y));
 			}
+
+			Point[] points=(Point[])pointList.ToArray(typeof(Point));
 
 			graphObj.List.Add(new AnnotationPolygon(points));
 		}
@@ -604,8 +600,10 @@ namespace DravoTec.WinForms.Maps
 
 			// The XmlAttributeCollection indexer is case-sensitive, so the attributes must be
 			// written exactly in lower case.
-			ParseNumber(attrs["x"].Value, out x);
-			ParseNumber(attrs["y"].Value, out y);
+			if(attrs["x"]!=null)
+				ParseNumber(attrs["x"].Value, out x);
+			if(attrs["y"]!=null)
+				ParseNumber(attrs["y"].Value, out y);
 			ParseNumber(attrs["width"].Value, out w);
 			ParseNumber(attrs["height"].Value, out h);
 

@@ -75,6 +75,20 @@ namespace DravoTec.WinForms.Maps.Tests
 		}
 
 		[Fact]
+		public void ARectWithoutXAndYStartsAtTheOrigin()
+		{
+			using (MapHost host = new MapHost())
+			{
+				host.Write("m.svg", Map(Region("Rect", "<rect width=\"10\" height=\"20\"/>", "Rect")));
+				host.Map.MapSource = "m.svg";
+				MapRegion rect = host.Map.FindMapRegion("Rect");
+				Assert.NotNull(rect);
+				Near(0, rect.Boundary.Left);
+				Near(Px(20), rect.Boundary.Height);
+			}
+		}
+
+		[Fact]
 		public void APrefixedNamespaceOfTheSvgTagStaysDeclared()
 		{
 			using (MapHost host = new MapHost())
