@@ -152,6 +152,7 @@ namespace DravoTec.WinForms.Internal
                         service.DropDownControl(myControl);
                         value = myControl.GetObject(context, value);
                     }
+                    myControl.Dispose();
                 }
             }
 
@@ -186,7 +187,7 @@ namespace DravoTec.WinForms.Internal
 
         protected override void PreFilterProperties(IDictionary properties)
         {
-            base.PreFilterAttributes(properties);
+            base.PreFilterProperties(properties);
 
             PropertyDescriptor[] properties_to_keep = null;
             if (showProperties)
@@ -240,13 +241,13 @@ namespace DravoTec.WinForms.Internal
         // Delegate handler for ComponentRemoving notification
         private void m_ParentChanged(object sender, ComponentEventArgs ce)
         {
-            // Removing either the extension or its chart detaches the chart, then unsubscribes so
-            // the handler runs at most once.
+            // Removing either the extension or its chart detaches the chart. The handler is
+            // unsubscribed only when the extension itself is removed.
             if (ce.Component == m_ParentComponent || ce.Component == this.Chart)
             {
                 this.Chart = null;
                 IComponentChangeService changeSvc = (IComponentChangeService)this.GetService(typeof(IComponentChangeService));
-                if (changeSvc != null)
+                if (changeSvc != null && ce.Component == m_ParentComponent)
                     changeSvc.ComponentRemoving -= new ComponentEventHandler(m_ParentChanged);
             }
         }
@@ -355,20 +356,20 @@ namespace DravoTec.WinForms.Internal
                     // extension's assembly are added to the project. Any failure, such as a
                     // missing companion assembly, is ignored and creation continues.
                     typeSvc.ReferenceAssembly(typeof(DravoTec.WinForms.Chart).Assembly.GetName());
+                    typeSvc.ReferenceAssembly(extensionType.Assembly.GetName());
                     string name = typeof(DravoTec.WinForms.Chart).Assembly.GetName().Name;
                     Assembly adornmentAssembly = Assembly.Load(name + ".Adornments");
                     typeSvc.ReferenceAssembly(adornmentAssembly.GetName());
-                    typeSvc.ReferenceAssembly(extensionType.Assembly.GetName());
                 }
                 catch { }
             }
 
             // Types are resolved through the type resolution service, so instances come from the
             // assemblies the project references rather than the designer's own copy.
-            Type chartType = typeSvc.GetType(typeof(DravoTec.WinForms.Chart).FullName);
+            Type chartType = (typeSvc != null ? typeSvc.GetType(typeof(DravoTec.WinForms.Chart).FullName) : null) ?? typeof(DravoTec.WinForms.Chart);
             chart = (System.ComponentModel.IComponent)chartType.GetConstructor(Type.EmptyTypes).Invoke(null);
 
-            extensionType = typeSvc.GetType(extensionType.FullName);
+            extensionType = (typeSvc != null ? typeSvc.GetType(extensionType.FullName) : null) ?? extensionType;
             extension = (System.ComponentModel.IComponent)extensionType.GetConstructor(Type.EmptyTypes).Invoke(null);
 
             try
