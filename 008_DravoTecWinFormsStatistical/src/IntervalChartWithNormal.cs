@@ -194,12 +194,12 @@ namespace DravoTec.WinForms.Statistical
 
 			Point3D pt = new Point3D();
 
-			pt.x = AxisX.ValueToPixel(ifromI * this.IntervalSize);
+			pt.x = AxisX.ValueToPixel(this.MinData + ifromI * this.IntervalSize);
 			pt.y = pm.m_xyZero;
 			pt.z = pm.m_p3DMarker.z + pm.m_zDist;
 			Point y = pm.m_engine3D.Project(ref pt);
 
-			pt.x = AxisX.ValueToPixel(itoI * this.IntervalSize);
+			pt.x = AxisX.ValueToPixel(this.MinData + itoI * this.IntervalSize);
 			Point y1 = pm.m_engine3D.Project(ref pt);
 
 			pm.m_gx.Clip = pm.m_regionClip;
@@ -423,7 +423,7 @@ namespace DravoTec.WinForms.Statistical
 				{
 					// Dragging the right marker before the left one switches to moving the left
 					// marker.
-					if (newIndexLower < this.m_upperLimitIndex)
+					if (newIndexLower < this.m_upperLimitIndex && newIndexLower <= this.m_lowerLimitIndex)
 					{
 						this.m_sLimitSelected = LimitsStatus.Left;
 						return ((IMouseX)this).MouseMove(e);
