@@ -428,7 +428,7 @@ namespace DravoTec.WinForms.Statistical
 
 		private void Paint( IGraphicsEx g, bool toTip )
 		{
-			Rectangle r = new Rectangle( m_rFrame.Right - 3, m_rFrame.Top, _ScrollBarWidth, m_rFrame.Height - 1 );
+			Rectangle r = new Rectangle( m_rFrame.Right - _ScrollBarWidth, m_rFrame.Top, _ScrollBarWidth, m_rFrame.Height - 1 );
 			m_lit.Paint( g, BackColor, ((IAmbientDisplay)m_iAmbient).GetElementColor( ElementColor.Tool ), ref r );
 		}
 
@@ -526,9 +526,10 @@ namespace DravoTec.WinForms.Statistical
 
 			if( thisSeries.Indented )
 			{
-				// Indented studies take clicks only in the second row-height-wide band, where
+				// Indented studies take clicks only in the second text-height-wide band, where
 				// their box is drawn. Other studies take clicks only in the first band.
-				if( col < itemHeight * 2 && col > itemHeight )
+				int textHeight = this.Font.Height;
+				if( col < textHeight * 2 && col > textHeight )
 				{
 					return thisSeries;
 				}
