@@ -230,9 +230,8 @@ namespace DravoTec.WinForms.Statistical
 			if (this.cData == null)
 				return false;
 
-			// Min and Max are captured again before every recalculation, so a later restore
-			// returns to the scale in effect before the latest data, not the first activation.
-			this.TempStoreAxisProperties();
+			// Min and Max stay as captured on activation, so a later restore returns to the
+			// scale in effect before this gallery was activated.
 			this.CalculateData(this.cData);
 
 			return true;
@@ -381,8 +380,9 @@ namespace DravoTec.WinForms.Statistical
 			{
 				cgl = gl;
 				// A new Font is created per grid line because Font is immutable; the style cannot
-				// be changed in place.
-				cgl.Font = new Font(cgl.Font, FontStyle.Italic);
+				// be changed in place. Fonts that are already italic are kept.
+				if (!cgl.Font.Italic)
+					cgl.Font = new Font(cgl.Font, FontStyle.Italic);
 			}
 
 			// update control limit studies
@@ -410,7 +410,7 @@ namespace DravoTec.WinForms.Statistical
 		{
 			bool isScaled;
 
-			if (!this.axisY.AutoScale)
+			if ((this.axisY == null) || !this.axisY.AutoScale)
 				return;
 
 			isScaled = false;
