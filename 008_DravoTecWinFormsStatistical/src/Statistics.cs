@@ -97,6 +97,11 @@ namespace DravoTec.WinForms.Statistical
 				m_legendbox.Dispose();
 				m_legendbox = null;
 			}
+			if (m_chart != null)
+			{
+				m_chart.InternalCommand -= my_commandsink;
+				((IHighlightManager)m_chart.Highlight).Highlighted -= my_highlightsink;
+			}
 			m_chart = null;
 			m_container = null;
 		}
@@ -335,8 +340,8 @@ namespace DravoTec.WinForms.Statistical
 					break;
 				}
 
-			// Index 0 is never removed because the check is strictly greater than zero.
-			if (tool_index > 0)
+			// A negative index means the item was not found on the toolbar.
+			if (tool_index >= 0)
 				m_chart.ToolBar.RemoveAt(tool_index);
 
 			((IToolBar)m_chart.ToolBar).Dirty = dirty;
