@@ -191,6 +191,8 @@ namespace DravoTec.WinForms.Statistical
 			// The curve is recalculated first, so yValues always matches the current horizontal
 			// view before any points are plotted.
 			CalculateCurveIfDirty();
+			if( yValues == null )
+				return false;
 
 			if( perSeries )
 			{
@@ -475,7 +477,7 @@ namespace DravoTec.WinForms.Statistical
 		/// <summary>
 		/// Specifies whether the calculated curve is filled when displayed.
 		/// </summary>
-		[DefaultValue(true), NotifyParentProperty(true)]
+		[DefaultValue(false), NotifyParentProperty(true)]
 		public bool FillArea
 		{
 			get
