@@ -46,10 +46,10 @@ namespace DravoTec.WinForms.Statistical {
 				Calculator calc = (Calculator) Calculators[iSeries];
 				double stdDev = calc.Get(Analysis.StandardDeviation);
 				axis.LabelsFormat.Decimals = 0;
-				// The minimum is the z-score of zero and the maximum the z-score of the reference
-				// axis maximum; with a mean of 50, a deviation of 10 and a maximum of 100 the
-				// range runs from -5 to 5.
-				axis.Min = -calc.Get(Analysis.Mean) / stdDev;
+				// The minimum is the z-score of the reference axis minimum and the maximum the
+				// z-score of the reference axis maximum; with a mean of 50, a deviation of 10 and
+				// a reference range of 0 to 100 the range runs from -5 to 5.
+				axis.Min = (a.Min - calc.Get(Analysis.Mean)) / stdDev;
 				axis.Max = (a.Max - calc.Get(Analysis.Mean)) / stdDev;
 				axis.Step = 1d;
 				axis.Visible = true;
