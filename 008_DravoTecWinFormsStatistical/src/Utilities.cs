@@ -28,10 +28,11 @@ namespace DravoTec.WinForms.Statistical {
 		/// Shows a modal font dialog and keeps the given font unless the user confirms with OK.
 		/// </summary>
 		internal static Font SelectFont(Font fontLocal) {
-			FontDialog dlg = new FontDialog ();
-			dlg.Font = fontLocal;
-			if (dlg.ShowDialog() == DialogResult.OK)
-				fontLocal = dlg.Font;
+			using (FontDialog dlg = new FontDialog ()) {
+				dlg.Font = fontLocal;
+				if (dlg.ShowDialog() == DialogResult.OK)
+					fontLocal = dlg.Font;
+			}
 			return fontLocal;
 		}
 		internal static Pen CreatePen(Color color, float width) {
