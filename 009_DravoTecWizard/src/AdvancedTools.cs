@@ -206,7 +206,7 @@ namespace DravoTec.Wizard {
 					try {
 						b.CenterColor = centerColor;
 						b.SurroundColors = new Color[] {surroundColor};
-						e.Graphics.FillRectangle(b,rect.X+2,rect.Y+2,rect.Width-1,rect.Width-1);
+						e.Graphics.FillRectangle(b,rect.X+2,rect.Y+2,rect.Width-1,rect.Height-1);
 					} finally {
 						b.Dispose();
 					}
@@ -477,6 +477,9 @@ namespace DravoTec.Wizard {
 			if (disposing) {
 				if (components != null) {
 					components.Dispose();
+				}
+				if (m_list != null) {
+					m_list.Dispose();
 				}
 			}
 			base.Dispose(disposing);
