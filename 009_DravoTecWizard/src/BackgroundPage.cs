@@ -385,6 +385,9 @@ namespace DravoTec.Wizard
 				// existing gradient and only rewrites its type instead of creating a new one.
 				m_listGradients.SelectedIndex = index;
 				m_radioGradient.Checked = true;
+				// Enabled here directly because CheckedChanged does not fire if the button was
+				// already checked.
+				EnableGradientControls(true);
 			}
 			else
 			{
@@ -666,7 +669,7 @@ namespace DravoTec.Wizard
 			System.Drawing.Design.ImageEditor editor = new System.Drawing.Design.ImageEditor();
 
 			// Pass new value for editing in the image dialog box.
-			m_Image = (Image)( editor.EditValue( new TypeDescriptorImpl(m_ImageBackground, m_Wizard.DesignSurfaceSite, "Image"), new EditorServiceProvider(), null) );
+			m_Image = (Image)( editor.EditValue( new TypeDescriptorImpl(m_ImageBackground, m_Wizard.DesignSurfaceSite, "Image"), new EditorServiceProvider(), m_Image) );
 
 			// m_ImageBackground was created in OnImageChecked; Browse is enabled only while Image
 			// is checked.
