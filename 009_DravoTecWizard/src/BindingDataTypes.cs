@@ -255,7 +255,7 @@ namespace DravoTec.Wizard
                     // "Data" does not match "data".
                     if (info.Type.Equals(type) 
                         && ((String.IsNullOrEmpty(path) && (String.IsNullOrEmpty(info.Path))) 
-                            || (info.Path.Equals(path))))
+                            || (String.Equals(info.Path, path))))
                     {
                         return index;
                     }
