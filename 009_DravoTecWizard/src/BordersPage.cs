@@ -239,7 +239,8 @@ namespace DravoTec.Wizard
 			// is twice the list height over the item count, so 14 items give 182 * 2 / 14 = 26
 			// pixels and fill both columns.
 			m_listBorders.ColumnWidth = (m_listBorders.Width - 1) / 2;
-			m_listBorders.ItemHeight = (m_listBorders.Height * 2) / m_listBorders.Items.Count;
+			if (m_listBorders.Items.Count > 0)
+				m_listBorders.ItemHeight = Math.Min(255, (m_listBorders.Height * 2) / m_listBorders.Items.Count);
 
 		}
 
@@ -325,7 +326,7 @@ namespace DravoTec.Wizard
 			if ((m_borderColor.IsEmpty == false) && (m_chart.Border != null))
 				m_chart.Border.Color = m_borderColor;
 
-			bool hasColor = !((BorderItem)m_listBorders.SelectedItem).noColor;
+			bool hasColor = (sel_item != null) && !sel_item.noColor;
 			m_borderColorPicker.Enabled = hasColor;
 			m_labelNoBorder.Enabled = hasColor;
 		}
