@@ -289,6 +289,10 @@ namespace DravoTec.Wizard
 				if (!samplerPending)
 				{
 					CreateSampler(isVBCode);
+					if (codeNode != null)
+					{
+						ParseCodeNodes(codeNode.ChildNodes, ref codeSampler, rebuild, ref isVBCode, ref code, ref toolTip);
+					}
 					PageNames.Clear();
 					dataFiles.Clear();
 					// config must contain References and NameSpaces elements; otherwise Item(0)
@@ -342,6 +346,7 @@ namespace DravoTec.Wizard
 				}
 				catch
 				{
+					rebuild = true;
 				}
 			}
 			foreach (XmlNode typeNode in types)
