@@ -42,8 +42,8 @@ namespace DravoTec.Wizard
 		Label m_infoTitle;
 		ListBox m_listPalettes;
 		/// <summary>
-		/// Arrays built by GetSchemes can end in null slots, because they are sized by child node
-		/// count rather than by matching entries.
+		/// Arrays built by GetSchemes are trimmed to the matching entries, so they hold no null
+		/// slots.
 		/// </summary>
 		PaletteItem[] m_palettes=null;
 		PaletteItem[] m_schemes=null;
@@ -190,8 +190,7 @@ namespace DravoTec.Wizard
 
 		/// <summary>
 		/// Returns null when the element is absent or has no children. Tag names match PALETTE
-		/// case-insensitively, so with three children of which two are PALETTE the result is [a, b,
-		/// null].
+		/// case-insensitively, so with three children of which two are PALETTE the result is [a, b].
 		/// </summary>
 		private PaletteItem[] GetSchemes(XmlElement xmlRes,string name)
 		{
@@ -215,6 +214,7 @@ namespace DravoTec.Wizard
 							}							
 						}
 					}
+					Array.Resize(ref schemes,j);
 					return schemes;
 				}			
 			}
