@@ -231,6 +231,7 @@ namespace DravoTec.Wizard
 
 			// The returned index is the thumbnail's position in the strip, and the item and its
 			// selection are added together so both lists keep the same order.
+			graphics.Dispose();
 			int index = AppendPreview(b);
 			b.Dispose();
 
@@ -331,6 +332,7 @@ namespace DravoTec.Wizard
 			}
 
 			graphics.DrawImageUnscaled(image, offset, 0);
+			graphics.Dispose();
 			previewImage = newImage;
 
 			// The item view gets the new strip, since the previous bitmap it was given was just
@@ -509,6 +511,7 @@ namespace DravoTec.Wizard
 
 		protected override void OnVisibleChanged(EventArgs e)
 		{
+			base.OnVisibleChanged(e);
 			if (!Visible)
 			{
 				IDataWizard dataWizard = wizard;
@@ -596,7 +599,7 @@ namespace DravoTec.Wizard
 
 			foreach (DataRow a in table.Rows)
 			{
-				if (num4 > rowsToRead)
+				if (num4 >= rowsToRead)
 				{
 					break;
 				}
