@@ -206,7 +206,7 @@ namespace DravoTec.Wizard {
 			}
 			WizardColumnData bottomCol = dataColumns[nRowIndex++];
 
-			if (nRowIndex <= nPos) {
+			if (nRowIndex == nPos || nRowIndex + 1 == nPos) {
 				++nRowIndex;
 			}
 
@@ -466,11 +466,15 @@ namespace DravoTec.Wizard {
 					WizardColumnData.Collection dataColumns = iwizdata.DataColumns;
 					int nRowCount = 0;
 					int nCounter = 0;
+					WizardColumnData selectedColumn = null;
+					if ((XAxisLabelCtrl != null) && (XAxisLabelCtrl.Tag != null)) {
+						selectedColumn = ((XAxisPanelObj)XAxisLabelCtrl.Tag).ColumnData;
+					}
 					// Numeric columns are walked two per row, and both columns of the edited row
 					// get the new display name; row 1 renames the third and fourth numeric
 					// columns.
 					foreach (WizardColumnData col in dataColumns) {
-						if (!col.IsNumeric) {
+						if ((selectedColumn == col) || !col.IsNumeric) {
 							continue;
 						}
 
