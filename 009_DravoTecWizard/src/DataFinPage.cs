@@ -543,24 +543,6 @@ namespace DravoTec.Wizard
 			if ((originalColumnIndex == -1) || (newposColumnIndex == -1))
 				return;
 
-			// Positions past the label column drop by one so they count as if that column were
-			// absent, as CreateGridRows skips it when filling StrColumnNames.
-			if ((XAxisLabelCtrl != null) && (XAxisLabelCtrl.Tag != null))
-			{
-				int xAxisColumnIndex = -1;
-				WizardColumnData xAxisColumn = ((XAxisPanelObj)XAxisLabelCtrl.Tag).ColumnData;
-				if (xAxisColumn != null)
-					xAxisColumnIndex = colls.FindColumn(xAxisColumn);
-
-				if (xAxisColumnIndex > -1)
-				{
-					if (newposColumnIndex > xAxisColumnIndex)
-						--newposColumnIndex;
-					if (originalColumnIndex > xAxisColumnIndex)
-						--originalColumnIndex;
-				}
-			}
-
 			WizardColumnData oldColumn = colls[newposColumnIndex];
 			WizardColumnData newColumn = colls[originalColumnIndex];
 			// Both columns are removed and reinserted at each other's positions, lower position
@@ -580,11 +562,13 @@ namespace DravoTec.Wizard
 				colls.List.Insert(originalColumnIndex, oldColumn);
 			}
 
-			// The StrColumnNames entries swap at the same positions so the field maps pick up the
+			// The two names swap places in StrColumnNames so the field maps pick up the
 			// new pairing.
-			string temp =	this.StrColumnNames[newposColumnIndex];
-			this.StrColumnNames[newposColumnIndex] = this.StrColumnNames[originalColumnIndex];
-			this.StrColumnNames[originalColumnIndex] = temp;
+			int oldNameIndex = Array.IndexOf(this.StrColumnNames, oldValue);
+			int newNameIndex = Array.IndexOf(this.StrColumnNames, newValue);
+			string temp =	this.StrColumnNames[oldNameIndex];
+			this.StrColumnNames[oldNameIndex] = this.StrColumnNames[newNameIndex];
+			this.StrColumnNames[newNameIndex] = temp;
 			//This function will handle mapping the data type columns.
 			UpdateFieldMapCollection();
 			this.InvalidateWorkPanel();

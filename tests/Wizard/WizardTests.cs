@@ -164,6 +164,38 @@ namespace DravoTec.Wizard.Tests
 			}
 		}
 
+		[Fact]
+		public void AFinancialChartsValueColumnsSwapAfterAWeekNumberColumn()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				System.Data.DataTable table = new System.Data.DataTable("Prices");
+				// the week number, ahead of the prices, is the label column
+				table.Columns.Add("Week", typeof(int));
+				foreach (string column in new[] { "Low", "Open", "Close", "High" })
+					table.Columns.Add(column, typeof(double));
+				table.Rows.Add(1, 1.0, 2.0, 3.0, 4.0);
+				table.Rows.Add(2, 2.0, 3.0, 4.0, 5.0);
+				d.Chart.Gallery = Gallery.Candlestick;
+				SmartTagItem source = d.Host.FindSmartTagItem(d.Chart, "DataSource");
+				source.Property.SetValue(source.List, table);
+				string second = null;
+				string[] order = null;
+				RunWizard(d, "DataWizard", (wizard, columns) =>
+				{
+					object prices = Next(wizard);
+					second = prices.GetType().Name;
+					// the Open row's combo set to High, as the grid reports it
+					DesignedChart.Call(prices, "DataGridValueChanged", null, new DataGridValueChangedEventArgs(0, 1, "Open", "High"));
+					order = ((IDataWizard)wizard).DataColumns.Cast<WizardColumnData>().Select(c => c.ColumnName).ToArray();
+				});
+				Assert.Equal("DataFinPage", second);
+				Assert.Equal(new[] { "Week", "Low", "High", "Close", "Open" }, order);
+				// the fields in Low, Open, Close, High order
+				Assert.Equal(new[] { "Low", "High", "Close", "Open" }, d.Chart.DataSourceSettings.Fields.Cast<FieldMap>().Take(4).Select(f => f.Name).ToArray());
+			}
+		}
+
 		/// <summary>Selects the list entry whose field of the given name holds the value.</summary>
 		static void Choose(ListBox list, string field, string value)
 		{
