@@ -262,19 +262,12 @@ namespace DravoTec.Wizard
 			}
 			
 			WizardColumnData oldWData = null, changedWData = null;
-			int xIndex = -1;
 			int v1, v2;
-			// Converts a grid position to a collection index as 2 * row + slot; for example, row 1
-			// To gives 3. If the x-axis column sits at or before that index, the result is shifted
-			// by one, because the grid skips it. With xIndex 0, 3 becomes 4.
-			v1 = 2 * oldRowIndex + index;
-			v2 = 2 * changedRowIndex + changedIndex;
-			if(wData != null)
-				xIndex = wColl.FindColumn(wData);
-			if(xIndex > -1 && v1 >= xIndex)
-				v1++;
-			if(xIndex > -1 && v2 >= xIndex)
-				v2++;
+			// A grid position is 2 * row + slot; for example, row 1 To gives 3. It is converted to
+			// a collection index by counting only the numeric columns that are not on the x-axis,
+			// because the grid skips all other columns.
+			v1 = GridToCollectionIndex(wColl, wData, 2 * oldRowIndex + index);
+			v2 = GridToCollectionIndex(wColl, wData, 2 * changedRowIndex + changedIndex);
 
 			oldWData = wColl[v1];
 			changedWData = wColl[v2];
@@ -307,6 +300,23 @@ namespace DravoTec.Wizard
 
 			UpdateFieldMapCollection();
 			InvalidateWorkPanel();
+		}
+
+		private static int GridToCollectionIndex(WizardColumnData.Collection wColl, WizardColumnData wData, int position)
+		{
+			int i = 0;
+			int count = 0;
+			foreach(WizardColumnData column in wColl)
+			{
+				if(column.IsNumeric && column != wData)
+				{
+					if(count == position)
+						return i;
+					count++;
+				}
+				i++;
+			}
+			return -1;
 		}
 	}
 }
