@@ -182,7 +182,15 @@ namespace DravoTec.Wizard
 			string projPath = string.Empty;
 
 			// Load the Visual Studio object
-			Assembly VS = Assembly.Load("EnvDTE");
+			Assembly VS = null;
+			try
+			{
+				VS = Assembly.Load("EnvDTE");
+			}
+			catch (Exception)
+			{
+				return string.Empty;
+			}
 
 			if (VS == null)
 				return string.Empty;
@@ -286,8 +294,8 @@ namespace DravoTec.Wizard
 
 			string connStr = Connection.ConnectionString;
 
-			// The untouched string is kept so that ValidateNext can always rebuild from the
-			// original rather than from an earlier attempt.
+			// The untouched string (with any |DataDirectory| path resolved below) is kept so that
+			// ValidateNext can always rebuild from the original rather than from an earlier attempt.
 			m_wizardTag.Caption = connStr;
 
 			DbConnectionStringBuilder connectionString = new DbConnectionStringBuilder();
@@ -301,10 +309,11 @@ namespace DravoTec.Wizard
 			if (isLocal)
 			{
 				// For example "|DataDirectory|\db.mdf" becomes "<project folder>\db.mdf"; the
-				// rewritten string stays on the connection even when the retry fails.
+				// rewritten string stays on the connection and in Caption even when the retry fails.
 				dataSource = dataSource.Replace("|DataDirectory|", GetPath());
 				connectionString["Data Source"] = dataSource;
 				Connection.ConnectionString = connectionString.ConnectionString;
+				m_wizardTag.Caption = Connection.ConnectionString;
 				return !CheckConn();
 			}
 
@@ -470,9 +479,10 @@ namespace DravoTec.Wizard
 			else
 			{
 				Image image = ImageListIcons.WarningIcon;
-				Graphics g = Graphics.FromImage(image);
-
-				Utils.DrawGrayScaleImage(g, image, new Rectangle(0, 0, image.Width, image.Height));
+				using (Graphics g = Graphics.FromImage(image))
+				{
+					Utils.DrawGrayScaleImage(g, image, new Rectangle(0, 0, image.Width, image.Height));
+				}
 
 				m_pictureInformation.Image = image;
 			}
