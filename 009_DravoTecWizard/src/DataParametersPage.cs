@@ -46,13 +46,14 @@ namespace DravoTec.Wizard
 		private volatile bool m_threadTerminated = false;
 
 		/// <summary>
-		/// A new loading form is created on every LoadState call and closed after each run.
+		/// A new loading form is created on every LoadState call and hidden after each run.
 		/// </summary>
 		private LoadingDataForm m_modalMessage = null;
 
 		private DataTable m_dataTable;
 		private IDataParameterCollection m_params = null;
 		private DataSet m_set = null;
+		private IDataParameterCollection m_setParams = null;
 		private System.Windows.Forms.Timer m_autoShowTimer;
 
 		private object m_dataSource = null;
@@ -100,6 +101,8 @@ namespace DravoTec.Wizard
 			this.m_dataSource = this.m_dip.Tag;
 
 			// Create loading message
+			if (this.m_modalMessage != null)
+				this.m_modalMessage.Dispose();
 			this.m_modalMessage = new LoadingDataForm();
 			this.m_modalMessage.Font = this.Font;
 			this.m_modalMessage.AddCanceled(new EventHandler(OnCancel));
@@ -200,8 +203,8 @@ namespace DravoTec.Wizard
 			// wait
 			WaitForThread();
 
-			// close loading message
-			m_modalMessage.Close();
+			// hide loading message
+			m_modalMessage.Hide();
 
 			// Stores whatever m_dataTable holds when the wait ends; ValidateNext checks this same
 			// field for rows.
@@ -250,14 +253,19 @@ namespace DravoTec.Wizard
 						commandParams2[i] = prm.ParameterType;
 						TypeConverter typeConverter = TypeDescriptor.GetConverter(prm.ParameterType);
 						if (!typeConverter.CanConvertFrom(typeof(string)))
+						{
+							i++;
 							continue;
+						}
 						// For GetData(int id) and a row whose Value is "5", the Int32 converter
 						// turns the string "5" into the integer 5.
 						commandParams[i] = typeConverter.ConvertFrom(rows[i++]["Value"]);
 					}
 				}
 				// Get QueryResults (Call GetData() Method)
-				m_dataTable = (DataTable)getData.Invoke(adapter, commandParams);
+				DataTable result = (DataTable)getData.Invoke(adapter, commandParams);
+				if (Thread.CurrentThread == m_thread)
+					m_dataTable = result;
 			}
 			catch (Exception ex)
 			{
@@ -269,7 +277,8 @@ namespace DravoTec.Wizard
 			{
 				// Set in finally so that WaitForThread ends even after a failure; without it the
 				// UI loop would spin forever.
-				m_threadTerminated = true;
+				if (Thread.CurrentThread == m_thread)
+					m_threadTerminated = true;
 			}
 		}
 
@@ -285,7 +294,7 @@ namespace DravoTec.Wizard
 		{
 			if (this.InvokeRequired)
 			{
-				this.Invoke(new EventHandler(OnCancel), new object[]{e});
+				this.Invoke(new EventHandler(OnCancel), new object[]{sender, e});
 				return;
 			}
 			// Ends the wait without stopping the worker; stopping the timer keeps the message from
@@ -397,9 +406,9 @@ namespace DravoTec.Wizard
 
 		private void SetParamsDataSet()
 		{
-			// The parameter set is built only once per page, so later loads keep the rows and the
-			// values already typed.
-			if (this.m_set != null)
+			// The parameter set is rebuilt only when the parameter collection changes, so later
+			// loads of the same query keep the rows and the values already typed.
+			if (this.m_set != null && this.m_setParams == m_params)
 				return;
 			if (m_params == null)
 				return;
@@ -408,6 +417,7 @@ namespace DravoTec.Wizard
 
 			// Create Relational Tables
 			this.m_set = new DataSet("ParamsDataSet");
+			this.m_setParams = m_params;
 			// Create Params table (CommandsTable)
 			DataTable commandsTable = new DataTable(DATAGRID_DEFAULT_TABLE_NAME);
 			DataColumn column1 = new DataColumn("ParamName");
