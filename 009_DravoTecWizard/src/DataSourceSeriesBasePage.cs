@@ -526,6 +526,7 @@ namespace DravoTec.Wizard
                 bool bRandom = ((m_chart.RandomData.Style & RandomDataStyles.StockCurve) == RandomDataStyles.StockCurve);
                 ComboBox comboBox = new ComboBox();
                 bool bSelected = false;
+                HasNoneSelected = false;
                 if (!ForceXValues && !bRandom)
                 {
                     comboBox.Items.Add("None Selected");
@@ -592,10 +593,7 @@ namespace DravoTec.Wizard
 
             // The move buttons are reset as for the first row; the grid's AllowNew setting is
             // turned off again on the current binding.
-            if (RowCount > 1)
-            {
-                m_moveDown.Enabled = true;
-            }
+            m_moveDown.Enabled = RowCount > 1;
             m_moveUp.Enabled = false;
             DataGridAllowNewRecords(false);
             InvalidateWorkPanel();
