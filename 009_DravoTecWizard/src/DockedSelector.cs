@@ -193,17 +193,17 @@ namespace DravoTec.Wizard
 							cachedSelectionAreas[index].Bounds = new Rectangle(areaThiknessTop + partition * stripsWidth + partition + 1, 0, stripsWidth, areaThiknessTop);
 							break;
 						case DockArea.Bottom:
-							// The y offset is the outer width minus one thickness, which is 44 in
+							// The y offset is the outer height minus one thickness, which is 44 in
 							// the 52-pixel example and places the strip just below the icon frame.
-							cachedSelectionAreas[index].Bounds = new Rectangle(areaThiknessTop + partition * stripsWidth + partition + 1, trianglesBounds.Width - triangleWidth, stripsWidth, areaThiknessTop);
+							cachedSelectionAreas[index].Bounds = new Rectangle(areaThiknessTop + partition * stripsWidth + partition + 1, trianglesBounds.Height - triangleWidth, stripsWidth, areaThiknessTop);
 							break;
 						case DockArea.Left:
-							// Vertical strips use the horizontal step stripsWidth for their
-							// position and stripsHeight for their size.
-							cachedSelectionAreas[index].Bounds = new Rectangle(0, areaThiknessTop + partition * stripsWidth + partition + 1, areaThiknessTop, stripsHeight);
+							// Vertical strips use the vertical step stripsHeight for their
+							// position and for their size.
+							cachedSelectionAreas[index].Bounds = new Rectangle(0, areaThiknessTop + partition * stripsHeight + partition + 1, areaThiknessTop, stripsHeight);
 							break;
 						case DockArea.Right:
-							cachedSelectionAreas[index].Bounds = new Rectangle(trianglesBounds.Width - triangleWidth, areaThiknessTop + partition * stripsWidth + partition + 1, areaThiknessTop, stripsHeight);
+							cachedSelectionAreas[index].Bounds = new Rectangle(trianglesBounds.Width - triangleWidth, areaThiknessTop + partition * stripsHeight + partition + 1, areaThiknessTop, stripsHeight);
 							break;
 						default:
 							break;
