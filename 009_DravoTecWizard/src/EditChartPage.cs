@@ -54,6 +54,10 @@ namespace DravoTec.Wizard {
 				if( components != null )
 					components.Dispose();
 				this.timer.Dispose ();
+				System.Drawing.Image oldImage = this.m_editInPlaceAnimation.Image;
+				this.m_editInPlaceAnimation.Image = null;
+				if (oldImage != null)
+					oldImage.Dispose ();
 			}
 			base.Dispose( disposing );
 		}
@@ -109,7 +113,10 @@ namespace DravoTec.Wizard {
 			this.personalization = c.Personalize.Enabled;
 
 			c.Personalize.Enabled = false;
+			System.Drawing.Image previousImage = this.m_editInPlaceAnimation.Image;
 			this.m_editInPlaceAnimation.Image = new Bitmap (this.GetType(), "Res.EditChartInPlace.gif");
+			if (previousImage != null)
+				previousImage.Dispose ();
 		}
 
 		bool IWizardPage.LoadState  (object savedState, PageInfo pageInfo) {
