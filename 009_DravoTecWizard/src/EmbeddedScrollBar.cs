@@ -236,6 +236,8 @@ namespace DravoTec.Wizard
             viewInner = ClientRectangle;
             viewInner.Width -= 1;
             viewInner.Height -= 1;
+            base.OnResize(e);
+            Invalidate();
 		}
 
 		protected override void OnMouseDown(MouseEventArgs e)
