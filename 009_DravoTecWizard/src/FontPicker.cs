@@ -318,6 +318,8 @@ namespace DravoTec.Wizard
 		private void m_selectedFontName_DrawItem(object sender, DrawItemEventArgs e)
 		{
 			e.DrawBackground();
+			if (e.Index < 0)
+				return;
 
 			// Each entry is drawn in its own family at this control's font size, so the list
 			// previews each face.
