@@ -135,7 +135,9 @@ namespace DravoTec.Wizard
 				}
 			}
 			if(enabled) {
-				e.Graphics.DrawImageUnscaled(m_imageList.Images[imageIndex],1,1);
+				using(Image image=m_imageList.Images[imageIndex]) {
+					e.Graphics.DrawImageUnscaled(image,1,1);
+				}
 			}
 			else {
 				ImageAttributes imageAttributes=new ImageAttributes();
@@ -147,7 +149,9 @@ namespace DravoTec.Wizard
 				colorMatrix.Matrix41=disabledTextColor.G/255f;
 				colorMatrix.Matrix42=disabledTextColor.B/255f;
 				imageAttributes.SetColorMatrix(colorMatrix,ColorMatrixFlag.Default,ColorAdjustType.Bitmap);
-				e.Graphics.DrawImage(m_imageList.Images[imageIndex],new Rectangle(1,1,15,15),0,0,15,15,GraphicsUnit.Pixel,imageAttributes);
+				using(Image image=m_imageList.Images[imageIndex]) {
+					e.Graphics.DrawImage(image,new Rectangle(1,1,15,15),0,0,15,15,GraphicsUnit.Pixel,imageAttributes);
+				}
 				imageAttributes.Dispose();
 			}
 			if(m_drawFocusCues && button.Focused)
