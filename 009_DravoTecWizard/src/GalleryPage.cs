@@ -334,7 +334,7 @@ namespace DravoTec.Wizard
 					count ++;
 				}
 				b3D = !b3D;
-			} while (count == 0);
+			} while (count == 0 && b3D != m_radio3D.Checked);
 
 			// The radios show only when the type has both kinds. The combo's right edge is moved
 			// to 7 pixels left of the 2D radio, or flush with the gallery area when the radios are
@@ -920,6 +920,7 @@ namespace DravoTec.Wizard
 				g.DrawImageUnscaled(strip, 0, 0);
 				g.DrawImageUnscaled(external, strip.Width, 0);
 				g.Dispose();
+				external.Dispose();
 				strip.Dispose();
 				strip = combined;
 				return true;
