@@ -255,6 +255,10 @@ namespace DravoTec.Wizard
             {
                 this.components.Dispose();
             }
+            if (disposing && (this.m_imglistIcons != null))
+            {
+                this.m_imglistIcons.Dispose();
+            }
             base.Dispose(disposing);
         }
 
