@@ -502,6 +502,21 @@ namespace DravoTec.Wizard.Tests
 		}
 
 		[Fact]
+		public void ACodeSampleThatCompilesWithAWarningRuns()
+		{
+			Chart.SetLicenseString(string.Empty);
+			DravoTec.Wizard.Internal.CodeSampler sampler = new DravoTec.Wizard.Internal.CodeSampler();
+			foreach (string reference in new[] { "System.Drawing.dll", "System.Windows.Forms.dll", Path.Combine(BinFolder, "DravoTec.WinForms.dll") })
+				sampler.AddReferencedAssembly(reference);
+			using (Chart chart = new Chart())
+			{
+				// an unused local, which the compiler warns of
+				Assert.Same(chart, sampler.Execute(chart, "int unused = 1; chart.Gallery = DravoTec.WinForms.Gallery.Pie;", false));
+				Assert.Equal(Gallery.Pie, chart.Gallery);
+			}
+		}
+
+		[Fact]
 		public void GalleryPresetAssemblyAppliesItsMethodsToAChart()
 		{
 			Chart.SetLicenseString(string.Empty);

@@ -40,6 +40,10 @@ namespace DravoTec.Wizard.Internal
 		/// file's path.
 		/// </summary>
 		internal string assemblyPath;
+		/// <summary>
+		/// The output file the compiler chose on the last successful compile, if any.
+		/// </summary>
+		private string generatedAssemblyPath;
 		internal string instanceName;
 		internal string instanceTypeName;
 		/// <summary>
@@ -235,9 +239,10 @@ namespace DravoTec.Wizard.Internal
 				param.ReferencedAssemblies.Add(assemblyReferences[i]);
 
 			CompilerResults results;
-			// With no path set, the compiler chooses the output location, which is recorded into
-			// assemblyPath after a successful build.
-			if(assemblyPath.Length==0)
+			// With no path set, or with the path the compiler chose last time, the compiler chooses
+			// the output location, which is recorded into assemblyPath after a successful build.
+			bool compilerChoosesPath=assemblyPath.Length==0 || assemblyPath==generatedAssemblyPath;
+			if(compilerChoosesPath)
 				results=provider.CompileAssemblyFromSource(param, tocompile);
 			else
 			{
@@ -245,7 +250,7 @@ namespace DravoTec.Wizard.Internal
 				results=provider.CompileAssemblyFromSource(param, tocompile);
 			}
 
-			if(results.Errors.Count>0)
+			if(results.Errors.HasErrors)
 			{
 				foreach(CompilerError err in results.Errors)
 				{
@@ -254,8 +259,8 @@ namespace DravoTec.Wizard.Internal
 				return null;
 			}
 
-			if(assemblyPath.Length==0)
-				assemblyPath=results.PathToAssembly;
+			if(compilerChoosesPath)
+				generatedAssemblyPath=assemblyPath=results.PathToAssembly;
 			return results.CompiledAssembly;
 		}
 
@@ -297,7 +302,10 @@ namespace DravoTec.Wizard.Internal
 			// assemblies built through ExecuteMethod carry none.
 			if (VersionToUse!=null)
 			{
-				code+=String.Format("[assembly: System.Reflection.AssemblyVersion(\"{0}\")]\n", VersionToUse);
+				if(!useVisualBasic)
+					code+=String.Format("[assembly: System.Reflection.AssemblyVersion(\"{0}\")]\n", VersionToUse);
+				else
+					code+=String.Format("<Assembly: System.Reflection.AssemblyVersion(\"{0}\")>", VersionToUse);
 				AppendLineEnding(ref code);
 			}
 
