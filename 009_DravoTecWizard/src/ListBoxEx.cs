@@ -99,10 +99,14 @@ namespace DravoTec.Wizard {
       if ((e.State & DrawItemState.Disabled) != 0) {
         // The icon is centered vertically: for a row at Y 0 with height 24, the top is (0 + 24 -
         // 20 + 1) / 2 = 2.
-        Utils.DrawGrayScaleImage (g, imageList.Images[iIndex], new Rectangle (r.X + 1, (r.Y + r.Bottom - imageList.ImageSize.Height + 1) / 2, imageList.ImageSize.Width, imageList.ImageSize.Height));
+        using (Image icon = imageList.Images[iIndex]) {
+          Utils.DrawGrayScaleImage (g, icon, new Rectangle (r.X + 1, (r.Y + r.Bottom - imageList.ImageSize.Height + 1) / 2, imageList.ImageSize.Width, imageList.ImageSize.Height));
+        }
         foreColor = SystemColors.GrayText;
       } else {
-        g.DrawImageUnscaled (imageList.Images[iIndex], r.X + 1, (r.Y + r.Bottom - imageList.ImageSize.Height + 1) / 2);
+        using (Image icon = imageList.Images[iIndex]) {
+          g.DrawImageUnscaled (icon, r.X + 1, (r.Y + r.Bottom - imageList.ImageSize.Height + 1) / 2);
+        }
       }
       // The text rectangle starts one pixel past the icon and keeps the original right edge.
       r.X += imageList.ImageSize.Width + 1;
