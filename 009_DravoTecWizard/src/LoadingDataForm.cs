@@ -70,6 +70,14 @@ namespace DravoTec.Wizard {
 				if (components != null) {
 					components.Dispose();
 				}
+				Image timerImage = m_pictureBoxTimer.Image;
+				m_pictureBoxTimer.Image = null;
+				if (timerImage != null)
+					timerImage.Dispose();
+				Image iconImage = m_pictureBoxDravoTecIcon.Image;
+				m_pictureBoxDravoTecIcon.Image = null;
+				if (iconImage != null)
+					iconImage.Dispose();
 			}
 			base.Dispose( disposing );
 		}
