@@ -114,6 +114,7 @@ namespace DravoTec.Wizard
 		{
 			factories.Clear();
 			scrollBar.TotalItems = 0;
+			selectedItem = -1;
 
 			PerformLayout();
 
@@ -501,8 +502,8 @@ namespace DravoTec.Wizard
 		{
 			Rectangle rc = this.ClientRectangle;
 			Size realSize = getMargins();
-			y = (y-rc.Top)/realSize.Height;
-			x = (x-rc.Left)/realSize.Width;
+			y = (y-rc.Top-nextPos.Y)/realSize.Height;
+			x = (x-rc.Left-nextPos.X)/realSize.Width;
 			return (scrollBar.Value+y)*columns+x;
 		}		
 
