@@ -83,7 +83,7 @@ namespace DravoTec.Wizard
 
 			public override int GetHashCode()
 			{
-				return base.GetHashCode();
+				return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(pane);
 			}
 
             /// <summary>
@@ -233,8 +233,10 @@ namespace DravoTec.Wizard
                 else
                     info.NextEnabled = PageInfo.Next.Yes;
             }
-            else
+            else {
+                this.state = null;
                 m_Pane = m_Chart.MainPane;
+            }
 
             // IndexOf gives -1 for a pane not in the chart's Panes collection; then the default
             // title stays null and the header keeps its previous text.
@@ -350,12 +352,12 @@ namespace DravoTec.Wizard
         }
 
         /// <summary>
-        /// Flips the axis's current visibility rather than reading the check box state, then
+        /// Sets the axis's visibility from the check box state, then
         /// enables or disables the dependent controls to match.
         /// </summary>
         void OnCheckedChanged(object sender, EventArgs e)
         {
-            m_Pane.AxisY.Visible = !m_Pane.AxisY.Visible;
+            m_Pane.AxisY.Visible = m_chkShowAxis.Checked;
             ShowControlsByVisibility(m_Pane.AxisY.Visible);
         }
 		
