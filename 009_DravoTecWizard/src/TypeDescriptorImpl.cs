@@ -30,7 +30,7 @@ namespace DravoTec.Wizard
 		{
 			get
 			{
-				return site.Container;
+				return site != null ? site.Container : null;
 			}
 		}
 
