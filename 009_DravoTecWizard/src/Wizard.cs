@@ -581,6 +581,7 @@ namespace DravoTec.Wizard {
 		/// which keeps the wizard above the preview.
 		/// </summary>
 		protected override void OnVisibleChanged(EventArgs e) {
+			base.OnVisibleChanged(e);
 			if (Visible && previewWizard != null && previewWizard.MakeVisible) {
 				previewWizard.PreviewForm.Show(Owner);
 				Owner = previewWizard.PreviewForm;
@@ -796,6 +797,8 @@ namespace DravoTec.Wizard {
 		/// Restores the state the page had when it was left and locates its entry by type and path.
 		/// </summary>
 		void m_btnBack_Click(object sender, LinkLabelLinkClickedEventArgs e) {
+			if (this.pageStack.Count == 0)
+				return;
 			PageHistoryEntry current = (PageHistoryEntry) this.pageStack.Pop();
 			CurrentState = current.State;
 			int index = this.pages.FindPageIndex(current.Page.Type, current.Page.Path);
