@@ -208,13 +208,13 @@ namespace DravoTec.Wizard
 			}
 
 			// The outline is drawn only when bounds have been collected and the current row is in
-			// view; with ScrollPosition 10 and VisibleRowCount 5 the test accepts rows 10 to 13.
+			// view; with ScrollPosition 10 and VisibleRowCount 5 the test accepts rows 10 to 14.
 			// The row index goes into the columnNum parameter, which the outline branch does not
 			// read.
 			if (DrawShowSelected && !selectedRowBounds.IsEmpty)
 			{
 				int currentRow = CurrentRowIndex;
-				if (currentRow >= ScrollPosition && currentRow < (ScrollPosition + VisibleRowCount - 1))
+				if (currentRow >= ScrollPosition && currentRow < (ScrollPosition + VisibleRowCount))
 					PaintRowBackground (e.Graphics, CurrentRowIndex, selectedRowBounds, false);
 			}
 		}
