@@ -31,15 +31,16 @@ namespace SysaVo.GacUtil
     {
       Publish objPub = new Publish();
 
-      // Any failure is reduced to one message; the exception detail is dropped and the process
-      // still exits normally.
+      // Any failure is reported with the exception detail and the process exits with a failure
+      // code.
       try
       {
         objPub.GacInstall(assemblyName);
       }
-      catch
+      catch (Exception ex)
       {
-        Console.Write("Error trying to install the assembly into the GAC");
+        Console.Write("Error trying to install the assembly into the GAC: " + ex.Message);
+        Environment.ExitCode = 1;
       }
     }
 

@@ -21,6 +21,12 @@ namespace SysaVo.GacUtil.Tests
 
         string Run(params string[] args)
         {
+            int exitCode;
+            return Run(out exitCode, args);
+        }
+
+        string Run(out int exitCode, params string[] args)
+        {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SysaVo.GacUtil.exe");
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args));
             info.UseShellExecute = false;
@@ -30,6 +36,7 @@ namespace SysaVo.GacUtil.Tests
             {
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
+                exitCode = process.ExitCode;
                 return output;
             }
         }
@@ -53,7 +60,9 @@ namespace SysaVo.GacUtil.Tests
         public void InstallOfUnsignedAssemblyFails()
         {
             string dll = typeof(ValnoVo.Data.IconSelector).Assembly.Location;
-            Assert.Equal("Error trying to install the assembly into the GAC", Run("/i", "\"" + dll + "\""));
+            int exitCode;
+            Assert.StartsWith("Error trying to install the assembly into the GAC: ", Run(out exitCode, "/i", "\"" + dll + "\""));
+            Assert.Equal(1, exitCode);
         }
 
         [Fact]
