@@ -193,6 +193,7 @@ namespace DravoTec.WinForms.Internal
 			// Putting the saved matrix back undoes the translate and rotate, even when other
 			// transforms were stacked before the call.
 			g.Transform = matrix;
+			matrix.Dispose();
 		}
 
 		/// <summary>
@@ -209,6 +210,7 @@ namespace DravoTec.WinForms.Internal
 			g.DrawString(s,font,brush,org,format);
 
 			g.Transform = matrix;
+			matrix.Dispose();
 		}
 
 		public void FillPolygon(Brush brush,Point[] p)
@@ -338,7 +340,11 @@ namespace DravoTec.WinForms.Internal
 						fx = rect.X;
 					break;
 				default:
-					fx = rect.Right;
+					// With right-to-left text, Far means the left edge.
+					if((format.FormatFlags & StringFormatFlags.DirectionRightToLeft) != 0)
+						fx = rect.X;
+					else
+						fx = rect.Right;
 					break;
 			}
 			switch(line_align)
@@ -412,10 +418,8 @@ namespace DravoTec.WinForms.Internal
 				if((m_smoothFlags & SmoothFlags.Border)!=0)
 				{
 					g.SmoothingMode = SmoothingMode.AntiAlias;
-					// With Fill and Border both set, m_bSmooth keeps its old value, so a fill-only
-					// exemption set earlier stays in force.
-					if((m_smoothFlags & SmoothFlags.Fill)==0)
-						m_bSmooth = true;
+					// With Fill and Border both set, fills keep anti-aliasing as well.
+					m_bSmooth = (m_smoothFlags & SmoothFlags.Fill)==0;
 				}
 
 				// TextSystem takes priority over Text. Without either flag, text is drawn aliased.
