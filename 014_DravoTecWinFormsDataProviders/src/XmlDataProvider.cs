@@ -20,6 +20,8 @@ namespace DravoTec.WinForms.DataProviders
 
 		private string effectiveDateFormat;
 
+		private bool dateFormatSetByUser;
+
 		private bool rowsAsElements;
 
 		private bool rowsAsElementsSetByUser;
@@ -49,6 +51,7 @@ namespace DravoTec.WinForms.DataProviders
 			set
 			{
 				effectiveDateFormat = value;
+				dateFormatSetByUser = value != null;
 			}
 		}
 
@@ -205,7 +208,7 @@ namespace DravoTec.WinForms.DataProviders
 			PropertyDescriptor[] array = null;
 			// With no explicit format, the culture's short date pattern is used; this is
 			// recomputed on each call.
-			if (DateFormat == null)
+			if (!dateFormatSetByUser)
 			{
 				effectiveDateFormat = culture.DateTimeFormat.ShortDatePattern;
 			}
