@@ -54,8 +54,8 @@ namespace DravoTec.WinForms.DataProviders
 			}
 			else
 			{
-				// Attributes are looked up in the row node's own namespace.
-				value = node.GetAttribute(name, node.NamespaceURI);
+				// Attributes are looked up without a namespace.
+				value = node.GetAttribute(name, String.Empty);
 				if (String.IsNullOrEmpty(value))
 					return null;
 			}

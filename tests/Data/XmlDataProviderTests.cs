@@ -61,6 +61,18 @@ namespace DravoTec.WinForms.Data.Tests
 		}
 
 		[Fact]
+		public void ReadsAttributeRowsInADefaultNamespace()
+		{
+			using (ChartHost host = new ChartHost())
+			{
+				XmlDataProvider provider = new XmlDataProvider();
+				provider.LoadXml(AttributeRows.Replace("<DATA>", "<DATA xmlns=\"urn:sales\">"));
+				host.Chart.DataSourceSettings.DataSource = provider;
+				AssertChartHoldsTheRows(host.Chart);
+			}
+		}
+
+		[Fact]
 		public void ReadsRowsWithValuesAsChildElementsFromAStream()
 		{
 			using (ChartHost host = new ChartHost())
