@@ -29,9 +29,12 @@ namespace ValnoVo
             // Decoded first as an ordinary image. This gives the size and is also returned as the
             // fallback if the alpha path fails.
             Image i = Compatibility.ImageFromStream(ms);
+            string szFile = null;
+            Bitmap bmp = null;
+            Graphics g = null;
             try
             {
-                string szFile = Path.GetTempFileName();    
+                szFile = Path.GetTempFileName();    
                 FileStream fd = File.Create(szFile);
                 fd.Write(buffer, 0, buffer.Length);
                 fd.Close();
@@ -40,8 +43,8 @@ namespace ValnoVo
                 IImage alphaImage;
                 imagingFactory.CreateImageFromFile(szFile, out alphaImage);
               
-                Bitmap bmp = new Bitmap(i.Width, i.Height);
-                Graphics g = Graphics.FromImage(bmp);
+                bmp = new Bitmap(i.Width, i.Height);
+                g = Graphics.FromImage(bmp);
                 Rectangle destRect = new Rectangle(0, 0, i.Width, i.Height);
 
                 SolidBrush sbr = new SolidBrush(color);
@@ -56,16 +59,34 @@ namespace ValnoVo
                 // The collection releases the image object so the temp file is no longer held.
                 // Otherwise the File.Delete that follows could fail.
                 GC.Collect();
+                GC.WaitForPendingFinalizers();
 
                 File.Delete(szFile);
                 g.Dispose();
+                i.Dispose();
 
                 return bmp;
             }
             catch
             {
-                // Any failure falls back to the plain decoded image without transparency. The temp
-                // file may then be left behind.
+                // Any failure falls back to the plain decoded image without transparency; what
+                // was made is released and the temp file deleted.
+                if (g != null)
+                    g.Dispose();
+                if (bmp != null)
+                    bmp.Dispose();
+                if (szFile != null)
+                {
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    try
+                    {
+                        File.Delete(szFile);
+                    }
+                    catch
+                    {
+                    }
+                }
                 return i;
             }
         }
