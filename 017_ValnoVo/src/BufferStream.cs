@@ -37,10 +37,13 @@ namespace ValnoVo {
 
         void IStream.Read(byte[] pv, int cb, IntPtr pcbRead) {
             // Copies at most what remains, so a read at or past the end copies nothing; the count
-            // read is not written back through pcbRead.
-            int toCopy = Math.Min(cb, m_length - m_pos);
+            // read is written back through pcbRead when it is given.
+            int toCopy = Math.Max(0, Math.Min(cb, m_length - m_pos));
             Array.Copy(m_buffer, m_pos, pv, 0, toCopy);
             m_pos += toCopy;
+            if (pcbRead != IntPtr.Zero) {
+                System.Runtime.InteropServices.Marshal.WriteInt32(pcbRead, toCopy);
+            }
         }
 
         void IStream.Revert() { }
