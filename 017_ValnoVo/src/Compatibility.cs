@@ -38,12 +38,18 @@ namespace ValnoVo
 
         internal static XmlDocument XmlFromFile(string fileName)
         {
-            // The stream is closed only after a successful Load; if Load throws, it stays open.
-            FileStream stream = new FileStream(fileName, FileMode.Open);
+            // The stream is closed whether or not Load succeeds.
+            FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             XmlDocument document = new XmlDocument();
             document.XmlResolver = null;
-            document.Load(stream);
-            stream.Close();
+            try
+            {
+                document.Load(stream);
+            }
+            finally
+            {
+                stream.Close();
+            }
             return document;
         }
 
