@@ -93,6 +93,8 @@ namespace DravoTec.WinForms.DataProviders
         /// <param name="reader">The reader to use to obtain the data.</param>
 		public void Open(TextReader reader)
 		{
+            if (deleteFile && this.reader != null)
+                this.reader.Close();
             this.reader = reader;
 			deleteFile = false;
 			this.Init();
