@@ -68,6 +68,7 @@ namespace DravoTec.WinForms.Internal.UI
 		{
 			if ( this.Visible && this.Controls.Count == 0 )
 				this.Build();
+			base.OnVisibleChanged(ev);
 		}
 
 		private void Build()
