@@ -133,9 +133,9 @@ namespace DravoTec.Designer
 					FlushBuffer();
 
 					if (name == null)
-						TextOut("{0}", SecurityElement.Escape(value.ToString()));
+						TextOut("{0}", SecurityElement.Escape(Convert.ToString(value, _culture)));
 					else
-						TextOut("<{2}{0}>{1}</{2}{0}>", name.ToUpper(_culture), SecurityElement.Escape(value.ToString()), _tags);
+						TextOut("<{2}{0}>{1}</{2}{0}>", name.ToUpper(_culture), SecurityElement.Escape(Convert.ToString(value, _culture)), _tags);
 
 					return true;
 				}
