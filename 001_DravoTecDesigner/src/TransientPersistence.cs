@@ -120,10 +120,9 @@ namespace DravoTec.Designer
             {
                 return null;
             }
-            // Lookup is keyed by GetHashCode, so two distinct objects with equal hashes are
-            // treated as the same object.
-            obj = this.objectCache.GetObject((long)value.GetHashCode());
-            if (obj != null)
+            // Lookup is keyed by the identity hash, and only the same object counts as found.
+            obj = this.objectCache.GetObject((long)System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(value));
+            if (obj != null && object.ReferenceEquals(obj, value))
             {
                 return obj;
             }
@@ -142,7 +141,7 @@ namespace DravoTec.Designer
             }
             // The value is cached before IPersistable.Serialize runs, so self-references reached
             // from inside it hit the cache.
-            this.objectCache.SetObject(value, (long)value.GetHashCode());
+            this.objectCache.SetObject(value, (long)System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(value));
             IPersistable persistable;
             persistable = value as IPersistable;
             if (persistable != null)
