@@ -37,7 +37,11 @@ namespace DravoTec.WinForms
 				xValue = data.X[series, point];
 			else
 			{
-				xValue = point + axisX.ValidatedMin;
+				// An inverted axis counts the slots down from ValidatedMax, as the painter does.
+				if (axisX.Inverted)
+					xValue = axisX.ValidatedMax - point - 1.0;
+				else
+					xValue = point + axisX.ValidatedMin;
 				if ((globalAttributes.TypeProp & GalleryProp.Centered) != 0)
 					xValue += .5;
 			}
