@@ -573,21 +573,10 @@ namespace DravoTec.Wizard {
 				selectedColumn = ((XAxisPanelObj)XAxisLabelCtrl.Tag).ColumnData;
 			}
 
-			int nPos = -1;
-			// A row and an offset map to position 2 * row + offset, plus one at or beyond the X
-			// column; row 1 Size is 3, or 4 with the X column at 2.
-			int nOldIndex = 2 * nRow + nOldOffset;
-			int nNewIndex = 2 * nNewRow + nNewOffset;
-			if (selectedColumn != null) {
-				nPos = dataColumns.FindColumn(selectedColumn);
-			}
-
-			if ((nPos > -1) && (nOldIndex >= nPos)) {
-				nOldIndex++;
-			}
-			if ((nPos > -1) && (nNewIndex >= nPos)) {
-				nNewIndex++;
-			}
+			// A row and an offset map to grid position 2 * row + offset, row 1 Size being 3, and
+			// from there to the column list, which also holds the columns the grid skips.
+			int nOldIndex = GridToCollectionIndex(dataColumns, selectedColumn, 2 * nRow + nOldOffset);
+			int nNewIndex = GridToCollectionIndex(dataColumns, selectedColumn, 2 * nNewRow + nNewOffset);
 
 			WizardColumnData oldCol = dataColumns[nOldIndex];
 			WizardColumnData newCol = dataColumns[nNewIndex];
@@ -622,6 +611,25 @@ namespace DravoTec.Wizard {
 			// The field maps are rebuilt from the new column order.
 			UpdateFieldMapCollection();
 			InvalidateWorkPanel();
+		}
+
+		/// <summary>
+		/// Returns the list index of the grid's position-th column, counting only the numeric
+		/// columns that are not on the X axis, or -1.
+		/// </summary>
+		protected static int GridToCollectionIndex(WizardColumnData.Collection dataColumns, WizardColumnData xColumn, int position) {
+			int i = 0;
+			int count = 0;
+			foreach (WizardColumnData col in dataColumns) {
+				if (col.IsNumeric && (col != xColumn)) {
+					if (count == position) {
+						return i;
+					}
+					count++;
+				}
+				i++;
+			}
+			return -1;
 		}
 	}
 }

@@ -301,22 +301,5 @@ namespace DravoTec.Wizard
 			UpdateFieldMapCollection();
 			InvalidateWorkPanel();
 		}
-
-		private static int GridToCollectionIndex(WizardColumnData.Collection wColl, WizardColumnData wData, int position)
-		{
-			int i = 0;
-			int count = 0;
-			foreach(WizardColumnData column in wColl)
-			{
-				if(column.IsNumeric && column != wData)
-				{
-					if(count == position)
-						return i;
-					count++;
-				}
-				i++;
-			}
-			return -1;
-		}
 	}
 }
