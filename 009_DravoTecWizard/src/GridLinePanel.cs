@@ -145,11 +145,13 @@ namespace DravoTec.Wizard
             // A disabled button shows a grayscale copy of its icon and gray text.
             if (enabled)
             {
-                e.Graphics.DrawImageUnscaled(m_imglistIcons.Images[imageIdx], 1, 1);
+                using (System.Drawing.Image icon = m_imglistIcons.Images[imageIdx])
+                    e.Graphics.DrawImageUnscaled(icon, 1, 1);
             }
             else
             {
-                Utils.DrawGrayScaleImage(e.Graphics, this.m_imglistIcons.Images[imageIdx], new Rectangle(1, 1, 20, 20));
+                using (System.Drawing.Image icon = this.m_imglistIcons.Images[imageIdx])
+                    Utils.DrawGrayScaleImage(e.Graphics, icon, new Rectangle(1, 1, 20, 20));
                 foreColor = System.Drawing.SystemColors.GrayText;
             }
             // Text starts past the 20-pixel icon plus a 1-pixel gap. For the 64-pixel-wide Normal
