@@ -412,10 +412,12 @@ namespace DravoTec.Wizard {
 			// Draw cell's image
 
 			if (active) {
-				e.Graphics.DrawImageUnscaled(this.m_list.Images[image],1,1);
+				using (Image icon = this.m_list.Images[image])
+					e.Graphics.DrawImageUnscaled(icon,1,1);
 			} else {
-				Utils.DrawGrayScaleImage(e.Graphics,this.m_list.Images[image],
-					new System.Drawing.Rectangle(1,1,20,20));
+				using (Image icon = this.m_list.Images[image])
+					Utils.DrawGrayScaleImage(e.Graphics,icon,
+						new System.Drawing.Rectangle(1,1,20,20));
 				color = SystemColors.GrayText;
 			}
 			
