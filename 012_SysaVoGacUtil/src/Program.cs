@@ -52,9 +52,10 @@ namespace SysaVo.GacUtil
       {
         objPub.GacRemove(assemblyName);
       }
-      catch
+      catch (Exception ex)
       {
-        Console.Write("Error trying to remove the assembly from the GAC");
+        Console.Write("Error trying to remove the assembly from the GAC: " + ex.Message);
+        Environment.ExitCode = 1;
       }
     }
   }

@@ -53,7 +53,9 @@ namespace SysaVo.GacUtil.Tests
             Assert.Equal("", Run("/u", "xunit.abstractions"));
             Assert.Empty(Directory.GetFiles(m_root, "xunit.abstractions.dll", SearchOption.AllDirectories));
 
-            Assert.Equal("Error trying to remove the assembly from the GAC", Run("/u", "xunit.abstractions"));
+            int exitCode;
+            Assert.StartsWith("Error trying to remove the assembly from the GAC: ", Run(out exitCode, "/u", "xunit.abstractions"));
+            Assert.Equal(1, exitCode);
         }
 
         [Fact]
