@@ -69,13 +69,13 @@ namespace DravoTec.WinForms.Internal
 
         void OnComponentRemoving(object sender, System.ComponentModel.Design.ComponentEventArgs e)
         {
-            // Unlinks when either the extension or its chart leaves the form. The handler is then
-            // detached, so it runs at most once per designer.
+            // Unlinks when either the extension or its chart leaves the form. The handler is
+            // detached only when the extension itself leaves.
             if (e.Component == this.parent || e.Component == this.Chart)
             {
                 this.Chart = null;
                 IComponentChangeService svc = (IComponentChangeService)GetService(typeof(IComponentChangeService));
-                if (svc != null)
+                if (svc != null && e.Component == this.parent)
                     svc.ComponentRemoving -= new ComponentEventHandler(OnComponentRemoving);
             }
         }
