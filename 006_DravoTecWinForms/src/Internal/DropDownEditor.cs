@@ -31,6 +31,7 @@ namespace DravoTec.WinForms.Internal
 					// dismissing it.
 					svc.DropDownControl(ctrl);
                     value = ctrl.GetEditedValue(context, value);
+                    ctrl.Dispose();
 				}
 			}
 			return value;
