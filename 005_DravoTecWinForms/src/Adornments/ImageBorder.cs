@@ -522,12 +522,12 @@ namespace DravoTec.WinForms.Adornments
 		}
 
 		/// <summary>
-		/// For left or top docking the offsets come from the shadow rectangle's vertical extents,
+		/// For left or right docking the offsets come from the shadow rectangle's vertical extents,
 		/// otherwise from its horizontal ones.
 		/// </summary>
 		void IAdornment.GetInternalOffset(IAdornment ia, DockArea da, out int top, out int bottom) 
 		{
-			if (AdornmentHelper.IsLeftOrTop(da))
+			if (da == DockArea.Left || da == DockArea.Right)
 			{
 				top = _imagePainterFile.ShadowRect.Top;
 				bottom = _imagePainterFile.ShadowRect.Height;
@@ -732,7 +732,7 @@ namespace DravoTec.WinForms.Adornments
 				int size, start;
 				Rectangle rExternal;
 
-				if (AdornmentHelper.IsLeftOrTop(panelPosition))
+				if (panelPosition == DockArea.Left || panelPosition == DockArea.Right)
 				{
 					size = _imagePainterFile.Thickness;
 					pos.Width -= size;
@@ -773,7 +773,7 @@ namespace DravoTec.WinForms.Adornments
 
 			// Otherwise the shared back rectangle is cut by the bar's extent, so later bars and
 			// the plot area use the remaining space.
-			if (AdornmentHelper.IsLeftOrTop(panelPosition))
+			if (panelPosition == DockArea.Left || panelPosition == DockArea.Right)
 			{
 				if (panelPosition == DockArea.Left)
 				{
@@ -833,7 +833,7 @@ namespace DravoTec.WinForms.Adornments
 
 			rc = pos;
 
-			if (AdornmentHelper.IsLeftOrTop(panelPosition))
+			if (panelPosition == DockArea.Left || panelPosition == DockArea.Right)
 			{
 				if (!ai.bNoAdornment)
 				{
@@ -984,7 +984,7 @@ namespace DravoTec.WinForms.Adornments
 			if (bMask)
 				_painter.TryGetClientRect(ref rc, true, _imagePainterFile);
 
-			if (AdornmentHelper.IsLeftOrTop(dockArea))
+			if (dockArea == DockArea.Left || dockArea == DockArea.Right)
 			{
 				size = bMask ? _imagePainterFile.Thickness : _imagePainterFile.ShadowRect.Width;
 
