@@ -570,7 +570,7 @@ namespace DravoTec.WinForms.Maps
 
         hasSubGroup = false;
         isGroupNode = false;
-        type = xmlNode.Name.ToUpper(_gallery.Culture);
+        type = xmlNode.Name.ToUpperInvariant();
 
         switch (type)
         {
@@ -622,7 +622,7 @@ namespace DravoTec.WinForms.Maps
           if (childNode.NodeType == XmlNodeType.SignificantWhitespace)
             continue;
 
-          childType = childNode.Name.ToUpper(_gallery.Culture);
+          childType = childNode.Name.ToUpperInvariant();
 
           switch (childType)
           {
@@ -713,7 +713,7 @@ namespace DravoTec.WinForms.Maps
                     if (groupChild.NodeType == XmlNodeType.SignificantWhitespace)
                       continue;
 
-                    string groupChildType = groupChild.Name.ToUpper(_gallery.Culture);
+                    string groupChildType = groupChild.Name.ToUpperInvariant();
                     switch (groupChildType)
                     {
                       case "LINE":
