@@ -242,9 +242,9 @@ namespace DravoTec.WinForms.DataProviders
 					array = new PropertyDescriptor[xPathNodeIterator.Count];
 					foreach (XPathNavigator xPathNavigator in xPathNodeIterator)
 					{
-						string attribute = xPathNavigator.GetAttribute("NAME", xPathNavigator.NamespaceURI);
-						string attribute2 = xPathNavigator.GetAttribute("TYPE", xPathNavigator.NamespaceURI);
-						string attribute3 = xPathNavigator.GetAttribute("DESCRIPTION", xPathNavigator.NamespaceURI);
+						string attribute = xPathNavigator.GetAttribute("NAME", string.Empty);
+						string attribute2 = xPathNavigator.GetAttribute("TYPE", string.Empty);
+						string attribute3 = xPathNavigator.GetAttribute("DESCRIPTION", string.Empty);
 						if (!string.IsNullOrEmpty(attribute))
 						{
 							if (!string.IsNullOrEmpty(attribute2))
