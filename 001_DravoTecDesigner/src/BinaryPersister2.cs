@@ -115,7 +115,14 @@ namespace DravoTec.Designer
 			if (size != 0)
 			{
 				byte[] buffer = new byte[size];
-				persistMap.Read(buffer, 0, size);
+				int read = 0;
+				while (read < size)
+				{
+					int count = persistMap.Read(buffer, read, size - read);
+					if (count == 0)
+						break;
+					read += count;
+				}
 				MemoryStream ms = new MemoryStream(buffer);
 				value = Image.FromStream(ms);
 			}
