@@ -412,7 +412,7 @@ namespace DravoTec.WinForms
         private object ReadArray(Array existing, ObjFlags objFlags)
         {
             ObjFlags itemFlags = objFlags & ObjFlags.Dynamic;
-            Type elementType = null;
+            Type elementType = typeof(object);
             TypeCode elementCode = TypeCode.Object;
             if (this.reader.ReadBoolean())
             {
