@@ -414,13 +414,13 @@ namespace DravoTec.Wizard
 			{
 				sizeArea = viewInner.Width;
 				// Converts pixel movement to rows; on a 200 px track with a 16 px thumb and
-				// maxScroll 20, a 90 px move adds 90 * 20 / 181, about 9.94 rows.
-				pt = ptScrollBtn + (double)((hor - ptMouse.X) * maxScroll) / (double)(sizeArea - 3 - scrollSize);
+				// maxScroll 20, a 90 px move adds 90 * 20 / 184, about 9.78 rows, as the thumb is drawn.
+				pt = ptScrollBtn + (double)((hor - ptMouse.X) * maxScroll) / (double)(sizeArea - scrollSize);
 			}
 			else
 			{
 				sizeArea = viewInner.Height;
-				pt = ptScrollBtn + (double)((vert - ptMouse.Y) * maxScroll) / (double)(sizeArea - 3 - scrollSize);
+				pt = ptScrollBtn + (double)((vert - ptMouse.Y) * maxScroll) / (double)(sizeArea - scrollSize);
 			}
 
 			// Check
