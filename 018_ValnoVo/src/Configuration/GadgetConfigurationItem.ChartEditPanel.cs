@@ -260,7 +260,8 @@ namespace ValnoVo.Configuration
         return;
 
       Point location = control.Location;
-      wrapper.DrawImageUnscaled(toolIcons.Images[(int)icon], location.X - wrapper.TransformX(15.0f), location.Y);
+      using (Image image = toolIcons.Images[(int)icon])
+        wrapper.DrawImageUnscaled(image, location.X - wrapper.TransformX(15.0f), location.Y);
     }
 
     #endregion

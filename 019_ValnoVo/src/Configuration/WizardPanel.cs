@@ -217,7 +217,8 @@ namespace ValnoVo.Configuration {
                 return;
             
             Point linkLoc = cntrl.Location;
-            dis.DrawImageUnscaled (images.Images[(int) imgIndex], linkLoc.X - dis.TransformX (15), linkLoc.Y);
+            using (Image image = images.Images[(int) imgIndex])
+                dis.DrawImageUnscaled (image, linkLoc.X - dis.TransformX (15), linkLoc.Y);
         } 
 
 
