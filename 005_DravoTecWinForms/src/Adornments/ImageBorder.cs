@@ -527,7 +527,7 @@ namespace DravoTec.WinForms.Adornments
 		/// </summary>
 		void IAdornment.GetInternalOffset(IAdornment ia, DockArea da, out int top, out int bottom) 
 		{
-			if (da == DockArea.Left || da == DockArea.Right)
+			if (ChartUtils.IsVertical(da))
 			{
 				top = _imagePainterFile.ShadowRect.Top;
 				bottom = _imagePainterFile.ShadowRect.Height;
@@ -732,7 +732,7 @@ namespace DravoTec.WinForms.Adornments
 				int size, start;
 				Rectangle rExternal;
 
-				if (panelPosition == DockArea.Left || panelPosition == DockArea.Right)
+				if (ChartUtils.IsVertical(panelPosition))
 				{
 					size = _imagePainterFile.Thickness;
 					pos.Width -= size;
@@ -773,7 +773,7 @@ namespace DravoTec.WinForms.Adornments
 
 			// Otherwise the shared back rectangle is cut by the bar's extent, so later bars and
 			// the plot area use the remaining space.
-			if (panelPosition == DockArea.Left || panelPosition == DockArea.Right)
+			if (ChartUtils.IsVertical(panelPosition))
 			{
 				if (panelPosition == DockArea.Left)
 				{
@@ -833,7 +833,7 @@ namespace DravoTec.WinForms.Adornments
 
 			rc = pos;
 
-			if (panelPosition == DockArea.Left || panelPosition == DockArea.Right)
+			if (ChartUtils.IsVertical(panelPosition))
 			{
 				if (!ai.bNoAdornment)
 				{
@@ -984,7 +984,7 @@ namespace DravoTec.WinForms.Adornments
 			if (bMask)
 				_painter.TryGetClientRect(ref rc, true, _imagePainterFile);
 
-			if (dockArea == DockArea.Left || dockArea == DockArea.Right)
+			if (ChartUtils.IsVertical(dockArea))
 			{
 				size = bMask ? _imagePainterFile.Thickness : _imagePainterFile.ShadowRect.Width;
 

@@ -119,7 +119,7 @@ namespace DravoTec.WinForms.Adornments
 					int cyBorder = -rc.Height;
 
 					// calc the border rect
-					if (da == DockArea.Left || da == DockArea.Right)
+					if (ChartUtils.IsVertical(da))
 					{
 						if (da == DockArea.Left)
 							rcBorder.X = rcBorder.Right - cxBorder;
@@ -139,7 +139,7 @@ namespace DravoTec.WinForms.Adornments
 						// The outer adornment reports the pixels its own edges occupy, so the bar
 						// border is stretched through them to meet the outer frame.
 						info.adornmentOutside.GetInternalOffset(this, da, out i1, out i2);
-						if (da == DockArea.Left || da == DockArea.Right)
+						if (ChartUtils.IsVertical(da))
 						{
 							rcBorder.Y -= i1;
 							rcBorder.Height += i1 + i2;
@@ -155,7 +155,7 @@ namespace DravoTec.WinForms.Adornments
 					SimpleBorderCore.DrawEdge(g, ref rcBorder, type, flags, clr, false);
 
 					// calc the rest of the rect
-					if (da == DockArea.Left || da == DockArea.Right)
+					if (ChartUtils.IsVertical(da))
 					{
 						if (da == DockArea.Right)
 							r.X += cxBorder;
