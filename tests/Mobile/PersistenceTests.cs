@@ -2,9 +2,12 @@ extern alias mobile;
 
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Microsoft.Win32;
 using mobile::ValnoVo;
+using Parameter = mobile::ValnoVo.Data.Parameter;
 using Xunit;
 
 namespace MobileClientTests
@@ -100,6 +103,28 @@ namespace MobileClientTests
             Gadget next = new Gadget();
             next.UpdateID();
             Assert.True(next.ID > gadget.ID);
+        }
+
+        [Fact]
+        public void ADateParameterComesBackAfterSaveAndLoad()
+        {
+            Gadget.Load(new ArrayList());
+            Gadget gadget = new Gadget();
+            gadget.URL = "http://127.0.0.1:1/g/sales.pgf";
+            gadget.Pages.Add(new GadgetPage());
+            DateTime day = new DateTime(2024, 3, 5);
+            List<Parameter> parameters = new List<Parameter> { new Parameter("From", typeof(DateTime), day) };
+            typeof(Gadget).GetField("m_parameters", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gadget, parameters);
+            gadget.ForceDirty();
+            gadget.UpdateID();
+            Gadget.Add(gadget);
+            Gadget.SaveList();
+
+            ArrayList list = new ArrayList();
+            Gadget.Load(list);
+            Gadget loaded = (Gadget)Assert.Single(list);
+            loaded.Load();
+            Assert.Equal(day, loaded.Parameters[0].CurrentValue);
         }
     }
 }

@@ -150,7 +150,7 @@ namespace ValnoVo.Data
             bool flag = false;
             if (value == null)
             {
-                flag = this.m_currentValue != null;
+                flag = this.m_currentValue == null;
             }
             else
             {
@@ -167,7 +167,7 @@ namespace ValnoVo.Data
         }
 
         /// <summary>
-        /// Returns null for types it does not list (short, long, byte, DateTime), and lets Parse
+        /// Returns null for types it does not list, and lets Parse
         /// exceptions escape on bad text.
         /// </summary>
         public object ParseValue(string text, bool invariant)
@@ -185,6 +185,22 @@ namespace ValnoVo.Data
             if (type == typeof(double))
             {
                 return double.Parse(text, provider);
+            }
+            if (type == typeof(long))
+            {
+                return long.Parse(text, provider);
+            }
+            if (type == typeof(short))
+            {
+                return short.Parse(text, provider);
+            }
+            if (type == typeof(byte))
+            {
+                return byte.Parse(text, provider);
+            }
+            if (type == typeof(DateTime))
+            {
+                return DateTime.Parse(text, provider);
             }
             if (type == typeof(bool))
             {
