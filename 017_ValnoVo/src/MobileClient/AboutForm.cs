@@ -66,6 +66,8 @@ namespace ValnoVo.MobileClient
 			if (!Settings.FileExists("about.xml"))
 				return;
 			Stream stream = Settings.FileOpen("about.xml");
+			try
+			{
 			XmlDocument doc = Compatibility.XmlFromStream(stream);
 			XmlElement root = Compatibility.XmlRootElement(doc);
 			// Each child of the root becomes one line showing its inner text. Attributes are
@@ -77,7 +79,11 @@ namespace ValnoVo.MobileClient
                 p.Type = typeof(void);
                 parameters.Add(p);
 			}
-			stream.Close();
+			}
+			finally
+			{
+				stream.Close();
+			}
 		}
 
         protected override void Dispose(bool disposing)
