@@ -240,6 +240,8 @@ namespace ValnoVo.MobileClient
                                     return;
                                 }
                             }
+                            if (!m_editing)
+                                m_gadget = null;
                             bHandled = false;
                         }
                         else
