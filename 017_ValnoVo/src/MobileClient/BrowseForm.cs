@@ -194,6 +194,10 @@ namespace ValnoVo.MobileClient {
                     FillListBox(nextFolder.XmlDocument);
                 }
                 else {
+                    // Only one folder download runs at a time; taps made meanwhile are ignored.
+                    if (m_requestedUrl != null) {
+                        return;
+                    }
                     Cursor.Current = Cursors.WaitCursor;
                     // Remembered here because the completion callback only receives the document,
                     // not the URL.
@@ -215,6 +219,7 @@ namespace ValnoVo.MobileClient {
                     m_nextFolder = new FolderInfo(resultDocument, m_requestedUrl);
                 }
             }
+            m_requestedUrl = null;
             OnFinished(this, EventArgs.Empty);
         }
 
