@@ -28,6 +28,8 @@ using SettingsForm = mobile::ValnoVo.MobileClient.SettingsForm;
 using AboutForm = mobile::ValnoVo.MobileClient.AboutForm;
 using MobileComboBox = mobile::ValnoVo.MobileClient.MobileComboBox;
 using TouchListBox = mobile::ValnoVo.MobileClient.TouchListBox;
+using DisplayFormPending = mobile::ValnoVo.MobileClient.DisplayFormPending;
+using GadgetPageItem = mobile::ValnoVo.GadgetPageItem;
 
 namespace MobileClientTests
 {
@@ -554,6 +556,37 @@ namespace MobileClientTests
             Assert.Equal("Northwind field office", texts[0]);
             Assert.Equal("Help desk 555-0100", texts[1]);
             Assert.Contains(typeof(AboutForm).Assembly.GetName().Version.ToString(), texts);
+        }
+
+        [Fact]
+        public void ADrillDownGadgetClosedBeforeItCameClosesCleanly()
+        {
+            MobileGadget parent = new MobileGadget();
+            parent.URL = m_url + "reports/sales.pgf";
+            GadgetPageItem item = new GadgetPageItem();
+            typeof(GadgetPageItem).GetField("m_drillDownTarget", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item, "sales.pgf");
+            DisplayFormPending pending = new DisplayFormPending();
+            pending.GadgetParent = parent;
+            pending.GadgetPageItem = item;
+            Exception error = null;
+            ThreadExceptionEventHandler caught = (sender, e) => error = e.Exception;
+            Application.ThreadException += caught;
+            try
+            {
+                using (DisplayForm form = new DisplayForm(pending))
+                {
+                    form.Show();
+                    form.Close();
+                    // the download's late reply is ignored
+                    Pump(() => false, 1);
+                }
+            }
+            finally
+            {
+                Application.ThreadException -= caught;
+            }
+            Assert.Null(error);
+            Assert.Null(item.DrillDownGadget);
         }
     }
 }

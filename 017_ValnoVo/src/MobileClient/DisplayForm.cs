@@ -255,6 +255,9 @@ namespace ValnoVo.MobileClient
             if (args.Exception != null)
             {
                 m_errorMessage = args.Exception.Message;
+                Cursor.Current = Cursors.Default;
+                Invalidate();
+                return;
             }
             OnXmlFinished(this, EventArgs.Empty);
         }
@@ -429,7 +432,7 @@ namespace ValnoVo.MobileClient
             string[] parts = null;
             // Lines are trimmed and rejoined with "\n" so measurement ignores stray whitespace
             // around each line. The parts array is reused later for rotated drawing.
-            if (text.IndexOf('\n') != 0)
+            if (text.IndexOf('\n') != -1)
             {
                 parts = text.Split('\n');
                 StringBuilder restored = new StringBuilder();
@@ -749,7 +752,7 @@ namespace ValnoVo.MobileClient
             // Setting this first makes any download callback that arrives after close return
             // without touching disposed state.
             m_ignoreRefresh = true; // abort pending downloads
-            m_gadget.Save();
+            if (m_gadget != null) { m_gadget.Save(); }
 
             CleanupImages();
             base.OnClosing(e);
@@ -1021,6 +1024,7 @@ namespace ValnoVo.MobileClient
                 {
                     m_showingTooltip = false;
                     m_tooltip = null;
+                    return true;
                 }
                 return false;
             }
