@@ -107,8 +107,9 @@ namespace ValnoVo
     
 		protected override void OnClosing(CancelEventArgs e)
 		{
-			// Assumes a choice is made; an index of -1 would throw here.
-			m_touchList.Text = m_combo.Items[m_combo.SelectedIndex].ToString();
+			// Copies the chosen item's text to the drop-down when a choice is made.
+			if(m_combo.SelectedIndex >= 0)
+				m_combo.Text = m_combo.Items[m_combo.SelectedIndex].ToString();
 		}
     
 		/// <summary> 
