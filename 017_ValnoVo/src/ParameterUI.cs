@@ -176,6 +176,7 @@ namespace ValnoVo
                         // A null slot keeps the index in step with the parameters, and Apply skips
                         // it.
                         this.m_values.Add(null);
+                        info.Position += unitHeight;
                     }
                     else
                     {
@@ -209,7 +210,7 @@ namespace ValnoVo
                         }
                         if (isMultiLine && (parameter3.Type == typeof(bool)))
                         {
-                            item.Text = parameter3.Name;
+                            item.Text = parameter3.DisplayName;
                             // This centres the checkbox vertically within the line.
                             item.Top += (this.m_lineHeight - hiddenLabelHeight) / 2;
                         }
@@ -305,6 +306,10 @@ namespace ValnoVo
             {
                 DateTimePicker picker = new DateTimePicker();
                 picker.Format = DateTimePickerFormat.Short;
+                if (parameter.CurrentValue is DateTime)
+                {
+                    picker.Value = (DateTime)parameter.CurrentValue;
+                }
                 return picker;
             }
             if (type == typeof(bool))
@@ -363,9 +368,9 @@ namespace ValnoVo
                         MobileComboBox box = control as MobileComboBox;
                         if ((box != null) && (box.SelectedIndex != -1))
                         {
-                            // Predefined values are parsed with the current culture here, but with
-                            // the invariant culture when the list is built.
-                            obj2 = parameter.ParseValue(parameter.PredefinedItems[box.SelectedIndex].Value, false);
+                            // Predefined values are parsed with the invariant culture here, as
+                            // when the list is built.
+                            obj2 = parameter.ParseValue(parameter.PredefinedItems[box.SelectedIndex].Value, true);
                         }
                         else
                         {

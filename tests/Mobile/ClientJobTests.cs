@@ -28,8 +28,10 @@ using SettingsForm = mobile::ValnoVo.MobileClient.SettingsForm;
 using AboutForm = mobile::ValnoVo.MobileClient.AboutForm;
 using MobileComboBox = mobile::ValnoVo.MobileClient.MobileComboBox;
 using TouchListBox = mobile::ValnoVo.MobileClient.TouchListBox;
+using ParametersForm = mobile::ValnoVo.MobileClient.ParametersForm;
 using DisplayFormPending = mobile::ValnoVo.MobileClient.DisplayFormPending;
 using GadgetPageItem = mobile::ValnoVo.GadgetPageItem;
+using MobileParameter = mobile::ValnoVo.Data.Parameter;
 
 namespace MobileClientTests
 {
@@ -556,6 +558,23 @@ namespace MobileClientTests
             Assert.Equal("Northwind field office", texts[0]);
             Assert.Equal("Help desk 555-0100", texts[1]);
             Assert.Contains(typeof(AboutForm).Assembly.GetName().Version.ToString(), texts);
+        }
+
+        [Fact]
+        public void OkOnTheParametersKeepsAStoredDate()
+        {
+            DateTime day = new DateTime(2024, 3, 5);
+            List<MobileParameter> parameters = new List<MobileParameter> { new MobileParameter("From", typeof(DateTime), day) };
+            bool changed = true;
+            Modal.Run(() => changed = ParametersForm.ShowParameters(parameters), w =>
+            {
+                if (!(w.Form is ParametersForm))
+                    return false;
+                w.Form.DialogResult = DialogResult.OK;
+                return true;
+            });
+            Assert.False(changed);
+            Assert.Equal(day, parameters[0].CurrentValue);
         }
 
         [Fact]
