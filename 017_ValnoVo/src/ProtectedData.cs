@@ -50,6 +50,7 @@ namespace ValnoVo {
             CRYPTOAPI_BLOB DataOut = new CRYPTOAPI_BLOB();
             GCHandle PinnedDataIn = new GCHandle();
             GCHandle PinnedOptionalEntropy = new GCHandle();
+            IntPtr pOptionalEntropy = IntPtr.Zero;
 
             if (userData == null) {
                 throw new ArgumentNullException("userData");
@@ -67,6 +68,8 @@ namespace ValnoVo {
                     PinnedOptionalEntropy = GCHandle.Alloc(optionalEntropy, GCHandleType.Pinned);
                     OptionalEntropy.cbData = (uint)optionalEntropy.Length;
                     OptionalEntropy.pbData = PinnedOptionalEntropy.AddrOfPinnedObject();
+                    pOptionalEntropy = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CRYPTOAPI_BLOB)));
+                    Marshal.StructureToPtr(OptionalEntropy, pOptionalEntropy, false);
                 }
 
                 uint flags = 0;
@@ -75,7 +78,7 @@ namespace ValnoVo {
                 }
 
                 // Encrypt with DPAPI
-                if (!CryptProtectData(ref DataIn, string.Empty, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, flags, ref DataOut)) {
+                if (!CryptProtectData(ref DataIn, string.Empty, pOptionalEntropy, IntPtr.Zero, IntPtr.Zero, flags, ref DataOut)) {
                     // The native error code is read immediately, before other calls can overwrite
                     // it.
                     throw new CryptographicException(Marshal.GetLastWin32Error());
@@ -97,6 +100,9 @@ namespace ValnoVo {
                 if (PinnedOptionalEntropy.IsAllocated) {
                     PinnedOptionalEntropy.Free();
                 }
+                if (pOptionalEntropy != IntPtr.Zero) {
+                    Marshal.FreeHGlobal(pOptionalEntropy);
+                }
                 if (DataOut.pbData != IntPtr.Zero) {
                     // The native output buffer is wiped before it is released so its contents do
                     // not linger in freed memory.
@@ -116,6 +122,7 @@ namespace ValnoVo {
             CRYPTOAPI_BLOB DataOut = new CRYPTOAPI_BLOB();
             GCHandle PinnedEncryptedData = new GCHandle();
             GCHandle PinnedOptionalEntropy = new GCHandle();
+            IntPtr pOptionalEntropy = IntPtr.Zero;
 
             try {
                 // Pin encrypted memory
@@ -130,6 +137,8 @@ namespace ValnoVo {
                     PinnedOptionalEntropy = GCHandle.Alloc(optionalEntropy, GCHandleType.Pinned);
                     OptionalEntropy.cbData = (uint)optionalEntropy.Length;
                     OptionalEntropy.pbData = PinnedOptionalEntropy.AddrOfPinnedObject();
+                    pOptionalEntropy = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CRYPTOAPI_BLOB)));
+                    Marshal.StructureToPtr(OptionalEntropy, pOptionalEntropy, false);
                 }
 
                 uint flags = 0;
@@ -138,7 +147,7 @@ namespace ValnoVo {
                 }
 
                 // Decrypt with DPAPI
-                if (!CryptUnprotectData(ref DataIn, string.Empty, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, flags, ref DataOut)) {
+                if (!CryptUnprotectData(ref DataIn, null, pOptionalEntropy, IntPtr.Zero, IntPtr.Zero, flags, ref DataOut)) {
                     throw new CryptographicException(Marshal.GetLastWin32Error());
                 }
                 if (DataOut.pbData == IntPtr.Zero) {
@@ -153,6 +162,9 @@ namespace ValnoVo {
                 // Free memory, if needed
                 if (PinnedEncryptedData.IsAllocated) {
                     PinnedEncryptedData.Free();
+                }
+                if (pOptionalEntropy != IntPtr.Zero) {
+                    Marshal.FreeHGlobal(pOptionalEntropy);
                 }
                 if (PinnedOptionalEntropy.IsAllocated) {
                     PinnedOptionalEntropy.Free();
