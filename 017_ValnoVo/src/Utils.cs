@@ -99,7 +99,7 @@ namespace ValnoVo
                 if (diff.TotalDays < 7)
                 {
                     string time = date.ToShortTimeString();
-                    if (diff.TotalDays < 2)
+                    if (date.Date == now.Date.AddDays(-1))
                     {
                         ss = string.Format(Resources.YesterdayMask, time);
                     }
