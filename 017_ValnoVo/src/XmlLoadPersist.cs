@@ -116,8 +116,8 @@ namespace ValnoVo
 
 		public void Serialize(string name, ref double d, double dDefault)
 		{
-			// XmlStringPersist writes doubles in the current culture; text in the invariant form
-			// is read as well.
+			// XmlStringPersist writes doubles in the invariant culture; files written before that
+			// hold them in the current culture, so that form is still read as well.
 			string value = ReadValue(name);
 			if (value == null)
 				d = dDefault;

@@ -109,10 +109,10 @@ namespace ValnoVo
 		void ValnoVo.Data.IPersistWrapper.Serialize(string name, ref double d, double dDefault)
 		{
 			// This is an exact comparison, so a value that differs from the default only by
-			// rounding is still written. ToString follows the current culture, so the decimal
-			// separator can vary between devices.
+			// rounding is still written. ToString uses the invariant culture, so the decimal
+			// separator is the same on every device.
 			if (d != dDefault)
-				WriteString(name, d.ToString(), false);
+				WriteString(name, d.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
 		}
 
 		void ValnoVo.Data.IPersistWrapper.SerializeSecure(string name, ref string s)
