@@ -70,7 +70,7 @@ namespace ValnoVo
 			}
 
 			// initialize value and label properties
-			valueProps = jeWin.ResolveDescriptors(m_vf);
+			valueProps = jeWin.ResolveDescriptors(m_vf ?? new string[0]);
 			labelProp = jeWin.FindDescriptor(m_lbl);
 		}
 
@@ -112,8 +112,8 @@ namespace ValnoVo
 			if (labelProp != null)
 			{
 				// labelProp comes from FindDescriptor and may be null; a null property value on
-				// this record throws here.
-				sLabel = labelProp.GetValue(oCurr).ToString();
+				// this record gives an empty label.
+				sLabel = Convert.ToString(labelProp.GetValue(oCurr));
 			}
 			else
 			{
