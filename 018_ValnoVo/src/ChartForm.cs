@@ -227,8 +227,9 @@ namespace ValnoVo
             }
 
             // IsGlass is cleared here and then worked out again in the explicit ApplyInfo. Because
-            // glassChecked is set after the first pass, later calls do not recompute it.
+            // glassChecked is reset as well, every call here recomputes it.
             info.IsGlass = false;
+            glassChecked = false;
             if (!info.Configure)
             {
                 TopMost = info.TopMost;
@@ -332,8 +333,8 @@ namespace ValnoVo
             {
                 FormBorderStyle = FormBorderStyle.None;
 
-                // Glass support is checked only once per form. A later change to info.Glass has no
-                // effect after this.
+                // Glass support is checked only once per call of the public ApplyInfo. A later
+                // change to info.Glass has no effect until that runs again.
                 if (!glassChecked)
                 {
                     glassChecked = true;
