@@ -66,7 +66,7 @@ namespace ValnoVo {
         public void ArrangeToClient(BaseInfo info, bool clientSizeChanged)
 		{
 			Size clientSize = this.m_control.ClientSize;
-			Rectangle plotRect = new Rectangle(this.m_margins.Location, new Size(clientSize.Width - this.m_margins.Width, clientSize.Height - this.m_margins.Height));
+			Rectangle plotRect = new Rectangle(this.m_margins.Location, new Size(clientSize.Width - this.m_margins.X - this.m_margins.Width, clientSize.Height - this.m_margins.Y - this.m_margins.Height));
 			this.ArrangeControl(info, info.m_control, plotRect, clientSizeChanged);
 		}
 
@@ -126,7 +126,7 @@ namespace ValnoVo {
 						control.Dock = DockStyle.None;
 						// Leaves a 1-pixel gap round the control that OnPaint fills with the frame
 						// line.
-						control.Location = new Point(1, 1);
+						control.Location = new Point(bounds.X + 1, bounds.Y + 1);
 						control.Size = new Size(bounds.Width - 2, bounds.Height - 2);
 						this.m_drawBorder = true;
 					}
