@@ -40,6 +40,7 @@ namespace ValnoVo
         private HitFlags flags;
         private object highlightAttribute;
         private Font thumbnailFont;
+        private Font titleFont;
 
         /// <summary>
         /// Captures the chart's current appearance so it can be restored later. It also changes the
@@ -190,8 +191,8 @@ namespace ValnoVo
                 }
             }
             this.chart.Antialiasing = this.antialiasing;
-            // Removes one subscription of the corner-label painter. The public SetEnabled adds one
-            // each time it is called.
+            // Removes the subscription of the corner-label painter. The public SetEnabled keeps at
+            // most one subscribed.
             this.chart.PostPaint -= new CustomPaintEventHandler(this.OnPostPaint);
             this.chart.ExtraStyle = this.extraStyle;
         }
@@ -221,7 +222,14 @@ namespace ValnoVo
                 Title title = this.chart.Titles[0];
                 // A new 8 pt font is created here each time. Restore disposes whatever font the
                 // first title holds.
-                title.Font = new Font(title.Font.Name, 8F);
+                Font previousTitleFont = title.Font;
+                Font newTitleFont = new Font(previousTitleFont.Name, 8F);
+                title.Font = newTitleFont;
+                if (previousTitleFont == this.titleFont && previousTitleFont != this.savedTitleFont)
+                {
+                    previousTitleFont.Dispose();
+                }
+                this.titleFont = newTitleFont;
                 // Removes titles from the end down to index 1, so that the indices still to be
                 // removed do not shift.
                 for (int index = titleCount - 1; index > 0; index--)
@@ -277,6 +285,7 @@ namespace ValnoVo
                     first = false;
                 }
             }
+            this.chart.PostPaint -= new CustomPaintEventHandler(this.OnPostPaint);
             this.chart.PostPaint += new CustomPaintEventHandler(this.OnPostPaint);
             this.chart.Zoom = false;
             if (this.p.IsMapEnabled)
