@@ -232,7 +232,7 @@ namespace ValnoVo.Commands {
 			psObject = invoke.Invoke("{" + script + "}");
 			scriptBlock = psObject[0].BaseObject as ScriptBlock;
 			if (argument != null)
-				invoke.Invoke("$a = $input | write-object;", new object[] { argument });
+				invoke.Invoke("$a = $input | write-output;", new object[] { argument });
 
 			return scriptBlock;
 		}
