@@ -277,7 +277,7 @@ namespace ValnoVo.Commands {
 		private static void SettingsRefresh( bool full ) {
 			string dir = Environment.GetFolderPath( Environment.SpecialFolder.Personal );
 			string templateName = Path.Combine( dir, DefaultTemplateName );
-			if ( !File.Exists( templateName ) ) {
+			if ( !File.Exists( templateName ) && !full ) {
 				return;
 			}
 
@@ -290,8 +290,9 @@ namespace ValnoVo.Commands {
 					chart.Import( FileFormat.DesignerWithData, templateName );
 					// A new stream is exported on every refresh, so a template saved after the
 					// first load replaces the cached copy.
-					m_defaultTemplate = new MemoryStream();
-					chart.Export( FileFormat.Xml, m_defaultTemplate );
+					MemoryStream exported = new MemoryStream();
+					chart.Export( FileFormat.Xml, exported );
+					m_defaultTemplate = exported;
 				}
 				catch {
 					m_defaultTemplate = null;
@@ -300,7 +301,7 @@ namespace ValnoVo.Commands {
 
 			// Only the first call, from BeginProcessing, passes true; later calls with false
 			// reread the file without adding another watcher.
-			if ( full ) {
+			if ( full && Directory.Exists( dir ) ) {
 				FileSystemWatcher watcher = new FileSystemWatcher( dir, DefaultTemplateName );
 				watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite;
 
@@ -584,12 +585,13 @@ namespace ValnoVo.Commands {
 					}
 
 					// Initialize the chart with a general template
-					if ( m_defaultTemplate != null ) {
+					Stream defaultTemplate = m_defaultTemplate;
+					if ( defaultTemplate != null ) {
 						// Rewind the cached stream before each import; an earlier import or the
 						// export in SettingsRefresh leaves its position at the end, and importing
 						// from there would read nothing.
-						m_defaultTemplate.Position = 0L;
-						m_chart.Import( FileFormat.Xml, m_defaultTemplate );
+						defaultTemplate.Position = 0L;
+						m_chart.Import( FileFormat.Xml, defaultTemplate );
 					}
 				}
 				else {
