@@ -154,7 +154,7 @@ namespace ValnoVo.Commands
 
 				// Values of other types are shown in a digital panel.
 				if (!m_typeNonDefault && m_presentationValue != null &&
-					!AppHelpers.IsIntegralType(m_presentationValue.GetType()))
+					!AppHelpers.IsNumericType(m_presentationValue.GetType()))
 					m_type = GaugeType.Digital;
 			}
 
