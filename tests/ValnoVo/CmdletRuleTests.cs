@@ -138,6 +138,16 @@ namespace ValnoVo.Tests.Cmdlets
 		}
 
 		[Fact]
+		public void ANumberColumnWhoseFirstValueIsAWrappedDateKeepsDates()
+		{
+			DateTime day = new DateTime(2020, 1, 2);
+			PSObject row = CmdletHost.Row("When", new PSObject(day));
+			PsPropertyDescriptor column = new PsPropertyDescriptor(null, row.Properties["When"] as PSPropertyInfo, typeof(double));
+			Assert.Equal(day, column.GetValue(row));
+			Assert.Equal(typeof(DateTime), column.PropertyType);
+		}
+
+		[Fact]
 		public void ColourStepsRunFromTheFirstColourToTheSecond()
 		{
 			ColorBlender blender = new ColorBlender(Color.Red, Color.Blue, 3);

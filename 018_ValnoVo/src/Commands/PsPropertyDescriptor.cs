@@ -107,22 +107,28 @@ namespace ValnoVo.Commands
                     {
                         if ((this.flags & CommandFlags.Run) == CommandFlags.Run)
                         {
-                            this.valueType = typeof(double);
-                            return Convert.ToDouble(obj);
+                            if (!this.firstRead)
+                            {
+                                this.valueType = typeof(double);
+                                return Convert.ToDouble(obj);
+                            }
                         }
-                        this.valueType = obj.GetType();
-                        TypeCode type = Type.GetTypeCode(this.valueType);
-                        // 64-bit integers become doubles. For example, a long of 5000000000 reads
-                        // back as 5E+09, and very large values lose their low digits.
-                        if (type == TypeCode.Int64)
+                        else
                         {
-                            this.valueType = typeof(double);
-                            return (double)((long)obj);
-                        }
-                        if (type == TypeCode.UInt64)
-                        {
-                            this.valueType = typeof(double);
-                            return (double)((ulong)obj);
+                            this.valueType = obj.GetType();
+                            TypeCode type = Type.GetTypeCode(this.valueType);
+                            // 64-bit integers become doubles. For example, a long of 5000000000 reads
+                            // back as 5E+09, and very large values lose their low digits.
+                            if (type == TypeCode.Int64)
+                            {
+                                this.valueType = typeof(double);
+                                return (double)((long)obj);
+                            }
+                            if (type == TypeCode.UInt64)
+                            {
+                                this.valueType = typeof(double);
+                                return (double)((ulong)obj);
+                            }
                         }
                     }
                 }
