@@ -162,7 +162,7 @@ namespace ValnoVo.Commands {
 				return;
 			Exception x = null;
 			if (readable)
-				x = new Exception(sb.ToString());
+				x = new Exception(sb == null ? null : sb.ToString());
 			control.Invoke(handler, this, x);
 		}
 
@@ -220,7 +220,7 @@ namespace ValnoVo.Commands {
 
 		protected override void ProcessRecord() {
 			if (data != null)
-				images.Add(data as PSObject);
+				images.Add(PSObject.AsPSObject(data));
 		}
 
 		/// <summary>
@@ -400,6 +400,9 @@ namespace ValnoVo.Commands {
 				if (ex.InnerException != null && ex.Message == "Failure sending mail.")
 					ex = ex.InnerException;
 				WriteError(new ErrorRecord(ex, null, ErrorCategory.InvalidArgument, this));
+			} finally {
+				message.Dispose();
+				client.Dispose();
 			}
 		}
 	}
