@@ -44,11 +44,11 @@ namespace ValnoVo.Configuration
 
             string text = string.Empty;
 
-            // Only the Hours, Minutes and Seconds components are shown. Days and milliseconds are
-            // dropped, so 1 day 2 hours reads like 2 hours.
-            if (duration.Hours > 0)
+            // Only hours, minutes and seconds are shown. Whole days are counted into the hours and
+            // milliseconds are dropped, so 1 day 2 hours reads as 26 hours.
+            if (duration.TotalHours >= 1)
             {
-                text = FormatUnit(duration.Hours, "Hour", text);
+                text = FormatUnit((int)duration.TotalHours, "Hour", text);
             }
 
             if (duration.Minutes > 0)
