@@ -531,6 +531,8 @@ namespace ValnoVo.Configuration
             if (timer != null)
             {
                 timer.Stop();
+                timer.Tick -= new EventHandler(OnLoadingTimerTick);
+                timer.Dispose();
             }
 
             SyncSettings(true);
