@@ -95,6 +95,7 @@ namespace ValnoVo.Configuration
                 if (value == null) break;
                 list.Add(value);
             }
+            key.Close();
 
             // store the values, oldest first
             for (int index = list.Count - 1; index >= 0; index--)
@@ -199,15 +200,16 @@ namespace ValnoVo.Configuration
                     string name = KeyName(index);
                     // Stale values are contiguous from the old save, so the first absent name ends
                     // the cleanup.
-                    if (key.GetValue(name) == null) return;
+                    if (key.GetValue(name) == null) break;
                     key.DeleteValue(KeyName(index));
                 }
                 catch
                 {
                     // no registry keys: ignore
-                    return;
+                    break;
                 }
             }
+            key.Close();
         }
 
         public int GetCount()
