@@ -151,6 +151,15 @@ namespace ValnoVo.Configuration
 					this.RefreshCheckBoxes();
 				}
 				catch { }
+				// Wizard panels are created by this pane, so a replaced one is released here,
+				// after any event raised by its own controls has finished.
+				if (previous is WizardPanel && previous != this.myProps)
+				{
+					if (this.IsHandleCreated)
+						this.BeginInvoke(new MethodInvoker(previous.Dispose));
+					else
+						previous.Dispose();
+				}
 			}
 
 			controls.Add(this.myProps);
@@ -228,6 +237,8 @@ namespace ValnoVo.Configuration
 			string tag = (string)label.Tag;
 			// Tags with the prefix are navigation links; any other tag names an action method and
 			// is invoked directly.
+			try
+			{
 			if (tag.StartsWith("ValnoVo."))
 			{
 				// For example "ValnoVo.Data" becomes "Data", which also switches the object
@@ -240,8 +251,15 @@ namespace ValnoVo.Configuration
 			{
 				this.InvokeObjectMethod(tag);
 			}
-			// The busy state is cleared only after the action returns; an exception above leaves
-			// it set.
+			}
+			catch
+			{
+				this.myBusy = false;
+				this.Invalidate();
+				throw;
+			}
+			// The busy state is cleared after the action returns; an exception above clears it
+			// before propagating.
 			this.NavigateTo(tag);
 		}
 
