@@ -196,6 +196,7 @@ namespace ValnoVo.Data
             // Layout is suspended so the remove and add happen as one visual update.
             parent.SuspendLayout();
             int index = parent.Controls.IndexOf(valueControl);
+            Control oldControl = valueControl;
             parent.Controls.RemoveAt(index);
             this.CreateValueControl();
             parent.Controls.Add(valueControl);
@@ -203,6 +204,10 @@ namespace ValnoVo.Data
             // and tab order.
             parent.Controls.SetChildIndex(valueControl, index);
             parent.ResumeLayout();
+            if (oldControl != valueControl)
+            {
+                oldControl.Dispose();
+            }
         }
 
         void IDataSourceEditor.RemoveControls(Control parent)
@@ -214,6 +219,18 @@ namespace ValnoVo.Data
             controls.Remove(this.parameterCombo);
             controls.Remove(this.valueLabel);
             controls.Remove(valueControl);
+            foreach (Control control in new Control[] { methodLabel, methodCombo, parameterLabel, this.parameterCombo, this.valueLabel, valueControl })
+            {
+                if (control != null)
+                {
+                    control.Dispose();
+                }
+            }
+
+            if (font != null)
+            {
+                font.Dispose();
+            }
         }
 
         /// <summary>
