@@ -218,9 +218,9 @@ namespace ValnoVo
 				}
 				else
 				{
-					mCertContext = pSigningCert;
-				
-					Initialize();
+					Certificate = pSigningCert;
+					tmpCertX509 = mCertX509;
+					pSigningCert = IntPtr.Zero;
 					break;
 				}
 				
@@ -356,6 +356,7 @@ namespace ValnoVo
 			}
 			catch (Exception)
 			{
+				mError = true;
 				return null;
 			} //catch
 		} //Dec
@@ -376,10 +377,11 @@ namespace ValnoVo
 				rsaKeyBlob.Modulus = Modulus;
 				rsaKeyBlob.Exponent = Exponent;
 
-				RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
-
-				rsa.ImportParameters(rsaKeyBlob);
-				result = rsa.Encrypt(Key, false);
+				using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
+				{
+					rsa.ImportParameters(rsaKeyBlob);
+					result = rsa.Encrypt(Key, false);
+				}
 			}
 			catch (CryptographicException)
 			{
@@ -407,9 +409,10 @@ namespace ValnoVo
 				csp.KeyContainerName = szContainerName;
 				csp.KeyNumber        = keyspec;
             
-				RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(csp);
-				
-				decKeyData = rsa.Decrypt(rgbKeyData, false);
+				using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(csp))
+				{
+					decKeyData = rsa.Decrypt(rgbKeyData, false);
+				}
 			}
 			catch (CryptographicException e)
 			{
