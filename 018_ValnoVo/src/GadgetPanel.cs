@@ -143,8 +143,8 @@ namespace ValnoVo
 		}
 
 		/// <summary>
-		/// While hovered, expanding is refused and the flag is forced to false without recomputing
-		/// the height. The stored height therefore keeps any extra row from before.
+		/// While hovered, expanding is refused and the flag is forced to false. The height is then
+		/// recomputed without the extra row.
 		/// </summary>
 		public void SetExpanded(bool value)
 		{
@@ -153,6 +153,7 @@ namespace ValnoVo
 			if (this.hovered)
 			{
 				this.expanded = false;
+				this.gadgetSidebarHeight = this.CalculateHeight();
 				return;
 			}
 			// Expanded panels are one RowHeight taller. Example: content of 120 gives a height of
@@ -584,6 +585,7 @@ namespace ValnoVo
 						this.displayLocation = rect.Location;
 					}
 					image.Dispose();
+					maskImage.Dispose();
 				}
 				else
 				{
@@ -683,11 +685,14 @@ namespace ValnoVo
 			// to screenshot without affecting it.
 			this.thumbnail = (Bitmap)snapshot.Clone();
 			AppHelpers.CompareBitmaps(maskImage, this.thumbnail, this.clearPoints, cookie, compareImage);
-			// Opaque expanded panels keep only the thumbnail and clear points. They return here
-			// without a temp file or a transparent snapshot, and without releasing the mask
-			// images.
+			// Opaque expanded panels keep only the thumbnail and clear points. They release the
+			// mask images and return here without a temp file or a transparent snapshot.
 			if (!transparentInSidebar)
+			{
+				maskImage.ReleaseImage();
+				compareImage.ReleaseImage();
 				return;
+			}
 			this.transparentSnapshot = true;
 			// A failure to create or write the temp PNG is swallowed. sharedThumbnailFilename may
 			// then name a missing or partial file, or stay null.
