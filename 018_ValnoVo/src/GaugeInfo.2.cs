@@ -391,15 +391,14 @@ namespace ValnoVo
         }
         /// <summary>
         /// Builds one tooltip line per indicator on every scale, or one line for a digital panel,
-        /// then recurses into each visible inner gauge. The cast follows this object's gauge kind,
-        /// not the passed gauge's type.
+        /// then recurses into each visible inner gauge. The cast follows the passed gauge's type.
         /// </summary>
         private void AppendGaugeTooltips(DravoTec.WinForms.Gauge.BaseGauge baseGauge, System.Text.StringBuilder builder)
         {
             // Computed once up front, but only the digital panel line uses this value; scale
             // gauges use each indicator's own value.
             string value = this.GetGaugeValue().ToString();
-            switch (this.gaugeType)
+            switch (baseGauge is DravoTec.WinForms.Gauge.RadialGauge ? GaugeType.Radial : baseGauge is DravoTec.WinForms.Gauge.LinearGauge ? GaugeType.Vertical : baseGauge is DravoTec.WinForms.Gauge.DigitalPanel ? GaugeType.Digital : this.gaugeType)
             {
                 case GaugeType.Radial:
                 {

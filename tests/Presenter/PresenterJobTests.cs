@@ -151,6 +151,23 @@ namespace ValnoVo.PresenterTests
 		}
 
 		[Fact]
+		public void HoveringAGaugeWithAnInnerGaugeOfAnotherKindGivesItsTooltip()
+		{
+			string group = NewGroup();
+			PresenterHost.Run("Out-Gauge -Group " + group + " -Value Value", "a", 42);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
+			string title = PresenterHost.OnUi(() =>
+			{
+				GaugeInfo info = (GaugeInfo)PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo;
+				DravoTec.WinForms.Gauge.InnerDigitalPanel inner = new DravoTec.WinForms.Gauge.InnerDigitalPanel();
+				inner.DigitalPanel.ToolTip = "Inner";
+				info.gauge.InnerGauges.Add(inner);
+				return info.Detect(System.Drawing.Point.Empty, true).Title;
+			});
+			Assert.Contains("Inner", title);
+		}
+
+		[Fact]
 		public void AMapFromOutMapOpensInThePresenterWithTheRegionsOfItsSvg()
 		{
 			Presenter presenter = PresenterHost.Presenter;
