@@ -109,14 +109,13 @@ namespace ValnoVo
 
         /// <summary>
         /// Applies one of the preset digital-panel looks selected by style. Only 0 to 8 map to a
-        /// preset; 9 passes the range check but matches no case, so the panel keeps its look apart
-        /// from the glare set below.
+        /// preset; any other style returns before the panel is touched.
         /// </summary>
         private static void ConfigureDigitalPanel(BaseGauge gauge, int style, bool designMode)
         {
             // Out-of-range styles return before anything is touched, so the gauge is left exactly
             // as it was, glare included.
-            if (style < 0 || style >= 10)
+            if (style < 0 || style >= 9)
             {
                 return;
             }
