@@ -489,6 +489,9 @@ namespace ValnoVo
 				stream.Position = 0;
 				
 			    this.gauge.Import( FileFormat.Binary, stream );
+			    
+			    stream.Dispose();
+			    gauge.Dispose();
 			}
 			else
 		    {				
