@@ -37,9 +37,18 @@ namespace ValnoVo
         public bool RemoveEntry(NamedValue entry)
         {
             bool removed = base.Remove(entry);
-            // Drops the index slot for this key even when another entry with the same key is still
-            // in the list, so that entry can no longer be found by key.
-            this.index.Remove(entry.Key.ToLowerInvariant());
+            // Points the index slot for this key at the first entry with that key still in the
+            // list, or drops it when none remains.
+            string key = entry.Key.ToLowerInvariant();
+            int next = this.FindIndex(e => e.Key.ToLowerInvariant() == key);
+            if (next < 0)
+            {
+                this.index.Remove(key);
+            }
+            else
+            {
+                this.index[key] = base[next];
+            }
             return removed;
         }
 
