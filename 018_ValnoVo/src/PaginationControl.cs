@@ -83,6 +83,8 @@ namespace ValnoVo
 
         private Color glowColor;
 
+        private Font uiFont;
+
         public PaginationControl(GlobalInfo info, Control hostControl)
         {
             this.host = hostControl;
@@ -791,7 +793,13 @@ namespace ValnoVo
                 this.colorizationColor = Color.FromArgb(color);
             }
             // Font has to be set before MeasureLabels, since label widths depend on it.
-            this.Font = new Font(Settings.FontUI, 8f);
+            Font previousFont = this.uiFont;
+            this.uiFont = new Font(Settings.FontUI, 8f);
+            this.Font = this.uiFont;
+            if (previousFont != null)
+            {
+                previousFont.Dispose();
+            }
             this.UpdateColors();
             this.MeasureLabels();
             int width = this.CalculateWidth(bounds.Size);
