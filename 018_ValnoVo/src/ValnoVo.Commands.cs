@@ -86,7 +86,12 @@ namespace ValnoVo
           // requires a seekable stream.
           stream.Position = 0L;
           byte[] buffer1 = new byte[stream.Length];
-          stream.Read(buffer1, 0, buffer1.Length);
+          int offset = 0;
+          int read;
+          while (offset < buffer1.Length && (read = stream.Read(buffer1, offset, buffer1.Length - offset)) > 0)
+          {
+              offset += read;
+          }
           return buffer1;
       }
   }
