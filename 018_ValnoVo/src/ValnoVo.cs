@@ -520,14 +520,14 @@ namespace ValnoVo
         }
 
         /// <summary>
-        /// Any point at or below the strip's top edge counts as a hit on the strip, whatever its x
-        /// position. The cell index comes from MeasureText, offset 4 pixels from the strip's left
+        /// When the strip is shown, any point at or below its top edge counts as a hit on the strip,
+        /// whatever its x position. The cell index comes from MeasureText, offset 4 pixels from the strip's left
         /// edge.
         /// </summary>
         private SidebarLayout HitTest(Point pt)
         {
             SidebarLayout layout = this.ComputeLayout();
-            if (pt.Y >= layout.Anchor.Y)
+            if (this.primarySidebarChart && this.globalInfo.RunningMode != RunningMode.SidebarUndocked && pt.Y >= layout.Anchor.Y)
             {
                 layout.IsHit = true;
                 layout.HitIndex = GadgetPanel.MeasureText(pt.X - layout.Anchor.X + 4, 10, pt.Y, layout.Anchor.Y);
