@@ -182,6 +182,7 @@ namespace ValnoVo {
 			// Glass is cleared here so that the call below works it out again from the current
 			// settings.
 			globalInfo.IsGlass = false;
+			glassApplied = false;
 			if (!globalInfo.Configure)
 				TopMost = globalInfo.TopMost;
 
@@ -265,8 +266,8 @@ namespace ValnoVo {
 			{
 				FormBorderStyle = FormBorderStyle.None;
 
-				// Glass is decided only once per form, so later calls keep the first result even
-				// if the settings change.
+				// Glass is decided once per ApplyInfo on the form, so later calls keep that result
+				// even if the settings change.
 				if (!glassApplied)
 				{
 					glassApplied = true;
