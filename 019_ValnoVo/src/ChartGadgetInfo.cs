@@ -881,6 +881,7 @@ namespace ValnoVo
 		public override Control ReplaceControl(Control A_0)
 		{
 			this.vh = (Chart)A_0;
+			this.vt = null;
 			return base.ReplaceControl(A_0);
 		}
 		#endregion
@@ -2348,7 +2349,7 @@ namespace ValnoVo
 			#region Method OnAppearanceOpening
 			private void OnAppearanceOpening(object A_0, EventArgs A_1)
 			{
-				ToolStripItemCollection label1 = this.wf.DropDownItems;
+				ToolStripItemCollection label1 = (this.vx.IsMapMode() ? this.wg : this.wf).DropDownItems;
 				Chart label2 = this.vx.vh;
 				// The Map item shifts the map menu by one, so its ToolBar entry is at 6 instead of
 				// 5. In the chart menu, 6 is Multiple Colors and 9 is Cluster.
