@@ -107,7 +107,7 @@ namespace ValnoVo.Configuration.Data
 			string script = m_textScript.Text;
 
 			string runspaceSetup;
-			RunspaceInvoke runspace;
+			RunspaceInvoke runspace = null;
 			ScriptBlock sb;
 			try 
 			{
@@ -123,6 +123,12 @@ namespace ValnoVo.Configuration.Data
 				// The wait cursor set above is reset by the test run's finish callback, not here.
 				m_btnTest_Click(null, EventArgs.Empty);
 				return null;
+			}
+			finally
+			{
+				if( runspace != null ) {
+					runspace.Dispose();
+				}
 			}
 			this.Cursor = Cursors.Default;
 
@@ -164,19 +170,18 @@ namespace ValnoVo.Configuration.Data
 				StringCollection snapins = new StringCollection();
 				foreach( string snapinName in snapinsDialog.PowerShellSnapIns ) {
 					snapins.Add(snapinName);
-					if( !prevSnapins.Contains(snapinName) ) {
+					if( changedSnapins && !prevSnapins.Contains(snapinName) ) {
 						// Only the difference from the previous set is applied, so snap-ins
 						// already loaded are not added twice.
 						pShell.RunScript("add-pssnapin " + QuoteArgument(snapinName));
 					}
 				}
 				foreach( string name in prevSnapins ) {
-					if( !snapins.Contains(name) ) {
+					if( changedSnapins && !snapins.Contains(name) ) {
 						pShell.RunScript("remove-pssnapin " + QuoteArgument(name));
 					}
 				}
 				prevSnapins = snapins;
-				changedSnapins = true;
 			}
 		}
 
