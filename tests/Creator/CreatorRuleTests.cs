@@ -95,6 +95,34 @@ namespace ValnoVo.CreatorTests
 		}
 
 		[Fact]
+		public void AWebServiceMethodWithManyParametersIsPagedInColumnsThePagerCounts()
+		{
+			using (WebServiceSourceControl page = new WebServiceSourceControl())
+			{
+				System.Windows.Forms.Control[] labels = new System.Windows.Forms.Control[30];
+				System.Windows.Forms.Control[] inputs = new System.Windows.Forms.Control[30];
+				for (int i = 0; i < labels.Length; i++)
+				{
+					labels[i] = new System.Windows.Forms.Label();
+					inputs[i] = new System.Windows.Forms.TextBox();
+				}
+				CreatorHost.Field(page, "labels").SetValue(page, labels);
+				CreatorHost.Field(page, "inputs").SetValue(page, inputs);
+				CreatorHost.Field(page, "paramMinSizes").SetValue(page, new int[30]);
+				CreatorHost.Call(page, "RepaginateParams");
+
+				// rows per column, and the columns that keep 180 pixels of the group box
+				int rows = System.Linq.Enumerable.Count(labels, l => l.Left == labels[0].Left);
+				int width = ((System.Windows.Forms.Control)CreatorHost.Field(page, "m_groupParams").GetValue(page)).Width;
+				int shown = System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(
+					System.Linq.Enumerable.Select(labels, l => l.Left)), left => left + 180 <= width);
+				Assert.InRange(rows * shown, 2, 29);
+				Assert.Equal(string.Format("1-{0} out of 30", rows * shown),
+					((System.Windows.Forms.Label)CreatorHost.Field(page, "m_labelPageParams").GetValue(page)).Text);
+			}
+		}
+
+		[Fact]
 		public void TheWizardsChoicesAreKeptWhereThePagesReadThem()
 		{
 			using (CreatorHost.KeepUserSettings(Settings.DataSettingsName))

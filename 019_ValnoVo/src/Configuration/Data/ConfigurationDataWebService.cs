@@ -220,6 +220,7 @@ namespace ValnoVo.Configuration.Data
 					if( top > bottomPageMarker || i >= paramMinSizes.Length ) {
 						widths[w++] = maxWidth;
 						maxWidth = 80;
+						top = paramTop;
 					}
 				}
 				top = paramTop;
@@ -252,7 +253,7 @@ namespace ValnoVo.Configuration.Data
 						top = paramTop;
 						maxWidth = widths[++maxWidthIndex];
 						if( paramsPerPage == 0 ) {
-							paramsPerPage = paramCount;
+							paramsPerPage = paramCount + 1;
 						}
 						paramCount = 0;
 
@@ -276,8 +277,8 @@ namespace ValnoVo.Configuration.Data
 			m_scrollParams.Visible = b;
 			if( b ) {
 				int current = 1;
-				// Example: 3 visible columns of 4 rows each give "1-13 out of N".
-				m_labelPageParams.Text = string.Format("{0}-{1} out of {2}", current, current + visParams * paramsPerPage, labels.Length);
+				// Example: 3 visible columns of 4 rows each give "1-12 out of N".
+				m_labelPageParams.Text = string.Format("{0}-{1} out of {2}", current, current + visParams * paramsPerPage - 1, labels.Length);
 				m_scrollParams.Maximum = paramPages - visParams;
 			}
 
@@ -287,6 +288,7 @@ namespace ValnoVo.Configuration.Data
 			Control.ControlCollection ccParams = m_groupParams.Controls;
 			foreach( Control c in controls ) {
 				ccParams.Remove(c);
+				c.Dispose();
 			}
 		}
 
