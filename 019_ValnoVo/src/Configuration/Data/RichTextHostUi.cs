@@ -81,6 +81,7 @@ namespace ValnoVo.Configuration.Data {
 		{
 			switch( c ) {
 				case System.ConsoleColor.Black: return System.Drawing.Color.Black;
+				case System.ConsoleColor.Blue: return System.Drawing.Color.Blue;
 				case System.ConsoleColor.Cyan: return System.Drawing.Color.Cyan;
 				case System.ConsoleColor.DarkBlue: return System.Drawing.Color.DarkBlue;
 				case System.ConsoleColor.DarkCyan: return System.Drawing.Color.DarkCyan;
@@ -121,7 +122,7 @@ namespace ValnoVo.Configuration.Data {
 			int index = richTextBox.GetFirstCharIndexFromLine( linesWritten ) + charsWritten;
 			richTextBox.Select(index, 1);
 			richTextBox.SelectionColor = ConsoleColorToColor(foregroundColor);
-			if( value.Length == maxChars ) {
+			if( value != null && value.Length == maxChars ) {
 				// A value filling the width ends the line, so the next write starts a new row.
 				flags |= OptionFlags.Sync; // if we wrote all characters of the value, add a new line
 			}
