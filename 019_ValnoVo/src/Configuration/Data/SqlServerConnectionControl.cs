@@ -134,7 +134,7 @@ namespace ValnoVo.Configuration.Data
             {
                 sqlCommand.Parameters.AddWithValue("@name", m_comboDatabase.Text);
             }
-            return sqlCommand.ExecuteReader();
+            return sqlCommand.ExecuteReader(CommandBehavior.CloseConnection);
         }
 
         // If throwOnErrors is false, than can return null on exception.
@@ -149,17 +149,19 @@ namespace ValnoVo.Configuration.Data
             }
 
             // Example: server "SRV1" with SQL auth, user "u1" and an empty password gives
-            // "server=SRV1;user=u1"; with Windows auth it gives
+            // "server=SRV1;User ID=u1"; with Windows auth it gives
             // "server=SRV1;Trusted_Connection=true".
             string connectionString = string.Format("server={0}", serverName);
             if (m_radioSqlAuth.Checked)
             {
-                connectionString += ";user=" + m_textUser.Text;
+                SqlConnectionStringBuilder credentials = new SqlConnectionStringBuilder();
+                credentials.UserID = m_textUser.Text;
                 string password = m_textPassword.Text;
                 if (!string.IsNullOrEmpty(password))
                 {
-                    connectionString += ";password=" + password;
+                    credentials.Password = password;
                 }
+                connectionString += ";" + credentials.ConnectionString;
             }
             else
             {
@@ -177,6 +179,9 @@ namespace ValnoVo.Configuration.Data
                 catch
                 {
                     // Try again: "sysdatabases" sometimes changed to "sys.sysdatabases"
+                    // The failed reader closed the connection (CloseConnection), so it is reopened.
+                    if (connection.State != ConnectionState.Open)
+                        connection.Open();
                     return GetDsTable("sys.sysdatabases", addNameEquals, connection);
                 }
             }
@@ -298,6 +303,7 @@ namespace ValnoVo.Configuration.Data
                     // server.
                     if (!r.Read())
                     {
+                        r.Close();
                         Exception ex = new Exception("Failed to connect to database " + m_comboDatabase.Text);
                         AppHelpers.ShowError(null, m_parent, ex, "SQLServer Connection");
                         return false;
