@@ -705,7 +705,7 @@ namespace ValnoVo.Configuration
                 // makes this happen only once.
                 Bitmap bm = new Bitmap(m_thumbnailRect.Width, m_thumbnailRect.Height);
                 Graphics gm = Graphics.FromImage(bm);
-                m_copyThumbnailView.Draw(g, rect, 1, false, -1);
+                m_copyThumbnailView.Draw(gm, new Rectangle(Point.Empty, bm.Size), 1, false, -1);
                 gm.Dispose();
 
                 bm.Dispose();
