@@ -541,7 +541,7 @@ namespace ValnoVo.Configuration
             if (index != -1)
             {
                 string typeName = name.Substring(0, index);
-                string assemblyName = name.Substring(index + 1);
+                string assemblyName = name.Substring(index + 1).Trim();
 
                 // DravoTec names are completed with Culture and PublicKeyToken so that a partial
                 // name such as "DravoTec.WinForms, Version=..." can match an assembly's full name.
