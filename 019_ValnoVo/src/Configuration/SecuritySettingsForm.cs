@@ -169,6 +169,7 @@ namespace ValnoVo.Configuration {
                 // Picking nothing leaves the signature item selected with OK disabled.
                 m_buttonOK.Enabled = enabled;
             }
+            cp.Dispose();
         }
 
         //
