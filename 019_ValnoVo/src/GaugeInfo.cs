@@ -401,7 +401,10 @@ namespace ValnoVo
                 // template's type.
                 GaugeType oldType = m_gaugeType;
                 if (TryParseTemplateStream(stream, ref oldType) && oldType != m_gaugeType)
-                    ChangeType(oldType);
+                {
+                    BaseGauge oldGauge = m_gaugeControl;
+                    ValnoVo.GlobalInfo.ReplaceControl(oldGauge, ChangeType(oldType));
+                }
             }
             try
             {
@@ -3488,8 +3491,10 @@ namespace ValnoVo
                 m_Gauge = control;
                 // The index is captured once at construction, so a later palette change needs a
                 // new AmbientDisplay. GetService builds one per request. A palette not in the list
-                // gives -1, and indexing the tables with it would throw.
+                // gives -1, which falls back to the first entry of the tables.
                 m_paletteIndex = GaugeInfo.FindPaletteIndex(control);
+                if (m_paletteIndex < 0)
+                    m_paletteIndex = 0;
             }
 
             Font IAmbientDisplay.AmbientFont
