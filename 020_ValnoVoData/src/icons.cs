@@ -263,7 +263,7 @@ namespace ValnoVo.Data
                 if (m_radioButton != null)
                 {
                     m_radioButton.Top = m_location.Y + (m_height - 12) / 2;
-                    MoveChildControls(new Point(m_iconX + m_image.Width, m_location.Y + m_bftbox.TitleGap + m_bftbox.TitleSeparation));
+                    MoveChildControls(new Point(m_iconX + m_bftbox.IconGap + m_image.Width, m_location.Y + m_bftbox.TitleGap + m_bftbox.TitleSeparation));
                 }
             }
         }
@@ -363,7 +363,7 @@ namespace ValnoVo.Data
                 return true;
             }
 
-            int x = m_iconX + m_image.Width;
+            int x = m_iconX + selector.IconGap + m_image.Width;
             int y = m_location.Y + selector.TitleGap;
 
             // checking for title
