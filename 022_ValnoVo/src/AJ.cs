@@ -813,7 +813,7 @@ namespace ValnoVo
 		public void Arrange(BaseInfo info, bool inset)
 		{
 			Size clientSize = m_parent.ClientSize;
-			Rectangle rectangle = new Rectangle(m_margins.Location, new Size(clientSize.Width - m_margins.Width, clientSize.Height - m_margins.Height));
+			Rectangle rectangle = new Rectangle(m_margins.Location, new Size(clientSize.Width - m_margins.X - m_margins.Width, clientSize.Height - m_margins.Y - m_margins.Height));
 			Arrange(info, info.m_control, rectangle, inset);
 		}
 
@@ -1025,6 +1025,7 @@ namespace ValnoVo {
 				{
 					fields.FillFromSchema();
 				}
+				array = new string[0];
 				if (fields.Count != 0)
 				{
 					int count = fields.Count;
