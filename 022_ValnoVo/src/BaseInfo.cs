@@ -705,18 +705,30 @@ namespace ValnoVo
                 Stream textStream = m_globalInfo.DataHandler.Stream(multiInfo.Clsid);
                 ISecureText oldText = this.m_secureText;
                 this.m_secureText = multiInfo.ClsidText;
-                Serialize(false, textStream, multiInfo, 0);
-                this.m_secureText = oldText;
-                textStream.Close();
+                try
+                {
+                    Serialize(false, textStream, multiInfo, 0);
+                }
+                finally
+                {
+                    this.m_secureText = oldText;
+                    textStream.Close();
+                }
             }
             else if (multiInfo.Template != null)
             {
                 Stream templateStream = m_globalInfo.DataHandler.Stream(multiInfo.Template);
                 ISecureText oldText = this.m_secureText;
                 this.m_secureText = multiInfo.TemplateText;
-                ImportTemplate(templateStream, TemplateFlags.NoSource | TemplateFlags.CheckSource | TemplateFlags.CopyData, null);
-                this.m_secureText = oldText;
-                templateStream.Close();
+                try
+                {
+                    ImportTemplate(templateStream, TemplateFlags.NoSource | TemplateFlags.CheckSource | TemplateFlags.CopyData, null);
+                }
+                finally
+                {
+                    this.m_secureText = oldText;
+                    templateStream.Close();
+                }
                 if (m_globalInfo.RunningMode == RunningMode.DesktopInteractive)
                     LoadPersonalized(true);
                 if (m_dataSource != null && m_dataSource.HasData)
@@ -1014,7 +1026,14 @@ namespace ValnoVo
                 }
                 if (state.Synchronous)
                 {
-                    state.SynchronousEvent.Set();
+                    try
+                    {
+                        state.SynchronousEvent.Set();
+                    }
+                    catch (Exception)
+                    {
+                        // Don't let the exception kill the worker thread
+                    }
                 }
                 else
                 {
