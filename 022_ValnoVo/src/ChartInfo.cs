@@ -188,16 +188,16 @@ namespace ValnoVo
 					if (m_mapInfo == null)
 					{
 						m_mapInfo = new MapModeState(this);
-						m_isMap = true;
 					}
+					m_isMap = true;
 				}
 				else
 				{
 					if (m_mapInfo != null)
 					{
 						m_mapInfo = null;
-						m_isMap = false;
 					}
+					m_isMap = false;
 				}
 			}
 			// Map state follows the flag in the stream and is only present when the flag is true.
