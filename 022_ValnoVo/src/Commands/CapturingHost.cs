@@ -49,7 +49,7 @@ namespace ValnoVo.Commands
 		if(progress != null && ExceptionHandler != null)
 		{
 			Exception ex = null;
-			if(doCollectErrors)
+			if(doCollectErrors && errorBuffer != null)
 			{
 				ex = new Exception(errorBuffer.ToString());
 			}
