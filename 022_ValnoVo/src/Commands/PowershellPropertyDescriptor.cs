@@ -114,7 +114,10 @@ namespace ValnoVo.Commands
             object f = null;
             if (fromCache)
             {
-                this.cache.TryGetValue(component, out f);
+                if (!this.cache.TryGetValue(component, out f))
+                {
+                    return null;
+                }
             }
             else
             {
@@ -148,6 +151,16 @@ namespace ValnoVo.Commands
                     {
                         if ((flags & DescriptorFlags.a) != (DescriptorFlags)0)
                         {
+                            if (this.firstValue)
+                            {
+                                this.firstValue = false;
+                                if (f is DateTime)
+                                {
+                                    flags &= ~DescriptorFlags.a;
+                                    this.actualType = typeof(DateTime);
+                                    return f;
+                                }
+                            }
                             this.actualType = typeof(double);
                             return Convert.ToDouble(f);
                         }
