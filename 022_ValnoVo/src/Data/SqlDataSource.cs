@@ -45,7 +45,7 @@ namespace ValnoVo.Data {
         /// </summary>
         public string Server {
             get { return server; }
-            set { server = value; }
+            set { server = value; Dispose(); }
         }
 
         /// <summary>
@@ -94,6 +94,7 @@ namespace ValnoVo.Data {
             set
             {
                 connectionString = value;
+                Dispose();
                 // Computed once here so that EnsureSelectCommand and Fill can branch on the flag;
                 // a null string counts as OLE DB.
                 ODBCConnection = connectionString != null &&
