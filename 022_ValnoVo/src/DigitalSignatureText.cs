@@ -137,6 +137,8 @@ namespace ValnoVo {
         {
           m_pCertContext = pCertContext;
           ParseCertificateContext();
+          cert = _x509;
+          pCertContext = IntPtr.Zero;
           break;
         }
         else
@@ -243,6 +245,7 @@ namespace ValnoVo {
         var result = Encoding.UTF8.GetString(decBytes);
         return result;
       } catch (Exception) {
+        _errors = true;
         return null;
       }
     }
@@ -256,9 +259,10 @@ namespace ValnoVo {
         var csp = new RSAParameters();
         csp.Modulus = publicKey;
         csp.Exponent = exponent;
-        var prov = new RSACryptoServiceProvider();
-        prov.ImportParameters(csp);
-        encryptedKey = prov.Encrypt(keyToEncrypt, false);
+        using (var prov = new RSACryptoServiceProvider()) {
+          prov.ImportParameters(csp);
+          encryptedKey = prov.Encrypt(keyToEncrypt, false);
+        }
       } catch (CryptographicException) {
         return null;
       }
@@ -290,8 +294,9 @@ namespace ValnoVo {
         var cspParams = new CspParameters();
         cspParams.KeyContainerName = containerName;
 	cspParams.KeyNumber = keyNumber;
-        var prov = new RSACryptoServiceProvider(cspParams);
-        decryptedKey = prov.Decrypt(keyToDecrypt, false);
+        using (var prov = new RSACryptoServiceProvider(cspParams)) {
+          decryptedKey = prov.Decrypt(keyToDecrypt, false);
+        }
       } catch (CryptographicException e) {
         Console.WriteLine("Error in DoRSAKeyDecrypt\n{0}", e.Message);
         return null;
