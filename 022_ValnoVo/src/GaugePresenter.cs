@@ -869,7 +869,7 @@ namespace ValnoVo
         public override void AttachEvents(bool attach, bool forShape)
         {
             base.AttachEvents(attach, forShape);
-            if(forShape && m_globalInfo.Floating)
+            if(attach && forShape && m_globalInfo.Floating)
             {
                 m_gauge.MouseDown += new MouseEventHandler(gauge_MouseDown);
                 m_gauge.MouseMove += new MouseEventHandler(gauge_MouseMove);
@@ -1076,7 +1076,8 @@ namespace ValnoVo
         void GetDisplayTextForGauge(BaseGauge gauge, StringBuilder stb)
         {
             string objValue = GetGaugeValue().ToString();
-            switch(m_type)
+            GaugeType kind = gauge is DigitalPanel ? GaugeType.Digital : gauge is RadialGauge ? GaugeType.Radial : gauge is LinearGauge ? GaugeType.Vertical : m_type;
+            switch(kind)
             {
                 case GaugeType.Digital:
                     DigitalPanel dp = (DigitalPanel)gauge;
@@ -2736,6 +2737,8 @@ Color.FromArgb(109, 125, 138),
 
             Color IAmbientDisplay.GetElementColor(ElementColor index)
             {
+                if(m_paletteIndex < 0)
+                    return Color.Black;
                 switch(index)
                 {
                     case ElementColor.AmbientText:
