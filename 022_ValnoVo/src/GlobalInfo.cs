@@ -1255,6 +1255,8 @@ namespace ValnoVo
                 else
                     this.LoadMulti(i - 1, 0);
             }
+            else if (i < m_currentChart)
+                --m_currentChart;
         }
 
         /// <summary>apply Gadget size to form</summary>
@@ -1357,6 +1359,10 @@ namespace ValnoVo
             else
                 pers = new BinaryPersistReader(stream);
 
+            int chart = 0;
+            string persistentName = null;
+            try
+            {
             this.SerializeCore(false, pers, false, TemplateFlags.f);
 
             // get size of list
@@ -1383,12 +1389,14 @@ namespace ValnoVo
             }
 
             // read items
-            int chart = 0;
-            string persistentName = null;
             pers.Serialize(null, ref m_oldTransparent, false);
             pers.Serialize(null, ref chart, 0);
             pers.Serialize(null, ref persistentName);
-            pers.Close();
+            }
+            finally
+            {
+                pers.Close();
+            }
 
             this.LoadMulti(chart, 0);
 
