@@ -798,6 +798,8 @@ namespace ValnoVo
 			// normal image alone.
 			if (!hasButtonbarImageMask)
 			{
+				transparentBackground.DisposeBitmap();
+				normalBackground.DisposeBitmap();
 				return;
 			}
 
