@@ -135,8 +135,8 @@ namespace ValnoVo
             // Set the implemented categories, putting instantiable
             // and safe for scripting in there
             RegistryKey impl = k.OpenSubKey("Implemented Categories", true);
-            impl.CreateSubKey("{7DD95801-9882-11CF-9FA9-00AA006C42C4}");
-            impl.CreateSubKey("{7DD95802-9882-11CF-9FA9-00AA006C42C4}");
+            impl.CreateSubKey("{7DD95801-9882-11CF-9FA9-00AA006C42C4}").Close();
+            impl.CreateSubKey("{7DD95802-9882-11CF-9FA9-00AA006C42C4}").Close();
             impl.Close();
 
             // Next create the CodeBase entry - needed if not string named and GACced.
