@@ -296,7 +296,10 @@ namespace ValnoVo.Configuration
                         false);
                 }
             }
-            catch { };
+            catch (Exception error)
+            {
+                MessageBox.Show(error.Message);
+            };
         }
 
         //-----------------------------------------------------
@@ -673,9 +676,9 @@ namespace ValnoVo.Configuration
                 ApplyDataSource(dataSource);
             }
 
-            // The base call is used here. ApplyDataSource has already called the override, which
-            // also flags the item as dirty.
-            base.MarkDirty();
+            // The override is used here so the new item is flagged as dirty even when no data
+            // source was applied.
+            MarkDirty();
             m_designPanel.Refresh();
         }
 
@@ -773,8 +776,8 @@ namespace ValnoVo.Configuration
         //-----------------------------------------------------
         private void DeleteChart()
         {
-            // Removes whatever item is current. UpdateNavigation keeps this from being reached
-            // with one item through the menu or button, but cut can still reach it.
+            // Removes whatever item is current. UpdateNavigation and the cut handler keep this
+            // from being reached with one item.
             m_globalInfo.RemoveItem(m_globalInfo.CurrentChart);
             SetDirty(true);
         }
@@ -1077,6 +1080,8 @@ namespace ValnoVo.Configuration
         //-----------------------------------------------------
         private void OnCutMenuItemClick(object sender, EventArgs e)
 		{
+			if (m_globalInfo.NumCharts <= 1) return;
+
 			// Copy runs before delete, so the clipboard holds the item that is being removed.
 			this.OnCopyMenuItemClick(sender, e);
 			this.DeleteChart();
