@@ -74,12 +74,20 @@ namespace ValnoVo
         /// Higher means a better fit. Ranges that don't meet give a negative score, scaled by how
         /// far apart they are and by the ratio of their spans. One range inside the other gives 2
         /// divided by that ratio. A partial overlap adds the overlap's share of each span and
-        /// divides by the ratio. A zero span makes the ratio infinite or NaN.
+        /// divides by the ratio. A zero span scores 2 if its value lies within the other range, else 0.
         /// </summary>
         internal double GetOverlapScore(SeriesAxisGroup other)
         {
             double ampl1 = this.GetSpan();
             double amplOther = other.GetSpan();
+            if (ampl1 == 0 || amplOther == 0)
+            {
+                // A flat series fits a range that holds its value.
+                bool inside = ampl1 == 0
+                    ? this.GetMinimum() >= other.GetMinimum() && this.GetMinimum() <= other.GetMaximum()
+                    : other.GetMinimum() >= this.GetMinimum() && other.GetMinimum() <= this.GetMaximum();
+                return inside ? 2 : 0;
+            }
             // Always 1 or more; spans of 10 and 1000 give 100.
             double amplUnion = ampl1 > amplOther ? ampl1 / amplOther : amplOther / ampl1;
 

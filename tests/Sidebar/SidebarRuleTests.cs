@@ -76,6 +76,24 @@ namespace ValnoVo.SidebarTests
 		}
 
 		[Fact]
+		public void AFlatSeriesWithinTheRangeSharesTheAxis()
+		{
+			LicensedChart.Enter();
+			try
+			{
+				using (Chart chart = Chart(new double[] { 1, 2, 3 }, new double[] { 2, 2, 2 }))
+				{
+					AxisAdjuster.ApplySmartSettings(chart, SmartSettings.AxisY, false);
+					Assert.Same(chart.AxisY, chart.Series[1].AxisY);
+				}
+			}
+			finally
+			{
+				LicensedChart.Leave();
+			}
+		}
+
+		[Fact]
 		public void AColourFadesInBrightnessStepsKeepingItsHue()
 		{
 			Color red = Color.FromArgb(200, 40, 40);
