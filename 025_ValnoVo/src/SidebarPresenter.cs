@@ -395,10 +395,12 @@ namespace ValnoVo
         }
 
         /// <summary>
-        /// Moves the interactive state between charts of a group. The chart being left (thisIndex)
-        /// becomes non-interactive and the chart being entered (otherIndex, or the current chart
-        /// when -1) becomes interactive. The second argument tells MakeInteractive whether this is
-        /// the first time for that item.
+        /// Makes the chart being entered (thisInfo; its index is otherIndex, or the current chart
+        /// when -1) interactive. When the item being left (thisIndex) was interactive, thisInfo's
+        /// handlers are first removed so they are not added twice. otherInfo, the chart being
+        /// left, is not touched: GlobalInfo.LoadMulti has already closed it, and Close sets its
+        /// m_chart to null. The second argument tells MakeInteractive whether this is the first
+        /// time for that item.
         /// </summary>
         private void SetInfos(BaseInfo otherInfo, BaseInfo thisInfo, int otherIndex, int thisIndex)
         {
@@ -718,9 +720,8 @@ namespace ValnoVo
             }
             else
             {
-                // Reads m_baseInfo before the null check on the next line, so a null m_baseInfo
-                // throws here first.
-                prevTransparent = m_baseInfo.TransparentInSidebar;
+                // A null m_baseInfo counts as not transparent.
+                prevTransparent = m_baseInfo != null && m_baseInfo.TransparentInSidebar;
                 Control oldControl = m_baseInfo == null ? null : m_baseInfo.m_control;
                 m_baseInfo = BaseInfo.BuildSpecific(globalInfo, info.Identifier, m_baseInfo);
                 m_baseInfo.Load(info.Source, null, null, true, true);
