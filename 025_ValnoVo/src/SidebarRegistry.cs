@@ -38,9 +38,9 @@ namespace ValnoVo
             lock (this)
             {
                 int index;
-                // The lookup uses GadgetName but compares it against each presenter's group, so a
-                // later registration with the same name replaces the earlier entry.
-                index = IndexOfGroup(presenter.GadgetName);
+                // The lookup compares the presenter's group against each presenter's group, so a
+                // later registration with the same group replaces the earlier entry.
+                index = IndexOfGroup(presenter.globalInfo.Group);
                 if (index != -1)
                 {
                     m_registeredSidebars[index] = presenter;
@@ -66,7 +66,7 @@ namespace ValnoVo
             lock (this)
             {
                 int index;
-                index = IndexOfGroup(presenter.GadgetName);
+                index = m_registeredSidebars.IndexOf(presenter);
                 if (index != -1)
                 {
                     m_registeredSidebars.RemoveAt(index);
