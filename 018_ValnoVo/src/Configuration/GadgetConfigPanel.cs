@@ -503,7 +503,7 @@ namespace ValnoVo.Configuration
 
                 Bitmap bitmap = new Bitmap(thumbnailBounds.Width, thumbnailBounds.Height);
                 Graphics bitmapGraphics = Graphics.FromImage(bitmap);
-                previewPanel.Paint(graphics, bounds, 1, false, -1);
+                previewPanel.Paint(bitmapGraphics, new Rectangle(Point.Empty, bitmap.Size), 1, false, -1);
 
                 bitmapGraphics.Dispose();
                 bitmap.Dispose();
