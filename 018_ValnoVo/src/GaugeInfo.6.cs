@@ -445,6 +445,10 @@ namespace ValnoVo
             {
                 this.gauge = gauge;
                 paletteIndex = GaugeInfo.FindPaletteIndex(gauge);
+                // A palette not in the list gives -1, which falls back to the first entry of the
+                // colour tables.
+                if (paletteIndex < 0)
+                    paletteIndex = 0;
             }
 
             Font IAmbientDisplay.AmbientFont
@@ -458,9 +462,8 @@ namespace ValnoVo
                 {
                     case ElementColor.Axis:
                         {
-                            // The colour tables are all indexed by the same palette index. Each
-                            // must have an entry for every index FindPaletteIndex can return, or
-                            // this throws IndexOutOfRangeException.
+                            // The colour tables are all indexed by the same palette index, one
+                            // entry per name in paletteNames.
                             return GaugeInfo.PaletteColors[
                                 this.paletteIndex];
                         }
