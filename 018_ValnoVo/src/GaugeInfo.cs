@@ -378,7 +378,8 @@ namespace ValnoVo
 				
 				if( TryGetGaugeType( stream, ref type ) && type != this.gaugeType )
 				{
-					this.SetGaugeType( type );
+					BaseGauge oldGauge = this.gauge;
+					ValnoVo.GlobalInfo.ReplaceControl( oldGauge, this.SetGaugeType( type ) );
 				}
 			}
 			
