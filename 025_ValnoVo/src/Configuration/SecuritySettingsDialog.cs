@@ -208,6 +208,7 @@ namespace ValnoVo.Configuration
 
                 m_buttonOK.Enabled = ok;
             }
+            frm.Dispose();
         }
 
         private void OnCancelClick(Object sender, EventArgs e)
