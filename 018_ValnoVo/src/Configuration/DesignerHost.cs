@@ -507,7 +507,7 @@ namespace ValnoVo.Configuration
             else
             {
                 string typeName = name.Substring(0, index);
-                string str2 = name.Substring(index + 1);
+                string str2 = name.Substring(index + 1).Trim();
                 // Short DravoTec references get the missing Culture and PublicKeyToken parts
                 // appended, so that they can equal an assembly's FullName and be found by
                 // Type.GetType. Any other assembly name is left as written.
