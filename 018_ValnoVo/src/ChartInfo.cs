@@ -675,6 +675,7 @@ namespace ValnoVo {
 
     public override Control ReplaceControl(Control abcC) {
       m_chart = (Chart)abcC;
+      m_container = null;
       return base.ReplaceControl(abcC);
     }
 
