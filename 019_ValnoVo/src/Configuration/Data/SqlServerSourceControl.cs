@@ -272,6 +272,7 @@ namespace ValnoVo.Configuration.Data
 			// If the text ever gets set, reset the text info.
 			if ( dialogInfo.ShowDialog( Parent ) == DialogResult.OK )
 				SecureInfoIsSet(null);
+			dialogInfo.Dispose();
 		}
 		
 		// Sets the message of the warning label.
