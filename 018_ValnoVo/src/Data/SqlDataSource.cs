@@ -98,10 +98,13 @@ namespace ValnoVo.Data
 			if (user == null)
 				return false;
 
-			connectionString += ";User ID=" + user;
+			// The builder quotes the values, so a ';' or '=' in them stays part of the value.
+			DbConnectionStringBuilder credentials = new DbConnectionStringBuilder();
+			credentials["User ID"] = user;
 
 			if (password != null)
-				connectionString += ";password=" + password;
+				credentials["password"] = password;
+			connectionString += ";" + credentials.ConnectionString;
 
 			return true;
 		}
