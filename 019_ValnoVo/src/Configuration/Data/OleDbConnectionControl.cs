@@ -37,7 +37,11 @@ namespace ValnoVo.Configuration.Data
 		protected override DbConnection CreateConnection(string connectionString)
 		{
 			if (UserName.Length != 0)
-				connectionString += ";User ID=" + UserName;
+			{
+				DbConnectionStringBuilder credentials = new DbConnectionStringBuilder();
+				credentials["User ID"] = UserName;
+				connectionString += ";" + credentials.ConnectionString;
+			}
 			return new OleDbConnection(connectionString);
 		}
 
