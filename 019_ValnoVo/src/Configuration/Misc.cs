@@ -730,7 +730,11 @@ namespace ValnoVo.Configuration
             // The timer is stopped at the first tick, so each queued redraw syncs once.
             Timer t = s as Timer;
             if (t != null)
+            {
                 t.Stop();
+                t.Tick -= new EventHandler(OnTimer);
+                t.Dispose();
+            }
 
             SynchronizeInfo(true);
             this.Update();
