@@ -1323,7 +1323,7 @@ namespace ValnoVo
         private void GetInfo(BaseGauge gauge, StringBuilder builder)
         {
             string strVal = GetGaugeValue().ToString();
-            switch (m_gaugeType)
+            switch (gauge is RadialGauge ? GaugeType.Radial : gauge is LinearGauge ? GaugeType.Vertical : gauge is DigitalPanel ? GaugeType.Digital : m_gaugeType)
             {
                 case GaugeType.Digital:
                      {
