@@ -55,6 +55,7 @@ namespace ValnoVo
         private bool forceHalfTransparent;
         private Color glassColor;
         private Color glassMidColor;
+        private Font uiFont;
 
         public PaginationControl(GlobalInfo info, Control childForm)
         {
@@ -768,7 +769,11 @@ namespace ValnoVo
                 glassColor = Color.FromArgb(col);
 			}
 
-            Font = new Font(Settings.FontUI, 8.0f);
+            Font oldFont = uiFont;
+            uiFont = new Font(Settings.FontUI, 8.0f);
+            Font = uiFont;
+            if (oldFont != null)
+                oldFont.Dispose();
             SetColor();
 
 			CalcNormalTabsWidth();
