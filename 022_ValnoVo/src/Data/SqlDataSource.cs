@@ -112,10 +112,13 @@ namespace ValnoVo.Data {
             if (this.user == null) {
                 return false;
             }
-            connection += ";User ID=" + this.user;
+            // The builder quotes the values, so a ';' or '=' in them stays part of the value.
+            DbConnectionStringBuilder credentials = new DbConnectionStringBuilder();
+            credentials["User ID"] = this.user;
             if (this.password != null) {
-                connection += ";password=" + this.password;
+                credentials["password"] = this.password;
             }
+            connection += ";" + credentials.ConnectionString;
 
             return true;
         }
