@@ -891,6 +891,7 @@ namespace ValnoVo
 		public override Control ReplaceControl(Control replacement)
 		{
 			m_chart = (Chart)replacement;
+			m_presenter = null;
 			return base.ReplaceControl(replacement);
 		}
 
