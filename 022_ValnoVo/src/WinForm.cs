@@ -177,6 +177,7 @@ namespace ValnoVo
             // Glass is cleared before RefreshTransparency, which decides it again;
             // m_isFloatingChanged keeps that decision to the first floating refresh.
             globalInfo.IsGlass = false;
+            m_isFloatingChanged = false;
             if (!globalInfo.Configure)
                 TopMost = globalInfo.TopMost;
             ((ChartHolder)this).RefreshTransparency(null, false);
