@@ -192,9 +192,9 @@ namespace ValnoVo {
         if (abcIsMap) {
           if (m_colorMapSettings == null) {
             m_colorMapSettings = new ColorMapSettings(this);
-            m_isMap = true;
           }
-        } else if (m_colorMapSettings != null) {
+          m_isMap = true;
+        } else {
           m_colorMapSettings = null;
           m_isMap = false;
         }
