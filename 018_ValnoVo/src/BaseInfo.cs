@@ -811,7 +811,10 @@ namespace ValnoVo {
                 } else {
                     // The caller in Refresh is blocked on this event and runs ProcessData itself
                     // once it is set.
-                    state.CompletedEvent.Set();
+                    try {
+                        state.CompletedEvent.Set();
+                    } catch (Exception) {
+                    }
                 }
                 // The wait comes before the reset, so a Set that arrives while data is being
                 // fetched is not lost. It simply starts the next pass at once.
