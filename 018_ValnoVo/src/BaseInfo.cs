@@ -524,18 +524,24 @@ namespace ValnoVo {
                 Stream stream = m_globalInfo.DataHandler.ReadStream(multiInfo.Tag);
                 ISecureText secureText = m_secureText;
                 m_secureText = multiInfo.EncryptedValue;
-                Serialize(false, stream, multiInfo, 0);
-                m_secureText = secureText;
-                stream.Close();
+                try {
+                    Serialize(false, stream, multiInfo, 0);
+                } finally {
+                    m_secureText = secureText;
+                    stream.Close();
+                }
             } else if (multiInfo.CachedData != null) {
                 Stream stream = m_globalInfo.DataHandler.ReadStream(multiInfo.CachedData);
                 ISecureText secureText = m_secureText;
                 m_secureText = multiInfo.EncryptedBackup;
                 // Reset clears properties that are not in the cached template. ExcludeGlobal keeps
                 // the shared GlobalInfo settings of the group.
-                ImportTemplate(stream, SerializeFlags.ExcludeGlobal | SerializeFlags.Reset | SerializeFlags.IncludeData, null);
-                m_secureText = secureText;
-                stream.Close();
+                try {
+                    ImportTemplate(stream, SerializeFlags.ExcludeGlobal | SerializeFlags.Reset | SerializeFlags.IncludeData, null);
+                } finally {
+                    m_secureText = secureText;
+                    stream.Close();
+                }
                 if (m_globalInfo.RunningMode == RunningMode.DesktopInteractive) {
                     LoadPersonalized(true);
                 }
