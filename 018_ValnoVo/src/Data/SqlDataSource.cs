@@ -24,7 +24,7 @@ namespace ValnoVo.Data
 
 		public string Server {
 			get { return server; }
-			set { server = value; }
+			set { server = value; Dispose(); }
 		}
 
 		public string Database {
@@ -56,6 +56,7 @@ namespace ValnoVo.Data
 			get { return connectionString; }
 			set { 
 				connectionString = value;
+				Dispose();
 				CheckODBC();
 			}
 		}
