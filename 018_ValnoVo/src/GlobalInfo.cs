@@ -1087,7 +1087,11 @@ namespace ValnoVo
 
             m_items.RemoveAt(i);
             if (i != m_currentChart)
+            {
+                if (i < m_currentChart)
+                    m_currentChart--;
                 return;
+            }
 
             // Clearing the position stops LoadMulti from saving the removed item. If the last item
             // was removed, the previous item is loaded; otherwise the next item, now at i, is

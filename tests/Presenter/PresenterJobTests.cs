@@ -218,6 +218,28 @@ namespace ValnoVo.PresenterTests
 		}
 
 		[Fact]
+		public void ClosingAPageBeforeTheShownOneKeepsTheShownPage()
+		{
+			Presenter presenter = PresenterHost.Presenter;
+			string group = NewGroup();
+			PresenterHost.Run("Out-Chart -Group " + group + " -Name one -Gallery Bar", "a", 1, "b", 2);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null));
+			PresenterHost.Run("Out-Chart -Group " + group + " -Name two -Gallery Lines", "a", 3, "b", 4);
+			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group).GetGlobalInfo().Items.Count == 2));
+			PresenterHost.OnUi(() =>
+			{
+				GlobalInfo info = PresenterHost.FindGroup(group).GetGlobalInfo();
+				info.CurrentChart = 1;
+				// the close button of the first page's tab
+				info.RemoveItem(0);
+				Assert.Equal(1, info.Items.Count);
+				Assert.Equal(0, info.CurrentChart);
+				Assert.Equal("two", info.Items[info.CurrentChart].Name);
+				return true;
+			});
+		}
+
+		[Fact]
 		public void AMovedGroupGadgetComesBackWhereTheUserLeftIt()
 		{
 			Presenter presenter = PresenterHost.Presenter;
