@@ -1200,6 +1200,10 @@ namespace ValnoVo
             else
                 persist = new BinaryPersistReader(stream);
 
+            int newPos = 0;
+            string newName = null;
+            try
+            {
             SerializeCore(false, persist, false, SerializeFlags.Hints);
 
             int numCharts = 0;
@@ -1221,13 +1225,15 @@ namespace ValnoVo
 
                 m_items.Add(setInfo);
             }
-            int newPos = 0;
-            string newName = null;
             // keep this sequence:
             persist.Serialize(null, ref m_oldTransparent, false);
             persist.Serialize(null, ref newPos, 0);
             persist.Serialize(null, ref newName);
-            persist.Close();
+            }
+            finally
+            {
+                persist.Close();
+            }
 
             // The saved position must be below the loaded count. LoadMulti ignores an out-of-range
             // position.
