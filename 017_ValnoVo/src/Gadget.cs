@@ -171,9 +171,14 @@ public bool Rotate
                 try
                 {
                     Stream src = Settings.FileOpen(outFile);
-                    Image image = Compatibility.ImageFromStream(src);
-                    src.Close();
-                    return image;
+                    try
+                    {
+                        return Compatibility.ImageFromStream(src);
+                    }
+                    finally
+                    {
+                        src.Close();
+                    }
                 }
                 catch
                 {
@@ -196,11 +201,17 @@ public bool Rotate
                 try
                 {
                     Stream src = Settings.FileOpen(outFile);
-                    BinLoadPersist lp = new BinLoadPersist(src, 0);
-                    List<PageMap> maps = new List<PageMap>();
-                    lp.Serialize(null, maps, true);
-                    src.Close();
-                    return maps;
+                    try
+                    {
+                        BinLoadPersist lp = new BinLoadPersist(src, 0);
+                        List<PageMap> maps = new List<PageMap>();
+                        lp.Serialize(null, maps, true);
+                        return maps;
+                    }
+                    finally
+                    {
+                        src.Close();
+                    }
                 }
                 catch
                 {
@@ -702,7 +713,15 @@ public bool Rotate
                 if (!Settings.FileExists("gadgets.xml"))
                     return;
                 Stream src = Settings.FileOpen("gadgets.xml");
-                XmlDocument doc = Compatibility.XmlFromStream(src);
+                XmlDocument doc;
+                try
+                {
+                    doc = Compatibility.XmlFromStream(src);
+                }
+                finally
+                {
+                    src.Close();
+                }
                 XmlElement topElement = Compatibility.XmlRootElement(doc);
                 XmlLoadPersist pers = new XmlLoadPersist(topElement, ValnoVo.Data.PersWrapperFlags.Personalization);
                 pers.SecureText = new DpapiText();
@@ -719,7 +738,6 @@ public bool Rotate
                     if (gadget.Parent == 0)
                         list.Add(gadget);
                 }
-                src.Close();
             }
             catch
             {
@@ -740,15 +758,20 @@ public bool Rotate
             m_loaded = true;
 
             Stream src = Settings.FileOpen(string.Format("gadget{0}.xml", m_id));
-            XmlDocument doc = Compatibility.XmlFromStream(src);
+            XmlDocument doc;
+            try
+            {
+                doc = Compatibility.XmlFromStream(src);
+            }
+            finally
+            {
+                src.Close();
+            }
             XmlElement topElement = Compatibility.XmlRootElement(doc);
             XmlLoadPersist pers = new XmlLoadPersist(topElement, ValnoVo.Data.PersWrapperFlags.Personalization);
             pers.SecureText = new DpapiText();
 
             ((IPersistableWrapper)this).Serialize(false, pers);
-
-
-            src.Close();
 
         }
         /// <summary>
