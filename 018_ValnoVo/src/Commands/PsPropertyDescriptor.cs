@@ -75,7 +75,10 @@ namespace ValnoVo.Commands
             object obj = null;
             if (A_1)
             {
-                this.extras.TryGetValue(A_0, out obj);
+                if (!this.extras.TryGetValue(A_0, out obj))
+                {
+                    return null;
+                }
             }
             else
             {
