@@ -895,7 +895,7 @@ namespace ValnoVo
 			{
 				control.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 				control.Dock = DockStyle.None;
-				control.Location = new Point(1, 1);
+				control.Location = new Point(bounds.X + 1, bounds.Y + 1);
 				control.Size = new Size(bounds.Width - 2, bounds.Height - 2);
 				m_drawBorder = true;
 			}
