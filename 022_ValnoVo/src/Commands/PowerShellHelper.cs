@@ -317,8 +317,8 @@ namespace ValnoVo.Commands
             if (inputObject != null)
             {
                 // Runs in the same runspace after compilation, piping the input object through
-                // write-object and storing the result in $a.
-                runspaceInvoke.Invoke("$a = $input | write-object;", new object[] { inputObject });
+                // write-output and storing the result in $a.
+                runspaceInvoke.Invoke("$a = $input | write-output;", new object[] { inputObject });
             }
 
             return sb;
