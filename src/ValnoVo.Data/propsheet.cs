@@ -10,7 +10,7 @@ namespace ValnoVo.Data
         Next = 2,
         Finish = 4,
         DisabledFinish = 8,
-        // Names the 019/025 pages use for the same bits
+        // Other names some property pages use for the same bits
         BACK = Back, NEXT = Next, FINISH = Finish, DISABLEDFINISH = DisabledFinish,
         PSWIZB_BACK = Back, PSWIZB_NEXT = Next, PSWIZB_FINISH = Finish, PSWIZB_DISABLEDFINISH = DisabledFinish
     }
