@@ -58,7 +58,7 @@ namespace ValnoVo.Data
         string m_prefix;
 
         // for CreateChildControls
-        IconSelector m_bftbox;
+        IconSelector m_selector;
         /// <summary>
         /// Position passed back to OnSelected when this item is chosen.
         /// </summary>
@@ -114,8 +114,8 @@ namespace ValnoVo.Data
             set
             {
                 m_text = value;
-                if (m_bftbox != null)
-                    m_bftbox.Invalidate(this);
+                if (m_selector != null)
+                    m_selector.Invalidate(this);
             }
         }
 
@@ -167,10 +167,10 @@ namespace ValnoVo.Data
         /// Example: at X 0 with radio buttons, m_iconX is 22; with IconGap 4 and a 32-pixel icon, x
         /// becomes 58, and with globWidth 300 the text wraps within 242 pixels.
         /// </summary>
-        internal int ComputeLayout(Point pt, Graphics g, int globWidth, Font fTitle, Font fText, IconSelector bftbox, 
+        internal int ComputeLayout(Point pt, Graphics g, int globWidth, Font fTitle, Font fText, IconSelector selector, 
             int index, ItemFlags flags)
         {
-            m_bftbox = bftbox;
+            m_selector = selector;
             m_location = pt;
             m_index = index;
 
@@ -182,7 +182,7 @@ namespace ValnoVo.Data
             int w;
 
             // our radio 
-            if (bftbox.RadioButtons)
+            if (selector.RadioButtons)
             {
                 x += RadioWidth; 
 
@@ -198,7 +198,7 @@ namespace ValnoVo.Data
 
             // icon
             m_iconX = x;
-            x += bftbox.IconGap;
+            x += selector.IconGap;
             if (m_image != null)
                 x += m_image.Width;
 
@@ -210,7 +210,7 @@ namespace ValnoVo.Data
                 SizeF szf = g.MeasureString(m_text, fText, w);
                 m_textSize = szf.ToSize();
 
-                m_height = bftbox.TitleGap + bftbox.TitleSeparation + m_textSize.Height + 5;      // adding some space under the text
+                m_height = selector.TitleGap + selector.TitleSeparation + m_textSize.Height + 5;      // adding some space under the text
                 if (m_image != null)
                     m_height = System.Math.Max(m_image.Height, m_height);
             }
@@ -221,7 +221,7 @@ namespace ValnoVo.Data
                 m_textSize = new Size(0, 0);
                 m_height = m_titleSize.Height;
                 if (m_image != null)
-                    m_height += m_image.Height + bftbox.TitleGap;
+                    m_height += m_image.Height + selector.TitleGap;
             }
 
             // Centres the radio on the item on the assumption that it is 12 pixels high: a height
@@ -230,9 +230,9 @@ namespace ValnoVo.Data
             {
                 // vertical align
                 m_radioButton.Top = m_location.Y + (m_height - 12) / 2;
-                bftbox.Controls.Add(m_radioButton);
+                selector.Controls.Add(m_radioButton);
 
-                CreateChildControls(bftbox, new Point(x, m_location.Y + bftbox.TitleGap + bftbox.TitleSeparation));
+                CreateChildControls(selector, new Point(x, m_location.Y + selector.TitleGap + selector.TitleSeparation));
             }
 
             return m_height;
@@ -243,7 +243,7 @@ namespace ValnoVo.Data
         /// </summary>
         void m_radio_CheckedChanged(object sender, EventArgs e)
         {
-            m_bftbox.OnSelected(m_index, true);
+            m_selector.OnSelected(m_index, true);
         }
 
         public int Height
@@ -263,7 +263,7 @@ namespace ValnoVo.Data
                 if (m_radioButton != null)
                 {
                     m_radioButton.Top = m_location.Y + (m_height - 12) / 2;
-                    MoveChildControls(new Point(m_iconX + m_bftbox.IconGap + m_image.Width, m_location.Y + m_bftbox.TitleGap + m_bftbox.TitleSeparation));
+                    MoveChildControls(new Point(m_iconX + m_selector.IconGap + m_image.Width, m_location.Y + m_selector.TitleGap + m_selector.TitleSeparation));
                 }
             }
         }
@@ -279,7 +279,7 @@ namespace ValnoVo.Data
         /// the item is disabled; otherwise black and the normal image. Only dpiPaint.Graphics is
         /// used, so images are drawn at pixel size.
         /// </summary>
-        internal void PaintItem(DPIAwarePaint dpiPaint, Font fTitle, Font fText, IconSelector bftbox, 
+        internal void PaintItem(DPIAwarePaint dpiPaint, Font fTitle, Font fText, IconSelector selector, 
             ItemFlags flags, int width)
         {
             Graphics g = dpiPaint.Graphics;
@@ -311,16 +311,16 @@ namespace ValnoVo.Data
             {
                 // Mirrors ComputeLayout: the text column starts past IconGap and the icon, and the
                 // title drops by TitleGap.
-                x += bftbox.IconGap;
+                x += selector.IconGap;
                 if (image != null)
                     x += image.Width;
-                y += bftbox.TitleGap;
+                y += selector.TitleGap;
             }
             else
             {
                 // Centres the image and title over the given width: with width 200, a 48-wide
                 // image shifts by 76 and a 60-wide title by 70. This branch requires an image.
-                y += image.Height + bftbox.TitleGap;
+                y += image.Height + selector.TitleGap;
                 imageX += (width - image.Width) / 2;
                 x += (width - m_titleSize.Width) / 2;
             }
@@ -337,10 +337,10 @@ namespace ValnoVo.Data
                 return;
 
             // text
-            int centerWidth = bftbox.Width - x;
+            int centerWidth = selector.Width - x;
             // The rectangle spans the selector's width minus x and is fixed at 100 high, so
             // wrapped text taller than that falls outside it.
-            Rectangle r = new Rectangle(x, y + bftbox.TitleSeparation,
+            Rectangle r = new Rectangle(x, y + selector.TitleSeparation,
                 centerWidth, 100);
 
             g.DrawString(m_text, fText, brush, r, StringFormat.GenericDefault);
@@ -414,7 +414,7 @@ namespace ValnoVo.Data
             {
                 get 
                 {
-                    IconSelector box = m_owner.m_bftbox;
+                    IconSelector box = m_owner.m_selector;
                     Point orig = box.PointToScreen(m_owner.Location);
                     Size size = new Size(box.Width, m_owner.Height);
                     return new System.Drawing.Rectangle(orig, size);
@@ -427,7 +427,7 @@ namespace ValnoVo.Data
             /// </summary>
             public override void Select(AccessibleSelection flags)
             {
-                IconSelector box = m_owner.m_bftbox;
+                IconSelector box = m_owner.m_selector;
                 if ((flags & AccessibleSelection.TakeFocus) != 0)
                     box.Focus();
                 if ((flags & AccessibleSelection.TakeSelection) != 0)
