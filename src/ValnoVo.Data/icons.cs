@@ -192,8 +192,8 @@ namespace ValnoVo.Data
                 m_radioButton.BackColor = System.Drawing.Color.Transparent;
                 // The radio's left edge is fixed at 11, independent of m_location.X.
                 m_radioButton.Left = 11;
-                // Selection is reported on Click, whatever the handler's name says.
-                m_radioButton.Click += new EventHandler(m_radio_CheckedChanged);
+                // Selection is reported on Click.
+                m_radioButton.Click += new EventHandler(m_radioButton_Click);
             }
 
             // icon
@@ -241,7 +241,7 @@ namespace ValnoVo.Data
         /// <summary>
         /// Passes the stored index and true to the selector.
         /// </summary>
-        void m_radio_CheckedChanged(object sender, EventArgs e)
+        void m_radioButton_Click(object sender, EventArgs e)
         {
             m_selector.OnSelected(m_index, true);
         }
