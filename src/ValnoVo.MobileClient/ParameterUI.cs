@@ -43,9 +43,9 @@ namespace ValnoVo
             box.Font = form.Font;
             int hiddenLabelHeight = box.Height;
             box.Dispose();
-            TextBox box2 = new TextBox();
-            int labelHeight = box2.Height;
-            box2.Dispose();
+            TextBox defaultBox = new TextBox();
+            int labelHeight = defaultBox.Height;
+            defaultBox.Dispose();
             int unitHeight = labelHeight + 6;
             int labelToControlGap = 2;
             int gapNoLabel = (int)(hiddenLabelHeight * 1.2);
@@ -58,29 +58,29 @@ namespace ValnoVo
 
             foreach (Parameter parameter in parameters)
             {
-                string str2 = noGroups ? string.Empty : parameter.Group;
+                string groupName = noGroups ? string.Empty : parameter.Group;
                 // The first pass only counts items per container, so group heights are known
                 // before anything is placed.
-                if (!infoDict.TryGetValue(str2, out info))
+                if (!infoDict.TryGetValue(groupName, out info))
                 {
                     info = new ContainerInfo();
                     info.Items = 1;
-                    if (string.IsNullOrEmpty(str2))
+                    if (string.IsNullOrEmpty(groupName))
                     {
                         info.Controls = form.Controls;
                         info.Position = initialPosition;
                     }
                     else
                     {
-                        GroupBox box3 = new GroupBox();
-                        box3.Text = str2;
-                        form.Controls.Add(box3);
-                        info.GroupBox = box3;
-                        info.Controls = box3.Controls;
+                        GroupBox groupBox = new GroupBox();
+                        groupBox.Text = groupName;
+                        form.Controls.Add(groupBox);
+                        info.GroupBox = groupBox;
+                        info.Controls = groupBox.Controls;
                         info.Position = titleToParamsGap + groupExtraGap;
                     }
                     info.FirstPosition = info.Position;
-                    infoDict.Add(str2, info);
+                    infoDict.Add(groupName, info);
                 }
                 else
                 {
@@ -88,53 +88,53 @@ namespace ValnoVo
                 }
             }
             int groupTop = initialPosition;
-            foreach (ContainerInfo info2 in infoDict.Values)
+            foreach (ContainerInfo container in infoDict.Values)
             {
-                GroupBox groupBox = info2.GroupBox;
+                GroupBox groupBox = container.GroupBox;
                 if (groupBox == null)
                 {
-                    info2.FirstPosition = groupTop;
-                    info2.Position = groupTop;
+                    container.FirstPosition = groupTop;
+                    container.Position = groupTop;
                     // Dictionary order is not guaranteed, so the form-level container simply takes
                     // the current offset and stops.
                     break;
                 }
-                int height = (info2.Items * unitHeight) + (2 * (titleToParamsGap + groupExtraGap));
+                int height = (container.Items * unitHeight) + (2 * (titleToParamsGap + groupExtraGap));
                 groupTop += height;
             }
-            foreach (Parameter parameter2 in parameters)
+            foreach (Parameter parameter in parameters)
             {
-                string str3 = noGroups ? string.Empty : parameter2.Group;
-                infoDict.TryGetValue(str3, out info);
+                string groupName = noGroups ? string.Empty : parameter.Group;
+                infoDict.TryGetValue(groupName, out info);
                 // Bool rows get no separate label, because the checkbox carries its own text in
                 // multiline mode.
-                if (parameter2.Type != typeof(bool))
+                if (parameter.Type != typeof(bool))
                 {
-                    Label label2 = new Label();
+                    Label label = new Label();
                     // A void-typed parameter is a heading: no colon and no editor.
-                    if (parameter2.Type == typeof(void))
+                    if (parameter.Type == typeof(void))
                     {
-                        label2.Text = parameter2.DisplayName;
+                        label.Text = parameter.DisplayName;
                         // a line of text takes the size of the font the form applies after this
-                        label2.AutoSize = true;
+                        label.AutoSize = true;
                     }
                     else
                     {
-                        label2.Text = parameter2.DisplayName + ":";
+                        label.Text = parameter.DisplayName + ":";
                     }
-                    label2.Height = labelHeight;
-                    label2.Left = labelLeft;
-                    label2.Top = info.Position + labelToControlGap;
+                    label.Height = labelHeight;
+                    label.Left = labelLeft;
+                    label.Top = info.Position + labelToControlGap;
                     if (isMultiLine)
                     {
-                        label2.Width = groupWidth;
+                        label.Width = groupWidth;
                     }
-                    info.Controls.Add(label2);
-                    maxLabelWidth = Math.Max(maxLabelWidth, label2.Width);
-                    this.m_maxHeight = label2.Bottom;
+                    info.Controls.Add(label);
+                    maxLabelWidth = Math.Max(maxLabelWidth, label.Width);
+                    this.m_maxHeight = label.Bottom;
                 }
                 info.Position += unitHeight;
-                if (isMultiLine && (parameter2.Type != typeof(void)))
+                if (isMultiLine && (parameter.Type != typeof(void)))
                 {
                     info.Position += gapNoLabel;
                 }
@@ -142,36 +142,36 @@ namespace ValnoVo
             // The second pass stacks group boxes from their measured heights, then rewinds each
             // Position so editors are placed from the top again.
             groupTop = initialPosition;
-            foreach (ContainerInfo info3 in infoDict.Values)
+            foreach (ContainerInfo container in infoDict.Values)
             {
-                GroupBox box5 = info3.GroupBox;
-                if (box5 != null)
+                GroupBox groupBox = container.GroupBox;
+                if (groupBox != null)
                 {
                     // Example: 3 rows with unitHeight 30, a gap of 10 and extra 5 give
                     // 90+10+10=110.
-                    int num2 = (info3.Position - info3.FirstPosition) + titleToParamsGap + (2 * groupExtraGap);
-                    box5.Left = 6;
-                    box5.Top = groupTop;
-                    box5.Height = num2;
-                    box5.Width = form.ClientSize.Width - 12;
-                    box5.Anchor = AnchorStyles.Left | AnchorStyles.Right;
-                    groupTop += num2;
+                    int groupHeight = (container.Position - container.FirstPosition) + titleToParamsGap + (2 * groupExtraGap);
+                    groupBox.Left = 6;
+                    groupBox.Top = groupTop;
+                    groupBox.Height = groupHeight;
+                    groupBox.Width = form.ClientSize.Width - 12;
+                    groupBox.Anchor = AnchorStyles.Left | AnchorStyles.Right;
+                    groupTop += groupHeight;
                 }
                 else
                 {
-                    groupTop += info3.Position - info3.FirstPosition;
+                    groupTop += container.Position - container.FirstPosition;
                 }
-                info3.Position = info3.FirstPosition;
+                container.Position = container.FirstPosition;
             }
             {
                 // In single-line mode, editors line up 10 pixels to the right of the widest label.
                 int containerLeft = labelLeft + maxLabelWidth + 10;
                 this.m_values = new List<Control>();
-                foreach (Parameter parameter3 in parameters)
+                foreach (Parameter parameter in parameters)
                 {
-                    string str4 = noGroups ? string.Empty : parameter3.Group;
-                    infoDict.TryGetValue(str4, out info);
-                    if (parameter3.Type == typeof(void))
+                    string groupName = noGroups ? string.Empty : parameter.Group;
+                    infoDict.TryGetValue(groupName, out info);
+                    if (parameter.Type == typeof(void))
                     {
                         // A null slot keeps the index in step with the parameters, and Apply skips
                         // it.
@@ -180,18 +180,18 @@ namespace ValnoVo
                     }
                     else
                     {
-                        Control item = this.BuildControl(parameter3);
+                        Control item = this.BuildControl(parameter);
                         if (isMultiLine)
                         {
                             item.Left = labelLeft;
-                            int num3 = info.Position;
-                            if (parameter3.Type != typeof(bool))
+                            int top = info.Position;
+                            if (parameter.Type != typeof(bool))
                             {
                                 // In multiline mode the editor sits one row under its label. Bools
                                 // skip this because they have no label.
-                                num3 += unitHeight;
+                                top += unitHeight;
                             }
-                            item.Top = num3;
+                            item.Top = top;
                             item.Width = groupWidth;
                         }
                         else
@@ -200,7 +200,7 @@ namespace ValnoVo
                             item.Top = info.Position;
                             item.Width = 100;
                         }
-                        if ((parameter3.Type == typeof(bool)) || (parameter3.Type == typeof(DateTime)))
+                        if ((parameter.Type == typeof(bool)) || (parameter.Type == typeof(DateTime)))
                         {
                             item.Height = hiddenLabelHeight;
                         }
@@ -208,13 +208,13 @@ namespace ValnoVo
                         {
                             item.Height = hiddenLabelHeight;
                         }
-                        if (isMultiLine && (parameter3.Type == typeof(bool)))
+                        if (isMultiLine && (parameter.Type == typeof(bool)))
                         {
-                            item.Text = parameter3.DisplayName;
+                            item.Text = parameter.DisplayName;
                             // This centres the checkbox vertically within the line.
                             item.Top += (this.m_lineHeight - hiddenLabelHeight) / 2;
                         }
-                        if (parameter3.Prompt == ParameterPrompt.ReadOnly)
+                        if (parameter.Prompt == ParameterPrompt.ReadOnly)
                         {
                             item.Enabled = false;
                         }
@@ -232,9 +232,9 @@ namespace ValnoVo
                 // widths shrink by its width and a 6-pixel spacer panel pads the bottom.
                 if (this.m_maxHeight > form.Height)
                 {
-                    int systemMetrics = NativeMethods.GetSystemMetrics(NativeMethods.SM.CXVSCROLL);
-                    groupWidth -= systemMetrics;
-                    this.m_maxWidth -= systemMetrics;
+                    int scrollBarWidth = NativeMethods.GetSystemMetrics(NativeMethods.SM.CXVSCROLL);
+                    groupWidth -= scrollBarWidth;
+                    this.m_maxWidth -= scrollBarWidth;
                     this.m_maxHeight += 2;
                     foreach (Control ctl in this.m_values)
                     {
@@ -290,10 +290,10 @@ namespace ValnoVo
                 {
                     // Each item's Value must parse to a non-null value of the parameter's type, or
                     // the Equals call throws.
-                    object obj2 = parameter.ParseValue(item.Value, true);
+                    object value = parameter.ParseValue(item.Value, true);
                     string name = item.Name;
                     int index = box.Items.Add(name);
-                    if (obj2.Equals(parameter.CurrentValue))
+                    if (value.Equals(parameter.CurrentValue))
                     {
                         box.SelectedIndex = index;
                     }
@@ -314,11 +314,11 @@ namespace ValnoVo
             }
             if (type == typeof(bool))
             {
-                CheckBox box3 = new CheckBox();
+                CheckBox checkBox = new CheckBox();
                 // Writing it as true.Equals covers a null or non-bool value, which leaves the box
                 // unchecked.
-                box3.Checked = true.Equals(parameter.CurrentValue);
-                return box3;
+                checkBox.Checked = true.Equals(parameter.CurrentValue);
+                return checkBox;
             }
             if (((type == typeof(int)) || (type == typeof(double))) || (((type == typeof(short)) || (type == typeof(long))) || (((type == typeof(byte)) || (type == typeof(float))))))
             {
@@ -332,17 +332,17 @@ namespace ValnoVo
                     bar.TickFrequency = 5;
                     bar.Minimum = 0;
                     bar.Maximum = 100;
-                    double num = Convert.ToDouble(parameter.Min);
-                    double num2 = Convert.ToDouble(parameter.Max);
-                    double num3 = Convert.ToDouble(parameter.CurrentValue);
-                    int num4 = (int)(((num3 - num) / (num2 - num)) * 100.0);
+                    double min = Convert.ToDouble(parameter.Min);
+                    double max = Convert.ToDouble(parameter.Max);
+                    double current = Convert.ToDouble(parameter.CurrentValue);
+                    int num4 = (int)(((current - min) / (max - min)) * 100.0);
                     bar.Value = num4;
                     return bar;
                 }
             }
-            TextBox box4 = new TextBox();
-            box4.Text = parameter.ToString(false);
-            return box4;
+            TextBox textBox = new TextBox();
+            textBox.Text = parameter.ToString(false);
+            return textBox;
         }
 
         /// <summary>
@@ -352,16 +352,16 @@ namespace ValnoVo
         public bool Apply()
         {
             int index = 0;
-            bool flag = false;
+            bool changed = false;
             foreach (Parameter parameter in this.m_parameters)
             {
-                object obj2;
+                object value;
                 Control control = this.m_values[index];
                 if (control != null)
                 {
                     if (parameter.Type == typeof(bool))
                     {
-                        obj2 = ((CheckBox) control).Checked;
+                        value = ((CheckBox) control).Checked;
                     }
                     else
                     {
@@ -370,62 +370,62 @@ namespace ValnoVo
                         {
                             // Predefined values are parsed with the invariant culture here, as
                             // when the list is built.
-                            obj2 = parameter.ParseValue(parameter.PredefinedItems[box.SelectedIndex].Value, true);
+                            value = parameter.ParseValue(parameter.PredefinedItems[box.SelectedIndex].Value, true);
                         }
                         else
                         {
                             TrackBar bar = control as TrackBar;
                             if (bar != null)
                             {
-                                double num4 = Convert.ToDouble(parameter.Min);
-                                double num2 = Convert.ToDouble(parameter.Max);
+                                double min = Convert.ToDouble(parameter.Min);
+                                double max = Convert.ToDouble(parameter.Max);
                                 // This is the inverse of the slider mapping, and the cast
                                 // truncates. Example: min 10, max 20 and slider 33 give 13.3, so
                                 // an int gets 13.
-                                double num3 = num4 + ((bar.Value / 100.0) * (num2 - num4));
+                                double scaled = min + ((bar.Value / 100.0) * (max - min));
                                 if (parameter.Type == typeof(int))
                                 {
-                                    obj2 = (int)num3;
+                                    value = (int)scaled;
                                 }
                                 else if (parameter.Type == typeof(short))
                                 {
-                                    obj2 = (short)num3;
+                                    value = (short)scaled;
                                 }
                                 else if (parameter.Type == typeof(long))
                                 {
-                                    obj2 = (long)num3;
+                                    value = (long)scaled;
                                 }
                                 else if (parameter.Type == typeof(byte))
                                 {
-                                    obj2 = (byte)num3;
+                                    value = (byte)scaled;
                                 }
                                 else if (parameter.Type == typeof(float))
                                 {
-                                    obj2 = (float)num3;
+                                    value = (float)scaled;
                                 }
                                 else
                                 {
-                                    obj2 = num3;
+                                    value = scaled;
                                 }
                             }
                             else
                             {
                                 // Editable combo boxes with no selection, and date pickers, end up
                                 // here. Unparseable text throws, and unsupported types yield null.
-                                obj2 = parameter.ParseValue(this.m_values[index].Text, false);
+                                value = parameter.ParseValue(this.m_values[index].Text, false);
                             }
                         }
                     }
-                    bool flag2 = (obj2 == null) ? (parameter.CurrentValue == null) : obj2.Equals(parameter.CurrentValue);
-                    if (!flag2)
+                    bool unchanged = (value == null) ? (parameter.CurrentValue == null) : value.Equals(parameter.CurrentValue);
+                    if (!unchanged)
                     {
-                        flag = true;
-                        parameter.ChangeValue(obj2, ParameterSource.UserInput);
+                        changed = true;
+                        parameter.ChangeValue(value, ParameterSource.UserInput);
                     }
                 }
                 index++;
             }
-            return flag;
+            return changed;
         }
     }
 }
