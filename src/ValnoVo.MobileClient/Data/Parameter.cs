@@ -147,18 +147,18 @@ namespace ValnoVo.Data
         /// </summary>
         public void ChangeValue(object value, ParameterSource source)
         {
-            bool flag = false;
+            bool unchanged = false;
             if (value == null)
             {
-                flag = this.m_currentValue == null;
+                unchanged = this.m_currentValue == null;
             }
             else
             {
                 // Equals is type-sensitive: boxed int 5 and long 5 count as different, so a type
                 // mismatch bumps Age.
-                flag = value.Equals(this.m_currentValue);
+                unchanged = value.Equals(this.m_currentValue);
             }
-            if (!flag)
+            if (!unchanged)
             {
                 this.m_currentValue = value;
                 this.Age++;
@@ -325,12 +325,12 @@ namespace ValnoVo.Data
             this.SerializeValue(saving, pers, "DefaultValue", ref this.m_defaultValue, this.DefaultIsAmbient);
             if (!saving && this.DefaultIsAmbient)
             {
-                string str2 = this.m_defaultValue as string;
-                if (str2 != null)
+                string defaultKey = this.m_defaultValue as string;
+                if (defaultKey != null)
                 {
                     // Stored keys may contain spaces; the helpers match underscored keys like
                     // "Current_Year".
-                    this.m_defaultValue = str2.Replace(' ', '_');
+                    this.m_defaultValue = defaultKey.Replace(' ', '_');
                 }
             }
             Utils.SerializeList<PredefinedItem>("PredefinedItems", "PredefinedItem", saving, pers, ref this.PredefinedItems);

@@ -93,12 +93,12 @@ namespace ValnoVo.Data
                     int count = items.Count;
                     for (int i = 0; i < count; i++)
                     {
-                        ParameterAmbientValue value3 = items[i] as ParameterAmbientValue;
-                        if (value3 != null)
+                        ParameterAmbientValue ambientValue = items[i] as ParameterAmbientValue;
+                        if (ambientValue != null)
                         {
                             // Matching is by key. When no key matches, the raw string is selected,
                             // which does nothing unless that exact item exists.
-                            if (value3.Key == str)
+                            if (ambientValue.Key == str)
                             {
                                 ((ComboBox) control).SelectedIndex = i;
                                 return;
