@@ -960,8 +960,8 @@ public bool Rotate
                 pers.Serialize("User", ref m_user);
                 pers.SerializeSecure("Password", ref m_password);
                 pers.Serialize("Rotate" ,ref m_rotate , false);
-                pers.Serialize("ID", ref m_id, (int)0);
-                pers.Serialize("Parent", ref m_parent, (int)0);
+                pers.Serialize("ID", ref m_id, 0);
+                pers.Serialize("Parent", ref m_parent, 0);
 
             }
             else if (!saving && (string.IsNullOrEmpty(m_caption)))
