@@ -291,8 +291,7 @@ namespace ValnoVo
                     // Each item's Value must parse to a non-null value of the parameter's type, or
                     // the Equals call throws.
                     object value = parameter.ParseValue(item.Value, true);
-                    string name = item.Name;
-                    int index = box.Items.Add(name);
+                    int index = box.Items.Add(item.Name);
                     if (value.Equals(parameter.CurrentValue))
                     {
                         box.SelectedIndex = index;
@@ -335,8 +334,7 @@ namespace ValnoVo
                     double min = Convert.ToDouble(parameter.Min);
                     double max = Convert.ToDouble(parameter.Max);
                     double current = Convert.ToDouble(parameter.CurrentValue);
-                    int num4 = (int)(((current - min) / (max - min)) * 100.0);
-                    bar.Value = num4;
+                    bar.Value = (int)(((current - min) / (max - min)) * 100.0);
                     return bar;
                 }
             }

@@ -44,8 +44,7 @@ namespace ValnoVo.Data
         }
         public virtual Control BuildEditor()
         {
-            TextBox box = new TextBox();
-            return box;
+            return new TextBox();
         }
 
         /// <summary>
