@@ -977,10 +977,10 @@ namespace ValnoVo.MobileClient
             if (m_maps != null)
             {
                 // Hit testing uses a tolerance of a quarter inch in pixels, scaled by DPI.
-                int current = (int)(Settings.DPI * 0.25);
+                int touchRange = (int)(Settings.DPI * 0.25);
                 foreach (PageMap map in m_maps)
                 {
-                    PageMapItem item = map.Detect(m_lastClick, current);
+                    PageMapItem item = map.Detect(m_lastClick, touchRange);
                     if (item != null)
                     {
                         mapFound = map;
