@@ -628,7 +628,7 @@ namespace ValnoVo
 			get { return m_title ; }
 		}
 
-		public object DrilDown
+		public object DrillDown
 		{
 			get { return m_drillDown ; }
 		}
