@@ -46,16 +46,16 @@ namespace ValnoVo
             }
             // Throws if Data is null or not valid base64.
             byte[] buffer = Convert.FromBase64String(this.m_data);
-            Image image2 = AlphaImageHelper.FromBuffer(buffer, selected ? DeviceSettings.Instance.SelectedBackground : DeviceSettings.Instance.Background);
+            Image loaded = AlphaImageHelper.FromBuffer(buffer, selected ? DeviceSettings.Instance.SelectedBackground : DeviceSettings.Instance.Background);
             if (!selected)
             {
-                this.m_image = image2;
+                this.m_image = loaded;
             }
             else
             {
-                this.m_imageSelected = image2;
+                this.m_imageSelected = loaded;
             }
-            return image2;
+            return loaded;
         }
 
         void IPersistableWrapper.Serialize(bool saving, IPersistWrapper pers)
