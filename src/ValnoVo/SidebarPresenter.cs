@@ -203,13 +203,13 @@ namespace ValnoVo
         internal bool TryApplyCharts(PresenterSpec info)
         {
             // This reads globalInfo before the null check below, so on a first call with
-            // globalInfo still null it throws. StateLow creates globalInfo only after this line.
+            // globalInfo still null it throws. LoadChartState creates globalInfo only after this line.
             int oldNumCharts = globalInfo.NumCharts;
             if (globalInfo != null)
                 globalInfo.Reset();
 
             m_windowTemplate.SetExpanded(false);
-			if (!StateLow(info))
+			if (!LoadChartState(info))
 				return false;
             int numCharts = globalInfo.NumCharts;
             OnGadgetDirtyChanged(true);
@@ -264,7 +264,7 @@ namespace ValnoVo
         /// Builds the chart state for a request: creates globalInfo on first use, loads a file or a
         /// typed template, and initialises the renderer. Returns false only when a file load fails.
         /// </summary>
-        private bool  StateLow(PresenterSpec info)
+        private bool LoadChartState(PresenterSpec info)
         {
             if (globalInfo == null)
             {
@@ -283,7 +283,7 @@ namespace ValnoVo
                 string file = info.Source;
                 if (info.Identifier == "File")
                 {
-                    // While the count is above zero, ModifyMask and SetInfos callbacks raised by
+                    // While the count is above zero, Reset and PositionItem callbacks raised by
                     // the loader are ignored. Each load triggers those callbacks repeatedly, and
                     // acting on every one would be wasted work.
                     m_inLoadCount++;
@@ -445,7 +445,7 @@ namespace ValnoVo
             m_container = parent;
             m_interactive = parent != null;
             PresenterSpec info = PresenterSpec.Parse(loadGadget);
-            StateLow(info);
+            LoadChartState(info);
             if (m_interactive)
             {
                 m_layout = new ChartPaintHandler( parent );
@@ -1600,7 +1600,7 @@ namespace ValnoVo
 
         void IGadgetPresenter.Reset()
         {
-			// Ignored during loads. StateLow calls ModifyMask itself once the load ends.
+			// Ignored during loads (LoadChartState counts them in m_inLoadCount).
 			if (m_inLoadCount > 0)
 				return;
 			// Passes the base info's ChangeMask flag through, so the host re-reads the mask only
