@@ -821,8 +821,7 @@ namespace ValnoVo
                     s = Path.Combine(masksFolder, String.Format("AxisBorder1{0}{1}.png", error, multi));
                 }
                 m_maskChanged = false;
-                string actualUrl = "url('file://" + s.Replace(@"\", "/") + "')";
-                return actualUrl;
+                return "url('file://" + s.Replace(@"\", "/") + "')";
 			}
         }
 
@@ -1568,8 +1567,7 @@ namespace ValnoVo
                 // host; a handler set through DefaultGlobalInfo takes priority.
                 if( (globalInfo.PredefinedSize != PredefinedSize.Icon) )
                 {
-                    PaginationControl flyout = new PaginationControl( globalInfo, m_container );
-                    return flyout;
+                    return new PaginationControl( globalInfo, m_container );
                 }
             }
             return this;
