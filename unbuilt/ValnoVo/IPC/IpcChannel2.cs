@@ -1,11 +1,11 @@
 /*
- * Passes a message to p, and optionally stores a code in b.
+ * Passes a message to NamedPipeException, and optionally stores a cause.
  */
 using System.Runtime.Serialization;
 
 namespace ValnoVo.IPC
 {
-	internal class IpcChannel2 : global::ValnoVo.IPC.p
+	internal class IpcChannel2 : global::ValnoVo.IPC.NamedPipeException
 	{
 		public IpcChannel2(string message) : base(message)
 		{
@@ -13,11 +13,11 @@ namespace ValnoVo.IPC
 
 		public IpcChannel2(string message, int code) : base(message)
 		{
-			this.b = code;
-			// Only code 2 sets a to false; other codes leave it unchanged.
+			this.cause = code;
+			// Only code 2 sets bConnect to false; other codes leave it unchanged.
 			if (code == 2)
 			{
-				this.a = false;
+				this.bConnect = false;
 			}
 		}
 
