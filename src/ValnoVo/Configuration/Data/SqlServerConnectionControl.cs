@@ -2,7 +2,7 @@
  * Lets the user pick a SQL Server, a sign-in mode and a database, and turns those choices into a
  * SqlDataSource and saved settings. The server list comes from a single network enumeration on the
  * first drop-down. The database list comes from querying the server's sysdatabases table over a
- * connection built from the current fields. The m_failedOnce flag links the parts: filling the
+ * connection built from the current fields. The m_databasesListed flag links the parts: filling the
  * database list sets it, edits to the server or credentials clear it, and Validate uses it to
  * choose between a live test query and a lookup in the list. Most field changes notify the parent
  * so it can refresh the wizard buttons.
@@ -30,7 +30,7 @@ namespace ValnoVo.Configuration.Data
         /// the connection failed and the list is empty. Server, auth, user and password edits clear
         /// it.
         /// </summary>
-        private bool m_failedOnce;
+        private bool m_databasesListed;
         /// <summary>
         /// Null when the parameterless constructor is used; TellParentValidateChanged then does
         /// nothing.
@@ -103,7 +103,7 @@ namespace ValnoVo.Configuration.Data
             m_isBuiltOnce = true;
             // A new server list may lead to a new server, so the database list must be rebuilt on
             // its next drop-down.
-            m_failedOnce = false;
+            m_databasesListed = false;
 
             SqlDataSourceEnumerator isntance = SqlDataSourceEnumerator.Instance;
             DataTable dataTable = isntance.GetDataSources();
@@ -200,7 +200,7 @@ namespace ValnoVo.Configuration.Data
         {
             // The list is already current for this server and login, so opening the drop-down
             // again does not reconnect.
-            if (m_failedOnce)
+            if (m_databasesListed)
             {
                 return;
             }
@@ -221,13 +221,13 @@ namespace ValnoVo.Configuration.Data
                 r.Close();
             }
 
-            m_failedOnce = true;
+            m_databasesListed = true;
             this.m_comboDatabase.EndUpdate();
         }
 
         private void ResetOptions()
         {
-            m_failedOnce = false;
+            m_databasesListed = false;
         }
 
         private void m_comboServerName_TextChanged(object sender, EventArgs e)
@@ -273,7 +273,7 @@ namespace ValnoVo.Configuration.Data
 
         private void m_comboDatabase_TextChanged(object sender, EventArgs e)
         {
-            // Database edits leave m_failedOnce alone, because the list depends only on the server
+            // Database edits leave m_databasesListed alone, because the list depends only on the server
             // and login.
             TellParentValidateChanged();
         }
@@ -289,7 +289,7 @@ namespace ValnoVo.Configuration.Data
             // With no current list, the server is asked directly whether a database with this
             // exact name exists. With GetDs(true, true), null only comes back for an empty server
             // name, and connection errors reach the catch below.
-            if (!m_failedOnce)
+            if (!m_databasesListed)
             {
                 // Test query
                 try
@@ -380,7 +380,7 @@ namespace ValnoVo.Configuration.Data
         /// <summary>
         /// With no source, restores the last saved choices from the "DataSettings" section;
         /// otherwise copies the source's fields. Each assignment raises the change handlers, which
-        /// reset m_failedOnce and notify the parent.
+        /// reset m_databasesListed and notify the parent.
         /// </summary>
         public void Attach(SqlDataSource info)
         {
