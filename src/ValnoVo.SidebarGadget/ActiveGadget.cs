@@ -106,8 +106,8 @@ namespace ValnoVo
             EventInfo resizeEvent = presenterType.GetEvent("GadgetResize");
             resizeEvent.AddEventHandler(presenter, new EventHandler(GadgetResized));
 
-            PropertyInfo requestClear = presenterType.GetProperty("ParentShouldPaint");
-            parentShouldPaint = requestClear.GetGetMethod();
+            PropertyInfo parentShouldPaintProperty = presenterType.GetProperty("ParentShouldPaint");
+            parentShouldPaint = parentShouldPaintProperty.GetGetMethod();
         }
 
         private void GadgetResized(object sender, EventArgs e)
