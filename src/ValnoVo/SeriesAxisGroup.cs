@@ -55,13 +55,13 @@ namespace ValnoVo
         private static SeriesAxisGroup GetAxis(DataValues d, int series)
         {
             double min = d[series, 0];
-            if (min == 1e108) min = 0;
+            if (min == Chart.Hidden) min = 0;
             double max = min;
 
             for (int i = 1; i < d.Points; i++)
             {
                 double val = d[series, i];
-                if (val != 1e108)
+                if (val != Chart.Hidden)
                 {
                     min = Math.Min(val, min);
                     max = Math.Max(val, max);
