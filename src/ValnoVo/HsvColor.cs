@@ -46,8 +46,8 @@ namespace ValnoVo
 			double green = (double)color.G / 255.0;
 			double blue = (double)color.B / 255.0;
 
-			double min = (double)Math.Min(red, Math.Min(green, blue));
-			double max = (double)Math.Max(red, Math.Max(green, blue));
+			double min = Math.Min(red, Math.Min(green, blue));
+			double max = Math.Max(red, Math.Max(green, blue));
 			double delta = max - min;
 
 			// Brightness is the largest channel scaled to 0..100; for example (255,128,0) has max

@@ -485,7 +485,7 @@ namespace ValnoVo.Configuration.Data
 				int len = cc.Count;
 				// Searches forward from the next sibling, wrapping to the first, for an enabled
 				// control.
-				int index = cc.IndexOf( (Control)this ) + 1;
+				int index = cc.IndexOf( this ) + 1;
 				for( int i = 0; i < len; i++ ) {
 					Control c = cc[index];
 					if( c.Enabled ) {
