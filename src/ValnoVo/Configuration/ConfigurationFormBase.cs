@@ -70,7 +70,7 @@ namespace ValnoVo.Configuration
         protected Panel m_designPanel;
         protected string m_fileName;
         /// <summary>Whether the first-gadget prompt runs when the form is shown.</summary>
-        protected bool m_loaded;
+        protected bool m_isNewGadget;
         protected bool m_dirty;
         /// <summary>Set when the form edits a GlobalInfo owned by a caller (sidebar, presenter).</summary>
         protected bool m_designerMode;

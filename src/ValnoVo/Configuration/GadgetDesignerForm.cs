@@ -43,7 +43,7 @@ namespace ValnoVo.Configuration
 		{
 			this.Init();
 
-            m_loaded = true;
+            m_isNewGadget = true;
         }
 
         //-----------------------------------------------------
@@ -53,12 +53,12 @@ namespace ValnoVo.Configuration
 
             // A gadget opened from a path is already populated, so the first-gadget prompt in
             // OnShown only appears when no path was given.
-            m_loaded = String.IsNullOrEmpty(globalInfo.Source);
+            m_isNewGadget = String.IsNullOrEmpty(globalInfo.Source);
 
             // Start initializing the form
             //
             m_globalInfo = new GlobalInfo(globalInfo, this);
-            if (m_loaded)
+            if (m_isNewGadget)
                 ApplySecureTextSetting();
 
             // The certificate must be applied after m_globalInfo exists, because ReadCertificate
@@ -70,7 +70,7 @@ namespace ValnoVo.Configuration
             this.Start();
 
             // A gadget opened from its file starts unchanged (Init marks a new gadget changed).
-            if (!m_loaded)
+            if (!m_isNewGadget)
                 SetDirty(false);
         }
 
@@ -88,7 +88,7 @@ namespace ValnoVo.Configuration
 
             // When this form is given an existing GlobalInfo, the first-gadget prompt in OnShown
             // only runs if the caller asked for a new chart.
-            m_loaded = addChart;
+            m_isNewGadget = addChart;
 
             // Complete the initialization
             //
@@ -261,9 +261,9 @@ namespace ValnoVo.Configuration
         {
             base.OnShown(e);
 
-            // m_loaded is false when the form opens an existing file or an embedded item, so no
+            // m_isNewGadget is false when the form opens an existing file or an embedded item, so no
             // first-gadget prompt appears in those cases.
-            if (!m_loaded) return;
+            if (!m_isNewGadget) return;
 
             // Initial control that shows up when starting to design a gadget
             //
