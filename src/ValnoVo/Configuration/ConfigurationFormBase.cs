@@ -79,7 +79,7 @@ namespace ValnoVo.Configuration
         protected bool m_updatingCombo;
         protected string m_currentDataControlName;
         protected Certificate m_gadgetCert;
-        protected RecentFilesMenu m_settingsHelper;
+        protected RecentFilesMenu m_recentFiles;
         protected static string m_lastGadgetPath;
         #endregion
 
@@ -278,8 +278,8 @@ namespace ValnoVo.Configuration
                 Cursor = Cursors.WaitCursor;
                 m_fileName = fileName;
                 OpenDocument(fileName);
-                if (m_settingsHelper != null)
-                    m_settingsHelper.AddFile(fileName);
+                if (m_recentFiles != null)
+                    m_recentFiles.AddFile(fileName);
                 UpdateFileTitle();
             }
             catch (Exception e)
@@ -319,8 +319,8 @@ namespace ValnoVo.Configuration
             {
                 Cursor = Cursors.WaitCursor;
                 SaveDocument();
-                if (m_settingsHelper != null)
-                    m_settingsHelper.AddFile(m_fileName);
+                if (m_recentFiles != null)
+                    m_recentFiles.AddFile(m_fileName);
                 SetDirty(false);
                 return true;
             }
@@ -401,17 +401,17 @@ namespace ValnoVo.Configuration
             if (!NeedsToSaveConfirm())
                 e.Cancel = true;
             base.OnClosing(e);
-            if (!e.Cancel && m_settingsHelper != null)
-                m_settingsHelper.SaveToRegistry();
+            if (!e.Cancel && m_recentFiles != null)
+                m_recentFiles.SaveToRegistry();
         }
         #endregion
 
         #region Recent files
         protected void InitialiseMRU()
         {
-            if (m_settingsHelper == null || m_recentFilesMenu == null)
+            if (m_recentFiles == null || m_recentFilesMenu == null)
                 return;
-            m_recentFilesMenu.Enabled = m_settingsHelper.GetCount() > 0 && !m_designerMode;
+            m_recentFilesMenu.Enabled = m_recentFiles.GetCount() > 0 && !m_designerMode;
         }
 
         protected void OnRecentFileMenuClick(object sender, EventArgs e)

@@ -172,7 +172,7 @@ namespace ValnoVo.Configuration
 			m_removeCurrentMenu.Enabled = false;
 			m_removeCurrentTBtn.Enabled = false;
 
-			m_settingsHelper =  new RecentFilesMenu(10,
+			m_recentFiles =  new RecentFilesMenu(10,
 															Settings.RegistryKeyName + "\\Gadgets",
 															m_recentFilesMenu, 
 															new EventHandler(OnRecentFileMenuClick));
