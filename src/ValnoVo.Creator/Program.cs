@@ -56,7 +56,7 @@ namespace ValnoVo
                 File.Delete(entry.Source);
                 // The gadget file holds the chart's template, not the piped values: they come
                 // from the data and text (the axis labels) sections of the cmdlet's chart.
-                DravoTec.WinForms.Chart chart = ((ConfigurationFormBase)form).CurrentItem.m_control as DravoTec.WinForms.Chart;
+                DravoTec.WinForms.Chart chart = form.CurrentItem.m_control as DravoTec.WinForms.Chart;
                 if (data != null && chart != null)
                     chart.Import(DravoTec.WinForms.FileFormat.Binary, data);
             }
