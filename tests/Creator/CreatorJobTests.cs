@@ -269,7 +269,7 @@ namespace ValnoVo.CreatorTests
 
 			IPropertySheet pages = sheet;
 			Assert.Same(selection, pages.ReturnValue);
-			Assert.Same(info, selection.Access());
+			Assert.Same(info, selection.GetGlobalInfo());
 			Assert.Equal(Settings.ChartIdentifier, selection.ControlType);
 			// type page, chooser, PowerShell script, SQL connection and statement, web service
 			Assert.Equal(6, pages.Pages);

@@ -33,7 +33,7 @@ namespace ValnoVo.Configuration
         /// <summary>
         /// The gadget the wizard works for.
         /// </summary>
-        public GlobalInfo Access()
+        public GlobalInfo GetGlobalInfo()
         {
             return m_globalInfo;
         }

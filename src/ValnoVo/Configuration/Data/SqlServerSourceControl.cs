@@ -42,7 +42,7 @@ namespace ValnoVo.Configuration.Data
             // Index into the icon strip and the switch below: 0 SQL Server, 1 Access, 2 OLE DB, 3
             // ODBC. Stays 0 (SQL Server) when nothing else matches.
             int nSqlProvider = 0;
-            m_globalInfo = data.Access();
+            m_globalInfo = data.GetGlobalInfo();
 
             if (dataSource == null)
             {
