@@ -25,17 +25,17 @@ namespace ValnoVo.Configuration.Data
 			base.AddPages(sheet);
 
 			// This is set only when the file yielded at least one entry.
-			bool flag = false;
-			string path2 = Path.Combine(Settings.AppPath, @"Wizard\ValnoVo.Data.Wizard.xml");
+			bool loaded = false;
+			string wizardFile = Path.Combine(Settings.AppPath, @"Wizard\ValnoVo.Data.Wizard.xml");
 
-			if (File.Exists(path2))
+			if (File.Exists(wizardFile))
 			{
 				try
 				{
-					XmlPersistReader filterComposeWizard = new XmlPersistReader(path2, true);
-					if (filterComposeWizard.EnterChild("PropertyPages"))
+					XmlPersistReader wizardReader = new XmlPersistReader(wizardFile, true);
+					if (wizardReader.EnterChild("PropertyPages"))
 					{
-						int count = filterComposeWizard.ChildCount();
+						int count = wizardReader.ChildCount();
 
 						if (count > 0)
 						{
@@ -43,10 +43,10 @@ namespace ValnoVo.Configuration.Data
 							entries = new DataSourceEntry[count];
 							for (int i = 0; i < count; i++)
 							{
-								filterComposeWizard.EnterChildAt(i);
-								filterComposeWizard.SetUsingAttributes(true);
-								((IPersistWrapper)filterComposeWizard).Serialize("Type", ref typeName);
-								filterComposeWizard.SetUsingAttributes(false);
+								wizardReader.EnterChildAt(i);
+								wizardReader.SetUsingAttributes(true);
+								((IPersistWrapper)wizardReader).Serialize("Type", ref typeName);
+								wizardReader.SetUsingAttributes(false);
 
 								// Type.GetType without an assembly name searches only this
 								// assembly and mscorlib. An unknown type, a missing parameterless
@@ -61,15 +61,15 @@ namespace ValnoVo.Configuration.Data
 								IPersistableWrapper persist = page as IPersistableWrapper;
 								if (persist != null)
 								{
-									persist.Serialize(false, (IPersistWrapper)filterComposeWizard);
+									persist.Serialize(false, (IPersistWrapper)wizardReader);
 								}
 
 								entries[i] = new DataSourceEntry(page);
 
-								filterComposeWizard.PopState();
+								wizardReader.PopState();
 							}
 
-							flag = true;
+							loaded = true;
 						}
 					}
 				}
@@ -81,7 +81,7 @@ namespace ValnoVo.Configuration.Data
 
 			// The default order, which also sets the icon order, is PowerShell, SQL Server, then
 			// web service.
-			if (!flag)
+			if (!loaded)
 			{
 				entries = new DataSourceEntry[3];
 				entries[0] = new DataSourceEntry(new PowerShellSourcePage());
@@ -89,13 +89,13 @@ namespace ValnoVo.Configuration.Data
 				entries[2] = new DataSourceEntry(new WebServiceSourcePage());
 			}
 
-			foreach (DataSourceEntry n in entries)
+			foreach (DataSourceEntry entry in entries)
 			{
 				// Each entry's pages are counted as the growth in sheet.Pages, so pages must be
 				// added in this same order for GetNextPage's sums to match.
 				int oldCount = sheet.Pages;
-				n.Page.AddPages(sheet);
-				n.PageCount = (sheet.Pages - oldCount);
+				entry.Page.AddPages(sheet);
+				entry.PageCount = (sheet.Pages - oldCount);
 			}
 		}
 
