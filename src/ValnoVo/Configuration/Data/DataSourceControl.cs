@@ -28,7 +28,7 @@ namespace ValnoVo.Configuration.Data
 			propertySheet = sheet;
 			this.entries = entries;
 
-			// The cast requires the sheet's ReturnValue to be a GadgetSelection; its b member
+			// The cast requires the sheet's ReturnValue to be a GadgetSelection; its DataSource
 			// holds the current provider object, or null.
 			GadgetSelection settings = (GadgetSelection)(sheet.ReturnValue);
 			object providerInstance = settings.DataSource;
@@ -107,7 +107,7 @@ namespace ValnoVo.Configuration.Data
 		/// <summary>
 		/// Returns 1 plus the pages of every entry before the selected one, so PageCounts of 2, 1
 		/// and 3 with the third entry selected give 1 + 2 + 1 = 4. When data is skipped, the
-		/// selection's b is cleared and 1 is returned.
+		/// selection's DataSource is cleared and 1 is returned.
 		/// </summary>
 		internal int GetNextPage()
 		{
