@@ -31,17 +31,17 @@ namespace ValnoVo.Configuration
             GadgetHelper.StyleTitle(m_labelTitle);
         }
 
-        public SecuritySettingsDialog(GlobalInfo Params)
+        public SecuritySettingsDialog(GlobalInfo globalInfo)
             : this()
         {
-            m_info = Params;
+            m_info = globalInfo;
 
             string certName = Resources.DigitalSignatureEmpty;
             // This default is overwritten by every branch below except an unknown text type, which
             // then starts on the DPAPI item.
             int selected = 1;
 
-            ISecureText text = Params.NextSecureText;
+            ISecureText text = globalInfo.NextSecureText;
             if (text == null || text is ClearText)
             {
                 selected = 0;
@@ -78,11 +78,11 @@ namespace ValnoVo.Configuration
             items[2] = new IconSelectorItem(manager, "DigitalSignature");
             selector.Items = items;
 
-            DPIAwarePaint per = new DPIAwarePaint();
+            DPIAwarePaint paint = new DPIAwarePaint();
 
             // Style selector widget
-            selector.Location = per.TransformToPoint(16f, 40f);    // Logical coordinates
-            selector.Size = per.TransformToSize(424f, 250f);    // Logical coordinates
+            selector.Location = paint.TransformToPoint(16f, 40f);    // Logical coordinates
+            selector.Size = paint.TransformToSize(424f, 250f);    // Logical coordinates
             selector.TitleGap = 1;
             selector.IconGap = 9;
             selector.RadioButtons = false;
