@@ -790,7 +790,7 @@ namespace ValnoVo.Configuration
                     MessageBoxButtons.YesNo,
                     MessageBoxIcon.Question,
                     Resources.DeleteGadget,
-                    m_currentDataControlName.ToString().ToLowerInvariant())
+                    m_currentDataControlName.ToLowerInvariant())
                 )
             {
                 DeleteChart();
