@@ -114,7 +114,7 @@ namespace ValnoVo.Configuration.Data
 				this.Cursor = Cursors.WaitCursor;
 				// The script is compiled and serialized with the chosen snap-ins as a check; any
 				// failure reruns it through Test to show the error and returns null.
-				runspace = CommandHelpers.CreateRunspaceInvoke(null, null, SnapinList.ToArray(prevSnapins), out runspaceSetup);
+				runspace = CommandHelpers.CreateRunspaceInvoke(null, null, SnapinList.Join(prevSnapins), out runspaceSetup);
 				sb = CommandHelpers.CreateScriptBlockFromInvoke(script, runspace, runspaceSetup, null);
 				PowershellHelper.Serialize(sb);
 			} 

@@ -8,7 +8,7 @@ namespace ValnoVo.Configuration.Data
 	/// </summary>
 	internal static class SnapinList
 	{
-		internal static string ToArray(StringCollection snapins)
+		internal static string Join(StringCollection snapins)
 		{
 			if (snapins == null || snapins.Count == 0)
 				return null;
