@@ -40,7 +40,7 @@ namespace ValnoVo.Configuration.Data
 		/// Once true, the snap-ins have been loaded into the test runspace and the Test button does
 		/// not add them again.
 		/// </summary>
-		private bool changedSnapins;
+		private bool snapinsLoaded;
 		private NamedValueList postProperties;
 		private NamedValueList expressions;
 
@@ -170,14 +170,14 @@ namespace ValnoVo.Configuration.Data
 				StringCollection snapins = new StringCollection();
 				foreach( string snapinName in snapinsDialog.PowerShellSnapIns ) {
 					snapins.Add(snapinName);
-					if( changedSnapins && !prevSnapins.Contains(snapinName) ) {
+					if( snapinsLoaded && !prevSnapins.Contains(snapinName) ) {
 						// Only the difference from the previous set is applied, so snap-ins
 						// already loaded are not added twice.
 						pShell.RunScript("add-pssnapin " + QuoteArgument(snapinName));
 					}
 				}
 				foreach( string name in prevSnapins ) {
-					if( changedSnapins && !snapins.Contains(name) ) {
+					if( snapinsLoaded && !snapins.Contains(name) ) {
 						pShell.RunScript("remove-pssnapin " + QuoteArgument(name));
 					}
 				}
@@ -211,8 +211,8 @@ namespace ValnoVo.Configuration.Data
 			CreatePowerShellUI();
 			// On the first test run the saved snap-ins, plus valnovo if absent, are loaded
 			// into the runspace.
-			if( !changedSnapins ) {
-				changedSnapins = true;
+			if( !snapinsLoaded ) {
+				snapinsLoaded = true;
 				bool containsValnoVo = false;
 				foreach( string s in prevSnapins ) {
 					pShell.RunScript("add-pssnapin " + QuoteArgument(s));
