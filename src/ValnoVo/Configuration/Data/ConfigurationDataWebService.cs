@@ -205,7 +205,7 @@ namespace ValnoVo.Configuration.Data
 				paramsPerPage = 0;
 
 				bool visible = true;
-				int maxPpp = 2;
+				int labelOffset = 2;
 				// Width of each column's label area, at least 80 pixels; sized for at most 10
 				// columns.
 				int[] widths = new int[10];
@@ -231,9 +231,9 @@ namespace ValnoVo.Configuration.Data
 					Control input = inputs[j];
 
 					label.Left = left;
-					// maxPpp shifts the label down 2 pixels to line its text up with the taller
+					// labelOffset shifts the label down 2 pixels to line its text up with the taller
 					// input.
-					label.Top = top + maxPpp;
+					label.Top = top + labelOffset;
 					label.Width = maxWidth;
 					label.Visible = visible;
 
@@ -272,10 +272,10 @@ namespace ValnoVo.Configuration.Data
 			}
 
 			// The pager is needed only when some columns are hidden.
-			bool b = !(paramPages == visParams);
-			m_labelPageParams.Visible = b;
-			m_scrollParams.Visible = b;
-			if( b ) {
+			bool needsPager = !(paramPages == visParams);
+			m_labelPageParams.Visible = needsPager;
+			m_scrollParams.Visible = needsPager;
+			if( needsPager ) {
 				int current = 1;
 				// Example: 3 visible columns of 4 rows each give "1-12 out of N".
 				m_labelPageParams.Text = string.Format("{0}-{1} out of {2}", current, current + visParams * paramsPerPage - 1, labels.Length);
