@@ -123,7 +123,7 @@ namespace ValnoVo.Configuration.Data
                 new IconSelectorItem("ODBC", null, Resources.ODBC, null )
 			};
 			m_iconSelector.TitleBottom = true;
-			m_iconSelector.Size = new Size(82, 320);
+			m_iconSelector.Size = new Size(IconWidth, 320);
 			m_iconSelector.TitleGap = 1;
 			// Set before the handler is hooked up, so the initial selection does not build a
 			// second control.
