@@ -299,7 +299,7 @@ namespace ValnoVo.Configuration.Data
 			// Gathers up necessary controls.
 			ControlCollection controls = textboxPassword.Parent.Controls;
 			Label warningLabel = controls["m_warningLabel"] as Label;
-			Control link = controls[ "m_warningLink" ] as Control;
+			Control link = controls[ "m_warningLink" ];
 
 			// Simple enabled test.
 			bool bEnabled;
