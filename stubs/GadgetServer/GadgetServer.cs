@@ -147,7 +147,7 @@ namespace ValnoVo
             // drill-down reads the values of row 0)
             if (drill)
             {
-                PowershellSource.DataBlob2 blob = (PowershellSource.DataBlob2)item.m_dataSource.DataBlob;
+                PowershellSource.DataBlob blob = (PowershellSource.DataBlob)item.m_dataSource.DataBlob;
                 blob.DrillDownValues = values;
                 item.m_dataSource.DataBlob = blob;
                 ((ChartInfo)item).DrillDownPoint(0);
@@ -383,7 +383,7 @@ namespace ValnoVo
             string[] names = DrillParameters(item);
             if (names == null)
                 return new string[0];
-            string[] rows = ((PowershellSource.DataBlob2)item.m_dataSource.DataBlob).DrillDownValues;
+            string[] rows = ((PowershellSource.DataBlob)item.m_dataSource.DataBlob).DrillDownValues;
             string[] values = new string[names.Length];
             for (int i = 0; i < values.Length; i++)
             {

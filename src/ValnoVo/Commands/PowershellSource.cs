@@ -583,12 +583,12 @@ namespace ValnoVo.Commands
         {
             get
             {
-                return new DataBlob2(this);
+                return new DataBlob(this);
             }
 
             set
             {
-                DataBlob2 psDataBlock = (DataBlob2)value;
+                DataBlob psDataBlock = (DataBlob)value;
                 SetSourceObjects(psDataBlock.Objects);
                 drillDownParametersValues = psDataBlock.DrillDownValues;
             }
@@ -1048,11 +1048,11 @@ namespace ValnoVo.Commands
             expressionHashtable.AddPair(parName, sb);
         }
 
-        internal class DataBlob2
+        internal class DataBlob
         {
             public ICollection<PSObject> Objects;
             public string[] DrillDownValues;
-            public DataBlob2(PowershellSource powershellDataSource)
+            public DataBlob(PowershellSource powershellDataSource)
             {
                 this.Objects = powershellDataSource.sourceObjects;
                 this.DrillDownValues = powershellDataSource.drillDownParametersValues;
