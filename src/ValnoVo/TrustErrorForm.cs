@@ -16,21 +16,21 @@ namespace ValnoVo {
         /// Chains to this() so that every control exists before its text, font or image is set
         /// here.
         /// </summary>
-        public TrustErrorForm(SignatureStatus A_0, string A_1, string sName, bool bShowReviewButton ) : this() {
+        public TrustErrorForm(SignatureStatus status, string fileName, string sName, bool bShowReviewButton ) : this() {
 
             if (bShowReviewButton == true) {
                 this.m_btnReview.Visible = true;
-                this.m_btnReview.Click += new EventHandler(Onreview);
+                this.m_btnReview.Click += new EventHandler(OnReview);
                 // With Review offered, the close button's text changes from "OK" to "Close".
                 m_btnClose.Text = "Close";
             }
-            if (A_0 == SignatureStatus.Unsigned) {
+            if (status == SignatureStatus.Unsigned) {
                 this.m_labelError.Text = Resources.TrustError_NoSignature;
                 this.m_labelExtra.Text = Resources.TrustError_NoSignatureExtra;
                 // Only the Unsigned case shows the publisher in bold.
                 this.m_labelPublisher.Font = new Font(this.m_labelPublisher.Font, FontStyle.Bold);
             }
-            else if (A_0 == SignatureStatus.Unknown) {
+            else if (status == SignatureStatus.Unknown) {
                 this.m_labelError.Text = Resources.TrustError_UnknownPublisher;
                 this.m_labelExtra.Text = Resources.TrustError_UnknownPublisherExtra;
             }
@@ -40,10 +40,10 @@ namespace ValnoVo {
                 this.m_labelExtra.Text = Resources.TrustError_TamperedExtra;
             }
             this.m_labelPublisher.Text = sName;
-            // A_1 is split into file name and folder: "C:\Gadgets\clock.pg" shows "clock.pg" here
+            // fileName is split into name and folder: "C:\Gadgets\clock.pg" shows "clock.pg" here
             // and "C:\Gadgets" below.
-            this.m_labelName.Text = System.IO.Path.GetFileName(A_1);
-            this.m_labelFrom.Text = System.IO.Path.GetDirectoryName(A_1);
+            this.m_labelName.Text = System.IO.Path.GetFileName(fileName);
+            this.m_labelFrom.Text = System.IO.Path.GetDirectoryName(fileName);
             this.m_pictureApp.Image = Resources.MainBitmap;
             this.m_pictureShield.Image = Resources.ShieldError;
         }
@@ -53,7 +53,7 @@ namespace ValnoVo {
             get { return m_bReview; }
         }
 
-        private void Onreview(System.Object sender, System.EventArgs e)
+        private void OnReview(System.Object sender, System.EventArgs e)
         {
             // The flag is set before Close so that ReviewRequested is already true when the dialog
             // returns.
