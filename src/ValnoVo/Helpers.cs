@@ -563,11 +563,11 @@ namespace ValnoVo
 			WriteUserSetting(name, value, null);
 		}
 
-		internal static void CompareBitmaps(ColoredImage task, Bitmap height, List<Point> buffer, Cookie mask, ColoredImage onTop)
+		internal static void CompareBitmaps(ColoredImage image, Bitmap thumbnail, List<Point> buffer, Cookie mask, ColoredImage onTop)
 		{
 			if (buffer != null) buffer.Clear();
 
-			Bitmap bitmapControl = task.GetImage();
+			Bitmap bitmapControl = image.GetImage();
 			Bitmap bitmapOnTop = onTop.GetImage();
 			BitmapData dataControl = bitmapControl.LockBits(
 				new Rectangle(0, 0, bitmapControl.Width, bitmapControl.Height),
@@ -577,11 +577,11 @@ namespace ValnoVo
 				new Rectangle(0, 0, bitmapOnTop.Width, bitmapOnTop.Height),
 				ImageLockMode.ReadWrite,
 				PixelFormat.Format32bppArgb);
-			BitmapData dataHeight = null;
-			if (height != null)
+			BitmapData dataThumbnail = null;
+			if (thumbnail != null)
 			{
-				dataHeight = height.LockBits(
-					new Rectangle(0, 0, height.Width, height.Height),
+				dataThumbnail = thumbnail.LockBits(
+					new Rectangle(0, 0, thumbnail.Width, thumbnail.Height),
 					ImageLockMode.ReadWrite,
 					PixelFormat.Format32bppArgb);
 			}
@@ -590,7 +590,7 @@ namespace ValnoVo
 			{
 				IntPtr ptrControlY;
 				IntPtr ptrOnTopY;
-				IntPtr ptrHeightY = IntPtr.Zero;
+				IntPtr ptrThumbnailY = IntPtr.Zero;
 				int stride = Math.Abs(dataControl.Stride);
 				byte[] arrayControl = new byte[stride];
 				byte[] arrayOnTop = new byte[stride];
@@ -605,9 +605,9 @@ namespace ValnoVo
 					ptrOnTopY = new IntPtr(dataOnTop.Scan0.ToInt64() + y * stride);
 					Marshal.Copy(ptrOnTopY, arrayOnTop, 0, stride);
 
-					if (dataHeight != null)
+					if (dataThumbnail != null)
 					{
-						ptrHeightY = new IntPtr(dataHeight.Scan0.ToInt64() + y * stride);
+						ptrThumbnailY = new IntPtr(dataThumbnail.Scan0.ToInt64() + y * stride);
 					}
 					int i = 0;
 					for (int x = 0; x < bitmapControl.Width; x++, i += 4)
@@ -629,13 +629,13 @@ namespace ValnoVo
 						bool match = a0 == a1 && r0 == r1 && b0 == b1 && g0 == g1;
 						if (match)
 						{
-							if (dataHeight != null)
-								Marshal.Copy(opaqueColor, 0, new IntPtr(ptrHeightY.ToInt64() + x * 4), 4);
+							if (dataThumbnail != null)
+								Marshal.Copy(opaqueColor, 0, new IntPtr(ptrThumbnailY.ToInt64() + x * 4), 4);
 							continue;
 						}
 
-						if (dataHeight != null)
-							Marshal.Copy(inactiveColor, 0, new IntPtr(ptrHeightY.ToInt64() + x * 4), 4);
+						if (dataThumbnail != null)
+							Marshal.Copy(inactiveColor, 0, new IntPtr(ptrThumbnailY.ToInt64() + x * 4), 4);
 
 						a1 = (byte)(255 + g1 - r1);
 						byte h = (byte)(255.0 * g1 / a1);
@@ -659,9 +659,9 @@ namespace ValnoVo
 			{
 				bitmapControl.UnlockBits(dataControl);
 				bitmapOnTop.UnlockBits(dataOnTop);
-				if (height != null)
+				if (thumbnail != null)
 				{
-					height.UnlockBits(dataHeight);
+					thumbnail.UnlockBits(dataThumbnail);
 				}
 			}
 		}
@@ -669,7 +669,7 @@ namespace ValnoVo
 		/// <summary>
 		/// Replace the color of every fully opaque pixel with specified color.
 		/// </summary>
-		internal static void TintOpaquePixels(Bitmap value, Color sink)
+		internal static void TintOpaquePixels(Bitmap value, Color color)
 		{
 			// Lock source bitmap into system memory
 			const PixelFormat pixelFormat = PixelFormat.Format32bppArgb;
@@ -683,9 +683,9 @@ namespace ValnoVo
 				// Get scan line width.
 				int stride = Math.Abs(data.Stride);
 				byte[] array = new byte[stride];
-				byte r = sink.R;
-				byte g = sink.G;
-				byte b = sink.B;
+				byte r = color.R;
+				byte g = color.G;
+				byte b = color.B;
 				for (int y = 0; y < value.Height; y++)
 				{
 					// Go to next line
@@ -1065,15 +1065,15 @@ namespace ValnoVo
 			return cmdletName == "out-chart" || cmdletName == "out-gauge" || cmdletName == "out-map";
 		}
 
-		internal static void SetDictionaryValue(Dictionary<string,string> env, string key, string value)
+		internal static void SetDictionaryValue(Dictionary<string,string> dictionary, string key, string value)
 		{
-			if (env.ContainsKey(key))
+			if (dictionary.ContainsKey(key))
 			{
-				env[key] = value;
+				dictionary[key] = value;
 			}
 			else
 			{
-				env.Add(key, value);
+				dictionary.Add(key, value);
 			}
 		}
 
