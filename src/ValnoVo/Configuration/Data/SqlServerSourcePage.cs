@@ -14,7 +14,7 @@ namespace ValnoVo.Configuration.Data
         /// <summary>
         /// Set only in BuildContent; Buttons, GetNext and QueryFocus assume that has already run.
         /// </summary>
-        private SqlServerSourceControl m_special;
+        private SqlServerSourceControl m_sourceControl;
     
 		public SqlServerSourcePage()
 		{
@@ -56,8 +56,8 @@ namespace ValnoVo.Configuration.Data
 
 		public override System.Windows.Forms.Control BuildContent() 
 		{
-			m_special = new SqlServerSourceControl(PropertySheet);
-			return m_special;
+			m_sourceControl = new SqlServerSourceControl(PropertySheet);
+			return m_sourceControl;
 		}
 
 		public override void Buttons(out PSWIZB visibleButtons, out PSWIZB enabledButtons)	
@@ -65,7 +65,7 @@ namespace ValnoVo.Configuration.Data
 			visibleButtons = PSWIZB.Back | PSWIZB.Next;
 			enabledButtons = PSWIZB.Back;
 			// Next stays disabled until the selected provider reports itself configured.
-			if (m_special.IsConnectionValid() )
+			if (m_sourceControl.IsConnectionValid() )
 			{
 				enabledButtons |= PSWIZB.Next;
 			}
@@ -84,7 +84,7 @@ namespace ValnoVo.Configuration.Data
 		{
 			GadgetSelection data = (GadgetSelection)PropertySheet.ReturnValue;
 
-			SqlDataSource source = m_special.BuildDataSource();
+			SqlDataSource source = m_sourceControl.BuildDataSource();
 			if ( source == null )
 				return 0;
 
@@ -94,7 +94,7 @@ namespace ValnoVo.Configuration.Data
 
 		public override Control QueryFocus
 		{
-			get { return m_special.GetFocusControl; }
+			get { return m_sourceControl.GetFocusControl; }
 		}
 
 		public override void AddPages( IPropertySheet propSheet ) 
