@@ -25,13 +25,13 @@ namespace ValnoVo.Configuration
             m_owner = owner;
             // ReturnValue must already hold the gadget object before the page is built, or this
             // cast or the field reads fail.
-            global::q.gn gadget = ((global::q.gn)owner.ReturnValue);
-            nameBox.Text = gadget.d;
-            descriptionBox.Text = gadget.e;
-            versionBox.Text = gadget.f;
-            filePathBox.Text = gadget.g;
+            GadgetPackage gadget = ((GadgetPackage)owner.ReturnValue);
+            nameBox.Text = gadget.Name;
+            descriptionBox.Text = gadget.Description;
+            versionBox.Text = gadget.Version;
+            filePathBox.Text = gadget.FilePath;
 
-            if (gadget.l == null)
+            if (gadget.Image == null)
             {
                 defaultImageRadio.Checked = true;
             }
@@ -40,7 +40,7 @@ namespace ValnoVo.Configuration
                 try
                 {
                     m_imageCustomized.Checked = true;
-                    m_image = gadget.l;
+                    m_image = gadget.Image;
                 }
                 catch
                 {
@@ -396,18 +396,18 @@ namespace ValnoVo.Configuration
 			public override int GetNext()
             {
 
-                global::q.gn gCur = (global::q.gn)PropertySheet.ReturnValue;
+                GadgetPackage gCur = (GadgetPackage)PropertySheet.ReturnValue;
 
-                gCur.d = m_page.nameBox.Text;
-                gCur.e = m_page.descriptionBox.Text;
-                gCur.f = m_page.versionBox.Text;
-                gCur.g = m_page.filePathBox.Text;
+                gCur.Name = m_page.nameBox.Text;
+                gCur.Description = m_page.descriptionBox.Text;
+                gCur.Version = m_page.versionBox.Text;
+                gCur.FilePath = m_page.filePathBox.Text;
 
 
                 if (m_page.defaultImageRadio.Checked)
-                    gCur.l = null;
+                    gCur.Image = null;
                 else
-                    gCur.l = m_page.m_image;
+                    gCur.Image = m_page.m_image;
 
                 // Always moves one page forward; the values are saved to the gadget even then.
                 return 1;
