@@ -5,13 +5,13 @@ using System.Runtime.Serialization;
 
 namespace ValnoVo.IPC
 {
-	internal class IpcChannel2 : global::ValnoVo.IPC.NamedPipeException
+	internal class IpcConnection : global::ValnoVo.IPC.NamedPipeException
 	{
-		public IpcChannel2(string message) : base(message)
+		public IpcConnection(string message) : base(message)
 		{
 		}
 
-		public IpcChannel2(string message, int code) : base(message)
+		public IpcConnection(string message, int code) : base(message)
 		{
 			this.cause = code;
 			// Only code 2 sets bConnect to false; other codes leave it unchanged.
@@ -21,7 +21,7 @@ namespace ValnoVo.IPC
 			}
 		}
 
-		protected IpcChannel2(SerializationInfo info, StreamingContext context) : base(info, context)
+		protected IpcConnection(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
 		}
 	}
