@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 
 namespace ValnoVo.IPC
 {
-	internal class IpcConnection : global::ValnoVo.IPC.NamedPipeException
+	internal class IpcConnection : NamedPipeException
 	{
 		public IpcConnection(string message) : base(message)
 		{
