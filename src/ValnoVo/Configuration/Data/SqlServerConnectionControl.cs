@@ -105,8 +105,7 @@ namespace ValnoVo.Configuration.Data
             // its next drop-down.
             m_databasesListed = false;
 
-            SqlDataSourceEnumerator isntance = SqlDataSourceEnumerator.Instance;
-            DataTable dataTable = isntance.GetDataSources();
+            DataTable dataTable = SqlDataSourceEnumerator.Instance.GetDataSources();
             // Only the ServerName column is copied; the combo is Sorted, so the names appear in
             // alphabetical order.
             int nameIndex = dataTable.Columns.IndexOf("ServerName");
