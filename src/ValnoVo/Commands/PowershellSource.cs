@@ -528,16 +528,16 @@ namespace ValnoVo.Commands
                     else
                     {    
                     HostConsoleWriter adapter = new HostConsoleWriter(progress, ExceptionHandler);
-                    PowerShellRunner efp = new PowerShellRunner(adapter, credentialHashtable);
+                    PowerShellRunner runner = new PowerShellRunner(adapter, credentialHashtable);
                     if (invocationInfo != null && !string.IsNullOrEmpty(invocationInfo.SnapIns))
                     {
                      string [] sp = invocationInfo.SnapIns.Split('|');
                      foreach (string snapin in sp)
 			{
-				efp.RunScript("add-pssnapin " + QuoteArgument(snapin));
+				runner.RunScript("add-pssnapin " + QuoteArgument(snapin));
 			}
                     }
-                    efp.RunScriptAsync(_cmd);
+                    runner.RunScriptAsync(_cmd);
                     }
                     return null;
                 }
