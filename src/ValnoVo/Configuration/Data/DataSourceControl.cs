@@ -113,8 +113,8 @@ namespace ValnoVo.Configuration.Data
 		{
 			if (m_checkNoData.Checked)
 			{
-				GadgetSelection pro = (GadgetSelection)propertySheet.ReturnValue;
-				pro.DataSource = null;
+				GadgetSelection selection = (GadgetSelection)propertySheet.ReturnValue;
+				selection.DataSource = null;
 				return 1;
 			}
 
