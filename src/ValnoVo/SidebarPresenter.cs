@@ -1598,7 +1598,7 @@ namespace ValnoVo
 
         void IGadgetPresenter.Reset()
         {
-			// Ignored during loads (LoadChartState counts them in m_inLoadCount).
+			// Ignored during loads (LoadChartState counts the loads running in m_inLoadCount).
 			if (m_inLoadCount > 0)
 				return;
 			// Passes the base info's ChangeMask flag through, so the host re-reads the mask only
