@@ -244,10 +244,10 @@ namespace DravoTec.WinForms.Annotation
 			}
 		}
 		// computes the screen rectangle from the attachment values
-		internal Rectangle ComputeAttachedRect(Rectangle A_0)
+		internal Rectangle ComputeAttachedRect(Rectangle bounds)
 		{
 			int ax = 0, ay = 0, cx = 0, cy = 0;
-			Rectangle rect = A_0;
+			Rectangle rect = bounds;
 			switch(AttachState)
 			{
 				case AttachMode.Point:
@@ -277,34 +277,34 @@ namespace DravoTec.WinForms.Annotation
 			return rect;
 		}
 		// swaps two values
-		internal void SwapValues(ref int A_0, ref int A_1)
+		internal void SwapValues(ref int first, ref int second)
 		{
-			int _T = A_1;
-			A_1 = A_0;
-			A_0 = _T;
+			int temp = second;
+			second = first;
+			first = temp;
 		}
 		// paints the handles around the given rectangle
-		internal void DrawHandles(IGraphicsEx A_0, Rectangle A_1)
+		internal void DrawHandles(IGraphicsEx gx, Rectangle rect)
 		{
-			DrawHandles(A_0, A_1, HandleSize);
+			DrawHandles(gx, rect, HandleSize);
 		}
-		internal void DrawHandles(IGraphicsEx A_0, Rectangle A_1, int A_2)
+		internal void DrawHandles(IGraphicsEx gx, Rectangle rect, int size)
 		{
 			// With an odd width the right half is one pixel larger. For example, width 11 gives hw
 			// 5 and rw 6, so the handles land at 0, 5 and 11 and the last one sits exactly on the
 			// right edge.
-			int hw = A_1.Width / 2, hh = A_1.Height / 2, rw = hw + A_1.Width % 2, rh = hh + A_1.Height % 2;
+			int hw = rect.Width / 2, hh = rect.Height / 2, rw = hw + rect.Width % 2, rh = hh + rect.Height % 2;
 			// Each handle is a square of 2*size pixels centred on its anchor point; the rectangle
 			// is reused and offset clockwise around the shape.
-			A_1.Y = A_1.Top - A_2; A_1.X = A_1.Left - A_2; A_1.Width = 2*A_2; A_1.Height = 2*A_2;
-			A_0.FillRectangle(Brushes.Black, A_1);
-			A_1.Offset(hw, 0); A_0.FillRectangle(Brushes.Black, A_1);
-			A_1.Offset(rw, 0); A_0.FillRectangle(Brushes.Black, A_1);
-			A_1.Offset(0, hh); A_0.FillRectangle(Brushes.Black, A_1);
-			A_1.Offset(0, rh); A_0.FillRectangle(Brushes.Black, A_1);
-			A_1.Offset(-rw, 0); A_0.FillRectangle(Brushes.Black, A_1);
-			A_1.Offset(-hw, 0); A_0.FillRectangle(Brushes.Black, A_1);
-			A_1.Offset(0, -rh); A_0.FillRectangle(Brushes.Black, A_1);
+			rect.Y = rect.Top - size; rect.X = rect.Left - size; rect.Width = 2*size; rect.Height = 2*size;
+			gx.FillRectangle(Brushes.Black, rect);
+			rect.Offset(hw, 0); gx.FillRectangle(Brushes.Black, rect);
+			rect.Offset(rw, 0); gx.FillRectangle(Brushes.Black, rect);
+			rect.Offset(0, hh); gx.FillRectangle(Brushes.Black, rect);
+			rect.Offset(0, rh); gx.FillRectangle(Brushes.Black, rect);
+			rect.Offset(-rw, 0); gx.FillRectangle(Brushes.Black, rect);
+			rect.Offset(-hw, 0); gx.FillRectangle(Brushes.Black, rect);
+			rect.Offset(0, -rh); gx.FillRectangle(Brushes.Black, rect);
 		}
 		// regenerates the stored and display bounds from the object rectangle
 		internal void RefreshBounds()
@@ -323,11 +323,11 @@ namespace DravoTec.WinForms.Annotation
             DisplayBounds = NormalizeRect(ObjectRect);
 		}
 		// returns the same rectangle as passed in except it's width and eight are non-negative
-		internal Rectangle NormalizeRect(Rectangle A_0)
+		internal Rectangle NormalizeRect(Rectangle rect)
 		{
-			if(A_0.Width < 0) {int rw = A_0.Width; A_0.Width = -rw; A_0.X += rw;}
-			if(A_0.Height < 0) {int rh = A_0.Height; A_0.Height = -rh; A_0.Y += rh;}
-			return A_0;
+			if(rect.Width < 0) {int rw = rect.Width; rect.Width = -rw; rect.X += rw;}
+			if(rect.Height < 0) {int rh = rect.Height; rect.Height = -rh; rect.Y += rh;}
+			return rect;
 		}
 		// returns the brush used to paint the opaque area
 		internal Brush CreateFillBrush()
@@ -355,28 +355,28 @@ namespace DravoTec.WinForms.Annotation
 
 		#region AnchorPoint implementation
 		// updates the attachment mode and values
-		internal void SetAttach(AttachMode A_0, double[] A_1)
+		internal void SetAttach(AttachMode mode, double[] values)
 		{
 			bool flag = false;
 			// Detaching drops the values. A mode given without values gets zeroed arrays (2 for
 			// Point, 4 for Elastic) that must be filled in from the current rectangle, which is
 			// why only that case re-resolves.
-			if(A_0 == AttachMode.None)
-				A_1 = null;
-			else if(A_1 == null)
+			if(mode == AttachMode.None)
+				values = null;
+			else if(values == null)
 			{
-				if(A_0 == AttachMode.Point)
+				if(mode == AttachMode.Point)
 				{
-					A_1 = new double[2];
+					values = new double[2];
 				}
-				else if(A_0 == AttachMode.Elastic)
+				else if(mode == AttachMode.Elastic)
 				{
-					A_1 = new double[4];
+					values = new double[4];
 				}
 				flag = true;
 			}
-			AttachValues = A_1;
-			AttachState = A_0;
+			AttachValues = values;
+			AttachState = mode;
 			CommitBounds(flag);
 		}
 		#endregion
@@ -416,9 +416,9 @@ namespace DravoTec.WinForms.Annotation
 		#region Standard attribute support
 
 		/// <summary> Returns the specified standardized attribute </summary>
-		internal virtual object GetAttribute(StdAttr A_0, int A_1)
+		internal virtual object GetAttribute(StdAttr attr, int index)
 		{
-			switch (A_0)
+			switch (attr)
 			{
 				case StdAttr.Visible: return IsVisible;
 				case StdAttr.Link: return LinkInfo;
@@ -430,19 +430,19 @@ namespace DravoTec.WinForms.Annotation
 			return null;
 		}
 		/// <summary> Sets the specified standardized attribute </summary>
-		internal virtual void SetAttribute(StdAttr A_0, int A_1, object A_2)
+		internal virtual void SetAttribute(StdAttr attr, int index, object value)
 		{
-			switch (A_0)
+			switch (attr)
 			{
-				case StdAttr.Visible: IsVisible = (bool)A_2; break;
-				case StdAttr.Link: LinkInfo = (Link)A_2; break;
-				case StdAttr.Color: FillColor = (Color)A_2; break;
-				case StdAttr.Border: BorderLine = (Line)A_2; break;
-				case StdAttr.BorderColor: BorderLine.Color = (Color)A_2; break;
-				case StdAttr.BorderWidth: BorderLine.Width = (int)A_2; break;
-				case StdAttr.BorderStyle: BorderLine.Style = (DashStyle)A_2; break;
-				case StdAttr.Pattern: PatternValue = (int)A_2; break;
-				case StdAttr.Enable: Permissions = (AnnotationPermissions)A_2; break;
+				case StdAttr.Visible: IsVisible = (bool)value; break;
+				case StdAttr.Link: LinkInfo = (Link)value; break;
+				case StdAttr.Color: FillColor = (Color)value; break;
+				case StdAttr.Border: BorderLine = (Line)value; break;
+				case StdAttr.BorderColor: BorderLine.Color = (Color)value; break;
+				case StdAttr.BorderWidth: BorderLine.Width = (int)value; break;
+				case StdAttr.BorderStyle: BorderLine.Style = (DashStyle)value; break;
+				case StdAttr.Pattern: PatternValue = (int)value; break;
+				case StdAttr.Enable: Permissions = (AnnotationPermissions)value; break;
 			}
 		}
 
@@ -451,16 +451,16 @@ namespace DravoTec.WinForms.Annotation
 		#region Hit-testing and painting support
 
 		/// <summary> Returns the test code of what part of the object is being selected at the coordinates provided </summary>
-		internal virtual HitFlag HitTest(Point A_0)
+		internal virtual HitFlag HitTest(Point point)
 		{
 			Rectangle rct = Bounds;
-			if(!IsVisible || !rct.Contains(A_0)) return HitFlag.NoHit;
+			if(!IsVisible || !rct.Contains(point)) return HitFlag.NoHit;
 			// Hit-testing renders the shape into a one-pixel white bitmap shifted so the probe
 			// point lands on pixel (0,0); any non-white result means the shape covers that point.
 			Bitmap bm = new Bitmap(1, 1);
 			bm.SetPixel(0, 0, Color.White);
             Graphics gr = Graphics.FromImage(bm);
-            gr.TranslateTransform(-A_0.X, -A_0.Y);
+            gr.TranslateTransform(-point.X, -point.Y);
             IGraphicsEx bm2 = new GraphicsEx(gr);
 			int wd;
 			// Shapes without a fill are hit only on their outline, so the pen is widened to at
@@ -490,7 +490,7 @@ namespace DravoTec.WinForms.Annotation
 			return flags;
 		}
 		// returns the handle of the selected object found at the given point
-		internal virtual HitFlag HitTestHandles(Point A_0)
+		internal virtual HitFlag HitTestHandles(Point point)
 		{
 			if(!IsVisible || !Selected) return HitFlag.NoHit;
 			// Resize handles answer only when permission c is set.
@@ -507,21 +507,21 @@ namespace DravoTec.WinForms.Annotation
 			// Handles are checked clockwise from top-left: top-middle, top-right, right-middle,
 			// bottom-right, bottom-middle, bottom-left, left-middle. This is the same walk
 			// DrawHandles uses, so each flag matches the handle drawn at that place.
-			if(rect.Contains(A_0)) return HitFlag.SizeLeft | HitFlag.SizeUp | HitFlag.Handle | (HitFlag)dx;
+			if(rect.Contains(point)) return HitFlag.SizeLeft | HitFlag.SizeUp | HitFlag.Handle | (HitFlag)dx;
 			rect.Offset(hw, 0);
-			if(rect.Contains(A_0)) return HitFlag.SizeUp | HitFlag.Handle | (HitFlag)vert;
+			if(rect.Contains(point)) return HitFlag.SizeUp | HitFlag.Handle | (HitFlag)vert;
 			rect.Offset(hw, 0);
-			if(rect.Contains(A_0)) return HitFlag.SizeRight | HitFlag.SizeUp | HitFlag.Handle | (HitFlag)dy;
+			if(rect.Contains(point)) return HitFlag.SizeRight | HitFlag.SizeUp | HitFlag.Handle | (HitFlag)dy;
 			rect.Offset(0, hh);
-			if(rect.Contains(A_0)) return HitFlag.SizeRight | HitFlag.Handle | (HitFlag)horz;
+			if(rect.Contains(point)) return HitFlag.SizeRight | HitFlag.Handle | (HitFlag)horz;
 			rect.Offset(0, hh);
-			if(rect.Contains(A_0)) return HitFlag.SizeRight | HitFlag.SizeDown | HitFlag.Handle | (HitFlag)dx;
+			if(rect.Contains(point)) return HitFlag.SizeRight | HitFlag.SizeDown | HitFlag.Handle | (HitFlag)dx;
 			rect.Offset(-hw, 0);
-			if(rect.Contains(A_0)) return HitFlag.SizeDown | HitFlag.Handle | (HitFlag)vert;
+			if(rect.Contains(point)) return HitFlag.SizeDown | HitFlag.Handle | (HitFlag)vert;
 			rect.Offset(-hw, 0);
-			if(rect.Contains(A_0)) return HitFlag.SizeLeft | HitFlag.SizeDown | HitFlag.Handle | (HitFlag)dy;
+			if(rect.Contains(point)) return HitFlag.SizeLeft | HitFlag.SizeDown | HitFlag.Handle | (HitFlag)dy;
 			rect.Offset(0, -hh);
-			if(rect.Contains(A_0)) return HitFlag.SizeLeft | HitFlag.Handle | (HitFlag)horz;
+			if(rect.Contains(point)) return HitFlag.SizeLeft | HitFlag.Handle | (HitFlag)horz;
 			return HitFlag.NoHit;
 		}
 		// returns the display rectangle, enlarged while the object is selected
@@ -530,7 +530,7 @@ namespace DravoTec.WinForms.Annotation
 			get {Rectangle @bool = DisplayBounds; if(this.Selected) @bool.Inflate(4, 4); return @bool;}
 		}
 		// paints the object in its current state
-		internal virtual void Paint(IGraphicsEx A_0)
+		internal virtual void Paint(IGraphicsEx gx)
 		{
 			object obj = null;
 			bool flag = false;
@@ -540,23 +540,23 @@ namespace DravoTec.WinForms.Annotation
 			if(LinkInfo != null || externalUIObject != null || Owner.HasEvent)
 			{
 				indexText = Owner.GetCurrentObjectIndexText();
-				obj = A_0.CurrentObject;
-				A_0.CurrentObject = (externalUIObject != null)? (IUIObject)externalUIObject: this;
+				obj = gx.CurrentObject;
+				gx.CurrentObject = (externalUIObject != null)? (IUIObject)externalUIObject: this;
 				flag = true;
 			}
 			FillBrush = CreateFillBrush();
 			OutlinePen = CreateBorderPen();
-			IntPaint(A_0, false, StoredBounds);
+			IntPaint(gx, false, StoredBounds);
 			FillBrush.Dispose(); FillBrush = null;
 			OutlinePen.Dispose(); OutlinePen = null;
 			// A difference between ObjectRect and StoredBounds means a drag is under way, so the
 			// outline feedback is drawn on top.
 			if(!ObjectRect.Equals(StoredBounds))
-				DrawDragFeedback(A_0);
-			if(flag) A_0.CurrentObject = obj;
+				DrawDragFeedback(gx);
+			if(flag) gx.CurrentObject = obj;
 		}
 		// draws the outline of the object while it is being dragged
-		internal virtual void DrawDragFeedback(IGraphicsEx A_0)
+		internal virtual void DrawDragFeedback(IGraphicsEx gx)
 		{
 			if(!this.IsVisible) return;
 			Rectangle rct2 = NormalizeRect(ObjectRect);
@@ -576,7 +576,7 @@ namespace DravoTec.WinForms.Annotation
 					refreshing = true;
 					try { ctl.Refresh(); } finally { refreshing = false; }
 				}
-				A_0.DrawRectangle(Pens.Black, rct2);
+				gx.DrawRectangle(Pens.Black, rct2);
 				return;
 			}
 			window = ctl.RectangleToScreen(window);
@@ -590,11 +590,11 @@ namespace DravoTec.WinForms.Annotation
 				ControlPaint.DrawReversibleLine(new Point(window.Left, window.Bottom), new Point(window.Right, window.Bottom), bg);
 		}
 		// paints the selection handles
-		internal virtual void DrawSelection(IGraphicsEx A_0)
+		internal virtual void DrawSelection(IGraphicsEx gx)
 		{
-			DrawHandles(A_0, DisplayBounds);
+			DrawHandles(gx, DisplayBounds);
 		}
-		internal virtual void OnStateChanged(bool A_0)
+		internal virtual void OnStateChanged(bool active)
 		{
 		}
 		// returns true if the object has been selected (supports the container routine)
@@ -603,14 +603,14 @@ namespace DravoTec.WinForms.Annotation
 			return this.Selected;
 		}
 		// sets the selection state to the object (supports the container routine)
-		internal virtual void SetSelected(bool A_0)
+		internal virtual void SetSelected(bool value)
 		{
-			if(A_0 == this.Selected) return;
+			if(value == this.Selected) return;
 			// Invalidation happens before deselecting and after selecting, because Bounds grows by
 			// 4 pixels while selected and the larger area has to be repainted both times.
 			if(this.Selected) InvalidateObject();
-			this.Selected = A_0;
-			if(A_0) InvalidateObject();
+			this.Selected = value;
+			if(value) InvalidateObject();
 		}
 		// returns true if the object is in the modify (preselect) mode
 		internal virtual bool CanResize()
@@ -623,103 +623,103 @@ namespace DravoTec.WinForms.Annotation
 		#region Protected (modification) workers
 
 		// moves the object using an offset
-		internal void Move(int A_0, int A_1, bool A_2)
+		internal void Move(int dx, int dy, bool commit)
 		{
-			MoveBy(A_0, A_1, A_2, true);
+			MoveBy(dx, dy, commit, true);
 		}
 		// moves the object using an offset
-		internal virtual void MoveBy(int A_0, int A_1, bool A_2, bool A_3)
+		internal virtual void MoveBy(int dx, int dy, bool commit, bool reAttach)
 		{
 			// Moves and resizes always start from StoredBounds, so offsets are measured from the
 			// drag origin and do not pile up.
 			ObjectRect = StoredBounds;
-			ObjectRect.Offset(A_0, A_1);
-			if(A_2)
+			ObjectRect.Offset(dx, dy);
+			if(commit)
 			{
-				CommitBounds(A_3);
+				CommitBounds(reAttach);
 			}
 		}
 		// resizes the object using an offset and a hit flag combination
-		internal void ResizeBy(int A_0, int A_1, bool A_2, HitFlag A_3)
+		internal void ResizeBy(int dx, int dy, bool commit, HitFlag handle)
 		{
-			this.ResizeBy(A_0, A_1, A_2, A_3, true);
+			this.ResizeBy(dx, dy, commit, handle, true);
 		}
 		// resizes the object using an offset and a hit flag combination
-		internal virtual void ResizeBy(int A_0, int A_1, bool A_2, HitFlag A_3, bool A_4)
+		internal virtual void ResizeBy(int dx, int dy, bool commit, HitFlag handle, bool reAttach)
 		{
 			ObjectRect = StoredBounds;
-			if((A_3 & HitFlag.SizeRight) == HitFlag.SizeRight)
+			if((handle & HitFlag.SizeRight) == HitFlag.SizeRight)
 			{
-				ObjectRect.Width += A_0;
+				ObjectRect.Width += dx;
 			}
-			if((A_3 & HitFlag.SizeLeft) == HitFlag.SizeLeft)
+			if((handle & HitFlag.SizeLeft) == HitFlag.SizeLeft)
 			{
 				// Moving the left or top edge shifts the origin and shrinks the size by the same
 				// delta, which keeps the opposite edge fixed.
-				ObjectRect.X += A_0;
-				ObjectRect.Width -= A_0;
+				ObjectRect.X += dx;
+				ObjectRect.Width -= dx;
 			}
-			if((A_3 & HitFlag.SizeUp) == HitFlag.SizeUp)
+			if((handle & HitFlag.SizeUp) == HitFlag.SizeUp)
 			{
-				ObjectRect.Y += A_1;
-				ObjectRect.Height -= A_1;
+				ObjectRect.Y += dy;
+				ObjectRect.Height -= dy;
 			}
-			if((A_3 & HitFlag.SizeDown) == HitFlag.SizeDown)
+			if((handle & HitFlag.SizeDown) == HitFlag.SizeDown)
 			{
-				ObjectRect.Height += A_1;
+				ObjectRect.Height += dy;
 			}
-			if(A_2)
+			if(commit)
 			{
-				CommitBounds(A_4);
+				CommitBounds(reAttach);
 			}
 		}
 		// flips the object
-		internal virtual void FlipRect(bool A_0, int A_1)
+		internal virtual void FlipRect(bool vertical, int axis)
 		{
 			Rectangle rct = ObjectRect;
-			if(A_0)
+			if(vertical)
 			{
-				switch(A_1)
+				switch(axis)
 				{
 					// A flip swaps the edges instead of mirroring the position, so the rectangle
-					// ends up with negative height or width; A_1 other than -1 mirrors about that
+					// ends up with negative height or width; axis other than -1 mirrors about that
 					// axis value.
 					case -1: ObjectRect = Rectangle.FromLTRB(rct.Left, rct.Bottom, rct.Right, rct.Top); break;
-					default: ObjectRect = Rectangle.FromLTRB(rct.Left, A_1 - rct.Bottom, rct.Right, A_1 - rct.Top); break;
+					default: ObjectRect = Rectangle.FromLTRB(rct.Left, axis - rct.Bottom, rct.Right, axis - rct.Top); break;
 				}
 			}
 			else
 			{
-				switch(A_1)
+				switch(axis)
 				{
 					case -1: ObjectRect = Rectangle.FromLTRB(rct.Right, rct.Top, rct.Left, rct.Bottom); break;
-					default: ObjectRect = Rectangle.FromLTRB(A_1 - rct.Right, rct.Top, A_1 - rct.Left, rct.Bottom); break;
+					default: ObjectRect = Rectangle.FromLTRB(axis - rct.Right, rct.Top, axis - rct.Left, rct.Bottom); break;
 				}
 			}
 			RefreshBounds();
 		}
 		// rotates the object 90 degrees around a point
-		internal virtual void RotateRect(bool A_0, Point A_1)
+		internal virtual void RotateRect(bool clockwise, Point center)
 		{
 			// A Point.Empty centre means the shape's own centre; the +1 rounds half-pixels up.
-			if(A_1.IsEmpty)
+			if(center.IsEmpty)
 			{
-				A_1.X = (ObjectRect.Left + ObjectRect.Right + 1)/2;
-				A_1.Y = (ObjectRect.Top + ObjectRect.Bottom + 1)/2;
+				center.X = (ObjectRect.Left + ObjectRect.Right + 1)/2;
+				center.Y = (ObjectRect.Top + ObjectRect.Bottom + 1)/2;
 			}
-			ObjectRect.Offset(-A_1.X, -A_1.Y);
+			ObjectRect.Offset(-center.X, -center.Y);
 			// The rectangle is moved so the pivot sits at the origin, its corners are rotated 90
 			// degrees, and it is moved back; the corner order keeps the orientation.
-			if(A_0) {ObjectRect = Rectangle.FromLTRB(-ObjectRect.Top, ObjectRect.Left, -ObjectRect.Bottom, ObjectRect.Right);}
+			if(clockwise) {ObjectRect = Rectangle.FromLTRB(-ObjectRect.Top, ObjectRect.Left, -ObjectRect.Bottom, ObjectRect.Right);}
 			else {ObjectRect = Rectangle.FromLTRB(ObjectRect.Top, -ObjectRect.Left, ObjectRect.Bottom, -ObjectRect.Right);}
-			ObjectRect.Offset(A_1.X, A_1.Y);
+			ObjectRect.Offset(center.X, center.Y);
 			RefreshBounds();
 		}
 		// changes geometry of the object to the indicated one
-		internal virtual void SetObjectBounds(Rectangle A_0, bool A_1)
+		internal virtual void SetObjectBounds(Rectangle rect, bool commit)
 		{
-			ObjectRect = A_0;
-			if(A_1) RefreshBounds();
+			ObjectRect = rect;
+			if(commit) RefreshBounds();
 		}
 		// returns the original bounding rectangle of the object
 		internal virtual Rectangle Rectangle
@@ -734,11 +734,11 @@ namespace DravoTec.WinForms.Annotation
 			if(Container != null) Container.Invalidate(window);
 		}
 		// recomputes the object rectangle after a change of scale or attachment
-		internal virtual bool ApplyDragDelta(Point A_0, Point A_1)
+		internal virtual bool ApplyDragDelta(Point numerator, Point denominator)
 		{
 			// This snapshot is what RestoreBounds puts back.
 			SavedBounds = ObjectRect;
-			bool flag = A_0.X != A_1.X || A_0.Y != A_1.Y;
+			bool flag = numerator.X != denominator.X || numerator.Y != denominator.Y;
 			// While a drag is pending (ObjectRect differs from StoredBounds), rescaling is skipped
 			// so the drag in progress is not overwritten; only the change flag is returned.
 			if(!ObjectRect.Equals(StoredBounds)) return flag;
@@ -746,7 +746,7 @@ namespace DravoTec.WinForms.Annotation
 			{
 				if(flag)
 				{
-					GeometryUtil.ScaleRect(ref ObjectRect, A_0, A_1);
+					GeometryUtil.ScaleRect(ref ObjectRect, numerator, denominator);
 					CommitBounds(false);
 				}
 				return flag;
@@ -757,9 +757,9 @@ namespace DravoTec.WinForms.Annotation
 			if(flag && AttachState != AttachMode.Elastic)
 			{
 				// Point-attached shapes keep their centre and rescale both sides by the X ratio
-				// only. For example, a 40x20 rectangle with a delta of 3/2 becomes 60x30. A_1.X
+				// only. For example, a 40x20 rectangle with a delta of 3/2 becomes 60x30. denominator.X
 				// must not be zero when the points differ.
-				int w = ObjectRect.Width*A_0.X/A_1.X, h = ObjectRect.Height*A_0.X/A_1.X;
+				int w = ObjectRect.Width*numerator.X/denominator.X, h = ObjectRect.Height*numerator.X/denominator.X;
 				int tx = (ObjectRect.Right + ObjectRect.Left)/2, ty = (ObjectRect.Bottom + ObjectRect.Top)/2;
 				ObjectRect.X = tx - w/2; ObjectRect.Width = w; ObjectRect.Y = ty - h/2; ObjectRect.Height = h;
 			}
@@ -781,11 +781,11 @@ namespace DravoTec.WinForms.Annotation
 		}
 
 		// connects the object to its owning collection and container
-		internal virtual void SetOwner(Annotations A_0)
+		internal virtual void SetOwner(Annotations owner)
 		{
-			Owner = A_0;
-			if(A_0 != null)
-				Container = A_0.Container;
+			Owner = owner;
+			if(owner != null)
+				Container = owner.Container;
 			else
 				Container = null;
             // The link's host is rebound whenever the container changes.
@@ -796,7 +796,7 @@ namespace DravoTec.WinForms.Annotation
 		#region Protected (hit-testing) workers
 
 		// returns the hit flag at the indicated offset
-		internal virtual HitFlag HitTestOffset(int A_0, int A_1)
+		internal virtual HitFlag HitTestOffset(int x, int y)
 		{
 			return HitFlag.NoHit;
 		}
@@ -806,7 +806,7 @@ namespace DravoTec.WinForms.Annotation
 		#region Protected (miscellaneous) workers
 
 		// handles the custom commands from a custom class
-		internal virtual int HandleCustomCommand(object A_0, object A_1, AnnObjCustCmd A_2)
+		internal virtual int HandleCustomCommand(object sender, object e, AnnObjCustCmd command)
 		{
 			return -1;
 		}
@@ -897,10 +897,10 @@ namespace DravoTec.WinForms.Annotation
 
 		#region IUIObject Members
 
-		object IUIObject.GetValue(UIValue A_0)
+		object IUIObject.GetValue(UIValue kind)
 		{
-			if(externalUIObject != null) return externalUIObject.GetValue(A_0);
-			switch(A_0)
+			if(externalUIObject != null) return externalUIObject.GetValue(kind);
+			switch(kind)
 			{
 				// When nothing is linked but the owner has click handlers, a temporary postback
 				// link is built each time so the click still reaches the owner.
@@ -916,29 +916,29 @@ namespace DravoTec.WinForms.Annotation
 			return -1;
 		}
 
-		string IUIObject.GetString(UIString A_0)
+		string IUIObject.GetString(UIString kind)
 		{
-			if(externalUIObject != null) return externalUIObject.GetString(A_0);
-			switch(A_0)
+			if(externalUIObject != null) return externalUIObject.GetString(kind);
+			switch(kind)
 			{
 				case UIString.AnnotationName: return indexText;
 			}
 			return null;
 		}
 
-		bool IUIObject.MouseTrack(int A_0, int A_1)
+		bool IUIObject.MouseTrack(int x, int y)
 		{
 			return false;
 		}
 
-		void IUIObject.OnCommandEvent(object A_0, CommandsEventArgs A_1, ref bool A_2)
+		void IUIObject.OnCommandEvent(object sender, CommandsEventArgs e, ref bool handled)
 		{
 			// Command ID -1 is a click on the annotation; it is forwarded to the owner and marked
 			// handled.
-			if(A_1.nID == -1)
+			if(e.nID == -1)
 			{
 				Owner.OnClick(new AnnotationEventArgs(this));
-				A_2 = true;
+				handled = true;
 				return;
 			}
 		}

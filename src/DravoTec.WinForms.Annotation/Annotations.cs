@@ -68,39 +68,39 @@ namespace DravoTec.WinForms.Annotation {
 		}
 		
 		/// <summary>
-		/// Persists the list, default colours, the enable flag and the toolbar; A_0 is passed to
+		/// Persists the list, default colours, the enable flag and the toolbar; saving is passed to
 		/// the toolbar and, when false, the loaded list is rebound to this component afterwards.
 		/// </summary>
-		void IPersistable.Serialize(bool A_0, IPersistBase A_1) {
+		void IPersistable.Serialize(bool saving, IPersistBase persist) {
 			int build = 0;
-			int fileVersion = A_1.FileVersion;
+			int fileVersion = persist.FileVersion;
 
 			// When bit 2 of the flags is clear, the stored build number is read or written;
 			// otherwise build stays 0.
-			if (((int) A_1.Flags & 2) == 0) {
-				A_1.Serialize("_Build", ref build, build);
+			if (((int) persist.Flags & 2) == 0) {
+				persist.Serialize("_Build", ref build, build);
 			}
 
 			// FileVersion is switched to the build value for the nested members and restored at
 			// the end, so the caller's stream state is unchanged once this returns.
-			A_1.FileVersion = build;
-			FileContents contents = (FileContents) A_1.FileContents;
+			persist.FileVersion = build;
+			FileContents contents = (FileContents) persist.FileContents;
 
 			// The annotation list itself is persisted only when FileContents carries bit 512;
 			// colours and the enable flag are always persisted.
 			if (((int) contents & 512) != 0) {
-				m_list = (AnnotationList) A_1.Serialize("List", (object) m_list, (string) null, (ObjFlags) 580);
+				m_list = (AnnotationList) persist.Serialize("List", (object) m_list, (string) null, (ObjFlags) 580);
 			}
 
-			A_1.Serialize("DefaultFillColor", ref m_list.FillColor);
-			A_1.Serialize("DefaultBorderColor", ref m_list.BorderColor);
-			A_1.Serialize("Enabled", ref m_list.IsSelectionActive, false);
-			this.toolBarMenu.SerializeToolBar(A_0, A_1);
-			A_1.FileVersion = fileVersion;
+			persist.Serialize("DefaultFillColor", ref m_list.FillColor);
+			persist.Serialize("DefaultBorderColor", ref m_list.BorderColor);
+			persist.Serialize("Enabled", ref m_list.IsSelectionActive, false);
+			this.toolBarMenu.SerializeToolBar(saving, persist);
+			persist.FileVersion = fileVersion;
 
 			// A list created while loading has no owner yet, so it is pointed back at this
 			// component.
-			if (!A_0) {
+			if (!saving) {
 				m_list.Annotations = this;
 			}
 		}
@@ -113,22 +113,22 @@ namespace DravoTec.WinForms.Annotation {
 		/// A null container means detach. Every shape is given this component as owner again on
 		/// each call. The result is true only for a detach.
 		/// </summary>
-		bool IExtensionX.Attach(IContainerX A_0) {
-			if (A_0 == null) {
+		bool IExtensionX.Attach(IContainerX container) {
+			if (container == null) {
 				this.toolBarMenu.DetachFromContainer();
 			} else {
-				this.toolBarMenu.AttachToContainer(A_0);
+				this.toolBarMenu.AttachToContainer(container);
 			}
 
 			// Container is an IContainerX other than a Chart, which leaves m_chart null and makes
 			// Container return null.
-			this.m_chart = A_0 as Chart;
+			this.m_chart = container as Chart;
 
 			foreach (AnnotationObject current in this.m_list) {
 				current.SetOwner(this);
 			}
 
-			return A_0 == null;
+			return container == null;
 		}
 
 		ExtensionInfo IExtensionX.ExtensionInfo
@@ -144,9 +144,9 @@ namespace DravoTec.WinForms.Annotation {
 		/// <summary>
 		/// Toolbar commands are added only while attached to a chart and with editing enabled.
 		/// </summary>
-		bool IExtensionX.InitializeCommands(CommandCollection A_0) {
+		bool IExtensionX.InitializeCommands(CommandCollection commands) {
 			if (this.m_chart != null && this.m_list.IsSelectionActive) {
-				this.toolBarMenu.AddToolBarCommand(A_0);
+				this.toolBarMenu.AddToolBarCommand(commands);
 			}
 			return false;
 		}
@@ -154,16 +154,16 @@ namespace DravoTec.WinForms.Annotation {
 		/// <summary>
 		/// Expects a single decimal index string; int.Parse throws on text that is not a number.
 		/// </summary>
-		IUIObject IExtensionX.GetUIObjectFromString(string[] A_0) {
-			if (A_0.Length != 1) {
+		IUIObject IExtensionX.GetUIObjectFromString(string[] words) {
+			if (words.Length != 1) {
 				return null;
 			}
 			
-			int index = int.Parse(A_0[0]);
+			int index = int.Parse(words[0]);
 			return this.List[index];
 		}
 
-		bool IPaintX.PaintBackground(IGraphicsEx A_0, Rectangle A_1, bool A_2, int A_3, int A_4) {
+		bool IPaintX.PaintBackground(IGraphicsEx gx, Rectangle rect, bool is3D, int index, int total) {
 			return false;
 		}
 
@@ -171,17 +171,17 @@ namespace DravoTec.WinForms.Annotation {
 		/// PaintBefore and PaintAfter both call ArrangeObjects, passing true and false respectively
 		/// as the fourth argument.
 		/// </summary>
-		bool IPaintX.PaintBefore(IGraphicsEx A_0, Rectangle A_1, bool A_2, int A_3, int A_4) {
-			m_list.ArrangeObjects(A_0, A_1, A_2, true, A_3, A_4);
+		bool IPaintX.PaintBefore(IGraphicsEx gx, Rectangle rect, bool is3D, int index, int total) {
+			m_list.ArrangeObjects(gx, rect, is3D, true, index, total);
 			return false;
 		}
 
-		bool IPaintX.PaintAfter(IGraphicsEx A_0, Rectangle A_1, bool A_2, int A_3, int A_4) {
-			m_list.ArrangeObjects(A_0, A_1, A_2, false, A_3, A_4);
+		bool IPaintX.PaintAfter(IGraphicsEx gx, Rectangle rect, bool is3D, int index, int total) {
+			m_list.ArrangeObjects(gx, rect, is3D, false, index, total);
 			return false;
 		}
 
-		bool IPaintX.PaintRecalc(IGraphicsEx A_0, Rectangle A_1, bool A_2) {
+		bool IPaintX.PaintRecalc(IGraphicsEx gx, Rectangle rect, bool is3D) {
 			return false;
 		}
 		
@@ -190,51 +190,51 @@ namespace DravoTec.WinForms.Annotation {
 		/// under the pointer. With editing on, single clicks create or select, and double clicks
 		/// finish a captured creation or follow a link.
 		/// </summary>
-		bool IMouseX.MouseDown(MouseEventArgs A_0) {
+		bool IMouseX.MouseDown(MouseEventArgs e) {
 			if (!(this.m_list.IsSelectionActive)) {
-				if (A_0.Button != MouseButtons.Left) {
+				if (e.Button != MouseButtons.Left) {
 					return false;
 				}
-				AnnotationObject annotToSelect_ = this.HitTest(A_0.X, A_0.Y);
+				AnnotationObject annotToSelect_ = this.HitTest(e.X, e.Y);
 				return this.handleNavigation(annotToSelect_, false);
 			}
 
 			// Subscribers to MouseDown are raised before any hit handling, so they see the press
 			// even when it is not handled here.
-			this.OnMouseDown(A_0);
+			this.OnMouseDown(e);
 			Keys keys_ = Control.ModifierKeys;
 			bool bMouseHandled_ = false;
 
-			if (A_0.Clicks <= 1) {
-				if (A_0.Button == MouseButtons.Left) {
-					bMouseHandled_ = this.HandleCreateOrSelect(A_0.X, A_0.Y, keys_);
-				} else if (A_0.Button == MouseButtons.Right) {
-					bMouseHandled_ = this.SelectCurrentObject(A_0.X, A_0.Y, keys_);
+			if (e.Clicks <= 1) {
+				if (e.Button == MouseButtons.Left) {
+					bMouseHandled_ = this.HandleCreateOrSelect(e.X, e.Y, keys_);
+				} else if (e.Button == MouseButtons.Right) {
+					bMouseHandled_ = this.SelectCurrentObject(e.X, e.Y, keys_);
 				}
 			} else {
-				if (A_0.Button == MouseButtons.Left) {
-					bMouseHandled_ = this.HandleCaptureOrHit(A_0.X, A_0.Y, keys_);
-				} else if (A_0.Button == MouseButtons.Right) {
-					bMouseHandled_ = this.HasSelection(A_0.X, A_0.Y, keys_);
+				if (e.Button == MouseButtons.Left) {
+					bMouseHandled_ = this.HandleCaptureOrHit(e.X, e.Y, keys_);
+				} else if (e.Button == MouseButtons.Right) {
+					bMouseHandled_ = this.HasSelection(e.X, e.Y, keys_);
 				}
 			}
 
 			return bMouseHandled_;
 		}
 		
-		bool IMouseX.MouseUp(MouseEventArgs A_0) {
+		bool IMouseX.MouseUp(MouseEventArgs e) {
 			if (!this.m_list.IsSelectionActive) {
 				return false;
 			}
 
 			Keys keys_ = Control.ModifierKeys;
 			bool bMouseHandled_ = false;
-			this.OnMouseUp(A_0);
+			this.OnMouseUp(e);
 
-			if (A_0.Button == MouseButtons.Left) {
-				bMouseHandled_ = this.CompleteObjectCreation(A_0.X, A_0.Y, keys_);
-			} else if (A_0.Button == MouseButtons.Right) {
-				bMouseHandled_ = this.HandleModifyClick(A_0.X, A_0.Y, keys_);
+			if (e.Button == MouseButtons.Left) {
+				bMouseHandled_ = this.CompleteObjectCreation(e.X, e.Y, keys_);
+			} else if (e.Button == MouseButtons.Right) {
+				bMouseHandled_ = this.HandleModifyClick(e.X, e.Y, keys_);
 			}
 
 			return bMouseHandled_;
@@ -244,13 +244,13 @@ namespace DravoTec.WinForms.Annotation {
 		/// Editing input is used when nothing is under the pointer or the shape can be moved or
 		/// changed; a fixed shape falls back to link navigation and the hand cursor.
 		/// </summary>
-		bool IMouseX.MouseMove(MouseEventArgs A_0) {
-			AnnotationObject currentObject_ = HitTest(A_0.X, A_0.Y);
+		bool IMouseX.MouseMove(MouseEventArgs e) {
+			AnnotationObject currentObject_ = HitTest(e.X, e.Y);
 
 			if (this.m_list.IsSelectionActive && (currentObject_ == null || currentObject_.AllowModify || currentObject_.AllowMove)) {
-				OnMouseMove(A_0);
+				OnMouseMove(e);
 				Keys keys_ = Control.ModifierKeys;
-				Point ptCurrent_ = new Point(A_0.X, A_0.Y);
+				Point ptCurrent_ = new Point(e.X, e.Y);
 				return m_list.HandleMouseMove(ptCurrent_, (keys_ & Keys.Shift) == Keys.Shift);
 			}
 
@@ -388,31 +388,31 @@ namespace DravoTec.WinForms.Annotation {
 		}
 
 		/// <summary>
-		/// Returns false for a null shape or a missing or empty link; A_1 is passed through to
+		/// Returns false for a null shape or a missing or empty link; newWindow is passed through to
 		/// NavigateToHyperlink.
 		/// </summary>
-		private bool handleNavigation(AnnotationObject A_0, bool A_1) {
+		private bool handleNavigation(AnnotationObject annotation, bool newWindow) {
 			Link link = null;
 
-			if (A_0 != null) {
-				link = A_0.Link;
+			if (annotation != null) {
+				link = annotation.Link;
 			}
 
 			if (link == null || ((ILink) link).IsEmpty) {
 				return false;
 			}
 
-			Container.NavigateToHyperlink(link, A_1);
+			Container.NavigateToHyperlink(link, newWindow);
 			return true;
 		}
 		
-		bool IKeyboardX.KeyDown(KeyEventArgs A_0) {
+		bool IKeyboardX.KeyDown(KeyEventArgs e) {
 			if (!(this.m_list.IsSelectionActive)) {
 				return false;
 			}
 
-			Keys keyData = A_0.KeyData;
-			Keys keyCode = A_0.KeyCode;
+			Keys keyData = e.KeyData;
+			Keys keyCode = e.KeyCode;
 			bool modified_ = false;
 			Point ptCurrent = Point.Empty;
 
@@ -474,20 +474,20 @@ namespace DravoTec.WinForms.Annotation {
 			return false;
 		}
 		
-		bool IKeyboardX.KeyUp(KeyEventArgs A_0) {
+		bool IKeyboardX.KeyUp(KeyEventArgs e) {
 			return false;
 		}
 
-		bool IKeyboardX.SetFocus(bool A_0) {
+		bool IKeyboardX.SetFocus(bool hasFocus) {
 			return false;
 		}
 		
-		internal static string GetQualifiedResourceName(string A_0) {
-			return (typeof (Annotations).Namespace) + "." + A_0;
+		internal static string GetQualifiedResourceName(string name) {
+			return (typeof (Annotations).Namespace) + "." + name;
 		}
 
-		internal static ResourceManager CreateResourceManager(string A_0, Type A_1) {
-			return new ResourceManager(GetQualifiedResourceName(A_0), typeof (Annotations).Assembly, A_1);
+		internal static ResourceManager CreateResourceManager(string baseName, Type usingResourceSet) {
+			return new ResourceManager(GetQualifiedResourceName(baseName), typeof (Annotations).Assembly, usingResourceSet);
 		}
 
 		internal ResourceSet LoadResourceSet(string baseName, Type usingResourceSet) {
@@ -507,12 +507,12 @@ namespace DravoTec.WinForms.Annotation {
 		/// The resource set is loaded for the current UI culture on first use and kept until
 		/// disposal.
 		/// </summary>
-		internal string GetResourceString(string A_0) {
+		internal string GetResourceString(string key) {
 			if (resources == null) {
 				this.EnsureResourcesLoaded();
 			}
 			
-			return resources.GetString(A_0);
+			return resources.GetString(key);
 		}
 
 		internal IContainerX Container {
