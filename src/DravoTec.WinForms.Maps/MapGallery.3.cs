@@ -354,8 +354,8 @@ namespace DravoTec.WinForms.Maps {
 			if (mapData.DualData!=value) {
 				mapData.DualData=value;
 			}
-			// labelsEnabled is set even when DualData already had the requested value.
-			labelsEnabled=value;
+			// dualDataEnabled is set even when DualData already had the requested value.
+			dualDataEnabled=value;
 		}
 		#endregion
 	}

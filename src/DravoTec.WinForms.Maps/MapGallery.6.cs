@@ -368,7 +368,7 @@ namespace DravoTec.WinForms.Maps
 			}
 			else
 			{
-				if (this.mapData.DualData || labelsEnabled)
+				if (this.mapData.DualData || dualDataEnabled)
 				{
 					SetDualData(false);
 				}

@@ -3,7 +3,7 @@ using System;
 namespace DravoTec.WinForms.Maps
 {
 	/// <summary>
-	/// State of the map gallery that MapGallery.2-.8 use and MapGallery.cs does not declare.
+	/// State of the map gallery that its other partial files use and MapGallery.cs does not declare.
 	/// </summary>
 	public partial class MapGallery
 	{
@@ -30,7 +30,7 @@ namespace DravoTec.WinForms.Maps
 		/// <summary>
 		/// Whether the gallery switched the chart to its own data store.
 		/// </summary>
-		bool labelsEnabled;
+		bool dualDataEnabled;
 		/// <summary>
 		/// Guards the drill-down events against re-entry from a handler.
 		/// </summary>
