@@ -47,7 +47,7 @@ namespace DravoTec.WinForms.DataProviders
 				array = new PropertyDescriptor[list.Count];
 				int num = 0;
 				int count = 0;
-				Type type2 = null;
+				Type columnType = null;
 				foreach (object item in this.list)
 				{
 					IList column = item as IList;
@@ -58,23 +58,20 @@ namespace DravoTec.WinForms.DataProviders
 					// Throws if an inner list is empty; with entries, the first non-null value
 					// decides the type and an all-null list keeps the first entry's type (DBNull
 					// for a null entry).
-					type2 = (column[0] ?? DBNull.Value).GetType();
+					columnType = (column[0] ?? DBNull.Value).GetType();
 					foreach (object value in column)
 					{
 						if (value == DBNull.Value || value == null)
 						{
 							continue;
 						}
-						type2 = value.GetType();
+						columnType = value.GetType();
 						break;
 					}
-					PropertyDescriptor[] array3 = array;
-					int num2 = num;
-					num = num2 + 1;
 					// Fields are named by their one-based order among inner lists, so the first
 					// list becomes Field1; non-list items are skipped and leave trailing null
 					// slots in the array.
-					array3[num2] = new ListItemDescriptor(string.Format(this.Culture, "Field{0}", num), type2, column);
+					array[num++] = new ListItemDescriptor(string.Format(this.Culture, "Field{0}", num), columnType, column);
 					count = Math.Max(count, column.Count);
 				}
 				// Once bound, Current returns the row index, and each ListItemDescriptor reads
