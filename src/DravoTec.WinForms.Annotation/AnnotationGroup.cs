@@ -320,14 +320,14 @@ public sealed class AnnotationGroup : AnnotationObject
     /// </summary>
     internal override void SetObjectBounds(Rectangle rect, bool done)
     {
-        Size size = Size.Empty;
+        Size newSize = Size.Empty;
         Point point = Point.Empty;
         Rectangle rectangle = Rectangle.Empty;
         Point position = Position;
-        Size size2 = Size;
+        Size oldSize = Size;
         base.SetObjectBounds(rect, done);
-        size.Width = rect.Right - rect.Left;
-        size.Height = rect.Bottom - rect.Top;
+        newSize.Width = rect.Right - rect.Left;
+        newSize.Height = rect.Bottom - rect.Top;
         point.X = rect.Left;
         point.Y = rect.Top;
         foreach (AnnotationObject item in Members)
@@ -336,10 +336,10 @@ public sealed class AnnotationGroup : AnnotationObject
             // Each member edge is scaled proportionally from the old rectangle into the new one.
             // Example: old X=0 and Width=100, new X=50 and Width=200, a member edge at 25 moves to
             // 100. A zero old width or height only moves the member along that axis.
-            int left = size2.Width == 0 ? rectangle.Left - position.X + point.X : size.Width * (rectangle.Left - position.X) / size2.Width + point.X;
-            int right = size2.Width == 0 ? rectangle.Right - position.X + point.X : size.Width * (rectangle.Right - position.X) / size2.Width + point.X;
-            int top = size2.Height == 0 ? rectangle.Top - position.Y + point.Y : size.Height * (rectangle.Top - position.Y) / size2.Height + point.Y;
-            int bottom = size2.Height == 0 ? rectangle.Bottom - position.Y + point.Y : size.Height * (rectangle.Bottom - position.Y) / size2.Height + point.Y;
+            int left = oldSize.Width == 0 ? rectangle.Left - position.X + point.X : newSize.Width * (rectangle.Left - position.X) / oldSize.Width + point.X;
+            int right = oldSize.Width == 0 ? rectangle.Right - position.X + point.X : newSize.Width * (rectangle.Right - position.X) / oldSize.Width + point.X;
+            int top = oldSize.Height == 0 ? rectangle.Top - position.Y + point.Y : newSize.Height * (rectangle.Top - position.Y) / oldSize.Height + point.Y;
+            int bottom = oldSize.Height == 0 ? rectangle.Bottom - position.Y + point.Y : newSize.Height * (rectangle.Bottom - position.Y) / oldSize.Height + point.Y;
             rectangle = Rectangle.FromLTRB(left, top, right, bottom);
             item.SetObjectBounds(rectangle, done);
         }

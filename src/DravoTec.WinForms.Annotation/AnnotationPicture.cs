@@ -175,10 +175,10 @@ namespace DravoTec.WinForms.Annotation
 		///</Summary>
 		public void SizeToFit()
 		{
-			Rectangle _rr = ObjectRect;
-			_rr.Width  = w + BorderLine.Width * 2;
-			_rr.Height = h + BorderLine.Width * 2;
-			ObjectRect = _rr;
+			Rectangle rect = ObjectRect;
+			rect.Width  = w + BorderLine.Width * 2;
+			rect.Height = h + BorderLine.Width * 2;
+			ObjectRect = rect;
 			RefreshBounds();
 		}
 		#endregion

@@ -233,8 +233,8 @@ namespace DravoTec.WinForms.DataProviders
 					xmlElement = document.DocumentElement["COLUMNS"];
 					if (xmlElement != null)
 					{
-						XPathNavigator xPathNavigator2 = xmlElement.CreateNavigator();
-						xPathNodeIterator = xPathNavigator2.SelectChildren("COLUMN", xPathNavigator2.NamespaceURI);
+						XPathNavigator elementNavigator = xmlElement.CreateNavigator();
+						xPathNodeIterator = elementNavigator.SelectChildren("COLUMN", elementNavigator.NamespaceURI);
 					}
 				}
 				if (xPathNodeIterator != null)
@@ -243,13 +243,13 @@ namespace DravoTec.WinForms.DataProviders
 					foreach (XPathNavigator xPathNavigator in xPathNodeIterator)
 					{
 						string attribute = xPathNavigator.GetAttribute("NAME", string.Empty);
-						string attribute2 = xPathNavigator.GetAttribute("TYPE", string.Empty);
-						string attribute3 = xPathNavigator.GetAttribute("DESCRIPTION", string.Empty);
+						string typeName = xPathNavigator.GetAttribute("TYPE", string.Empty);
+						string description = xPathNavigator.GetAttribute("DESCRIPTION", string.Empty);
 						if (!string.IsNullOrEmpty(attribute))
 						{
-							if (!string.IsNullOrEmpty(attribute2))
+							if (!string.IsNullOrEmpty(typeName))
 							{
-								array[num++] = new XmlValueDescriptor(attribute, GetType(attribute2), attribute3);
+								array[num++] = new XmlValueDescriptor(attribute, GetType(typeName), description);
 								continue;
 							}
 						}

@@ -299,34 +299,34 @@ namespace DravoTec.WinForms.Maps {
 
             // This pass leaves the drilled element's direct children untouched. It hides labels of
             // top-level elements, and of other levels except the maximum detail level.
-            foreach (MapElement mapElement2 in this) {
-                if (mapElement2.ParentIndex == -1) {
-                    if (mapElement2.Text != null) mapElement2.Text.Visible = false;
+            foreach (MapElement element in this) {
+                if (element.ParentIndex == -1) {
+                    if (element.Text != null) element.Text.Visible = false;
                     continue;
                 }
 
-                if (mapElement2.ParentIndex == index) {
+                if (element.ParentIndex == index) {
                     continue;
                 }
 
-                if (mapElement2.Level != mapGallery.DetailLevel) {
-                    if (mapElement2.Text != null && mapElement2.Level != mapGallery.MaxDetailLevel) {
-                        mapElement2.Text.Visible = false;
+                if (element.Level != mapGallery.DetailLevel) {
+                    if (element.Text != null && element.Level != mapGallery.MaxDetailLevel) {
+                        element.Text.Visible = false;
                     }
                     continue;
                 }
 
                 // Elements at the detail level that are not children of the drilled element leave
                 // the chart data. Only HideAll also hides their boundary and label.
-                mapElement2.ShowRegion = false;
+                element.ShowRegion = false;
 
                 if (mapGallery.DrillDownMode != DrillDownMode.HideAll) {
                     continue;
                 }
 
-                if (mapElement2.Boundary != null) mapElement2.Boundary.Visible = false;
+                if (element.Boundary != null) element.Boundary.Visible = false;
 
-                if (mapElement2.Text != null) mapElement2.Text.Visible = false;
+                if (element.Text != null) element.Text.Visible = false;
             }
 
             // This makes the next ApplyDisplayRules call run even when it is not forced.

@@ -78,26 +78,26 @@ namespace DravoTec.WinForms.Maps {
 			return obj;
 		}
 		internal MapElement FindElementByLabel( string s, LabelLinkSearchTypes searchStrategy ) {
-			string _s = s;
+			string dataText = s;
 			// Label links translate the caller's text into the data text; a null result means no
 			// link matched and nothing is found.
 			if ( labelLinks != null )
-				_s = labelLinks.FindDataText( s, searchStrategy );
+				dataText = labelLinks.FindDataText( s, searchStrategy );
 
-			if ( _s == null )
+			if ( dataText == null )
 				return null;
 
-			return elements.FindElement( _s, Culture );
+			return elements.FindElement( dataText, Culture );
 		}
 		internal MapElement FindElementInHierarchy( string s, LabelLinkSearchTypes searchStrategy ) {
-			string _s = s;
+			string dataText = s;
 			if ( labelLinks != null )
-				_s = labelLinks.FindDataText( s, searchStrategy ); // local to draw
+				dataText = labelLinks.FindDataText( s, searchStrategy ); // local to draw
 
-			if ( _s == null )
+			if ( dataText == null )
 				return null;
 
-			MapElement me = elements.FindElement( _s, Culture ); // name
+			MapElement me = elements.FindElement( dataText, Culture ); // name
 			if ( me == null )
 				return null;
 

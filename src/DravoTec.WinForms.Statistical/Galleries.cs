@@ -27,7 +27,7 @@ namespace DravoTec.WinForms.Statistical
 		private PChart _pchart;
 		private NPChart _npchart;
 
-		private int _m;
+		private int _initializing;
 
 		/// <summary>
 		/// Builds the object with default attribute values.
@@ -88,12 +88,12 @@ namespace DravoTec.WinForms.Statistical
 		}
 
 		/// <summary>
-		/// While the extensions are being added, _m is non-zero and SetValue does nothing, so the
+		/// While the extensions are being added, _initializing is non-zero and SetValue does nothing, so the
 		/// chart's gallery is not switched halfway through registration.
 		/// </summary>
-		internal void __InitExtensions(ExtensionCollection extensions)
+		internal void InitExtensions(ExtensionCollection extensions)
 		{
-			_m++;
+			_initializing++;
 
 			extensions.Add(_boxplot);
 			extensions.Add(_histogram);
@@ -106,11 +106,11 @@ namespace DravoTec.WinForms.Statistical
 			extensions.Add(_pchart);
 			extensions.Add(_npchart);
 
-			_m--;
+			_initializing--;
 		}
 
 		/// <summary>
-		/// Removal runs in the reverse order of __InitExtensions.
+		/// Removal runs in the reverse order of InitExtensions.
 		/// </summary>
 		internal void __ClearExtensions(ExtensionCollection extensions)
 		{
@@ -173,9 +173,9 @@ namespace DravoTec.WinForms.Statistical
 		/// </summary>
 		internal void SetValue()
 		{
-			// This returns when there is no chart yet or when __InitExtensions is still running;
+			// This returns when there is no chart yet or when InitExtensions is still running;
 			// the stored _gallery is kept and is applied by a later call.
-			if (_chart == null || _m != 0)
+			if (_chart == null || _initializing != 0)
 				return;
 
 			switch (_gallery)

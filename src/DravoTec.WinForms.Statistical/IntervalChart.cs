@@ -279,42 +279,42 @@ namespace DravoTec.WinForms.Statistical{
 
                 double x = this.minData;
                 double y = this.minData + this.intervalSize;
-                double num2 = 0.0;
+                double count = 0.0;
                 int k = 0;
 
                 while (j < n) 
                 {
-                    double num1 = data1[j];
+                    double value = data1[j];
 
-                    if (num1 < x)
+                    if (value < x)
                     {
                         continue;
                     }
 
-                    if (num1 > this.maxData)
+                    if (value > this.maxData)
                     {
                         break;
                     }
 
                     // Both ends are inclusive. A value on a boundary is counted in the lower
                     // interval, because the interval only advances once a value exceeds y.
-                    if (num1 >= x && num1 <= y)
+                    if (value >= x && value <= y)
                     {
-                        num2++;
+                        count++;
                         j++;
                     }
                     else
                     {
                         // The value is not consumed here. After moving to the next interval, the
                         // same value is tested again.
-                        iDataEx.Y[i, k] = num2;
+                        iDataEx.Y[i, k] = count;
                         k++;
 
                         // In cumulative mode the count carries over, so each interval holds the
                         // running total.
                         if (!this.cumulative) 
                         {
-                            num2 = 0.0;
+                            count = 0.0;
                         }
 
                         x = y;
@@ -334,11 +334,11 @@ namespace DravoTec.WinForms.Statistical{
                 // mode the final total, so every point has a value.
                 while (k < intervals) 
                 {
-                    iDataEx.Y[i, k] = num2; 
+                    iDataEx.Y[i, k] = count; 
                     
                     if (!this.cumulative)
                     {
-                        num2 = 0.0;
+                        count = 0.0;
                     }
                     
                     k++;

@@ -139,13 +139,13 @@ namespace DravoTec.WinForms.Statistical
             // range.
             paintMark.m_axisX.GetScrollView(out min, out max);
 
-            double num2 = calculator.CalculateRegression(min);
-            double num3 = calculator.CalculateRegression(max);
+            double valueAtMin = calculator.CalculateRegression(min);
+            double valueAtMax = calculator.CalculateRegression(max);
 
             int x = paintMark.m_axisX.ValueToPixel(min);
-            int y = paintMark.m_axisY.ValueToPixel(num2);
+            int y = paintMark.m_axisY.ValueToPixel(valueAtMin);
             int x1 = paintMark.m_axisX.ValueToPixel(max);
-            int y1 = paintMark.m_axisY.ValueToPixel(num3);
+            int y1 = paintMark.m_axisY.ValueToPixel(valueAtMax);
 
             paintMark.m_gx.DrawLine(paintMark.m_penBorder, x, y, x1, y1);
             paintMark.m_gx.Clip = null;  

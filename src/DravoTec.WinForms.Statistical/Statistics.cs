@@ -821,7 +821,7 @@ namespace DravoTec.WinForms.Statistical
 				if (value != null)
 				{
 					value.Extensions.Add(this);
-					m_gallery.__InitExtensions(value.Extensions);
+					m_gallery.InitExtensions(value.Extensions);
 					m_gallery.Attach(this);
 				}
 			}
@@ -970,7 +970,7 @@ namespace DravoTec.WinForms.Statistical
 				else
 					m_chart.Gallery = DravoTec.WinForms.Gallery.Bar;
 				m_gallery.__ClearExtensions(m_chart.Extensions);
-				m_gallery.__InitExtensions(m_chart.Extensions);
+				m_gallery.InitExtensions(m_chart.Extensions);
 				if (attributes != null)
 					m_chart.GalleryAttributes = attributes;
 			}

@@ -30,7 +30,7 @@ namespace DravoTec.WinForms.Statistical
 		private	bool		_indent;
 		private bool		_bold;
 		private int			_digits;
-		private CalculatorMulti _c;
+		private CalculatorMulti _calculators;
 		private int			_series;
 		private double		_value;
 
@@ -290,12 +290,12 @@ namespace DravoTec.WinForms.Statistical
 			{
 				case (int) StudyType.Analysis:
 				case (int) StudyType.Test:
-					_c = _stat.Calculators;
-					_series = _c.Count;
+					_calculators = _stat.Calculators;
+					_series = _calculators.Count;
 					break;
 
 				default:
-					_c = _stat.Calculators;
+					_calculators = _stat.Calculators;
 					_series = 1;
 					break;
 			}
@@ -347,7 +347,7 @@ namespace DravoTec.WinForms.Statistical
 		/// </summary>
 		protected CalculatorMulti Calculators
 		{
-			get { return _c; }
+			get { return _calculators; }
 		}
 
 		/// <summary>
