@@ -332,13 +332,13 @@ namespace DravoTec.WinForms.Annotation
 		// returns the brush used to paint the opaque area
 		internal Brush CreateFillBrush()
 		{
-			Color brush = Color.Empty;
+			Color color = Color.Empty;
 			// A transparent fill becomes Color.Empty for the solid brush.
-			if(FillColor != Color.Transparent) {brush = FillColor;}
+			if(FillColor != Color.Transparent) {color = FillColor;}
 			// A hatch draws in the border colour over FillColor; PatternValue -1 means no pattern
 			// and a solid brush.
 			if(PatternValue != -1) return new HatchBrush((HatchStyle)PatternValue, BorderLine.Color, FillColor);
-			return new SolidBrush(brush);
+			return new SolidBrush(color);
 		}
 		// returns the pen used to draw the border
 		internal Pen CreateBorderPen()
@@ -471,8 +471,8 @@ namespace DravoTec.WinForms.Annotation
 			// IntPaint is given StoredBounds, not ObjectRect, so a test taken mid-drag still
 			// matches the committed shape.
 			IntPaint(bm2, true, StoredBounds);
-			Color total = bm.GetPixel(0, 0);
-            bool flag = total.R != 255 || total.G != 255 || total.B != 255;
+			Color pixel = bm.GetPixel(0, 0);
+            bool covered = pixel.R != 255 || pixel.G != 255 || pixel.B != 255;
             // Brush and pen are scratch objects for this test only and are cleared afterwards, so
             // Paint and Dispose never see them.
             FillBrush.Dispose();
@@ -481,7 +481,7 @@ namespace DravoTec.WinForms.Annotation
             OutlinePen = null;
             bm.Dispose();
 			((IDisposable)bm2).Dispose();
-			if(!flag) return HitFlag.NoHit;
+			if(!covered) return HitFlag.NoHit;
 			HitFlag flags = HitFlag.Hit;
 			// Permission b adds MoveAll and c adds InArea; with neither set the result is a bare
 			// Hit.
@@ -527,7 +527,7 @@ namespace DravoTec.WinForms.Annotation
 		// returns the display rectangle, enlarged while the object is selected
 		internal virtual Rectangle Bounds
 		{
-			get {Rectangle @bool = DisplayBounds; if(this.Selected) @bool.Inflate(4, 4); return @bool;}
+			get {Rectangle rect = DisplayBounds; if(this.Selected) rect.Inflate(4, 4); return rect;}
 		}
 		// paints the object in its current state
 		internal virtual void Paint(IGraphicsEx gx)
@@ -904,7 +904,7 @@ namespace DravoTec.WinForms.Annotation
 			{
 				// When nothing is linked but the owner has click handlers, a temporary postback
 				// link is built each time so the click still reaches the owner.
-				case UIValue.AnnotationLink: if(LinkInfo == null && Owner.HasEvent) {Link ax = new Link(); ax.Init(this, Container as ILinkHost); ax.PostBack = true; return ax;}
+				case UIValue.AnnotationLink: if(LinkInfo == null && Owner.HasEvent) {Link link = new Link(); link.Init(this, Container as ILinkHost); link.PostBack = true; return link;}
                     else return LinkInfo;
 				case UIValue.AnnotationTag: return Owner;
 			}
