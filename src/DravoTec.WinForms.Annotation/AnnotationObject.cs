@@ -106,14 +106,14 @@ namespace DravoTec.WinForms.Annotation
 		/// <summary> Returns or sets whether the end user is allowed to move the object using mouse </summary>
 		public bool AllowMove
 		{
-			get{return (Permissions & AnnotationPermissions.b) == AnnotationPermissions.b;}
-			set{Permissions = GeometryUtil.CombineFlags(Permissions, AnnotationPermissions.b, value);}
+			get{return (Permissions & AnnotationPermissions.Move) == AnnotationPermissions.Move;}
+			set{Permissions = GeometryUtil.CombineFlags(Permissions, AnnotationPermissions.Move, value);}
 		}
 		/// <summary> Returns or sets whether the end user is allowed to modify the object using mouse </summary>
 		public bool AllowModify
 		{
-			get{return (Permissions & AnnotationPermissions.c) == AnnotationPermissions.c;}
-			set{Permissions = GeometryUtil.CombineFlags(Permissions, AnnotationPermissions.c, value);}
+			get{return (Permissions & AnnotationPermissions.Modify) == AnnotationPermissions.Modify;}
+			set{Permissions = GeometryUtil.CombineFlags(Permissions, AnnotationPermissions.Modify, value);}
 		}
 		/// <summary> Enables the use of hatch brushes </summary>
 		public virtual HatchStyle Pattern
@@ -483,18 +483,18 @@ namespace DravoTec.WinForms.Annotation
 			((IDisposable)bm2).Dispose();
 			if(!covered) return HitFlag.NoHit;
 			HitFlag flags = HitFlag.Hit;
-			// Permission b adds MoveAll and c adds InArea; with neither set the result is a bare
+			// Permission Move adds MoveAll and Modify adds InArea; with neither set the result is a bare
 			// Hit.
-			if((Permissions & AnnotationPermissions.b) == AnnotationPermissions.b) flags |= HitFlag.MoveAll;
-			if((Permissions & AnnotationPermissions.c) == AnnotationPermissions.c) flags |= HitFlag.InArea;
+			if((Permissions & AnnotationPermissions.Move) == AnnotationPermissions.Move) flags |= HitFlag.MoveAll;
+			if((Permissions & AnnotationPermissions.Modify) == AnnotationPermissions.Modify) flags |= HitFlag.InArea;
 			return flags;
 		}
 		// returns the handle of the selected object found at the given point
 		internal virtual HitFlag HitTestHandles(Point point)
 		{
 			if(!IsVisible || !Selected) return HitFlag.NoHit;
-			// Resize handles answer only when permission c is set.
-			if((Permissions & AnnotationPermissions.c) != AnnotationPermissions.c) return HitFlag.NoHit;
+			// Resize handles answer only when permission Modify is set.
+			if((Permissions & AnnotationPermissions.Modify) != AnnotationPermissions.Modify) return HitFlag.NoHit;
 			int dx = 4, dy = 5, horz = 2, vert = 3, hh, hw;
 			Rectangle rect = Rectangle.Empty;
 			// The half sizes come from the raw ObjectRect and may be negative, so on a flipped
