@@ -541,7 +541,7 @@ namespace DravoTec.WinForms.Annotation
 			{
 				indexText = Owner.GetCurrentObjectIndexText();
 				obj = gx.CurrentObject;
-				gx.CurrentObject = (externalUIObject != null)? (IUIObject)externalUIObject: this;
+				gx.CurrentObject = (externalUIObject != null)? externalUIObject: this;
 				flag = true;
 			}
 			FillBrush = CreateFillBrush();

@@ -89,7 +89,7 @@ namespace DravoTec.WinForms.Annotation {
 			// The annotation list itself is persisted only when FileContents carries bit 512;
 			// colours and the enable flag are always persisted.
 			if (((int) contents & 512) != 0) {
-				m_list = (AnnotationList) persist.Serialize("List", (object) m_list, (string) null, (ObjFlags) 580);
+				m_list = (AnnotationList) persist.Serialize("List", m_list, null, (ObjFlags) 580);
 			}
 
 			persist.Serialize("DefaultFillColor", ref m_list.FillColor);
@@ -492,14 +492,12 @@ namespace DravoTec.WinForms.Annotation {
 
 		internal ResourceSet LoadResourceSet(string baseName, Type usingResourceSet) {
 			ResourceManager resourceManager = CreateResourceManager(baseName, usingResourceSet);
-			ResourceSet resourceSet = resourceManager.GetResourceSet(CultureInfo.CurrentUICulture, true, true);
-
-			return resourceSet;
+			return resourceManager.GetResourceSet(CultureInfo.CurrentUICulture, true, true);
 		}
 
 		internal void EnsureResourcesLoaded() {
 			if (resources == null) {
-				resources = LoadResourceSet("Strings", (Type) null);
+				resources = LoadResourceSet("Strings", null);
 			}
 		}
 

@@ -634,8 +634,7 @@ namespace DravoTec.WinForms.Statistical
 		{
 			// A proportion chart needs exactly two raw calculators, matching the two design-time
 			// series.
-			bool t = Statistics.CalculatorsRaw.Count == 2;
-			return t;
+			return Statistics.CalculatorsRaw.Count == 2;
 		}	// CanActivate
 
 		protected override void InitializeDualData(IDualData dualData, Chart chart)
