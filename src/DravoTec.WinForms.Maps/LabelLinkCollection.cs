@@ -154,13 +154,13 @@ namespace DravoTec.WinForms.Maps {
             AddRange(new LabelLink[] { labelLink });
         }
 
-        internal void get_IsVisible() {
+        internal void SortLinks() {
             InnerList.Sort(new LabelLink(Culture));
             sorted = true;
         }
 
         internal int FindSortedIndex(string findText) {
-            if (!sorted) get_IsVisible();
+            if (!sorted) SortLinks();
             // The probe is attached to this collection like a stored link, so it compares under
             // the same sort mode. The key goes into SvgText or DataText to match that mode.
             LabelLink linkText = new LabelLink(Culture);

@@ -431,7 +431,7 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
         }
     }
 
-    private bool RefreshLayout2()
+    private bool RefreshElementsAndLabels()
     {
         return RefreshElements(false);
     }

@@ -286,7 +286,7 @@ namespace DravoTec.WinForms.Maps
 				labelsChanged = false;
 				_handled = true;
 			}
-			else if (RefreshLayout2())
+			else if (RefreshElementsAndLabels())
 			{
 				UpdateMapData(false, force || DefaultAttributes.isDirty || labelsChanged);
 				labelsChanged = false;

@@ -316,7 +316,7 @@ namespace DravoTec.WinForms.Maps
             }
         }
 
-        internal string[] OrginalLegends
+        internal string[] OriginalLegends
         {
             get
             {

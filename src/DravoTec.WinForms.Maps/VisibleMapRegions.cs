@@ -13,7 +13,7 @@ namespace DravoTec.WinForms.Maps
 		/// Holds regions in the order they were added; the list is untyped, so each read casts to
 		/// MapRegion.
 		/// </summary>
-		private ArrayList al = new ArrayList();
+		private ArrayList regions = new ArrayList();
 		#endregion
 		#endregion
 
@@ -28,14 +28,14 @@ namespace DravoTec.WinForms.Maps
 			{
 				// An index at or past Count yields null instead of throwing, while a negative
 				// index still throws from the list.
-				return i<al.Count?(MapRegion)al[i]:null;
+				return i<regions.Count?(MapRegion)regions[i]:null;
 			}
 		}
 
 		/// <summary>
 		/// Only code in this assembly can add regions, so callers see a read-only collection.
 		/// </summary>
-		internal void Add(MapRegion p){al.Add(p);}
+		internal void Add(MapRegion p){regions.Add(p);}
 
 		/// <summary>
 		/// Gets the count.
@@ -45,7 +45,7 @@ namespace DravoTec.WinForms.Maps
 		{
 			get
 			{
-				return al.Count;
+				return regions.Count;
 			}
 		}
 		#endregion
@@ -54,7 +54,7 @@ namespace DravoTec.WinForms.Maps
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() 
 		{
-			return al.GetEnumerator();
+			return regions.GetEnumerator();
 		}		
 		#endregion
 		#endregion

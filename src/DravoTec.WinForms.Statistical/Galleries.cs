@@ -55,7 +55,7 @@ namespace DravoTec.WinForms.Statistical
 				// On save the current gallery is taken from the chart's live attributes, so a
 				// gallery chosen directly on the chart is stored even if Current was never set.
 				if(save && _chart!=null)
-					this.__UpdateCurrentGallery(_chart.GalleryAttributes.GetType());
+					this.UpdateCurrentGallery(_chart.GalleryAttributes.GetType());
 
 				_gallery = (Gallery) pers.Serialize("Current", _gallery, Gallery.None);
 				return;
@@ -112,7 +112,7 @@ namespace DravoTec.WinForms.Statistical
 		/// <summary>
 		/// Removal runs in the reverse order of InitExtensions.
 		/// </summary>
-		internal void __ClearExtensions(ExtensionCollection extensions)
+		internal void ClearExtensions(ExtensionCollection extensions)
 		{
 			extensions.Remove(_npchart);
 			extensions.Remove(_pchart);
@@ -151,7 +151,7 @@ namespace DravoTec.WinForms.Statistical
 		/// chart and this holder share the same instances. Find may return null for a type that is
 		/// not registered.
 		/// </summary>
-		internal void __AttachExisting(ExtensionCollection extensions, Statistics stat)
+		internal void AttachExisting(ExtensionCollection extensions, Statistics stat)
 		{
 			_regression = (Regression)extensions.Find(typeof(Regression));
 			_histogram = (Histogram)extensions.Find(typeof(Histogram));
@@ -220,7 +220,7 @@ namespace DravoTec.WinForms.Statistical
 		/// This maps a gallery attribute type back to its enum value. Any type not listed here,
 		/// including a base or derived type, gives None.
 		/// </summary>
-		internal void __UpdateCurrentGallery(Type typeSave)
+		internal void UpdateCurrentGallery(Type typeSave)
 		{
 			if (typeSave==typeof(BoxPlot))
 				_gallery = Gallery.BoxPlot;

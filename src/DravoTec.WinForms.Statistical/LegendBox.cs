@@ -28,7 +28,7 @@ namespace DravoTec.WinForms.Statistical
 		private int m_posMax;
 		private double m_visFactor;
 		private bool m_showValues = true;
-		private EmbeddedScrollBar m_lit;
+		private EmbeddedScrollBar m_scrollBar;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="LegendBox"/> object.
@@ -237,13 +237,13 @@ namespace DravoTec.WinForms.Statistical
 				// 200/300 gives about 0.67.
 				m_visFactor = (double)rFrame.Height / (double)currHeight;
 
-				if( m_lit == null )
+				if( m_scrollBar == null )
 				{
-					m_lit = new EmbeddedScrollBar( this );
+					m_scrollBar = new EmbeddedScrollBar( this );
 				}
 
-				m_lit.Position = m_scrollPos;
-				m_lit.Initialize( rFrame.Height - 1, m_visFactor, m_posMax, EmbeddedScrollBar.Flags.VScroll | EmbeddedScrollBar.Flags.NonAxis );
+				m_scrollBar.Position = m_scrollPos;
+				m_scrollBar.Initialize( rFrame.Height - 1, m_visFactor, m_posMax, EmbeddedScrollBar.Flags.VScroll | EmbeddedScrollBar.Flags.NonAxis );
 
 				return _ScrollBarWidth;
 			} else
@@ -251,7 +251,7 @@ namespace DravoTec.WinForms.Statistical
 				// With everything fitting, the position resets to zero and the scroll bar is
 				// dropped, so mouse handlers skip it and painting leaves no room for it.
 				m_posMax = m_scrollPos = 0;
-				m_lit = null;
+				m_scrollBar = null;
 			}
 
 			return 0;
@@ -429,7 +429,7 @@ namespace DravoTec.WinForms.Statistical
 		private void Paint( IGraphicsEx g, bool toTip )
 		{
 			Rectangle r = new Rectangle( m_rFrame.Right - _ScrollBarWidth, m_rFrame.Top, _ScrollBarWidth, m_rFrame.Height - 1 );
-			m_lit.Paint( g, BackColor, ((IAmbientDisplay)m_iAmbient).GetElementColor( ElementColor.Tool ), ref r );
+			m_scrollBar.Paint( g, BackColor, ((IAmbientDisplay)m_iAmbient).GetElementColor( ElementColor.Tool ), ref r );
 		}
 
 		#region IHitTestElement members
@@ -555,7 +555,7 @@ namespace DravoTec.WinForms.Statistical
 			}
 
 			// The scroll bar gets the click first. A click it handles never toggles a study.
-			if( m_lit != null && m_lit.OnMouseDown( e.X, e.Y ) )
+			if( m_scrollBar != null && m_scrollBar.OnMouseDown( e.X, e.Y ) )
 			{
 				return true;
 			}
@@ -582,9 +582,9 @@ namespace DravoTec.WinForms.Statistical
 
 		bool IDockableBarMouse.OnMouseMove( MouseEventArgs e )
 		{
-			if( m_lit != null )
+			if( m_scrollBar != null )
 			{
-				m_lit.OnMouseMove( e.X, e.Y );
+				m_scrollBar.OnMouseMove( e.X, e.Y );
 			}
 
 			return false;
@@ -592,9 +592,9 @@ namespace DravoTec.WinForms.Statistical
 
 		bool IDockableBarMouse.OnMouseUp( MouseEventArgs e )
 		{
-			if( m_lit != null )
+			if( m_scrollBar != null )
 			{
-				m_lit.OnMouseUp();
+				m_scrollBar.OnMouseUp();
 			}
 
 			return false;
@@ -614,9 +614,9 @@ namespace DravoTec.WinForms.Statistical
 
 		void IDockableBarMouse.OnCancel()
 		{
-			if( m_lit != null && m_lit.IsTracking() )
+			if( m_scrollBar != null && m_scrollBar.IsTracking() )
 			{
-				m_lit.EndTrack();
+				m_scrollBar.EndTrack();
 			}
 		}
 

@@ -171,7 +171,7 @@ namespace DravoTec.WinForms.Statistical
 
 				if (my_Initialized)
 				{
-					m_gallery.__AttachExisting(m_chart.Extensions, this);
+					m_gallery.AttachExisting(m_chart.Extensions, this);
 
 					InitCommands(m_chart.Commands);
 					my_Initialized = false;
@@ -815,7 +815,7 @@ namespace DravoTec.WinForms.Statistical
 					if (PassesMimimumProperties())
 						m_chart.Gallery = DravoTec.WinForms.Gallery.Bar;
 
-					m_gallery.__ClearExtensions(m_chart.Extensions);
+					m_gallery.ClearExtensions(m_chart.Extensions);
 					m_chart.Extensions.Remove(this);
 				}
 				if (value != null)
@@ -969,7 +969,7 @@ namespace DravoTec.WinForms.Statistical
 					attributes = null;
 				else
 					m_chart.Gallery = DravoTec.WinForms.Gallery.Bar;
-				m_gallery.__ClearExtensions(m_chart.Extensions);
+				m_gallery.ClearExtensions(m_chart.Extensions);
 				m_gallery.InitExtensions(m_chart.Extensions);
 				if (attributes != null)
 					m_chart.GalleryAttributes = attributes;

@@ -69,7 +69,7 @@ namespace DravoTec.WinForms.Statistical
 			_type = (int)studyType * IdOffset + id;
 		}
 
-		internal bool __IsUnivariate
+		internal bool IsUnivariate
 		{
 			get
 			{
