@@ -354,8 +354,8 @@ namespace DravoTec.WinForms.Maps {
 			if (mapData.DualData!=value) {
 				mapData.DualData=value;
 			}
-			// dualDataEnabled is set even when DualData already had the requested value.
-			dualDataEnabled=value;
+			// dualDataSet is set even when DualData already had the requested value.
+			dualDataSet=value;
 		}
 		#endregion
 	}

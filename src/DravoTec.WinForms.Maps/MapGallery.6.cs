@@ -368,7 +368,7 @@ namespace DravoTec.WinForms.Maps
 			}
 			else
 			{
-				if (this.mapData.DualData || dualDataEnabled)
+				if (this.mapData.DualData || dualDataSet)
 				{
 					SetDualData(false);
 				}

@@ -28,10 +28,6 @@ namespace DravoTec.WinForms.Maps
 		/// </summary>
 		bool pendingReset;
 		/// <summary>
-		/// Whether the gallery switched the chart to its own data store.
-		/// </summary>
-		bool dualDataEnabled;
-		/// <summary>
 		/// Guards the drill-down events against re-entry from a handler.
 		/// </summary>
 		bool isRaisingEvent;
