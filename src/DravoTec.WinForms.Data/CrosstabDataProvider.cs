@@ -842,27 +842,20 @@ namespace DravoTec.WinForms.DataProviders
             switch (typeCode)
             {
                 case System.TypeCode.Boolean:
-                    bool bv = (bool)ov;
-                    return bv.ToString(this.culture);
+                    return ((bool)ov).ToString(this.culture);
                 case System.TypeCode.Byte:
-                    byte by = (byte)ov;
-                    return by.ToString(this.culture);
+                    return ((byte)ov).ToString(this.culture);
                 case System.TypeCode.Int16:
-                    short int16 = (short)ov;
-                    return int16.ToString(this.culture);
+                    return ((short)ov).ToString(this.culture);
                 case System.TypeCode.Int32:
-                    int int32 = (int)ov;
-                    return int32.ToString(this.culture);
+                    return ((int)ov).ToString(this.culture);
                 case System.TypeCode.Single:
-                    float sng = (float)ov;
-                    return sng.ToString(this.culture);
+                    return ((float)ov).ToString(this.culture);
                 case System.TypeCode.Double:
-                    double dbl = (double)ov;
-                    return dbl.ToString(this.culture);
+                    return ((double)ov).ToString(this.culture);
                 case System.TypeCode.DateTime:
-                    DateTime dt = (DateTime)ov;
                     // A null DateFormat gives the culture's default date and time text.
-                    return dt.ToString(this.dateFormat, this.culture);
+                    return ((DateTime)ov).ToString(this.dateFormat, this.culture);
                 default:
                     // Other types use their own ToString, which ignores Culture.
                     return ov.ToString();

@@ -115,7 +115,6 @@ namespace DravoTec.WinForms.Maps
     /// <returns>Bool value indicating if the attribute was set.</returns>
     protected override bool SetAttribute(DravoTec.WinForms.Internal.AttributeCode attributeCode, object attributeValue)
     {
-      bool _return = false;
       bool breakLoop = false;
 
       while(!breakLoop)
@@ -145,9 +144,7 @@ namespace DravoTec.WinForms.Maps
       }
 
       // Runs on every path, so the attribute is always set whatever the suspend or gallery state.
-      _return = base.SetAttribute(attributeCode, attributeValue);
-
-      return _return;
+      return base.SetAttribute(attributeCode, attributeValue);
     }
 
 #endregion
