@@ -498,7 +498,7 @@ namespace DravoTec.WinForms.Maps {
         }
 
         internal VisibleMapRegions CollectVisibleRegions(int level) {
-            VisibleMapRegions visibleVisibleMapRegions;
+            VisibleMapRegions visibleRegions;
             MapElement mapElement;
 
             // Sorting first makes the collected regions come out in sorted order. This matches the
@@ -507,16 +507,16 @@ namespace DravoTec.WinForms.Maps {
                 SortAndReindex();
             }
 
-            visibleVisibleMapRegions = new VisibleMapRegions();
+            visibleRegions = new VisibleMapRegions();
 
             foreach (MapElement currentMapElement in this) {
                 mapElement = currentMapElement;
                 if (mapElement.ShowRegion && mapElement.Level == level) {
-                    visibleVisibleMapRegions.Add(mapElement);
+                    visibleRegions.Add(mapElement);
                 }
             }
 
-            return visibleVisibleMapRegions;
+            return visibleRegions;
         }
 
         internal int CountVisibleAtLevel(int level) {

@@ -657,7 +657,7 @@ namespace DravoTec.WinForms.Maps
 
 			values=values.Trim();
 
-			AnnotationPolygon go=new AnnotationPolygon();
+			AnnotationPolygon polygon=new AnnotationPolygon();
 
 			string prefix;
 
@@ -682,10 +682,10 @@ namespace DravoTec.WinForms.Maps
 					if(count>0 && !open)
 					{
 						if(pts.Count>0)
-							go.Vertices=(Point[])pts.ToArray(typeof(Point));
-						graphObj.List.Add(go);
+							polygon.Vertices=(Point[])pts.ToArray(typeof(Point));
+						graphObj.List.Add(polygon);
 						pts=new System.Collections.ArrayList(100);
-						go=new AnnotationPolygon();
+						polygon=new AnnotationPolygon();
 						open=true;
 					}
 
@@ -736,9 +736,9 @@ namespace DravoTec.WinForms.Maps
 			}
 
 			if(pts.Count>0)
-				go.Vertices=(Point[])pts.ToArray(typeof(Point));
+				polygon.Vertices=(Point[])pts.ToArray(typeof(Point));
 
-			graphObj.List.Add(go);
+			graphObj.List.Add(polygon);
 		}
 
 		internal string SplitFirstChar(string value, out string prefix)

@@ -212,12 +212,12 @@ namespace DravoTec.WinForms.Statistical
 
 			m_Results [4] = testThree;
 
-			double a6 = (varianceA / nA + varianceB / nB);
-			double a7 = varianceA / nA;
-			double a8 = varianceB / nB;
+			double varianceOfDifference = (varianceA / nA + varianceB / nB);
+			double varianceOfMeanA = varianceA / nA;
+			double varianceOfMeanB = varianceB / nB;
 
 			// Stored as a double; PerformTest truncates it to an int degree of freedom.
-			m_Results [5] = (a6 * a6) / ((a7 * a7) / (nA - 1) + (a8 * a8) / (nB - 1));
+			m_Results [5] = (varianceOfDifference * varianceOfDifference) / ((varianceOfMeanA * varianceOfMeanA) / (nA - 1) + (varianceOfMeanB * varianceOfMeanB) / (nB - 1));
 
 			// The matched test is filled only when both series have the same count; otherwise
 			// slots 6 and 7 keep their earlier values.
