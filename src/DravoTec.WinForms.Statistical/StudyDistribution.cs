@@ -44,7 +44,7 @@ namespace DravoTec.WinForms.Statistical
 		private void Init()
 		{
 			// The distribution kind comes from the last two decimal digits of ID.
-			distribution = (DistributionFormula)(ID % 100);
+			distribution = (DistributionFormula)(ID % IdOffset);
 			// The range is set after the distribution is known, because the default range depends
 			// on the kind.
 			GetRange(

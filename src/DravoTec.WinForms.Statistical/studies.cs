@@ -292,7 +292,7 @@ namespace DravoTec.WinForms.Statistical {
 		public Study Find(StudyType studyType, int id) {
 			// IDs combine type and value as type times 100 plus value; for example a multi-group
 			// test with value 3 has ID 303.
-			id += (int) studyType * 100;
+			id += (int) studyType * Study.IdOffset;
 			return InternalFind(id);
 		}
 		internal Study InternalFind(int id) {
