@@ -294,20 +294,20 @@ namespace DravoTec.WinForms.Annotation {
             base.RestoreBounds();
         }
 
-        internal override void MoveBy(int x, int y, bool xChanged, bool yChanged) {
-            base.MoveBy(x, y, xChanged, yChanged);
+        internal override void MoveBy(int dx, int dy, bool commit, bool reAttach) {
+            base.MoveBy(dx, dy, commit, reAttach);
 
-            if (!xChanged) {
+            if (!commit) {
                 this.Calculate();
             }
         }
 
-        internal override void ResizeBy(int dx, int dy, bool dxChanged, HitFlag hitInfo, bool aspectRatio) {
-            base.ResizeBy(dx, dy, dxChanged, hitInfo, aspectRatio);
+        internal override void ResizeBy(int dx, int dy, bool commit, HitFlag handle, bool reAttach) {
+            base.ResizeBy(dx, dy, commit, handle, reAttach);
 
-            // If the resize did not change the width, only the arrow end is refreshed and the tail
+            // While the resize is not committed, only the arrow end is refreshed and the tail
             // corner keeps its value.
-            if (!dxChanged) {
+            if (!commit) {
                 this.Calculate();
                 return;
             }

@@ -268,22 +268,22 @@ public sealed class AnnotationGroup : AnnotationObject
         return true;
     }
 
-    internal override void MoveBy(int dx, int dy, bool done, bool update)
+    internal override void MoveBy(int dx, int dy, bool commit, bool reAttach)
     {
-        base.MoveBy(dx, dy, done, update);
-        Members.ApplyLayout(dx, dy, done, update);
+        base.MoveBy(dx, dy, commit, reAttach);
+        Members.ApplyLayout(dx, dy, commit, reAttach);
     }
 
-    internal override void ResizeBy(int dx, int dy, bool done, HitFlag handle, bool option)
+    internal override void ResizeBy(int dx, int dy, bool commit, HitFlag handle, bool reAttach)
     {
         // While dragging, the group rectangle follows the handle. On completion the rectangle is
         // kept as it is and only pushed down to the members below.
-        if (!done)
+        if (!commit)
         {
-            base.ResizeBy(dx, dy, done, handle, option);
+            base.ResizeBy(dx, dy, commit, handle, reAttach);
         }
 
-        SetObjectBounds(ObjectRect, done);
+        SetObjectBounds(ObjectRect, commit);
     }
 
     internal override void FlipRect(bool vertical, int axis)

@@ -96,7 +96,7 @@ namespace DravoTec.WinForms.Annotation
 			}
 		}
 
-		internal override void MoveBy(int dx, int dy, bool adjustLabel, bool scale)
+		internal override void MoveBy(int dx, int dy, bool commit, bool reAttach)
 		{
 			int eox;
 			int eoy;
@@ -120,7 +120,7 @@ namespace DravoTec.WinForms.Annotation
 				}
 			}
 
-			base.MoveBy(dx, dy, adjustLabel, scale);
+			base.MoveBy(dx, dy, commit, reAttach);
 		}
 
 		internal override HitFlag HitTestOffset(int x, int y)
@@ -144,7 +144,7 @@ namespace DravoTec.WinForms.Annotation
 			return HitFlag.Capture;
 		}
 
-		internal override void ResizeBy(int dx, int dy, bool autoshape, HitFlag hitFlag, bool do_not_adjustlabel)
+		internal override void ResizeBy(int dx, int dy, bool commit, HitFlag hitFlag, bool reAttach)
 		{
 			Point[] values;
 
@@ -170,9 +170,9 @@ namespace DravoTec.WinForms.Annotation
 			if ((hitFlag & HitFlag.SizeRight) == HitFlag.SizeRight)
 				vertices[activeVertex].X += dx;
 
-			// Without autoshape only the vertex moves; extremities and bounds are left until a
+			// Without commit only the vertex moves; extremities and bounds are left until a
 			// later call commits them.
-			if (!autoshape)
+			if (!commit)
 				return;
 
 			// While creating, the last vertex is the one following the mouse. It is dropped here
@@ -189,10 +189,10 @@ namespace DravoTec.WinForms.Annotation
 			}
 
 			RecalcExtremities();
-			CommitBounds(do_not_adjustlabel);
+			CommitBounds(reAttach);
 		}
 
-		internal override void RotateRect(bool rotate180, System.Drawing.Point center)
+		internal override void RotateRect(bool clockwise, System.Drawing.Point center)
 		{
 			Rectangle bounds;
 			Point op;
@@ -209,10 +209,10 @@ namespace DravoTec.WinForms.Annotation
 			{
 				op = vertices[i];
 
-				// This is a quarter turn about center, with the sign chosen by rotate180: (cx+dy,
+				// This is a quarter turn about center, with the sign chosen by clockwise: (cx+dy,
 				// cy-dx) or (cx-dy, cy+dx).
-				this.vertices[i].X = center.X + (rotate180 ? -(op.Y - center.Y) : (op.Y - center.Y));
-				this.vertices[i].Y = center.Y - (rotate180 ? -(op.X - center.X) : (op.X - center.X));
+				this.vertices[i].X = center.X + (clockwise ? -(op.Y - center.Y) : (op.Y - center.Y));
+				this.vertices[i].Y = center.Y - (clockwise ? -(op.X - center.X) : (op.X - center.X));
 			}
 
 			RefreshBounds();

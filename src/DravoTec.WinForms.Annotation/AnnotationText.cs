@@ -138,9 +138,9 @@ namespace DravoTec.WinForms.Annotation
 			txt.Dispose();
 		}
 		
-		internal override void ResizeBy(int dx, int dy, bool moveAll, HitFlag hf, bool fixedAspectRatio)
+		internal override void ResizeBy(int dx, int dy, bool commit, HitFlag handle, bool reAttach)
 		{
-			base.ResizeBy(dx, dy, moveAll, hf, fixedAspectRatio);
+			base.ResizeBy(dx, dy, commit, handle, reAttach);
 			// A manual resize overrides a pending automatic fit.
 			PendingSizeFit = false;
 		}

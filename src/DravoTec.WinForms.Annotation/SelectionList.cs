@@ -55,10 +55,10 @@ namespace DravoTec.WinForms.Annotation
 			return b;
 		}
 
-		internal void ApplyLayout(int x, int y, bool doUIShape, bool safe)
+		internal void ApplyLayout(int dx, int dy, bool commit, bool reAttach)
 		{
 			foreach (AnnotationObject ao in this)
-				ao.MoveBy(x, y, doUIShape, safe);
+				ao.MoveBy(dx, dy, commit, reAttach);
 		}
 
 		internal void RenderObjects(IGraphicsEx gx)
