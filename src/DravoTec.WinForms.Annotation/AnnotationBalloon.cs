@@ -259,33 +259,33 @@ namespace DravoTec.WinForms.Annotation {
         /// <summary>
         /// Scales corner radius, shadow and arrow by the ratio of the two points and keeps the values for restoring.
         /// </summary>
-        internal override bool ApplyDragDelta(Point p0, Point p1) {
-            // The values are saved before scaling so RestoreBounds can undo exactly one drag step.
+        internal override bool ApplyScale(Point numerator, Point denominator) {
+            // The values are saved before scaling so RestoreBounds can undo exactly one scaling step.
             this.restoreCornerRadius = this.cornerRadius;
             this.restoreShadow = this.shadow;
             this.restoreArrowBounds = this.arrowBounds;
 
             // Each axis is scaled only when it differs and its divisor is not zero. The radius
             // and the shadow follow the Y ratio.
-            if (p0.Y != p1.Y && p1.Y != 0) {
-                this.cornerRadius = this.cornerRadius * p0.Y / p1.Y;
-                this.shadow = this.shadow * p0.Y / p1.Y;
-                this.arrowBounds.Y = this.arrowBounds.Y * p0.Y / p1.Y;
-                this.arrowBounds.Height = this.arrowBounds.Height * p0.Y / p1.Y;
+            if (numerator.Y != denominator.Y && denominator.Y != 0) {
+                this.cornerRadius = this.cornerRadius * numerator.Y / denominator.Y;
+                this.shadow = this.shadow * numerator.Y / denominator.Y;
+                this.arrowBounds.Y = this.arrowBounds.Y * numerator.Y / denominator.Y;
+                this.arrowBounds.Height = this.arrowBounds.Height * numerator.Y / denominator.Y;
             }
-            if (p0.X != p1.X && p1.X != 0) {
-                this.arrowBounds.X = this.arrowBounds.X * p0.X / p1.X;
-                this.arrowBounds.Width = this.arrowBounds.Width * p0.X / p1.X;
+            if (numerator.X != denominator.X && denominator.X != 0) {
+                this.arrowBounds.X = this.arrowBounds.X * numerator.X / denominator.X;
+                this.arrowBounds.Width = this.arrowBounds.Width * numerator.X / denominator.X;
             }
 
-            return base.ApplyDragDelta(p0, p1);
+            return base.ApplyScale(numerator, denominator);
         }
 
         /// <summary>
-        /// Restores the values kept by <see cref="ApplyDragDelta"/>.
+        /// Restores the values kept by <see cref="ApplyScale"/>.
         /// </summary>
         internal override void RestoreBounds() {
-            // This only holds values from the last ApplyDragDelta. Calling it without one restores
+            // This only holds values from the last ApplyScale. Calling it without one restores
             // the zeros the fields start with.
             this.cornerRadius = this.restoreCornerRadius;
             this.shadow = this.restoreShadow;

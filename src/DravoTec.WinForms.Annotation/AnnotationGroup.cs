@@ -51,15 +51,15 @@ public sealed class AnnotationGroup : AnnotationObject
     }
 
     /// <summary>
-    /// Every member gets the same start and end points, so the whole group moves as one; the result
-    /// is true if the group or any member reports a change.
+    /// Every member gets the same scale ratio, so the whole group scales as one; the result is
+    /// true if the group or any member reports a change.
     /// </summary>
-    internal override bool ApplyDragDelta(Point start, Point end)
+    internal override bool ApplyScale(Point numerator, Point denominator)
     {
-        bool flag = base.ApplyDragDelta(start, end);
+        bool flag = base.ApplyScale(numerator, denominator);
         foreach (AnnotationObject item in Members)
         {
-            flag |= item.ApplyDragDelta(start, end);
+            flag |= item.ApplyScale(numerator, denominator);
         }
 
         return flag;

@@ -260,7 +260,7 @@ namespace DravoTec.WinForms.Annotation
 
                 // When this returns true, the bounds were changed for this paint and must be put
                 // back with RestoreBounds once the object is drawn.
-                bool scaled = obj.ApplyDragDelta(reportDpi, screenDpi);
+                bool scaled = obj.ApplyScale(reportDpi, screenDpi);
 
                 if (isImage) {
                     obj.Paint(gr);

@@ -189,7 +189,7 @@ namespace DravoTec.WinForms.Annotation
 		public void Refresh()
 		{
 			// Only attached shapes need their position recomputed from chart values.
-			if(AttachState != AttachMode.None) ApplyDragDelta(new Point(0, 0), new Point(0, 0));
+			if(AttachState != AttachMode.None) ApplyScale(new Point(0, 0), new Point(0, 0));
 			InvalidateObject();
 		}
 		#endregion
@@ -734,7 +734,7 @@ namespace DravoTec.WinForms.Annotation
 			if(Container != null) Container.Invalidate(window);
 		}
 		// recomputes the object rectangle after a change of scale or attachment
-		internal virtual bool ApplyDragDelta(Point numerator, Point denominator)
+		internal virtual bool ApplyScale(Point numerator, Point denominator)
 		{
 			// This snapshot is what RestoreBounds puts back.
 			SavedBounds = ObjectRect;
@@ -767,7 +767,7 @@ namespace DravoTec.WinForms.Annotation
 			return flag;
 		}
 
-		/// <summary> Reverts to the shape of the object from before the pointer moved. </summary>
+		/// <summary> Reverts to the shape the object had before the last ApplyScale. </summary>
 		internal virtual void RestoreBounds()
 		{
 			StoredBounds = ObjectRect = SavedBounds;

@@ -324,14 +324,14 @@ namespace DravoTec.WinForms.Annotation
 
 		#endregion
 
-		internal override bool ApplyDragDelta(Point numerator, Point denominator)
+		internal override bool ApplyScale(Point numerator, Point denominator)
 		{
 			Rectangle before;
 			bool result;
 			int pointIndex;
 
 			before = ObjectRect;
-			result = base.ApplyDragDelta(numerator, denominator);
+			result = base.ApplyScale(numerator, denominator);
 
 			if (vertices != null)
 			{

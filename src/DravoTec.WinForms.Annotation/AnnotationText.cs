@@ -318,19 +318,19 @@ namespace DravoTec.WinForms.Annotation
 			base.RotateRect(reverse, p);
 		}
 		
-		internal override bool ApplyDragDelta(Point start, Point end)
+		internal override bool ApplyScale(Point numerator, Point denominator)
 		{
-			bool result = base.ApplyDragDelta(start, end);
+			bool result = base.ApplyScale(numerator, denominator);
 			if(result)
 			{
-				// The font is rescaled only when the drag ends below where it started.
-				if(start.Y < end.Y)
+				// The font is rescaled only when the ratio makes it smaller.
+				if(numerator.Y < denominator.Y)
 				{
 					Font mf = MyFont;
-					// Converts points to pixels (96/72) and scales by start.Y/end.Y. For example,
-					// 12pt is 16px, and a drag from Y=100 to Y=200 gives 8px.
-					Font newFont = new Font(mf.FontFamily, mf.SizeInPoints * 96.0f / 72.0f * start.Y / end.Y, mf.Style, GraphicsUnit.Pixel, mf.GdiCharSet, mf.GdiVerticalFont);
-					// Keeps the previous font so RestoreBounds can undo a cancelled drag.
+					// Converts points to pixels (96/72) and scales by numerator.Y/denominator.Y. For example,
+					// 12pt is 16px, and a ratio of 100/200 gives 8px.
+					Font newFont = new Font(mf.FontFamily, mf.SizeInPoints * 96.0f / 72.0f * numerator.Y / denominator.Y, mf.Style, GraphicsUnit.Pixel, mf.GdiCharSet, mf.GdiVerticalFont);
+					// Keeps the previous font so RestoreBounds can undo the scaling.
 					if(!BackupFontSaved)
 					{
 						BackupFont = CustomFont;
