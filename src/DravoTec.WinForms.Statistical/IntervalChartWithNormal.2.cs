@@ -10,9 +10,9 @@ namespace DravoTec.WinForms.Statistical
 	public abstract partial class IntervalChartWithNormal
 	{
 		/// <summary>Interval boundary index of the left limit marker.</summary>
-		internal int m_upperLimitIndex;
+		internal int m_leftLimitIndex;
 		/// <summary>Interval boundary index of the right limit marker.</summary>
-		internal int m_lowerLimitIndex;
+		internal int m_rightLimitIndex;
 		internal bool m_showLimits;
 		internal bool m_showNormal;
 		internal AmbientColor m_eLimitsColor;

@@ -23,7 +23,7 @@ namespace DravoTec.WinForms.Statistical
 		{
 			// The right marker starts at the last interval boundary, so both markers begin at the
 			// chart edges until moved or loaded.
-			this.m_lowerLimitIndex = Intervals;
+			this.m_rightLimitIndex = Intervals;
 			this.m_showLimits = true;
 			this.m_showNormal = true;
 			this.m_eLimitsColor = new AmbientColor(ElementColor.AreaLine);
@@ -51,10 +51,10 @@ namespace DravoTec.WinForms.Statistical
 			m_eLimitsColor.Serialize("LimitsColor", pb);
 
 			// GetLeftLimit
-			pb.Serialize("LimitLeft", ref m_upperLimitIndex, 0);
+			pb.Serialize("LimitLeft", ref m_leftLimitIndex, 0);
 
 			// Get RightLimit
-			pb.Serialize("LimitRight", ref m_lowerLimitIndex, 20);
+			pb.Serialize("LimitRight", ref m_rightLimitIndex, 20);
 		}
 
 		#endregion
@@ -71,10 +71,10 @@ namespace DravoTec.WinForms.Statistical
             {
                 // Left share is the normal CDF at the left marker's data value, MinData + index *
                 // IntervalSize. Example: MinData 10, size 2, index 3 gives value 16.
-                this.m_leftPercentage = global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_upperLimitIndex * this.IntervalSize));
+                this.m_leftPercentage = global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_leftLimitIndex * this.IntervalSize));
                 // Right share is the upper tail beyond the right marker, so the middle share is 1
                 // minus both tails.
-                this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_lowerLimitIndex * this.IntervalSize));
+                this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_rightLimitIndex * this.IntervalSize));
             }
         }
 		/// <summary>
@@ -161,11 +161,11 @@ namespace DravoTec.WinForms.Statistical
 				(this.m_showLimits) 
 			{
                 // Draw Full
-                PaintPath(pm, points, 0, this.m_upperLimitIndex, fillColorMiddle, fillColorRight, this.m_leftPercentage);
+                PaintPath(pm, points, 0, this.m_leftLimitIndex, fillColorMiddle, fillColorRight, this.m_leftPercentage);
                 // Middle region spans between the markers and is labeled with the share not in
                 // either tail.
-                PaintPath(pm, points, this.m_upperLimitIndex, this.m_lowerLimitIndex, fillColorLeft, fillColorRight, 1 - (this.m_leftPercentage + this.m_rightPercentage));
-                PaintPath(pm, points, this.m_lowerLimitIndex, this.Intervals, fillColorMiddle, fillColorRight, this.m_rightPercentage);
+                PaintPath(pm, points, this.m_leftLimitIndex, this.m_rightLimitIndex, fillColorLeft, fillColorRight, 1 - (this.m_leftPercentage + this.m_rightPercentage));
+                PaintPath(pm, points, this.m_rightLimitIndex, this.Intervals, fillColorMiddle, fillColorRight, this.m_rightPercentage);
             }
 			else 
 			{
@@ -257,8 +257,8 @@ namespace DravoTec.WinForms.Statistical
 
 		private void PaintLimits(PaintMarkBase pm) 
 		{
-			int ipixelFrom = AxisX.ValueToPixel(this.MinData + this.m_upperLimitIndex * this.IntervalSize);
-			int ipixelTo = AxisX.ValueToPixel(this.MinData + this.m_lowerLimitIndex * this.IntervalSize);
+			int ipixelFrom = AxisX.ValueToPixel(this.MinData + this.m_leftLimitIndex * this.IntervalSize);
+			int ipixelTo = AxisX.ValueToPixel(this.MinData + this.m_rightLimitIndex * this.IntervalSize);
 
 			// The chart rectangle is cached here because mouse hit-testing reads it later.
 			this.m_rcChart = pm.m_scaleInfo.m_rcChart;
@@ -271,18 +271,18 @@ namespace DravoTec.WinForms.Statistical
 
 			// Paint three rectangles
 
-			if (this.m_upperLimitIndex > 0)
+			if (this.m_leftLimitIndex > 0)
 			{
 				PaintLabel(pm, this.m_rcChart.left, ipixelFrom, this.m_leftPercentage);
 			}
 			// The middle label is skipped when the markers coincide or both sit at the chart
 			// edges.
-			if (this.m_upperLimitIndex != this.m_lowerLimitIndex &&
-				(this.m_upperLimitIndex > 0 || this.m_lowerLimitIndex < this.Intervals))
+			if (this.m_leftLimitIndex != this.m_rightLimitIndex &&
+				(this.m_leftLimitIndex > 0 || this.m_rightLimitIndex < this.Intervals))
 			{
 				this.PaintLabel(pm, ipixelFrom, ipixelTo, 1 - (this.m_leftPercentage + this.m_rightPercentage));
 			}
-			if (this.m_lowerLimitIndex < this.Intervals) 
+			if (this.m_rightLimitIndex < this.Intervals) 
 			{
 				PaintLabel(pm, ipixelTo, this.m_rcChart.right, this.m_rightPercentage);
 			}
@@ -304,8 +304,8 @@ namespace DravoTec.WinForms.Statistical
 
 		private LimitsStatus IsInLimits(MouseEventArgs e) 
 		{
-			int ipixelFrom = AxisX.ValueToPixel(this.MinData + this.m_upperLimitIndex * this.IntervalSize);
-			int ipixelTo = AxisX.ValueToPixel(this.MinData + this.m_lowerLimitIndex * this.IntervalSize);
+			int ipixelFrom = AxisX.ValueToPixel(this.MinData + this.m_leftLimitIndex * this.IntervalSize);
+			int ipixelTo = AxisX.ValueToPixel(this.MinData + this.m_rightLimitIndex * this.IntervalSize);
 
 			Rectangle rectangle;
 
@@ -382,66 +382,66 @@ namespace DravoTec.WinForms.Statistical
 			}
 
 			// Mouse X is snapped to the nearest interval boundary index.
-			int newIndexLower = (int)Math.Round((this.AxisX.PixelToValue(e.X) - this.MinData) / this.IntervalSize);
+			int newIndex = (int)Math.Round((this.AxisX.PixelToValue(e.X) - this.MinData) / this.IntervalSize);
 			// Index of the X axis maximum, used to mirror one marker onto the other with Shift.
-			int limitRight = (int)Math.Round((this.AxisX.Max - this.MinData) / this.IntervalSize);
+			int maxIndex = (int)Math.Round((this.AxisX.Max - this.MinData) / this.IntervalSize);
 
 			if (this.m_sLimitSelected == LimitsStatus.Left) 
 			{
 				// Dragging the left marker past the right one switches to moving the right marker
 				// and handles the move again.
-				if (newIndexLower > this.m_lowerLimitIndex)
+				if (newIndex > this.m_rightLimitIndex)
 				{
 					this.m_sLimitSelected = LimitsStatus.Right;
 					return ((IMouseX)this).MouseMove(e);
 				}
-				if (newIndexLower >= 0)
+				if (newIndex >= 0)
 				{
 					// Same index as before means no change, so no repaint.
-					if (newIndexLower == this.m_upperLimitIndex)
+					if (newIndex == this.m_leftLimitIndex)
 					{
 						return false;
 					}
 
-					this.m_upperLimitIndex = newIndexLower;
+					this.m_leftLimitIndex = newIndex;
 					this.m_leftPercentage =
-						global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + newIndexLower * this.IntervalSize));
+						global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + newIndex * this.IntervalSize));
 
 					if
 						((System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0)
 					{
 						// With Shift held, the other marker is placed symmetrically from the axis
 						// maximum.
-						this.m_lowerLimitIndex = limitRight - newIndexLower;
-						this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_lowerLimitIndex * this.IntervalSize));
+						this.m_rightLimitIndex = maxIndex - newIndex;
+						this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_rightLimitIndex * this.IntervalSize));
 					}
 				}
 			}
 			else 
 			{
-				if (newIndexLower <= this.Intervals) 
+				if (newIndex <= this.Intervals) 
 				{
 					// Dragging the right marker before the left one switches to moving the left
 					// marker.
-					if (newIndexLower < this.m_upperLimitIndex && newIndexLower <= this.m_lowerLimitIndex)
+					if (newIndex < this.m_leftLimitIndex && newIndex <= this.m_rightLimitIndex)
 					{
 						this.m_sLimitSelected = LimitsStatus.Left;
 						return ((IMouseX)this).MouseMove(e);
 					}
-					if (newIndexLower == this.m_lowerLimitIndex)
+					if (newIndex == this.m_rightLimitIndex)
 					{
 						return false;
 					}
 
-					this.m_lowerLimitIndex = newIndexLower;
-					this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + newIndexLower * this.IntervalSize));
+					this.m_rightLimitIndex = newIndex;
+					this.m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + newIndex * this.IntervalSize));
 
 					if
 						((System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0)
 					{
-						this.m_upperLimitIndex = limitRight - newIndexLower;
+						this.m_leftLimitIndex = maxIndex - newIndex;
 						this.m_leftPercentage =
-                            global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_upperLimitIndex * this.IntervalSize));
+                            global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(this.statistics.Calculators[0].CalculateZScore(this.MinData + this.m_leftLimitIndex * this.IntervalSize));
 					}
 				}
 			}
@@ -525,15 +525,15 @@ namespace DravoTec.WinForms.Statistical
 		{
 			get
 			{
-				return m_upperLimitIndex;
+				return m_leftLimitIndex;
 			}
 			set
 			{
 				// No clamping here; the value is used as given for both drawing and the left
 				// share.
-				m_upperLimitIndex = value;
+				m_leftLimitIndex = value;
 				m_leftPercentage = 
-                    global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(statistics.Calculators[0].CalculateZScore(MinData + m_upperLimitIndex * IntervalSize));			
+                    global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(statistics.Calculators[0].CalculateZScore(MinData + m_leftLimitIndex * IntervalSize));			
 				Repaint();
 			}			
 		}
@@ -547,14 +547,14 @@ namespace DravoTec.WinForms.Statistical
 		{
 			get
 			{
-				return m_lowerLimitIndex;
+				return m_rightLimitIndex;
 			}
 			set
 			{
 				// The right index is clamped to the last boundary so drawing stays inside the
 				// point array.
-				m_lowerLimitIndex = Math.Min(value, Intervals);
-				m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(statistics.Calculators[0].CalculateZScore(MinData + m_lowerLimitIndex * IntervalSize));
+				m_rightLimitIndex = Math.Min(value, Intervals);
+				m_rightPercentage = 1 - global::DravoTec.WinForms.Statistical.Distributions.CumulativeNormal(statistics.Calculators[0].CalculateZScore(MinData + m_rightLimitIndex * IntervalSize));
 				Repaint();
 			}
 		}
