@@ -1324,9 +1324,9 @@ namespace DravoTec.WinForms.Maps
             MapGallery map;
             private bool _unsavedProperties;
             /// <summary>
-            /// Same text as DefaultMapSource, so a detached map reports the designer default.
+            /// A detached map reports the designer default.
             /// </summary>
-            private string _mapSource = @"US\Continental-USA-StatesAbrev.svg";
+            private string _mapSource = DefaultMapSource;
             private int _detailLevel;
             private Color _regionAlternateTextColor;
             /// <summary>

@@ -422,7 +422,7 @@ namespace DravoTec.WinForms.Maps
 			// was loaded, and throws if it still cannot be found.
 			if(mapSource == null)
 			{
-				LoadMapSource("US\\Continental-USA-StatesAbrev.svg",true);
+				LoadMapSource(Map.DefaultMapSource,true);
 				if(mapSource == null)
 					throw new Exception("The MapSource file cannot be not found!");
 				return(true);
