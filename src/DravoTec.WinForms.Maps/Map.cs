@@ -1247,10 +1247,10 @@ namespace DravoTec.WinForms.Maps
         {
             // DetailLevel is used as the default "_Build" value; with a default of 2, a stream
             // without "_Build" is read as file version 2.
-            int var = DefaultDetailLevel;
+            int build = DefaultDetailLevel;
             int backupVersion = ar.FileVersion;
-            ar.Serialize("_Build", ref var, var);
-            ar.FileVersion = var;
+            ar.Serialize("_Build", ref build, build);
+            ar.FileVersion = build;
 
             // Without the License flag the gallery itself is persisted here. With the flag set,
             // reading only marks that the gallery must be taken from the chart's extensions on the
