@@ -163,7 +163,7 @@ namespace DravoTec.WinForms.Annotation {
 			return this.List[index];
 		}
 
-		bool IPaintX.PaintBackground(IGraphicsEx gx, Rectangle rect, bool is3D, int index, int total) {
+		bool IPaintX.PaintBackground(IGraphicsEx gx, Rectangle rect, bool hideSelection, int reportDpiX, int reportDpiY) {
 			return false;
 		}
 
@@ -171,17 +171,17 @@ namespace DravoTec.WinForms.Annotation {
 		/// PaintBefore and PaintAfter both call ArrangeObjects, passing true and false respectively
 		/// as the fourth argument.
 		/// </summary>
-		bool IPaintX.PaintBefore(IGraphicsEx gx, Rectangle rect, bool is3D, int index, int total) {
-			m_list.ArrangeObjects(gx, rect, is3D, true, index, total);
+		bool IPaintX.PaintBefore(IGraphicsEx gx, Rectangle rect, bool hideSelection, int reportDpiX, int reportDpiY) {
+			m_list.ArrangeObjects(gx, rect, hideSelection, true, reportDpiX, reportDpiY);
 			return false;
 		}
 
-		bool IPaintX.PaintAfter(IGraphicsEx gx, Rectangle rect, bool is3D, int index, int total) {
-			m_list.ArrangeObjects(gx, rect, is3D, false, index, total);
+		bool IPaintX.PaintAfter(IGraphicsEx gx, Rectangle rect, bool hideSelection, int reportDpiX, int reportDpiY) {
+			m_list.ArrangeObjects(gx, rect, hideSelection, false, reportDpiX, reportDpiY);
 			return false;
 		}
 
-		bool IPaintX.PaintRecalc(IGraphicsEx gx, Rectangle rect, bool is3D) {
+		bool IPaintX.PaintRecalc(IGraphicsEx gx, Rectangle rect, bool hideSelection) {
 			return false;
 		}
 		
