@@ -306,16 +306,16 @@ namespace DravoTec.WinForms.Annotation
 			{}
 		}
 		
-		internal override void RotateRect(bool reverse, Point p)
+		internal override void RotateRect(bool clockwise, Point center)
 		{
 			int num = RotationQuarters;
-			if(reverse)
+			if(clockwise)
 				num += 3;
 			else
 				num += 1;
 			// Adding 3 is one step back in modulo 4, so the value stays within 0-3.
 			RotationQuarters = num % 4;
-			base.RotateRect(reverse, p);
+			base.RotateRect(clockwise, center);
 		}
 		
 		internal override bool ApplyScale(Point numerator, Point denominator)
