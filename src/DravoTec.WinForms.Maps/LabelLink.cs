@@ -207,8 +207,8 @@ namespace DravoTec.WinForms.Maps
         displayText = value;
         if(owner != null)
         {
-          // Setting any display text, even null, makes the owner visible again.
-          owner.IsVisible = true;
+          // Setting any display text, even null, marks the owner as having display text.
+          owner.HasDisplayText = true;
         }
       }
     }
@@ -261,7 +261,7 @@ namespace DravoTec.WinForms.Maps
 
       /// <summary>
       /// The operands are swapped, so sorting is descending. The key is svgText when the first link
-      /// has no owner or its owner is enabled, otherwise dataText. The first link's culture is
+      /// has no owner or its owner sorts by SvgText, otherwise dataText. The first link's culture is
       /// used, and arguments that are not LabelLinks cause a null dereference.
       /// </summary>
       int IComparer.Compare(object x, object y)
@@ -269,7 +269,7 @@ namespace DravoTec.WinForms.Maps
         LabelLink labelLink1 = x as LabelLink;
         LabelLink labelLink2 = y as LabelLink;
 
-        if(labelLink1.owner == null || labelLink1.owner.IsEnabled)
+        if(labelLink1.owner == null || labelLink1.owner.SortBySvgText)
         {
           return string.Compare(labelLink2.svgText, labelLink1.svgText, false, labelLink1.culture);
         }
@@ -302,7 +302,7 @@ namespace DravoTec.WinForms.Maps
 
     void IMapStateHandler.Handle(IMapState state)
     {
-      // The owner is notified by later text setters through Reset and IsVisible.
+      // The owner is notified by later text setters through Reset and HasDisplayText.
       owner = state;
     }
 

@@ -210,7 +210,7 @@ namespace DravoTec.WinForms.Maps {
         /// <summary>
         /// Changing the sort mode invalidates the current order, so the next lookup sorts again.
         /// </summary>
-        bool IMapState.IsEnabled {
+        bool IMapState.SortBySvgText {
             get { return svgTextSort; }
             set {
                 svgTextSort = value;
@@ -218,7 +218,7 @@ namespace DravoTec.WinForms.Maps {
             }
         }
 
-        bool IMapState.IsVisible {
+        bool IMapState.HasDisplayText {
             get { return diffDisplayText; }
             set { diffDisplayText = value; }
         }

@@ -261,7 +261,7 @@ namespace DravoTec.WinForms.Maps
 			if (mapData.DualData)
 				labelsCache[n] = Labels[n];
 
-			if (((IMapState)labelLinks).IsVisible)
+			if (((IMapState)labelLinks).HasDisplayText)
 				Labels[n] = labelLinks.LookupDisplayText(Labels[n]);
 		}
 

@@ -419,7 +419,7 @@ namespace DravoTec.WinForms.Maps
 				// Every element is replaced by a clone with its link applied, and the list is
 				// swapped in one step through SetElements.
 				ArrayList pastedList = new ArrayList();
-				((IMapState)labelLinks).IsEnabled = true;
+				((IMapState)labelLinks).SortBySvgText = true;
 				foreach (MapElement element in elements)
 				{
 					// A negative index means the element has no link and keeps its own data text.
@@ -436,7 +436,7 @@ namespace DravoTec.WinForms.Maps
 						ll = labelLinks[index];
 						mapel.SetDataText(ll.DataText);
 					}
-					if (((IMapState)labelLinks).IsVisible && ll != null && mapel.Text != null)
+					if (((IMapState)labelLinks).HasDisplayText && ll != null && mapel.Text != null)
 					{
 						if (mapel.Text.GetType() == typeof(AnnotationText))
 						{
@@ -459,7 +459,7 @@ namespace DravoTec.WinForms.Maps
 					}
 					pastedList.Add(mapel);
 				}
-				((IMapState)labelLinks).IsEnabled = false;
+				((IMapState)labelLinks).SortBySvgText = false;
 				SetElements(pastedList);
 				labelLinks.IsDirty = false;
 			}

@@ -78,24 +78,25 @@ namespace DravoTec.WinForms.Maps
 	}
 
 	/// <summary>
-	/// State contract for a map element; implementers keep enabled and visible flags that handlers
-	/// may read or change.
+	/// State a label link reads and changes on the collection that owns it: the sort key of the
+	/// links and whether any link has display text.
 	/// </summary>
 	internal interface IMapState
 	{
 		/// <summary>
-		/// Returns the state to its initial values; the shown contract does not say which values
-		/// IsEnabled and IsVisible take afterwards.
+		/// Marks the owner dirty, so the links are applied to the map again.
 		/// </summary>
 		void Reset();
 
 		/// <summary>
-		/// Enabled and visible are separate flags, so an element can be visible while disabled, or
-		/// the reverse.
+		/// Whether the links sort and compare by SvgText; otherwise by DataText.
 		/// </summary>
-		bool IsEnabled { get; set; }
+		bool SortBySvgText { get; set; }
 
-		bool IsVisible { get; set; }
+		/// <summary>
+		/// Whether any link has display text, which then replaces the labels.
+		/// </summary>
+		bool HasDisplayText { get; set; }
 	}
 
 	/// <summary>
