@@ -195,31 +195,31 @@ namespace DravoTec.WinForms.Annotation {
 				if (e.Button != MouseButtons.Left) {
 					return false;
 				}
-				AnnotationObject annotToSelect_ = this.HitTest(e.X, e.Y);
-				return this.handleNavigation(annotToSelect_, false);
+				AnnotationObject annotToSelect = this.HitTest(e.X, e.Y);
+				return this.handleNavigation(annotToSelect, false);
 			}
 
 			// Subscribers to MouseDown are raised before any hit handling, so they see the press
 			// even when it is not handled here.
 			this.OnMouseDown(e);
-			Keys keys_ = Control.ModifierKeys;
-			bool bMouseHandled_ = false;
+			Keys keys = Control.ModifierKeys;
+			bool bMouseHandled = false;
 
 			if (e.Clicks <= 1) {
 				if (e.Button == MouseButtons.Left) {
-					bMouseHandled_ = this.HandleCreateOrSelect(e.X, e.Y, keys_);
+					bMouseHandled = this.HandleCreateOrSelect(e.X, e.Y, keys);
 				} else if (e.Button == MouseButtons.Right) {
-					bMouseHandled_ = this.SelectCurrentObject(e.X, e.Y, keys_);
+					bMouseHandled = this.SelectCurrentObject(e.X, e.Y, keys);
 				}
 			} else {
 				if (e.Button == MouseButtons.Left) {
-					bMouseHandled_ = this.HandleCaptureOrHit(e.X, e.Y, keys_);
+					bMouseHandled = this.HandleCaptureOrHit(e.X, e.Y, keys);
 				} else if (e.Button == MouseButtons.Right) {
-					bMouseHandled_ = this.HasSelection(e.X, e.Y, keys_);
+					bMouseHandled = this.HasSelection(e.X, e.Y, keys);
 				}
 			}
 
-			return bMouseHandled_;
+			return bMouseHandled;
 		}
 		
 		bool IMouseX.MouseUp(MouseEventArgs e) {
@@ -227,17 +227,17 @@ namespace DravoTec.WinForms.Annotation {
 				return false;
 			}
 
-			Keys keys_ = Control.ModifierKeys;
-			bool bMouseHandled_ = false;
+			Keys keys = Control.ModifierKeys;
+			bool bMouseHandled = false;
 			this.OnMouseUp(e);
 
 			if (e.Button == MouseButtons.Left) {
-				bMouseHandled_ = this.CompleteObjectCreation(e.X, e.Y, keys_);
+				bMouseHandled = this.CompleteObjectCreation(e.X, e.Y, keys);
 			} else if (e.Button == MouseButtons.Right) {
-				bMouseHandled_ = this.HandleModifyClick(e.X, e.Y, keys_);
+				bMouseHandled = this.HandleModifyClick(e.X, e.Y, keys);
 			}
 
-			return bMouseHandled_;
+			return bMouseHandled;
 		}
 		
 		/// <summary>
@@ -245,16 +245,16 @@ namespace DravoTec.WinForms.Annotation {
 		/// changed; a fixed shape falls back to link navigation and the hand cursor.
 		/// </summary>
 		bool IMouseX.MouseMove(MouseEventArgs e) {
-			AnnotationObject currentObject_ = HitTest(e.X, e.Y);
+			AnnotationObject currentObject = HitTest(e.X, e.Y);
 
-			if (this.m_list.IsSelectionActive && (currentObject_ == null || currentObject_.AllowModify || currentObject_.AllowMove)) {
+			if (this.m_list.IsSelectionActive && (currentObject == null || currentObject.AllowModify || currentObject.AllowMove)) {
 				OnMouseMove(e);
-				Keys keys_ = Control.ModifierKeys;
-				Point ptCurrent_ = new Point(e.X, e.Y);
-				return m_list.HandleMouseMove(ptCurrent_, (keys_ & Keys.Shift) == Keys.Shift);
+				Keys keys = Control.ModifierKeys;
+				Point ptCurrent = new Point(e.X, e.Y);
+				return m_list.HandleMouseMove(ptCurrent, (keys & Keys.Shift) == Keys.Shift);
 			}
 
-			if (!handleNavigation(currentObject_, true)) {
+			if (!handleNavigation(currentObject, true)) {
 				return false;
 			}
 			this.setCursor();
@@ -413,11 +413,11 @@ namespace DravoTec.WinForms.Annotation {
 
 			Keys keyData = e.KeyData;
 			Keys keyCode = e.KeyCode;
-			bool modified_ = false;
+			bool modified = false;
 			Point ptCurrent = Point.Empty;
 
 			if ((keyData & Keys.Control) != 0) {
-				modified_ = true;
+				modified = true;
 			}
 
 			// C, V and X act only with Ctrl held, and all three return false. Cut sends
@@ -451,19 +451,19 @@ namespace DravoTec.WinForms.Annotation {
 				return true;
 
 			case Keys.C:
-				if (modified_) {
+				if (modified) {
 					m_list.CopySelectionToClipboard();
 				}
 				return false;
 
 			case Keys.V:
-				if (modified_) {
+				if (modified) {
 					m_list.PasteFromClipboard();
 				}
 				return false;
 
 			case Keys.X:
-				if (modified_) {
+				if (modified) {
 					m_list.CopySelectionToClipboard();
 					m_list.RemoveSelectedObjects();
 					OnSelectionDeleted(EventArgs.Empty);
@@ -609,8 +609,8 @@ namespace DravoTec.WinForms.Annotation {
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public AnnotationObject HitTest(int x, int y) {
-			HitFlag flags_ = HitFlag.NoHit;
-			return this.List.HitTestObject(new Point(x, y), ref flags_);
+			HitFlag flags = HitFlag.NoHit;
+			return this.List.HitTestObject(new Point(x, y), ref flags);
 		}
 
 		public event MouseEventHandler MouseDown {
