@@ -602,8 +602,8 @@ namespace DravoTec.WinForms.Annotation {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public bool IsDirty {
 			// Reads and writes the list's dirty flag directly; no event is raised on change.
-			get { return ((AnnotationListBase) this.m_list).isDirty; }
-			set { ((AnnotationListBase) this.m_list).isDirty = value; }
+			get { return this.m_list.isDirty; }
+			set { this.m_list.isDirty = value; }
 		}
 		
 		[Browsable(false)]
