@@ -308,13 +308,13 @@ namespace DravoTec.WinForms.Annotation
 		
 		internal override void RotateRect(bool clockwise, Point center)
 		{
-			int num = RotationQuarters;
+			int quarters = RotationQuarters;
 			if(clockwise)
-				num += 3;
+				quarters += 3;
 			else
-				num += 1;
+				quarters += 1;
 			// Adding 3 is one step back in modulo 4, so the value stays within 0-3.
-			RotationQuarters = num % 4;
+			RotationQuarters = quarters % 4;
 			base.RotateRect(clockwise, center);
 		}
 		

@@ -16,12 +16,12 @@ namespace DravoTec.WinForms.DataProviders
 		{
 			// The instance is the row index supplied by ListProvider; shorter columns yield null
 			// past their end, e.g. index 4 of a 3-item column.
-			int num = (int)instance;
-			if (num >= this.values.Count)
+			int row = (int)instance;
+			if (row >= this.values.Count)
 			{
 				return null;
 			}
-			return this.values[num];
+			return this.values[row];
 		}
 	}
 }

@@ -41,11 +41,11 @@ namespace DravoTec.WinForms.DataProviders
 
 		PropertyDescriptorCollection IDataProvider.GetItemProperties()
 		{
-			PropertyDescriptor[] array;
+			PropertyDescriptor[] descriptors;
 			if (this.IsListOfLists)
 			{
-				array = new PropertyDescriptor[list.Count];
-				int num = 0;
+				descriptors = new PropertyDescriptor[list.Count];
+				int fieldCount = 0;
 				int count = 0;
 				Type columnType = null;
 				foreach (object item in this.list)
@@ -71,7 +71,7 @@ namespace DravoTec.WinForms.DataProviders
 					// Fields are named by their one-based order among inner lists, so the first
 					// list becomes Field1; non-list items are skipped and leave trailing null
 					// slots in the array.
-					array[num++] = new ListItemDescriptor(string.Format(this.Culture, "Field{0}", num), columnType, column);
+					descriptors[fieldCount++] = new ListItemDescriptor(string.Format(this.Culture, "Field{0}", fieldCount), columnType, column);
 					count = Math.Max(count, column.Count);
 				}
 				// Once bound, Current returns the row index, and each ListItemDescriptor reads
@@ -87,20 +87,20 @@ namespace DravoTec.WinForms.DataProviders
 				if (System.Type.GetTypeCode(type) == TypeCode.Object)
 				{
 					PropertyInfo[] properties = type.GetProperties();
-					array = new PropertyDescriptor[properties.Length];
+					descriptors = new PropertyDescriptor[properties.Length];
 					for (int i = 0; i < properties.Length; i++)
 					{
-						array[i] = new PropertyInfoDescriptor(this, properties[i]);
+						descriptors[i] = new PropertyInfoDescriptor(this, properties[i]);
 					}
 				}
 				else
 				{
-					array = new PropertyDescriptor[1];
-					array[0] = new TypedDescriptor("Field0", type);
+					descriptors = new PropertyDescriptor[1];
+					descriptors[0] = new TypedDescriptor("Field0", type);
 				}
 				this.count = this.list.Count;
 			}
-			return new PropertyDescriptorCollection(array);
+			return new PropertyDescriptorCollection(descriptors);
 		}
 
 		private bool IsListOfLists

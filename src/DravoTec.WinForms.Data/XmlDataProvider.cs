@@ -204,8 +204,8 @@ namespace DravoTec.WinForms.DataProviders
 		{
 			XPathNodeIterator xPathNodeIterator;
 			XmlElement xmlElement;
-			int num = 0;
-			PropertyDescriptor[] array = null;
+			int count = 0;
+			PropertyDescriptor[] descriptors = null;
 			// With no explicit format, the culture's short date pattern is used; this is
 			// recomputed on each call.
 			if (!dateFormatSetByUser)
@@ -215,10 +215,10 @@ namespace DravoTec.WinForms.DataProviders
 			// Columns set in code override any COLUMNS element in the XML.
 			if (this.columns != null && this.columns.Count > 0)
 			{
-				array = new PropertyDescriptor[this.columns.Count];
+				descriptors = new PropertyDescriptor[this.columns.Count];
 				foreach (XmlColumn xmlColumn in this.columns)
 				{
-					array[num++] = new XmlValueDescriptor(xmlColumn.Name, xmlColumn.Type, xmlColumn.Description);
+					descriptors[count++] = new XmlValueDescriptor(xmlColumn.Name, xmlColumn.Type, xmlColumn.Description);
 				}
 			}
 			else
@@ -239,17 +239,17 @@ namespace DravoTec.WinForms.DataProviders
 				}
 				if (xPathNodeIterator != null)
 				{
-					array = new PropertyDescriptor[xPathNodeIterator.Count];
+					descriptors = new PropertyDescriptor[xPathNodeIterator.Count];
 					foreach (XPathNavigator xPathNavigator in xPathNodeIterator)
 					{
-						string attribute = xPathNavigator.GetAttribute("NAME", string.Empty);
+						string name = xPathNavigator.GetAttribute("NAME", string.Empty);
 						string typeName = xPathNavigator.GetAttribute("TYPE", string.Empty);
 						string description = xPathNavigator.GetAttribute("DESCRIPTION", string.Empty);
-						if (!string.IsNullOrEmpty(attribute))
+						if (!string.IsNullOrEmpty(name))
 						{
 							if (!string.IsNullOrEmpty(typeName))
 							{
-								array[num++] = new XmlValueDescriptor(attribute, GetType(typeName), description);
+								descriptors[count++] = new XmlValueDescriptor(name, GetType(typeName), description);
 								continue;
 							}
 						}
@@ -261,11 +261,11 @@ namespace DravoTec.WinForms.DataProviders
 			}
 			// Reached when no schema exists or COLUMNS has no children, so an XML source must
 			// declare at least one column.
-			if (array == null || array.Length == 0)
+			if (descriptors == null || descriptors.Length == 0)
 			{
 				throw new Exception(ResourceStrings.GetString("InvalidXmlFile"));
 			}
-			return new PropertyDescriptorCollection(array);
+			return new PropertyDescriptorCollection(descriptors);
 		}
 
 		int IDataProvider.Position

@@ -235,9 +235,9 @@ namespace DravoTec.WinForms.Statistical{
             // + 5]. The last interval ends exactly at max, so rounding cannot drop the maximum.
             this.intervalSize = (this.maxData - this.minData) / this.intervals;
             // One output series per calculator. The output holds exactly one point per interval.
-            int num = this.statistics.Calculators.Count;
+            int seriesCount = this.statistics.Calculators.Count;
             iDataEx.Clear();
-            iDataEx.Series = num;
+            iDataEx.Series = seriesCount;
             iDataEx.Points = this.intervals;
 
             if (axisY.AutoScale)
@@ -257,7 +257,7 @@ namespace DravoTec.WinForms.Statistical{
             // Hook for subclasses, called after the X axis limits are set and before counting.
             UpdateLimits();
             
-            for (int i = 0; i < num; i++) 
+            for (int i = 0; i < seriesCount; i++) 
             {
                 Calculator calculator = this.statistics.Calculators[i];
                 int n = calculator.N;
