@@ -31,9 +31,9 @@ namespace DravoTec.WinForms.Maps
 			return new Point(x, y);
 		}
 
-		private Rectangle GetElementBounds(MapElement element, bool flag)
+		private Rectangle GetElementBounds(MapElement element, bool withText)
 		{
-			return MapToChartRectangle(element.GetRectangle(flag));
+			return MapToChartRectangle(element.GetRectangle(withText));
 		}
 
 		private Rectangle MapToChartRectangle(Rectangle rect)
