@@ -56,13 +56,13 @@ public sealed class AnnotationGroup : AnnotationObject
     /// </summary>
     internal override bool ApplyScale(Point numerator, Point denominator)
     {
-        bool flag = base.ApplyScale(numerator, denominator);
+        bool changed = base.ApplyScale(numerator, denominator);
         foreach (AnnotationObject item in Members)
         {
-            flag |= item.ApplyScale(numerator, denominator);
+            changed |= item.ApplyScale(numerator, denominator);
         }
 
-        return flag;
+        return changed;
     }
 
     internal override void RestoreBounds()
@@ -234,14 +234,14 @@ public sealed class AnnotationGroup : AnnotationObject
     internal override void Paint(IGraphicsEx gx)
     {
         object currentObject = null;
-        bool flag = false;
+        bool swapped = false;
         // The current object is swapped only when a link or event handler needs to know which
         // object is being drawn, and it is put back afterwards.
         if (LinkInfo != null || Owner.HasEvent)
         {
             currentObject = gx.CurrentObject;
             gx.CurrentObject = this;
-            flag = true;
+            swapped = true;
         }
 
         if (IsVisible)
@@ -249,7 +249,7 @@ public sealed class AnnotationGroup : AnnotationObject
             Members.RenderObjects(gx);
         }
 
-        if (flag)
+        if (swapped)
         {
             gx.CurrentObject = currentObject;
         }

@@ -357,7 +357,7 @@ namespace DravoTec.WinForms.Annotation
 		// updates the attachment mode and values
 		internal void SetAttach(AttachMode mode, double[] values)
 		{
-			bool flag = false;
+			bool reAttach = false;
 			// Detaching drops the values. A mode given without values gets zeroed arrays (2 for
 			// Point, 4 for Elastic) that must be filled in from the current rectangle, which is
 			// why only that case re-resolves.
@@ -373,11 +373,11 @@ namespace DravoTec.WinForms.Annotation
 				{
 					values = new double[4];
 				}
-				flag = true;
+				reAttach = true;
 			}
 			AttachValues = values;
 			AttachState = mode;
-			CommitBounds(flag);
+			CommitBounds(reAttach);
 		}
 		#endregion
 
@@ -532,17 +532,17 @@ namespace DravoTec.WinForms.Annotation
 		// paints the object in its current state
 		internal virtual void Paint(IGraphicsEx gx)
 		{
-			object obj = null;
-			bool flag = false;
+			object previousObject = null;
+			bool swapped = false;
 			if(!this.IsVisible) return;
 			// The current UI object is switched only when clicks, links or an external object need
 			// routing, and it is restored after painting.
 			if(LinkInfo != null || externalUIObject != null || Owner.HasEvent)
 			{
 				indexText = Owner.GetCurrentObjectIndexText();
-				obj = gx.CurrentObject;
+				previousObject = gx.CurrentObject;
 				gx.CurrentObject = (externalUIObject != null)? externalUIObject: this;
-				flag = true;
+				swapped = true;
 			}
 			FillBrush = CreateFillBrush();
 			OutlinePen = CreateBorderPen();
@@ -553,7 +553,7 @@ namespace DravoTec.WinForms.Annotation
 			// outline feedback is drawn on top.
 			if(!ObjectRect.Equals(StoredBounds))
 				DrawDragFeedback(gx);
-			if(flag) gx.CurrentObject = obj;
+			if(swapped) gx.CurrentObject = previousObject;
 		}
 		// draws the outline of the object while it is being dragged
 		internal virtual void DrawDragFeedback(IGraphicsEx gx)
@@ -738,23 +738,23 @@ namespace DravoTec.WinForms.Annotation
 		{
 			// This snapshot is what RestoreBounds puts back.
 			SavedBounds = ObjectRect;
-			bool flag = numerator.X != denominator.X || numerator.Y != denominator.Y;
+			bool changed = numerator.X != denominator.X || numerator.Y != denominator.Y;
 			// While a drag is pending (ObjectRect differs from StoredBounds), rescaling is skipped
 			// so the drag in progress is not overwritten; only the change flag is returned.
-			if(!ObjectRect.Equals(StoredBounds)) return flag;
+			if(!ObjectRect.Equals(StoredBounds)) return changed;
 			if(AttachState == AttachMode.None)
 			{
-				if(flag)
+				if(changed)
 				{
 					GeometryUtil.ScaleRect(ref ObjectRect, numerator, denominator);
 					CommitBounds(false);
 				}
-				return flag;
+				return changed;
 			}
 			// Elastic shapes take both corners from the container, so they skip the centre rescale
 			// below.
 			ObjectRect = ComputeAttachedRect(ObjectRect);
-			if(flag && AttachState != AttachMode.Elastic)
+			if(changed && AttachState != AttachMode.Elastic)
 			{
 				// Point-attached shapes keep their centre and rescale both sides by the X ratio
 				// only. For example, a 40x20 rectangle with a delta of 3/2 becomes 60x30. denominator.X
@@ -764,7 +764,7 @@ namespace DravoTec.WinForms.Annotation
 				ObjectRect.X = tx - w/2; ObjectRect.Width = w; ObjectRect.Y = ty - h/2; ObjectRect.Height = h;
 			}
 			CommitBounds(false);
-			return flag;
+			return changed;
 		}
 
 		/// <summary> Reverts to the shape the object had before the last ApplyScale. </summary>
