@@ -35,7 +35,7 @@ namespace DravoTec.Examples.DesignerHost
 			toolbox.Items.Add("Chart");
 			// A chart with the map extension, made by the map's toolbox item.
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Maps.Map));
-			// The gauges of the gauge library, designed by the gauge designer (002).
+			// The gauges of the gauge library, designed by the gauge designer (DravoTec.Designer.Gauge).
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.RadialGauge));
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.HorizontalGauge));
 			toolbox.Items.Add(typeof(DravoTec.WinForms.Gauge.VerticalGauge));

@@ -1,4 +1,5 @@
-// Stands in for the gadget web server of the mobile client (017), which is not in the repository.
+// Stands in for the gadget web server of the mobile client (ValnoVo.MobileClient), which is not in
+// the repository.
 // It serves the gadget files (.pgf) of one folder over HTTP and answers the client's three requests:
 // "<folder>/__browse.pgf?global=yes" lists the folder, "<file>.pgf?global=yes" gives the gadget's
 // definition (one page per chart of the file, with the chart's refresh interval), and "<file>.pgf?page=n&W=&H=..." renders that page

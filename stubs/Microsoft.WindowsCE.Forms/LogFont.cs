@@ -1,5 +1,5 @@
 // Stands in for Microsoft.WindowsCE.Forms.LogFont, LogFontQuality and LogFontWeight of the
-// .NET Compact Framework (Windows Mobile), with the members the mobile client (017) calls.
+// .NET Compact Framework (Windows Mobile), with the members the mobile client (ValnoVo.MobileClient) calls.
 namespace Microsoft.WindowsCE.Forms
 {
     /// <summary>

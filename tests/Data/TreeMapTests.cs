@@ -16,7 +16,7 @@ namespace DravoTec.WinForms.Data.Tests
 		};
 
 		/// <summary>A chart holding one series of the given values, each point in its own colour,
-		/// with the TreeMap added to the extensions and made the gallery (as 018 does).</summary>
+		/// with the TreeMap added to the extensions and made the gallery (as Out-Chart does).</summary>
 		private static TreeMap Setup(Chart chart, TreeMapLayout layout, params double[] values)
 		{
 			chart.Data.Series = 1;

@@ -9,8 +9,8 @@ using Xunit;
 namespace DravoTec.WinForms.Tests.Interaction
 {
 	/// <summary>
-	/// Annotations (part 006) on a chart in a form: each object drawn where it is placed, and
-	/// selected, moved, resized and grouped with the mouse as the user edits them.
+	/// Annotations (DravoTec.WinForms.Annotation) on a chart in a form: each object drawn where it
+	/// is placed, and selected, moved, resized and grouped with the mouse as the user edits them.
 	/// </summary>
 	public class AnnotationTests
 	{

@@ -12,10 +12,10 @@ namespace ValnoVo.SidebarTests
 {
 	/// <summary>
 	/// Plays the Windows Sidebar for the tests, as examples/SidebarHost does: a window on a UI thread
-	/// of its own, in which ActiveGadget (023) is created as the HTML gadget creates it. ValnoVo's
-	/// licence check stays in force; Enter, here among the tests alone, puts ValnoVo's check and the
-	/// sidebar presenter's cached result (its static constructor's) into the licensed state by
-	/// reflection; Leave runs the code's own check again. No key is made.
+	/// of its own, in which ActiveGadget (ValnoVo.SidebarGadget) is created as the HTML gadget
+	/// creates it. ValnoVo's licence check stays in force; Enter, here among the tests alone, puts
+	/// ValnoVo's check and the sidebar presenter's cached result (its static constructor's) into the
+	/// licensed state by reflection; Leave runs the code's own check again. No key is made.
 	/// </summary>
 	internal static class SidebarHost
 	{

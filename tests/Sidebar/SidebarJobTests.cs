@@ -13,9 +13,10 @@ using Xunit;
 namespace ValnoVo.SidebarTests
 {
 	/// <summary>
-	/// The sidebar gadget's jobs, through the code the sidebar reaches: ActiveGadget (023) loads
-	/// the presenter from ValnoVo.SidebarPresenter.dll, the tests call it as the HTML gadget does,
-	/// and Out-Chart (through the PowerShell stand-in) sends to its IPC service.
+	/// The sidebar gadget's jobs, through the code the sidebar reaches: ActiveGadget
+	/// (ValnoVo.SidebarGadget) loads the presenter from ValnoVo.SidebarPresenter.dll, the tests call
+	/// it as the HTML gadget does, and Out-Chart (through the PowerShell stand-in) sends to its IPC
+	/// service.
 	/// </summary>
 	[Collection("Sidebar")]
 	public class SidebarJobTests

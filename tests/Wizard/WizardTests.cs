@@ -13,10 +13,10 @@ using Xunit;
 namespace DravoTec.Wizard.Tests
 {
 	/// <summary>
-	/// The chart wizard (DravoTec.Wizard, part 009) opened from the designer's smart-tag items on the
+	/// The chart wizard (DravoTec.Wizard) opened from the designer's smart-tag items on the
 	/// host example's design surface, as the designer's WizardHost opens it, and its preset
-	/// assemblies (parts 010 and 011). The wizard's configuration and presets are read from
-	/// bin/Wizard (the product folder is bin).
+	/// assemblies (DravoTec.Wizard.GalleryPresets and DravoTec.Wizard.MapPresets). The wizard's
+	/// configuration and presets are read from bin/Wizard (the product folder is bin).
 	/// </summary>
 	public class WizardTests
 	{
