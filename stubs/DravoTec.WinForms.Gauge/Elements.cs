@@ -62,8 +62,7 @@ namespace DravoTec.WinForms.Gauge
 				if (gauge != null)
 				{
 					// an inner gauge belongs to the control that shows it
-					BaseGauge host = gauge.HostGauge;
-					return host ?? gauge;
+					return gauge.HostGauge ?? gauge;
 				}
 				GaugeElement element = node as GaugeElement;
 				if (element != null)

@@ -193,8 +193,7 @@ namespace System.Management.Automation
     public static PSObject AsPSObject(object obj)
     {
       if (obj == null) throw new ArgumentNullException("obj");
-      PSObject psObject = obj as PSObject;
-      return psObject ?? new PSObject(obj);
+      return obj as PSObject ?? new PSObject(obj);
     }
 
     public object BaseObject { get { return baseObject; } }

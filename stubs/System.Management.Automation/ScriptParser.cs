@@ -56,8 +56,7 @@ namespace System.Management.Automation
 
     internal static Block Parse(string text)
     {
-      Parser parser = new Parser(text);
-      Block block = parser.ParseBlock('\0');
+      Block block = new Parser(text).ParseBlock('\0');
       block.Text = text;
       return block;
     }
