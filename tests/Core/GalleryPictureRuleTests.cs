@@ -8,7 +8,7 @@ namespace DravoTec.WinForms.Tests.Core
 	/// <summary>
 	/// Faults seen in the pictures of the galleries, each checked in the exported picture.
 	/// </summary>
-	public class DrawMendTests
+	public class GalleryPictureRuleTests
 	{
 		[Fact]
 		public void DefaultBorderAndBackgroundRunOneGradientUnderThePlot()

@@ -13,7 +13,7 @@ namespace DravoTec.WinForms.Tests.Core
 	/// What the jobs rest on: a chart saved and read back (binary and XML) holds the same, and an
 	/// extension that paints with the chart takes part in its painting.
 	/// </summary>
-	public class CoreMendTests
+	public class ChartRuleTests
 	{
 		private static readonly Color Red = Color.FromArgb(220, 20, 20);
 
