@@ -16,7 +16,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     {
         // The cast unboxes the returned value. A null result or a value of another type throws
         // here, not at the caller.
-        get => (global::System.Drawing.Color)@b("BackColor").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => (global::System.Drawing.Color)@GetProperty("BackColor").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     /// <summary>
@@ -24,10 +24,10 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IStyleEditorService.CurrentRow
     {
-        get => (int)@b("CurrentRow").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => (int)@GetProperty("CurrentRow").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
         // The int is boxed before the reflective set. If the target property has no setter, the
         // failure surfaces here at run time.
-        set => @b("CurrentRow").@SetValue(@r() /*instance*/, (object)@value, new global::System.Object[0]/*arguments*/);
+        set => @GetProperty("CurrentRow").@SetValue(@InnerObject /*instance*/, (object)@value, new global::System.Object[0]/*arguments*/);
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IStyleEditorService.RowCount
     {
-        get => (int)@b("RowCount").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => (int)@GetProperty("RowCount").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     /// <summary>
@@ -45,8 +45,8 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     {
         // The value passes through uncast, so any object the component returns reaches the caller
         // unchanged.
-        get => @b("SelectedStyle").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
-        set => @b("SelectedStyle").@SetValue(@r() /*instance*/, @value, new global::System.Object[0]/*arguments*/);
+        get => @GetProperty("SelectedStyle").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
+        set => @GetProperty("SelectedStyle").@SetValue(@InnerObject /*instance*/, @value, new global::System.Object[0]/*arguments*/);
     }
 
     /// <summary>
@@ -54,21 +54,21 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     /// </summary>
     global::System.Drawing.Size DravoTec.Designer.Gauge.Services.IStyleEditorService.SubPanelSize
     {
-        get => (global::System.Drawing.Size)@b("SubPanelSize").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => (global::System.Drawing.Size)@GetProperty("SubPanelSize").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     string DravoTec.Designer.Gauge.Services.IStyleEditorService.StylePerformanceContext
     {
         // Unlike the value-type getters, a null result from this cast is returned as null rather
         // than throwing.
-        get => (global::System.String)@b("StylePerformanceContext").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => (global::System.String)@GetProperty("StylePerformanceContext").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     void DravoTec.Designer.Gauge.Services.IStyleEditorService.AddStyle(object value)
     {
         // GetMethod with a name alone throws AmbiguousMatchException if the target has overloads
         // of this name. It returns null only when no public method of that name exists.
-        var method = @q().@GetMethod("AddStyle");
+        var method = @InnerType.@GetMethod("AddStyle");
         if (method == null)
         {
             // A missing target method fails with a plain Exception whose message is "Binding".
@@ -78,18 +78,18 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
 
         // Exceptions raised inside the target method arrive wrapped in TargetInvocationException,
         // not as their original type.
-        method.@Invoke(@r() /*instance*/, new[]{ (object)@value });
+        method.@Invoke(@InnerObject /*instance*/, new[]{ (object)@value });
     }
 
     void DravoTec.Designer.Gauge.Services.IStyleEditorService.LoadStyles()
     {
-        var method = @q().@GetMethod("LoadStyles");
+        var method = @InnerType.@GetMethod("LoadStyles");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
         }
 
-        method.@Invoke(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        method.@Invoke(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     /// </summary>
     System.Drawing.Color DravoTec.Designer.Gauge.Services.IStyleEditorService.FontColor(bool selected)
     {
-        var method = @q().@GetMethod("FontColor");
+        var method = @InnerType.@GetMethod("FontColor");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -107,7 +107,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
         object result;
         // The bool is boxed into the argument array. The result must unbox to Color, or the cast
         // below throws.
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)selected });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)selected });
         return (global::System.Drawing.Color)result;
     }
 
@@ -116,7 +116,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     /// </summary>
     bool DravoTec.Designer.Gauge.Services.IStyleEditorService.ContainsStyle(object style)
     {
-        var method = @q().@GetMethod("ContainsStyle");
+        var method = @InnerType.@GetMethod("ContainsStyle");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -124,7 +124,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)style });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)style });
         return (global::System.Boolean)result;
     }
 
@@ -132,7 +132,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     {
         // The lookup comes first, so a missing method throws before the out parameters are
         // assigned.
-        var method = @q().@GetMethod("GetIndexes");
+        var method = @InnerType.@GetMethod("GetIndexes");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -146,7 +146,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
         arguments = new object[] { (object)style, styleIndex, rowIndex };
         // For by-ref parameters, Invoke writes the values back into the array slots. The results
         // must be read from the array, not from the locals.
-        method.@Invoke(@r() /*instance*/, arguments);
+        method.@Invoke(@InnerObject /*instance*/, arguments);
         // Reading from the array before Invoke would return the -1 seeds.
         styleIndex = (int)arguments[1];
         rowIndex = (int)arguments[2];
@@ -157,7 +157,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     /// </summary>
     void DravoTec.Designer.Gauge.Services.IStyleEditorService.OnPaint(System.Drawing.Graphics graphics)
     {
-        var method = @q().@GetMethod("OnPaint");
+        var method = @InnerType.@GetMethod("OnPaint");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -165,19 +165,19 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
 
         // The Graphics object is passed through as given. This proxy neither disposes nor copies
         // it.
-        method.@Invoke(@r() /*instance*/, new[]{ (object)@graphics });
+        method.@Invoke(@InnerObject /*instance*/, new[]{ (object)@graphics });
     }
 
     void DravoTec.Designer.Gauge.Services.IStyleEditorService.OnMouseMove(System.Drawing.Point p)
     {
-        var method = @q().@GetMethod("OnMouseMove");
+        var method = @InnerType.@GetMethod("OnMouseMove");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
         }
 
         // The Point struct is boxed, so the target receives a copy of the caller's value.
-        method.@Invoke(@r() /*instance*/, new[]{ (object)@p });
+        method.@Invoke(@InnerObject /*instance*/, new[]{ (object)@p });
     }
 
     /// <summary>
@@ -185,18 +185,18 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
     /// </summary>
     void DravoTec.Designer.Gauge.Services.IStyleEditorService.InvalidateTree()
     {
-        var method = @q().@GetMethod("InvalidateTree");
+        var method = @InnerType.@GetMethod("InvalidateTree");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
         }
 
-        method.@Invoke(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        method.@Invoke(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     void DravoTec.Designer.Gauge.Services.IStyleEditorService.SetOptionVisibility(string propertyName, bool visible)
     {
-        var method = @q().@GetMethod("SetOptionVisibility");
+        var method = @InnerType.@GetMethod("SetOptionVisibility");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -204,7 +204,7 @@ internal class StyleEditorServiceProxy : ReflectiveServiceBase, global::DravoTec
 
         // The argument order must match the target's parameter order. Invoke converts nothing, so
         // a mismatch throws ArgumentException.
-        method.@Invoke(@r() /*instance*/, new object[]{ (object)@propertyName, (object)@visible });
+        method.@Invoke(@InnerObject /*instance*/, new object[]{ (object)@propertyName, (object)@visible });
     }
     #endregion
 }

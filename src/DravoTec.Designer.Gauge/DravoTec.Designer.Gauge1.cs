@@ -19,7 +19,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     {
         // The main indicator comes back as a plain object, because the designer has no
         // compile-time type for it.
-        get => @b("MainIndicator").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => @GetProperty("MainIndicator").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     /// <summary>
@@ -27,10 +27,10 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     double DravoTec.Designer.Gauge.Services.IGaugeCoreService.MainValue
     {
-        get => (double)@b("MainValue").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => (double)@GetProperty("MainValue").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
         // The double is boxed for the reflective set. An int is not passed here, because the
         // target property type must match.
-        set => @b("MainValue").@SetValue(@r() /*instance*/, (object)@value, new global::System.Object[0]/*arguments*/);
+        set => @GetProperty("MainValue").@SetValue(@InnerObject /*instance*/, (object)@value, new global::System.Object[0]/*arguments*/);
     }
 
     /// <summary>
@@ -40,7 +40,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     {
         // A null array from the component is returned as null. The cast does not throw on null for
         // reference types.
-        get => (global::System.Type[])@b("ValidIndicatorTypes").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => (global::System.Type[])@GetProperty("ValidIndicatorTypes").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     /// <summary>
@@ -48,7 +48,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IGaugeCoreService.GetScaleCount()
     {
-        var method = @q().@GetMethod("GetScaleCount");
+        var method = @InnerType.@GetMethod("GetScaleCount");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -58,7 +58,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
         object result;
         // An empty argument array matches a parameterless target method. Passing any arguments
         // would throw a parameter count mismatch.
-        result = method.@Invoke(@r() /*instance*/, arguments = new global::System.Object[0]);
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new global::System.Object[0]);
         // The unbox requires an Int32 result exactly. A long or short returned by the target
         // throws InvalidCastException.
         return (global::System.Int32)result;
@@ -69,7 +69,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IGaugeCoreService.GetScaleIndex(object scale)
     {
-        var method = @q().@GetMethod("GetScaleIndex");
+        var method = @InnerType.@GetMethod("GetScaleIndex");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -77,7 +77,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)scale });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)scale });
         return (global::System.Int32)result;
     }
 
@@ -86,7 +86,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IGaugeCoreService.GetIndicatorCount(int scaleIndex)
     {
-        var method = @q().@GetMethod("GetIndicatorCount");
+        var method = @InnerType.@GetMethod("GetIndicatorCount");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -94,7 +94,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)@scaleIndex });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)@scaleIndex });
         return (global::System.Int32)result;
     }
 
@@ -103,7 +103,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     bool DravoTec.Designer.Gauge.Services.IGaugeCoreService.IsDraggableIndicator(object indicator)
     {
-        var method = @q().@GetMethod("IsDraggableIndicator");
+        var method = @InnerType.@GetMethod("IsDraggableIndicator");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -111,7 +111,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)indicator });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)indicator });
         return (global::System.Boolean)result;
     }
 
@@ -120,7 +120,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     void DravoTec.Designer.Gauge.Services.IGaugeCoreService.GetIndicatorIndex(object indicator, out int scaleIndex, out int indicatorIndex)
     {
-        var method = @q().@GetMethod("GetIndicatorIndex");
+        var method = @InnerType.@GetMethod("GetIndicatorIndex");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -132,7 +132,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
         object[] arguments;
         arguments = new object[] { (object)indicator, scaleIndex, indicatorIndex };
         // Invoke copies the target's out values back into slots 1 and 2 of the same array.
-        method.@Invoke(@r() /*instance*/, arguments);
+        method.@Invoke(@InnerObject /*instance*/, arguments);
         // These must be read after the Invoke above, because before it the slots still hold -1.
         scaleIndex = (int)arguments[1];
         indicatorIndex = (int)arguments[2];
@@ -143,7 +143,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     bool DravoTec.Designer.Gauge.Services.IGaugeCoreService.IsMainIndicator(int scaleIndex, int indicatorIndex)
     {
-        var method = @q().@GetMethod("IsMainIndicator");
+        var method = @InnerType.@GetMethod("IsMainIndicator");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -153,7 +153,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
         object result;
         // The scale index goes first, then the indicator index, in the same order as the target
         // method's parameters.
-        result = method.@Invoke(@r() /*instance*/,  arguments = new object[] { (object)scaleIndex, (object)indicatorIndex });
+        result = method.@Invoke(@InnerObject /*instance*/,  arguments = new object[] { (object)scaleIndex, (object)indicatorIndex });
         return (global::System.Boolean)result;
     }
 
@@ -162,7 +162,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     double DravoTec.Designer.Gauge.Services.IGaugeCoreService.GetValue(int scaleIndex, int indicatorIndex)
     {
-        var method = @q().@GetMethod("GetValue");
+        var method = @InnerType.@GetMethod("GetValue");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -172,7 +172,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
         object result;
         // The ints box to Int32, which matches only int parameters on the target. A target taking
         // other numeric types would reject them.
-        result = method.@Invoke(@r() /*instance*/,  arguments = new object[]{ @scaleIndex, @indicatorIndex });
+        result = method.@Invoke(@InnerObject /*instance*/,  arguments = new object[]{ @scaleIndex, @indicatorIndex });
         return (global::System.Double)result;
     }
 
@@ -181,7 +181,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     string DravoTec.Designer.Gauge.Services.IGaugeCoreService.FormatValue(int scaleIndex, int indicatorIndex)
     {
-        var method = @q().@GetMethod("FormatValue");
+        var method = @InnerType.@GetMethod("FormatValue");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -189,7 +189,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new object[]{ @scaleIndex, @indicatorIndex });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new object[]{ @scaleIndex, @indicatorIndex });
         return (global::System.String)result;
     }
 
@@ -198,14 +198,14 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     /// </summary>
     void DravoTec.Designer.Gauge.Services.IGaugeCoreService.CopyIndicatorProperties(object source, object destination)
     {
-        var method = @q().@GetMethod("CopyIndicatorProperties");
+        var method = @InnerType.@GetMethod("CopyIndicatorProperties");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
         }
 
         // Source comes before destination. Swapping them would copy in the opposite direction.
-        method.@Invoke(@r() /*instance*/, new object[]{ (object)@source, (object)@destination });
+        method.@Invoke(@InnerObject /*instance*/, new object[]{ (object)@source, (object)@destination });
     }
 
     /// <summary>
@@ -217,19 +217,19 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
     {
         // Per the summary, this only arms the next RemoveIndicator call. This proxy does not reset
         // the flag itself.
-        var method = @q().@GetMethod("AllowMainObjectRemoval");
+        var method = @InnerType.@GetMethod("AllowMainObjectRemoval");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
         }
 
         // The indicator passed here must not be a main indicator, per the documented contract.
-        method.@Invoke(@r() /*instance*/, new object[]{ (object)@value, (object)@indicator });
+        method.@Invoke(@InnerObject /*instance*/, new object[]{ (object)@value, (object)@indicator });
     }
 
     bool DravoTec.Designer.Gauge.Services.IGaugeCoreService.IsIndicator(object indicator)
     {
-        var method = @q().@GetMethod("IsIndicator");
+        var method = @InnerType.@GetMethod("IsIndicator");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -239,7 +239,7 @@ internal class GaugeCoreServiceProxy : ReflectiveServiceBase, global::DravoTec.D
         object result;
         // A null indicator is passed through to the target unchanged. Whether that is allowed
         // depends on the component.
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)indicator });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)indicator });
         return (global::System.Boolean)result;
     }
     #endregion

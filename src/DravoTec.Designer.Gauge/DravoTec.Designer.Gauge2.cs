@@ -17,7 +17,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IGaugeStripService.GetStripCount(int scaleIndex)
     {
-        var method = @q().@GetMethod("GetStripCount");
+        var method = @InnerType.@GetMethod("GetStripCount");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -25,7 +25,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new object[]{ @scaleIndex });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new object[]{ @scaleIndex });
         return (global::System.Int32)result;
     }
 
@@ -34,7 +34,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IGaugeStripService.AddNewStrip(int scaleIndex)
     {
-        var method = @q().@GetMethod("AddNewStrip");
+        var method = @InnerType.@GetMethod("AddNewStrip");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -44,7 +44,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
         object result;
         // The return value is the int produced by the target. A null result throws here while
         // unboxing.
-        result = method.@Invoke(@r() /*instance*/, arguments = new object[]{ @scaleIndex });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new object[]{ @scaleIndex });
         return (global::System.Int32)result;
     }
 
@@ -53,7 +53,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// </summary>
     object DravoTec.Designer.Gauge.Services.IGaugeStripService.GetStrip(int scaleIndex, int stripIndex)
     {
-        var method = @q().@GetMethod("GetStrip");
+        var method = @InnerType.@GetMethod("GetStrip");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -63,12 +63,12 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
         arguments = new object[] { (object)scaleIndex, (object)stripIndex };
         // The strip is returned as an untyped object, and null is passed through when the target
         // returns null.
-        return method.@Invoke(@r() /*instance*/, arguments);
+        return method.@Invoke(@InnerObject /*instance*/, arguments);
     }
 
     void DravoTec.Designer.Gauge.Services.IGaugeStripService.GetStripIndex(object strip, out int scaleIndex, out int stripIndex)
     {
-        var method = @q().@GetMethod("GetStripIndex");
+        var method = @InnerType.@GetMethod("GetStripIndex");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -81,7 +81,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
         stripIndex = -1;
         // The array is kept in arguments so the out values written back by Invoke can be read
         // below.
-        method.@Invoke(@r() /*instance*/, arguments = new []{ (object)@strip, @scaleIndex, @stripIndex });
+        method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)@strip, @scaleIndex, @stripIndex });
         // These casts require the target's out parameters to be Int32. Other types throw
         // InvalidCastException.
         scaleIndex = (int)arguments[1];
@@ -90,7 +90,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
     float DravoTec.Designer.Gauge.Services.IGaugeStripService.GetStripThickness(int scaleIndex, int stripIndex)
     {
-        var method = @q().@GetMethod("GetStripThickness");
+        var method = @InnerType.@GetMethod("GetStripThickness");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -98,7 +98,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @r() /*instance*/;
+        var t = @InnerObject /*instance*/;
         result = method.@Invoke(t, arguments = new []{ (object)@scaleIndex, (object)@stripIndex });
         // The unbox requires the target to return float exactly. A double return value throws.
         return (global::System.Single)result;
@@ -106,13 +106,13 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
     void DravoTec.Designer.Gauge.Services.IGaugeStripService.SetStripThickness(float thickness, int scaleIndex, int stripIndex)
     {
-        var method = @q().@GetMethod("SetStripThickness");
+        var method = @InnerType.@GetMethod("SetStripThickness");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
         }
 
-        var t = @r() /*instance*/;
+        var t = @InnerObject /*instance*/;
         // Thickness comes first here, followed by the indices. This order differs from the
         // getter's parameter order.
         method.@Invoke(t, new object[] { (object)thickness, (object)@scaleIndex, (object)@stripIndex });
@@ -120,7 +120,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
     float DravoTec.Designer.Gauge.Services.IGaugeStripService.GetStripRadius(int scaleIndex, int stripIndex)
     {
-        var method = @q().@GetMethod("GetStripRadius");
+        var method = @InnerType.@GetMethod("GetStripRadius");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -128,27 +128,27 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @r() /*instance*/;
+        var t = @InnerObject /*instance*/;
         result = method.@Invoke(t, arguments = new []{ (object)@scaleIndex, (object)@stripIndex });
         return (global::System.Single)result;
     }
 
     void DravoTec.Designer.Gauge.Services.IGaugeStripService.SetStripRadius(float radius, int scaleIndex, int stripIndex)
     {
-        var method = @q().@GetMethod("SetStripRadius");
+        var method = @InnerType.@GetMethod("SetStripRadius");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
         }
 
-        var t = @r() /*instance*/;
+        var t = @InnerObject /*instance*/;
         // As with thickness, the value precedes the scale index and strip index.
         method.@Invoke(t, new object[]{ (object)@radius, (object)@scaleIndex, (object)@stripIndex });
     }
 
     bool DravoTec.Designer.Gauge.Services.IGaugeStripService.IsGradientStrip(object strip)
     {
-        var method = @q().@GetMethod("IsGradientStrip");
+        var method = @InnerType.@GetMethod("IsGradientStrip");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -156,7 +156,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @r() /*instance*/;
+        var t = @InnerObject /*instance*/;
         // The strip is passed as the only argument. A null strip still builds a one-element array.
         result = method.@Invoke(t, arguments = new []{ @strip });
         return (global::System.Boolean)result;
@@ -167,7 +167,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// </summary>
     bool DravoTec.Designer.Gauge.Services.IGaugeStripService.IsSolidStrip(object strip)
     {
-        var method = @q().@GetMethod("IsSolidStrip");
+        var method = @InnerType.@GetMethod("IsSolidStrip");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -175,7 +175,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @r() /*instance*/;
+        var t = @InnerObject /*instance*/;
         result = method.@Invoke(t, arguments = new []{ @strip });
         return (global::System.Boolean)result;
     }
@@ -185,7 +185,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// </summary>
     bool DravoTec.Designer.Gauge.Services.IGaugeStripService.IsPatternStrip(object strip)
     {
-        var method = @q().@GetMethod("IsPatternStrip");
+        var method = @InnerType.@GetMethod("IsPatternStrip");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -193,7 +193,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @r() /*instance*/;
+        var t = @InnerObject /*instance*/;
         result = method.@Invoke(t, arguments = new []{ @strip });
         return (global::System.Boolean)result;
     }

@@ -17,7 +17,7 @@ internal class GaugeSectionServiceProxy : ReflectiveServiceBase, global::DravoTe
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IGaugeSectionService.AddNewSection(int scaleIndex)
     {
-        var method = @q().@GetMethod("AddNewSection");
+        var method = @InnerType.@GetMethod("AddNewSection");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -26,13 +26,13 @@ internal class GaugeSectionServiceProxy : ReflectiveServiceBase, global::DravoTe
         object[] arguments;
         object result;
         // The target receives the scale index and returns the new section's index as an Int32.
-        result = method.@Invoke(@r() /*instance*/, arguments = new object[]{ @scaleIndex });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new object[]{ @scaleIndex });
         return (global::System.Int32)result;
     }
 
     void DravoTec.Designer.Gauge.Services.IGaugeSectionService.GetSectionIndex(object section, out int scaleIndex, out int sectionIndex)
     {
-        var method = @q().@GetMethod("GetSectionIndex");
+        var method = @InnerType.@GetMethod("GetSectionIndex");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -45,7 +45,7 @@ internal class GaugeSectionServiceProxy : ReflectiveServiceBase, global::DravoTe
         object[] arguments;
         arguments = new object[] { (object)section, scaleIndex, sectionIndex };
         // Invoke writes the out values into slots 1 and 2, which are read back below.
-        method.@Invoke(@r() /*instance*/, arguments);
+        method.@Invoke(@InnerObject /*instance*/, arguments);
         scaleIndex = (int)arguments[1];
         sectionIndex = (int)arguments[2];
     }
@@ -55,7 +55,7 @@ internal class GaugeSectionServiceProxy : ReflectiveServiceBase, global::DravoTe
     /// </summary>
     object DravoTec.Designer.Gauge.Services.IGaugeSectionService.GetSection(int scaleIndex, int sectionIndex)
     {
-        var method = @q().@GetMethod("GetSection");
+        var method = @InnerType.@GetMethod("GetSection");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -64,7 +64,7 @@ internal class GaugeSectionServiceProxy : ReflectiveServiceBase, global::DravoTe
         object[] arguments;
         arguments = new object[] { (object)scaleIndex, (object)sectionIndex };
         object result;
-        result = method.@Invoke(@r() /*instance*/,  arguments);
+        result = method.@Invoke(@InnerObject /*instance*/,  arguments);
         return (global::System.Object)result;
     }
     #endregion

@@ -14,12 +14,12 @@ internal class GaugeToolboxServiceProxy : ReflectiveServiceBase, global::DravoTe
     System.Drawing.Color DravoTec.Designer.Gauge.Services.IGaugeToolboxService.TransparentColor
     {
         // The unbox requires a Color. A null or differently typed value throws here.
-        get => (System.Drawing.Color)@b("TransparentColor").@GetValue(@r() /*instance*/, new global::System.Object[0]/*arguments*/);
+        get => (System.Drawing.Color)@GetProperty("TransparentColor").@GetValue(@InnerObject /*instance*/, new global::System.Object[0]/*arguments*/);
     }
 
     global::System.Drawing.Image DravoTec.Designer.Gauge.Services.IGaugeToolboxService.GetImage(global::System.Type type)
     {
-        var method = @q().@GetMethod("GetImage");
+        var method = @InnerType.@GetMethod("GetImage");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -28,7 +28,7 @@ internal class GaugeToolboxServiceProxy : ReflectiveServiceBase, global::DravoTe
         object[] arguments;
         object result;
         // The Type is passed as an argument. A null Image result is returned as null.
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)@type });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)@type });
         return (global::System.Drawing.Image)result;
     }
     #endregion

@@ -16,7 +16,7 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// </summary>
     int DravoTec.Designer.Gauge.Services.IGaugeTitleService.AddNewTitle()
     {
-        var method = @q().@GetMethod("AddNewTitle");
+        var method = @InnerType.@GetMethod("AddNewTitle");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -24,7 +24,7 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new global::System.Object[0]);
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new global::System.Object[0]);
         // The index of the new title comes from the target. A null result throws while unboxing.
         return (global::System.Int32)result;
     }
@@ -34,7 +34,7 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// </summary>
     System.Drawing.PointF DravoTec.Designer.Gauge.Services.IGaugeTitleService.GetDefaultTitleLocation()
     {
-        var method = @q().@GetMethod("GetDefaultTitleLocation");
+        var method = @InnerType.@GetMethod("GetDefaultTitleLocation");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -42,7 +42,7 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new global::System.Object[0]);
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new global::System.Object[0]);
         // The unbox requires a PointF. A Point result from the target would throw
         // InvalidCastException.
         return (global::System.Drawing.PointF)result;
@@ -55,14 +55,14 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// <param name="index">The title index.</param>
     void DravoTec.Designer.Gauge.Services.IGaugeTitleService.SetTitleLocation(System.Drawing.PointF location, int index)
     {
-        var method = @q().@GetMethod("SetTitleLocation");
+        var method = @InnerType.@GetMethod("SetTitleLocation");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
         }
 
         // The location comes before the index. The PointF is boxed, so the target receives a copy.
-        method.@Invoke(@r() /*instance*/, new object[] { (object)@location, (object)@index });
+        method.@Invoke(@InnerObject /*instance*/, new object[] { (object)@location, (object)@index });
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// <param name="title">The title object.</param>
     int DravoTec.Designer.Gauge.Services.IGaugeTitleService.GetTitleIndex(object title)
     {
-        var method = @q().@GetMethod("GetTitleIndex");
+        var method = @InnerType.@GetMethod("GetTitleIndex");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -81,7 +81,7 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
         object result;
         // The array is built from the title's static type, object. A null title therefore still
         // gives a one-element array.
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ @title });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ @title });
         return (global::System.Int32)result;
     }
 
@@ -91,7 +91,7 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
     /// <param name="index">The index of a title.</param>
     object DravoTec.Designer.Gauge.Services.IGaugeTitleService.GetTitle(int index)
     {
-        var method = @q().@GetMethod("GetTitle");
+        var method = @InnerType.@GetMethod("GetTitle");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -100,7 +100,7 @@ internal class GaugeTitleServiceProxy : ReflectiveServiceBase, global::DravoTec.
         object[] arguments;
         object result;
         // The index boxes to Int32 and must match an int parameter on the target.
-        result = method.@Invoke(@r() /*instance*/, arguments = new object[]{ @index });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new object[]{ @index });
         return (global::System.Object)result;
     }
     #endregion

@@ -16,7 +16,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
     /// </summary>
     void DravoTec.Designer.Gauge.Services.IImageService.DrawImage(System.Drawing.Graphics graphics, System.Drawing.Rectangle rect, object image)
     {
-        var method = @q().@GetMethod("DrawImage");
+        var method = @InnerType.@GetMethod("DrawImage");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -24,7 +24,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
 
         // The Rectangle struct is boxed, so changes made by the target do not reach the caller's
         // value.
-        method.@Invoke(@r() /*instance*/, new object[] { (object)@graphics, (object)@rect, (object)@image });
+        method.@Invoke(@InnerObject /*instance*/, new object[] { (object)@graphics, (object)@rect, (object)@image });
     }
 
     /// <summary>
@@ -34,7 +34,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
     /// <param name="image">An image object.</param>
     void DravoTec.Designer.Gauge.Services.IImageService.SetImageLocation(System.Drawing.PointF location, object image)
     {
-        var method = @q().@GetMethod("SetImageLocation");
+        var method = @InnerType.@GetMethod("SetImageLocation");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -42,7 +42,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
 
         // The location comes before the image object. The order must match the target's
         // parameters.
-        method.@Invoke(@r() /*instance*/, new object[]{ (object)@location, (object)@image });
+        method.@Invoke(@InnerObject /*instance*/, new object[]{ (object)@location, (object)@image });
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
     /// <param name="image">An image object.</param>
     bool DravoTec.Designer.Gauge.Services.IImageService.IsCustomSize(object image)
     {
-        var method = @q().@GetMethod("IsCustomSize");
+        var method = @InnerType.@GetMethod("IsCustomSize");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -59,13 +59,13 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)@image });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)@image });
         return (global::System.Boolean)result;
     }
 
     bool DravoTec.Designer.Gauge.Services.IImageService.IsStretch(object image)
     {
-        var method = @q().@GetMethod("IsStretch");
+        var method = @InnerType.@GetMethod("IsStretch");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -73,7 +73,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)@image });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)@image });
         return (global::System.Boolean)result;
     }
 
@@ -81,7 +81,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
     {
         // Name-only lookup: if the target has more than one GetImage overload, GetMethod throws
         // AmbiguousMatchException instead of returning null.
-        var method = @q().@GetMethod("GetImage");
+        var method = @InnerType.@GetMethod("GetImage");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -90,13 +90,13 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
         object[] arguments;
         object result;
         // The index boxes to Int32, so the target's parameter must be int.
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)index });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)index });
         return (global::System.Object)result;
     }
 
     int DravoTec.Designer.Gauge.Services.IImageService.GetImageIndex(object image)
     {
-        var method = @q().@GetMethod("GetImageIndex");
+        var method = @InnerType.@GetMethod("GetImageIndex");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -104,7 +104,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
 
         object[] arguments;
         object result;
-        result = method.@Invoke(@r() /*instance*/, arguments = new []{ (object)image });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)image });
         return (global::System.Int32)result;
     }
 
@@ -113,7 +113,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
     /// </summary>
     void DravoTec.Designer.Gauge.Services.IImageService.DrawCenteredImageFromStream(System.Drawing.Graphics graphics, System.Drawing.SizeF size, System.IO.Stream stream, bool grayScale)
     {
-        var method = @q().@GetMethod("DrawCenteredImageFromStream");
+        var method = @InnerType.@GetMethod("DrawCenteredImageFromStream");
         if (method == null)
         {
             throw new global::System.Exception("Binding");
@@ -121,7 +121,7 @@ internal class ImageServiceProxy : ReflectiveServiceBase, global::DravoTec.Desig
 
         // The stream is passed as given. This proxy neither rewinds nor closes it, and its
         // position after the call depends on the target.
-        method.@Invoke(@r() /*instance*/, new object[]{ (object)@graphics, (object)@size, (object)@stream, (object)@grayScale });
+        method.@Invoke(@InnerObject /*instance*/, new object[]{ (object)@graphics, (object)@size, (object)@stream, (object)@grayScale });
     }
     #endregion
 }

@@ -1,9 +1,8 @@
 /*
  * Base of the reflective service proxies and the attributes that describe the service contracts.
  * A proxy holds the gauge's real service object and the gauge-side type it was found as; its
- * members look properties and methods up by name on that type. The proxy files were written in
- * three spellings of the same three members, which all lead here: GetProperty/InnerObject/InnerType,
- * b/r/q and GetProperty/This/RealType.
+ * members look properties and methods up by name on that type with GetProperty, InnerObject and
+ * InnerType.
  */
 using System;
 using System.Reflection;
@@ -51,31 +50,6 @@ internal abstract class ReflectiveServiceBase
 	protected Type InnerType
 	{
 		get { return innerType; }
-	}
-
-	protected object This
-	{
-		get { return inner; }
-	}
-
-	protected Type RealType
-	{
-		get { return innerType; }
-	}
-
-	protected PropertyInfo b(string name)
-	{
-		return GetProperty(name);
-	}
-
-	protected object r()
-	{
-		return inner;
-	}
-
-	protected Type q()
-	{
-		return innerType;
 	}
 }
 

@@ -1,8 +1,8 @@
 /*
  * Implements the gauge service interfaces by forwarding every member to a real runtime object
  * through reflection. Each proxy passes the real object and its type to ReflectiveServiceBase.
- * Properties are then read with the inherited GetProperty and This. Methods are found by name on
- * RealType and invoked on This with the caller's arguments in order. Failures surface as
+ * Properties are then read with the inherited GetProperty and InnerObject. Methods are found by name on
+ * InnerType and invoked on InnerObject with the caller's arguments in order. Failures surface as
  * reflection errors: a missing method throws an Exception with the message "Binding", and
  * exceptions raised by the real code arrive wrapped in TargetInvocationException.
  */
@@ -22,15 +22,15 @@ internal class PercentageAttributeProxy : ReflectiveServiceBase, DravoTec.Design
     { 
         // Results are unboxed with direct casts, so the real property must return exactly a float;
         // a double or int value throws InvalidCastException.
-        get { return (float)GetProperty("Min").GetValue(This, new object[0]); }
+        get { return (float)GetProperty("Min").GetValue(InnerObject, new object[0]); }
     }
     float DravoTec.Designer.Gauge.Services.IPercentageAttribute.Max
     { 
-        get { return (float)GetProperty("Max").GetValue(This, new object[0]); }
+        get { return (float)GetProperty("Max").GetValue(InnerObject, new object[0]); }
     }
     int DravoTec.Designer.Gauge.Services.IPercentageAttribute.Precision
     { 
-        get { return (int)GetProperty("Precision").GetValue(This, new object[0]); }
+        get { return (int)GetProperty("Precision").GetValue(InnerObject, new object[0]); }
     }
 }
 
@@ -41,23 +41,23 @@ internal class StyleEditorAttributeProxy : ReflectiveServiceBase, DravoTec.Desig
 
     string DravoTec.Designer.Gauge.Services.IStyleEditorAttribute.RenderingOptionServiceName
     { 
-        get { return (string)GetProperty("RenderingOptionServiceName").GetValue(This, new object[0]); }
+        get { return (string)GetProperty("RenderingOptionServiceName").GetValue(InnerObject, new object[0]); }
     }
     int DravoTec.Designer.Gauge.Services.IStyleEditorAttribute.Columns
     { 
-        get { return (int)GetProperty("Columns").GetValue(This, new object[0]); }
+        get { return (int)GetProperty("Columns").GetValue(InnerObject, new object[0]); }
     }
     int DravoTec.Designer.Gauge.Services.IStyleEditorAttribute.DisplayedRows
     { 
-        get { return (int)GetProperty("DisplayedRows").GetValue(This, new object[0]); }
+        get { return (int)GetProperty("DisplayedRows").GetValue(InnerObject, new object[0]); }
     }
     float DravoTec.Designer.Gauge.Services.IStyleEditorAttribute.SvgRatioBetweenHeightAndWidth
     { 
-        get { return (float)GetProperty("SvgRatioBetweenHeightAndWidth").GetValue(This, new object[0]); }
+        get { return (float)GetProperty("SvgRatioBetweenHeightAndWidth").GetValue(InnerObject, new object[0]); }
     }
     string[] DravoTec.Designer.Gauge.Services.IStyleEditorAttribute.RenderingOptions
     { 
-        get { return (string[])GetProperty("RenderingOptions").GetValue(This, new object[0]); }
+        get { return (string[])GetProperty("RenderingOptions").GetValue(InnerObject, new object[0]); }
     }
 }
 
@@ -71,7 +71,7 @@ internal class GaugeServiceProviderContainerProxy : ReflectiveServiceBase, Dravo
     {
         // Methods are found by name alone, so an overloaded GetProvider on the real type makes
         // GetMethod throw AmbiguousMatchException.
-        MethodInfo mi = RealType.GetMethod("GetProvider");
+        MethodInfo mi = InnerType.GetMethod("GetProvider");
         if (mi == null)
             throw new System.Exception("Binding");
         object[] ret;
@@ -79,7 +79,7 @@ internal class GaugeServiceProviderContainerProxy : ReflectiveServiceBase, Dravo
         ret = ret2;
         
         // An empty argument array matches the parameterless GetProvider.
-        return mi.Invoke(This, ret);
+        return mi.Invoke(InnerObject, ret);
     }
 }
 
@@ -93,13 +93,13 @@ internal class GaugeServiceProviderProxy : ReflectiveServiceBase, DravoTec.Desig
     {
         get { 
             // The real property must return an Assembly, or the cast fails.
-            return (System.Reflection.Assembly)GetProperty("CoreAssembly").GetValue(This, new object[0]); 
+            return (System.Reflection.Assembly)GetProperty("CoreAssembly").GetValue(InnerObject, new object[0]); 
         }
     }
 
     object DravoTec.Designer.Gauge.Services.IGaugeServiceProvider.GetService(System.Type service)
     {
-        MethodInfo mi = RealType.GetMethod("GetService");
+        MethodInfo mi = InnerType.GetMethod("GetService");
         if (mi == null)
             throw new System.Exception("Binding");
         object[] ret;
@@ -109,12 +109,12 @@ internal class GaugeServiceProviderProxy : ReflectiveServiceBase, DravoTec.Desig
         
         ret = ret2;
         
-        return mi.Invoke(This, ret);
+        return mi.Invoke(InnerObject, ret);
     }
 
     object DravoTec.Designer.Gauge.Services.IGaugeServiceProvider.GetParametrizedService(System.Type service, object param)
     {
-        MethodInfo mi = RealType.GetMethod("GetParametrizedService");
+        MethodInfo mi = InnerType.GetMethod("GetParametrizedService");
         if (mi == null)
             throw new System.Exception("Binding");
         object[] ret;
@@ -125,6 +125,6 @@ internal class GaugeServiceProviderProxy : ReflectiveServiceBase, DravoTec.Desig
         
         ret = ret2;
 
-        return mi.Invoke(This, ret);
+        return mi.Invoke(InnerObject, ret);
     }
 }
