@@ -52,19 +52,19 @@ internal static class DesignerUtilities
 	}
 
 	/// <summary>The framework's design-time assembly (System.Design), for its web-project interfaces.</summary>
-	public static Assembly c()
+	public static Assembly GetDesignAssembly()
 	{
 		return typeof(ComponentDesigner).Assembly;
 	}
 
 	/// <summary>The assembly of DesignBinding, the same as the binding picker's.</summary>
-	public static Assembly d()
+	public static Assembly GetDesignBindingAssembly()
 	{
 		return GetAssembly();
 	}
 
 	/// <summary>The brush of the grid headers: a vertical gradient between the two points.</summary>
-	public static Brush a(Point from, Point to)
+	public static Brush CreateHeaderBrush(Point from, Point to)
 	{
 		if (from == to)
 			to = new Point(from.X, from.Y + 1);
@@ -161,7 +161,7 @@ internal static class DesignerUtilities
 /// <summary>The designer assembly's embedded files, opened by name.</summary>
 internal static class ResourceLoader
 {
-	public static readonly IResourceStore ic = new ManifestResourceStore();
+	public static readonly IResourceStore Store = new ManifestResourceStore();
 
 	private sealed class ManifestResourceStore : IResourceStore
 	{

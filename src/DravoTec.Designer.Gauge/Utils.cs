@@ -299,7 +299,7 @@ internal class SortableDataGrid : System.Windows.Forms.DataGrid {
         // The header height is taken from the first cell's height plus two pixels.
         int headerHeight=GetCellBounds(0,0).Height+2;
         System.Drawing.Rectangle headerBounds = new System.Drawing.Rectangle(System.Drawing.Point.Empty,new System.Drawing.Size(GetAvailableWidth(),headerHeight+2));
-        using (System.Drawing.Brush backgroundBrush=DesignerUtilities.a(new System.Drawing.Point(0,0),new System.Drawing.Point(0,headerHeight+5))) {
+        using (System.Drawing.Brush backgroundBrush=DesignerUtilities.CreateHeaderBrush(new System.Drawing.Point(0,0),new System.Drawing.Point(0,headerHeight+5))) {
             e.Graphics.FillRectangle(backgroundBrush, headerBounds);
         }
         // Index -1 stands for the row header slot. It draws nothing but advances x by
@@ -547,7 +547,7 @@ internal class WebProjectLocator : ReflectedWrapperBase {
     public WebProjectItem FindProjectItem(string url) {
         object projectItem = InvokeTargetMember("GetProjectItemFromUrl", new object[] {url});
         if (projectItem!=null) {
-            System.Type projectItemType = DesignerUtilities.c().GetType("System.Web.UI.Design.IProjectItem");
+            System.Type projectItemType = DesignerUtilities.GetDesignAssembly().GetType("System.Web.UI.Design.IProjectItem");
             return new WebProjectItem(projectItem, projectItemType);
         }
         return null;
@@ -614,7 +614,7 @@ internal class FileLocator : FileLocatorBase {
             if (component.Site==null) {
                 return null;
             }
-            System.Type webApplicationType = DesignerUtilities.c().GetType("System.Web.UI.Design.IWebApplication");
+            System.Type webApplicationType = DesignerUtilities.GetDesignAssembly().GetType("System.Web.UI.Design.IWebApplication");
             object webApplication = component.Site.GetService(webApplicationType);
             if (webApplication!=null) {
                 WebProjectLocator locator = new WebProjectLocator(webApplication, webApplicationType);
@@ -719,7 +719,7 @@ internal class StylePerformanceCache {
                 try {
                     try {
                         System.Xml.Serialization.XmlSerializer serializer=new System.Xml.Serialization.XmlSerializer(typeof(DravoTec.Designer.Gauge.StylePerformances.LibraryPerformance));
-                        System.IO.Stream stream = ResourceLoader.ic.OpenStream("StylePerformances.xml", System.Text.Encoding.UTF8);
+                        System.IO.Stream stream = ResourceLoader.Store.OpenStream("StylePerformances.xml", System.Text.Encoding.UTF8);
                         if (stream!=null) {
                             libraryPerformance = (DravoTec.Designer.Gauge.StylePerformances.LibraryPerformance) serializer.Deserialize(stream);
                         }
@@ -773,7 +773,7 @@ internal class ThemeColors {
 internal sealed class DesignBindingWrapper {
     private readonly object binding;
     private static System.Type GetDesignBindingType() {
-        return DesignerUtilities.d().GetType("System.Windows.Forms.Design.DesignBinding");
+        return DesignerUtilities.GetDesignBindingAssembly().GetType("System.Windows.Forms.Design.DesignBinding");
     }
     public object GetBinding() {
         return binding;
