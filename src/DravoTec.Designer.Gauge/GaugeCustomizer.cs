@@ -57,7 +57,7 @@ internal struct NumericConverter
 		this.value = value;
 	}
 
-	public int c()
+	public int ToInt()
 	{
 		return (int)Math.Round(value, MidpointRounding.AwayFromZero);
 	}

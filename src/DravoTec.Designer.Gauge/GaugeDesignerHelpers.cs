@@ -150,13 +150,13 @@ namespace DravoTec.Designer.Gauge {
 		public static int ToIntFromSingle(float value)
 		{
 			NumericConverter converter = new NumericConverter(value);
-			return converter.c();
+			return converter.ToInt();
 		}
 
 		public static int ToIntFromDouble(double value)
 		{
 			NumericConverter converter = new NumericConverter(value);
-			return converter.c();
+			return converter.ToInt();
 		}
 
 		public static float GetAngleOfPoint(PointF point)
