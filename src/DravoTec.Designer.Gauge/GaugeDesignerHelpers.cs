@@ -43,30 +43,30 @@ namespace DravoTec.Designer.Gauge {
 			return typeof(LocationEditor);
 		}
 
-		public static object PassThrough(object old_edit)
+		public static object PassThrough(object value)
 		{
-			return old_edit;
+			return value;
 		}
 
-		public static Stream GetResourceStream(string A_0)
+		public static Stream GetResourceStream(string name)
 		{
 			// Manifest resource names are formed as "<namespace of LocationEditor>.Res.<name>", so
 			// embedded files must be placed to match that prefix.
-			string string0 = string.Format("{0}.Res.{1}", GetDesignerType().Namespace, A_0);
-			return GetDesignerType().Assembly.GetManifestResourceStream(string0);
+			string resourceName = string.Format("{0}.Res.{1}", GetDesignerType().Namespace, name);
+			return GetDesignerType().Assembly.GetManifestResourceStream(resourceName);
 		}
 
 
-		public static Bitmap LoadImageResource(string icon_name)
+		public static Bitmap LoadImageResource(string iconName)
 		{
-			Stream stream0 = GetResourceStream(string.Format("{0}.png", icon_name));
+			Stream stream = GetResourceStream(string.Format("{0}.png", iconName));
 			// GetManifestResourceStream returns null for an unknown name. That case is turned into
 			// an explicit error here.
-			if (stream0 == null)
+			if (stream == null)
 			{
-				throw new InvalidOperationException(string.Format("The image resource was not found. Name: {0} ", icon_name));
+				throw new InvalidOperationException(string.Format("The image resource was not found. Name: {0} ", iconName));
 			}
-			return new Bitmap(stream0);
+			return new Bitmap(stream);
 		}
 
 		public static FrameworkVersion GetRuntimeVersionTag()
@@ -277,15 +277,15 @@ namespace DravoTec.Designer.Gauge {
 			{
 				foreach (string name in registryKey.GetSubKeyNames())
 				{
-					RegistryKey registryKey2 = registryKey.OpenSubKey(name);
-					object value = registryKey2.GetValue(null);
+					RegistryKey subKey = registryKey.OpenSubKey(name);
+					object value = subKey.GetValue(null);
 					// Only subkeys whose default value is a string naming an existing directory
 					// are returned. A missing AssemblyFolders key yields an empty array.
 					if (value != null && value is string && Directory.Exists((string)value))
 					{
 						arrayList.Add(new DirectoryInfo((string)value));
 					}
-					registryKey2.Close();
+					subKey.Close();
 				}
 				registryKey.Close();
 			}
@@ -340,11 +340,11 @@ namespace DravoTec.Designer.Gauge {
 			return new PropertyDescriptorCollection((PropertyDescriptor[])arrayList.ToArray(typeof(PropertyDescriptor)));
 		}
 
-		public static PropertyDescriptorCollection ExcludeProperty(PropertyDescriptorCollection pdc1, string name)
+		public static PropertyDescriptorCollection ExcludeProperty(PropertyDescriptorCollection pdc, string name)
 		{
-			StringCollection StringCol = new StringCollection();
-			StringCol.Add(name);
-			return FilterPropertiesByNames(pdc1, StringCol);
+			StringCollection names = new StringCollection();
+			names.Add(name);
+			return FilterPropertiesByNames(pdc, names);
 		}
 
 		public static bool IsInnerType(Type type)
@@ -352,15 +352,15 @@ namespace DravoTec.Designer.Gauge {
 			return type.Name.StartsWith("Inner");
 		}
 
-		private static bool MatchesInterfaceName(Type type, object name2)
+		private static bool MatchesInterfaceName(Type type, object name)
 		{
-			string text = (string)name2;
+			string text = (string)name;
 			return type.Name == text;
 		}
 
-		public static Type[] FindInterfacesNamed(Type in1, string name)
+		public static Type[] FindInterfacesNamed(Type type, string name)
 		{
-			return in1.FindInterfaces(new TypeFilter(GaugeDesignerHelpers.MatchesInterfaceName), name);
+			return type.FindInterfaces(new TypeFilter(GaugeDesignerHelpers.MatchesInterfaceName), name);
 		}
 
 	}
