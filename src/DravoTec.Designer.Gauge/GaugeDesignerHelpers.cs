@@ -149,14 +149,12 @@ namespace DravoTec.Designer.Gauge {
 
 		public static int ToIntFromSingle(float value)
 		{
-			NumericConverter converter = new NumericConverter(value);
-			return converter.ToInt();
+			return new NumericConverter(value).ToInt();
 		}
 
 		public static int ToIntFromDouble(double value)
 		{
-			NumericConverter converter = new NumericConverter(value);
-			return converter.ToInt();
+			return new NumericConverter(value).ToInt();
 		}
 
 		public static float GetAngleOfPoint(PointF point)
