@@ -381,18 +381,18 @@ namespace DravoTec.Designer.Gauge
 			object strip=base.CreateInstance(type);
             DesignSite editCtx=new DesignSite(base.Context.Instance);
             IGaugeStripService srv=(IGaugeStripService)editCtx.GetService(typeof(IGaugeStripService));
-			int scaleNo2,secNo;
-			srv.GetStripIndex(strip,out scaleNo2,out secNo);
+			int scaleNo,secNo;
+			srv.GetStripIndex(strip,out scaleNo,out secNo);
 			// A new strip copies thickness and radius from the strip before it. With 3 strips the
 			// new one is index 2 and copies index 1; the first strip keeps its defaults.
-			if ( srv.GetStripCount(scaleNo2) > 1 )
+			if ( srv.GetStripCount(scaleNo) > 1 )
 			{
-				int i=srv.GetStripCount(scaleNo2)-2;
-				srv.SetStripThickness(srv.GetStripThickness(scaleNo2,i),scaleNo2,secNo);
-				srv.SetStripRadius(srv.GetStripRadius(scaleNo2,i),scaleNo2,secNo);
+				int i=srv.GetStripCount(scaleNo)-2;
+				srv.SetStripThickness(srv.GetStripThickness(scaleNo,i),scaleNo,secNo);
+				srv.SetStripRadius(srv.GetStripRadius(scaleNo,i),scaleNo,secNo);
 			}
 
-			return srv.GetStrip(scaleNo2,secNo);
+			return srv.GetStrip(scaleNo,secNo);
 		}
 	}
 	public class ImageCollectionEditor : ElementItemCollectionEditor

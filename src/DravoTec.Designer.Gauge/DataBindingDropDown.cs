@@ -446,12 +446,12 @@ internal partial class DataBindingDropDown : UserControl
         
         public override void Pick(ITypeDescriptorContext context, IServiceProvider serviceProvider, DesignBindingWrapper value)
         {
-            // Passes true for bAllowParams and bAllowDataset, false for nonTable1, null for the
+            // Passes true for bAllowParams and bAllowDataset, false for selectListMembers, null for the
             // object and an empty string.
             Pick(context, serviceProvider, true, true, false, null, String.Empty, value);
         }
         
-        private void Pick(ITypeDescriptorContext context, IServiceProvider serviceProvider, bool bAllowParams, bool bAllowDataset, bool nonTable1, object obj, string str, DesignBindingWrapper value)
+        private void Pick(ITypeDescriptorContext context, IServiceProvider serviceProvider, bool bAllowParams, bool bAllowDataset, bool selectListMembers, object obj, string str, DesignBindingWrapper value)
         {
             MethodInfo pi = _picker.GetType().GetMethod("Pick");
             // Every exception from the reflected call is swallowed. If the picker requests
@@ -466,7 +466,7 @@ internal partial class DataBindingDropDown : UserControl
                     serviceProvider, 
                     bAllowParams, 
                     bAllowDataset, 
-                    nonTable1, 
+                    selectListMembers, 
                     obj, 
                     str, 
                     value == null ? null : value.GetBinding() 

@@ -93,21 +93,21 @@ internal class RadialSweepPointer : SliderCustomizer
 
     private void BufferFrame(float radius, Color colBufferFrame, int widthBufferFrame, Color colOccupied, float startAngle, Graphics g, GaugeRenderer p)
     {
-        using (GraphicsPath buffer1 = new GraphicsPath())
+        using (GraphicsPath path = new GraphicsPath())
         {
             // Sector outline: line from center, arc over the sweep, line back to center.
             PolarPoint x1 = new PolarPoint(radius, startAngle);
-            buffer1.AddLine(PointF.Empty, x1.ToPointF());
-            buffer1.AddArc(new RectangleF(new PointF(-radius, -radius), new SizeF(radius * 2f, radius * 2f)), this.startAngle, this.sweepAngle);
+            path.AddLine(PointF.Empty, x1.ToPointF());
+            path.AddArc(new RectangleF(new PointF(-radius, -radius), new SizeF(radius * 2f, radius * 2f)), this.startAngle, this.sweepAngle);
             PolarPoint x2 = new PolarPoint(radius, this.startAngle + this.sweepAngle);
-            buffer1.AddLine(x2.ToPointF(), PointF.Empty);
+            path.AddLine(x2.ToPointF(), PointF.Empty);
             using (Brush brush = new SolidBrush(colOccupied))
             {
-                g.FillPath(brush, buffer1);
+                g.FillPath(brush, path);
             }
             using (Pen pen = p.CreatePen(colBufferFrame, widthBufferFrame))
             {
-                g.DrawPath(pen, buffer1);
+                g.DrawPath(pen, path);
             }
         }
     }

@@ -26,11 +26,11 @@ internal class RectangleMarker : MarkerCustomizer
 
     public override void SetValue(object value, GaugeRenderer p)
     {
-        SizeF ef = (SizeF) value;
+        SizeF size = (SizeF) value;
         // Each half size is offset from the matching UserCenter coordinate.
-        float num = p.GetRenderingService().UserCenter.X + p.GetRenderingService().ToSystemWidth(ef.Width / 2f);
-        float num2 = p.GetRenderingService().UserCenter.Y + p.GetRenderingService().ToSystemHeight(ef.Height / 2f);
-        this.SetPosition(new PointF(num, num2));
+        float x = p.GetRenderingService().UserCenter.X + p.GetRenderingService().ToSystemWidth(size.Width / 2f);
+        float y = p.GetRenderingService().UserCenter.Y + p.GetRenderingService().ToSystemHeight(size.Height / 2f);
+        this.SetPosition(new PointF(x, y));
     }
 
     private float ClampMagnitude(float val)
