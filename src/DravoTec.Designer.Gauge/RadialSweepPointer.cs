@@ -21,8 +21,7 @@ internal class RadialSweepPointer : SliderCustomizer
     protected override float[] GetTickValues(GaugeRenderer p)
     {
         // Snap ticks are the start angle mirrored vertically and horizontally.
-        float[] numArray1 = new float[] { GaugeDesignerHelpers.ReflectAngle(this.startAngle, ReflectionMode.Vertical), GaugeDesignerHelpers.ReflectAngle(this.startAngle, ReflectionMode.Horizontal) };
-        return numArray1;
+        return new float[] { GaugeDesignerHelpers.ReflectAngle(this.startAngle, ReflectionMode.Vertical), GaugeDesignerHelpers.ReflectAngle(this.startAngle, ReflectionMode.Horizontal) };
     }
 
     public override float GetAngle()

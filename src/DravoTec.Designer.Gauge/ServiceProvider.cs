@@ -74,9 +74,7 @@ internal class GaugeServiceProviderContainerProxy : ReflectiveServiceBase, Dravo
         MethodInfo mi = InnerType.GetMethod("GetProvider");
         if (mi == null)
             throw new System.Exception("Binding");
-        object[] ret;
-        object[] ret2 = new object[0];
-        ret = ret2;
+        object[] ret = new object[0];
         
         // An empty argument array matches the parameterless GetProvider.
         return mi.Invoke(InnerObject, ret);
@@ -102,12 +100,9 @@ internal class GaugeServiceProviderProxy : ReflectiveServiceBase, DravoTec.Desig
         MethodInfo mi = InnerType.GetMethod("GetService");
         if (mi == null)
             throw new System.Exception("Binding");
-        object[] ret;
-        object[] ret2 = new object[1];
+        object[] ret = new object[1];
         // The requested Type is passed through as the single argument.
-        ret2[0] = service;
-        
-        ret = ret2;
+        ret[0] = service;
         
         return mi.Invoke(InnerObject, ret);
     }
@@ -117,13 +112,10 @@ internal class GaugeServiceProviderProxy : ReflectiveServiceBase, DravoTec.Desig
         MethodInfo mi = InnerType.GetMethod("GetParametrizedService");
         if (mi == null)
             throw new System.Exception("Binding");
-        object[] ret;
-        object[] ret2 = new object[2];
-        ret2[0] = service;
+        object[] ret = new object[2];
+        ret[0] = service;
         // The arguments keep the interface's order: service first, then param.
-        ret2[1] = param;
-        
-        ret = ret2;
+        ret[1] = param;
 
         return mi.Invoke(InnerObject, ret);
     }
