@@ -15,17 +15,17 @@ using DravoTec.Designer.Gauge.Services;
 
 internal abstract class GaugeCustomizer
 {
-	public abstract object GetValue(GaugeRenderer p);
+	public abstract object GetValue(GaugeRenderer renderer);
 
-	public abstract void SetValue(object value, GaugeRenderer p);
+	public abstract void SetValue(object value, GaugeRenderer renderer);
 
-	public abstract void Paint(GaugeRenderer p, Graphics g);
+	public abstract void Paint(GaugeRenderer renderer, Graphics g);
 
 	/// <summary>Moves the handle to a point (system coordinates) picked with the mouse.</summary>
-	public abstract void MoveTo(GaugeRenderer p, PointF point);
+	public abstract void MoveTo(GaugeRenderer renderer, PointF point);
 
 	/// <summary>The transform from system coordinates to pixels of a picture of the given size.</summary>
-	public abstract Matrix CreateTransform(GaugeRenderer p, Size pictureSize);
+	public abstract Matrix CreateTransform(GaugeRenderer renderer, Size pictureSize);
 }
 
 /// <summary>A polar coordinate on the customizers' unit circle.</summary>
@@ -102,39 +102,39 @@ internal abstract class SliderCustomizer : GaugeCustomizer
 	}
 
 	/// <summary>Takes the edited value (an angle) as the handle's angle.</summary>
-	public virtual void ApplyAngles(object value, GaugeRenderer p)
+	public virtual void ApplyAngles(object value, GaugeRenderer renderer)
 	{
 		SetAngle(Convert.ToSingle(value, CultureInfo.InvariantCulture));
 	}
 
 	/// <summary>Brings the handle's state in line after currentValue was dragged.</summary>
-	protected abstract void Refresh(GaugeRenderer p);
+	protected abstract void Refresh(GaugeRenderer renderer);
 
 	/// <summary>The angles marked round the circle (and snapped to).</summary>
-	protected virtual float[] GetTickValues(GaugeRenderer p)
+	protected virtual float[] GetTickValues(GaugeRenderer renderer)
 	{
 		return new float[] { 0f, 45f, 90f, 135f, 180f, 225f, 270f, 315f };
 	}
 
-	public override object GetValue(GaugeRenderer p)
+	public override object GetValue(GaugeRenderer renderer)
 	{
 		return GetAngle();
 	}
 
-	public override void SetValue(object value, GaugeRenderer p)
+	public override void SetValue(object value, GaugeRenderer renderer)
 	{
-		ApplyAngles(value, p);
+		ApplyAngles(value, renderer);
 		previousValue = currentValue;
 		lastSweepAngle = sweepAngle;
 		initialized = true;
 	}
 
-	public override void MoveTo(GaugeRenderer p, PointF point)
+	public override void MoveTo(GaugeRenderer renderer, PointF point)
 	{
 		float angle = GaugeDesignerHelpers.GetAngleOfPoint(point);
 		if (IsSnappingEnabled())
 		{
-			foreach (float tick in GetTickValues(p))
+			foreach (float tick in GetTickValues(renderer))
 			{
 				float difference = Math.Abs(GaugeDesignerHelpers.NormalizeAngleSingle(angle - tick));
 				if (Math.Min(difference, 360f - difference) <= SnapDistance)
@@ -146,11 +146,11 @@ internal abstract class SliderCustomizer : GaugeCustomizer
 		}
 		previousValue = currentValue;
 		currentValue = angle;
-		Refresh(p);
+		Refresh(renderer);
 		initialized = true;
 	}
 
-	public override Matrix CreateTransform(GaugeRenderer p, Size pictureSize)
+	public override Matrix CreateTransform(GaugeRenderer renderer, Size pictureSize)
 	{
 		float radius = Math.Min(pictureSize.Width, pictureSize.Height) / 2f * 0.8f;
 		Matrix m = new Matrix();
@@ -159,19 +159,19 @@ internal abstract class SliderCustomizer : GaugeCustomizer
 		return m;
 	}
 
-	public override void Paint(GaugeRenderer p, Graphics g)
+	public override void Paint(GaugeRenderer renderer, Graphics g)
 	{
-		using (Pen pen = p.CreatePen(ThemeColors.GetDarkShadowColor(), 1))
+		using (Pen pen = renderer.CreatePen(ThemeColors.GetDarkShadowColor(), 1))
 			g.DrawEllipse(pen, -1f, -1f, 2f, 2f);
-		foreach (float tick in GetTickValues(p))
-			p.DrawTick(tick, ThemeColors.GetShadowColor(), string.Empty, g, false);
-		DrawLabel(p, g);
+		foreach (float tick in GetTickValues(renderer))
+			renderer.DrawTick(tick, ThemeColors.GetShadowColor(), string.Empty, g, false);
+		DrawLabel(renderer, g);
 	}
 
 	/// <summary>Shows the angle as the drop-down's text.</summary>
-	public virtual void DrawLabel(GaugeRenderer p, Graphics g)
+	public virtual void DrawLabel(GaugeRenderer renderer, Graphics g)
 	{
-		p.SetText(string.Format(CultureInfo.CurrentCulture, "{0}\u00b0", GetAngle()));
+		renderer.SetText(string.Format(CultureInfo.CurrentCulture, "{0}\u00b0", GetAngle()));
 	}
 }
 
@@ -203,14 +203,14 @@ internal abstract class MarkerCustomizer : GaugeCustomizer
 	}
 
 	/// <summary>The points the handle snaps to.</summary>
-	protected virtual PointF[] GetHandlePoints(GaugeRenderer p)
+	protected virtual PointF[] GetHandlePoints(GaugeRenderer renderer)
 	{
 		return new PointF[0];
 	}
 
-	public override void MoveTo(GaugeRenderer p, PointF point)
+	public override void MoveTo(GaugeRenderer renderer, PointF point)
 	{
-		foreach (PointF handle in GetHandlePoints(p))
+		foreach (PointF handle in GetHandlePoints(renderer))
 		{
 			if (GeometryHelper.GetDistance(handle, point) <= SnapDistance)
 			{
@@ -222,9 +222,9 @@ internal abstract class MarkerCustomizer : GaugeCustomizer
 	}
 
 	/// <summary>The gauge's own transform, scaled from its size to the picture's.</summary>
-	public override Matrix CreateTransform(GaugeRenderer p, Size pictureSize)
+	public override Matrix CreateTransform(GaugeRenderer renderer, Size pictureSize)
 	{
-		IRenderingSystemService rendering = p.GetRenderingService();
+		IRenderingSystemService rendering = renderer.GetRenderingService();
 		Matrix m = new Matrix();
 		Size context = rendering.ContextSize;
 		if (context.Width > 0 && context.Height > 0)

@@ -6,31 +6,31 @@ internal class PointMarker : MarkerCustomizer
     /// User point is rounded, and on vertical systems axes are swapped with X inverted, so system
     /// (0.2, 0.7) shows as (0.7, 0.8).
     /// </summary>
-    private PointF GetUserPoint(GaugeRenderer p)
+    private PointF GetUserPoint(GaugeRenderer renderer)
     {
-        PointF point = p.GetRenderingService().ToUserPoint(this.GetPosition());
+        PointF point = renderer.GetRenderingService().ToUserPoint(this.GetPosition());
         point = new PointF(MarkerCustomizer.RoundValue(point.X), MarkerCustomizer.RoundValue(point.Y));
-        if (p.GetRenderingService().IsVerticalRenderingSystem)
+        if (renderer.GetRenderingService().IsVerticalRenderingSystem)
         {
             point = new PointF(point.Y, 1f - point.X);
         }
         return point;
     }
 
-    public override object GetValue(GaugeRenderer parameter)
+    public override object GetValue(GaugeRenderer renderer)
     {
-        return this.GetUserPoint(parameter);
+        return this.GetUserPoint(renderer);
     }
 
-    public override void SetValue(object value, GaugeRenderer p)
+    public override void SetValue(object value, GaugeRenderer renderer)
     {
-        this.SetPosition(p.GetRenderingService().ToSystemPoint((PointF) value));
+        this.SetPosition(renderer.GetRenderingService().ToSystemPoint((PointF) value));
     }
 
-    protected override PointF[] GetHandlePoints(GaugeRenderer p)
+    protected override PointF[] GetHandlePoints(GaugeRenderer renderer)
     {
         PointF[] pointfArray;
-        if (p.GetRenderingService().IsRadialRenderingSystem)
+        if (renderer.GetRenderingService().IsRadialRenderingSystem)
         {
             pointfArray = new PointF[5];
             pointfArray[0] = PointF.Empty;
@@ -49,26 +49,26 @@ internal class PointMarker : MarkerCustomizer
         return pointfArray;
     }
 
-    public override void Paint(GaugeRenderer p, Graphics g)
+    public override void Paint(GaugeRenderer renderer, Graphics g)
     {
         PointF currentPoint = this.GetPosition();
-        using (Pen pen = p.CreatePen())
+        using (Pen pen = renderer.CreatePen())
         {
             // Vertical systems draw the horizontal guide from center X plus the box width instead
             // of from center X.
-            if (p.GetRenderingService().IsVerticalRenderingSystem)
+            if (renderer.GetRenderingService().IsVerticalRenderingSystem)
             {
-                g.DrawLine(pen, new PointF(p.GetRenderingService().UserCenter.X + p.GetRenderingService().UserBoundingBox.Width, currentPoint.Y), currentPoint);
+                g.DrawLine(pen, new PointF(renderer.GetRenderingService().UserCenter.X + renderer.GetRenderingService().UserBoundingBox.Width, currentPoint.Y), currentPoint);
             }
             else
             {
-                g.DrawLine(pen, new PointF(p.GetRenderingService().UserCenter.X, currentPoint.Y), currentPoint);
+                g.DrawLine(pen, new PointF(renderer.GetRenderingService().UserCenter.X, currentPoint.Y), currentPoint);
             }
-            g.DrawLine(pen, new PointF(currentPoint.X, p.GetRenderingService().UserCenter.Y), currentPoint);
+            g.DrawLine(pen, new PointF(currentPoint.X, renderer.GetRenderingService().UserCenter.Y), currentPoint);
             // The using block disposes the pen again; Pen.Dispose tolerates repeat calls.
             pen.Dispose();
         }
-        p.DrawCrosshair(currentPoint, g);
-        p.SetText(string.Format("{0}, {1}", MarkerCustomizer.RoundForDisplay(this.GetUserPoint(p).X), MarkerCustomizer.RoundForDisplay(this.GetUserPoint(p).Y)));
+        renderer.DrawCrosshair(currentPoint, g);
+        renderer.SetText(string.Format("{0}, {1}", MarkerCustomizer.RoundForDisplay(this.GetUserPoint(renderer).X), MarkerCustomizer.RoundForDisplay(this.GetUserPoint(renderer).Y)));
     }
 }

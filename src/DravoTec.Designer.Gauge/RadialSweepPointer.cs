@@ -9,16 +9,16 @@ using DravoTec.Designer.Gauge;
 /// </summary>
 internal class RadialSweepPointer : SliderCustomizer
 {
-    public override void ApplyAngles(object value, GaugeRenderer p)
+    public override void ApplyAngles(object value, GaugeRenderer renderer)
     {
-        IRadialScaleAppliedAnglesService service = (IRadialScaleAppliedAnglesService) p.GetServices().GetService(typeof(IRadialScaleAppliedAnglesService));
+        IRadialScaleAppliedAnglesService service = (IRadialScaleAppliedAnglesService) renderer.GetServices().GetService(typeof(IRadialScaleAppliedAnglesService));
         // The start angle must be fixed before reading it, since the sweep is measured from it.
-        service.FixStartAngle(p.GetScaleIndex());
-        this.startAngle = service.AppliedStartAngle(p.GetScaleIndex());
-        this.SetAngle(service.AppliedSweepAngle(p.GetScaleIndex()));
+        service.FixStartAngle(renderer.GetScaleIndex());
+        this.startAngle = service.AppliedStartAngle(renderer.GetScaleIndex());
+        this.SetAngle(service.AppliedSweepAngle(renderer.GetScaleIndex()));
     }
 
-    protected override float[] GetTickValues(GaugeRenderer p)
+    protected override float[] GetTickValues(GaugeRenderer renderer)
     {
         // Snap ticks are the start angle mirrored vertically and horizontally.
         return new float[] { GaugeDesignerHelpers.ReflectAngle(this.startAngle, ReflectionMode.Vertical), GaugeDesignerHelpers.ReflectAngle(this.startAngle, ReflectionMode.Horizontal) };
@@ -37,9 +37,9 @@ internal class RadialSweepPointer : SliderCustomizer
         this.direction = Math.Sign(f);
     }
 
-    protected override void Refresh(GaugeRenderer p)
+    protected override void Refresh(GaugeRenderer renderer)
     {
-        IRadialBorderService service = (IRadialBorderService) p.GetServices().GetService(typeof(IRadialBorderService));
+        IRadialBorderService service = (IRadialBorderService) renderer.GetServices().GetService(typeof(IRadialBorderService));
         // Sweep is recomputed from the dragged end angle relative to the start.
         this.sweepAngle = GaugeDesignerHelpers.WrapDegrees(this.currentValue - this.startAngle);
         float anEnd = GaugeDesignerHelpers.NormalizeAngleSingle(this.previousValue - this.startAngle);
@@ -77,20 +77,20 @@ internal class RadialSweepPointer : SliderCustomizer
         this.lastSweepAngle = this.sweepAngle;
     }
 
-    public override void DrawLabel(GaugeRenderer p, Graphics g)
+    public override void DrawLabel(GaugeRenderer renderer, Graphics g)
     {
-        base.DrawLabel(p, g);
+        base.DrawLabel(renderer, g);
         // Two shaded sectors are drawn, one at full radius and a smaller one at 0.15.
-        this.BufferFrame(1f, global::ThemeColors.GetDarkShadowColor(), 2, Color.FromArgb(100, global::ThemeColors.GetShadowColor()), this.startAngle, g, p);
-        this.BufferFrame(0.15f, global::ThemeColors.GetDarkShadowColor(), 1, Color.FromArgb(100, global::ThemeColors.GetControlColor()), this.startAngle, g, p);
+        this.BufferFrame(1f, global::ThemeColors.GetDarkShadowColor(), 2, Color.FromArgb(100, global::ThemeColors.GetShadowColor()), this.startAngle, g, renderer);
+        this.BufferFrame(0.15f, global::ThemeColors.GetDarkShadowColor(), 1, Color.FromArgb(100, global::ThemeColors.GetControlColor()), this.startAngle, g, renderer);
         if (this.IsInitialized())
         {
-            p.DrawTick(this.startAngle, global::ThemeColors.GetShadowColor(), string.Empty, g, false);
-            p.DrawTick(GaugeDesignerHelpers.NormalizeAngleSingle(this.currentValue), Color.Red, string.Empty, g, true);
+            renderer.DrawTick(this.startAngle, global::ThemeColors.GetShadowColor(), string.Empty, g, false);
+            renderer.DrawTick(GaugeDesignerHelpers.NormalizeAngleSingle(this.currentValue), Color.Red, string.Empty, g, true);
         }
     }
 
-    private void BufferFrame(float radius, Color colBufferFrame, int widthBufferFrame, Color colOccupied, float startAngle, Graphics g, GaugeRenderer p)
+    private void BufferFrame(float radius, Color colBufferFrame, int widthBufferFrame, Color colOccupied, float startAngle, Graphics g, GaugeRenderer renderer)
     {
         using (GraphicsPath path = new GraphicsPath())
         {
@@ -104,7 +104,7 @@ internal class RadialSweepPointer : SliderCustomizer
             {
                 g.FillPath(brush, path);
             }
-            using (Pen pen = p.CreatePen(colBufferFrame, widthBufferFrame))
+            using (Pen pen = renderer.CreatePen(colBufferFrame, widthBufferFrame))
             {
                 g.DrawPath(pen, path);
             }

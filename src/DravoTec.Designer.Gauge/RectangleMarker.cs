@@ -7,11 +7,11 @@ internal class RectangleMarker : MarkerCustomizer
     /// Full size is twice the absolute position, since the rectangle is centered on the origin;
     /// each side is at least 0.1 before rounding.
     /// </summary>
-    private SizeF GetUserSize(GaugeRenderer p)
+    private SizeF GetUserSize(GaugeRenderer renderer)
     {
-        SizeF size = p.GetRenderingService().ToUserSize(new SizeF(2f * Math.Abs(this.GetPosition().X), 2f * Math.Abs(this.GetPosition().Y)));
+        SizeF size = renderer.GetRenderingService().ToUserSize(new SizeF(2f * Math.Abs(this.GetPosition().X), 2f * Math.Abs(this.GetPosition().Y)));
         size = new SizeF(MarkerCustomizer.RoundValue(Math.Max(0.1f, size.Width)), MarkerCustomizer.RoundValue(Math.Max(0.1f, size.Height)));
-        if (p.GetRenderingService().IsVerticalRenderingSystem)
+        if (renderer.GetRenderingService().IsVerticalRenderingSystem)
         {
             // Vertical systems report width and height swapped.
             size = new SizeF(size.Height, size.Width);
@@ -19,17 +19,17 @@ internal class RectangleMarker : MarkerCustomizer
         return size;
     }
 
-    public override object GetValue(GaugeRenderer parameter)
+    public override object GetValue(GaugeRenderer renderer)
     {
-        return this.GetUserSize(parameter);
+        return this.GetUserSize(renderer);
     }
 
-    public override void SetValue(object value, GaugeRenderer p)
+    public override void SetValue(object value, GaugeRenderer renderer)
     {
         SizeF size = (SizeF) value;
         // Each half size is offset from the matching UserCenter coordinate.
-        float x = p.GetRenderingService().UserCenter.X + p.GetRenderingService().ToSystemWidth(size.Width / 2f);
-        float y = p.GetRenderingService().UserCenter.Y + p.GetRenderingService().ToSystemHeight(size.Height / 2f);
+        float x = renderer.GetRenderingService().UserCenter.X + renderer.GetRenderingService().ToSystemWidth(size.Width / 2f);
+        float y = renderer.GetRenderingService().UserCenter.Y + renderer.GetRenderingService().ToSystemHeight(size.Height / 2f);
         this.SetPosition(new PointF(x, y));
     }
 
@@ -38,7 +38,7 @@ internal class RectangleMarker : MarkerCustomizer
         return (((val < 0f) ? -1 : 1) * Math.Max(0.05f, Math.Abs(val)));
     }
 
-    public override void Paint(GaugeRenderer p, Graphics graphics)
+    public override void Paint(GaugeRenderer renderer, Graphics graphics)
     {
         float x = this.GetPosition().X;
         // Coordinates under 0.05 in magnitude are pushed to 0.05 with the same sign so the
@@ -54,7 +54,7 @@ internal class RectangleMarker : MarkerCustomizer
         }
         // The adjusted position is written back, so painting changes the stored marker.
         this.SetPosition(new PointF(x, y));
-        Pen pen = p.CreatePen();
+        Pen pen = renderer.CreatePen();
         try
         {
             // Drawn symmetric about the origin whatever the position's signs.
@@ -67,7 +67,7 @@ internal class RectangleMarker : MarkerCustomizer
                 pen.Dispose();
             }
         }
-        p.DrawCrosshair(this.GetPosition(), graphics);
-        p.SetText(string.Format("{0}, {1}", MarkerCustomizer.RoundForDisplay(this.GetUserSize(p).Width), MarkerCustomizer.RoundForDisplay(this.GetUserSize(p).Height)));
+        renderer.DrawCrosshair(this.GetPosition(), graphics);
+        renderer.SetText(string.Format("{0}, {1}", MarkerCustomizer.RoundForDisplay(this.GetUserSize(renderer).Width), MarkerCustomizer.RoundForDisplay(this.GetUserSize(renderer).Height)));
     }
 }

@@ -11,14 +11,14 @@ internal class SimpleIndicator : SliderCustomizer
         return true;
     }
 
-    protected override void Refresh(GaugeRenderer parameter)
+    protected override void Refresh(GaugeRenderer renderer)
     {
     }
 
-    public override void DrawLabel(GaugeRenderer p, Graphics g)
+    public override void DrawLabel(GaugeRenderer renderer, Graphics g)
     {
-        base.DrawLabel(p, g);
+        base.DrawLabel(renderer, g);
         // Red tick marks the handle's current angle over the base label.
-        p.DrawTick(this.GetAngle(), Color.Red, string.Empty, g, true);
+        renderer.DrawTick(this.GetAngle(), Color.Red, string.Empty, g, true);
     }
 }

@@ -8,32 +8,32 @@ internal class StartAngleScale : SliderCustomizer
     /// <summary>
     /// Reads the applied start angle for the current value and reports which source supplied it.
     /// </summary>
-    private float APS(GaugeRenderer p, out string whatSource)
+    private float APS(GaugeRenderer renderer, out string whatSource)
     {
-        return ((IAppliedStartAngleService) p.GetServices().GetService(typeof(IAppliedStartAngleService))).AppliedStartAngle(this.currentValue, p.GetScaleIndex(), out whatSource);
+        return ((IAppliedStartAngleService) renderer.GetServices().GetService(typeof(IAppliedStartAngleService))).AppliedStartAngle(this.currentValue, renderer.GetScaleIndex(), out whatSource);
     }
 
-    public override void ApplyAngles(object value, GaugeRenderer p)
+    public override void ApplyAngles(object value, GaugeRenderer renderer)
     {
-        IRadialScaleAppliedAnglesService service = (IRadialScaleAppliedAnglesService) p.GetServices().GetService(typeof(IRadialScaleAppliedAnglesService));
+        IRadialScaleAppliedAnglesService service = (IRadialScaleAppliedAnglesService) renderer.GetServices().GetService(typeof(IRadialScaleAppliedAnglesService));
         // The incoming value is ignored; the handle always takes the scale's applied start angle.
-        base.ApplyAngles(service.AppliedStartAngle(p.GetScaleIndex()), p);
+        base.ApplyAngles(service.AppliedStartAngle(renderer.GetScaleIndex()), renderer);
     }
 
-    protected override void Refresh(GaugeRenderer p)
+    protected override void Refresh(GaugeRenderer renderer)
     {
         string str;
         // The source name is discarded here and only used for the trace label.
-        this.currentValue = this.APS(p, out str);
+        this.currentValue = this.APS(renderer, out str);
     }
 
-    protected override float[] GetTickValues(GaugeRenderer p)
+    protected override float[] GetTickValues(GaugeRenderer renderer)
     {
         // Without a visible border or with limits ignored, the default ticks apply.
-        IRadialBorderService service = (IRadialBorderService) p.GetServices().GetService(typeof(IRadialBorderService));
+        IRadialBorderService service = (IRadialBorderService) renderer.GetServices().GetService(typeof(IRadialBorderService));
         if (!service.Visible || service.IgnoreAllowableStartAndSweepAngle)
         {
-            return base.GetTickValues(p);
+            return base.GetTickValues(renderer);
         }
         // Walks down from the allowable start in 10 degree steps until passing start plus sweep,
         // then adds that end point. A negative sweep is needed to reach the end, for example start
@@ -53,19 +53,19 @@ internal class StartAngleScale : SliderCustomizer
         }
     }
 
-    public override void DrawLabel(GaugeRenderer p, Graphics g)
+    public override void DrawLabel(GaugeRenderer renderer, Graphics g)
     {
-        base.DrawLabel(p, g);
-        p.DrawTick(GaugeDesignerHelpers.NormalizeAngleSingle(this.GetAngle()), Color.Red, "", g, true);
-        IDrawingTraceService service = (IDrawingTraceService) p.GetServices().GetService(typeof(IDrawingTraceService));
+        base.DrawLabel(renderer, g);
+        renderer.DrawTick(GaugeDesignerHelpers.NormalizeAngleSingle(this.GetAngle()), Color.Red, "", g, true);
+        IDrawingTraceService service = (IDrawingTraceService) renderer.GetServices().GetService(typeof(IDrawingTraceService));
         if ((service != null) && service.IsEnabled)
         {
             service.SetDefaultGraphics(g);
             // The trace label shows which source produced the applied start angle, drawn at angle
             // zero.
             string str;
-            this.APS(p, out str);
-            p.DrawTick(0.0f, Color.DarkGray, str, g, false);
+            this.APS(renderer, out str);
+            renderer.DrawTick(0.0f, Color.DarkGray, str, g, false);
             service.Reset();
         }
     }
