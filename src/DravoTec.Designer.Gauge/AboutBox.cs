@@ -136,7 +136,7 @@ internal partial class AboutBox : FormBase
         }
     }
 
-    private void _tile(object sender, PaintEventArgs e)
+    private void panelMain_Paint(object sender, PaintEventArgs e)
     {
         for (int x = 0; x < panelMain.ClientSize.Width; x += tileImage.Width)
         {
@@ -417,7 +417,7 @@ internal partial class AboutBox : FormBase
         this.panelMain.Name = "panelMain";
         this.panelMain.Size = new System.Drawing.Size(421, 200);
         this.panelMain.TabIndex = 19;
-        this.panelMain.Paint += new System.Windows.Forms.PaintEventHandler(this._tile);
+        this.panelMain.Paint += new System.Windows.Forms.PaintEventHandler(this.panelMain_Paint);
         //
         // AboutBox
         //

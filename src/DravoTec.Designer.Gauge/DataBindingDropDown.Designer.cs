@@ -42,7 +42,7 @@ partial class DataBindingDropDown
 
         if ((int)GaugeDesignerHelpers.GetRuntimeVersionTag() == 0)
         {
-            _picker.GetControl().MouseEnter += _new__panelTree_MouseEnter;
+            _picker.GetControl().MouseEnter += picker_MouseEnter;
             DesignSite dt = new DesignSite(context.Instance);
             _service = (DravoTec.Designer.Gauge.Services.IBaseGaugeCoreService)dt.GetService(typeof(DravoTec.Designer.Gauge.Services.IBaseGaugeCoreService));
             ISite _site = _service.Component.Site;
@@ -56,7 +56,7 @@ partial class DataBindingDropDown
                 panelAddDataSource.Controls.Add(_ctrl);
                 y += _ctrl.Height;
 
-                _ctrl.Add_New_DrawPictureEventHandler(_new__EventHandler);
+                _ctrl.AddAddedHandler(adapterItem_Added);
             }
 
             panelAddDataSource.ClientSize = new Size(panelAddDataSource.Width, y);
@@ -78,13 +78,13 @@ partial class DataBindingDropDown
     #region Delegates and Events (3) 
 
     // Delegates (3) 
-    private void _new__EventHandler(object sender, EventArgs e)
+    private void adapterItem_Added(object sender, EventArgs e)
     {
         DataAdapterItem ctrl = (DataAdapterItem)sender;
         SetLabel(null);
     }
     
-    private void _new__panelTree_MouseEnter(object sender, EventArgs e)
+    private void picker_MouseEnter(object sender, EventArgs e)
     {
         StringBuilder sb = new StringBuilder();
         sb.Append("Click on a node to set the databinding. Click on 'None' to remove the databinding. Once the databinding is set, add the following piece of code ");

@@ -172,7 +172,7 @@ internal partial class DataBindingDropDown : UserControl
         /// Holds the combined delegate of the close handlers, which AddChangedHandler and
         /// RemoveChangedHandler add to and remove from.
         /// </summary>
-        private EventHandler EventHandler;
+        private EventHandler changed;
         #endregion Fields 
 
         #region Constructors (2) 
@@ -191,22 +191,22 @@ internal partial class DataBindingDropDown : UserControl
 
         public void AddChangedHandler(EventHandler value)
         {
-            EventHandler += value;
+            changed += value;
         }
 
         public void RemoveChangedHandler(EventHandler value)
         {
-            EventHandler -= value;
+            changed -= value;
         }
 
         #endregion Events 
 
         #region Methods (2) 
 
-        private void OnEventHandler(EventArgs e)
+        private void OnChanged(EventArgs e)
         {
-            if (EventHandler != null)
-                EventHandler(this, e);
+            if (changed != null)
+                changed(this, e);
         }
         object IServiceProvider.GetService(Type serviceType)
         {
@@ -246,7 +246,7 @@ internal partial class DataBindingDropDown : UserControl
             {
                 // The picker's CloseDropDown is its signal that a choice was made. It raises this
                 // provider's handlers, which the drop-down uses to read the selection and close.
-                nullProvider.OnEventHandler(EventArgs.Empty);
+                nullProvider.OnChanged(EventArgs.Empty);
             }
             void IWindowsFormsEditorService.DropDownControl(Control control)
             {

@@ -361,7 +361,7 @@ internal class DataAdapterItem : UserControl
 	}
 
 	/// <summary>Adds a handler told after an adapter was added.</summary>
-	public void Add_New_DrawPictureEventHandler(EventHandler handler)
+	public void AddAddedHandler(EventHandler handler)
 	{
 		added += handler;
 	}

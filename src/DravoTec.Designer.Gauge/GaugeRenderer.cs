@@ -103,7 +103,7 @@ internal class GaugeRenderer
 		g.Transform.TransformPoints(points);
 		GraphicsState state = g.Save();
 		g.ResetTransform();
-		using (Font font = GaugeDesignerHelpersFont())
+		using (Font font = CreateDefaultFont())
 		using (Brush brush = new SolidBrush(color))
 		using (StringFormat format = new StringFormat())
 		{
@@ -114,7 +114,7 @@ internal class GaugeRenderer
 		g.Restore(state);
 	}
 
-	private static Font GaugeDesignerHelpersFont()
+	private static Font CreateDefaultFont()
 	{
 		return DravoTec.Designer.Gauge.GaugeDesignerHelpers.CreateDefaultFont();
 	}

@@ -8,7 +8,7 @@ internal class StartAngleScale : SliderCustomizer
     /// <summary>
     /// Reads the applied start angle for the current value and reports which source supplied it.
     /// </summary>
-    private float APS(GaugeRenderer renderer, out string whatSource)
+    private float GetAppliedStartAngle(GaugeRenderer renderer, out string whatSource)
     {
         return ((IAppliedStartAngleService) renderer.GetServices().GetService(typeof(IAppliedStartAngleService))).AppliedStartAngle(this.currentValue, renderer.GetScaleIndex(), out whatSource);
     }
@@ -24,7 +24,7 @@ internal class StartAngleScale : SliderCustomizer
     {
         string str;
         // The source name is discarded here and only used for the trace label.
-        this.currentValue = this.APS(renderer, out str);
+        this.currentValue = this.GetAppliedStartAngle(renderer, out str);
     }
 
     protected override float[] GetTickValues(GaugeRenderer renderer)
@@ -64,7 +64,7 @@ internal class StartAngleScale : SliderCustomizer
             // The trace label shows which source produced the applied start angle, drawn at angle
             // zero.
             string str;
-            this.APS(renderer, out str);
+            this.GetAppliedStartAngle(renderer, out str);
             renderer.DrawTick(0.0f, Color.DarkGray, str, g, false);
             service.Reset();
         }
