@@ -21,7 +21,7 @@ internal partial class DataBindingDropDown : UserControl
         return _result;
     }
 
-    private void DrawBorderOverTreeView(Control ctrl, Graphics g)
+    private void DrawTopSeparator(Control ctrl, Graphics g)
     {
         using (Pen p = new Pen(Color.DarkGray, 1.0F))
         {
@@ -29,9 +29,9 @@ internal partial class DataBindingDropDown : UserControl
         }
     }
 
-    private void label1_Paint(object sender, PaintEventArgs e)
+    private void panelAddDataSource_Paint(object sender, PaintEventArgs e)
     {
-        DrawBorderOverTreeView((Control)sender, e.Graphics);
+        DrawTopSeparator((Control)sender, e.Graphics);
     }
 
     /// <summary>
@@ -66,7 +66,7 @@ internal partial class DataBindingDropDown : UserControl
             if (brush != null)
                 brush.Dispose();
         }
-        DrawBorderOverTreeView(control, e.Graphics);
+        DrawTopSeparator(control, e.Graphics);
     }
 
     #endregion Methods 

@@ -172,7 +172,7 @@ partial class DataBindingDropDown
         this.panelAddDataSource.Name = "panelAddDataSource";
         this.panelAddDataSource.Size = new System.Drawing.Size(232, 45);
         this.panelAddDataSource.TabIndex = 1;
-        this.panelAddDataSource.Paint += new PaintEventHandler(label1_Paint);
+        this.panelAddDataSource.Paint += new PaintEventHandler(panelAddDataSource_Paint);
         // 
         // panelTree
         // 
