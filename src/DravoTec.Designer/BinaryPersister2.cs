@@ -397,9 +397,9 @@ namespace DravoTec.Designer
 			{
 				if (obj != null)
 				{
-					Type[] index = new Type[1];
-					index[0] = typeof(int);
-					prop = obj.GetType().GetProperty("Item", index);
+					Type[] indexerTypes = new Type[1];
+					indexerTypes[0] = typeof(int);
+					prop = obj.GetType().GetProperty("Item", indexerTypes);
 				}
 			}
 			else
@@ -409,18 +409,18 @@ namespace DravoTec.Designer
 			while (persistMap.ReadByte() != 0)
 			{
 				object o = null;
-				int[] index2 = null;
+				int[] itemIndex = null;
 				bool readItem = true;
 
 				try
 				{
 					if (col != null)
 					{
-						index2 = (int[])Serialize(null, null, null, ObjFlags.Array);
-						if (index2 == null)
+						itemIndex = (int[])Serialize(null, null, null, ObjFlags.Array);
+						if (itemIndex == null)
 							readItem = false;
 						else if (keepOldValue)
-							o = col.ItemFromIndex(index2);	// take the old entry if exists
+							o = col.ItemFromIndex(itemIndex);	// take the old entry if exists
 					}
 					else if (keepOldValue && prop != null)
 						o = prop.GetValue(obj, new object[] { ix });
@@ -435,7 +435,7 @@ namespace DravoTec.Designer
 					if (!keepOldValue)
 					{
 						if (col != null)
-							col.SetItem(index2, o);
+							col.SetItem(itemIndex, o);
 						else
 							TypeHelpers.AddToList(obj, o);
 					}

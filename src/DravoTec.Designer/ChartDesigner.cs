@@ -61,7 +61,7 @@ namespace DravoTec.Designer
 			/// An extension's ActionMap can substitute a different value for an item keyed by its
 			/// first argument; a mapped null value hides the item entirely.
 			/// </summary>
-			private string SearcheExtensionsAction(string name, string dfltValue)
+			private string SearchExtensionsAction(string name, string dfltValue)
 			{
 				if (null != extensionActions)
 				{
@@ -78,7 +78,7 @@ namespace DravoTec.Designer
 				string categoryName, 
 				IComponent relatedComponent)
 			{
-				propName = SearcheExtensionsAction( title, propName );
+				propName = SearchExtensionsAction( title, propName );
 
 				if ( propName != null )
 				{
@@ -107,7 +107,7 @@ namespace DravoTec.Designer
 				string methodName,
 				string categoryName)
 			{
-				methodName = SearcheExtensionsAction( title, methodName);
+				methodName = SearchExtensionsAction( title, methodName);
 				if ( methodName == null ) return;
 
 				DesignerActionMethodItem item = new DesignerActionMethodItem(this,
@@ -1043,13 +1043,13 @@ namespace DravoTec.Designer
 				this.tr = (ITypeResolutionService)this.comp.Site.GetService(typeof(ITypeResolutionService));
 				// Without the host service, the default host set in the constructor stays in place
 				// and basePath keeps its value.
-				ISFXDesignerHostService iELDEVEXDesignerHost2 = (ISFXDesignerHostService)this.comp.Site.GetService(typeof(ISFXDesignerHostService));
-				if ( iELDEVEXDesignerHost2 == null ) 
+				ISFXDesignerHostService hostService = (ISFXDesignerHostService)this.comp.Site.GetService(typeof(ISFXDesignerHostService));
+				if ( hostService == null ) 
 				{
 					return;
 				}
-				ELDEVEXDesignerHost = iELDEVEXDesignerHost2;
-                ProductInfo.InstallRoot = iELDEVEXDesignerHost2.AssemblyFolder;
+				ELDEVEXDesignerHost = hostService;
+                ProductInfo.InstallRoot = hostService.AssemblyFolder;
 			}
         }
 

@@ -419,18 +419,18 @@ namespace DravoTec.Designer
       // counts as referenced only if the designer can resolve a path for its assembly. In every
       // other case, loading the assembly is enough.
       bool refProblem = ((string)root.GetValue("ReferenceProblem", string.Empty)).Contains(nsName);
-      string[] SKNA = root.GetSubKeyNames();
+      string[] subKeyNames = root.GetSubKeyNames();
       ExtensionEntry[] items = new ExtensionEntry[subKeyCount];
       int itemCount = 0;
 
       for (int i = 0; i < subKeyCount; i++)
       {
-        RegistryKey rk = root.OpenSubKey(SKNA[i]);
+        RegistryKey rk = root.OpenSubKey(subKeyNames[i]);
 
         ExtensionEntry entry = new ExtensionEntry();
-        entry.Name = SKNA[i];
+        entry.Name = subKeyNames[i];
         entry.Description = (string)rk.GetValue("Description");
-        entry.AssemblyName = (string)rk.GetValue("Assembly", SKNA[i]);
+        entry.AssemblyName = (string)rk.GetValue("Assembly", subKeyNames[i]);
         entry.ClassName = (string)rk.GetValue("ClassName");
         entry.MoreUrl = (string)rk.GetValue("MoreUrl");
         // A stored "Use" choice is preselected only for a new chart. For an existing chart, every

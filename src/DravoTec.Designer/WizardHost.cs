@@ -388,9 +388,9 @@ namespace DravoTec.Designer
 					{
 						// A data table from the host takes precedence over the wizard's own data
 						// source.
-						object dt2 = serv.BuildDesignHostDataTable(null);
-						if (dt2 != null)
-							inittree = dt2;
+						object hostTable = serv.BuildDesignHostDataTable(null);
+						if (hostTable != null)
+							inittree = hostTable;
 					}
 					dsgn.ApplyProperty(oldcomp, isWinForms, platform, inittree, wizard.UsingCrossTab);
 				}
