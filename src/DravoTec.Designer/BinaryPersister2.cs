@@ -10,12 +10,12 @@ namespace DravoTec.Designer
 	using DravoTec.WinForms.Internal;
 
 	//---------------------------------------------------------------------
-	// BinaryPersister2
+	// BinaryPersistReader
 	//
 	/// <summary>
 	///		Read objects from a Data Stream
 	/// </summary>
-	internal sealed class BinaryPersister2 : PersistenceBase, IPersistBase
+	internal sealed class BinaryPersistReader : PersistenceBase, IPersistBase
 	{
 		private BinaryReader	persistMap;
 		private ObjectCache		objectMap;
@@ -26,13 +26,13 @@ namespace DravoTec.Designer
 		private bool			canSerialize;
 
 		//---------------------------------------------------------------------
-		// BinaryPersister2
+		// BinaryPersistReader
 		//
 		/// <summary>
-		///		Create a BinaryPersister2 over a Stream
+		///		Create a BinaryPersistReader over a Stream
 		/// </summary>
 		/// <param name="stream">stream</param>
-		public BinaryPersister2(Stream stream) : base()
+		public BinaryPersistReader(Stream stream) : base()
 		{
 			persistMap = new BinaryReader(stream);
 			objectMap = new ObjectCache();

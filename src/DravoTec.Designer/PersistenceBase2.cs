@@ -8,7 +8,7 @@ using System.ComponentModel;
 using DravoTec.WinForms.Internal;
 
 namespace DravoTec.Designer {
-  internal abstract class PersistenceBase2 : IPersistBase {
+  internal abstract class PersistReaderBase : IPersistBase {
     private Assembly baseAssembly;
     private Assembly currentAssembly;
     private string baseName;
@@ -33,10 +33,10 @@ namespace DravoTec.Designer {
     protected abstract IEnumerable GetChildren();
     #endregion
 
-    protected PersistenceBase2()
+    protected PersistReaderBase()
       : this( null, null ) {
     }
-    protected PersistenceBase2( object elementHandle, CultureInfo culture )
+    protected PersistReaderBase( object elementHandle, CultureInfo culture )
       : base() {
       this.culture = culture != null ? culture : CultureInfo.CurrentCulture;
       if( elementHandle != null ) {

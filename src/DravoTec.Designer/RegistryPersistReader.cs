@@ -10,7 +10,7 @@ namespace DravoTec.Designer
 	/// subkeys.
 	/// </summary>
 	sealed class RegistryPersistReader
-		: PersistenceBase2
+		: PersistReaderBase
 	{
 		public RegistryPersistReader(RegistryKey key, string path)
 		{

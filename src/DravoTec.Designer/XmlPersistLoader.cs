@@ -12,7 +12,7 @@ namespace DravoTec.Designer
 	/// Reads things from XML files
 	/// </summary>
 	sealed class XmlPersistLoader
-		: PersistenceBase2, IPersistBase
+		: PersistReaderBase, IPersistBase
 	{
 		public XmlPersistLoader(Stream stream, object source, CultureInfo culture)
 			: base(source, culture)

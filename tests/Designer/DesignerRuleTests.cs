@@ -237,7 +237,7 @@ namespace DravoTec.Designer.Tests
 			source.Export(stream);
 			stream.Position = 0;
 			Chart read = NewChart();
-			read.Import(new BinaryPersister2(stream));
+			read.Import(new BinaryPersistReader(stream));
 			AssertDesigned(read);
 		}
 
