@@ -4,8 +4,8 @@ wizard merges "<prefix>.<extension>.Wizard.xml" from its folder into its configu
 that carries the extension (Wizard.LoadPages; the Maps extension's name is "Maps"):
 - (the replacing nodes carry no attribute of the base node, which would make them not match)
 - DravoTec.SelectGallery is replaced by the map gallery: the page node <MapTypes> lists the map
-  presets of part 011 (one TYPE per map folder, one entry per map) and their code (the methods of
-  011's EldevexDynamicAssembly, verbatim), from which ChartCodeBuilder builds MapTypes.Maps.dll
+  presets of DravoTec.Wizard.MapPresets (one TYPE per map folder, one entry per map) and their
+  code (the methods of its EldevexDynamicAssembly, verbatim), from which ChartCodeBuilder builds MapTypes.Maps.dll
   when the prebuilt one is missing or older than the wizard;
 - DravoTec.DataWizard ("Adjust Data to Map") is replaced by the data pages with the maps pages of
   this assembly (Assembly="DravoTec.Designer.Maps"): numeric-only data, label links, the

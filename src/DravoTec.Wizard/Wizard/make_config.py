@@ -3,8 +3,8 @@
 from <BasePath>/Wizard). Each start node the designer opens (DravoTec.SelectGallery,
 DravoTec.DataWizard, DravoTec.AutoFormat, DravoTec.AxisPanes, DravoTec.LegendTitlesLabels,
 DravoTec.EditChart) lists its IWizardPage controls by Type, with the Path the pages' NextPath
-values lead to. The gallery page node <GalleryTypes> lists the presets of part 010 (one TYPE per
-chart type, one entry per preset FUNC) and their code (the methods of 010's
+values lead to. The gallery page node <GalleryTypes> lists the presets of DravoTec.Wizard.GalleryPresets (one
+TYPE per chart type, one entry per preset FUNC) and their code (the methods of its
 EldevexDynamicAssembly, verbatim), from which ChartCodeBuilder builds GalleryTypes.dll when the
 prebuilt one is missing or older than the wizard. Also writes the gallery's placeholder icon
 strips (one picture per preset and per chart type) through ../Resources/make_resources.py.
