@@ -264,16 +264,16 @@ namespace DravoTec.Designer.Maps
         }
 
         /// <summary>
-        /// Rebuilds the grid and makes row num current. Setting CurrentCell raises
+        /// Rebuilds the grid and makes row rowIndex current. Setting CurrentCell raises
         /// CurrentCellChanged, and so LoadCurrentItem, unless the caller has detached that handler.
         /// </summary>
-        private void RefreshGrid(int num)
+        private void RefreshGrid(int rowIndex)
         {
             this.ClearGrid();
             this.CreateDataSet();
             this.BindGrid();
             this.CreateTableStyle();
-            this.dataGrid.CurrentCell = new DataGridCell(num, 0);
+            this.dataGrid.CurrentCell = new DataGridCell(rowIndex, 0);
         }
 
         /// <summary>
@@ -285,8 +285,8 @@ namespace DravoTec.Designer.Maps
         /// </summary>
         private void ValidateNumber(ref string text, TextBox textBox)
         {
-            double num;
-            if (double.TryParse(textBox.Text, out num))
+            double value;
+            if (double.TryParse(textBox.Text, out value))
             {
                 text = textBox.Text;
             }
@@ -396,50 +396,50 @@ namespace DravoTec.Designer.Maps
         /// </summary>
         private void CreateTableStyle()
         {
-            int width;
+            int scrollBarWidth;
             if (this.scrollBar.IsVisible)
             {
-                width = this.scrollBar.Width;
+                scrollBarWidth = this.scrollBar.Width;
             }
             else
             {
-                width = 0;
+                scrollBarWidth = 0;
             }
-            int num2 = (this.dataGrid.Width - width) - 13;
-            DataGridTableStyle item = new DataGridTableStyle();
-            item.MappingName = "Fields";
-            DataGridSelectedIndexColumn column = new DataGridSelectedIndexColumn();
-            column.MappingName = "SelectedIndex";
-            column.HeaderText = string.Empty;
-            column.Width = 13;
-            column.ReadOnly = true;
-            column.ColumnNum = 0;
-            item.GridColumnStyles.Add(column);
-            ColumnStructure structure = new ColumnStructure();
-            structure.MappingName = "CondAttr";
-            structure.HeaderText = "Cond. Attr.";
-            structure.Width = num2 / 2;
-            structure.ControlType = typeof(DataGridLabelColumn);
+            int textColumnsWidth = (this.dataGrid.Width - scrollBarWidth) - 13;
+            DataGridTableStyle tableStyle = new DataGridTableStyle();
+            tableStyle.MappingName = "Fields";
+            DataGridSelectedIndexColumn selectionColumn = new DataGridSelectedIndexColumn();
+            selectionColumn.MappingName = "SelectedIndex";
+            selectionColumn.HeaderText = string.Empty;
+            selectionColumn.Width = 13;
+            selectionColumn.ReadOnly = true;
+            selectionColumn.ColumnNum = 0;
+            tableStyle.GridColumnStyles.Add(selectionColumn);
+            ColumnStructure condAttrStructure = new ColumnStructure();
+            condAttrStructure.MappingName = "CondAttr";
+            condAttrStructure.HeaderText = "Cond. Attr.";
+            condAttrStructure.Width = textColumnsWidth / 2;
+            condAttrStructure.ControlType = typeof(DataGridLabelColumn);
             // The second argument to CreateColumnObject gives the column's position after the
             // selection column, which is 0.
-            DataGridLabelColumn column2 = (DataGridLabelColumn) DataGridTextBoxColumnBase.CreateColumnObject(structure, 1);
-            item.GridColumnStyles.Add(column2);
-            ColumnStructure structure2 = new ColumnStructure();
-            structure2.MappingName = "Text";
-            structure2.HeaderText = "Label";
-            structure2.Width = num2 / 2;
-            structure2.ControlType = typeof(DataGridLabelColumn);
-            column2 = (DataGridLabelColumn) DataGridTextBoxColumnBase.CreateColumnObject(structure2, 2);
-            item.GridColumnStyles.Add(column2);
-            item.PreferredRowHeight = this.rowHeight;
-            item.RowHeadersVisible = false;
-            item.HeaderBackColor = SystemColors.Control;
-            item.HeaderForeColor = SystemColors.WindowText;
-            item.AllowSorting = false;
-            item.GridLineColor = SystemColors.InactiveBorder;
-            item.GridLineStyle = DataGridLineStyle.None;
-            item.AlternatingBackColor = Utils.HighLightBackgroundColor;
-            this.dataGrid.TableStyles.Add(item);
+            DataGridLabelColumn labelColumn = (DataGridLabelColumn) DataGridTextBoxColumnBase.CreateColumnObject(condAttrStructure, 1);
+            tableStyle.GridColumnStyles.Add(labelColumn);
+            ColumnStructure textStructure = new ColumnStructure();
+            textStructure.MappingName = "Text";
+            textStructure.HeaderText = "Label";
+            textStructure.Width = textColumnsWidth / 2;
+            textStructure.ControlType = typeof(DataGridLabelColumn);
+            labelColumn = (DataGridLabelColumn) DataGridTextBoxColumnBase.CreateColumnObject(textStructure, 2);
+            tableStyle.GridColumnStyles.Add(labelColumn);
+            tableStyle.PreferredRowHeight = this.rowHeight;
+            tableStyle.RowHeadersVisible = false;
+            tableStyle.HeaderBackColor = SystemColors.Control;
+            tableStyle.HeaderForeColor = SystemColors.WindowText;
+            tableStyle.AllowSorting = false;
+            tableStyle.GridLineColor = SystemColors.InactiveBorder;
+            tableStyle.GridLineStyle = DataGridLineStyle.None;
+            tableStyle.AlternatingBackColor = Utils.HighLightBackgroundColor;
+            this.dataGrid.TableStyles.Add(tableStyle);
             // Must come after the style is added and the grid is bound, since it looks up the
             // bound list.
             this.SetAllowNew(false);
@@ -452,15 +452,15 @@ namespace DravoTec.Designer.Maps
         /// </summary>
         private void OnToTextChanged(object sender, EventArgs e)
         {
-            double num;
+            double value;
             TextBox textBox = (TextBox) sender;
             textBox.TextChanged -= new EventHandler(this.OnToTextChanged);
             this.ValidateNumber(ref this.toText, textBox);
             textBox.TextChanged += new EventHandler(this.OnToTextChanged);
-            if (double.TryParse(textBox.Text, out num) && this.dataGrid.CurrentRowIndex != -1)
+            if (double.TryParse(textBox.Text, out value) && this.dataGrid.CurrentRowIndex != -1)
             {
                 ConditionalAttributes att = this.chart.ConditionalAttributes[this.dataGrid.CurrentRowIndex];
-                att.Condition.To = num;
+                att.Condition.To = value;
                 this.chart.ConditionalAttributes.Recalculate();
             }
         }
@@ -475,15 +475,15 @@ namespace DravoTec.Designer.Maps
         /// </summary>
         private void OnFromTextChanged(object sender, EventArgs e)
         {
-            double num;
+            double value;
             TextBox textBox = (TextBox) sender;
             textBox.TextChanged -= new EventHandler(this.OnFromTextChanged);
             this.ValidateNumber(ref this.fromText, textBox);
             textBox.TextChanged += new EventHandler(this.OnFromTextChanged);
-            if (double.TryParse(textBox.Text, out num) && this.dataGrid.CurrentRowIndex != -1)
+            if (double.TryParse(textBox.Text, out value) && this.dataGrid.CurrentRowIndex != -1)
             {
                 ConditionalAttributes att = this.chart.ConditionalAttributes[this.dataGrid.CurrentRowIndex];
-                att.Condition.From = num;
+                att.Condition.From = value;
                 this.chart.ConditionalAttributes.Recalculate();
             }
         }
@@ -499,22 +499,22 @@ namespace DravoTec.Designer.Maps
             DataTable table = new DataTable("Fields");
             // SelectedIndex is never filled here; the table style maps it to the
             // DataGridSelectedIndexColumn.
-            DataColumn column = new DataColumn("SelectedIndex");
-            DataColumn column2 = new DataColumn("CondAttr");
-            DataColumn column3 = new DataColumn("Text");
-            table.Columns.Add(column2);
-            table.Columns.Add(column3);
-            table.Columns.Add(column);
+            DataColumn selectedIndexColumn = new DataColumn("SelectedIndex");
+            DataColumn condAttrColumn = new DataColumn("CondAttr");
+            DataColumn textColumn = new DataColumn("Text");
+            table.Columns.Add(condAttrColumn);
+            table.Columns.Add(textColumn);
+            table.Columns.Add(selectedIndexColumn);
             this.dataSet.Tables.Add(table);
-            string str = "<empty>";
-            int num = 0;
+            string emptyText = "<empty>";
+            int index = 0;
             foreach (ConditionalAttributes attributes in this.chart.ConditionalAttributes)
             {
-                DataRow item = table.NewRow();
-                item["CondAttr"] = "Cond Attr " + num;
-                item["Text"] = string.IsNullOrEmpty(attributes.Text) ? str : attributes.Text;
-                table.Rows.Add(item);
-                num++;
+                DataRow row = table.NewRow();
+                row["CondAttr"] = "Cond Attr " + index;
+                row["Text"] = string.IsNullOrEmpty(attributes.Text) ? emptyText : attributes.Text;
+                table.Rows.Add(row);
+                index++;
             }
         }
     }
