@@ -184,13 +184,13 @@ namespace DravoTec.Wizard
 			SizeF topTextSize = graphics.MeasureString(valueCaption, Font);
 			// Places the start point left of the y box by one text height and half the text width
 			// below the box's middle; for 30-pixel text, Y is 4 + 38 + 15 = 57.
-			Point a1 = new Point(yAxisCaptionBounds.X - (int)topTextSize.Height, yAxisCaptionBounds.Y + yAxisCaptionBounds.Height / 2 + (int)Math.Round(topTextSize.Width) / 2);
+			Point captionOrigin = new Point(yAxisCaptionBounds.X - (int)topTextSize.Height, yAxisCaptionBounds.Y + yAxisCaptionBounds.Height / 2 + (int)Math.Round(topTextSize.Width) / 2);
 			StringFormat format = new StringFormat();
 			format.LineAlignment = StringAlignment.Near;
 			format.Alignment = StringAlignment.Near;
 			format.Trimming = StringTrimming.EllipsisCharacter;
-			Rectangle c = new Rectangle(a1.X, a1.Y, yAxisCaptionBounds.Height, (int)topTextSize.Height);
-			yValue.DrawStringAngle(valueCaption, Font, SystemBrushes.ControlText, c, format, -90);
+			Rectangle captionBounds = new Rectangle(captionOrigin.X, captionOrigin.Y, yAxisCaptionBounds.Height, (int)topTextSize.Height);
+			yValue.DrawStringAngle(valueCaption, Font, SystemBrushes.ControlText, captionBounds, format, -90);
 			format.Dispose();
 
 			Palette mockupPalette = new Palette(chart.Palette);
@@ -403,21 +403,21 @@ namespace DravoTec.Wizard
 				{
 					FieldMapCollection fields = new FieldMapCollection();
 
-					foreach (WizardColumnData data2 in dataWizard.DataColumns)
+					foreach (WizardColumnData data in dataWizard.DataColumns)
 					{
-						FieldMap map2 = new FieldMap();
-						map2.Name = data2.ColumnName;
-						map2.DisplayName = data2.DisplayName;
+						FieldMap map = new FieldMap();
+						map.Name = data.ColumnName;
+						map.DisplayName = data.DisplayName;
 
-						if (data2.IsNumeric)
+						if (data.IsNumeric)
 						{
-							map2.Usage = FieldUsage.Value;
+							map.Usage = FieldUsage.Value;
 						}
 						else
 						{
-							map2.Usage = FieldUsage.Label;
+							map.Usage = FieldUsage.Label;
 						}
-						fields.Add(map2);
+						fields.Add(map);
 					}
 
 					AddMockup("Y-Axis", "X-Axis", new FieldMapSelection(fields, -1, -1));
@@ -428,15 +428,15 @@ namespace DravoTec.Wizard
 				// Saves the legend setting so OnVisibleChanged can restore it after this page
 				// forces the legend on.
 				dataWizard.LeaveSeriesLegendOn = chart.LegendBox.Visible;
-				int num3 = 0;
+				int columnIndex = 0;
 				
-				for (num3 = 0; num3 < uniqueRatios.Length; num3++)
+				for (columnIndex = 0; columnIndex < uniqueRatios.Length; columnIndex++)
 				{
 					// Each column with few enough distinct values is tried as the row heading
 					// against every other qualifying column.
-					if (uniqueRatios[num3] <= uniqueValueAll)
+					if (uniqueRatios[columnIndex] <= uniqueValueAll)
 					{
-						GenerateMappings(num3, dataWizard);
+						GenerateMappings(columnIndex, dataWizard);
 					}
 				}
 
@@ -588,56 +588,56 @@ namespace DravoTec.Wizard
 			this.uniqueValues = new Hashtable[columns.Count];
 			// The sample size is the smaller of the row count and rowsToRead, and it is also the
 			// divisor for every ratio.
-			double k = Math.Min(table.Rows.Count, rowsToRead);
+			double sampleSize = Math.Min(table.Rows.Count, rowsToRead);
 			
 			for (index = 0; index < columns.Count; index++)
 			{
-				this.uniqueValues[index] = new Hashtable((int)k);
+				this.uniqueValues[index] = new Hashtable((int)sampleSize);
 			}
 
-			int num4 = 0;
+			int sampledRows = 0;
 
-			foreach (DataRow a in table.Rows)
+			foreach (DataRow row in table.Rows)
 			{
-				if (num4 >= rowsToRead)
+				if (sampledRows >= rowsToRead)
 				{
 					break;
 				}
 
-				object c;
+				object value;
 
 				for (index = 0; index < columns.Count; index++)
 				{
-					c = a[columns[index].ColumnName];
+					value = row[columns[index].ColumnName];
 
 					// Dates are cut to the day so differing times of the same day count as one
 					// value.
-					if (c is DateTime)
+					if (value is DateTime)
 					{
-						DateTime time = (DateTime)c;
-						c = new DateTime(time.Year, time.Month, time.Day);
+						DateTime time = (DateTime)value;
+						value = new DateTime(time.Year, time.Month, time.Day);
 					}
 
-					if (uniqueValues[index][c] != null)
+					if (uniqueValues[index][value] != null)
 					{
-						uniqueValues[index][c] = ((int)uniqueValues[index][c]) + 1;
+						uniqueValues[index][value] = ((int)uniqueValues[index][value]) + 1;
 						
 						continue;
 					}
 					else
 					{
-						uniqueValues[index].Add(c, 1);
+						uniqueValues[index].Add(value, 1);
 					}
 				}
 				
-				num4++;
+				sampledRows++;
 			}
 
 			for (int i = 0; i < columns.Count; i++)
 			{
-				Hashtable j = uniqueValues[i];
+				Hashtable counts = uniqueValues[i];
 				// For example, 12 distinct values over 100 sampled rows give 0.12.
-				this.uniqueRatios[i] = j.Count / k;
+				this.uniqueRatios[i] = counts.Count / sampleSize;
 			}
 		}
 
@@ -668,9 +668,9 @@ namespace DravoTec.Wizard
 			for (i = 0; i < this.uniqueRatios.Length; i++)
 			{
 				WizardColumnData data = columns[i];
-				FieldMap map2 = new FieldMap();
-				map2.Name = data.ColumnName;
-				map2.DisplayName = data.DisplayName;
+				FieldMap map = new FieldMap();
+				map.Name = data.ColumnName;
+				map.DisplayName = data.DisplayName;
 
 				if (i == labelColumn)
 				{
@@ -679,8 +679,8 @@ namespace DravoTec.Wizard
 					if (data.IsNumericNonIntegral)
 						return;
 
-					numericalDescriptionText = map2.DisplayName;
-					map2.Usage = FieldUsage.RowHeading;
+					numericalDescriptionText = map.DisplayName;
+					map.Usage = FieldUsage.RowHeading;
 				}
 				else if (i == seriesColumn)
 				{
@@ -689,12 +689,12 @@ namespace DravoTec.Wizard
 					if ((this.uniqueRatios[i] > uniqueValueRow) || data.IsNumericNonIntegral)
 						return;
 
-					numericalChaptionText = map2.DisplayName;
-					map2.Usage = FieldUsage.ColumnHeading;
+					numericalChaptionText = map.DisplayName;
+					map.Usage = FieldUsage.ColumnHeading;
 				}
 				else
 				{
-					map2.Usage = FieldUsage.Value;
+					map.Usage = FieldUsage.Value;
 
 					// The third column becomes the value field and must be numeric, or no
 					// thumbnail is made.
@@ -702,7 +702,7 @@ namespace DravoTec.Wizard
 						return;
 				}
 
-				newFields.Add(map2);
+				newFields.Add(map);
 			}
 
 			// Need to clear the fields first
