@@ -33,9 +33,9 @@ namespace DravoTec.Wizard
 		/// Fallback used when an XML type can't be parsed and when LoadState finds neither border
 		/// class on the chart.
 		/// </summary>
-		private const ImageBorderType BorderTypeDefault = (ImageBorderType)6;
-		private const SimpleBorderType SimpleBorderNone = (SimpleBorderType)0;
-		private const SimpleBorderType SimpleBorderPlain = (SimpleBorderType)1;
+		private const ImageBorderType BorderTypeDefault = ImageBorderType.Solid;
+		private const SimpleBorderType SimpleBorderNone = SimpleBorderType.None;
+		private const SimpleBorderType SimpleBorderPlain = SimpleBorderType.Color;
 
 		private DravoTec.WinForms.Chart m_chart;
 		private DravoTec.Wizard.Wizard m_parentWizard;

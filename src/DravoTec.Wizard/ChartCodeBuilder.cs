@@ -414,7 +414,7 @@ namespace DravoTec.Wizard
 						chart.Background = new SolidBackground(Color.Transparent);
 						chart.ExtraStyle |= (ChartStyles)64;
 						chart.ExportImageSize = new Size(1000, 1000);
-						chart.Export((FileFormat)5, memoryStream);
+						chart.Export(FileFormat.Metafile, memoryStream);
 						// The export is already in memoryStream, so the chart can be disposed
 						// before the stream is read.
 						chart.Dispose();

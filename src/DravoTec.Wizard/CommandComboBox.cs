@@ -27,10 +27,10 @@ namespace DravoTec.Wizard
 		const int StyleRadioGroupStart=6;
 		const int StyleSubCommands=8;
 		const int StateExpanded=32;
-		const CommandPaintFlags DrawFlags=(CommandPaintFlags)8266;
-		const CommandPaintFlags MeasureFlags=(CommandPaintFlags)74;
-		const CommandPaintFlags TextFlag=(CommandPaintFlags)256;
-		const CommandPaintFlags EditFlag=(CommandPaintFlags)512;
+		const CommandPaintFlags DrawFlags=CommandPaintFlags.Combo|CommandPaintFlags.NoSelector|CommandPaintFlags.NoCheck|CommandPaintFlags.List;
+		const CommandPaintFlags MeasureFlags=CommandPaintFlags.NoSelector|CommandPaintFlags.NoCheck|CommandPaintFlags.List;
+		const CommandPaintFlags TextFlag=CommandPaintFlags.Text;
+		const CommandPaintFlags EditFlag=CommandPaintFlags.ComboEdit;
 		ICommandCollection m_commands;
 		/// <summary>
 		/// When false, TextFlag is added to both the draw and measure flags.

@@ -19,8 +19,8 @@ namespace DravoTec.Wizard
 	public class ComponentPreview : IWizardComponentPreview
 	{
 		private const int XValueFlag = (int)RandomDataStyles.XValues;
-		private const FileContents LayoutContents = (FileContents)0x80000;
-		private const FileFormat BinaryFormat = (FileFormat)0;
+		private const FileContents LayoutContents = FileContents.DockableBars;
+		private const FileFormat BinaryFormat = FileFormat.Binary;
 
 		static ComponentPreview()
 		{

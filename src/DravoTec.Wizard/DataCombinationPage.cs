@@ -64,14 +64,14 @@ namespace DravoTec.Wizard
 
 			ColumnStructure	colStructureCol0 = new ColumnStructure (); 
 			colStructureCol0.Width = remainingColWidth / 2;
-			colStructureCol0.FieldUsage = (FieldUsage) 1;
+			colStructureCol0.FieldUsage = FieldUsage.ColumnHeading;
 			colStructureCol0.MappingName = "ColumnName";
 			colStructureCol0.HeaderText = "Column Name";
 			colStructureCol0.ControlType = typeof (SeriesColumn);
 
 			ColumnStructure	colStructureCol1 = new ColumnStructure (); 
 			colStructureCol1.Width = remainingColWidth / 2;
-			colStructureCol1.FieldUsage = (FieldUsage) 1;
+			colStructureCol1.FieldUsage = FieldUsage.ColumnHeading;
 			colStructureCol1.MappingName = "SeriesName";
 			colStructureCol1.HeaderText = "Series Name";
 			colStructureCol1.ControlType = typeof (EditableTextColumn);
@@ -80,7 +80,7 @@ namespace DravoTec.Wizard
 			colStructureCol2.Width = columnBoxColWidth;
 			colStructureCol2.MappingName = "Gallery";
 			colStructureCol2.HeaderText = "Gallery";
-			colStructureCol2.FieldUsage = (FieldUsage) 1;
+			colStructureCol2.FieldUsage = FieldUsage.ColumnHeading;
 			colStructureCol2.ControlType = typeof (CommandComboColumn);
 			// Only the gallery column reacts to edits; its handler pushes the new choice straight
 			// to the chart series of the edited row.
