@@ -262,36 +262,37 @@ namespace DravoTec.Wizard
 			}
 			
 			WizardColumnData oldWData = null, changedWData = null;
-			int v1, v2;
+			int oldCollectionIndex, changedCollectionIndex;
 			// A grid position is 2 * row + slot; for example, row 1 To gives 3. It is converted to
 			// a collection index by counting only the numeric columns that are not on the x-axis,
 			// because the grid skips all other columns.
-			v1 = GridToCollectionIndex(wColl, wData, 2 * oldRowIndex + index);
-			v2 = GridToCollectionIndex(wColl, wData, 2 * changedRowIndex + changedIndex);
+			oldCollectionIndex = GridToCollectionIndex(wColl, wData, 2 * oldRowIndex + index);
+			changedCollectionIndex = GridToCollectionIndex(wColl, wData, 2 * changedRowIndex + changedIndex);
 
-			oldWData = wColl[v1];
-			changedWData = wColl[v2];
+			oldWData = wColl[oldCollectionIndex];
+			changedWData = wColl[changedCollectionIndex];
 			wColl.List.Remove(oldWData);
 			wColl.List.Remove(changedWData);
 			// Both columns are removed first, and the lower index is reinserted first, so each
 			// column lands at the other's former index.
-			if(v1 < v2)
+			if(oldCollectionIndex < changedCollectionIndex)
 			{
-				wColl.List.Insert(v1, changedWData);
-				wColl.List.Insert(v2, oldWData);
+				wColl.List.Insert(oldCollectionIndex, changedWData);
+				wColl.List.Insert(changedCollectionIndex, oldWData);
 			}
 			else
 			{
-				wColl.List.Insert(v2, oldWData);
-				wColl.List.Insert(v1, changedWData);
+				wColl.List.Insert(changedCollectionIndex, oldWData);
+				wColl.List.Insert(oldCollectionIndex, changedWData);
 			}
 	
 			// An unedited name follows whichever column now sits in its row's To slot. In a
-			// same-row swap, the To position is the larger of v1 and v2.
+			// same-row swap, the To position is the larger of oldCollectionIndex and
+			// changedCollectionIndex.
 			if(dr != null && dr["UserChanged"].Equals("False"))
 			{
 				if(oldRowIndex == changedRowIndex)
-					dr["Name"] = (v1 < v2) ? oldWData.ColumnName : changedWData.ColumnName;
+					dr["Name"] = (oldCollectionIndex < changedCollectionIndex) ? oldWData.ColumnName : changedWData.ColumnName;
 				else if(index == 1)
 					dr["Name"] = changedWData.ColumnName;
 			}

@@ -354,17 +354,17 @@ namespace DravoTec.Wizard
 			int scrollBarWidth = m_dataGridScrollBar.IsVisible ? m_dataGridScrollBar.Width : 0;
 			sumWidth -= scrollBarWidth;
 
-			DataGridLabelColumn lcol1 = new DataGridLabelColumn();
-			lcol1.MappingName = "ColumnName";
-			lcol1.HeaderText = "Column Name";
-			lcol1.Width = sumWidth / 2;
-			ts.GridColumnStyles.Add(lcol1);
+			DataGridLabelColumn nameColumn = new DataGridLabelColumn();
+			nameColumn.MappingName = "ColumnName";
+			nameColumn.HeaderText = "Column Name";
+			nameColumn.Width = sumWidth / 2;
+			ts.GridColumnStyles.Add(nameColumn);
 
-			DataGridLabelColumn lcol2 = new DataGridLabelColumn();
-			lcol2.MappingName = "DataType";
-			lcol2.HeaderText = "Data Type";
-			lcol2.Width = sumWidth / 2;
-			ts.GridColumnStyles.Add(lcol2);
+			DataGridLabelColumn typeColumn = new DataGridLabelColumn();
+			typeColumn.MappingName = "DataType";
+			typeColumn.HeaderText = "Data Type";
+			typeColumn.Width = sumWidth / 2;
+			ts.GridColumnStyles.Add(typeColumn);
 
 			ts.PreferredRowHeight = m_cellHeight;
 			ts.HeaderFont = this.Font;

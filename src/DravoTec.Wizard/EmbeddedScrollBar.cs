@@ -494,30 +494,30 @@ namespace DravoTec.Wizard
 
         class GridScrollBinder
         {
-            WizardDataGrid link1;
-            EmbeddedScrollBar link2;
+            WizardDataGrid dataGrid;
+            EmbeddedScrollBar scrollBar;
 
             public GridScrollBinder(EmbeddedScrollBar sb, WizardDataGrid grid)
             {
-                link1 = grid;
-                link2 = sb;
+                dataGrid = grid;
+                scrollBar = sb;
 
                 // The binder is kept alive by these event subscriptions, since no field holds it.
-                grid.Scroll += new EventHandler(this.link1_Scroll);
-                sb.Scroll += new EventHandler(this.link2_Scroll);
-                grid.DataSourceChanged += new EventHandler(this.link1_DataSourceChanged);
+                grid.Scroll += new EventHandler(this.dataGrid_Scroll);
+                sb.Scroll += new EventHandler(this.scrollBar_Scroll);
+                grid.DataSourceChanged += new EventHandler(this.dataGrid_DataSourceChanged);
                 // Init
-                this.link1_DataSourceChanged(this, EventArgs.Empty);
+                this.dataGrid_DataSourceChanged(this, EventArgs.Empty);
             }
 
-            void link1_DataSourceChanged(object sender, System.EventArgs e)
+            void dataGrid_DataSourceChanged(object sender, System.EventArgs e)
             {
                 int count = 0;
                 // The count comes from a DataTable's rows, any ICollection, or the first table of
                 // a DataSet, tried in that order; any other source counts as zero.
-                DataTable tbl = link1.DataSource as DataTable;
-                ICollection c = link1.DataSource as ICollection;
-                DataSet ds = link1.DataSource as DataSet;
+                DataTable tbl = dataGrid.DataSource as DataTable;
+                ICollection c = dataGrid.DataSource as ICollection;
+                DataSet ds = dataGrid.DataSource as DataSet;
                 if (tbl != null)
                     count = tbl.Rows.Count;
                 else if (c != null)
@@ -525,21 +525,21 @@ namespace DravoTec.Wizard
                 else if (ds != null)
                     count = ds.Tables[0].Rows.Count;
 
-                link2.TotalItems = count;
-                link2.Visible = count > link2.ItemsPerPage;
+                scrollBar.TotalItems = count;
+                scrollBar.Visible = count > scrollBar.ItemsPerPage;
             }
 
-            void link2_Scroll(object sender, System.EventArgs e)
+            void scrollBar_Scroll(object sender, System.EventArgs e)
             {
-                link1.ScrollPosition = link2.Value;
+                dataGrid.ScrollPosition = scrollBar.Value;
             }
 
-            void link1_Scroll(object sender, System.EventArgs e)
+            void dataGrid_Scroll(object sender, System.EventArgs e)
             {
                 // While the thumb is dragged, the grid's position is not copied back, so it cannot
                 // pull the thumb away from the mouse.
-                if (!link2.IsDragging)
-                    link2.Value = link1.ScrollPosition;
+                if (!scrollBar.IsDragging)
+                    scrollBar.Value = dataGrid.ScrollPosition;
             }
         }
 	}

@@ -49,9 +49,9 @@ namespace DravoTec.Wizard
         {
             Array enumValues = Enum.GetValues(enumType);
             int num = 0;
-            foreach (object obj2 in enumValues)
+            foreach (object value in enumValues)
             {
-                cmb.Items.Add(obj2);
+                cmb.Items.Add(value);
                 num++;
             }
         }
@@ -125,9 +125,9 @@ namespace DravoTec.Wizard
             {
                 e.Graphics.FillRectangle(System.Drawing.Brushes.White, clientRectangle);
                 e.Graphics.DrawRectangle(enabled ? System.Drawing.SystemPens.Highlight : System.Drawing.SystemPens.InactiveBorder, clientRectangle.X, clientRectangle.Y, clientRectangle.Width - 1, clientRectangle.Height - 1);
-                using (SolidBrush brush3 = new SolidBrush(Color.FromArgb(flag ? 0x20 : 0x40, frameColor)))
+                using (SolidBrush highlightBrush = new SolidBrush(Color.FromArgb(flag ? 0x20 : 0x40, frameColor)))
                 {
-                    e.Graphics.FillRectangle(brush3, clientRectangle);
+                    e.Graphics.FillRectangle(highlightBrush, clientRectangle);
                 }
                 foreColor = Utils.HighlightColor;
             }
@@ -137,9 +137,9 @@ namespace DravoTec.Wizard
                 // the background brush is laid out over that area rather than over the small
                 // button.
                 Rectangle bounds = button.RectangleToClient(this.Parent.RectangleToScreen(this.Parent.ClientRectangle));
-                using (System.Drawing.Brush brush2 = ShadowedForm.CreateBackgroundBrush(bounds))
+                using (System.Drawing.Brush backgroundBrush = ShadowedForm.CreateBackgroundBrush(bounds))
                 {
-                    e.Graphics.FillRectangle(brush2, e.ClipRectangle);
+                    e.Graphics.FillRectangle(backgroundBrush, e.ClipRectangle);
                 }
             }
             // A disabled button shows a grayscale copy of its icon and gray text.

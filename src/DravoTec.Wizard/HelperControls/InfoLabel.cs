@@ -62,16 +62,16 @@ namespace DravoTec.Wizard.HelperControls {
 
 			// Only the Ok style gets the ControlDark-based tint, with its red channel replaced by
 			// that of ControlLight; every other style uses the highlight background colour.
-			System.Drawing.Color blend1;
+			System.Drawing.Color backColor;
 			if (panelStyle == InfoLabelStyle.Ok) {
-				blend1 = Utils.ApplyAlphaToColor(System.Drawing.SystemColors.ControlDark, 96);
-				blend1 = System.Drawing.Color.FromArgb(System.Drawing.SystemColors.ControlLight.R, blend1.G, blend1.B);
+				backColor = Utils.ApplyAlphaToColor(System.Drawing.SystemColors.ControlDark, 96);
+				backColor = System.Drawing.Color.FromArgb(System.Drawing.SystemColors.ControlLight.R, backColor.G, backColor.B);
 			}
 			else {
-				blend1 = Utils.ApplyAlphaToColor(Utils.HighLightBackgroundColor, 128);
+				backColor = Utils.ApplyAlphaToColor(Utils.HighLightBackgroundColor, 128);
 			}
 
-			using (System.Drawing.SolidBrush backBrush = new System.Drawing.SolidBrush(blend1)) {
+			using (System.Drawing.SolidBrush backBrush = new System.Drawing.SolidBrush(backColor)) {
 				e.Graphics.FillRectangle(backBrush, e.ClipRectangle);
 			}
 
