@@ -463,7 +463,7 @@ namespace DravoTec.Designer.Gauge
                         return false;
                     if ( coreService.Component.Site.GetService(typeof(IHelpService)) == null )
                         return false;
-                    if ( coreService.IsWebForms && GaugeDesignerHelpers.GetRuntimeVersionTag()==0
+                    if ( coreService.IsWebForms && GaugeDesignerHelpers.GetRuntimeVersionTag()==FrameworkVersion.Net11
                         || coreService.IsWinForms )
                         return true;
                 }

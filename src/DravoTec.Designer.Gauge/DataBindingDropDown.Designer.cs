@@ -29,7 +29,7 @@ partial class DataBindingDropDown
         _editorService = editorService;
 
         // Get the BasePicker.
-        if ((int)GaugeDesignerHelpers.GetRuntimeVersionTag() == 0)
+        if (GaugeDesignerHelpers.GetRuntimeVersionTag() == FrameworkVersion.Net11)
             _picker = new DesignBindingPickerAdapter(context, true, false);
         else
             _picker = new DefaultBindingPicker();
@@ -40,7 +40,7 @@ partial class DataBindingDropDown
         panelTree.Controls.Add(_picker.GetControl());
         _picker.Pick(context, nullServiceProvider, binding);
 
-        if ((int)GaugeDesignerHelpers.GetRuntimeVersionTag() == 0)
+        if (GaugeDesignerHelpers.GetRuntimeVersionTag() == FrameworkVersion.Net11)
         {
             _picker.GetControl().MouseEnter += picker_MouseEnter;
             DesignSite dt = new DesignSite(context.Instance);
