@@ -45,18 +45,18 @@ partial class DataBindingDropDown
             _picker.GetControl().MouseEnter += picker_MouseEnter;
             DesignSite dt = new DesignSite(context.Instance);
             _service = (DravoTec.Designer.Gauge.Services.IBaseGaugeCoreService)dt.GetService(typeof(DravoTec.Designer.Gauge.Services.IBaseGaugeCoreService));
-            ISite _site = _service.Component.Site;
+            ISite site = _service.Component.Site;
 
             int y = 8;
-            foreach (Type _t in GetDataAdapters())
+            foreach (Type adapterType in GetDataAdapters())
             {
-                DataAdapterItem _ctrl = new DataAdapterItem(_t, _site);
-                _ctrl.Size = new Size(panelAddDataSource.ClientSize.Width, _ctrl.Height);
-                _ctrl.Location = new Point(4, y);
-                panelAddDataSource.Controls.Add(_ctrl);
-                y += _ctrl.Height;
+                DataAdapterItem item = new DataAdapterItem(adapterType, site);
+                item.Size = new Size(panelAddDataSource.ClientSize.Width, item.Height);
+                item.Location = new Point(4, y);
+                panelAddDataSource.Controls.Add(item);
+                y += item.Height;
 
-                _ctrl.AddAddedHandler(adapterItem_Added);
+                item.AddAddedHandler(adapterItem_Added);
             }
 
             panelAddDataSource.ClientSize = new Size(panelAddDataSource.Width, y);
@@ -91,14 +91,14 @@ partial class DataBindingDropDown
         if (_service.IsWebForms) sb.Append("in the Page_Load of the form:"); else sb.Append("in the constructor of the form:");
         sb.Append(Environment.NewLine);
         
-        string _da = GetFormComponentName(typeof(System.Data.Common.DataAdapter), "<YourDataAdapter>");
-        string _ds = GetFormComponentName(typeof(System.Data.DataSet),            "<YourDataSet>"    );
+        string adapterName = GetFormComponentName(typeof(System.Data.Common.DataAdapter), "<YourDataAdapter>");
+        string dataSetName = GetFormComponentName(typeof(System.Data.DataSet),            "<YourDataSet>"    );
         
         if (_service.IsWebForms) sb.AppendFormat("\r\n    if (!this.IsPostBack) {{\r\n        {0}.Fill({1});\r\n        {2}.DataBind();\r\n    }}",
-            _da, _ds, _service.Component.Site.Name
+            adapterName, dataSetName, _service.Component.Site.Name
         );
         else sb.AppendFormat("\r\n    InitializeComponent();\r\n    ...\r\n    {0}.Fill({1});\r\n    ...",
-            _da, _ds
+            adapterName, dataSetName
         );
         
         SetLabel(sb.ToString());
@@ -110,12 +110,12 @@ partial class DataBindingDropDown
 
     //========================================================================
 
-    private string GetFormComponentName(Type t, string s)
+    private string GetFormComponentName(Type type, string defaultName)
     {
         foreach (IComponent c in _service.Component.Site.Container.Components)
-            if (t.IsAssignableFrom(c.GetType()) || t == c.GetType())
+            if (type.IsAssignableFrom(c.GetType()) || type == c.GetType())
                 return c.Site.Name;
-        return s;
+        return defaultName;
     }
     
 
