@@ -80,7 +80,6 @@ partial class DataBindingDropDown
     // Delegates (3) 
     private void adapterItem_Added(object sender, EventArgs e)
     {
-        DataAdapterItem ctrl = (DataAdapterItem)sender;
         SetLabel(null);
     }
     
