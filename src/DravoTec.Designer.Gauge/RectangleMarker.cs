@@ -58,7 +58,7 @@ internal class RectangleMarker : MarkerCustomizer
         try
         {
             // Drawn symmetric about the origin whatever the position's signs.
-            graphics.DrawRectangle(pen, -Math.Abs(this.GetPosition().X), -Math.Abs(this.GetPosition().Y), (float) (2f * Math.Abs(this.GetPosition().X)), (float) (2f * Math.Abs(this.GetPosition().Y)));
+            graphics.DrawRectangle(pen, -Math.Abs(this.GetPosition().X), -Math.Abs(this.GetPosition().Y), 2f * Math.Abs(this.GetPosition().X), 2f * Math.Abs(this.GetPosition().Y));
         }
         finally
         {
