@@ -82,12 +82,12 @@ namespace DravoTec.Designer.Gauge {
 		{
 			// IEEERemainder rounds the quotient to the nearest integer, so the result lies in
 			// [-180, 180]. For example, 350 gives -10, which is raised to 350 below.
-			double num = Math.IEEERemainder(value, 360.0);
-			if (num < 0.0)
+			double angle = Math.IEEERemainder(value, 360.0);
+			if (angle < 0.0)
 			{
-				num += 360.0;
+				angle += 360.0;
 			}
-			return (float)num;
+			return (float)angle;
 		}
 
 		public static float NormalizeAngleSingle(float value)
@@ -171,23 +171,23 @@ namespace DravoTec.Designer.Gauge {
 			}
 			// Atan only covers -90..90, so the quadrant is fixed from the signs below. Example:
 			// (-1, 1) gives Atan = -45, plus 180 = 135.
-			float num = (float)(Math.Atan(point.Y / point.X) * 57.29577951308232);
+			float angle = (float)(Math.Atan(point.Y / point.X) * 57.29577951308232);
 			if (point.X < 0f && point.Y > 0f)
 			{
-				num += 180f;
+				angle += 180f;
 			}
 			else if (point.X < 0f && point.Y < 0f)
 			{
-				num += 180f;
+				angle += 180f;
 			}
 			else if (!(point.X > 0f && point.Y > 0f))
 			{
-				num += 360f;
+				angle += 360f;
 			}
 			// 360 is folded to 0 so the result always lies in [0, 360).
-			if (num != 360f)
+			if (angle != 360f)
 			{
-				return num;
+				return angle;
 			}
 			return 0f;
 		}
@@ -213,17 +213,17 @@ namespace DravoTec.Designer.Gauge {
 
 		public static void SwapSingles(ref float x, ref float y)
 		{
-			float num = x;
+			float temp = x;
 			x = y;
-			y = num;
+			y = temp;
 		}
 
 
 		public static void SwapDoubles(ref double x, ref double y)
 		{
-			double num = x;
+			double temp = x;
 			x = y;
-			y = num;
+			y = temp;
 		}
 
 		public static Font CreateDefaultFont()

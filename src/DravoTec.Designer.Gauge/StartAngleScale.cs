@@ -22,9 +22,9 @@ internal class StartAngleScale : SliderCustomizer
 
     protected override void Refresh(GaugeRenderer renderer)
     {
-        string str;
+        string source;
         // The source name is discarded here and only used for the trace label.
-        this.currentValue = this.GetAppliedStartAngle(renderer, out str);
+        this.currentValue = this.GetAppliedStartAngle(renderer, out source);
     }
 
     protected override float[] GetTickValues(GaugeRenderer renderer)
@@ -63,9 +63,9 @@ internal class StartAngleScale : SliderCustomizer
             service.SetDefaultGraphics(g);
             // The trace label shows which source produced the applied start angle, drawn at angle
             // zero.
-            string str;
-            this.GetAppliedStartAngle(renderer, out str);
-            renderer.DrawTick(0.0f, Color.DarkGray, str, g, false);
+            string source;
+            this.GetAppliedStartAngle(renderer, out source);
+            renderer.DrawTick(0.0f, Color.DarkGray, source, g, false);
             service.Reset();
         }
     }
