@@ -26,76 +26,76 @@ namespace DravoTec.Designer
         {
             get
             {
-                string text;
+                string path;
                 // The registry key is built from Name and Version, so changing either constant
                 // points at a different key. The result is Software\Example Vendor\DravoTec for
                 // .NET\7.0.
-                text = string.Format(CultureInfo.InvariantCulture, "Software\\Example Vendor\\{0}\\{1}", new object[] { ProductInfo.Name, ProductInfo.Version });
-                return text;
+                path = string.Format(CultureInfo.InvariantCulture, "Software\\Example Vendor\\{0}\\{1}", new object[] { ProductInfo.Name, ProductInfo.Version });
+                return path;
             }
         }
 
         internal static string ResolveInstallPath(string fileName)
         {
-            string text;
-            text = ProductInfo.InstallRoot;
+            string root;
+            root = ProductInfo.InstallRoot;
             // An InstallRoot that was already set takes precedence over the registry lookup.
-            if (text == null)
+            if (root == null)
             {
-                text = ProductInfo.GetSubdirectory("bin");
+                root = ProductInfo.GetSubdirectory("bin");
             }
-            return Path.Combine(text, fileName);
+            return Path.Combine(root, fileName);
         }
 
         internal static string ResolveInstallUri(string fileName, bool asUri)
         {
-            string text;
-            text = ProductInfo.ResolveInstallPath(fileName);
+            string path;
+            path = ProductInfo.ResolveInstallPath(fileName);
             if (asUri)
             {
-                return "file:///" + text.Replace("\\", "/");
+                return "file:///" + path.Replace("\\", "/");
             }
-            return text;
+            return path;
         }
 
         public static string GetSubdirectory(string folder)
         {
-            string text;
-            text = null;
+            string path;
+            path = null;
             IPersistBase persistBase;
             // Passing null opens the product key itself rather than a subkey.
             persistBase = ProductInfo.ReadMachineConfiguration(null);
-            persistBase.Serialize("PathName", ref text);
+            persistBase.Serialize("PathName", ref path);
             persistBase.Dispose();
             // A missing PathName value yields an empty base, so the result becomes a path relative
             // to the current directory, for example "bin".
-            if (text == null)
+            if (path == null)
             {
-                text = string.Empty;
+                path = string.Empty;
             }
             if (folder != null)
             {
-                text = Path.Combine(text, folder);
+                path = Path.Combine(path, folder);
             }
-            return text;
+            return path;
         }
 
         public static IPersistBase ReadMachineConfiguration(string value)
         {
-            string text;
-            text = ProductInfo.RegistryPath;
+            string keyPath;
+            keyPath = ProductInfo.RegistryPath;
             if (value != null)
             {
                 // The value must be non-empty, because value[0] throws on an empty string. A
                 // leading backslash is kept as given so that no second separator is added.
                 if (value[0] != '\\')
                 {
-                    text += "\\";
+                    keyPath += "\\";
                 }
-                text += value;
+                keyPath += value;
             }
             IPersistBase persistBase;
-            persistBase = new RegistryPersistReader(Registry.LocalMachine, text);
+            persistBase = new RegistryPersistReader(Registry.LocalMachine, keyPath);
             // When the key cannot be opened, callers get a reader that returns defaults. Because
             // of KeepOldValues, string reads leave the caller's value unchanged.
             if (!persistBase.Start(null, null, PersFlags.User))
