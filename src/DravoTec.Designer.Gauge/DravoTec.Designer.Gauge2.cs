@@ -98,8 +98,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @InnerObject /*instance*/;
-        result = method.@Invoke(t, arguments = new []{ (object)@scaleIndex, (object)@stripIndex });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)@scaleIndex, (object)@stripIndex });
         // The unbox requires the target to return float exactly. A double return value throws.
         return (global::System.Single)result;
     }
@@ -112,10 +111,9 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
             throw new global::System.Exception("Binding");
         }
 
-        var t = @InnerObject /*instance*/;
         // Thickness comes first here, followed by the indices. This order differs from the
         // getter's parameter order.
-        method.@Invoke(t, new object[] { (object)thickness, (object)@scaleIndex, (object)@stripIndex });
+        method.@Invoke(@InnerObject /*instance*/, new object[] { (object)thickness, (object)@scaleIndex, (object)@stripIndex });
     }
 
     float DravoTec.Designer.Gauge.Services.IGaugeStripService.GetStripRadius(int scaleIndex, int stripIndex)
@@ -128,8 +126,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @InnerObject /*instance*/;
-        result = method.@Invoke(t, arguments = new []{ (object)@scaleIndex, (object)@stripIndex });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ (object)@scaleIndex, (object)@stripIndex });
         return (global::System.Single)result;
     }
 
@@ -141,9 +138,8 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
             throw new global::System.Exception("Binding");
         }
 
-        var t = @InnerObject /*instance*/;
         // As with thickness, the value precedes the scale index and strip index.
-        method.@Invoke(t, new object[]{ (object)@radius, (object)@scaleIndex, (object)@stripIndex });
+        method.@Invoke(@InnerObject /*instance*/, new object[]{ (object)@radius, (object)@scaleIndex, (object)@stripIndex });
     }
 
     bool DravoTec.Designer.Gauge.Services.IGaugeStripService.IsGradientStrip(object strip)
@@ -156,9 +152,8 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @InnerObject /*instance*/;
         // The strip is passed as the only argument. A null strip still builds a one-element array.
-        result = method.@Invoke(t, arguments = new []{ @strip });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ @strip });
         return (global::System.Boolean)result;
     }
 
@@ -175,8 +170,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @InnerObject /*instance*/;
-        result = method.@Invoke(t, arguments = new []{ @strip });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ @strip });
         return (global::System.Boolean)result;
     }
 
@@ -193,8 +187,7 @@ internal class GaugeStripServiceProxy : ReflectiveServiceBase, global::DravoTec.
 
         object[] arguments;
         object result;
-        var t = @InnerObject /*instance*/;
-        result = method.@Invoke(t, arguments = new []{ @strip });
+        result = method.@Invoke(@InnerObject /*instance*/, arguments = new []{ @strip });
         return (global::System.Boolean)result;
     }
     #endregion
