@@ -453,7 +453,7 @@ internal partial class DataBindingDropDown : UserControl
         
         private void Pick(ITypeDescriptorContext context, IServiceProvider serviceProvider, bool bAllowParams, bool bAllowDataset, bool selectListMembers, object obj, string str, DesignBindingWrapper value)
         {
-            MethodInfo pi = _picker.GetType().GetMethod("Pick");
+            MethodInfo mi = _picker.GetType().GetMethod("Pick");
             // Every exception from the reflected call is swallowed. If the picker requests
             // DropDownControl, the NoDropDown exception arrives here wrapped in
             // TargetInvocationException and just ends the call, which leaves the picker control
@@ -461,7 +461,7 @@ internal partial class DataBindingDropDown : UserControl
             try
             {
                 // A null wrapper is passed as a null binding.
-                pi.Invoke(_picker, new object[] { 
+                mi.Invoke(_picker, new object[] { 
                     context, 
                     serviceProvider, 
                     bAllowParams, 
