@@ -387,7 +387,7 @@ namespace DravoTec.Wizard
         public enum Next
         {
             Yes, No, Auto,
-            // Names the maps pages (003) use: always on, or on when a later page follows.
+            // Names the maps extension's pages use: always on, or on when a later page follows.
             Enabled = Yes, Forward = Auto
         }
     }
