@@ -42,7 +42,7 @@ namespace DravoTec.Wizard
 		private System.Windows.Forms.ListBox m_lbxTexts;
 		private System.Drawing.Image m_imgTypesCombo;
 		private System.Drawing.Image m_imgTypesStrip;
-		private ChartCodeBuilder m_API;
+		private ChartCodeBuilder m_codeBuilder;
 		private System.Xml.XmlElement m_nGallery;
 		private System.Windows.Forms.ComboBox m_cmbChartTypes;
 		private System.Windows.Forms.RadioButton m_radio2D;
@@ -427,14 +427,14 @@ namespace DravoTec.Wizard
 			if (null == this.m_nGallery)
 				this.m_nGallery = pageNode["Types"];
 			// Cache API info for each chart type we handle
-			if (null == this.m_API)
-				this.m_API = new ChartCodeBuilder();
+			if (null == this.m_codeBuilder)
+				this.m_codeBuilder = new ChartCodeBuilder();
 			if (this.m_nGallery == null || !this.m_nGallery.HasChildNodes) return;
 
 			XmlNodeList typeNodes = this.m_nGallery.ChildNodes;
-			this.m_API.ResetState();
-			this.m_API.FolderPath = wizardForm.WizardPath;
-			this.m_API.BuildAssembly(typeNodes, pageNode, wizardForm);
+			this.m_codeBuilder.ResetState();
+			this.m_codeBuilder.FolderPath = wizardForm.WizardPath;
+			this.m_codeBuilder.BuildAssembly(typeNodes, pageNode, wizardForm);
 			// Only TYPE children become combo entries. LoadStripImage may append a type's external
 			// icons to the shared strip, replacing m_imgTypesStrip.
 			foreach (XmlNode nTypeNode in typeNodes)
@@ -572,7 +572,7 @@ namespace DravoTec.Wizard
 		private void resetChart(DravoTec.WinForms.Chart chart, string function)
 		{
 			string code = null;
-			this.m_API.ExecuteSample(chart, ref code, function);
+			this.m_codeBuilder.ExecuteSample(chart, ref code, function);
 		}
 		/// <summary>
 		/// Turns the numeric column count into a series count and checks it. One numeric goes to X

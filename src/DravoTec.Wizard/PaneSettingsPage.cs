@@ -243,9 +243,9 @@ namespace DravoTec.Wizard
             int index = m_Chart.Panes.IndexOf(m_Pane);
             string title = null;
             if (index > -1) {
-                title = GetStringID((index));
+                title = GetPaneName((index));
                 // Index 1 gives the header "Pane 2 Settings".
-                lblMain.Text = GetStringID((index)) + " Settings";
+                lblMain.Text = GetPaneName((index)) + " Settings";
             }
 
                 string paneTitle = m_Pane.Title.Text;
@@ -324,7 +324,7 @@ namespace DravoTec.Wizard
         /// Turns a zero-based pane index into a one-based display name, except index 0, which is
         /// "Main Pane": index 2 gives "Pane 3".
         /// </summary>
-        private string GetStringID(int index)
+        private string GetPaneName(int index)
         {
             return index == 0 ? "Main Pane" : string.Format("Pane {0}", index + 1);
         }
