@@ -405,13 +405,13 @@ namespace DravoTec.Designer.Maps
             {
                 scrollBarWidth = 0;
             }
-            int textColumnsWidth = (this.dataGrid.Width - scrollBarWidth) - 13;
+            int textColumnsWidth = (this.dataGrid.Width - scrollBarWidth) - SelectedColumnWidth;
             DataGridTableStyle tableStyle = new DataGridTableStyle();
             tableStyle.MappingName = "Fields";
             DataGridSelectedIndexColumn selectionColumn = new DataGridSelectedIndexColumn();
             selectionColumn.MappingName = "SelectedIndex";
             selectionColumn.HeaderText = string.Empty;
-            selectionColumn.Width = 13;
+            selectionColumn.Width = SelectedColumnWidth;
             selectionColumn.ReadOnly = true;
             selectionColumn.ColumnNum = 0;
             tableStyle.GridColumnStyles.Add(selectionColumn);

@@ -529,7 +529,7 @@ namespace DravoTec.Wizard
 			// Cross-tab needs exactly three columns, at most one non-integral numeric column, not
 			// all three text or date, and a data mode other than "FromValues".
 			if (dataWizard.DataColumns == null
-				|| dataWizard.DataColumns.Count != 3
+				|| dataWizard.DataColumns.Count != CrossTabColumnCount
 				|| dataWizard.DataColumns.NumericNonIntegrals > 1
 				|| ((dataWizard.DataColumns.Strings + dataWizard.DataColumns.Dates) == 3)
 				|| dataMode.Equals("FromValues")
