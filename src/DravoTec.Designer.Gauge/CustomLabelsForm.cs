@@ -90,7 +90,7 @@ internal class CustomLabelsForm : Form
     /// </summary>
     public Hashtable GetCustomLabels()
     {
-        Hashtable c = new Hashtable();
+        Hashtable labels = new Hashtable();
         for (int i = 0; i < _dataTable.Rows.Count; i++)
         {
             // ItemArray[0] is the Double stored by the typed column, so keys come back normalized:
@@ -103,9 +103,9 @@ internal class CustomLabelsForm : Form
             if (!(key is Double) || value == null)
                 continue;
             else
-                c[key] = value;
+                labels[key] = value;
         }
-        return c;
+        return labels;
     }
 
     

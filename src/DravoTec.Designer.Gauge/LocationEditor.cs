@@ -56,10 +56,10 @@ namespace DravoTec.Designer.Gauge
 
             IWindowsFormsEditorService edSvc=(IWindowsFormsEditorService)serviceProvider.GetService( typeof(IWindowsFormsEditorService) );
             LocationEditSession picker=new LocationEditSession( coreService.Culture, edSvc, serviceProvider, context, binding );
-            LocationDropDown boxCargo=new LocationDropDown(picker);
+            LocationDropDown dropDown=new LocationDropDown(picker);
             picker.Value=value;
 
-            edSvc.DropDownControl(boxCargo);
+            edSvc.DropDownControl(dropDown);
             binding=picker.Binding;
             value=picker.Value;
             
