@@ -42,8 +42,7 @@ namespace DravoTec.Designer.Gauge
                 return;
             }
 
-            ObjectValueEditor tmp = new ObjectValueEditor();
-            tmp.PaintValue( e );
+            new ObjectValueEditor().PaintValue( e );
         }
         /// <summary>
         /// A single drop-down returns both the binding and the literal value; both are written back
@@ -68,8 +67,7 @@ namespace DravoTec.Designer.Gauge
         {
             if ( !IsDesignTimeDatabindingEnabled(context) )
             {
-                ObjectValueEditor tmp = new ObjectValueEditor();
-                return tmp.EditValue(context,provider,value);
+                return new ObjectValueEditor().EditValue(context,provider,value);
             }
             return base.EditValue(context, provider, value);
         }
