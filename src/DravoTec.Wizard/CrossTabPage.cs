@@ -281,13 +281,13 @@ namespace DravoTec.Wizard
 				}
 				else
 				{
-					string num = number.ToString();
+					string numberText = number.ToString();
 					
-					SizeF t = graphics.MeasureString(num, Font);
+					SizeF numberSize = graphics.MeasureString(numberText, Font);
 
-					Rectangle text = new Rectangle(bounds.X, bounds.Y, bounds.Width - (int)t.Width, bounds.Height);
-					graphics.DrawString(caption, Font, SystemBrushes.ControlText, text, sf);
-					graphics.DrawString(num, Font, SystemBrushes.ControlText, new Rectangle(text.X + text.Width, text.Y, (int)t.Width, bounds.Height));
+					Rectangle captionBounds = new Rectangle(bounds.X, bounds.Y, bounds.Width - (int)numberSize.Width, bounds.Height);
+					graphics.DrawString(caption, Font, SystemBrushes.ControlText, captionBounds, sf);
+					graphics.DrawString(numberText, Font, SystemBrushes.ControlText, new Rectangle(captionBounds.X + captionBounds.Width, captionBounds.Y, (int)numberSize.Width, bounds.Height));
 				}
 
 				sf.Dispose();

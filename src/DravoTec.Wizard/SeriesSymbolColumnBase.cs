@@ -19,11 +19,11 @@ namespace DravoTec.Wizard
 				return;
 			rowRect.Width -= 30;
 			rowRect.Location = new Point (rowRect.X + 30, rowRect.Y);
-			int num = offset;
+			int index = offset;
 			// With useHighlight, every other attribute entry is used: offset 3 reads entry 6.
 			if (useHighlight)
-				num = offset * 2;
-			WinForms.SeriesAttributes attributes = seriesAttributes[num];
+				index = offset * 2;
+			WinForms.SeriesAttributes attributes = seriesAttributes[index];
 			SolidBrush brush = new SolidBrush (attributes.Color);
 			try
 			{
