@@ -48,11 +48,9 @@ namespace DravoTec.Wizard
         private void LoadEnumValues(ComboBox cmb, Type enumType)
         {
             Array enumValues = Enum.GetValues(enumType);
-            int num = 0;
             foreach (object value in enumValues)
             {
                 cmb.Items.Add(value);
-                num++;
             }
         }
 
