@@ -392,7 +392,7 @@ namespace DravoTec.WinForms
                 return Math.Log10(value);
             if (logBase == Math.E)
                 return Math.Log(value);
-            return ChartUtils.a(value, logBase);
+            return ChartUtils.Log(value, logBase);
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace DravoTec.WinForms
                 return;
 
             ApplyScaleRange(scaleInfo);
-            ChartUtils.a(ref bounds, repaintFlags, MeasureAxisSize(scaleInfo, g));
+            ChartUtils.AddToMargins(ref bounds, repaintFlags, MeasureAxisSize(scaleInfo, g));
             if (customGridLines != null)
                 customGridLines.MeasureLabelBounds(scaleInfo, this, flags, ref bounds, g);
         }

@@ -223,7 +223,7 @@ namespace DravoTec.WinForms
                     Color b = TextColor;
                     // Only the palette's RGB is taken; the current alpha is carried over so
                     // transparency survives a palette pick.
-                    TextColor = ChartUtils.a(b.A, Ambient.GetPaletteColor(A_1.nID2));
+                    TextColor = ChartUtils.ApplyAlpha(b.A, Ambient.GetPaletteColor(A_1.nID2));
                     break;
                 case CommandId.AxisGrid:
                     // Toggles only the major grid; minor grid visibility is untouched.

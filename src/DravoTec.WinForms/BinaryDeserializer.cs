@@ -657,7 +657,7 @@ namespace DravoTec.WinForms
                     return this.reader.ReadDecimal();
 
                 case TypeCode.DateTime:
-                    return ChartUtils.a(this.reader.ReadDouble());
+                    return ChartUtils.ToDateTime(this.reader.ReadDouble());
 
                 case TypeCode.String:
                     return this.reader.ReadString();

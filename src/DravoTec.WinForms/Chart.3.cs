@@ -325,7 +325,7 @@ namespace DravoTec.WinForms
                     {
                         if (!string.IsNullOrEmpty(labelText))
                         {
-                            stringBuilder.Append(ChartUtils.a(culture, labelText, flags));
+                            stringBuilder.Append(ChartUtils.GetInfoText(culture, labelText, flags));
                         }
                         else
                         {

@@ -129,9 +129,9 @@ namespace DravoTec.WinForms
 			{
 				if (disposing)
 				{
-					ChartUtils.a(this.Background); this.Background = null;
-					ChartUtils.a(this.Border); this.Border = null;
-					ChartUtils.a(this.adornment); this.adornment = null;
+					ChartUtils.Dispose(this.Background); this.Background = null;
+					ChartUtils.Dispose(this.Border); this.Border = null;
+					ChartUtils.Dispose(this.adornment); this.adornment = null;
 				}
 				else
 				{
@@ -179,7 +179,7 @@ namespace DravoTec.WinForms
 
 			if ((region & ChartRegion.q) != 0)
 			{
-				if (disposing) { ChartUtils.a(this.dataSourceSettings); }
+				if (disposing) { ChartUtils.Dispose(this.dataSourceSettings); }
 				this.dataSourceSettings = null;
 			}
 
@@ -197,15 +197,15 @@ namespace DravoTec.WinForms
 			// descending, which maps the dragged box onto the rotated axes.
 			if (this.scaleInfo.m_bHorizontal)
 			{
-				ChartUtils.a(ref x1, ref y1);
-				ChartUtils.a(ref x2, ref y2);
-				if (x1 < x2) { ChartUtils.a(ref x1, ref x2); }
-				if (y1 < y2) { ChartUtils.a(ref y1, ref y2); }
+				ChartUtils.Swap(ref x1, ref y1);
+				ChartUtils.Swap(ref x2, ref y2);
+				if (x1 < x2) { ChartUtils.Swap(ref x1, ref x2); }
+				if (y1 < y2) { ChartUtils.Swap(ref y1, ref y2); }
 			}
 			else
 			{
-				if (x1 > x2) { ChartUtils.a(ref x1, ref x2); }
-				if (y1 > y2) { ChartUtils.a(ref y1, ref y2); }
+				if (x1 > x2) { ChartUtils.Swap(ref x1, ref x2); }
+				if (y1 > y2) { ChartUtils.Swap(ref y1, ref y2); }
 			}
 
 			// Axes are zoomed inside one update batch so the chart repaints once, after every axis

@@ -325,7 +325,7 @@ namespace DravoTec.WinForms
                 // series or points get successive HatchStyle values.
                 dst.pattern = (HatchStyle) galleryIndex;
                 dst.color = ((IAmbient) this).GetDefaultSeriesColor(galleryIndex);
-                dst.alternateColor = ChartUtils.a(BorderEffect.Opposite, dst.color);
+                dst.alternateColor = ChartUtils.GetColor(BorderEffect.Opposite, dst.color);
                 // The order here sets precedence: palette defaults first, then series settings,
                 // then per-point settings, so later steps override earlier ones.
                 this.Series.ApplyAttributesAt(seriesIndex, dst);

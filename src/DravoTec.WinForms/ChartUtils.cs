@@ -39,11 +39,6 @@ namespace DravoTec.WinForms
 			b = t;
 		}
 
-		internal static void a<T>(ref T x, ref T y)
-		{
-			Swap(ref x, ref y);
-		}
-
 		/// <summary>
 		/// Orders the pair so that min is not above max.
 		/// </summary>
@@ -56,11 +51,6 @@ namespace DravoTec.WinForms
 		internal static int Ceiling(double value)
 		{
 			return (int)Math.Ceiling(value);
-		}
-
-		internal static int a(int value)
-		{
-			return value;
 		}
 
 		/// <summary>
@@ -78,12 +68,7 @@ namespace DravoTec.WinForms
 			return (int)((product + (product < 0 ? -half : half)) / denominator);
 		}
 
-		internal static int a(int value, int numerator, int denominator)
-		{
-			return MulDiv(value, numerator, denominator);
-		}
-
-		internal static double a(double value, double logBase)
+		internal static double Log(double value, double logBase)
 		{
 			return Math.Log(value, logBase);
 		}
@@ -139,11 +124,6 @@ namespace DravoTec.WinForms
 			return DateTime.FromOADate(value);
 		}
 
-		internal static DateTime a(double value)
-		{
-			return ToDateTime(value);
-		}
-
 		internal static double FromDateTime(DateTime date)
 		{
 			return date.ToOADate();
@@ -176,7 +156,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// A label text as it goes into an info string; a title keeps one line.
 		/// </summary>
-		internal static string a(CultureInfo culture, string text, GetInfoStringFlag flags)
+		internal static string GetInfoText(CultureInfo culture, string text, GetInfoStringFlag flags)
 		{
 			if ((flags & GetInfoStringFlag.Title) != 0 && text != null)
 				return text.Replace("\r\n", " ").Replace('\n', ' ');
@@ -270,7 +250,7 @@ namespace DravoTec.WinForms
 		/// boolean is the bit itself (true) or its negation (false); defaultValue is the boolean's
 		/// default.
 		/// </summary>
-		internal static uint a(IPersistBase persist, string name, uint flags, uint flag, bool defaultValue, bool positive)
+		internal static uint SerializeBit(IPersistBase persist, string name, uint flags, uint flag, bool defaultValue, bool positive)
 		{
 			bool isSet = (flags & flag) != 0;
 			bool value = positive ? isSet : !isSet;
@@ -283,22 +263,22 @@ namespace DravoTec.WinForms
 
 		internal static uint SerializeFlag(IPersistBase persist, string name, uint flags, uint flag, bool defaultValue, bool positive)
 		{
-			return a(persist, name, flags, flag, defaultValue, positive);
+			return SerializeBit(persist, name, flags, flag, defaultValue, positive);
 		}
 
 		internal static uint SerializeFlags(IPersistBase persist, string name, uint flags, uint flag, bool defaultValue, bool positive)
 		{
-			return a(persist, name, flags, flag, defaultValue, positive);
+			return SerializeBit(persist, name, flags, flag, defaultValue, positive);
 		}
 
 		internal static uint SerializeStyleFlag(IPersistBase persist, string name, uint flags, uint flag, bool defaultValue, bool positive)
 		{
-			return a(persist, name, flags, flag, defaultValue, positive);
+			return SerializeBit(persist, name, flags, flag, defaultValue, positive);
 		}
 
 		internal static uint MigrateStyleFlag(IPersistBase persist, string name, uint flags, uint flag, bool defaultValue, bool positive)
 		{
-			return a(persist, name, flags, flag, defaultValue, positive);
+			return SerializeBit(persist, name, flags, flag, defaultValue, positive);
 		}
 
 		#endregion
@@ -322,11 +302,6 @@ namespace DravoTec.WinForms
 			Dispose(o);
 		}
 
-		internal static void a(object o)
-		{
-			Dispose(o);
-		}
-
 		/// <summary>
 		/// Drops the font reference; the font itself is disposed only when dispose is set (fonts
 		/// the user handed in are not the chart's to dispose).
@@ -336,11 +311,6 @@ namespace DravoTec.WinForms
 			if (font != null && dispose)
 				font.Dispose();
 			font = null;
-		}
-
-		internal static void a(ref Font font, bool dispose)
-		{
-			SafeDispose(ref font, dispose);
 		}
 
 		internal static void DisposeFont(ref Font font, bool dispose)
@@ -369,11 +339,6 @@ namespace DravoTec.WinForms
 		internal static Color ApplyAlpha(int alpha, Color color)
 		{
 			return Color.FromArgb(Clamp(alpha, 0, 255), color);
-		}
-
-		internal static Color a(byte alpha, Color color)
-		{
-			return ApplyAlpha(alpha, color);
 		}
 
 		internal static Color FromArgb(int alpha, int red, int green, int blue)
@@ -429,11 +394,6 @@ namespace DravoTec.WinForms
 			return color;
 		}
 
-		internal static Color a(BorderEffect effect, Color color)
-		{
-			return GetColor(effect, color);
-		}
-
 		internal static Color GetBorderEffectColor(BorderEffect effect, Color color)
 		{
 			return GetColor(effect, color);
@@ -461,11 +421,6 @@ namespace DravoTec.WinForms
 			return new Pen(color, width);
 		}
 
-		internal static Pen a(Color color, float width)
-		{
-			return CreatePen(color, width);
-		}
-
 		internal static Pen GetDefaultColoredPen(Color color)
 		{
 			return new Pen(color);
@@ -484,7 +439,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// True when the pen draws a plain solid line.
 		/// </summary>
-		internal static bool a(Pen pen)
+		internal static bool IsSolidPen(Pen pen)
 		{
 			return pen == null || pen.DashStyle == DashStyle.Solid;
 		}
@@ -516,11 +471,6 @@ namespace DravoTec.WinForms
 			return font;
 		}
 
-		internal static Font a(Font font, ref bool changed)
-		{
-			return EditFont(font, ref changed);
-		}
-
 		internal static Font ChooseFont(Font font, ref bool changed)
 		{
 			return EditFont(font, ref changed);
@@ -540,11 +490,6 @@ namespace DravoTec.WinForms
 			target = source;
 		}
 
-		internal static void a(out Rectangle target, ref Rectangle source)
-		{
-			target = source;
-		}
-
 		internal static void ClipTo(out Rectangle target, ref Rectangle source)
 		{
 			target = source;
@@ -554,7 +499,7 @@ namespace DravoTec.WinForms
 		/// Grows each rectangle of rects to hold the matching one of others (the larger of each
 		/// coordinate), as pane layouts are merged.
 		/// </summary>
-		internal static void a(Rectangle[] rects, Rectangle[] others)
+		internal static void GrowToHold(Rectangle[] rects, Rectangle[] others)
 		{
 			int n = Math.Min(rects.Length, others.Length);
 			for (int i = 0; i < n; i++)
@@ -589,16 +534,6 @@ namespace DravoTec.WinForms
 			r.Height = t;
 		}
 
-		internal static void a(ref Size size)
-		{
-			Transpose(ref size);
-		}
-
-		internal static void a(ref Rectangle r)
-		{
-			Transpose(ref r);
-		}
-
 		internal static void MaxSize(Size size, ref Size max)
 		{
 			max.Width = Math.Max(max.Width, size.Width);
@@ -615,11 +550,6 @@ namespace DravoTec.WinForms
 			return dock == DockArea.Top || dock == DockArea.Bottom;
 		}
 
-		internal static bool a(DockArea dock)
-		{
-			return IsVertical(dock);
-		}
-
 		internal static bool IsVerticalDock(DockArea dock)
 		{
 			return IsVertical(dock);
@@ -634,7 +564,7 @@ namespace DravoTec.WinForms
 		/// Adds size to the margins (left in X, top in Y, right in Width, bottom in Height) of each
 		/// side whose bit is set: 1 left, 2 top, 4 right, 8 bottom (the bit of each DockArea).
 		/// </summary>
-		internal static void a(ref Rectangle margins, RepaintFlags sides, int size)
+		internal static void AddToMargins(ref Rectangle margins, RepaintFlags sides, int size)
 		{
 			int bits = (int)sides;
 			if ((bits & (1 << (int)DockArea.Left)) != 0)
@@ -649,7 +579,7 @@ namespace DravoTec.WinForms
 
 		internal static void Adjust(ref Rectangle margins, RepaintFlags sides, int size)
 		{
-			a(ref margins, sides, size);
+			AddToMargins(ref margins, sides, size);
 		}
 
 		/// <summary>
@@ -700,7 +630,7 @@ namespace DravoTec.WinForms
 		/// Centre and radii of the ellipse in r; with square set, r first becomes the largest
 		/// square centred in it.
 		/// </summary>
-		internal static void a(ref Rectangle r, out int centerX, out int centerY, out int radiusX, out int radiusY, bool square)
+		internal static void GetEllipse(ref Rectangle r, out int centerX, out int centerY, out int radiusX, out int radiusY, bool square)
 		{
 			if (square)
 			{
@@ -873,7 +803,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Fills the combo box with the names of an enum's values.
 		/// </summary>
-		internal static void a(ComboBox combo, Type enumType)
+		internal static void FillWithEnumNames(ComboBox combo, Type enumType)
 		{
 			combo.Items.Clear();
 			// One name per value (the first of its synonyms), so that an item's index is its value.
@@ -886,7 +816,7 @@ namespace DravoTec.WinForms
 		/// Fills the combo box with the numbers from..to (as numbers: the axis page reads its
 		/// format items back as AxisFormat values).
 		/// </summary>
-		internal static void a(ComboBox combo, int from, int to)
+		internal static void FillWithNumbers(ComboBox combo, int from, int to)
 		{
 			combo.Items.Clear();
 			for (int i = from; i <= to; i++)
@@ -897,7 +827,7 @@ namespace DravoTec.WinForms
 		/// Fills the combo box with count strings from the chart's string table, keyed by format
 		/// with the index (e.g. "Label{0}").
 		/// </summary>
-		internal static void a(ComboBox combo, IAmbient ambient, string format, int count)
+		internal static void FillFromStringTable(ComboBox combo, IAmbient ambient, string format, int count)
 		{
 			combo.Items.Clear();
 			for (int i = 0; i < count; i++)

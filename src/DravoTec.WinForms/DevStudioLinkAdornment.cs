@@ -462,7 +462,7 @@ namespace DravoTec.WinForms {
                 this.chartImage.Dispose();
                 this.chartImage = null;
             }
-            ChartUtils.a((object)this.container);
+            ChartUtils.Dispose(this.container);
         }
         #endregion
 

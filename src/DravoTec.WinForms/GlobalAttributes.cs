@@ -79,8 +79,8 @@ namespace DravoTec.WinForms
 			{
 				((IDisposable)m_seriesAttributes).Dispose();
 			}
-			ChartUtils.a(ref m_attributes.pointLabels.font, false);
-			ChartUtils.a(ref m_attributes.markerFont, true);
+			ChartUtils.SafeDispose(ref m_attributes.pointLabels.font, false);
+			ChartUtils.SafeDispose(ref m_attributes.markerFont, true);
 			m_galleryArray = null;
 		}
 		#endregion
@@ -111,17 +111,17 @@ namespace DravoTec.WinForms
 					// In this layout the flag bits are read or written one named value at a time
 					// and stored back in one step after both elements.
 					uint dWord = (uint) m_attributes.flags;
-					dWord = ChartUtils.a(io, "Horizontal", dWord, 0x200u, false, true);
-					dWord = ChartUtils.a(io, "MultipleColors", dWord, 0x10000u, false, true);
+					dWord = ChartUtils.SerializeBit(io, "Horizontal", dWord, 0x200u, false, true);
+					dWord = ChartUtils.SerializeBit(io, "MultipleColors", dWord, 0x10000u, false, true);
 					if (io.OpenElement("Border"))
 					{
 						io.Serialize("Width", ref m_attributes.border.width, 1);
 						io.Serialize("Color", ref m_attributes.border.color);
 						m_attributes.border.dashStyle = (DashStyle) io.Serialize("Style", m_attributes.border.dashStyle, DashStyle.Solid);
 						m_attributes.borderEffect = (BorderEffect)io.Serialize("Effect", m_attributes.borderEffect, BorderEffect.Dark);
-						dWord = ChartUtils.a(io, "Visible", dWord, 0x4000000u, true, false);
-						dWord = ChartUtils.a(io, "UseForLines", dWord, 0x1u, false, true);
-						dWord = ChartUtils.a(io, "BetweenSegments", dWord, 0x2000000u, false, true);
+						dWord = ChartUtils.SerializeBit(io, "Visible", dWord, 0x4000000u, true, false);
+						dWord = ChartUtils.SerializeBit(io, "UseForLines", dWord, 0x1u, false, true);
+						dWord = ChartUtils.SerializeBit(io, "BetweenSegments", dWord, 0x2000000u, false, true);
 						io.CloseElement();
 					}
 					if (io.OpenElement("Line"))

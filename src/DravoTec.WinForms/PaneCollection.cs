@@ -109,7 +109,7 @@ namespace DravoTec.WinForms
 				rectangle.Width = Math.Max (rectangle.Width, outerRectangle.Width);
 				rectangle.Height = Math.Max(rectangle.Height, outerRectangle.Height);
 			}
-			ChartUtils.a(out rect, ref rectangle);
+			ChartUtils.CopyRect(out rect, ref rectangle);
 		}
 
 
@@ -172,7 +172,7 @@ namespace DravoTec.WinForms
 			{
 				rectangleArray1.CopyTo (rectangleArray2, 0);
 				dwAxisMarks |= pane.ResolveAxisPaint (painter, rectangleArray2, axisPaint);
-				ChartUtils.a (rects, rectangleArray2);
+				ChartUtils.GrowToHold (rects, rectangleArray2);
 			}
 			return dwAxisMarks;
 		}

@@ -169,7 +169,7 @@ namespace DravoTec.WinForms
                 case CommandId.Font:
 				{
                     Font font=(Font)GetAttributeValue(AttributeCode.PointLabels_Font);
-                    Font newFont=ChartUtils.a(font,ref handled);
+                    Font newFont=ChartUtils.EditFont(font,ref handled);
 					// The font is written only when a different instance comes back.
 					if ( (object)newFont != (object)font )
 						SetAttributeValue( AttributeCode.PointLabels_Font, newFont );
@@ -276,7 +276,7 @@ namespace DravoTec.WinForms
 			// On horizontal charts the coordinates are swapped, so x and y line up with the value
 			// axes.
 			if ( si.m_bHorizontal )
-				ChartUtils.a( ref x, ref y );
+				ChartUtils.Swap( ref x, ref y );
 
 			AxisX ax;
 			AxisY ay;
@@ -305,7 +305,7 @@ namespace DravoTec.WinForms
             ScaleInfoBase si = ambient.ScaleInfo;
 
 			if ( si.m_bHorizontal )
-				ChartUtils.a( ref x, ref y );
+				ChartUtils.Swap( ref x, ref y );
 
 			AxisX ax;
 			AxisY ay;

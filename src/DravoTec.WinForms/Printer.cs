@@ -259,10 +259,10 @@ namespace DravoTec.WinForms
 
 				Rectangle rect = r;
 
-				r.X = ChartUtils.a(rect.X, info.m_nLogX, 100);
-				r.Width = ChartUtils.a(rect.Width, info.m_nLogX, 100);
-				r.Y = ChartUtils.a(rect.Y, info.m_nLogY, 100);
-				r.Height = ChartUtils.a(rect.Height, info.m_nLogY, 100);
+				r.X = ChartUtils.MulDiv(rect.X, info.m_nLogX, 100);
+				r.Width = ChartUtils.MulDiv(rect.Width, info.m_nLogX, 100);
+				r.Y = ChartUtils.MulDiv(rect.Y, info.m_nLogY, 100);
+				r.Height = ChartUtils.MulDiv(rect.Height, info.m_nLogY, 100);
 			}
 
 			IGraphicsEx gr;

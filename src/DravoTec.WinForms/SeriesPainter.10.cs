@@ -302,7 +302,7 @@ namespace DravoTec.WinForms {
 					l_halfWidth=m_xyWidth/(m_scaleInfo.m_nSideBySide*2);
 					l_halfHeight=3;
 					if(m_scaleInfo.m_bHorizontal)
-						ChartUtils.a(ref l_halfWidth,ref l_halfHeight);
+						ChartUtils.Swap(ref l_halfWidth,ref l_halfHeight);
 				}
 				l_rect=new Rectangle(l_center.X-l_halfWidth,l_center.Y-l_halfHeight,l_halfWidth*2,l_halfHeight*2);
 			}

@@ -227,13 +227,13 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
                 int nHeight = m_scaleInfo.m_rcChart.Height;
                 int nColumn = position % columns;
                 int nRow = position / columns;
-                int nOffsetX = ChartUtils.a(nWidth, 100 - sizePercent, 200 * columns);
-                nOffsetY = ChartUtils.a(nHeight, 100 - sizePercent, 200 * nNumH);
+                int nOffsetX = ChartUtils.MulDiv(nWidth, 100 - sizePercent, 200 * columns);
+                nOffsetY = ChartUtils.MulDiv(nHeight, 100 - sizePercent, 200 * nNumH);
                 rBounds = new RECT(
-                    m_scaleInfo.m_rcChart.left + ChartUtils.a(nWidth, nColumn, columns),
-                    m_scaleInfo.m_rcChart.top + ChartUtils.a(nHeight, nRow, nNumH),
-                    m_scaleInfo.m_rcChart.left + ChartUtils.a(nWidth, nColumn + 1, columns),
-                    m_scaleInfo.m_rcChart.top + ChartUtils.a(nHeight, nRow + 1, nNumH)
+                    m_scaleInfo.m_rcChart.left + ChartUtils.MulDiv(nWidth, nColumn, columns),
+                    m_scaleInfo.m_rcChart.top + ChartUtils.MulDiv(nHeight, nRow, nNumH),
+                    m_scaleInfo.m_rcChart.left + ChartUtils.MulDiv(nWidth, nColumn + 1, columns),
+                    m_scaleInfo.m_rcChart.top + ChartUtils.MulDiv(nHeight, nRow + 1, nNumH)
                     );
                 m_rcChart = (Rectangle) rBounds;
                 m_rcChart.Inflate(-nOffsetX, -nOffsetY);
@@ -242,7 +242,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
             // offset.
             m_scaleInfo.m_zDesp = 0;
             if (IsFlag(AttributesFlags.Show3D)) {
-                m_scaleInfo.m_zMax = ChartUtils.a(ChartUtils.a(m_rcChart.Width, m_nDepthVal, 100));
+                m_scaleInfo.m_zMax = ChartUtils.MulDiv(m_rcChart.Width, m_nDepthVal, 100);
                 if (!m_engine3D.Rotated) {
                     // With an unrotated view, part of the depth is moved into the m_zDesp offset.
                     m_scaleInfo.m_zMax = (int) (m_scaleInfo.m_zMax / 1.35355);

@@ -271,7 +271,7 @@ namespace DravoTec.WinForms
 				}
 
 				if (!m_attributesThis.pointLabels.borderColor.IsEmpty)
-					labelBorderPen = ChartUtils.a(m_attributesThis.pointLabels.borderColor, (float)m_attributesThis.pointLabels.borderWidth);
+					labelBorderPen = ChartUtils.CreatePen(m_attributesThis.pointLabels.borderColor, (float)m_attributesThis.pointLabels.borderWidth);
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace DravoTec.WinForms
 			// takes the default colour for that index.
 			target.pattern = attributes.pattern == (HatchStyle)(-1) ? (HatchStyle)index : attributes.pattern;
 			target.color = attributes.color.IsEmpty ? chartView.GetDefaultSeriesColor(index) : attributes.color;
-			target.alternateColor = attributes.alternateColor.IsEmpty ? ChartUtils.a(BorderEffect.Opposite, target.color) : attributes.alternateColor;
+			target.alternateColor = attributes.alternateColor.IsEmpty ? ChartUtils.GetColor(BorderEffect.Opposite, target.color) : attributes.alternateColor;
 		}
 
 		public void ApplyMonochromeStyle(AttributesBase target)

@@ -145,8 +145,8 @@ namespace DravoTec.WinForms
                 // In XML each of the two bits is stored under its own name; in other formats the
                 // whole flags value is stored as one entry.
                 if ((persist.Flags & PersFlags.Xml) != 0) {
-                    flags = (AdornmentFlags2)ChartUtils.a(persist, "PlotAreaOnly", (uint)flags, 1U, true, true);
-                    flags = (AdornmentFlags2)ChartUtils.a(persist, "RichText", (uint)flags, 16U, false, true);
+                    flags = (AdornmentFlags2)ChartUtils.SerializeBit(persist, "PlotAreaOnly", (uint)flags, 1U, true, true);
+                    flags = (AdornmentFlags2)ChartUtils.SerializeBit(persist, "RichText", (uint)flags, 16U, false, true);
                 }
                 else {
                     flags = (AdornmentFlags2)persist.Serialize("Flags", flags, AdornmentFlags2.PlotAreaOnly);
@@ -202,10 +202,10 @@ namespace DravoTec.WinForms
             CommandId command = (CommandId)args.nID;
             switch (command) {
                 case CommandId.Font:
-                    Font = ChartUtils.a(Font, ref handled);
+                    Font = ChartUtils.EditFont(Font, ref handled);
                     break;
                 case CommandId.TextColor:
-                    TextColor = ChartUtils.a(TextColor.A, ambient.GetPaletteColor(args.nID2));
+                    TextColor = ChartUtils.ApplyAlpha(TextColor.A, ambient.GetPaletteColor(args.nID2));
                     break;
                 case CommandId.EditTitle:
                     // handled is cleared before the editor opens.
@@ -567,7 +567,7 @@ namespace DravoTec.WinForms
 			}
 			if (verticalText)
 			{
-				ChartUtils.a(ref bounds);
+				ChartUtils.Transpose(ref bounds);
 			}
 			// The Left and Right docks each get their own angle; Top and Bottom draw unrotated.
 			int angle;
@@ -612,7 +612,7 @@ namespace DravoTec.WinForms
 		    }
 		    if (rotate && IsVertical)
 		    {
-		        ChartUtils.a(ref size);
+		        ChartUtils.Transpose(ref size);
 		    }
 		    return size;
 		}
@@ -643,7 +643,7 @@ namespace DravoTec.WinForms
 			}
 			Size size=MeasureTitle(graphics,false);
 			maxWidth=Math.Max(maxWidth,size.Width);
-			ChartUtils.a(ref margins,dockFlags&repaintFlags,size.Height);
+			ChartUtils.AddToMargins(ref margins,dockFlags&repaintFlags,size.Height);
 		}
 
 		internal static RepaintFlags GetRepaintFlags(DockArea dockArea)
@@ -712,7 +712,7 @@ namespace DravoTec.WinForms
 	    /// Drives rotation in MeasureTitle, the strip shape in Draw and the editor shape in
 	    /// ShowEditor.
 	    /// </summary>
-	    private bool IsVertical => ChartUtils.a(Dock);
+	    private bool IsVertical => ChartUtils.IsVertical(Dock);
 
 	    /// <summary>
 	    /// Where the text was drawn by the last Draw; used for hit testing.

@@ -120,8 +120,8 @@ namespace DravoTec.WinForms.Galleries
 				// the same in both directions.
 				if(x2 > x1)
 				{
-					ChartUtils.a(ref x2, ref x1);
-					ChartUtils.a(ref y2, ref y1);
+					ChartUtils.Swap(ref x2, ref x1);
+					ChartUtils.Swap(ref y2, ref y1);
 				}
 				Point3D[] aFace = new Point3D[4];
 				// The face spans the series depth, from the marker z to z plus m_zWidth.

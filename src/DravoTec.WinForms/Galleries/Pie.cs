@@ -99,11 +99,11 @@ namespace DravoTec.WinForms.Galleries
 				// The bit values 1, 2, 4, 8 and 16 match PieFlags, and the boolean after each one
 				// matches whether that bit is on in PieFlags.Default.
 				uint flags = (uint)pieFlag;
-				flags = ChartUtils.a(persist, "Square", flags, 1u, true, true);
-				flags = ChartUtils.a(persist, "Shadows", flags, 2u, false, true);
-				flags = ChartUtils.a(persist, "LabelsInside", flags, 4u, true, true);
-				flags = ChartUtils.a(persist, "ShowLines", flags, 8u, true, true);
-				flags = ChartUtils.a(persist, "Stacked", flags, 16u, false, true);
+				flags = ChartUtils.SerializeBit(persist, "Square", flags, 1u, true, true);
+				flags = ChartUtils.SerializeBit(persist, "Shadows", flags, 2u, false, true);
+				flags = ChartUtils.SerializeBit(persist, "LabelsInside", flags, 4u, true, true);
+				flags = ChartUtils.SerializeBit(persist, "ShowLines", flags, 8u, true, true);
+				flags = ChartUtils.SerializeBit(persist, "Stacked", flags, 16u, false, true);
 				pieFlag = (PieFlags) flags;
 			} else pieFlag = (PieFlags) persist.Serialize("Flags", pieFlag, PieFlags.Default);
 
@@ -251,8 +251,8 @@ namespace DravoTec.WinForms.Galleries
 				if (angle >= 90)
 					angle = 85;
 
-				int slash = ChartUtils.a(rcClient.Height, angle, 90);
-				depth = ChartUtils.a(rcClient.Height / 3, angle, 90);
+				int slash = ChartUtils.MulDiv(rcClient.Height, angle, 90);
+				depth = ChartUtils.MulDiv(rcClient.Height / 3, angle, 90);
 				// The top moves down by (slash - depth)/2, so the span from the new top to the new
 				// bottom plus depth stays centred in the original height.
 				rcClient.Height -= slash;
@@ -336,7 +336,7 @@ namespace DravoTec.WinForms.Galleries
 
 			// The Square flag is passed on here, and GetPieRects then works on the rectangle this
 			// call returns.
-			ChartUtils.a(ref pieRect, out centerX, out centerY, out radiusX, out radiusY, (pieFlag & PieFlags.Square2) != 0);
+			ChartUtils.GetEllipse(ref pieRect, out centerX, out centerY, out radiusX, out radiusY, (pieFlag & PieFlags.Square2) != 0);
 			GetPieRects(pmb, ref pieRect, out depth, ref centerX, ref centerY, ref radiusX, ref radiusY, out labelExtra);
 
 			return pieRect;
@@ -623,7 +623,7 @@ namespace DravoTec.WinForms.Galleries
 				GeometryMath.NormalizeAngle(ref angleEnd);
 
 				if (sweep < 0)
-					ChartUtils.a(ref angleStart, ref angleEnd);
+					ChartUtils.Swap(ref angleStart, ref angleEnd);
 
 				double tanStart = Math.Tan(GeometryMath.DegreesToRadians(angleStart));
 				double tanEnd = Math.Tan(GeometryMath.DegreesToRadians(angleEnd));

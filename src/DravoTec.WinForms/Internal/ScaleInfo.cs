@@ -768,7 +768,7 @@ namespace DravoTec.WinForms.Internal
 			tickMark = tick;
 			showGrid = visible;
 			penGrid = pms.CreatePenWithDimming(line, highlightState);
-			dashLine = (pms.IsFlag(AttributesFlags.Show3D) && !ChartUtils.a(penGrid));
+			dashLine = (pms.IsFlag(AttributesFlags.Show3D) && !ChartUtils.IsSolidPen(penGrid));
 		}
 
 		/// <summary>

@@ -124,13 +124,13 @@ namespace DravoTec.WinForms.Internal.UI {
 			this.labelAngleLabel = ControlFactory.CreateLabel (lookup, "lbLabelAngle");
 			this.labelsGroup = ControlFactory.CreateGroupBox (lookup, "groupLabels", twoLevelsCheck, labelAngleLabel, labelAngleCombo);
 
-			ChartUtils.a (gridStyleCombo, typeof (DashStyle));
+			ChartUtils.FillWithEnumNames (gridStyleCombo, typeof (DashStyle));
 			// Drops the last DashStyle entry so that combo indexes cast directly to DashStyle in
 			// Apply and the draw handler.
 			gridStyleCombo.Items.RemoveAt (gridStyleCombo.Items.Count - 1);
-			ChartUtils.a (gridWeightCombo, 1, 5);
-			ChartUtils.a (tickmarkCombo, typeof (TickMark));
-			ChartUtils.a (labelAngleCombo, ambient, "Label{0}", 3);
+			ChartUtils.FillWithNumbers (gridWeightCombo, 1, 5);
+			ChartUtils.FillWithEnumNames (tickmarkCombo, typeof (TickMark));
+			ChartUtils.FillFromStringTable (labelAngleCombo, ambient, "Label{0}", 3);
 			gridStyleCombo.DrawMode = gridWeightCombo.DrawMode = formatCombo.DrawMode = labelAngleCombo.DrawMode = tickmarkCombo.DrawMode = DrawMode.OwnerDrawFixed;
 			gridStyleCombo.DrawItem += new DrawItemEventHandler (OnDrawGridStyleItem);
 			gridWeightCombo.DrawItem += new DrawItemEventHandler (OnDrawGridWeightItem);
@@ -200,9 +200,9 @@ namespace DravoTec.WinForms.Internal.UI {
 			labelFormat = axis.LabelsFormat.Clone ();
 			bool isDateTime = labelFormat.IsDateTime;
 			if (isDateTime)
-				ChartUtils.a (formatCombo, 5, 8);
+				ChartUtils.FillWithNumbers (formatCombo, 5, 8);
 			else
-				ChartUtils.a (formatCombo, 0, 4);
+				ChartUtils.FillWithNumbers (formatCombo, 0, 4);
 
 			// Detach the handler while selecting the initial format, so SetFormat does not run
 			// Compute on text boxes that ShowScale has not filled yet.

@@ -173,14 +173,14 @@ namespace DravoTec.WinForms.Internal.UI
             this.groupMarker = ControlFactory.CreateGroupBox(lookup, "groupMarker", new Control[] { this.udMarkerSize, this.lbMarkerSize, this.cbMarkerShape, this.lbMarkerShape, this.checkUseBorderForLines });
             this.groupBar = ControlFactory.CreateGroupBox(lookup, "groupBar", new Control[] { this.lbGapWidth, this.udGapWidth, this.radioSquare, this.radioCylinder, this.radioCone });
             this.groupBorder = ControlFactory.CreateGroupBox(lookup, "groupBorder", new Control[] { this.cbBorderStyle, this.cbBorderColor, this.lbBorderWeight, this.lbBorderStyle, this.lbBorderColor, this.cbBorderWeight, this.lbBorderEffect, this.cbBorderEffect, this.checkBorder });
-            ChartUtils.a(this.cbMarkerShape, typeof(MarkerShape));
-            ChartUtils.a(this.cbPattern, typeof(HatchStyle));
-            ChartUtils.a(this.cbBorderStyle, typeof(DashStyle));
+            ChartUtils.FillWithEnumNames(this.cbMarkerShape, typeof(MarkerShape));
+            ChartUtils.FillWithEnumNames(this.cbPattern, typeof(HatchStyle));
+            ChartUtils.FillWithEnumNames(this.cbBorderStyle, typeof(DashStyle));
             // The last DashStyle value is dropped, so every remaining index can be cast back to
             // DashStyle directly in Apply and in OnBorderStyleDrawItem.
             this.cbBorderStyle.Items.RemoveAt(this.cbBorderStyle.Items.Count - 1);
-            ChartUtils.a(this.cbBorderWeight, 1, 5);
-            ChartUtils.a(this.cbBorderEffect, typeof(BorderEffect));
+            ChartUtils.FillWithNumbers(this.cbBorderWeight, 1, 5);
+            ChartUtils.FillWithEnumNames(this.cbBorderEffect, typeof(BorderEffect));
             this.cbMarkerShape.DrawMode = DrawMode.OwnerDrawFixed;
             this.cbPattern.DrawMode = DrawMode.OwnerDrawFixed;
             this.cbBorderStyle.DrawMode = DrawMode.OwnerDrawFixed;
@@ -536,7 +536,7 @@ namespace DravoTec.WinForms.Internal.UI
             }
             else
             {
-                color = ChartUtils.a(this.borderEffect, color);
+                color = ChartUtils.GetColor(this.borderEffect, color);
             }
             Pen pen = new Pen(color, (float) width);
             pen.DashStyle = style;
