@@ -200,14 +200,14 @@ namespace DravoTec.WinForms
                             {
                                 // The label of this series' point is tried first, then the label
                                 // of series -1 for the same point.
-                                PointAttributes attributes = pointAttributes.a(seriesIndex, pointIndex);
+                                PointAttributes attributes = pointAttributes.Find(seriesIndex, pointIndex);
                                 if (attributes != null)
                                 {
                                     labelText = attributes.Text;
                                 }
                                 if (labelText == null)
                                 {
-                                    attributes = pointAttributes.a(-1, pointIndex);
+                                    attributes = pointAttributes.Find(-1, pointIndex);
                                     if (attributes != null)
                                     {
                                         labelText = attributes.Text;

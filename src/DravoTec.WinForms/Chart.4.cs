@@ -162,7 +162,7 @@ namespace DravoTec.WinForms
 					// disposing each item never iterates a collection being changed.
 					object[] extensions = new object[this.extensionItems.Count]; 
 					this.extensionItems.CopyTo(extensions, 0); 
-					this.extensionItems.a(false); 
+					this.extensionItems.Detach(false); 
 					for (int i = 0; i < extensions.Length; i++)
 					{
 						object item = extensions[i]; 
@@ -172,7 +172,7 @@ namespace DravoTec.WinForms
 				}
 				else
 				{
-					this.extensionItems.a(true);
+					this.extensionItems.Detach(true);
 				}
 				this.extensionItems = null;
 			}
@@ -430,7 +430,7 @@ namespace DravoTec.WinForms
 				if (galleryType == null) { return; }
 
 				int index;
-				int gallery = this.Extensions.d((object)galleryType);
+				int gallery = this.Extensions.GetBuiltInGallery(galleryType);
 				// A nonzero result means a built-in gallery with index 0; otherwise the type is
 				// looked up among extension items, which gives both gallery and index.
 				if (gallery != 0)
@@ -439,7 +439,7 @@ namespace DravoTec.WinForms
 				}
 				else
 				{
-					gallery = this.extensionItems.a(galleryType, out index);
+					gallery = this.extensionItems.GetGalleryValue(galleryType, out index);
 				}
 
 				// Change warnings are muted only around the activation and turned back on after

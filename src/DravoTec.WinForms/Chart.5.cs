@@ -329,7 +329,7 @@ namespace DravoTec.WinForms
                 // The order here sets precedence: palette defaults first, then series settings,
                 // then per-point settings, so later steps override earlier ones.
                 this.Series.ApplyAttributesAt(seriesIndex, dst);
-                this.Points.a(seriesIndex, pointIndex, dst);
+                this.Points.Apply(seriesIndex, pointIndex, dst);
                 if (this.currentPainter != null)
                 {
                     this.currentPainter.ApplyMonochromeStyle(dst);

@@ -564,7 +564,7 @@ namespace DravoTec.WinForms
 		{
 			if (extensionItems != null)
 			{
-				extensionItems.a(true);
+				extensionItems.Detach(true);
 				extensionItems = null;
 			}
 		}

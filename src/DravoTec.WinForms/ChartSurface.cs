@@ -196,9 +196,9 @@ namespace DravoTec.WinForms
 					text = tip.Text;
 				}
 				if (string.IsNullOrEmpty(text))
-					m();
+					HideToolTip();
 				else
-					a(text);
+					ShowToolTip(text);
 			}
 		}
 
@@ -261,7 +261,7 @@ namespace DravoTec.WinForms
 		protected override void OnMouseLeave(EventArgs e)
 		{
 			base.OnMouseLeave(e);
-			m();
+			HideToolTip();
 		}
 
 		/// <summary>
@@ -292,7 +292,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Shows text as the tooltip of the surface.
 		/// </summary>
-		internal void a(string text)
+		internal void ShowToolTip(string text)
 		{
 			if (toolTip == null)
 			{
@@ -310,7 +310,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Hides the tooltip.
 		/// </summary>
-		internal void m()
+		internal void HideToolTip()
 		{
 			if (toolTip == null || toolTipText == null)
 				return;

@@ -152,7 +152,7 @@ namespace DravoTec.WinForms
 		/// Releases the collection from its chart. With notify set the extensions are told they
 		/// are detached; without it (the chart disposes them next) they are only dropped.
 		/// </summary>
-		internal void a(bool notify)
+		internal void Detach(bool notify)
 		{
 			if (notify)
 			{
@@ -172,7 +172,7 @@ namespace DravoTec.WinForms
 		/// Adds the commands of every extension, and one gallery command per sub-type of every
 		/// extension gallery, to the chart's commands.
 		/// </summary>
-		internal void a(CommandCollection commands)
+		internal void InitializeCommands(CommandCollection commands)
 		{
 			galleries.Clear();
 			foreach (object o in (object[])items.ToArray())
@@ -193,7 +193,7 @@ namespace DravoTec.WinForms
 		/// Records that the command (and gallery value) commandId selects sub-type index of the
 		/// extension gallery.
 		/// </summary>
-		internal void a(int commandId, IGalleryType galleryType, int index)
+		internal void RegisterGallery(int commandId, IGalleryType galleryType, int index)
 		{
 			GalleryEntry entry;
 			entry.galleryType = galleryType;
@@ -202,7 +202,7 @@ namespace DravoTec.WinForms
 			// An extension gallery made the chart's gallery before the commands were built got no
 			// gallery value (None, which the chart's files cannot load); it takes this one now.
 			int order;
-			if (chart != null && index == 0 && chart.GalleryAttributes == galleryType && a((int)chart.Gallery, out order) != galleryType)
+			if (chart != null && index == 0 && chart.GalleryAttributes == galleryType && GetGallery((int)chart.Gallery, out order) != galleryType)
 				chart.AllSeries.ActivateGalleryType((Gallery)commandId, index, galleryType, galleryType as IGalleryTypeEx, true);
 		}
 
@@ -210,7 +210,7 @@ namespace DravoTec.WinForms
 		/// The extension gallery for a gallery value above the built-in ones, with its sub-type
 		/// index; null when no extension registered the value.
 		/// </summary>
-		internal IGalleryType a(int gallery, out int galleryOrder)
+		internal IGalleryType GetGallery(int gallery, out int galleryOrder)
 		{
 			object o = galleries[gallery];
 			if (o == null)
@@ -227,7 +227,7 @@ namespace DravoTec.WinForms
 		/// The gallery value (command id) registered for an extension gallery, taking the lowest
 		/// sub-type; 0 when it has none.
 		/// </summary>
-		internal int a(IGalleryType galleryType, out int index)
+		internal int GetGalleryValue(IGalleryType galleryType, out int index)
 		{
 			int gallery = 0;
 			index = 0;
@@ -248,7 +248,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The Gallery value of a built-in gallery object, or 0 for any other object.
 		/// </summary>
-		internal int d(object galleryType)
+		internal int GetBuiltInGallery(object galleryType)
 		{
 			if (galleryType is Line) return (int)Gallery.Lines;
 			if (galleryType is Area) return (int)Gallery.Area;

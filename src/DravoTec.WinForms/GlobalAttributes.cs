@@ -413,7 +413,7 @@ namespace DravoTec.WinForms
 			{
 				// For extension galleries, galleryOrder comes from the extension lookup, not from
 				// the enum value.
-				gt = fastChart.Extensions.a((int) newGallery, out galleryOrder);
+				gt = fastChart.Extensions.GetGallery((int) newGallery, out galleryOrder);
 			}
 			else
 			{

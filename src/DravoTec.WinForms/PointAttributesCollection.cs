@@ -88,7 +88,7 @@ namespace DravoTec.WinForms {
 		/// <summary>
 		/// Looks an entry up without creating it.
 		/// </summary>
-		internal PointAttributes a(int series, int point) {
+		internal PointAttributes Find(int series, int point) {
 			return (PointAttributes)attrsTable[new SeriesPointIndex(series, point)];
 		}
 
@@ -96,17 +96,17 @@ namespace DravoTec.WinForms {
 		/// Applies the all-series entry of the point and then the entry of the series' point.
 		/// Returns true when either existed and held overrides.
 		/// </summary>
-		internal bool a(int series, int point, AttributesBase attributes) {
+		internal bool Apply(int series, int point, AttributesBase attributes) {
 			if (attrsTable.Count == 0) {
 				return false;
 			}
 			bool applied = false;
-			PointAttributes pa = a(-1, point);
+			PointAttributes pa = Find(-1, point);
 			if (pa != null) {
 				applied |= pa.Apply(attributes);
 			}
 			if (series != -1) {
-				pa = a(series, point);
+				pa = Find(series, point);
 				if (pa != null) {
 					applied |= pa.Apply(attributes);
 				}

@@ -50,9 +50,9 @@ namespace DravoTec.WinForms
 			if ( pointAttributes != null && pointIndex != -1 )
 			{
 				if ( seriesIndex != -1 )
-					attributes[len++] = pointAttributes.a( seriesIndex, pointIndex );
+					attributes[len++] = pointAttributes.Find( seriesIndex, pointIndex );
 
-				attributes[len++] = pointAttributes.a( -1, pointIndex );
+				attributes[len++] = pointAttributes.Find( -1, pointIndex );
 			}
 
 			if ( seriesAttributes != null && seriesIndex != -1 )
@@ -292,7 +292,7 @@ namespace DravoTec.WinForms
 			if ( si.m_bUseXData )
 				offsetX = ax.LogBase != 0 ? 0 : X - si.m_data.X[ series, point ];
 
-			chart.AllSeries.PointLabelOrganizer.c();
+			chart.AllSeries.PointLabelOrganizer.Suspend();
 
 			if ( si.m_bUseXData )
 				return UITrackDirection.xy;
@@ -358,7 +358,7 @@ namespace DravoTec.WinForms
                 string s = si.m_bUseXData
                     ? string.Format(ci, "{0},{1}", ax.GetValueFormat().FormatNumber(X), ay.GetValueFormat().FormatNumber(Y))
                     : ay.GetValueFormat().FormatNumber(Y);
-                chart.DrawWindow.a(s);
+                chart.DrawWindow.ShowToolTip(s);
             }
 
             // XY data may move the point sideways, so the whole chart repaints. Otherwise only the
@@ -378,10 +378,10 @@ namespace DravoTec.WinForms
 			markerRect=Rectangle.Empty;
             if (si.IsStyle(ChartStyles.ToolTips))
             {
-                chart.DrawWindow.m();
+                chart.DrawWindow.HideToolTip();
             }
 
-			chart.AllSeries.PointLabelOrganizer.e();
+			chart.AllSeries.PointLabelOrganizer.Resume();
         }
 
         #endregion
@@ -397,7 +397,7 @@ namespace DravoTec.WinForms
 			// highlight settings ignore them.
 			if ( chart.ShouldSerializePoint() && !chart.Highlight.IgnorePointAttributes )
 			{
-				PointAttributes pa = chart.Points.a(seriesIndex, pointIndex);
+				PointAttributes pa = chart.Points.Find(seriesIndex, pointIndex);
 				if (pa != null)
 					e.Resolver = new PointAttributesResolver( chart, pa );
 			}

@@ -163,7 +163,7 @@ namespace DravoTec.WinForms {
                 // Extension galleries are found by their gallery value among the extensions.
                 Chart chart = Ambient as Chart;
                 if (chart != null && chart.ShouldSerializeExtensions()) {
-                    gt = chart.Extensions.a((int)g, out order);
+                    gt = chart.Extensions.GetGallery((int)g, out order);
                     gtEx = gt as IGalleryTypeEx;
                 }
                 if (gt == null) {

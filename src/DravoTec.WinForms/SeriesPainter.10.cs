@@ -138,7 +138,7 @@ namespace DravoTec.WinForms {
 			}
 			if(!skipTitles && chart.ShouldSerializeTitles())
 			{
-				l_co=chart.Titles.a(this,l_ext);
+				l_co=chart.Titles.HitTest(this,l_ext);
 				if(null!=l_co)
 					return l_co;
 			}

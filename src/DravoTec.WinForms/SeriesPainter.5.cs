@@ -459,7 +459,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
             // The point index is mapped through GetPointIndex before the lookup.
             point = m_scaleInfo.m_data.GetPointIndex(point);
             if (chart.ShouldSerializePoint()) {
-                hlObject = chart.Points.a(-1, point);
+                hlObject = chart.Points.Find(-1, point);
             }
             if (hlObject == null) {
                 return;

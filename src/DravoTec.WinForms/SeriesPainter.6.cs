@@ -121,7 +121,7 @@ namespace DravoTec.WinForms
 				if (!eachBar)
 					m_attributesThis = activeAttributes.Clone();
 
-				chart.Points.a(series, point, m_attributesThis);
+				chart.Points.Apply(series, point, m_attributesThis);
 				labelsChanged = true;
 				if (m_modeHighlight != 0)
 					highlightPoint = true;

@@ -113,7 +113,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// The title under the painter's detection point, from the bounds of the last paint.
 		/// </summary>
-		internal IUIObject a(SeriesPainter painter, Rectangle[] areas)
+		internal IUIObject HitTest(SeriesPainter painter, Rectangle[] areas)
 		{
 			for (int i = Count - 1; i >= 0; i--)
 			{

@@ -40,7 +40,7 @@ namespace DravoTec.WinForms.Internal { internal static class ChartCommands {
 			((ICommandCollection)commands).Init(resources, 16, 29440, 30207, 29952, chart);
 			chart.Repaint(RepaintFlags.Data | RepaintFlags.FlyOverRefresh);
 			if (chart.ShouldSerializeExtensions() && !skipExtensions) {
-				chart.Extensions.a(commands);
+				chart.Extensions.InitializeCommands(commands);
 			}
 		}
 		/// <summary>
@@ -95,7 +95,7 @@ namespace DravoTec.WinForms.Internal { internal static class ChartCommands {
 				commands.Add(command);
 				command.ImageIndex = imageIndex++;
 				command.Text = texts[index];
-				chart.Extensions.a(commandId, galleryType, index);
+				chart.Extensions.RegisterGallery(commandId, galleryType, index);
 				ids[index] = commandId;
 				commandId++;
 				index++;

@@ -72,7 +72,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Suspends the organisation (a point drag begins).
 		/// </summary>
-		internal void c()
+		internal void Suspend()
 		{
 			m_suspended++;
 		}
@@ -80,7 +80,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Resumes the organisation after a point drag and repaints the labels.
 		/// </summary>
-		internal void e()
+		internal void Resume()
 		{
 			if (m_suspended > 0)
 				m_suspended--;

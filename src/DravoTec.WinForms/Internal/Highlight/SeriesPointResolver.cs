@@ -306,7 +306,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
             return HighlightState.Normal;
           // The style found for this series and point is compared by reference with the selected
           // one.
-          att = ch.Points.a(state.Series, state.Point);
+          att = ch.Points.Find(state.Series, state.Point);
           break;
         case HighlightType.Attributes:
           att = (PointAttributes)item;

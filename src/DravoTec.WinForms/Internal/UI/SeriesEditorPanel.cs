@@ -442,7 +442,7 @@ namespace DravoTec.WinForms.Internal.UI
             }
             else
             {
-                galleryType = this.chart.Extensions.a((int) this.gallery, out index);
+                galleryType = this.chart.Extensions.GetGallery((int) this.gallery, out index);
             }
             this.galleryProps = galleryType.GetProperties(index);
         }
