@@ -225,7 +225,7 @@ public class Condition : MarshalByRefObject, IPersistable
 	{
 		if (owner != null)
 		{
-			owner.a();
+			owner.OnConditionChanged();
 		}
 	}
 

@@ -86,7 +86,7 @@ public class ConditionalAttributes : PointAttributes, IPersistable, IConditionOw
 	/// The owning collection recalculates only in design mode. The data area is repainted in every
 	/// case.
 	/// </summary>
-	void IConditionOwner.a()
+	void IConditionOwner.OnConditionChanged()
 	{
 		if (Ambient != null && Ambient.DesignMode)
 		{

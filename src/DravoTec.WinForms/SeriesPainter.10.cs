@@ -119,7 +119,7 @@ namespace DravoTec.WinForms {
 			// On a paint-path hit, the element is built from the series and point the paint pass
 			// left current; a clear InBetween flag marks a direct point hit.
 			if(null==l_co3D)
-				l_co3D=new PointHitElement(chart,m_currentSeries,m_currentPoint,(m_flags & PaintMarkFlags.InBetween)==0,zb);
+				l_co3D=new PointHitElement(chart,m_currentSeries,m_currentPoint,(m_flags & PaintMarkFlags.InBetween)==0,isSelectedHit);
 			return l_co3D;
 		}
 		IUIObject GetLayoutObject(bool skipTitles,int x,int y,bool includeAxes)
@@ -182,7 +182,7 @@ namespace DravoTec.WinForms {
 
 			// When stacked, the loop keeps scanning after a detection, so later series replace
 			// earlier ones.
-			ze=(attributes.stacked!=Stacked.No) || m_scaleInfo.m_multiStacked;
+			isStacked=(attributes.stacked!=Stacked.No) || m_scaleInfo.m_multiStacked;
 			bool l_savedHit=false;
 			bool l_hit=false;
 
@@ -242,7 +242,7 @@ namespace DravoTec.WinForms {
 					PaintPointMarker(out l_first,out l_last);
 					if(m_bHitMarker || DetectCheck())
 					{
-						if(!ze)
+						if(!isStacked)
 						{
 							l_series=m_currentSeriesAttributes;
 							l_point=m_currentPoint;
@@ -269,7 +269,7 @@ namespace DravoTec.WinForms {
 			if(l_series<0 || l_point<0)
 				return GetLayoutObject(detectPoints,x,y,true);
 
-			if(ze)
+			if(isStacked)
 				l_hit=l_savedHit;
 			m_attributesThis.galleryType.Reset();
 
@@ -283,7 +283,7 @@ namespace DravoTec.WinForms {
 					l_point=m_currentPoint-1;
 			}
 
-			PointHitElement l_element=new PointHitElement(chart,l_series,l_point,l_hit,zb);
+			PointHitElement l_element=new PointHitElement(chart,l_series,l_point,l_hit,isSelectedHit);
 			Rectangle l_rect=Rectangle.Empty;
 			if(l_hit)
 			{

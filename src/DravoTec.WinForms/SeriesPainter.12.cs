@@ -27,9 +27,9 @@ namespace DravoTec.WinForms
 		private bool needsRedraw;
 		private bool m_connectedMarkers;
 		// stacked or multi-stacked chart: hit testing checks every series at a point
-		private bool ze;
+		private bool isStacked;
 		// whether a hit element stands for the selected item
-		private bool zb;
+		private bool isSelectedHit;
 
 		// panes
 		private PaneCollection panes;
@@ -48,7 +48,7 @@ namespace DravoTec.WinForms
 		private object sharedLabelObjects;
 		private IPointLabelRenderer pointLabelRenderer;
 		private PointLabelOrganizer pointLabelOrganizer;
-		private IConnectedMarkerPainter zc;
+		private IConnectedMarkerPainter connectedMarkerPainter;
 		private IEngine3D savedEngine3D;
 		// loaded once and shared by every painter
 		private static Image watermarkImage;
@@ -70,7 +70,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private interface IConnectedMarkerPainter
 		{
-			void a(IGraphicsEx gx, bool connected);
+			void PaintMarkers(IGraphicsEx gx, bool connected);
 		}
 
 		/// <summary>

@@ -217,9 +217,9 @@ namespace DravoTec.WinForms
 				PaintPointMarker(out firstSweep, out lastSweep);
 				EndLoop(firstSweep, lastSweep);
 			}
-			if (zc != null)
+			if (connectedMarkerPainter != null)
 			{
-				zc.a(graphics, m_bConnected);
+				connectedMarkerPainter.PaintMarkers(graphics, m_bConnected);
 			}
 			graphics.Clip = m_regionFull;
 			if (m_regionFull != null)

@@ -4,6 +4,6 @@ namespace DravoTec.WinForms.Internal
 {
 	public interface IConditionOwner
 	{
-		void a();
+		void OnConditionChanged();
 	}
 }
