@@ -34,7 +34,7 @@ namespace DravoTec.WinForms
 	public sealed class CommandCollection : MarshalByRefObject, ICollection, IDisposable, IPersistable, ICommandCollection
 	{
 		/// <summary>
-		/// resState.a holds the current resource set, and resState.b and resState.c hold the memory
+		/// resState.resources holds the current resource set, and resState.stream and resState.reader hold the memory
 		/// stream and binary reader over its command bytes; Init and Merge replace them, and
 		/// Dispose closes the stream and reader.
 		/// </summary>
@@ -126,10 +126,10 @@ namespace DravoTec.WinForms
 		{
 			// The reader and stream are closed when a reader exists; the painter and image are set
 			// to null after disposal, so a second call skips them.
-			if (resState.c != null)
+			if (resState.reader != null)
 			{
-				resState.c.Close();
-				resState.b.Close();
+				resState.reader.Close();
+				resState.stream.Close();
 			}
 			if( pt != null )
 			{
@@ -224,7 +224,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private Image Load(string resourceName)
 		{
-			return ((Image) resState.a.GetObject(resourceName));
+			return ((Image) resState.resources.GetObject(resourceName));
 		}
 
 
@@ -341,9 +341,9 @@ namespace DravoTec.WinForms
 		{
 			// tmp tells a reload from a first load, since it is null only when no resource set was
 			// given before.
-			ResourceSet tmp = resState.a;
-			resState.a = res;
-			object obj = resState.a.GetObject( "Commands" );
+			ResourceSet tmp = resState.resources;
+			resState.resources = res;
+			object obj = resState.resources.GetObject( "Commands" );
 			byte[] cmdSet;
 			// Support for ICommands coded in Base64
 			string text = obj as string;
@@ -357,8 +357,8 @@ namespace DravoTec.WinForms
 			}
 			// The stream and reader stay open, because GetCommandAt passes resState to each
 			// Command it builds later.
-			resState.b = new MemoryStream( cmdSet, false );
-			resState.c = new BinaryReader( resState.b );
+			resState.stream = new MemoryStream( cmdSet, false );
+			resState.reader = new BinaryReader( resState.stream );
 			// With an earlier set and rangeFirst -1, only the texts of already built resource
 			// commands change, each keyed by its index as an invariant string, so command 3 reads
 			// key "3"; range, count and image stay as they were.
@@ -376,7 +376,7 @@ namespace DravoTec.WinForms
 				return;
 			}
 			// The stream begins with the number of resource commands as an Int32.
-			resourceCount = resState.c.ReadInt32();
+			resourceCount = resState.reader.ReadInt32();
 			// count is taken from the stream only when nothing was loaded or added before; a count
 			// restored by deserialization is kept.
 			if( count == 0 )
@@ -412,12 +412,12 @@ namespace DravoTec.WinForms
 
 			// The current resource set, stream and reader are saved, so the merge set can be read
 			// through the same Command constructor and the originals restored afterwards.
-			ResourceSet tmpRes = resState.a;
-			MemoryStream tmpMem = resState.b;
-			BinaryReader tmpReader = resState.c;
+			ResourceSet tmpRes = resState.resources;
+			MemoryStream tmpMem = resState.stream;
+			BinaryReader tmpReader = resState.reader;
 
-			resState.a = tempCommandRes;
-			object obj = resState.a.GetObject("Commands");
+			resState.resources = tempCommandRes;
+			object obj = resState.resources.GetObject("Commands");
 
 			byte[] cmdSet;
 			// support microsoft's CompactResourceBuilder's base64 method
@@ -429,8 +429,8 @@ namespace DravoTec.WinForms
 			{
 				cmdSet = (byte[]) obj;
 			}
-			resState.b = new MemoryStream( cmdSet, false );
-			resState.c = new BinaryReader( resState.b );
+			resState.stream = new MemoryStream( cmdSet, false );
+			resState.reader = new BinaryReader( resState.stream );
 
 			// The merge set's image is appended to the strip; imageStart is the slot where its
 			// images begin, and each new command is built with it.
@@ -453,11 +453,11 @@ namespace DravoTec.WinForms
 			}
 
 			// Resume the tempCommandRes
-			resState.b.Close();
-			resState.c.Close();
-			resState.a = tmpRes;
-			resState.b = tmpMem;
-			resState.c = tmpReader;
+			resState.stream.Close();
+			resState.reader.Close();
+			resState.resources = tmpRes;
+			resState.stream = tmpMem;
+			resState.reader = tmpReader;
 
 			// The selector pass runs only after every merged command exists and resState is
 			// restored; c is called with each selector's own position.

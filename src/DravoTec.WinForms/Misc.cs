@@ -40,19 +40,19 @@ namespace DravoTec.WinForms
 			// Each command owns a 16-byte record after a 4-byte header, so offset 3 starts at 4 +
 			// 3*16 = 52. The four ints below must be read in this order: image, style, sub-command
 			// list position, sub-command count.
-			_locator.b.Position = 4 + (offset * 4 * 4);
+			_locator.stream.Position = 4 + (offset * 4 * 4);
 
-			imageIndex = _locator.c.ReadInt32();
+			imageIndex = _locator.reader.ReadInt32();
 			// A value of -1 means no image and is kept as is. Any other value is shifted by
 			// imageOffset into the shared image list.
 			if (imageIndex != -1)
 				imageIndex += imageOffset;
 
-			nStyle	   = (CommandStyles) _locator.c.ReadInt32();
+			nStyle	   = (CommandStyles) _locator.reader.ReadInt32();
 
-			int pos = _locator.c.ReadInt32();
+			int pos = _locator.reader.ReadInt32();
 				
-			int subCommandCount = _locator.c.ReadInt32();
+			int subCommandCount = _locator.reader.ReadInt32();
 
 			if (subCommandCount != 0)
 			{
@@ -67,11 +67,11 @@ namespace DravoTec.WinForms
 
 					// Seeking to pos moves the reader away from this command's record. Nothing
 					// later in this constructor reads the record again.
-					_locator.b.Position = pos;
+					_locator.stream.Position = pos;
 
 					for (int i=0; i<subCommandCount; i++)
 					{
-						int subId = _locator.c.ReadInt32();
+						int subId = _locator.reader.ReadInt32();
 						// Sub-command ids are stored relative to the _id base, so 5 with _id 100
 						// becomes 105. A value of -1 is kept as is.
 						if (subId != -1)
@@ -88,7 +88,7 @@ namespace DravoTec.WinForms
 			}
 			// Text is looked up in the resources by the offset formatted with the collection's
 			// culture. This needs obj set, which happens above.
-			text = _locator.a.GetString(offset.ToString(obj.Culture));
+			text = _locator.resources.GetString(offset.ToString(obj.Culture));
 		}
 
 		void IPersistable.Serialize( bool writing, IPersistBase stream)
