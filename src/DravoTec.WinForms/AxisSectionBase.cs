@@ -14,11 +14,11 @@ namespace DravoTec.WinForms
         IRequiresAmbient, 
         IUIObject
     {
-        IAmbient pa;
-        AmbientColor pb;
-        Grids pc;
-        Link d;
-        int e;
+        IAmbient ambient;
+        AmbientColor textColor;
+        Grids grids;
+        Link link;
+        int repaintDisable;
 
         /// <summary>
         /// Without an ambient, Repaint does nothing and TextColor follows only the AmbientColor's
@@ -27,15 +27,15 @@ namespace DravoTec.WinForms
         internal AxisSectionBase() : this(null) {
         }
 
-        internal AxisSectionBase(IAmbient A_0) 
+        internal AxisSectionBase(IAmbient ambient) 
         {
-            pa = A_0;
+            this.ambient = ambient;
             // Grids receive the same ambient at construction; SetAmbient later pushes a
             // replacement to them.
-            pc = new Grids(A_0);
+            grids = new Grids(ambient);
             // The text color starts unset, so it reads from the shared axis color until a value is
             // assigned.
-            pb = new AmbientColor(ElementColor.Axis);
+            textColor = new AmbientColor(ElementColor.Axis);
         }
 
         /// <summary>
@@ -44,19 +44,19 @@ namespace DravoTec.WinForms
         /// <param name="ambient">Ambient to be applied to current instance.</param>
         protected void SetAmbient(IAmbient ambient)
         {
-            pa = ambient;
+            this.ambient = ambient;
             // The grids must follow the new ambient, or they keep drawing against the old one.
-            AmbientUtils.SetAmbient(pc, Ambient);
+            AmbientUtils.SetAmbient(grids, Ambient);
             // The link is created lazily, so it is only rebound when it already exists.
-            if (d != null) 
+            if (link != null) 
             {
-                d.Init(this, (ILinkHost)pa);
+                link.Init(this, (ILinkHost)ambient);
             }
         }
 
-        void IRequiresAmbient.SetAmbient(IAmbient A_0)
+        void IRequiresAmbient.SetAmbient(IAmbient ambient)
         {
-            SetAmbient(A_0);
+            SetAmbient(ambient);
         }
 
         /// <summary>
@@ -65,21 +65,21 @@ namespace DravoTec.WinForms
         /// </summary>
         protected int RepaintDisable {
             get {
-                return e;
+                return repaintDisable;
             }
             set {
                 // No bounds check here; callers must pair each increment with a decrement, or
                 // repainting stays off.
-                e = value;
+                repaintDisable = value;
             }
         }
 
         ///<summary>Invalidates the underlying <see cref="IAmbientDisplay"/> instance.</summary>
         protected void Repaint()
         {
-            if (pa != null && e == 0)
+            if (ambient != null && repaintDisable == 0)
             {
-                ((IAmbientDisplay)pa).Repaint();
+                ((IAmbientDisplay)ambient).Repaint();
             }
         }
 
@@ -89,15 +89,15 @@ namespace DravoTec.WinForms
         /// <param name="flags">repaint flags</param>
         protected void Repaint(RepaintFlags flags)
         {
-            if (pa != null && e == 0)
+            if (ambient != null && repaintDisable == 0)
             {
-                pa.Repaint(flags);
+                ambient.Repaint(flags);
             }
         }
 
         internal IAmbient Ambient {
             get {
-                return pa;
+                return ambient;
             }
         }
 
@@ -111,11 +111,11 @@ namespace DravoTec.WinForms
             FileContents content = (FileContents) persistence.FileContents;
             // The result is assigned back because reading may return a new instance instead of
             // updating the existing one.
-            pc = (Grids) persistence.Serialize("Grids", pc, "Grids", ObjFlags.None);
-            this.d = (Link) persistence.Serialize("Link", this.d, null, ObjFlags.None);
+            grids = (Grids) persistence.Serialize("Grids", grids, "Grids", ObjFlags.None);
+            this.link = (Link) persistence.Serialize("Link", this.link, null, ObjFlags.None);
             if ((content & FileContents.ColorsAndStyles) != 0) 
             {
-                pb.Serialize ("TextColor", persistence);
+                textColor.Serialize ("TextColor", persistence);
             }
         }
 
@@ -130,11 +130,11 @@ namespace DravoTec.WinForms
         ]
         public Color TextColor {
             get {
-                return pb.Get(pa);
+                return textColor.Get(ambient);
             }
             set {
                 // Setting Color.Empty returns the color to the ambient default.
-                pb.Set(value);
+                textColor.Set(value);
                 Repaint();
             }
         }
@@ -143,7 +143,7 @@ namespace DravoTec.WinForms
         public bool ShouldSerializeTextColor() {
             // Only an explicitly set color is written by the designer; an inherited one is left
             // out.
-            return !pb.IsFromAmbient;
+            return !textColor.IsFromAmbient;
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace DravoTec.WinForms
         ]
         public Grids Grids {
             get {
-                return pc;
+                return grids;
             }
         }
 
@@ -166,13 +166,13 @@ namespace DravoTec.WinForms
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Browsable(false)]
         public Link Link {
             get {
-                if (d == null) 
+                if (link == null) 
                 {
                     // Created on first access so sections that never use a link hold none; this
                     // needs the ambient to be an ILinkHost.
-                    d = new Link(this, (ILinkHost)this.Ambient, false);
+                    link = new Link(this, (ILinkHost)this.Ambient, false);
                 }
-                return d;
+                return link;
             }
         }
 
@@ -193,37 +193,37 @@ namespace DravoTec.WinForms
             return -1;
         }
 
-        void IUIObject.OnCommandEvent(object A_0, CommandsEventArgs A_1, ref bool A_2)
+        void IUIObject.OnCommandEvent(object sender, CommandsEventArgs e, ref bool handled)
         {
         }
 
-        string IUIObject.GetString(UIString A_0)
+        string IUIObject.GetString(UIString kind)
         {
             return null;
         }
 
-        object IUIObject.GetValue(UIValue A_0)
+        object IUIObject.GetValue(UIValue kind)
         {
-            switch (A_0) 
+            switch (kind) 
             {
                 case UIValue.Doc_LinkObject:
                     // The raw field is returned, so this yields null instead of creating a link.
-                    return d;
+                    return link;
                 case UIValue.Gal_TextColor:
                     return this.TextColor;
             }
             return null;
         }
 
-        internal void HandleCommand(object A_0, CommandsEventArgs A_1)
+        internal void HandleCommand(object sender, CommandsEventArgs e)
         {
-            switch ((CommandId)A_1.nID)
+            switch ((CommandId)e.nID)
             {
                 case CommandId.TextColor:
                     Color b = TextColor;
                     // Only the palette's RGB is taken; the current alpha is carried over so
                     // transparency survives a palette pick.
-                    TextColor = ChartUtils.ApplyAlpha(b.A, Ambient.GetPaletteColor(A_1.nID2));
+                    TextColor = ChartUtils.ApplyAlpha(b.A, Ambient.GetPaletteColor(e.nID2));
                     break;
                 case CommandId.AxisGrid:
                     // Toggles only the major grid; minor grid visibility is untouched.
@@ -232,12 +232,12 @@ namespace DravoTec.WinForms
                 default:
                     // Unknown commands are flagged to continue so another handler can process
                     // them.
-                    A_1.bContinue = true;
+                    e.bContinue = true;
                     break;
             }
         }
 
-        bool IUIObject.MouseTrack(int A_0, int A_1)
+        bool IUIObject.MouseTrack(int x, int y)
         {
             return false;
         }

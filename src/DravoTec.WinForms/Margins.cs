@@ -13,8 +13,8 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Every setter and Reset call Repaint on this parent, so it must not be null.
 		/// </summary>
-		private IAmbient yg;
-		private int b, c, d, e;
+		private IAmbient ambient;
+		private int left, top, right, bottom;
 
         /// <summary>
         /// Creates a new instance of type Margins.
@@ -22,29 +22,29 @@ namespace DravoTec.WinForms
         /// <param name="ambient">Parent type.</param>
         public Margins(IAmbient ambient)
 		{
-			yg = ambient;
+			this.ambient = ambient;
 		}
 		/// <summary>
 		/// The names "Left", "Top", "Right" and "Bottom" are the persisted keys. A default of 0
 		/// matches the DefaultValue attributes, so zero edges are treated as defaults when saved or
 		/// restored.
 		/// </summary>
-		void IPersistable.Serialize(bool A_0, IPersistBase A_1)
+		void IPersistable.Serialize(bool saving, IPersistBase pers)
 		{
-			A_1.Serialize("Left", ref b, 0);
-			A_1.Serialize("Top", ref c, 0);
-			A_1.Serialize("Right", ref d, 0);
-			A_1.Serialize("Bottom", ref e, 0);
+			pers.Serialize("Left", ref left, 0);
+			pers.Serialize("Top", ref top, 0);
+			pers.Serialize("Right", ref right, 0);
+			pers.Serialize("Bottom", ref bottom, 0);
 		}
 		/// <summary>
 		/// The margins read as "Auto" only when all four offsets are zero. A single non-zero edge,
 		/// such as Left=5, makes ToString list every value.
 		/// </summary>
-		internal bool Auto { get { return (b == 0 && d == 0 && c == 0 && e == 0); } }
+		internal bool Auto { get { return (left == 0 && right == 0 && top == 0 && bottom == 0); } }
 		public override string ToString()
 		{
 			if (!Auto)
-				return String.Format(CultureInfo.InvariantCulture, "Left={0},Top={1},Right={2},Bottom={3}", b, c, d, e);
+				return String.Format(CultureInfo.InvariantCulture, "Left={0},Top={1},Right={2},Bottom={3}", left, top, right, bottom);
 			return "Auto";
 		}
 		/// <summary>
@@ -53,28 +53,28 @@ namespace DravoTec.WinForms
 		[NotifyParentProperty(true)]
 		[DefaultValue(0)]
 		[EldevexDescription("Margins.Left")]
-		public int Left { get { return b; } set { b = value; yg.Repaint(RepaintFlags.PlotArea); } }
+		public int Left { get { return left; } set { left = value; ambient.Repaint(RepaintFlags.PlotArea); } }
 		/// <summary>
 		/// Gets or sets the offset applied on the right edge of the rectangle.
 		/// </summary>
 		[NotifyParentProperty(true)]
 		[DefaultValue(0)]
 		[EldevexDescription("Margins.Right")]
-		public int Right { get { return d; } set { d = value; yg.Repaint(RepaintFlags.Scale); } }
+		public int Right { get { return right; } set { right = value; ambient.Repaint(RepaintFlags.Scale); } }
 		/// <summary>
 		/// Gets or sets the offset applied on the top edge of the rectangle.
 		/// </summary>
 		[NotifyParentProperty(true)]
 		[DefaultValue(0)]
 		[EldevexDescription("Margins.Top")]
-		public int Top { get { return c; } set { c = value; yg.Repaint(RepaintFlags.Axis); } }
+		public int Top { get { return top; } set { top = value; ambient.Repaint(RepaintFlags.Axis); } }
 		/// <summary>
 		/// Gets or sets the offset applied on the bottom edge of the rectangle.
 		/// </summary>
 		[NotifyParentProperty(true)]
 		[DefaultValue(0)]
 		[EldevexDescription("Margins.Bottom")]
-		public int Bottom { get { return e; } set { e = value; yg.Repaint(RepaintFlags.Annotation); } }
+		public int Bottom { get { return bottom; } set { bottom = value; ambient.Repaint(RepaintFlags.Annotation); } }
         /// <summary>
         /// Reset the values to 0.
         /// </summary>
@@ -82,8 +82,8 @@ namespace DravoTec.WinForms
 		{
 			// Clearing the fields directly skips the per-edge repaints of the setters, so one
 			// InnerPlotArea repaint covers the reset of all four edges.
-			b = d = c = e = 0;
-			yg.Repaint(RepaintFlags.InnerPlotArea);
+			left = right = top = bottom = 0;
+			ambient.Repaint(RepaintFlags.InnerPlotArea);
 		}
 
 	}
