@@ -475,12 +475,12 @@ namespace DravoTec.WinForms
 		/// A zoom range needs the Axis gallery property, scrolling allowed or a visible scroll bar,
 		/// and a nonzero autoScrollExtent.
 		/// </summary>
-		private bool HasZoomRange(ScaleInfoBase A_0)
+		private bool HasZoomRange(ScaleInfoBase scaleInfo)
 		{
-			if ((A_0.m_dwTypeProp & GalleryProp.Axis) == 0)
+			if ((scaleInfo.m_dwTypeProp & GalleryProp.Axis) == 0)
 				return false;
 
-			if (A_0.IsStyle(ChartStyles.AllowScroll) == false && isScrollBarVisible == false)
+			if (scaleInfo.IsStyle(ChartStyles.AllowScroll) == false && isScrollBarVisible == false)
 				return false;
 
 			return ! (this.autoScrollExtent == 0.0);

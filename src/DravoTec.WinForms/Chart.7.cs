@@ -53,11 +53,11 @@ namespace DravoTec.WinForms
 		/// by every chart, so changing a returned object changes it for all callers. Any gallery
 		/// other than Lines, Bar and Pie gets null.
 		/// </summary>
-		internal static PointAttributes ResolvePointAttributes(Gallery A_0, object A_1)
+		internal static PointAttributes ResolvePointAttributes(Gallery gallery, object highlightManager)
 		{
 			bool flag = false;
 			IHighlightManager dt = null;
-			switch (A_0)
+			switch (gallery)
 			{
 				case Gallery.Lines:
 					if (Chart.sharedPointAttributes == null)
@@ -75,13 +75,13 @@ namespace DravoTec.WinForms
 					}
 					return Chart.sharedPointAttributes2;
 
-				// For Pie the choice depends on A_1. If A_1 is an IHighlightManager that reports
+				// For Pie the choice depends on highlightManager. If highlightManager is an IHighlightManager that reports
 				// series highlighting as anything but Highlightable.No, the bordered variant
-				// without BetweenSegments is returned. A null A_1, or one that is not a manager,
+				// without BetweenSegments is returned. A null highlightManager, or one that is not a manager,
 				// falls through to the variant with borders between segments.
 				case Gallery.Pie:
 					flag = false;
-					dt = A_1 as IHighlightManager;
+					dt = highlightManager as IHighlightManager;
 					if (dt != null)
 					{
 						flag = dt.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No;
@@ -107,14 +107,14 @@ namespace DravoTec.WinForms
 		}
 		
 		/// <summary>
-		/// Does nothing when highlighting is disabled. Otherwise it highlights A_0, sets isLoaded,
+		/// Does nothing when highlighting is disabled. Otherwise it highlights uiObject, sets isLoaded,
 		/// takes one lock on the manager and suppresses commandRouter, in that order.
 		/// </summary>
-		internal void ShowHighlight(IUIObject A_0)
+		internal void ShowHighlight(IUIObject uiObject)
 		{
 			IHighlightManager hm = this.highlightAttributes;
 			if (!this.highlightAttributes.Enabled) return;
-			hm.ShowHighlightedObject(A_0 ,MouseButtons.Right);
+			hm.ShowHighlightedObject(uiObject ,MouseButtons.Right);
 			this.isLoaded = true;
 			hm.Lock(1);
 			this.commandRouter.Suppressed = true;
@@ -122,10 +122,10 @@ namespace DravoTec.WinForms
 
 		/// <summary>
 		/// The isLoaded guard makes Lock(-1) run once per ShowHighlight, so a release without a
-		/// show, or a second release, leaves the lock count alone. A_0 true also clears the current
+		/// show, or a second release, leaves the lock count alone. clearCurrent true also clears the current
 		/// highlight.
 		/// </summary>
-		internal void ReleaseHighlight(bool A_0)
+		internal void ReleaseHighlight(bool clearCurrent)
 		{
 			IHighlightManager hm = null;
 			if ( this.isLoaded ) 
@@ -133,7 +133,7 @@ namespace DravoTec.WinForms
 				this.isLoaded = false;
 				hm = this.highlightAttributes;
 				hm.Lock(-1);
-				if ( A_0 ) 
+				if ( clearCurrent ) 
 				{
 					hm.ClearHighlight(null);
 				}
@@ -150,9 +150,9 @@ namespace DravoTec.WinForms
 
 		#region Anonymous IAmbientDisplay
 
-		void IAmbientDisplay.ShowContextMenu(Point A_0, IUIObject A_1, bool A_2)
+		void IAmbientDisplay.ShowContextMenu(Point location, IUIObject uiObject, bool screenCoordinates)
 		{
-			this.hitTestRoot.ShowContextMenu(A_0, A_1, A_2);
+			this.hitTestRoot.ShowContextMenu(location, uiObject, screenCoordinates);
 		}
 		
 		#endregion
@@ -170,17 +170,17 @@ namespace DravoTec.WinForms
 		/// After repainting the point through hitTestRoot, a visible dataGrid bar is repainted too,
 		/// so it is redrawn together with the plot.
 		/// </summary>
-		void IDataAmbient.InvalidatePoint(int A_0, GalleryProp A_1, bool A_2, bool A_3, int A_4)
+		void IDataAmbient.InvalidatePoint(int series, GalleryProp galleryProp, bool all, bool erase, int point)
 		{
-			this.hitTestRoot.InvalidatePoint(A_0, A_1, A_2, A_3, A_4);
+			this.hitTestRoot.InvalidatePoint(series, galleryProp, all, erase, point);
 			if (ChartCommands.IsBarVisible(this.dataGrid))
 			{
 				this.dataGrid.Repaint();
 			}
 		}
-		void IDataAmbient.ScrollPlotArea(int A_0, bool A_1, bool A_2)
+		void IDataAmbient.ScrollPlotArea(int position, bool horizontal, bool repaint)
 		{
-			this.hitTestRoot.ScrollPlotArea(A_0, A_1, A_2);
+			this.hitTestRoot.ScrollPlotArea(position, horizontal, repaint);
 		}
 		/// <summary>
 		/// Has three outcomes: null when no DataSource is set, an empty collection when a source is
@@ -202,12 +202,12 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Detects a provider for any object A_0, not the chart's own DataSource. When no provider
+		/// Detects a provider for any object dataSource, not the chart's own DataSource. When no provider
 		/// is found it returns null rather than an empty collection.
 		/// </summary>
-		PropertyDescriptorCollection IDataAmbient.GetDataSourceColumns(object A_0)
+		PropertyDescriptorCollection IDataAmbient.GetDataSourceColumns(object dataSource)
 		{
-			IDataProvider dp = DravoTec.WinForms.DataSourceSettings.DetectDataProvider(A_0, this);
+			IDataProvider dp = DravoTec.WinForms.DataSourceSettings.DetectDataProvider(dataSource, this);
 			if (dp == null)
 				return null;
 
@@ -217,23 +217,23 @@ namespace DravoTec.WinForms
 		#endregion
 		#region Anonymous IAdornmentHost
 		/// <summary>
-		/// A_0 true asks for a layout-level update, which is Layout when A_1 is also true and
-		/// Window otherwise. A_0 false asks only for Repaint, which OnPaint does not treat as a
+		/// recalcLayout true asks for a layout-level update, which is Layout when fullLayout is also true and
+		/// Window otherwise. recalcLayout false asks only for Repaint, which OnPaint does not treat as a
 		/// layout request.
 		/// </summary>
-		void IAdornmentHost.OnAdornmentDirty(bool A_0, bool A_1)
+		void IAdornmentHost.OnAdornmentDirty(bool recalcLayout, bool fullLayout)
 		{
-			if (A_0)
+			if (recalcLayout)
 			{
-				this.ApplyRepaintFlags(A_1 ? RepaintFlags.Layout : RepaintFlags.Window);
+				this.ApplyRepaintFlags(fullLayout ? RepaintFlags.Layout : RepaintFlags.Window);
 				return;
 			}
 			this.ApplyRepaintFlags(RepaintFlags.Repaint);
 		}
 		
-		void IAdornmentHost.RecalcLayout(bool A_0)
+		void IAdornmentHost.RecalcLayout(bool fullLayout)
 		{
-			this.ApplyRepaintFlags(A_0 ? RepaintFlags.Layout : RepaintFlags.Window);
+			this.ApplyRepaintFlags(fullLayout ? RepaintFlags.Layout : RepaintFlags.Window);
 		}
 
 		#endregion
@@ -252,15 +252,15 @@ namespace DravoTec.WinForms
 		/// Ignored while RepaintDeferred is set. An empty rectangle invalidates the whole
 		/// hitTestRoot window. After invalidating, Paint is recorded in scaleInfo.m_pendingUpdates.
 		/// </summary>
-		void IContainerX.Invalidate(Rectangle A_0)
+		void IContainerX.Invalidate(Rectangle rect)
 		{
 			if ( (this.internalFlags & ChartFlags.RepaintDeferred) != 0 ) 
 			{
 				return;
 			}
-			if ( !A_0.IsEmpty ) 
+			if ( !rect.IsEmpty ) 
 			{
-				this.hitTestRoot.Invalidate(A_0);
+				this.hitTestRoot.Invalidate(rect);
 			}
 			else
 			{
@@ -283,23 +283,23 @@ namespace DravoTec.WinForms
 
 		/// <summary>
 		/// Handles each layout stage. PreLayoutPaint rebuilds the algorithm and runs PaintLayout,
-		/// telling it whether the Print flag is set and passing A_0.m_rect by reference. PreLayout
-		/// requests Recalc. Layout moves hitTestRoot to the rectangle in A_0 and requests a legend
+		/// telling it whether the Print flag is set and passing args.m_rect by reference. PreLayout
+		/// requests Recalc. Layout moves hitTestRoot to the rectangle in args and requests a legend
 		/// rebuild. LayoutPaint only requests an algorithm rebuild. Any other state is ignored.
 		/// </summary>
-		void IFrameClient.LayoutClient(BarLayoutEventArgs A_0, LayoutClientState A_1)
+		void IFrameClient.LayoutClient(BarLayoutEventArgs args, LayoutClientState state)
 		{
-			switch (A_1)
+			switch (state)
 			{
 				case LayoutClientState.PreLayoutPaint:
 					this.ApplyRepaintFlags(RepaintFlags.RebuildAlgorthim);
-					this.PaintLayout(A_0.m_gx, ((A_0.m_flags & LayoutFlag.Print) != 0), ref A_0.m_rect);
+					this.PaintLayout(args.m_gx, ((args.m_flags & LayoutFlag.Print) != 0), ref args.m_rect);
 					return;
 				case LayoutClientState.PreLayout:
 					this.ApplyRepaintFlags(RepaintFlags.Recalc);
 					return;
 				case LayoutClientState.Layout:
-					this.hitTestRoot.SetBounds(A_0.m_rect.X, A_0.m_rect.Y, A_0.m_rect.Width, A_0.m_rect.Height);
+					this.hitTestRoot.SetBounds(args.m_rect.X, args.m_rect.Y, args.m_rect.Width, args.m_rect.Height);
 					this.ApplyRepaintFlags(RepaintFlags.RebuildLegend);
 					return;
 				case LayoutClientState.LayoutPaint:
@@ -315,29 +315,29 @@ namespace DravoTec.WinForms
 		/// Routes hit-tested mouse events through the control's own protected On methods, so
 		/// overrides and event subscribers receive them as the chart's events.
 		/// </summary>
-		void IChartControl.MouseDown(HitTestEventArgs A_0)
+		void IChartControl.MouseDown(HitTestEventArgs e)
 		{
-			this.OnMouseDown(A_0);
+			this.OnMouseDown(e);
 		}
 
-		void IChartControl.MouseUp(HitTestEventArgs A_0)
+		void IChartControl.MouseUp(HitTestEventArgs e)
 		{
-			this.OnMouseUp(A_0);
+			this.OnMouseUp(e);
 		}
 
-		void IChartControl.MouseMove(HitTestEventArgs A_0)
+		void IChartControl.MouseMove(HitTestEventArgs e)
 		{
-			this.OnMouseMove(A_0);
+			this.OnMouseMove(e);
 		}
 
-		void IChartControl.MouseClick(HitTestEventArgs A_0)
+		void IChartControl.MouseClick(HitTestEventArgs e)
 		{
-			this.OnMouseClick(A_0);
+			this.OnMouseClick(e);
 		}
 
-		void IChartControl.MouseDoubleClick(HitTestEventArgs A_0)
+		void IChartControl.MouseDoubleClick(HitTestEventArgs e)
 		{
-			this.OnMouseDoubleClick(A_0);
+			this.OnMouseDoubleClick(e);
 		}
 
 		#endregion
@@ -615,7 +615,7 @@ namespace DravoTec.WinForms
 			frame.Paint(gx, ref rect, PaintBar.Layout | PaintBar.Back);
 		}
 
-		private void InvalidateOnBackColorChange(object A_0, EventArgs A_1)
+		private void InvalidateOnBackColorChange(object sender, EventArgs e)
 		{
 			this.Invalidate();
 		}

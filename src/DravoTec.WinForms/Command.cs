@@ -17,9 +17,9 @@ internal sealed class CommandMenuItem : MenuItem
 	CommandItem item;
 	int indent;
 
-	internal CommandMenuItem(ICommandCollection commands, CommandItem A_1, ICommand A_2, int A_3) : base()
+	internal CommandMenuItem(ICommandCollection commands, CommandItem commandItem, ICommand itemCommand, int id) : base()
 	{
-		this.item = A_1;
+		this.item = commandItem;
 		OwnerDraw = true;
 		// Mono asks an owner-drawn item for its size (OnMeasureItem) only when a MeasureItem handler
 		// is attached; otherwise it sizes the item by its empty Text.
@@ -27,42 +27,42 @@ internal sealed class CommandMenuItem : MenuItem
 
 		// An index of -1 marks a padding slot in a grid layout; it gets no command and stays
 		// disabled.
-		if (A_3 == -1)
+		if (id == -1)
 		{
 			this.cmdIndex = -1;
 			Enabled = false;
 			return;
 		}
 		// Virtual list items all share the parent command and keep their position as the index.
-		if ((A_1.Style & CommandStyles.VirtualList) != 0)
+		if ((commandItem.Style & CommandStyles.VirtualList) != 0)
 		{
-			this.cmdIndex = A_3;
-			command = A_1.Command;
+			this.cmdIndex = id;
+			command = commandItem.Command;
 			return;
 		}
-		else if (A_2 == null)
+		else if (itemCommand == null)
 		{
-			this.cmdIndex = commands.GetCommandIndexFromID(A_3);
+			this.cmdIndex = commands.GetCommandIndexFromID(id);
 			command = commands.GetCommandFromIndex(this.cmdIndex);
 		}
 		else
 		{
-			this.cmdIndex = A_3;
-			command = A_2;
+			this.cmdIndex = id;
+			command = itemCommand;
 		}
 		Enabled = command.Enabled;
 		ISubCommandList sc = command.SubCommands;
 		// Commands with sub-commands get a nested submenu built through the same layout logic.
 		if (sc != null && sc.Count != 0)
-			PopulateMenu(commands, command, this, A_1.ClickHandler, A_1.ExternalHandler, A_1.ExtraHandler, A_1.UiObject);
+			PopulateMenu(commands, command, this, commandItem.ClickHandler, commandItem.ExternalHandler, commandItem.ExtraHandler, commandItem.UiObject);
 	}
 
-	internal static void PopulateMenu(ICommandCollection A_0, ICommand A_1, Menu
-		A_2, CommandEventHandler A_3, bool A_4,
-		CommandEventHandler A_5, IUIObject A_6)
+	internal static void PopulateMenu(ICommandCollection commands, ICommand command, Menu
+		menu, CommandEventHandler clickHandler, bool externalHandler,
+		CommandEventHandler extraHandler, IUIObject uiObject)
 	{
-		MenuItemCollection mc = A_2.MenuItems;
-		CommandItem params_ = new CommandItem(A_0, A_1, A_3, A_4, A_5, A_6);
+		MenuItemCollection mc = menu.MenuItems;
+		CommandItem params_ = new CommandItem(commands, command, clickHandler, externalHandler, extraHandler, uiObject);
 		int indent = 0;
 		ISubCommandList sc = params_.Command.SubCommands;
 		int count = sc.Count;
@@ -80,8 +80,8 @@ internal sealed class CommandMenuItem : MenuItem
 			CommandsEventArgs args = new CommandsEventArgs(params_.Command.ID,
 				-1);
 			args.nNotify = CommandEventNotify.Measure;
-			if (A_5 != null) {
-				A_5(null, args);
+			if (extraHandler != null) {
+				extraHandler(null, args);
 			}
 			if (!args.size.IsEmpty) {
 				width = args.size.Width;
@@ -105,8 +105,8 @@ internal sealed class CommandMenuItem : MenuItem
 			if (next == -1 || (params_.Style & CommandStyles.VirtualList) != 0) {
 				id = next;
 			} else {
-				id = A_0.GetCommandIndexFromID(next);
-				c = A_0.GetCommandFromIndex(id);
+				id = commands.GetCommandIndexFromID(next);
+				c = commands.GetCommandFromIndex(id);
 				// A smart list holding exactly one sub-command is shown as that single sub-command
 				// instead of itself.
 				if ((c.Style & CommandStyles.SmartList) != 0 &&
@@ -115,7 +115,7 @@ internal sealed class CommandMenuItem : MenuItem
 					c = null;
 				}
 			}
-			CommandMenuItem menuItem = new CommandMenuItem(A_0, params_, c, id);
+			CommandMenuItem menuItem = new CommandMenuItem(commands, params_, c, id);
 			menuItem.indent = indent;
 			// Each menu item that starts a new column sets Break, so the grid appears as
 			// side-by-side columns.
@@ -130,55 +130,55 @@ internal sealed class CommandMenuItem : MenuItem
 		}
 	}
 
-	internal static void SyncPainterStyle(ICommandCollection A_0, CommandStyles A_1)
+	internal static void SyncPainterStyle(ICommandCollection commands, CommandStyles style)
 	{
-		A_0.Painter.SyncSystem(true, A_1);
+		commands.Painter.SyncSystem(true, style);
 	}
 
-	protected override void OnDrawItem(DrawItemEventArgs A_0)
+	protected override void OnDrawItem(DrawItemEventArgs e)
 	{
 		CommandPaintFlags flags = item.PaintFlags;
 
 		if (indent != 0)
 			flags |= CommandPaintFlags.IndentText;
-		item.Collection.Painter.OnDrawItem(item.Collection, ChartUtils.CreateDrawItemArgs(A_0, null, cmdIndex), flags, command, cmdIndex);
+		item.Collection.Painter.OnDrawItem(item.Collection, ChartUtils.CreateDrawItemArgs(e, null, cmdIndex), flags, command, cmdIndex);
 	}
 
 	/// <summary>
 	/// Owner-drawn item lists measure against the parent command and its ID, while others measure
 	/// their own command.
 	/// </summary>
-	void GetTarget(out ICommand A_0, out int A_1)
+	void GetTarget(out ICommand target, out int id)
 	{
 		if (item.OwnerDraw)
 		{
-			A_0 = item.Command;
-			A_1 = item.Id;
+			target = item.Command;
+			id = item.Id;
 		}
 		else
 		{
-			A_0 = command;
-			A_1 = cmdIndex;
+			target = command;
+			id = cmdIndex;
 		}
 	}
 
-	protected override void OnMeasureItem(MeasureItemEventArgs A_0)
+	protected override void OnMeasureItem(MeasureItemEventArgs e)
 	{
 		ICommand target;
 		int nID;
 		GetTarget(out target, out nID);
 
-		MeasureItemCmdEventArgs mic = ChartUtils.CreateMeasureItemArgs(A_0, null, nID, A_0.Index);
+		MeasureItemCmdEventArgs mic = ChartUtils.CreateMeasureItemArgs(e, null, nID, e.Index);
 		CommandPaintFlags flags = item.PaintFlags;
 
 		if (indent != 0)
 			flags |= CommandPaintFlags.IndentText;
 		item.Collection.Painter.OnMeasureItem(item.Collection, mic, flags, target, nID);
-		A_0.ItemWidth = mic.ItemWidth;
-		A_0.ItemHeight = mic.ItemHeight;
+		e.ItemWidth = mic.ItemWidth;
+		e.ItemHeight = mic.ItemHeight;
 	}
 
-	protected override void OnClick(EventArgs A_0)
+	protected override void OnClick(EventArgs e)
 	{
 		int nID = this.cmdIndex;
 
@@ -228,17 +228,17 @@ internal sealed class CommandComboBox : ComboBox
 {
 	ICommandCollection commands;
 
-	public CommandComboBox(ICommandCollection A_0)
+	public CommandComboBox(ICommandCollection collection)
 	{
 		DrawMode = DrawMode.OwnerDrawFixed;
-		commands = A_0;
+		commands = collection;
 	}
 
 	/// <summary>
-	/// Fills the list from collection index A_1: with A_2 of -1, it walks the whole group and stops
-	/// at the next group head or non-group command; otherwise it takes A_2 consecutive entries.
+	/// Fills the list from collection index startIndex: with count of -1, it walks the whole group and stops
+	/// at the next group head or non-group command; otherwise it takes count consecutive entries.
 	/// </summary>
-	public void PopulateItems(int A_0, int A_1, int A_2)
+	public void PopulateItems(int selectorIndex, int startIndex, int count)
 	{
 		int j = 0;
 		Command command;
@@ -246,11 +246,11 @@ internal sealed class CommandComboBox : ComboBox
 		ObjectCollection oc = Items;
 		ISubCommandList sc = null;
 
-		// If the command at A_0 is a checked selector, only commands listed among its sub-commands
+		// If the command at selectorIndex is a checked selector, only commands listed among its sub-commands
 		// are shown.
-		if (A_0 != -1)
+		if (selectorIndex != -1)
 		{
-			command = commands.GetCommandFromIndex(A_0);
+			command = commands.GetCommandFromIndex(selectorIndex);
 			if ((command.Style & CommandStyles.Selector) != 0)
 			{
 				ICommand selector = command;
@@ -261,8 +261,8 @@ internal sealed class CommandComboBox : ComboBox
 
 		for(;;)
 		{
-			command = commands.GetCommandFromIndex(A_1);
-			if (A_2 == -1)	// full loop
+			command = commands.GetCommandFromIndex(startIndex);
+			if (count == -1)	// full loop
 			{
 				if (command == null || (command.Style & CommandStyles.Group) == 0)
 					break;
@@ -288,14 +288,14 @@ internal sealed class CommandComboBox : ComboBox
 			}
 			if (fInList)
 			{
-				nItem = oc.Add(A_1);
+				nItem = oc.Add(startIndex);
 				if (command.Checked)
 					SelectedIndex = nItem;
 			}
 
-			A_1++;
+			startIndex++;
 			++j;
-			if (A_2 != -1 && j >= A_2)
+			if (count != -1 && j >= count)
 				break;
 		}
 
@@ -317,9 +317,9 @@ internal sealed class CommandComboBox : ComboBox
 		}
 	}
 
-	protected override void OnDrawItem(DrawItemEventArgs A_0)
+	protected override void OnDrawItem(DrawItemEventArgs e)
 	{
-		int i = A_0.Index;
+		int i = e.Index;
 		if (i == -1)
 			return;
 
@@ -334,20 +334,20 @@ internal sealed class CommandComboBox : ComboBox
 			CommandPaintFlags.Text |
 			CommandPaintFlags.Combo;
 
-		if ((A_0.State & DrawItemState.ComboBoxEdit) != 0)
+		if ((e.State & DrawItemState.ComboBoxEdit) != 0)
 			flags |= CommandPaintFlags.ComboEdit;
-		commands.Painter.OnDrawItem(commands, ChartUtils.CreateDrawItemArgs(A_0, null, nID), flags, c, nID);
+		commands.Painter.OnDrawItem(commands, ChartUtils.CreateDrawItemArgs(e, null, nID), flags, c, nID);
 	}
 
-	protected override void OnMeasureItem(MeasureItemEventArgs A_0)
+	protected override void OnMeasureItem(MeasureItemEventArgs e)
 	{
-		int i = A_0.Index;
+		int i = e.Index;
 		if (i == -1)
 			return;
 
 		int nID = (int)Items[i];
 		ICommand c = commands.GetCommandFromIndex(nID);
-		commands.Painter.OnMeasureItem(commands, ChartUtils.CreateMeasureItemArgs(A_0, null, nID, A_0.Index),
+		commands.Painter.OnMeasureItem(commands, ChartUtils.CreateMeasureItemArgs(e, null, nID, e.Index),
 			CommandPaintFlags.List | CommandPaintFlags.NoSelector |
 			CommandPaintFlags.NoCheck | CommandPaintFlags.Text, c, nID);
 	}
@@ -363,21 +363,21 @@ internal sealed class CommandDropDown : Control
 	int paintMode;
 	EventHandler selectionChanged;
 
-	public CommandDropDown(ICommandCollection A_0, int A_1, int A_2)
+	public CommandDropDown(ICommandCollection collection, int index, int mode)
 	{
-		commands = A_0;
-		command = A_0.GetCommandFromIndex(A_1);
-		commandIndex = A_1;
+		commands = collection;
+		command = collection.GetCommandFromIndex(index);
+		commandIndex = index;
 		selectedId = -1;
-		this.paintMode = A_2;
+		this.paintMode = mode;
 	}
 
-	void PaintEdit(System.Drawing.Graphics A_0)
+	void PaintEdit(System.Drawing.Graphics graphics)
 	{
 		CommandPaint cp;
 		HiliteFlags flags;
 		Rectangle rc = ClientRectangle;
-		Rectangle rcc = ChartUtils.GetEditRectangle(A_0, rc, Enabled);
+		Rectangle rcc = ChartUtils.GetEditRectangle(graphics, rc, Enabled);
 
 		if (!Focused)
 			flags = HiliteFlags.Off;
@@ -390,27 +390,27 @@ internal sealed class CommandDropDown : Control
 		rcc.Width -= 1;
 		rcc.Inflate(-1, -1);
 
-		IGraphicsEx g = new GraphicsEx(A_0);
+		IGraphicsEx g = new GraphicsEx(graphics);
 		commands.Painter.Paint(commands, g, ref rcc, CommandPaintFlags.ComboEdit |
 			CommandPaintFlags.Combo |
 			CommandPaintFlags.NoSelector| CommandPaintFlags.NoListSel, command,
 			flags, ref cp, selectedId, paintMode);
 	}
 
-	protected override void OnPaint(PaintEventArgs A_0)
+	protected override void OnPaint(PaintEventArgs e)
 	{
-		PaintEdit(A_0.Graphics);
+		PaintEdit(e.Graphics);
 	}
 
-	void OnMenuCommand(object A_0, CommandsEventArgs A_1)
+	void OnMenuCommand(object sender, CommandsEventArgs e)
 	{
-		selectedId = A_1.nID;
+		selectedId = e.nID;
 		dropped = false;
 		Refresh();
 		RaiseSelectionChanged(EventArgs.Empty);
 	}
 
-	protected override void OnMouseDown(MouseEventArgs A_0)
+	protected override void OnMouseDown(MouseEventArgs e)
 	{
 		// Each mouse-down toggles the dropped state, so a second click while dropped opens
 		// nothing.
@@ -442,14 +442,14 @@ internal sealed class CommandDropDown : Control
 		g.Dispose();
 	}
 
-	protected override void OnLostFocus(EventArgs A_0) { Redraw(); }
-	protected override void OnGotFocus(EventArgs A_0) { Redraw(); }
+	protected override void OnLostFocus(EventArgs e) { Redraw(); }
+	protected override void OnGotFocus(EventArgs e) { Redraw(); }
 
 	public int GetSelectedId() { return selectedId; }
 	public int GetPaintMode() { return paintMode; }
 
-	internal void AddSelectionChanged(EventHandler A_0) { selectionChanged += A_0; }
-	internal void RemoveSelectionChanged(EventHandler A_0) { selectionChanged -= A_0; }
-	internal void RaiseSelectionChanged(EventArgs A_0) { if (selectionChanged != null) selectionChanged(this, A_0); }
+	internal void AddSelectionChanged(EventHandler handler) { selectionChanged += handler; }
+	internal void RemoveSelectionChanged(EventHandler handler) { selectionChanged -= handler; }
+	internal void RaiseSelectionChanged(EventArgs e) { if (selectionChanged != null) selectionChanged(this, e); }
 }
 }

@@ -19,11 +19,11 @@ namespace DravoTec.WinForms
 	internal sealed partial class SeriesPainter : PaintMarkBase
 	{
 		/// <summary>
-		/// A_0 selects axis-based painting. Without it, every series and the points from 0 to
+		/// axis selects axis-based painting. Without it, every series and the points from 0 to
 		/// m_nNumMark-1 are visited forward, and true is returned without checking any counts. With
 		/// it, false is returned when there are no marks or no visible series.
 		/// </summary>
-		public bool InitializePaint(bool A_0)
+		public bool InitializePaint(bool axis)
 		{
 			int num;
 			if (m_engine3D != null)
@@ -40,12 +40,12 @@ namespace DravoTec.WinForms
 				multiMask |= MultiFlag.Color;
 			}
 			ApplyGalleryProp(attributes.typeProp);
-			m_bAxis = A_0;
+			m_bAxis = axis;
 			m_rcChart = (Rectangle)m_scaleInfo.m_rcChart;
 			m_rcThisPane = m_rcChart;
 			m_bFirst = true;
 			m_previousSeries = (m_previousPoint = -1);
-			if (!A_0)
+			if (!axis)
 			{
 				m_firstSeries = m_scaleInfo.m_firstSeries;
 				m_lastSeries = m_scaleInfo.m_lastSeries;
@@ -221,17 +221,17 @@ namespace DravoTec.WinForms
 		/// Dimmed acts only when dimmed mode is on: it dims the series and point-label colours and
 		/// flags them as varying.
 		/// </summary>
-		public override void ApplyHighlight(HighlightState A_0)
+		public override void ApplyHighlight(HighlightState state)
 		{
-			m_highlightState = A_0;
-			if (A_0 == HighlightState.Highlighted)
+			m_highlightState = state;
+			if (state == HighlightState.Highlighted)
 			{
 				if ((PaintMarkFlags.NoHighlightAttr & m_flags) == 0)
 				{
 					m_highlightManager.ApplyHighlight(m_attributesThis);
 				}
 			}
-			else if ((HighlightModes.Dimmed & m_modeHighlight) != 0 && A_0 == HighlightState.Dimmed)
+			else if ((HighlightModes.Dimmed & m_modeHighlight) != 0 && state == HighlightState.Dimmed)
 			{
 				m_attributesThis.color = DimmedColor(m_attributesThis.color);
 				m_attributesThis.alternateColor = DimmedColor(m_attributesThis.alternateColor);
@@ -242,79 +242,79 @@ namespace DravoTec.WinForms
 			}
 		}
 
-		public override bool DimOrHighlight(int A_0, int A_1, bool A_2)
+		public override bool DimOrHighlight(int series, int point, bool inBetween)
 		{
-			HighlightState state = GetHighlightState(A_0, A_1, A_2);
+			HighlightState state = GetHighlightState(series, point, inBetween);
 			ApplyHighlight(state);
 			return state != HighlightState.Normal;
 		}
 
 		/// <summary>
-		/// A_0 encodes the target: -3 is always Normal and -2 always Highlighted. -1 means point
-		/// A_1 across series. Any other value is a series index, narrowed to point A_1 when A_1
+		/// series encodes the target: -3 is always Normal and -2 always Highlighted. -1 means point
+		/// point across series. Any other value is a series index, narrowed to point point when point
 		/// &gt;= 0. highlightArgs is reused, so fields that a branch does not set keep their
 		/// earlier values.
 		/// </summary>
-		private HighlightState GetHighlightState(int A_0, int A_1, bool A_2)
+		private HighlightState GetHighlightState(int series, int point, bool inBetween)
 		{
 			HighlightType type;
-			if (A_0 == -3)
+			if (series == -3)
 			{
 				return HighlightState.Normal;
 			}
-			if (A_0 == -2)
+			if (series == -2)
 			{
 				return HighlightState.Highlighted;
 			}
-			if (A_0 == -1)
+			if (series == -1)
 			{
 				type = HighlightType.Point;
-				highlightArgs.Point = A_1;
+				highlightArgs.Point = point;
 			}
-			else if (A_1 >= 0)
+			else if (point >= 0)
 			{
 				type = HighlightType.SeriesPoint;
-				highlightArgs.Series = A_0;
-				highlightArgs.Point = A_1;
-				highlightArgs.InBetween = A_2;
+				highlightArgs.Series = series;
+				highlightArgs.Point = point;
+				highlightArgs.InBetween = inBetween;
 			}
 			else
 			{
 				type = HighlightType.Series;
-				highlightArgs.Series = A_0;
+				highlightArgs.Series = series;
 			}
 			return m_highlightManager.GetState(type, highlightArgs);
 		}
 
-		public Color ResolveHighlightColor(Color A_0, HighlightState A_1)
+		public Color ResolveHighlightColor(Color color, HighlightState state)
 		{
 			if ((HighlightModes.Dimmed & m_modeHighlight) != 0)
 			{
 				// When dimmed mode is on, the Never state is dimmed as well.
-				if (A_1 == HighlightState.Dimmed || A_1 == HighlightState.Never)
+				if (state == HighlightState.Dimmed || state == HighlightState.Never)
 				{
-					A_0 = DimmedColor(A_0);
+					color = DimmedColor(color);
 				}
 			}
-			return A_0;
+			return color;
 		}
 
-		public override Color DimmedColor(Color A_0)
+		public override Color DimmedColor(Color original)
 		{
-			if (A_0.IsEmpty)
+			if (original.IsEmpty)
 			{
-				return A_0;
+				return original;
 			}
 			GalleryProp typeProp = attributes.typeProp;
 			Color color;
 			// Single-series galleries darken by 96, all others by 32.
 			if ((GalleryProp.OneSeries & typeProp) != 0)
 			{
-				color = ChartUtils.Darken(96, A_0);
+				color = ChartUtils.Darken(96, original);
 			}
 			else
 			{
-				color = ChartUtils.Darken(32, A_0);
+				color = ChartUtils.Darken(32, original);
 			}
 			// For galleries without transparency, the colour is painted over white on a 1x1 bitmap
 			// and read back, which yields the composited opaque colour. The bitmap and its

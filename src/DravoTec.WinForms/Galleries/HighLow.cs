@@ -15,34 +15,34 @@ namespace DravoTec.WinForms.Galleries {
 			m_bResetColumn = true;
 		}
 		#region IPersistable Members
-		void IPersistable.Serialize(bool A_0, IPersistBase A_1) {
-			A_1.Serialize("HiLowClose4Series", ref m_bHighLowClose4Series, false);
+		void IPersistable.Serialize(bool saving, IPersistBase pers) {
+			pers.Serialize("HiLowClose4Series", ref m_bHighLowClose4Series, false);
 		}
 		#endregion
 		#region IGalleryType Members
 		void IGalleryType.Reset() {
 			m_bResetColumn = true;
 		}
-		int IGalleryType.GetNumSeries(int A_0) {
-			return GetNumSeriesInternal(A_0);
+		int IGalleryType.GetNumSeries(int gallerySubType) {
+			return GetNumSeriesInternal(gallerySubType);
 		}
-		GalleryProp IGalleryType.GetProperties(int A_0) {
+		GalleryProp IGalleryType.GetProperties(int gallerySubType) {
 			return GalleryProp.Horz | GalleryProp.SideBySide | GalleryProp.Cylinder | GalleryProp.Axis;
 		}
-		object IGalleryType.GetAttr(int A_0, GalleryAttribute A_1, object A_2, PaintMarkBase A_3) {
-			switch (A_1) {
+		object IGalleryType.GetAttr(int gallerySubType, GalleryAttribute attribute, object defaultValue, PaintMarkBase pmb) {
+			switch (attribute) {
 				case GalleryAttribute.DesignObject:
-					return new RandomGalleryDesign2(A_0, 
+					return new RandomGalleryDesign2(gallerySubType, 
 						m_bHighLowClose4Series);
 				case GalleryAttribute.DynamicSeries:
 					// The series are walked in descending order, so the group extends downward
 					// from the current series.
-					bool clusterSeries = A_3.m_firstSeries > A_3.m_lastSeries;
-					int numSeries = GetNumSeriesInternal((int)A_3.m_attributesThis.gallery);
+					bool clusterSeries = pmb.m_firstSeries > pmb.m_lastSeries;
+					int numSeries = GetNumSeriesInternal((int)pmb.m_attributesThis.gallery);
 					// A new group begins on the first call or after the previous group finished.
 					// The group's last series is the current one plus or minus (size - 1).
-					if (m_bResetColumn || A_3.m_bFirst) {
-						m_nCurrentSeries = A_3.m_currentSeries;
+					if (m_bResetColumn || pmb.m_bFirst) {
+						m_nCurrentSeries = pmb.m_currentSeries;
 						if (clusterSeries) {
 							m_nLastSeries = 
 								m_nCurrentSeries - (numSeries - 1);
@@ -57,14 +57,14 @@ namespace DravoTec.WinForms.Galleries {
 						m_bHighLow = true;
 						m_bOverflow = false;
 					}
-					else if (A_3.m_currentSeries == m_nLastSeries &&
-						(A_3.m_currentPoint == A_3.m_lastPoint || !A_3.IsFlag(AttributesFlags.Cluster))) {
+					else if (pmb.m_currentSeries == m_nLastSeries &&
+						(pmb.m_currentPoint == pmb.m_lastPoint || !pmb.IsFlag(AttributesFlags.Cluster))) {
 						m_bResetColumn = true;
 					}
-					int seriesCount = A_3.m_scaleInfo.m_seriesCount;
-					IData data = A_3.m_scaleInfo.m_data;
+					int seriesCount = pmb.m_scaleInfo.m_seriesCount;
+					IData data = pmb.m_scaleInfo.m_data;
 					IDataArray dataArray = data.Y;
-					if (A_3.IsMulti(MultiFlag.Gallery))
+					if (pmb.IsMulti(MultiFlag.Gallery))
 						m_bOverflow = m_nFirstSeries + numSeries > seriesCount;
 					else
 						m_bOverflow = (m_nFirstSeries + numSeries > seriesCount) ||
@@ -75,54 +75,54 @@ namespace DravoTec.WinForms.Galleries {
 					if (m_bOverflow)
 						m_bResetColumn = true;
 					else
-						m_bHighLow = dataArray[m_nFirstSeries + 2, A_3.m_currentPoint] >=
-							dataArray[m_nFirstSeries + 1, A_3.m_currentPoint];
+						m_bHighLow = dataArray[m_nFirstSeries + 2, pmb.m_currentPoint] >=
+							dataArray[m_nFirstSeries + 1, pmb.m_currentPoint];
 					// Plain HighLowClose always reports the group's first series (its overflow
 					// state is still set above, so an incomplete group is not painted).
-					if (A_0 == (int)Gallery.HighLowClose)
+					if (gallerySubType == (int)Gallery.HighLowClose)
 						return Math.Min(m_nFirstSeries, seriesCount - 1);
 					int series = m_nFirstSeries;
 					// For the middle slot, the series is picked by m_bHighLow, so the slot gets
 					// whichever of the two inner series fits the drawing direction.
-					if (A_3.m_currentSeries == (clusterSeries ? m_nFirstSeries + 1 : m_nFirstSeries + 2))
+					if (pmb.m_currentSeries == (clusterSeries ? m_nFirstSeries + 1 : m_nFirstSeries + 2))
 						series = m_bHighLow ? m_nFirstSeries + 1 : m_nFirstSeries + 2;
 					return Math.Min(series, seriesCount - 1);
 
 				case GalleryAttribute.Highlight:
 					return Chart.ResolvePointAttributes(
-						Gallery.Bar, A_2);
+						Gallery.Bar, defaultValue);
 				case GalleryAttribute.NumSeriesPaint:
 					return null;
 				
 				case GalleryAttribute.DesignString:
-					m_string = A_2 as string;
+					m_string = defaultValue as string;
 					return null;
 			}
 			return null;
 		}
-		void IGalleryType.Paint(int A_0, PaintMarkBase A_1, out int A_2, out int A_3) {
+		void IGalleryType.Paint(int gallerySubType, PaintMarkBase pmb, out int firstSeries, out int seriesDepth) {
 			// An overflowing group takes one slot and draws nothing.
 			if (m_bOverflow) {
-				A_1.m_nThisCluster = 1;
-				A_2 = 1;
-				A_3 = 0;
+				pmb.m_nThisCluster = 1;
+				firstSeries = 1;
+				seriesDepth = 0;
 				return;
 			}
-			IData iData = A_1.m_scaleInfo.m_data;
+			IData iData = pmb.m_scaleInfo.m_data;
 			IDataArray dataArrayHL = iData.Y;
 			int z = 0;
-			int zWidth = A_1.m_zWidth;
+			int zWidth = pmb.m_zWidth;
 			int xyPos;
-			if (A_1.m_hidden) {
-				xyPos = A_1.m_xyIndex;
+			if (pmb.m_hidden) {
+				xyPos = pmb.m_xyIndex;
 			}
 			else {
-				int nSeriesPaint = this.GetNumSeriesInternal((int)A_1.m_attributesThis.gallery);
-				bool bBackwards = A_1.m_firstSeries > A_1.m_lastSeries;
-				int reqdSeries = A_1.m_currentSeries - m_nFirstSeries;
-				bool bReverse = A_1.m_bDetecting ? !bBackwards : bBackwards;
-				int angle = A_1.m_scaleInfo.m_bHorizontal ? A_1.m_engine3D.AngleY : A_1.m_engine3D.AngleX;
-				bool bRotated = A_1.m_engine3D.Rotated && angle > 180;
+				int nSeriesPaint = this.GetNumSeriesInternal((int)pmb.m_attributesThis.gallery);
+				bool bBackwards = pmb.m_firstSeries > pmb.m_lastSeries;
+				int reqdSeries = pmb.m_currentSeries - m_nFirstSeries;
+				bool bReverse = pmb.m_bDetecting ? !bBackwards : bBackwards;
+				int angle = pmb.m_scaleInfo.m_bHorizontal ? pmb.m_engine3D.AngleY : pmb.m_engine3D.AngleX;
+				bool bRotated = pmb.m_engine3D.Rotated && angle > 180;
 				// Painting order is flipped when direction and rotation agree. This keeps segments
 				// stacked from one end of the group in both normal and rotated 3D views.
 				if (bReverse == bRotated) {
@@ -135,7 +135,7 @@ namespace DravoTec.WinForms.Galleries {
 				int series3;
 				// With three series, High is moved into slot 3 and Close into slot 2. Slot 2 is
 				// then painted as slot 3, the line.
-				if (A_1.m_attributesThis.gallery == Gallery.HighLowClose && !m_bHighLowClose4Series) {
+				if (pmb.m_attributesThis.gallery == Gallery.HighLowClose && !m_bHighLowClose4Series) {
 					series3 = series2;
 					series2 = series1;
 					if (reqdSeries == 2)
@@ -144,24 +144,24 @@ namespace DravoTec.WinForms.Galleries {
 					series3 = m_nFirstSeries + 3;
 				}
 				bool bThin;
-				if (A_1.m_attributesThis.gallery == Gallery.HighLowClose)
+				if (pmb.m_attributesThis.gallery == Gallery.HighLowClose)
 					bThin = bBackwards ? reqdSeries != 1 : reqdSeries != 3;
 				else
 					bThin = bBackwards ? (reqdSeries & 1) == 0 : reqdSeries % 2 != 0;
-				int barWidth = A_1.m_xyWidth / A_1.m_nSideBySide;
-				if (A_1.IsFlag(AttributesFlags.Cluster))
-					xyPos = A_1.m_xyIndex + A_1.m_scaleInfo.m_xSign * ((A_1.m_scaleInfo.m_xyDist + 1) / 2);
+				int barWidth = pmb.m_xyWidth / pmb.m_nSideBySide;
+				if (pmb.IsFlag(AttributesFlags.Cluster))
+					xyPos = pmb.m_xyIndex + pmb.m_scaleInfo.m_xSign * ((pmb.m_scaleInfo.m_xyDist + 1) / 2);
 				else
-					xyPos = A_1.m_xyIndex + A_1.m_scaleInfo.m_xSign *
-						((A_1.m_scaleInfo.m_xyDist - A_1.m_xyWidth + barWidth + 1) / 2 + barWidth * A_1.m_nSide);
+					xyPos = pmb.m_xyIndex + pmb.m_scaleInfo.m_xSign *
+						((pmb.m_scaleInfo.m_xyDist - pmb.m_xyWidth + barWidth + 1) / 2 + barWidth * pmb.m_nSide);
 				// Thin segments and all non-candlestick segments use a third of the width and
 				// depth. The z offset centres them in the slot.
-				if (bThin || A_1.m_attributesThis.gallery != Gallery.Candlestick) {
+				if (bThin || pmb.m_attributesThis.gallery != Gallery.Candlestick) {
 					barWidth /= 3;
 					zWidth /= 3;
 					z += zWidth;
 				}
-				bool bHighLowClose4 = A_1.m_attributesThis.gallery == Gallery.HighLowClose && m_bHighLowClose4Series;
+				bool bHighLowClose4 = pmb.m_attributesThis.gallery == Gallery.HighLowClose && m_bHighLowClose4Series;
 				if (!bHighLowClose4 || reqdSeries != 2) {
 					if (bHighLowClose4)
 						series1 = series2;
@@ -170,71 +170,71 @@ namespace DravoTec.WinForms.Galleries {
 						// Each case clamps to the outer pair or the inner pair of the group.
 						// Segments still stack in order if the data is out of order.
 						case OpenHighLowClose.Low:
-							A_1.m_dValue = Math.Max(
-								dataArrayHL[series3, A_1.m_currentPoint],
-								dataArrayHL[series0, A_1.m_currentPoint]);
+							pmb.m_dValue = Math.Max(
+								dataArrayHL[series3, pmb.m_currentPoint],
+								dataArrayHL[series0, pmb.m_currentPoint]);
 							break;
 						case OpenHighLowClose.Open:
-							A_1.m_dValue = Math.Max(
-								dataArrayHL[series1, A_1.m_currentPoint],
-								dataArrayHL[series2, A_1.m_currentPoint]);
+							pmb.m_dValue = Math.Max(
+								dataArrayHL[series1, pmb.m_currentPoint],
+								dataArrayHL[series2, pmb.m_currentPoint]);
 							break;
 						case OpenHighLowClose.Close:
-							A_1.m_dValue = Math.Min(
-								dataArrayHL[series2, A_1.m_currentPoint],
-								dataArrayHL[series1, A_1.m_currentPoint]);
+							pmb.m_dValue = Math.Min(
+								dataArrayHL[series2, pmb.m_currentPoint],
+								dataArrayHL[series1, pmb.m_currentPoint]);
 							break;
 						case OpenHighLowClose.High:
-							A_1.m_dValue = Math.Min(
-								dataArrayHL[series3, A_1.m_currentPoint],
-								dataArrayHL[series0, A_1.m_currentPoint]);
+							pmb.m_dValue = Math.Min(
+								dataArrayHL[series3, pmb.m_currentPoint],
+								dataArrayHL[series0, pmb.m_currentPoint]);
 							break;
 						default:
-							A_2 = 1;
-							A_3 = 0;
+							firstSeries = 1;
+							seriesDepth = 0;
 							return;
 					}
 					bool bTruncated;
 					// The value is clamped to the visible axis range. bTruncated stops ticks from
 					// being drawn at a clipped end.
-					if (A_1.m_dValue > A_1.m_maxY) {
-						A_1.m_dValue = A_1.m_maxY;
+					if (pmb.m_dValue > pmb.m_maxY) {
+						pmb.m_dValue = pmb.m_maxY;
 						bTruncated = true;
 					}
-					else if (A_1.m_dValue < A_1.m_minY) {
-						A_1.m_dValue = A_1.m_minY;
+					else if (pmb.m_dValue < pmb.m_minY) {
+						pmb.m_dValue = pmb.m_minY;
 						bTruncated = true;
 					}
 					else {
 						bTruncated = false;
 					}
 					// calc y pos
-					int yPos = A_1.m_axisY.ValueToPixel(A_1.m_scaleInfo, A_1.m_dValue);
+					int yPos = pmb.m_axisY.ValueToPixel(pmb.m_scaleInfo, pmb.m_dValue);
 					// Each segment runs from the previous slot's y to this y. The group's first
 					// series only records its y, because there is nothing below it yet.
-					if (A_1.m_bPaint && A_1.m_currentSeries != m_nCurrentSeries) {
+					if (pmb.m_bPaint && pmb.m_currentSeries != m_nCurrentSeries) {
 						int topPos = xyPos 
-							- A_1.m_scaleInfo.m_xSign * barWidth / 2;
-						int tickWidth = Math.Max(barWidth, (int)A_1.m_attributesThis.markerSize);
+							- pmb.m_scaleInfo.m_xSign * barWidth / 2;
+						int tickWidth = Math.Max(barWidth, (int)pmb.m_attributesThis.markerSize);
 						// The open tick is drawn on the side away from the close tick, as set by
 						// m_bHighLow.
-						if (!m_bPrevTruncated && !bThin && A_1.m_attributesThis.gallery == Gallery.OpenHighLowClose) {
+						if (!m_bPrevTruncated && !bThin && pmb.m_attributesThis.gallery == Gallery.OpenHighLowClose) {
 							int tickY = bBackwards ? m_nPrevYpos : yPos;
-							Bar.DrawBar(A_1, m_bHighLow ? topPos - tickWidth : topPos + barWidth, tickY, tickWidth, tickY,
-								A_1.m_p3DMarker.z + z, zWidth, 
+							Bar.DrawBar(pmb, m_bHighLow ? topPos - tickWidth : topPos + barWidth, tickY, tickWidth, tickY,
+								pmb.m_p3DMarker.z + z, zWidth, 
 								Face.Top | Face.Bottom);
 						}
-						if (!bThin || m_nPrevYpos != yPos || A_1.IsFlag(AttributesFlags.Show3D))
-							Bar.DrawBar(A_1, topPos, yPos, barWidth, m_nPrevYpos,
-								A_1.m_p3DMarker.z + z, zWidth, 
+						if (!bThin || m_nPrevYpos != yPos || pmb.IsFlag(AttributesFlags.Show3D))
+							Bar.DrawBar(pmb, topPos, yPos, barWidth, m_nPrevYpos,
+								pmb.m_p3DMarker.z + z, zWidth, 
 								Face.All);
-						if (!bTruncated && !bThin && A_1.m_attributesThis.gallery != Gallery.Candlestick) {
+						if (!bTruncated && !bThin && pmb.m_attributesThis.gallery != Gallery.Candlestick) {
 							// Without borders, the tick is extended by one pixel so it stays
 							// visible.
-							int tickBottom = bBackwards ? (A_1.m_bBorders ? yPos : yPos + 1) : m_nPrevYpos;
-							int tickTop = bBackwards ? yPos : (A_1.m_bBorders ? m_nPrevYpos : m_nPrevYpos - 1);
-							Bar.DrawBar(A_1, m_bHighLow ? topPos + barWidth : topPos - tickWidth, tickTop, tickWidth, tickBottom,
-								A_1.m_p3DMarker.z + z, zWidth,
+							int tickBottom = bBackwards ? (pmb.m_bBorders ? yPos : yPos + 1) : m_nPrevYpos;
+							int tickTop = bBackwards ? yPos : (pmb.m_bBorders ? m_nPrevYpos : m_nPrevYpos - 1);
+							Bar.DrawBar(pmb, m_bHighLow ? topPos + barWidth : topPos - tickWidth, tickTop, tickWidth, tickBottom,
+								pmb.m_p3DMarker.z + z, zWidth,
 								Face.Top | Face.Bottom);
 						}
 					}
@@ -244,26 +244,26 @@ namespace DravoTec.WinForms.Galleries {
 				}
 			}
 			// continue series
-			int newThisSeries = A_1.m_currentSeries;
+			int newThisSeries = pmb.m_currentSeries;
 			// When a cluster reaches its last series, painting jumps back to the group's first
 			// series for the next point. Otherwise the point position is restored and advances
 			// normally.
-			if (A_1.IsFlag(AttributesFlags.Cluster) && newThisSeries == m_nLastSeries) {
-				if (A_1.m_currentPoint != A_1.m_lastPoint) {
-					A_1.m_currentSeries = 
+			if (pmb.IsFlag(AttributesFlags.Cluster) && newThisSeries == m_nLastSeries) {
+				if (pmb.m_currentPoint != pmb.m_lastPoint) {
+					pmb.m_currentSeries = 
 						m_nCurrentSeries;	// restart first cluster
-					A_1.m_nThisCluster = A_1.GetReqSeries(newThisSeries);
+					pmb.m_nThisCluster = pmb.GetReqSeries(newThisSeries);
 				}
-				A_2 = 0;
-				A_3 = 1;
+				firstSeries = 0;
+				seriesDepth = 1;
 				return;
 			}
 			// restore for points not aligned with clusters...
-			A_1.m_xyIndex = xyPos;
-			A_1.GetPointPos();
-			A_1.m_p3DMarker.z += z;
-			A_2 = 1;
-			A_3 = 0;
+			pmb.m_xyIndex = xyPos;
+			pmb.GetPointPos();
+			pmb.m_p3DMarker.z += z;
+			firstSeries = 1;
+			seriesDepth = 0;
 		}
 		#endregion
 		#region miscellaneous
@@ -271,8 +271,8 @@ namespace DravoTec.WinForms.Galleries {
 		/// Returns 4 for OHLC, Candlestick and four-series HighLowClose. Plain HighLowClose returns
 		/// 3.
 		/// </summary>
-		int GetNumSeriesInternal(int A_0) {
-			if (A_0 != (int)Gallery.HighLowClose || m_bHighLowClose4Series)
+		int GetNumSeriesInternal(int gallerySubType) {
+			if (gallerySubType != (int)Gallery.HighLowClose || m_bHighLowClose4Series)
 				return 4;
 			else
 				return 3;

@@ -13,12 +13,12 @@ namespace DravoTec.WinForms.Galleries
 		{
 		}
 
-		int IGalleryType.GetNumSeries(int A_0)
+		int IGalleryType.GetNumSeries(int gallerySubType)
 		{
 			return 1;
 		}
 
-		GalleryProp IGalleryType.GetProperties(int A_0)
+		GalleryProp IGalleryType.GetProperties(int gallerySubType)
 		{
 			return	GalleryProp.NeedPen|GalleryProp.MustCluster|GalleryProp.Marker|
 				GalleryProp.Axis|GalleryProp.No3DView|GalleryProp.Percentage|
@@ -26,43 +26,43 @@ namespace DravoTec.WinForms.Galleries
 
 		}
 
-		object IGalleryType.GetAttr(int A_0,GalleryAttribute A_1,object A_2,PaintMarkBase A_3)
+		object IGalleryType.GetAttr(int gallerySubType,GalleryAttribute attribute,object defaultValue,PaintMarkBase pmb)
 		{
 			return null;
 		}
 
-		void IGalleryType.Paint(int A_0,PaintMarkBase A_1,out int A_2,out int A_3)
+		void IGalleryType.Paint(int gallerySubType,PaintMarkBase pmb,out int firstSeries,out int seriesDepth)
 		{
 			// Bars are centered in their slot: a 100 pixel slot with 60 pixel bars starts at index
 			// + 20.
-			int px=A_1.m_xyIndex+(A_1.m_xyDist-A_1.m_xyWidth)/2;
-			int py=A_1.m_xyValue;
-			if(A_1.m_currentPoint == A_1.m_firstPoint)
+			int px=pmb.m_xyIndex+(pmb.m_xyDist-pmb.m_xyWidth)/2;
+			int py=pmb.m_xyValue;
+			if(pmb.m_currentPoint == pmb.m_firstPoint)
 				y = 0;
-			if(A_1.m_bPaint)
+			if(pmb.m_bPaint)
 			{
-				Bar.DrawBar(A_1,px,py,A_1.m_xyWidth,A_1.m_minYPix,A_1.m_p3DMarker.z,A_1.m_zWidth,Face.All);
+				Bar.DrawBar(pmb,px,py,pmb.m_xyWidth,pmb.m_minYPix,pmb.m_p3DMarker.z,pmb.m_zWidth,Face.All);
 				// In 2D the line point sits at the bar's right edge.
-				if(!A_1.IsFlag(AttributesFlags.Show3D))
-					px += A_1.m_xyWidth;
-				if(!A_1.m_bDetecting && A_1.m_currentPoint != A_1.m_firstPoint && A_1.m_dTotalSeries > 0)
+				if(!pmb.IsFlag(AttributesFlags.Show3D))
+					px += pmb.m_xyWidth;
+				if(!pmb.m_bDetecting && pmb.m_currentPoint != pmb.m_firstPoint && pmb.m_dTotalSeries > 0)
 				{
 					// Cumulative share mapped to pixels: with total 200, y 50 and a 300 pixel axis
 					// range, the point is 75 pixels above the minimum.
-					int py1=A_1.m_minYPix-(int)(y*(A_1.m_minYPix-A_1.m_maxYPix)/A_1.m_dTotalSeries);
-					int py2=A_1.m_minYPix-(int)((y+A_1.m_dMarkerValue)*(A_1.m_minYPix-A_1.m_maxYPix)/A_1.m_dTotalSeries);
-					Line.DrawSegmentFace(A_1,px,py2,x,py1);
-					Line.PaintPointMarker(A_1, x, py1, px, py2,!A_1.IsFlag(AttributesFlags.Show3D));
+					int py1=pmb.m_minYPix-(int)(y*(pmb.m_minYPix-pmb.m_maxYPix)/pmb.m_dTotalSeries);
+					int py2=pmb.m_minYPix-(int)((y+pmb.m_dMarkerValue)*(pmb.m_minYPix-pmb.m_maxYPix)/pmb.m_dTotalSeries);
+					Line.DrawSegmentFace(pmb,px,py2,x,py1);
+					Line.PaintPointMarker(pmb, x, py1, px, py2,!pmb.IsFlag(AttributesFlags.Show3D));
 				}
 			}
-			y += A_1.m_dMarkerValue;
+			y += pmb.m_dMarkerValue;
 			x = px;
 			// Moves to the next slot by half a slot width in the axis direction, then refreshes
 			// the point position.
-			A_1.m_xyIndex += A_1.m_scaleInfo.m_xSign*A_1.m_xyDist/2;
-			A_1.GetPointPos();
-			A_2 = 0;
-			A_3 = 1;
+			pmb.m_xyIndex += pmb.m_scaleInfo.m_xSign*pmb.m_xyDist/2;
+			pmb.GetPointPos();
+			firstSeries = 0;
+			seriesDepth = 1;
 
 		}
 

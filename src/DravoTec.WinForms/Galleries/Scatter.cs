@@ -16,45 +16,45 @@ namespace DravoTec.WinForms.Galleries
 		{
 		}
 
-		int IGalleryType.GetNumSeries(int A_0)
+		int IGalleryType.GetNumSeries(int gallerySubType)
 		{
 			return 1;
 		}
 
-		GalleryProp IGalleryType.GetProperties(int A_0)
+		GalleryProp IGalleryType.GetProperties(int gallerySubType)
 		{
 			return GalleryProp.Horz | GalleryProp.Marker | GalleryProp.XY | GalleryProp.Centered | GalleryProp.Axis;
 		}
 
-		object IGalleryType.GetAttr(int A_0, GalleryAttribute A_1, object A_2, PaintMarkBase A_3)
+		object IGalleryType.GetAttr(int gallerySubType, GalleryAttribute attribute, object defaultValue, PaintMarkBase pmb)
 		{
-			switch (A_1)
+			switch (attribute)
 			{
 				case GalleryAttribute.Highlight:
-					return Chart.ResolvePointAttributes(Gallery.Scatter, A_2);
+					return Chart.ResolvePointAttributes(Gallery.Scatter, defaultValue);
 
 				case GalleryAttribute.DesignString:
-					m_DesignString = A_2 as string;
+					m_DesignString = defaultValue as string;
 					return null;
 			}
 			return null;
 		}
 
-		void IGalleryType.Paint(int A_0, PaintMarkBase A_1, out int A_2, out int A_3)
+		void IGalleryType.Paint(int gallerySubType, PaintMarkBase pmb, out int firstSeries, out int seriesDepth)
 		{
 			// Hidden, clipped or suppressed points get neither marker nor label; the painter
 			// projects the marker itself in 3D.
-			if (!A_1.m_hidden && A_1.m_clippedFlags == 0 && A_1.m_bPaint)
+			if (!pmb.m_hidden && pmb.m_clippedFlags == 0 && pmb.m_bPaint)
 			{
-				A_1.DrawMarker(A_1.m_p3DMarker.x, A_1.m_p3DMarker.y, A_1.m_p3DMarker.z);
-				if (!A_1.m_bDetecting)
+				pmb.DrawMarker(pmb.m_p3DMarker.x, pmb.m_p3DMarker.y, pmb.m_p3DMarker.z);
+				if (!pmb.m_bDetecting)
 				{
-					Point aPoint = A_1.m_engine3D.Project(ref A_1.m_p3DMarker);
-					A_1.PaintCurrentPointLabel(aPoint, false);
+					Point aPoint = pmb.m_engine3D.Project(ref pmb.m_p3DMarker);
+					pmb.PaintCurrentPointLabel(aPoint, false);
 				}
 			}
-			A_2 = 0;
-			A_3 = 1;
+			firstSeries = 0;
+			seriesDepth = 1;
 		}
 
 		public override string ToString()
