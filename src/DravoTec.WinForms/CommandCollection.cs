@@ -64,17 +64,17 @@ namespace DravoTec.WinForms
 		private int reserved;
 		private int next;
 		/// <summary>
-		/// imc is the shared image strip; iw is the width of one image slot, as used in iw * index
-		/// and origWidth / iw, and ih is the strip height, both passed with it to the painter.
+		/// imageStrip is the shared image strip; imageWidth is the width of one image slot, as used in imageWidth * index
+		/// and origWidth / imageWidth, and imageHeight is the strip height, both passed with it to the painter.
 		/// </summary>
-		private Image imc;
-		private int iw;
-		private int ih;
+		private Image imageStrip;
+		private int imageWidth;
+		private int imageHeight;
 		/// <summary>
 		/// The painter receives the strip through SetImage, supplies Font, and is disposed with the
 		/// collection.
 		/// </summary>
-		private ICommandPaint pt;
+		private ICommandPaint painter;
 		private CommandFlags flags;
 		/// <summary>
 		/// Static, so shared by every collection: cmdUI shows command menus, and client caches its
@@ -113,8 +113,7 @@ namespace DravoTec.WinForms
 			// Starts with a PaintXP painter, invariant culture for resource keys and only the
 			// Interactive flag; the command array stays null until Init, Add or deserialization
 			// sizes it.
-			PaintXP pc = new PaintXP();
-			pt = pc;
+			painter = new PaintXP();
 			culture = CultureInfo.InvariantCulture;
 			flags = CommandFlags.Interactive;
 		}
@@ -131,15 +130,15 @@ namespace DravoTec.WinForms
 				resState.reader.Close();
 				resState.stream.Close();
 			}
-			if( pt != null )
+			if( painter != null )
 			{
-				pt.Dispose();
-				pt = null;
+				painter.Dispose();
+				painter = null;
 			}
-			if( imc != null )
+			if( imageStrip != null )
 			{
-				imc.Dispose();
-				imc = null;
+				imageStrip.Dispose();
+				imageStrip = null;
 			}
 		}
 
@@ -209,11 +208,11 @@ namespace DravoTec.WinForms
 					}
 				}
 			}
-			// The strip is saved only after ReplaceImage or AppendImage changed it; on load, imc
+			// The strip is saved only after ReplaceImage or AppendImage changed it; on load, imageStrip
 			// receives the stored picture, so Init later keeps it instead of loading the default.
 			if ((flags & CommandFlags.ImageChanged) != 0)
 			{
-				sb.Serialize("Picture", ref imc);
+				sb.Serialize("Picture", ref imageStrip);
 			}
 		}
 
@@ -231,15 +230,15 @@ namespace DravoTec.WinForms
 		private void Init()
 		{
 			// The default strip named Image is loaded only when none exists, so a deserialized or
-			// appended strip is kept; iw must already be set by ICommandCollection.Init, since it
+			// appended strip is kept; imageWidth must already be set by ICommandCollection.Init, since it
 			// goes to the painter.
-			if (imc == null)
+			if (imageStrip == null)
 			{
-				imc = Load("Image");
+				imageStrip = Load("Image");
 			}
-			Size imgSize = imc.Size;
-			ih = imgSize.Height;
-			pt.SetImage(imc, iw, ih);
+			Size imgSize = imageStrip.Size;
+			imageHeight = imgSize.Height;
+			painter.SetImage(imageStrip, imageWidth, imageHeight);
 		}
 
 
@@ -311,11 +310,11 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return pt;
+				return painter;
 			}
 			set
 			{
-				pt = value;
+				painter = value;
 			}
 		}
 
@@ -323,8 +322,8 @@ namespace DravoTec.WinForms
 		{
 			// Loads the strip lazily, only when none exists and this is a client or the caller is
 			// painting; it returns true only when it loaded. Merge, ReplaceImage and AppendImage
-			// pass true to force the load before they touch imc.
-			if (imc == null)
+			// pass true to force the load before they touch imageStrip.
+			if (imageStrip == null)
 			{
 				if (client || duringPainting)
 				{
@@ -399,7 +398,7 @@ namespace DravoTec.WinForms
 			{
 				this.commands = new Command[count];
 			}
-			this.iw = iw;
+			this.imageWidth = iw;
 			Init();
 			command_host = host;
 		}
@@ -1110,11 +1109,11 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return pt.Font;
+				return painter.Font;
 			}
 			set
 			{
-				pt.Font = value;
+				painter.Font = value;
 			}
 		}
 
@@ -1166,10 +1165,10 @@ namespace DravoTec.WinForms
 			{
 				flags |= CommandFlags.ImageChanged;
 			}
-			Graphics graphics = Graphics.FromImage(imc);
-			// An image index maps to x = iw * index, so with iw 16, index 3 is drawn at x 48 over
+			Graphics graphics = Graphics.FromImage(imageStrip);
+			// An image index maps to x = imageWidth * index, so with imageWidth 16, index 3 is drawn at x 48 over
 			// the strip's full height.
-			graphics.DrawImageUnscaled(image, iw * index, 0, image.Width, imc.Height);
+			graphics.DrawImageUnscaled(image, imageWidth * index, 0, image.Width, imageStrip.Height);
 			graphics.Dispose();
 		}
 
@@ -1190,21 +1189,21 @@ namespace DravoTec.WinForms
 			}
 			// Builds a wider strip with the old images on the left and the new one after them,
 			// both at the old height, then hands it to the painter. The result is the slot where
-			// the new images begin: a 640 pixel strip with iw 16 returns 40.
-			int origWidth = imc.Width;
-			int origHeight = imc.Height;
+			// the new images begin: a 640 pixel strip with imageWidth 16 returns 40.
+			int origWidth = imageStrip.Width;
+			int origHeight = imageStrip.Height;
 			int appendWidth = image.Width;
 			Bitmap newBitmap = new Bitmap(origWidth + appendWidth, origHeight);
 			Graphics newGraphics = Graphics.FromImage(newBitmap);
-			newGraphics.DrawImageUnscaled(imc, 0, 0, origWidth, origHeight);
+			newGraphics.DrawImageUnscaled(imageStrip, 0, 0, origWidth, origHeight);
 			newGraphics.DrawImageUnscaled(image, origWidth, 0, appendWidth, origHeight);
 			newGraphics.Dispose();
 			// The old strip is disposed here, so an Image obtained earlier must not be used
 			// afterwards.
-			imc.Dispose();
-			imc = newBitmap;
-			pt.SetImage(imc, iw, ih);
-			return origWidth/iw;
+			imageStrip.Dispose();
+			imageStrip = newBitmap;
+			painter.SetImage(imageStrip, imageWidth, imageHeight);
+			return origWidth/imageWidth;
 		}
 
 		/// <summary>
@@ -1217,7 +1216,7 @@ namespace DravoTec.WinForms
 			{
 				// Null until the strip has been loaded by Init or DelayedInit, or restored by
 				// deserialization.
-				return (imc);
+				return (imageStrip);
 			}
 		}
 
