@@ -4,7 +4,7 @@ using DravoTec.WinForms.Internal;
 namespace DravoTec.WinForms
 {
 	/// <summary>
-	/// Members the statistical extension (008) calls on the chart.
+	/// Members the statistical extension calls on the chart.
 	/// </summary>
 	public partial class Chart
 	{

@@ -20,9 +20,9 @@ namespace DravoTec.WinForms
 		Rectangle = Internal,
 		// The bar is separated by the parent frame's edge on the side facing the chart.
 		Parent = External,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		Top = Internal,
-		// Names the wizard's legend page (009) uses.
+		// Names the wizard's legend page uses.
 		Single = Internal,
 		Edged = External,
 		Sunken = 3,

@@ -87,10 +87,10 @@ namespace DravoTec.WinForms
 		Annotation = Other,
 		Type_Link = Point,
 		Scrollbar = Scroll,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		Bar = Point,
 		AreaLegendBox = LegendBox,
-		// Name the wizard (009) uses.
+		// Name the wizard uses.
 		Nothing = None,
 	}
 }

@@ -91,7 +91,7 @@ namespace DravoTec.WinForms.Adornments
         Radial,
         Angled,
         Center,
-        // Names the wizard (009) uses.
+        // Names the wizard uses.
         VerticalLinear = Vertical,
         HorizontalLinear = Horizontal,
     };

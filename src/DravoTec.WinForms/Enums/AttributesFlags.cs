@@ -20,7 +20,7 @@ namespace DravoTec.WinForms.Internal
 		InternalBorder		= 0x2000000,
 		HideSeries			= 0x4000000,
 		RegionBorder		= UseBorderForLines,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		BarDonutLines = 0x8000000,
 	}
 }

@@ -40,7 +40,7 @@ namespace DravoTec.WinForms
 		// BreakZero too: bars and areas of an axis spanning zero start at zero (the wizard's
 		// negative/positive bar presets only give the data negative values).
 		Default						= AutoScale | ForceZero | AutoFirstLabel | AutoLabelLayout | AutoMinorStep | AllowHalf | RoundStep | BreakZero,
-		// Names the statistical extension (008) uses. The core paints without them.
+		// Names the statistical extension uses. The core paints without them.
 		AutoZero = 0x2000000,
 		ShowAsHistogram = 0x4000000,
 	}

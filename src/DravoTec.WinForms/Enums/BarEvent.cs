@@ -16,7 +16,7 @@ namespace DravoTec.WinForms.Internal
 		ShowContextMenu = 9,
 		SizeChanged = 10,
 		VisibleChanged = 11,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		ChartLinked = ChangeClient,
 		ChartSigMajor = SizeChanged,
 		Size = BestSize,

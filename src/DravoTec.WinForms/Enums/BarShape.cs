@@ -9,7 +9,7 @@ namespace DravoTec.WinForms
 		Cone = 2,
 		Pyramid = 3,
 		Square = 4,
-		// Name the wizard's gallery presets (010) use.
+		// Name the wizard's gallery presets use.
 		Bar = Rectangle,
 	}
 }

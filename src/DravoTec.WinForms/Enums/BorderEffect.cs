@@ -11,7 +11,7 @@ namespace DravoTec.WinForms
 		Dark = 1,
 		Raised = 2,
 		Opposite = 3,
-		// Names the wizard (009) uses.
+		// Names the wizard uses.
 		Etched = Dark,
 		Bump = Opposite,
 		Sunken = 4,

@@ -86,7 +86,7 @@ namespace DravoTec.WinForms
 		CompactMonth		= 29562,
 		CompactQuarter		= 29563,
 		CompactYear			= 29564,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		TopLegendBox = ToolTop,
 		FontLegend = Font,
 	}

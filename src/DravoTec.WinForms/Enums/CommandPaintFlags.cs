@@ -24,7 +24,7 @@ namespace DravoTec.WinForms.Internal
 		ForceDisabled	= 0x1000,
 		Combo			= 0x2000,
 		ForceOwnerDraw	= 0x4000,
-		// Names the wizard (009) uses.
+		// Names the wizard uses.
 		Outline = Combo,
 		Indent = IndentText,
 		Disabled = ForceDisabled,

@@ -19,7 +19,7 @@ namespace DravoTec.WinForms.Internal
 		RichText		= 0x08,
 		RightAlignBug	= 0x10,
 		Clip			= None,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		Prefix = None,
 		LineLimit = None,
 	}

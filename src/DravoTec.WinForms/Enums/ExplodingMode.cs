@@ -8,7 +8,7 @@ namespace DravoTec.WinForms.Galleries
 		All = 1,
 		First = 2,
 		Last = 3,
-		// Names the wizard's gallery presets (010) use: one slice, or every slice.
+		// Names the wizard's gallery presets use: one slice, or every slice.
 		Single = First,
 		Proportional = All,
 	}

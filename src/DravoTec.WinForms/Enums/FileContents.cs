@@ -36,7 +36,7 @@ namespace DravoTec.WinForms
 								| PerPointAttributes | PrinterInfo | Scale | SeriesAttributes | Titles,
 		All					= Template | Data | DataBind | License | ReuseExtensions | ScrollZoomInfo | Text,
 		Default				= All,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		Container = Data,
 		Setup = ScrollZoomInfo,
 	}

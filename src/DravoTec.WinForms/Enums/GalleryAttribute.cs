@@ -16,14 +16,14 @@ namespace DravoTec.WinForms.Internal
 		NumTypes = 9,
 		Reset = 10,
 		BarOuterGap = 11,
-		// Names the maps extension (007) uses.
+		// Names the maps extension uses.
 		PROPERTIES = DesignObject,
 		DEFAULT_VIEW = GalleryBitmap,
 		ACTUAL_DIMENSION = NumTypes,
 		TIP_MASK = InfoString,
 		ASSIGN_ELEMENT = GalleryStrings,
 		DEFAULT_HIGHLIGHT_ATTRIBUTES = Highlight,
-		// Names the statistical extension (008) uses. The core asks only the attributes above; 12 and up are answered for callers of the galleries.
+		// Names the statistical extension uses. The core asks only the attributes above; 12 and up are answered for callers of the galleries.
 		DefaultSeriesPointFiller = DesignObject,
 		PointCaptions = GalleryStrings,
 		PaintReturnMulti = GalleryStrings,

@@ -49,7 +49,7 @@ namespace DravoTec.WinForms.Internal
 		SideBySide = 1L << 30,
 		UseIniValues = 1L << 31,
 		XY = 1L << 32,
-		// Names the maps extension (007) uses: no crosstab, no 3D, no multiple galleries, no
+		// Names the maps extension uses: no crosstab, no 3D, no multiple galleries, no
 		// cluster, no gallery detection, no clipping (the map paints all series at once).
 		SUPPORT_CONCURRENT = NoCrossTab,
 		SUPPORT_RECURSION = NoCrossTab,
@@ -60,7 +60,7 @@ namespace DravoTec.WinForms.Internal
 		SUPPORT_TRANSLATE = NoDetect,
 		SUPPORT_HITWEIGHT_LEAF = NoClip,
 		SUPPORT_HITWEIGHT_NONLEAF = NoClip,
-		// Names the statistical extension (008) uses. One value per point laid out along the X axis (SPC
+		// Names the statistical extension uses. One value per point laid out along the X axis (SPC
 		// charts, centred on the ticks) and a width per point (box plot) are the core's axis layout;
 		// the rest the core paints without.
 		OnePointForEach = Axis | Centered,

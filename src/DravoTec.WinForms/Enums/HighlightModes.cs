@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 		Immediate		= 0x10,
 		Transition		= 0x20,
 		GlobalChange	= 0x40,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		AutoMode = On,
 	}
 }

@@ -10,7 +10,7 @@ namespace DravoTec.WinForms
 		Dimmed = 3,
 		Highlighted = 4,
 		Never = 5,
-		// Names the wizard (009) uses.
+		// Names the wizard uses.
 		Disabled = Dimmed,
 		NA = NONE,
 	}

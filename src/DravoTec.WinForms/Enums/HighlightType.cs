@@ -14,9 +14,9 @@ namespace DravoTec.WinForms.Internal.Highlight
 		Point = 7,
 		Series = 8,
 		SeriesPoint = 9,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		SeriesPoints = SeriesPoint,
-		// Name the wizard (009) uses for a pane highlighted as a whole.
+		// Name the wizard uses for a pane highlighted as a whole.
 		Object = Pane,
 	}
 }

@@ -12,7 +12,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 		No		= 0,
 		Yes		= 0x1,
 		Unknown	= 0x2,
-		// Names the wizard (009) uses.
+		// Names the wizard uses.
 		Supported = Yes,
 		Unsupported = No,
 	}

@@ -9,7 +9,7 @@ namespace DravoTec.WinForms.Internal
 		Off = 1,
 		On = 2,
 		Pushed = 4,
-		// Name the wizard (009) uses: a focused item is drawn highlighted.
+		// Name the wizard uses: a focused item is drawn highlighted.
 		Focus = On,
 	}
 }

@@ -20,7 +20,7 @@ namespace DravoTec.WinForms
 		Marble = 10,
 		X = 11,
 		Picture = 12,
-		// Name the wizard's gallery presets (010) use: the four-armed marker.
+		// Name the wizard's gallery presets use: the four-armed marker.
 		Star4 = Cross,
 	}
 }

@@ -12,7 +12,7 @@ namespace DravoTec.WinForms
 		NegativeValues = 8,
 		XValues = 16,
 		Scaling = 32,
-		// Names the wizard presets (010) and data pages (009) use.
+		// Names the wizard presets and data pages use.
 		IniValues = FromValues,
 		Negative = NegativeValues,
 		StockCurve = 64,

@@ -168,7 +168,7 @@ namespace DravoTec.WinForms.Internal
 		UpdatePersist				= UpdateStateArea,
 		Collection					= UpdateStateArea,
 
-		// Names the maps extension (007) uses: repaints of the map gallery's area.
+		// Names the maps extension uses: repaints of the map gallery's area.
 		NoUIUpdate					= None,
 		MAP_GALLERY					= SHADOW_CLIENT,
 		SoftRepaint					= SHADOW_CLIENT,

@@ -84,16 +84,16 @@ namespace DravoTec.WinForms.Internal
 		SeriesTitle				= TitlesBack,
 		SeriesElementForeNormal	= TitlesFore,
 		NumElements				= 28,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		LegendBox = LegendBackground,
 		AreaLine = Border,
 		Tool = Background,
-		// Names the wizard (009) uses.
+		// Names the wizard uses.
 		UseBackColor = Background,
 		Foreground = InsideBackground,
 		ForeColor = TitlesFore,
 		AxisTick = AxesAndGridlines,
-		// Names ValnoVo's gauge ambient display (018 GaugeInfo.AmbientDisplay) uses.
+		// Names ValnoVo's gauge ambient display (GaugeInfo.AmbientDisplay) uses.
 		Text = TitlesFore,
 		DataColor = DataFore,
 		DataColorAlt = DataForeAlternate,

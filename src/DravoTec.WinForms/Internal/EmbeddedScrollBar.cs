@@ -115,14 +115,14 @@ namespace DravoTec.WinForms.Internal
 			/// Thumb moves only after the dragging has finished if <b>true</b>.
 			/// </summary>
 			DelayMove = 0x10,
-			// Names the maps extension (007) uses; the bar always has its arrows and thumb. The maps
+			// Names the maps extension uses; the bar always has its arrows and thumb. The maps
 			// mark their bottom bar with AutoRepaint alone, and keep Horizontal where the bar has it.
 			Horizontal = Horz,
 			HasLine = DrawBox,
 			HasArrows = None,
 			HasThumb = None,
 			AutoRepaint = Horz,
-			// Names the statistical extension (008) uses.
+			// Names the statistical extension uses.
 			VScroll = None,
 			NonAxis = None,
 		}

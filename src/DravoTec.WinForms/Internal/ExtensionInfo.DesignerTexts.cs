@@ -1,7 +1,7 @@
 namespace DravoTec.WinForms.Internal
 {
 	/// <summary>
-	/// Texts an extension gives the designer (read by 001 ChartDesigner by reflection): the text
+	/// Texts an extension gives the designer (read by the designer's ChartDesigner by reflection): the text
 	/// of its action in the designer and the wizard pages it adds.
 	/// </summary>
 	public partial class ExtensionInfo

@@ -37,7 +37,7 @@ namespace DravoTec.WinForms.Internal
 		AnnotationName		= Name,
 		ToolTipInfo			= 2,
 		ToolTip				= ToolTipInfo,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		String_Legend = Identifier,
 	}
 
@@ -62,7 +62,7 @@ namespace DravoTec.WinForms.Internal
 		PointIndex			= 6,
 		HelpContextID		= 7,
 		Chart				= 8,
-		// Names the statistical extension (008) uses.
+		// Names the statistical extension uses.
 		obj_Legend = Instance,
 	}
 }

@@ -99,12 +99,12 @@ namespace DravoTec.WinForms.Internal {
 		Null = None,
 		CanBeNull = Array,
 		XmlName = External,
-		// Names the maps extension (007) uses.
+		// Names the maps extension uses.
 		Copy = Reuse,
 		Clean = Collection,
 		NoLinks = None,
 		NoNotify = Reuse,
-		// Names the statistical extension (008) uses; a null object needs no bit (its id is 0),
+		// Names the statistical extension uses; a null object needs no bit (its id is 0),
 		// and Object_Nullable stands on objects that are not arrays. Serializable |
 		// Serialize_InvariantContents writes a list with its items' own types, as the annotations' list is.
 		Object_Nullable = None,
@@ -145,12 +145,12 @@ namespace DravoTec.WinForms.Internal {
 		Downgrade = OldSchemaRead,
 		FlagFieldWasSet = OldSchemaRead,
 		VersionGreaterThan2 = 128,
-		// Bits the maps extension (007) tests: a template save, a save of licensed extensions,
+		// Bits the maps extension tests: a template save, a save of licensed extensions,
 		// and label links to be read from their file on load.
 		Template = 512,
 		License = 1024,
 		SetAxisOptions = 2048,
-		// Names the statistical extension (008) uses. Not set by the core's persisters.
+		// Names the statistical extension uses. Not set by the core's persisters.
 		NotLoading = 4096,
 		Clone = 8192,
 	}
