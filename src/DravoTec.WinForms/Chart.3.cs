@@ -29,7 +29,7 @@ namespace DravoTec.WinForms
             // Negative indices are clamped to 0 so the lookups below can use them directly.
             seriesIndex = Math.Max(seriesIndex, 0);
             pointIndex = Math.Max(pointIndex, 0);
-            IData data = dataValues2;
+            IData data = displayedData;
             SeriesAttributes series = GetSeriesAttributes(seriesIndex);
             Axis axisX = series.AxisX;
             Axis axisY = series.AxisY;

@@ -34,7 +34,7 @@ namespace DravoTec.WinForms
 
 			if ((region & ChartRegion.a) != 0)
 			{
-				this.dataValues = this.dataValues2 = new DataValues(this);
+				this.dataValues = this.displayedData = new DataValues(this);
 			}
 
 			if ((region & ChartRegion.g) != 0)
@@ -329,27 +329,27 @@ namespace DravoTec.WinForms
 		private void InitializePalettes()
 		{
 			// Double-checked lock: the unlocked test skips locking once names are published, and
-			// paletteNames is assigned only after paletteNames2 is fully filled, so other threads
+			// paletteNames is assigned only after sharedPaletteNames is fully filled, so other threads
 			// never see a partial array.
 			if (paletteNames == null) 
 			{
 				lock(typeof(Chart))
 				{
-					if (paletteNames2 == null)
+					if (sharedPaletteNames == null)
 					{
 						// Ten slots; each call places sub-palettes at the listed indices, and -1
 						// entries skip a sub-palette so every slot 0 to 9 is filled once across
 						// the calls.
-						paletteNames2 = new string[10];
-						defaultPalette.GetSubPalettes("Default", paletteNames2, new int[]{0});
-						defaultPalette.GetSubPalettes("Schemes", paletteNames2, new int[]{-1, 1, 6, 8});
-						defaultPalette.GetSubPalettes("Schemes2", paletteNames2, new int[]{-1, 2, 5});
-						defaultPalette.GetSubPalettes("DravoTec6", paletteNames2, new int[]{-1, -1, 4, 3});
-						defaultPalette.GetSubPalettes("Schemes3", paletteNames2, new int[]{7});
-						defaultPalette.GetSubPalettes("HighContrast", paletteNames2, new int[]{9});
+						sharedPaletteNames = new string[10];
+						defaultPalette.GetSubPalettes("Default", sharedPaletteNames, new int[]{0});
+						defaultPalette.GetSubPalettes("Schemes", sharedPaletteNames, new int[]{-1, 1, 6, 8});
+						defaultPalette.GetSubPalettes("Schemes2", sharedPaletteNames, new int[]{-1, 2, 5});
+						defaultPalette.GetSubPalettes("DravoTec6", sharedPaletteNames, new int[]{-1, -1, 4, 3});
+						defaultPalette.GetSubPalettes("Schemes3", sharedPaletteNames, new int[]{7});
+						defaultPalette.GetSubPalettes("HighContrast", sharedPaletteNames, new int[]{9});
 					}
 
-					paletteNames = paletteNames2; 
+					paletteNames = sharedPaletteNames; 
 				}
 			}
 		}
@@ -371,7 +371,7 @@ namespace DravoTec.WinForms
             }
             if (this.IsSerializing != false) { return; }
             ((IDataEx)this.dataValues).RandomIfNeeded(RandomFlags.None);
-            this.seriesAttributes.SyncWithData(this.dataValues2);
+            this.seriesAttributes.SyncWithData(this.displayedData);
         }
 		#endregion
 

@@ -85,12 +85,12 @@ namespace DravoTec.WinForms
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.paintMarkerHandler += value;
+                this.prePaintMarkerHandler += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.paintMarkerHandler -= value;
+                this.prePaintMarkerHandler -= value;
             }
         }
 
@@ -99,12 +99,12 @@ namespace DravoTec.WinForms
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.paintMarkerHandler2 += value;
+                this.paintMarkerHandler += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.paintMarkerHandler2 -= value;
+                this.paintMarkerHandler -= value;
             }
         }
 
@@ -443,17 +443,17 @@ namespace DravoTec.WinForms
 
         protected internal void OnPrePaintMarker(PaintMarkerEventArgs e)
         {
-            if (AllowEvents && (this.paintMarkerHandler != null))
+            if (AllowEvents && (this.prePaintMarkerHandler != null))
             {
-                this.paintMarkerHandler(this, e);
+                this.prePaintMarkerHandler(this, e);
             }
         }
 
         protected internal void OnPaintMarker(PaintMarkerEventArgs e)
         {
-            if (AllowEvents && (this.paintMarkerHandler2 != null))
+            if (AllowEvents && (this.paintMarkerHandler != null))
             {
-                this.paintMarkerHandler2(this, e);
+                this.paintMarkerHandler(this, e);
             }
         }
 

@@ -60,20 +60,20 @@ namespace DravoTec.WinForms
 			switch (gallery)
 			{
 				case Gallery.Lines:
-					if (Chart.sharedPointAttributes == null)
+					if (Chart.sharedLineAttributes == null)
 					{
-						sharedPointAttributes = new PointAttributes();
-						sharedPointAttributes.Line.Width = 2;
-						sharedPointAttributes.MarkerSize = 4;
+						sharedLineAttributes = new PointAttributes();
+						sharedLineAttributes.Line.Width = 2;
+						sharedLineAttributes.MarkerSize = 4;
 					}
-					return Chart.sharedPointAttributes;
+					return Chart.sharedLineAttributes;
 
 				case Gallery.Bar:
-					if (Chart.sharedPointAttributes2 == null)
+					if (Chart.sharedBarAttributes == null)
 					{
-						sharedPointAttributes2 = new PointAttributes();
+						sharedBarAttributes = new PointAttributes();
 					}
-					return Chart.sharedPointAttributes2;
+					return Chart.sharedBarAttributes;
 
 				// For Pie the choice depends on highlightManager. If highlightManager is an IHighlightManager that reports
 				// series highlighting as anything but Highlightable.No, the bordered variant
@@ -88,20 +88,20 @@ namespace DravoTec.WinForms
 					}
 					if (flag)
 					{
-						if (Chart.sharedPointAttributes4 == null)
+						if (Chart.sharedHighlightPieAttributes == null)
 						{
-							sharedPointAttributes4 = new PointAttributes();
-							sharedPointAttributes4.Border.Width = 2;
+							sharedHighlightPieAttributes = new PointAttributes();
+							sharedHighlightPieAttributes.Border.Width = 2;
 						}
-						return Chart.sharedPointAttributes4;
+						return Chart.sharedHighlightPieAttributes;
 					}
-					if (Chart.sharedPointAttributes3 == null)
+					if (Chart.sharedPieAttributes == null)
 					{
-						sharedPointAttributes3 = new PointAttributes();
-						sharedPointAttributes3.Border.BetweenSegments = true;
-						sharedPointAttributes3.Border.Width = 2;
+						sharedPieAttributes = new PointAttributes();
+						sharedPieAttributes.Border.BetweenSegments = true;
+						sharedPieAttributes.Border.Width = 2;
 					}
-					return Chart.sharedPointAttributes3;
+					return Chart.sharedPieAttributes;
 			}
 			return null;
 		}

@@ -238,12 +238,12 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add
 		{
-			hitTestHandler += value;
+			mouseClickHandler += value;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		remove
 		{
-			hitTestHandler -= value;
+			mouseClickHandler -= value;
 		}
 	}
 
@@ -252,12 +252,12 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add
 		{
-			hitTestHandler2 += value;
+			mouseDoubleClickHandler += value;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		remove
 		{
-			hitTestHandler2 -= value;
+			mouseDoubleClickHandler -= value;
 		}
 	}
 
@@ -266,12 +266,12 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add
 		{
-			hitTestHandler3 += value;
+			mouseDownHandler += value;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		remove
 		{
-			hitTestHandler3 -= value;
+			mouseDownHandler -= value;
 		}
 	}
 
@@ -280,12 +280,12 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add
 		{
-			hitTestHandler4 += value;
+			mouseUpHandler += value;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		remove
 		{
-			hitTestHandler4 -= value;
+			mouseUpHandler -= value;
 		}
 	}
 
@@ -294,12 +294,12 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add
 		{
-			hitTestHandler5 += value;
+			mouseMoveHandler += value;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		remove
 		{
-			hitTestHandler5 -= value;
+			mouseMoveHandler -= value;
 		}
 	}
 
@@ -359,41 +359,41 @@ public partial class Chart : System.Windows.Forms.Control, IDeserializationCallb
 
 	protected internal void OnMouseClick(HitTestEventArgs args)
 	{
-		if (AllowEvents && hitTestHandler != null)
+		if (AllowEvents && mouseClickHandler != null)
 		{
-			hitTestHandler(this, args);
+			mouseClickHandler(this, args);
 		}
 	}
 
 	protected internal void OnMouseDoubleClick(HitTestEventArgs args)
 	{
-		if (AllowEvents && hitTestHandler2 != null)
+		if (AllowEvents && mouseDoubleClickHandler != null)
 		{
-			hitTestHandler2(this, args);
+			mouseDoubleClickHandler(this, args);
 		}
 	}
 
 	protected internal void OnMouseDown(HitTestEventArgs args)
 	{
-		if (AllowEvents && hitTestHandler3 != null)
+		if (AllowEvents && mouseDownHandler != null)
 		{
-			hitTestHandler3(this, args);
+			mouseDownHandler(this, args);
 		}
 	}
 
 	protected internal void OnMouseUp(HitTestEventArgs args)
 	{
-		if (AllowEvents && hitTestHandler4 != null)
+		if (AllowEvents && mouseUpHandler != null)
 		{
-			hitTestHandler4(this, args);
+			mouseUpHandler(this, args);
 		}
 	}
 
 	protected internal void OnMouseMove(HitTestEventArgs args)
 	{
-		if (AllowEvents && hitTestHandler5 != null)
+		if (AllowEvents && mouseMoveHandler != null)
 		{
-			hitTestHandler5(this, args);
+			mouseMoveHandler(this, args);
 		}
 	}
 

@@ -58,7 +58,7 @@ namespace DravoTec.WinForms
 				if (seriesAttributes == null)
 					seriesAttributes = new SeriesAttributesCollection(this);
 				// The data's series count changes at once; the collection follows it here, not at the next paint.
-				seriesAttributes.SyncWithData(dataValues2);
+				seriesAttributes.SyncWithData(displayedData);
 				return seriesAttributes;
 			}
 		}
@@ -542,7 +542,7 @@ namespace DravoTec.WinForms
 			SetChartStyles(chartStyles);
 			ApplyDoubleBuffering();
 			if (seriesAttributes != null)
-				seriesAttributes.SyncWithData(dataValues2);
+				seriesAttributes.SyncWithData(displayedData);
 			if (scaleInfo != null)
 				scaleInfo.m_bHorizontal = globalAttributes.ComputeHorizontal();
 		}
@@ -730,7 +730,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private void SaveSmall(Stream stream, Encoding encoding)
 		{
-			dataValues2.WriteValues(stream, encoding, true);
+			displayedData.WriteValues(stream, encoding, true);
 		}
 
 		private Size GetExportSize()
@@ -1121,7 +1121,7 @@ namespace DravoTec.WinForms
 
 		IDataEx IDualData.Data
 		{
-			get { return dataValues2; }
+			get { return displayedData; }
 		}
 
 		IDataEx IDualData.RawData
@@ -1153,7 +1153,7 @@ namespace DravoTec.WinForms
 		void IDataAmbient.DataChanged(IDataEx data)
 		{
 			if (seriesAttributes != null)
-				seriesAttributes.SyncWithData(dataValues2);
+				seriesAttributes.SyncWithData(displayedData);
 			if (conditionalAttributes != null)
 				conditionalAttributes.Recalculate();
 			legendItems = null;
@@ -1164,7 +1164,7 @@ namespace DravoTec.WinForms
 		void IDataAmbient.DataSizeChanged(IDataEx data)
 		{
 			if (seriesAttributes != null)
-				seriesAttributes.SyncWithData(dataValues2);
+				seriesAttributes.SyncWithData(displayedData);
 			legendItems = null;
 			InvalidateChart((RepaintFlags)0x102020 | RepaintFlags.Layout | RepaintFlags.Scale);
 		}
@@ -1174,7 +1174,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		void IDataAmbient.SetData(IDataEx data)
 		{
-			dataValues2 = (DataValues)data;
+			displayedData = (DataValues)data;
 			scaleInfo.LoadData();
 		}
 

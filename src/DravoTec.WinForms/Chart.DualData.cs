@@ -18,12 +18,12 @@ namespace DravoTec.WinForms
 		/// </summary>
 		bool IDualData.DualData
 		{
-			get { return dataValues2 != null && !object.ReferenceEquals(dataValues2, dataValues); }
+			get { return displayedData != null && !object.ReferenceEquals(displayedData, dataValues); }
 			set
 			{
 				if (value == ((IDualData)this).DualData)
 					return;
-				dataValues2 = value ? new DataValues(this) : dataValues;
+				displayedData = value ? new DataValues(this) : dataValues;
 				if (value)
 					rawDataLabels = AxisX.ExchangeLabels(null);
 				else

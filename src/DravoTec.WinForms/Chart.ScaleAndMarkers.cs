@@ -13,7 +13,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public void RecalculateScale()
 		{
-			((IDataEx)dataValues2).RecalculateScale();
+			((IDataEx)displayedData).RecalculateScale();
 			InvalidateChart(RepaintFlags.Scale);
 		}
 
@@ -24,7 +24,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public Point MarkerToPixel(int series, int point)
 		{
-			IData data = dataValues2;
+			IData data = displayedData;
 			AxisX axisX = AxisX;
 			AxisY axisY = null;
 			if (series >= 0 && series < Series.Count)
@@ -79,7 +79,7 @@ namespace DravoTec.WinForms
 			// limits a gallery then widens the scale to (SPC control limits) stay.
 			if (scaleInfo != null)
 				scaleInfo.m_pendingUpdates &= ~RepaintFlags.RecalculateScale;
-			((IDataEx)dataValues2).RecalculateScale();
+			((IDataEx)displayedData).RecalculateScale();
 		}
 
 		/// <summary>

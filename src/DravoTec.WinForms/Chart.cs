@@ -52,7 +52,7 @@ namespace DravoTec.WinForms
 		private const int GalleryCommandLast = 29500;
 		
 		private DataValues dataValues;
-		private DataValues dataValues2;
+		private DataValues displayedData;
 		private DataSourceSettings dataSourceSettings;
 		private Margins margins;
 
@@ -103,15 +103,15 @@ namespace DravoTec.WinForms
 		private ChartState chartState;
 
 		static private Palette defaultPalette;
-		static private String[] paletteNames2;
+		static private String[] sharedPaletteNames;
 		private ILegendItemCollection[] legendItems;
 
 		private CustomPaintEventHandler customPaintHandler;
 		private CustomPaintEventHandler customPaintHandlerAfter;
 		private AxisLabelEventHandler axisLabelHandler;
 		private PointLabelEventHandler pointLabelHandler;
+		private PaintMarkerEventHandler prePaintMarkerHandler;
 		private PaintMarkerEventHandler paintMarkerHandler;
-		private PaintMarkerEventHandler paintMarkerHandler2;
 		private ConditionalAttributesEventHandler conditionalAttributesHandler;
 		private CommandUIEventHandler commandUiHandler;
 		private CommandUIEventHandler commandUiHandlerEx;
@@ -126,16 +126,16 @@ namespace DravoTec.WinForms
 		private bool isLoaded;
 		private Control backColorSource;
 		private EventHandler backColorChangedHandler;
-		internal static PointAttributes sharedPointAttributes;
-		internal static PointAttributes sharedPointAttributes2;
-		internal static PointAttributes sharedPointAttributes3;
-		internal static PointAttributes sharedPointAttributes4;
+		internal static PointAttributes sharedLineAttributes;
+		internal static PointAttributes sharedBarAttributes;
+		internal static PointAttributes sharedPieAttributes;
+		internal static PointAttributes sharedHighlightPieAttributes;
 		private ProcessUrlEventHandler processUrlHandler;
-		private HitTestEventHandler hitTestHandler;
-		private HitTestEventHandler hitTestHandler2;
-		private HitTestEventHandler hitTestHandler3;
-		private HitTestEventHandler hitTestHandler4;
-		private HitTestEventHandler hitTestHandler5;
+		private HitTestEventHandler mouseClickHandler;
+		private HitTestEventHandler mouseDoubleClickHandler;
+		private HitTestEventHandler mouseDownHandler;
+		private HitTestEventHandler mouseUpHandler;
+		private HitTestEventHandler mouseMoveHandler;
 		private GetTipEventHandler getTipHandler;
 		private PointLabelEventHandler dataChangedByUserHandler;
 
@@ -200,7 +200,7 @@ namespace DravoTec.WinForms
 			this.SetChartStyles(ChartStyles.Default);
 			smoothFlags = DefaultSmoothFlags;
 			// Both data value fields start out as the same instance.
-			dataValues2 = dataValues = new DataValues(this);
+			displayedData = dataValues = new DataValues(this);
 			// scaleInfo is initialized after the styles and data values are set, since
 			// SetChartStyles already writes into it.
 			scaleInfo.LoadData();

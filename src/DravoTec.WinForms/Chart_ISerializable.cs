@@ -252,9 +252,9 @@ namespace DravoTec.WinForms
 				randomData = (RandomData)pb.Serialize("RandomData", randomData, "RandomData", 0);
 				if (!bSaving)
 				{
-					// dataValues2 must point at the newly loaded data before the series collection
+					// displayedData must point at the newly loaded data before the series collection
 					// is synced to it below.
-					dataValues2 = dataValues;
+					displayedData = dataValues;
 					if (randomData != null)
 					{
 						randomData.Attach(dataValues);
@@ -286,7 +286,7 @@ namespace DravoTec.WinForms
 				if (!bSaving && seriesAttributes == null && pb.CanSerialize("series"))
 				{
 					seriesAttributes = new SeriesAttributesCollection(this);
-					seriesAttributes.SyncWithData(dataValues2);
+					seriesAttributes.SyncWithData(displayedData);
 				}
 				seriesAttributes = (SeriesAttributesCollection)pb.Serialize("Series", seriesAttributes, "SeriesAttributesCollection", (ObjFlags)4);
 			}
