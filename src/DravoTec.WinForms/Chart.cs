@@ -38,13 +38,13 @@ namespace DravoTec.WinForms
 		internal const string DesignerAssemblyName = "DravoTec.Designer, Version=7.0.2755.19355";
 
 		private const SmoothFlags DefaultSmoothFlags = (SmoothFlags)11;
-		private const ElementColor BackElementColor = (ElementColor)0;
+		private const ElementColor BackElementColor = ElementColor.Background;
 		private const ElementColor ForeElementColor = (ElementColor)2;
 		private const ElementColor BorderElementColor = (ElementColor)11;
 		private const RepaintFlags FontRepaintFlags = (RepaintFlags)1052719;
 		private const RepaintFlags GalleryRepaintFlags = (RepaintFlags)131072;
-		private const PaintBar PaintBarBackground = (PaintBar)2;
-		private const PaintBar PaintBarBorder = (PaintBar)8;
+		private const PaintBar PaintBarBackground = PaintBar.Background;
+		private const PaintBar PaintBarBorder = PaintBar.Border;
 		private const PaintBar PaintBarFullBorder = (PaintBar)128;
 		private const int PendingRecalc = 4096;
 		private const int PendingLayout = 16;

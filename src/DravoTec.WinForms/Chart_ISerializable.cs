@@ -348,7 +348,7 @@ namespace DravoTec.WinForms
 			// are recomputed.
 			if (compatibilityMode || (fileContents & FileContents.Scale) == 0)
 			{
-				InvalidateChart((RepaintFlags)0x200000);
+				InvalidateChart(RepaintFlags.Scale);
 			}
 		}
 
