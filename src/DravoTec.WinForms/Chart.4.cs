@@ -52,7 +52,7 @@ namespace DravoTec.WinForms
 				// on before its check below; this block must stay above it.
 				region |= ChartRegion.o;
 
-				if (this.globalAttributes != null) { this.globalAttributes.MultiMask = (MultiFlag)0; }
+				if (this.globalAttributes != null) { this.globalAttributes.MultiMask = MultiFlag.None; }
 			}
 
 			if ((region & ChartRegion.o) != 0) 
@@ -291,7 +291,7 @@ namespace DravoTec.WinForms
 
 		private void ApplyDefaultBorder()
         {
-            this.SetBorder(new ImageBorder((ImageBorderType)18));
+            this.SetBorder(new ImageBorder(ImageBorderType.RoundedShadow));
         }
 
 		private void MergeRepaintFlags(ref RepaintFlags flags)
@@ -358,7 +358,7 @@ namespace DravoTec.WinForms
 		{ 
 			// MultiMask is read only when series attributes exist, and ApplyUpdateFlags clears the
 			// mask whenever it drops them.
-			return this.seriesAttributes != null && !(this.globalAttributes.MultiMask == (MultiFlag)0); 
+			return this.seriesAttributes != null && !(this.globalAttributes.MultiMask == MultiFlag.None); 
 		}
 
 		private void RefreshSeriesData()

@@ -955,7 +955,7 @@ namespace DravoTec.WinForms
 		{
 			if (gx == null)
 				return;
-			gx.Smooth = HasChartStyle(ChartStyles.NoTextSmoothing) ? smoothFlags & ~(SmoothFlags)8 : smoothFlags;
+			gx.Smooth = HasChartStyle(ChartStyles.NoTextSmoothing) ? smoothFlags & ~SmoothFlags.Text : smoothFlags;
 		}
 
 		void IAmbient.ReloadLegendBox()

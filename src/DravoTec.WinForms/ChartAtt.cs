@@ -82,7 +82,7 @@ namespace DravoTec.WinForms
 			AttributesBase t = (AttributesBase)MemberwiseClone();
 			t.source = null; // otherwise this refers back to the wrong thing
 			// Resetting to zero keeps a copy from inheriting the source's multi-selection state.
-			t.multiMask = (MultiFlag)0U; // ensure this isn't copied over
+			t.multiMask = MultiFlag.None; // ensure this isn't copied over
 			return t;
 		}
         // check whether a certain flag is set
@@ -297,7 +297,7 @@ namespace DravoTec.WinForms
 			MultiFlag.InternalBorder, MultiFlag.MarkerFont,
 			MultiFlag.PointLabelAlignment, MultiFlag.PointLabelAlignment, MultiFlag.PointLabels, MultiFlag.PointLabels,
 			MultiFlag.Border,
-			(MultiFlag)0 };
+			MultiFlag.None };
 	}
 
     public struct LineInfo : IPersistable
