@@ -266,7 +266,7 @@ namespace DravoTec.WinForms
 				// exists, the Labels property creates an empty collection.
 				return ( this.labelItems != null ) ? this.labelItems
 					: ( this.keyLabelItems != null ) ? this.keyLabelItems
-					: (ILabelCollection)this.Labels;
+					: this.Labels;
 			}
 		}
 

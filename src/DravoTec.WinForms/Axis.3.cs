@@ -492,7 +492,7 @@ namespace DravoTec.WinForms
 
 		private void UpdateValueSource(ScaleInfoBase info)
 		{
-			scaleInfo = this.CreateValueSource(info, (IData) null);
+			scaleInfo = this.CreateValueSource(info, null);
 		}
 
 		internal ScaleModel CreateValueSource(ScaleInfoBase info, IData data)
@@ -553,7 +553,7 @@ namespace DravoTec.WinForms
             persist.Serialize("Index", ref this.AxisIndex, this.AxisIndex);
             if ((fc & FileContents.General) != 0)
             {
-                this.axisStyles = (AxisStyles)persist.Serialize("Style", (Enum)this.axisStyles, (Enum)AxisStyles.Default);
+                this.axisStyles = (AxisStyles)persist.Serialize("Style", this.axisStyles, AxisStyles.Default);
                 // When migrating a layout, older separate boolean keys are folded into bits of the
                 // style value.
                 if ((persist.Flags & PersFlags.MigrateLayout) != PersFlags.None)
@@ -570,11 +570,11 @@ namespace DravoTec.WinForms
                 this.valueFormat = (ValueFormat)persist.Serialize("LabelsFormat", this.valueFormat, "ValueFormat", ObjFlags.None);
                 this.dataFormat = (ValueFormat)persist.Serialize("DataFormat", this.dataFormat, "ValueFormat", ObjFlags.None);
                 persist.Serialize("LogBase", ref this.logBase, 0);
-                persist.Serialize("LabelAngle", ref this.labelAngle, (short)0);
+                persist.Serialize("LabelAngle", ref this.labelAngle, 0);
                 this.SerializeSectionBase(persist);
                 persist.Serialize("FirstLabel", ref this.firstLabel, 0);
                 this.axisLine = (Line)persist.Serialize("Line", this.axisLine, "Line", ObjFlags.ReuseObject);
-                this.axisPosition = (AxisPosition)persist.Serialize("Position", (Enum)this.axisPosition, (Enum)(IsFirstAxis() ? AxisPosition.Near : AxisPosition.Zero));
+                this.axisPosition = (AxisPosition)persist.Serialize("Position", this.axisPosition, IsFirstAxis() ? AxisPosition.Near : AxisPosition.Zero);
                 persist.Serialize("Separation", ref this.labelCount, 4);
                 persist.Serialize("LineSpacing", ref this.labelOffset, 1.5);
                 // These two keys are processed only from file version 5 on; older files leave the
@@ -582,13 +582,13 @@ namespace DravoTec.WinForms
                 if (persist.FileVersion >= 5)
                 {
                     persist.Serialize("MaxSizePercentage", ref this.labelPrecision, 100);
-                    this.labelTrimming = (StringTrimming)persist.Serialize("LabelTrimming", (Enum)this.labelTrimming, (Enum)StringTrimming.None);
+                    this.labelTrimming = (StringTrimming)persist.Serialize("LabelTrimming", this.labelTrimming, StringTrimming.None);
                 }
             }
             if ((fc & FileContents.Text) != 0)
             {
-                this.labelItems = (ILabelCollection)persist.Serialize("Labels", (object)this.labelItems, "LabelCollection", ObjFlags.Collection);
-                this.keyLabelItems = (ILabelCollection)persist.Serialize("KeyLabels", (object)this.keyLabelItems, "LabelCollection", ObjFlags.Collection);
+                this.labelItems = (ILabelCollection)persist.Serialize("Labels", this.labelItems, "LabelCollection", ObjFlags.Collection);
+                this.keyLabelItems = (ILabelCollection)persist.Serialize("KeyLabels", this.keyLabelItems, "LabelCollection", ObjFlags.Collection);
                 // After loading, both label collections take data only when this is a primary
                 // axis.
                 if (!writing)
@@ -647,10 +647,10 @@ namespace DravoTec.WinForms
                 persist.Serialize("PixelsPerUnitBeforeZoom", ref this.scrollRatio, 0);
             }
             if ((fc & FileContents.Titles) != 0)
-                this.titleBlock = (Title)persist.Serialize("Title", (object)this.titleBlock, "Title", ObjFlags.None);
+                this.titleBlock = (Title)persist.Serialize("Title", this.titleBlock, "Title", ObjFlags.None);
             if ((fc & FileContents.AxisSections) != 0)
             {
-                this.sections = (AxisSectionCollection)persist.Serialize("Sections", (object)this.sections, "AxisSectionCollection", ObjFlags.Collection);
+                this.sections = (AxisSectionCollection)persist.Serialize("Sections", this.sections, "AxisSectionCollection", ObjFlags.Collection);
                 if (!writing)
                 {
                     // Loaded sections, and the grid lines below, are pointed back at this axis as
@@ -661,7 +661,7 @@ namespace DravoTec.WinForms
             }
             if ((fc & FileContents.CustomGridLines) != 0)
             {
-                this.customGridLines = (CustomGridLineCollection)persist.Serialize("CustomGridlines", (object)this.customGridLines, "CustomGridLineCollection", ObjFlags.Collection);
+                this.customGridLines = (CustomGridLineCollection)persist.Serialize("CustomGridlines", this.customGridLines, "CustomGridLineCollection", ObjFlags.Collection);
                 if (!writing)
                 {
                     if (this.customGridLines != null)
@@ -681,10 +681,10 @@ namespace DravoTec.WinForms
 			// DisposeCustomGridLines clears its field, so a later CustomGridLines access creates a
 			// fresh collection.
 			this.DisposeCustomGridLines();
-			ChartUtils.DisposeObject((object) this.titleBlock);
+			ChartUtils.DisposeObject(this.titleBlock);
 			ambientFont.Dispose();
-			ChartUtils.DisposeObject((object) scrollBar);
-			ChartUtils.DisposeObject((object) this.titleBlock);
+			ChartUtils.DisposeObject(scrollBar);
+			ChartUtils.DisposeObject(this.titleBlock);
 		}
 
 		#region IRequiresAmbient Members

@@ -335,9 +335,9 @@ namespace DravoTec.WinForms
 					painter.m_engine3D.Transform(ref q);
 
 					if (painter.m_engine3D.AngleY < 270 && painter.m_engine3D.AngleY > 90)
-						iAngle += (int)(GeometryMath.RadiansToDegrees(Math.Atan2((double)q.y - (double)p.y, (double)p.x - (double)q.x)) * 10d);
+						iAngle += (int)(GeometryMath.RadiansToDegrees(Math.Atan2(q.y - (double)p.y, p.x - (double)q.x)) * 10d);
 					else
-						iAngle += (int)(GeometryMath.RadiansToDegrees(Math.Atan2((double)p.y - (double)q.y, (double)q.x - (double)p.x)) * 10d);
+						iAngle += (int)(GeometryMath.RadiansToDegrees(Math.Atan2(p.y - (double)q.y, q.x - (double)p.x)) * 10d);
 				}
 				else
 				{

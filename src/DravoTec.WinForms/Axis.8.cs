@@ -606,7 +606,7 @@ namespace DravoTec.WinForms
             get { return (AxisX)base[index]; }
             // Assignment goes through SetAxisAt, so the replacement keeps the old position and the
             // ambient is notified.
-            set { SetAxisAt(index, (Axis)value); }
+            set { SetAxisAt(index, value); }
         }
 
         /// <summary>
@@ -728,7 +728,7 @@ namespace DravoTec.WinForms
             get { return (AxisY)base[index]; }
             // Replacement goes through SetAxisAt, so the new vertical axis keeps the old position
             // and the ambient is notified.
-            set { SetAxisAt(index, (Axis)value); }
+            set { SetAxisAt(index, value); }
         }
 
         /// <summary>

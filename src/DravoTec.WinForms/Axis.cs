@@ -202,11 +202,11 @@ namespace DravoTec.WinForms
                     rcBar = new Rectangle(desp + 1, _rc.Y, 8, _rc.Height);
             }
 
-            System.Drawing.Color clr = ((Internal.IAmbientDisplay)this.Ambient).GetElementColor(Internal.ElementColor.ElementColorPlotBackground);
+            System.Drawing.Color clr = this.Ambient.GetElementColor(Internal.ElementColor.ElementColorPlotBackground);
             // A fully transparent plot background falls back to the chart background so the bar
             // box is still filled.
             if (clr.A == 0)
-                clr = ((Internal.IAmbientDisplay)this.Ambient).GetElementColor(Internal.ElementColor.ElementColorChartBackground);
+                clr = this.Ambient.GetElementColor(Internal.ElementColor.ElementColorChartBackground);
             System.Drawing.Color clrText;
             if (this.axisLine != null)
             {
@@ -214,7 +214,7 @@ namespace DravoTec.WinForms
             }
             else
             {
-                clrText = ((Internal.IAmbientDisplay)this.Ambient).GetElementColor(Internal.ElementColor.ElementColorAxisText);
+                clrText = this.Ambient.GetElementColor(Internal.ElementColor.ElementColorAxisText);
             }
 
             this.scrollBar.Paint(_painter.m_gx, clr, clrText, ref rcBar);

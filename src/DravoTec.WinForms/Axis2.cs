@@ -169,7 +169,7 @@ namespace DravoTec.WinForms
 
 			if (!painter.m_bDetecting)
 			{
-				this.titleBlock.Draw(painter, (Rectangle[])null, ref rectangle, false, highlight);
+				this.titleBlock.Draw(painter, null, ref rectangle, false, highlight);
 				return;
 			}
 

@@ -33,7 +33,7 @@ namespace DravoTec.WinForms {
 		/// <summary>
 		/// Initializes a new instance of the <see cref="AxisSection"/> class.
 		/// </summary>
-		public AxisSection() : base((IAmbient)null) {
+		public AxisSection() : base(null) {
 			// An unbounded range by default, so a new section covers the whole axis until From and
 			// To are set. These are also the defaults skipped when saving.
 			from = double.NegativeInfinity;

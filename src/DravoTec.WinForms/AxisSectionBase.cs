@@ -79,7 +79,7 @@ namespace DravoTec.WinForms
         {
             if (ambient != null && repaintDisable == 0)
             {
-                ((IAmbientDisplay)ambient).Repaint();
+                ambient.Repaint();
             }
         }
 

@@ -570,7 +570,7 @@ namespace DravoTec.WinForms
                     int key = 0;
                     while (this.reader.ReadByte() != 0)
                     {
-                        object item = this.Serialize(key.ToString((IFormatProvider) this.culture), null, null, 0);
+                        object item = this.Serialize(key.ToString(this.culture), null, null, 0);
                         NameEscaper.TryAdd(result, item);
                         key++;
                         key++;

@@ -332,7 +332,7 @@ namespace DravoTec.WinForms
 			}
 			set
 			{
-				SetBackground((IAdornment)value);
+				SetBackground(value);
 			}
 		}
 

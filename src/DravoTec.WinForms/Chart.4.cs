@@ -266,7 +266,7 @@ namespace DravoTec.WinForms
 
 			if (background != null) 
 			{ 
-				background.Host = ((IAdornmentHost) this); 
+				background.Host = this; 
 			}
 
 			this.InvalidateChart((RepaintFlags)0x102020);
@@ -278,7 +278,7 @@ namespace DravoTec.WinForms
 
 			if (border != null) 
 			{
-				border.Host = (IAdornmentHost) this; 
+				border.Host = this; 
 			}
 
 			this.UpdateDoubleBufferStyle();

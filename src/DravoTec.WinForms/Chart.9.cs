@@ -978,7 +978,7 @@ namespace DravoTec.WinForms
 			AttributeCode code = oldAxis is AxisX ? AttributeCode.AxisX : AttributeCode.AxisY;
 			if (seriesAttributes != null)
 			{
-				foreach (SeriesAttributes series in (IEnumerable)seriesAttributes)
+				foreach (SeriesAttributes series in seriesAttributes)
 				{
 					if (object.ReferenceEquals(series.GetAttribute(code, false), oldAxis))
 						series.SetAttribute(code, newAxis);
@@ -1271,8 +1271,8 @@ namespace DravoTec.WinForms
 			bool horizontal = scaleInfo.m_bHorizontal;
 			if (operation == AttachOperation.Forward)
 			{
-				int px = (int)axisX.ValueToPixel(xValue);
-				int py = (int)axisY.ValueToPixel(yValue);
+				int px = axisX.ValueToPixel(xValue);
+				int py = axisY.ValueToPixel(yValue);
 				if (horizontal)
 				{
 					x = py;

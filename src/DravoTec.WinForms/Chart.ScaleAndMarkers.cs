@@ -13,7 +13,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public void RecalculateScale()
 		{
-			((IDataEx)displayedData).RecalculateScale();
+			displayedData.RecalculateScale();
 			InvalidateChart(RepaintFlags.Scale);
 		}
 
@@ -79,7 +79,7 @@ namespace DravoTec.WinForms
 			// limits a gallery then widens the scale to (SPC control limits) stay.
 			if (scaleInfo != null)
 				scaleInfo.m_pendingUpdates &= ~RepaintFlags.RecalculateScale;
-			((IDataEx)displayedData).RecalculateScale();
+			displayedData.RecalculateScale();
 		}
 
 		/// <summary>

@@ -189,7 +189,7 @@ namespace DravoTec.WinForms
 			scaleInfo = new ChartScaleInfo(this);
 			defaultContents = FileContents.Default;
 			templateContents = FileContents.Template;
-			panes = new PaneCollection((IAmbient)this);
+			panes = new PaneCollection(this);
 			axesX = new AxisXCollection(this);
 			globalAttributes = new GlobalAttributes(this);
 			// The gallery is activated before the palette, styles and data values below are set,
@@ -237,7 +237,7 @@ namespace DravoTec.WinForms
 				frame.Dispose();
 			if (adornment != null)
 			{
-				((IDisposable)adornment).Dispose();
+				adornment.Dispose();
 				adornment = null;
 			}
 			// The release update is applied before the 3D engine, axes, panes and bars are
@@ -477,7 +477,7 @@ namespace DravoTec.WinForms
 			}
 
 			if (bOwnGraphics)
-				((IDisposable)gx).Dispose();
+				gx.Dispose();
 		}
 
 		private void RepaintFull()

@@ -306,7 +306,7 @@ namespace DravoTec.WinForms
         {
             // Width defaults to one on load, while AttributesBase starts line width at two and
             // border width at one.
-            pers.Serialize("Width", ref width, (short)1);
+            pers.Serialize("Width", ref width, 1);
             pers.Serialize("Color", ref color);
             // The enum is passed by value and the returned object is cast back, so the stored
             // default is Solid when nothing was saved.
@@ -391,7 +391,7 @@ namespace DravoTec.WinForms
             if (((FileContents)pers.FileContents & FileContents.General) != 0)
             {
                 pers.Serialize("Visible", ref visible, false);
-                pers.Serialize("Angle", ref angle, (short)0);
+                pers.Serialize("Angle", ref angle, 0);
                 pers.Serialize("Format", ref format);
                 alignment = (StringAlignment)pers.Serialize("Alignment", alignment, StringAlignment.Center);
                 // Defaults Center and Far here match what the AttributesBase constructor assigns.
@@ -411,7 +411,7 @@ namespace DravoTec.WinForms
                 pers.Serialize("BackColor", ref backColor);
                 pers.Serialize("BorderColor", ref borderColor);
                 // Border width defaults to one when absent from the stored data.
-                pers.Serialize("BorderWidth", ref borderWidth, (short)1);
+                pers.Serialize("BorderWidth", ref borderWidth, 1);
             }
         }
 

@@ -315,7 +315,7 @@ namespace DravoTec.WinForms
 			// Anything left over makes sure personalization defaults exist before falling through.
 			if (args.nID <= 30207)
 			{
-				CommandUIEventArgs uiArgs = new CommandUIEventArgs(args.nID, args.nID2, (DravoTec.WinForms.Internal.IHitTestElement)args.uiObject);
+				CommandUIEventArgs uiArgs = new CommandUIEventArgs(args.nID, args.nID2, args.uiObject);
 				if (args.nID < 29440)
 				{
 					this.chart.OnUserCommand(uiArgs);
@@ -344,7 +344,7 @@ namespace DravoTec.WinForms
 			{
 				return;
 			}
-			if (target != null && (object)target != (object)this.chart.DrawWindow)
+			if (target != null && target != (object)this.chart.DrawWindow)
 			{
 				args.bContinue = false;
 				target.OnCommandEvent(sender, args, ref changed);

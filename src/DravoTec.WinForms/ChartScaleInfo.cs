@@ -268,7 +268,7 @@ namespace DravoTec.WinForms
 
 			if (disposeGx)
 			{
-				((IDisposable)gx).Dispose();
+				gx.Dispose();
 			}
 
 			state.ReleaseResources();
@@ -750,7 +750,7 @@ namespace DravoTec.WinForms
 			bool unchanged = true;
 			bool original = true;
 
-			foreach (SeriesAttributes series in (IEnumerable)m_chart.Series)
+			foreach (SeriesAttributes series in m_chart.Series)
 			{
 				// The attributes may list more series than the data holds; only the data's are ordered.
 				if (index >= m_seriesCount)
@@ -955,7 +955,7 @@ namespace DravoTec.WinForms
 
 			if (disposeGx)
 			{
-				((IDisposable)gx).Dispose();
+				gx.Dispose();
 			}
 		}
 

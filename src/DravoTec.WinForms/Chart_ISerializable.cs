@@ -186,7 +186,7 @@ namespace DravoTec.WinForms
 				// updateDepth is written under the "CodePage" key; the key name must stay as it is
 				// to read existing files.
 				pb.Serialize("CodePage", ref updateDepth, 0);
-				fileContents = (FileContents)pb.Serialize(null, (Enum)fileContents, (Enum)fileContents);
+				fileContents = (FileContents)pb.Serialize(null, fileContents, fileContents);
 				if (bSaving)
 				{
 					// Before saving, the 0xE0 bits are cleared and ConfigLoaded is set, so the
@@ -198,7 +198,7 @@ namespace DravoTec.WinForms
 				{
 					pb.FileContents = (int)fileContents;
 				}
-				ChartFlags loadedFlags = (ChartFlags)pb.Serialize("InternalFlags", (Enum)internalFlags, (Enum)internalFlags);
+				ChartFlags loadedFlags = (ChartFlags)pb.Serialize("InternalFlags", internalFlags, internalFlags);
 				if (!bSaving)
 				{
 					// The loaded 0xE0 bits are copied into the persistence flags so the reader can
@@ -219,11 +219,11 @@ namespace DravoTec.WinForms
 			}
 			if ((fileContents & FileContents.General) != 0)
 			{
-				smoothFlags = (SmoothFlags)pb.Serialize("Antialiasing", (Enum)smoothFlags, (Enum)(SmoothFlags)11);
-				templateContents = (FileContents)pb.Serialize("TemplateMask", (Enum)templateContents, (Enum)FileContents.Template);
+				smoothFlags = (SmoothFlags)pb.Serialize("Antialiasing", smoothFlags, (SmoothFlags)11);
+				templateContents = (FileContents)pb.Serialize("TemplateMask", templateContents, FileContents.Template);
 				margins = (Margins)pb.Serialize("Margins", margins, "Margins", (ObjFlags)128);
 				attributes3D = (Attributes3D)pb.Serialize("View3D", attributes3D, "Attributes3D", 0);
-				axesStyle = (AxesStyle)pb.Serialize("AxesStyle", (Enum)axesStyle, (Enum)AxesStyle.FlatFrame);
+				axesStyle = (AxesStyle)pb.Serialize("AxesStyle", axesStyle, AxesStyle.FlatFrame);
 				SerializeChartStyles(bSaving, pb, compatibilityMode);
 				pb.Serialize("ToolTipFormat", ref templateName);
 				personalizeAttributes = (PersonalizeAttributes)pb.Serialize("Personalize", personalizeAttributes, "PersonalizeAttributes", 0);
@@ -335,7 +335,7 @@ namespace DravoTec.WinForms
 				dataSourceSettings = (DataSourceSettings)pb.Serialize("DataSourceSettings", dataSourceSettings, "DataSourceSettings", 0);
 			}
 			frame.IgnoreLayout = frame.IgnoreLayout - 1;
-			((IDisposable)pb).Dispose();
+			pb.Dispose();
 			// A save only restores the size handler. A load also re-links everything through
 			// OnDeserialization, which reattaches the handler itself.
 			if (bSaving)
@@ -358,7 +358,7 @@ namespace DravoTec.WinForms
 			globalAttributes.SetGalleryActivation(false);
 			if (extensionItems != null)
 			{
-				extensionItems.AttachChart((Chart)null);
+				extensionItems.AttachChart(null);
 			}
 		}
 
@@ -402,8 +402,8 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				allowedChanges = (AllowChanges)pb.Serialize("AllowChanges", (Enum)allowedChanges, (Enum)AllowChanges.Default);
-				styles = (ChartStyles)pb.Serialize("ExtraStyle", (Enum)chartStyles, (Enum)ChartStyles.Default);
+				allowedChanges = (AllowChanges)pb.Serialize("AllowChanges", allowedChanges, AllowChanges.Default);
+				styles = (ChartStyles)pb.Serialize("ExtraStyle", chartStyles, ChartStyles.Default);
 			}
 			if (!bSaving)
 			{

@@ -34,12 +34,12 @@ namespace DravoTec.WinForms
 			steps--;
 			
 			// calculate the color components
-			int nFromR = (int) fromColor.R;
-			int nFromG = (int) fromColor.G;
-			int nFromB = (int) fromColor.B;
-			int nToR = (int) toColor.R;
-			int nToG = (int) toColor.G;
-			int nToB = (int) toColor.B;
+			int nFromR = fromColor.R;
+			int nFromG = fromColor.G;
+			int nFromB = fromColor.B;
+			int nToR = toColor.R;
+			int nToG = toColor.G;
+			int nToB = toColor.B;
 			
 			// caluculate the linear steps
 			incRed   = (float) ((nToR - nFromR)) / steps;

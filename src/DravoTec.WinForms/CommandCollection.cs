@@ -151,7 +151,7 @@ namespace DravoTec.WinForms
 			{
 				return;
 			}
-			flags = (CommandFlags) sb.Serialize("Flags", (Enum) flags, (Enum) CommandFlags.Interactive);
+			flags = (CommandFlags) sb.Serialize("Flags", flags, CommandFlags.Interactive);
 			if ((flags & (CommandFlags.HasSelection | CommandFlags.OutOfRange)) != 0)
 			{
 				if (save)
@@ -177,11 +177,11 @@ namespace DravoTec.WinForms
 						}
 						// Only modified commands are persisted
 						if ((((ICommand)cmd).State & CommandStates.Dirty) != 0)
-							sb.Serialize("Command", cmd, (string) null, ObjFlags.None);
+							sb.Serialize("Command", cmd, null, ObjFlags.None);
 					}
 					// Marks the end of the list
 					Command terminator = new Command(this, -1, 0);
-					sb.Serialize("Command", terminator, (string) null, ObjFlags.None);
+					sb.Serialize("Command", terminator, null, ObjFlags.None);
 				}
 				else
 				{

@@ -61,7 +61,7 @@ public class Condition : MarshalByRefObject, IPersistable
 		ar.Serialize("Active", ref active, true);
 		// DataElement is serialized through a boxed Enum round trip, and the result is cast back
 		// to DataElement.
-		dataElement = (DataElement)(object)ar.Serialize("DataElement", (Enum)dataElement, DataElement.YValue);
+		dataElement = (DataElement)(object)ar.Serialize("DataElement", dataElement, DataElement.YValue);
 	}
 
 	public override string ToString()

@@ -126,7 +126,7 @@ namespace DravoTec.WinForms
 			if(index < 0 || index >= this.Count)
 				this.m_points[series, point] = null;
 			else
-				this.m_points[series, point] = (PointAttributes)this[index];
+				this.m_points[series, point] = this[index];
 		}
 
 		private void RepaintLegend()

@@ -26,7 +26,7 @@ namespace DravoTec.WinForms
 			p.Serialize("Point", ref this.m_nPoint, -3);
 			// The condition's persistence default is None while a new object starts at
 			// GreaterThan, so GreaterThan is always written out.
-			this.m_hlCondition = (HighlightCondition)p.Serialize("Condition", (Enum)this.m_hlCondition, (Enum)HighlightCondition.None);
+			this.m_hlCondition = (HighlightCondition)p.Serialize("Condition", this.m_hlCondition, HighlightCondition.None);
 		}
 
 		// public properties

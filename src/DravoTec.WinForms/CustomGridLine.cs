@@ -104,7 +104,7 @@ namespace DravoTec.WinForms
 			}
 			if ((fc & FileContents.General) != 0)
 			{
-				m_extraStyle = (CustomGridLineStyles) p.Serialize("Flags", (Enum) m_extraStyle, (Enum) CustomGridLineStyles.None);
+				m_extraStyle = (CustomGridLineStyles) p.Serialize("Flags", m_extraStyle, CustomGridLineStyles.None);
 
 				// When downgrading, the individual style bits are also written as the separate
 				// ShowText, ShowLine and OutsideText entries, and the result is read back into
@@ -118,8 +118,8 @@ namespace DravoTec.WinForms
 					m_extraStyle = (CustomGridLineStyles) dexStyle;
 				}
 
-				m_horzAlign = (StringAlignment) p.Serialize("Alignment", (Enum) m_horzAlign, (Enum) StringAlignment.Near);
-				m_vertAlign = (StringAlignment) p.Serialize("LineAlignment", (Enum) m_vertAlign, (Enum) StringAlignment.Near);
+				m_horzAlign = (StringAlignment) p.Serialize("Alignment", m_horzAlign, StringAlignment.Near);
+				m_vertAlign = (StringAlignment) p.Serialize("LineAlignment", m_vertAlign, StringAlignment.Near);
 
 				// Link.Load receives the current link, so a link created earlier can be reused.
 				m_link = Link.Load(p, m_link);

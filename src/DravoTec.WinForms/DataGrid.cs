@@ -242,7 +242,7 @@ namespace DravoTec.WinForms {
 			persist.Serialize("ShowMarkers", ref showMarkers, true);
 			persist.Serialize("ShowHeader", ref showHeader, true);
 			persist.Serialize("ShowHiddenSeries", ref showHiddenSeries, false);
-			persist.Serialize("MaxSizePercentage", ref maxSizePercentage, (short)DefaultMaxSizePercentage);
+			persist.Serialize("MaxSizePercentage", ref maxSizePercentage, DefaultMaxSizePercentage);
 			persist.Serialize("ReadOnly", ref readOnly, true);
 			persist.Serialize("UseRawData", ref useRawData, false);
 			persist.Serialize("XValuesAsHeaders", ref xValuesAsHeaders, true);
@@ -274,7 +274,7 @@ namespace DravoTec.WinForms {
 		private void EnsureHighlightAttributes() {
 			IHighlightTarget target = this;
 			if (highlight != null)
-				((HighlightLegendAttributes)highlight).Target	= target;
+				highlight.Target	= target;
 			else
 				highlight				= new HighlightDataGridAttributes(target);
 
@@ -344,7 +344,7 @@ namespace DravoTec.WinForms {
 				dwTypeProp = ambient.GlobalAttributes.typeProp;
 
 			bool bConnected = (dwTypeProp & GalleryProp.Connected) != 0;
-			e.Resolver = new SeriesPointResolver(chart, nSeries, nPoint, (Pane)null, false, bConnected);
+			e.Resolver = new SeriesPointResolver(chart, nSeries, nPoint, null, false, bConnected);
 			return true;
 		}
 
@@ -909,7 +909,7 @@ namespace DravoTec.WinForms {
 
 		void IDockableBarMouse.OnMouseLeave() {
 			if (trackingScrollBar == null && verticalScroll.selectedIndex == -1)
-				((HighlightLegendAttributes)highlight).HandleMouseLeave(this);
+				highlight.HandleMouseLeave(this);
 		}
 
 		void IDockableBarMouse.OnMouseEnter() {
@@ -1557,7 +1557,7 @@ namespace DravoTec.WinForms {
 			Pen pen = null;
 			Brush brush = null;
 			if (attributes.BorderColor != Color.Empty || attributes.BorderWidth != 1)
-				pen = new Pen(attributes.BorderColor, (float)attributes.BorderWidth);
+				pen = new Pen(attributes.BorderColor, attributes.BorderWidth);
 
 			if (attributes.BackColor != Color.Empty)
 				brush = new SolidBrush(attributes.BackColor);
@@ -1682,7 +1682,7 @@ namespace DravoTec.WinForms {
 			ScaleInfoBase scaleInfo = ambient.ScaleInfo;
 
 			data = (IDataEx)(useRawData ? scaleInfo.m_dataRaw : scaleInfo.m_data);
-			usesRawDataSource = (object)data == (object)scaleInfo.m_dataRaw;
+			usesRawDataSource = data == scaleInfo.m_dataRaw;
 			layoutDirty = false;
 			Font rFont = Font;
 			bool bDisposeG = false;
@@ -1716,7 +1716,7 @@ namespace DravoTec.WinForms {
 			ReadScaleInfo(scaleInfo);
 
 			if (bDisposeG)
-				((IDisposable)graphics).Dispose();
+				graphics.Dispose();
 
 			ComputeScrollRanges(scaleInfo, ref rect);
 		}
@@ -1799,7 +1799,7 @@ namespace DravoTec.WinForms {
 			baseCellWidth = cellWidth;
 			pixelRemainder = 0;
 
-			if ((object)data != (object)scaleInfo.m_data ||
+			if (data != scaleInfo.m_data ||
 				contentLayout != ContentLayout.Spread ||
 				(scaleInfo.m_dwTypeProp & GalleryProp.Axis) == 0 ||
 				scaleInfo.m_bUseXData)
@@ -1835,8 +1835,8 @@ namespace DravoTec.WinForms {
 
 			for (;;) {
 				int rowCount = showHeader ? verticalScroll.totalCount + 1 : verticalScroll.totalCount;
-				double hiddenColumns = ((double)(horizontalScroll.totalCount * cellWidth + verticalScroll.headerSize) - (double)width) / cellWidth;
-				double hiddenRows = ((double)(rowCount * rowHeight) - (double)height) / rowHeight;
+				double hiddenColumns = (horizontalScroll.totalCount * cellWidth + verticalScroll.headerSize- (double)width) / cellWidth;
+				double hiddenRows = (rowCount * rowHeight- (double)height) / rowHeight;
 				hiddenColumns = Math.Max(hiddenColumns, 0d);
 				hiddenRows = Math.Max(hiddenRows, 0d);
 
@@ -2532,7 +2532,7 @@ namespace DravoTec.WinForms {
 					scrollBar = new EmbeddedScrollBar(parent);
 				}
 				scrollBar.Position = scrollOffset;
-				scrollBar.Initialize(width, (double)visibleCount / (double)totalCount, totalCount - visibleCount, flags);
+				scrollBar.Initialize(width, visibleCount / (double)totalCount, totalCount - visibleCount, flags);
 			}
 		}
 

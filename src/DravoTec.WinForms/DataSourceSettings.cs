@@ -475,7 +475,7 @@ namespace DravoTec.WinForms {
 				return;
 			}
 			IDataProviderEx provider = this.dataProvider as IDataProviderEx;
-			InitSeriesLegend((IData) data);
+			InitSeriesLegend(data);
 			// The target is the reverse of SizeDataArrays: column names name the series normally
 			// and the points when transposed.
 			ILabelCollection rawDataLegend = forceTransposed? data.GetValuesLegend(false): data.GetSeriesAttributes();
@@ -648,7 +648,7 @@ namespace DravoTec.WinForms {
 				if (forceTransposed) {
 					// Transposed, every row is a new series, so the series attributes are
 					// initialized again for each one.
-					InitSeriesLegend((IData) data);
+					InitSeriesLegend(data);
 				}
 				// Stores the joined labels for this row and empties the builder for the next one.
 				if (labels != null && (size.LabelColumns > 1 || (size.LabelColumns == 1 && forceTransposed))) {

@@ -119,7 +119,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
-			this.flags = (ResourceMarker) persist.Serialize("Flags", (Enum) this.flags, (Enum) ResourceMarker.o);
+			this.flags = (ResourceMarker) persist.Serialize("Flags", this.flags, ResourceMarker.o);
 			persist.Serialize("Point", ref this.pointCount, 0);
 			persist.Serialize("Series", ref this.seriesCount, 0);
 			persist.Serialize("PointAllocated", ref this.allocatedPoints, this.pointCount);

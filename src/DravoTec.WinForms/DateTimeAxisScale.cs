@@ -373,7 +373,7 @@ namespace DravoTec.WinForms
 				{
 					if (this.weekStep)
 					{
-						date = date.AddDays((double)(7 - (int)date.DayOfWeek));
+						date = date.AddDays(7 - (int)date.DayOfWeek);
 					}
 					else
 					{
@@ -423,7 +423,7 @@ namespace DravoTec.WinForms
 					int lastDay = DateTime.DaysInMonth(date.Year, date.Month);
 					if (date.Day < lastDay)
 					{
-						date = date.AddDays((double)(lastDay - date.Day));
+						date = date.AddDays(lastDay - date.Day);
 					}
 				}
 			}

@@ -128,7 +128,7 @@ namespace DravoTec.WinForms {
                         object[] array1 = new object[1];
                         array1[0] = url;
                         string formatString1 = string.Format(culture1, tableFirst1, array1);
-                        owner.ShowErrorMessage(formatString1, (string)null);
+                        owner.ShowErrorMessage(formatString1, null);
                     }
                 }
                 owner.License.HideMessages();
@@ -419,11 +419,11 @@ namespace DravoTec.WinForms {
                             // refused under the current permissions, it uses the alternate export
                             // at 2x.
                             this.chart.ExportImageSize = new Size(size2.Width * 4, size2.Height * 4);
-                            this.chartImage = this.chart.CreateMetafile((Stream)null);
+                            this.chartImage = this.chart.CreateMetafile(null);
                         }
                         catch (SecurityException) {
                             this.chart.ExportImageSize = new Size(size2.Width * 2, size2.Height * 2);
-                            this.chartImage = this.chart.CreateBitmap((Stream)null);
+                            this.chartImage = this.chart.CreateBitmap(null);
                         }
                         this.chart.IgnoreBackground = false;
                         this.chart.License.ShowMessages();
@@ -556,7 +556,7 @@ namespace DravoTec.WinForms {
             Font font1;
             int height1;
             if (fontSize != 0) {
-                font1 = new Font("Verdana", (float)fontSize);
+                font1 = new Font("Verdana", fontSize);
             }
             else {
                 return 0;
@@ -581,7 +581,7 @@ namespace DravoTec.WinForms {
             if (fontSize == 0) {
                 return;
             }
-            Font font1 = new Font("Verdana", (float)fontSize);
+            Font font1 = new Font("Verdana", fontSize);
             Brush brush1 = new SolidBrush(color);
             StringFormat format1 = new StringFormat();
             SizeF size1 = area.MeasureString(text, font1);

@@ -118,7 +118,7 @@ namespace DravoTec.WinForms
 				{
 					control.Dispose();
 				}
-				IDisposable disposable = titles as IDisposable;
+				IDisposable disposable = titles ;
 				if (disposable != null)
 					disposable.Dispose();
 				titles = null;
@@ -470,7 +470,7 @@ namespace DravoTec.WinForms
 				height += title.GetTextHeight(gx);
 			}
 			if (ownGraphics)
-				((IDisposable)gx).Dispose();
+				gx.Dispose();
 			return height;
 		}
 

@@ -350,7 +350,7 @@ namespace DravoTec.WinForms
 
 		private HitTestEventArgs CreateHitTestEventArgs(MouseEventArgs e, IHitTestElement ite)
 		{
-			return new HitTestEventArgs (e, (Control)this, ite);
+			return new HitTestEventArgs (e, this, ite);
 		}
 		#endregion
 	}

@@ -175,7 +175,7 @@ namespace DravoTec.WinForms
 		internal void InitializeCommands(CommandCollection commands)
 		{
 			galleries.Clear();
-			foreach (object o in (object[])items.ToArray())
+			foreach (object o in items.ToArray())
 				InitializeCommands(o, commands);
 		}
 
@@ -271,7 +271,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal bool CallMethod(ExtensionTarget target, Enum method, object[] args)
 		{
-			foreach (object o in (object[])items.ToArray())
+			foreach (object o in items.ToArray())
 			{
 				if (Call(o, target, method, args))
 					return true;
@@ -284,7 +284,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal void Invoke(ExtensionTarget target, Enum method, object[] args)
 		{
-			foreach (object o in (object[])items.ToArray())
+			foreach (object o in items.ToArray())
 				Call(o, target, method, args);
 		}
 
@@ -340,7 +340,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal bool CallMouse(MouseEventArgs e, int message)
 		{
-			foreach (object o in (object[])items.ToArray())
+			foreach (object o in items.ToArray())
 			{
 				IMouseX mouse = o as IMouseX;
 				if (mouse == null)

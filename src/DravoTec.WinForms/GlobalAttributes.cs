@@ -703,7 +703,7 @@ namespace DravoTec.WinForms
 				if (SetAttribute(AttributeCode.Gallery, value))
 				{
 					m_attributes.gallery = oldGallery;
-					this.ApplySeriesGallery((SeriesAttributes)this, value, false);
+					this.ApplySeriesGallery(this, value, false);
 					if (Ambient.DesignMode)
 					{
 						// In design mode the random sample data is refreshed for the new gallery.

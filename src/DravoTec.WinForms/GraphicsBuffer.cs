@@ -68,7 +68,7 @@ namespace DravoTec.WinForms
 
         void IDisposable.Dispose()
         {
-            ((GraphicsBuffer)this).Dispose();
+            this.Dispose();
         }
     }
 

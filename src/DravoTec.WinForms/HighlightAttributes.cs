@@ -53,7 +53,7 @@ namespace DravoTec.WinForms
         private HighlightEventHandler highlighted;
         private HighlightingEventHandler highlighting;
 
-        public HighlightAttributes() : this((Chart) null)
+        public HighlightAttributes() : this(null)
         {
         }
 
@@ -85,8 +85,8 @@ namespace DravoTec.WinForms
             // Masking with SavedFlags (IgnorePoint, Enabled2, Locked, Dimmed2 = 8192+2048+256+2 =
             // 10498) keeps the transient bits Ignored, Hovered, Pending and Url2 out of storage.
             // Assigning the result back drops them from the live flags in both directions.
-            this.descriptorFlags = (HighlightFlags) pb.Serialize("Flags", (Enum) (this.descriptorFlags & HighlightFlags.SavedFlags), (Enum) HighlightFlags.DefaultFlags);
-            this.speed = (HighlightSpeed) pb.Serialize("Speed", (Enum) this.speed, (Enum) HighlightSpeed.Normal);
+            this.descriptorFlags = (HighlightFlags) pb.Serialize("Flags", this.descriptorFlags & HighlightFlags.SavedFlags, HighlightFlags.DefaultFlags);
+            this.speed = (HighlightSpeed) pb.Serialize("Speed", this.speed, HighlightSpeed.Normal);
             this.pointAttributes = (PointAttributes) pb.Serialize("PointAttributes", this.pointAttributes, null, ObjFlags.None);
         }
 
@@ -434,7 +434,7 @@ namespace DravoTec.WinForms
                     // With no resolver, handlers still get valid arguments: a synthetic single
                     // left click at (0,0) with no hit element.
                     MouseEventArgs args = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                    highlightingEventArgs = new HighlightingEventArgs(args, (IHitTestElement) null);
+                    highlightingEventArgs = new HighlightingEventArgs(args, null);
                 }
                 this.highlighting(sender, highlightingEventArgs);
                 resolver = highlightingEventArgs.Resolver;

@@ -341,14 +341,14 @@ namespace DravoTec.WinForms
                 bool underline = font.Underline;
                 bool strikeout = font.Strikeout;
 
-                SerializeElement("Name", (object)name, "Arial");
+                SerializeElement("Name", name, "Arial");
                 // Size is boxed as a double so it compares equal to the 8d default. A boxed float
                 // would never equal a boxed double.
-                SerializeElement("Size", (object)(double)size, 8d);
-                SerializeElement("Bold", (object)bold, false);
-                SerializeElement("Italic", (object)italic, false);
-                SerializeElement("Underline", (object)underline, false);
-                SerializeElement("Strikeout", (object)strikeout, false);
+                SerializeElement("Size", (double)size, 8d);
+                SerializeElement("Bold", bold, false);
+                SerializeElement("Italic", italic, false);
+                SerializeElement("Underline", underline, false);
+                SerializeElement("Strikeout", strikeout, false);
             }
 
             indent--;

@@ -29,7 +29,7 @@ namespace DravoTec.WinForms {
 		/// Initializes a new instance of the <see cref="LabelAwareCollection"/> class.
 		/// </summary>
         /// <param name="supportPosition">Indicates whether this instance is able to report its index within collection.</param>
-		protected LabelAwareCollection(bool supportPosition, RepaintFlags repaintFlags) : this((IAmbient)null, supportPosition, repaintFlags) {
+		protected LabelAwareCollection(bool supportPosition, RepaintFlags repaintFlags) : this(null, supportPosition, repaintFlags) {
 		}
 
 		/// <summary>
@@ -120,7 +120,7 @@ namespace DravoTec.WinForms {
 						GetCacheSize(gx, font);
 					}
 					finally {
-						((IDisposable)gx).Dispose();
+						gx.Dispose();
 					}
 				}
 				else {
@@ -258,7 +258,7 @@ namespace DravoTec.WinForms {
                     cacheIsValid = false;
                 }  // may be unsupported text
 				finally {
-					((IDisposable)gfx).Dispose();
+					gfx.Dispose();
 				}
 
 				// If the widest label may have shrunk, the new maximum is unknown, so the whole

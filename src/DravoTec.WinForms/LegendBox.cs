@@ -505,7 +505,7 @@ namespace DravoTec.WinForms
 
 			if (m_itemAttrs != null)
 			{
-				LegendItemAttributes groupAttr = m_itemAttrs.GetAttributes((ILegendBoxItemCollection)itemCollection);
+				LegendItemAttributes groupAttr = m_itemAttrs.GetAttributes(itemCollection);
 				if (groupAttr != null)
 				{
 					GetColorAndFont(groupAttr, ref groupColor, ref font);
@@ -560,7 +560,7 @@ namespace DravoTec.WinForms
 				Color color = groupColor;
 				if (m_itemAttrs != null)
 				{
-					LegendItemAttributes attr = m_itemAttrs.GetAttributes((ILegendBoxItemCollection)itemCollection, index);
+					LegendItemAttributes attr = m_itemAttrs.GetAttributes(itemCollection, index);
 					if (attr != null)
 					{
 						if (!attr.Visible)
@@ -757,7 +757,7 @@ namespace DravoTec.WinForms
 			CalcNumLines(Dock, ref dispSize, out m_rows, out m_columns, true);
 
 			if (ownGraphics)
-				((IDisposable)g).Dispose();
+				g.Dispose();
 		}
 
 		private void CalcItemLayout(ILegendItemCollection itemCollection, IGraphicsEx g, bool printing)
@@ -918,7 +918,7 @@ namespace DravoTec.WinForms
 					continue;
 				if (m_itemAttrs != null)
 				{
-					LegendItemAttributes attr = m_itemAttrs.GetAttributes((ILegendBoxItemCollection)itemCollection);
+					LegendItemAttributes attr = m_itemAttrs.GetAttributes(itemCollection);
 					if (attr != null && attr.Visible == false)
 					{
 						continue;
@@ -948,7 +948,7 @@ namespace DravoTec.WinForms
 					if (string.IsNullOrEmpty(labels[i]))
 						continue;
 
-					LegendItemAttributes attr = m_itemAttrs.GetAttributes((ILegendBoxItemCollection)itemCollection, i);
+					LegendItemAttributes attr = m_itemAttrs.GetAttributes(itemCollection, i);
 
 					// Only labels with an attribute marked not visible reduce the count. Empty
 					// labels are skipped, as the paint loop skips them.
@@ -1020,14 +1020,14 @@ namespace DravoTec.WinForms
 			bool inverted = false;
 			if (m_itemAttrs != null)
 			{
-				LegendItemAttributes attr = m_itemAttrs.GetAttributes((ILegendBoxItemCollection)itemCollection);
+				LegendItemAttributes attr = m_itemAttrs.GetAttributes(itemCollection);
 				if (attr != null)
 					inverted = attr.Inverted;
 			}
 
 			// The painter is run in detecting mode with no device, only to step the collection's
 			// iteration to the hit entry.
-			SeriesPainter pm = new SeriesPainter(m_ambient as Chart, new GraphicsEx((Graphics)null));
+			SeriesPainter pm = new SeriesPainter(m_ambient as Chart, new GraphicsEx(null));
 			pm.m_bDetecting = true;
 			pm.InitLegend(false);
 
@@ -1048,7 +1048,7 @@ namespace DravoTec.WinForms
 
 				if (m_itemAttrs != null)
 				{
-					LegendItemAttributes attr = m_itemAttrs.GetAttributes((ILegendBoxItemCollection)itemCollection, seriesNum);
+					LegendItemAttributes attr = m_itemAttrs.GetAttributes(itemCollection, seriesNum);
 					if (attr != null && !attr.Visible)
 						continue;
 				}

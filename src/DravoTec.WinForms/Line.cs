@@ -51,9 +51,9 @@ namespace DravoTec.WinForms
 			this.m_color.Serialize("Color", pers);
 			// Each enum is written only when it differs from its default and read back into the
 			// field when loading.
-			this.m_style = ((DashStyle)(pers.Serialize("Style", (Enum)this.m_style, (Enum)DefaultStyle)));
-			this.m_startCap = ((LineCap)(pers.Serialize("StartCap", (Enum)this.m_startCap, (Enum)LineCap.Flat)));
-			this.m_endCap = ((LineCap)(pers.Serialize("EndCap", (Enum)this.m_endCap, (Enum)LineCap.Flat)));
+			this.m_style = ((DashStyle)(pers.Serialize("Style", this.m_style, DefaultStyle)));
+			this.m_startCap = ((LineCap)(pers.Serialize("StartCap", this.m_startCap, LineCap.Flat)));
+			this.m_endCap = ((LineCap)(pers.Serialize("EndCap", this.m_endCap, LineCap.Flat)));
 		}
 
 		void IRequiresAmbient.SetAmbient(IAmbient ambient)
@@ -77,7 +77,7 @@ namespace DravoTec.WinForms
 		protected void Repaint()
 		{
 			if(this.m_ambient != null)
-				((IAmbientDisplay)(this.m_ambient)).Repaint();
+				this.m_ambient.Repaint();
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -87,7 +87,7 @@ namespace DravoTec.WinForms
 			if(color.IsEmpty)
 				color = this.m_color.Get(this.m_ambient);
 
-			Pen pen = new Pen(color, ((float)this.m_width));
+			Pen pen = new Pen(color, this.m_width);
 			// Custom is not assigned, so the pen keeps its default dash style.
 			if(this.m_style != DashStyle.Custom)
 				pen.DashStyle = this.m_style;
@@ -134,7 +134,7 @@ namespace DravoTec.WinForms
 			{
 				// No range check; the value becomes the pen width as a float, e.g. 3 gives a 3.0
 				// pen.
-				this.m_width = ((int)(value));
+				this.m_width = value;
 				Repaint();
 			}
 		}

@@ -136,7 +136,7 @@ namespace DravoTec.WinForms
 				SetProperties();
 			}
 			else
-				flags = (LinkFlags)s.Serialize(null, (Enum)flags, (LinkFlags)0);
+				flags = (LinkFlags)s.Serialize(null, flags, (LinkFlags)0);
 		}
 
 		public override string ToString()

@@ -46,7 +46,7 @@ namespace DravoTec.WinForms
 					double newMax = max;
 					while (true)
 					{
-						double power = Math.Pow(10.0, (double)exponent);
+						double power = Math.Pow(10.0, exponent);
 						newMax = GeometryMath.CeilingWithTolerance(max / power) * power;
 						// ForceZero keeps a zero minimum; a negative one is rounded like any other.
 						if (!forceZero || min < 0.0)
@@ -81,8 +81,8 @@ namespace DravoTec.WinForms
 			// The 0.5 shift picks a decade below the range for ranges whose mantissa is under
 			// about 3.16. For example, a range of 200 uses power 10, not 100.
 			int exponent = (int)GeometryMath.FloorWithTolerance(Math.Log10(range) - 0.5);
-			double power = Math.Pow(10.0, (double)exponent);
-			double precision = Math.Pow(10.0, (double)decimals);
+			double power = Math.Pow(10.0, exponent);
+			double precision = Math.Pow(10.0, decimals);
 			double rounded = GeometryMath.CeilingWithTolerance(step / power) * power;
 			// If rounding up overshoots by more than a tenth of the range, the code retries one
 			// decade finer. It only retries while that finer decade stays above the smallest value
@@ -90,7 +90,7 @@ namespace DravoTec.WinForms
 			if (rounded - step > 0.1 * range)
 			{
 				power /= 10.0;
-				if (power > Math.Pow(10.0, (double)(-decimals)))
+				if (power > Math.Pow(10.0, -decimals))
 				{
 					rounded = GeometryMath.CeilingWithTolerance(step / power) * power;
 				}

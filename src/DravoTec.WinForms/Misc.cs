@@ -103,8 +103,8 @@ namespace DravoTec.WinForms
 				stream.Serialize( "Text", ref text);
 				stream.Serialize( "Picture", ref imageIndex, 0);
 				stream.Serialize( "Script", ref(bszScript));
-				nState	  = (CommandStates) stream.Serialize( "State", (Enum)nState, (Enum)CommandStates.None);
-				nStyle	  = (CommandStyles) stream.Serialize( "Style", (Enum)nStyle, (Enum)CommandStyles.None);
+				nState	  = (CommandStates) stream.Serialize( "State", nState, CommandStates.None);
+				nStyle	  = (CommandStyles) stream.Serialize( "Style", nStyle, CommandStyles.None);
 				objSubCommands = (SubCommandCollection) stream.Serialize( "SubCommands", objSubCommands, "SubCommandCollection", ObjFlags.None);
 				// GeneratePostBack is read or written only for stream file version 2 or later.
 				// Older streams keep the field's current value.
@@ -367,11 +367,11 @@ namespace DravoTec.WinForms
 			if (writing)
 			{
 				int []ids = (int[])classList.ToArray(typeof(int));
-				stream.Serialize( "Items", (object)ids, (string)null, ObjFlags.Array);
+				stream.Serialize( "Items", ids, null, ObjFlags.Array);
 			}
 			else
 			{
-				int []ids = (int[])stream.Serialize( "Items", (object)null, (string)null, ObjFlags.Array);
+				int []ids = (int[])stream.Serialize( "Items", null, null, ObjFlags.Array);
 				// When reading, the items are appended to whatever the list already holds.
 				classList.AddRange(ids);
 			}

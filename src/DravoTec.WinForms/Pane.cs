@@ -332,7 +332,7 @@ namespace DravoTec.WinForms
 
 			if (isLast)
 			{
-				((AxisCollection) this.m_oAxes).InitializeAxes(chart);
+				this.m_oAxes.InitializeAxes(chart);
 			}
 		}
 
@@ -400,7 +400,7 @@ namespace DravoTec.WinForms
 						Color edgeColor = this.BackColor;
 						if (edgeColor.A == 0)
 						{
-							edgeColor = ((IAmbientDisplay) this.Ambient).GetElementColor(ElementColor.AxisLine);
+							edgeColor = this.Ambient.GetElementColor(ElementColor.AxisLine);
 						}
 
 						SimpleBorderCore.DrawEdge(chart.m_gx, ref rc, BorderCoreType.Fill | BorderCoreType.RoundEdge, BorderCoreFlag.Left | BorderCoreFlag.Top | BorderCoreFlag.Right | BorderCoreFlag.Bottom, edgeColor, false);
@@ -599,7 +599,7 @@ namespace DravoTec.WinForms
 
 			if (!chart.IsStyle(ChartStyles.Monochrome) && bkColor.A == 0)
 			{
-				bkColor = ((IAmbientDisplay) this.Ambient).GetElementColor(ElementColor.AxisLine);
+				bkColor = this.Ambient.GetElementColor(ElementColor.AxisLine);
 			}
 
 			bool borderFilled;
@@ -682,7 +682,7 @@ namespace DravoTec.WinForms
 
 			Rectangle rc = this.GetRectangleWithMargins(scaleInfo);
 			HighlightState highlightState = HighlightState.Never;
-			if ((int) chart.m_modeHighlight != 0)
+			if (chart.m_modeHighlight != 0)
 			{
 				highlightState = chart.m_highlightManager.Resolver.GetState(Highlight.HighlightType.Pane, this);
 			}

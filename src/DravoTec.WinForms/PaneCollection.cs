@@ -98,7 +98,7 @@ namespace DravoTec.WinForms
 			// rectangle starts as the input and grows to the per-pane maximum of X, Y, Width and
 			// Height over the rectangles that each pane's PaintAxes hands back.
 			Rectangle rectangle = rect;
-			foreach (Pane pane in (IEnumerable) this)
+			foreach (Pane pane in this)
 			{
 				// Each pane starts from the original rect, so one pane's axes do not shrink the
 				// space that the next pane receives.
@@ -121,7 +121,7 @@ namespace DravoTec.WinForms
 			int num2 = 0;
 			double num3 = 0.0;
 			bool flag = true;
-			foreach (Pane pane in (IEnumerable) this)
+			foreach (Pane pane in this)
 			{
 				if (pane.Visible)
 				{
@@ -140,7 +140,7 @@ namespace DravoTec.WinForms
 				// num4 is the proportion not yet handed out; with proportions 1 and 2, the first
 				// pane is called with num4 = 3 and the second with num4 = 2.
 				double num4 = num3;
-				foreach (Pane pane in (IEnumerable) this)
+				foreach (Pane pane in this)
 				{
 					if (pane.Visible)
 					{
@@ -151,12 +151,12 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				foreach (Pane pane in (IEnumerable) this)
+				foreach (Pane pane in this)
 					pane.ResetOffsets();
 			}
 			// Every pane, visible or not, then gets PaintAxesInRange with the original offset and
 			// length.
-			foreach (Pane pane in (IEnumerable) this)
+			foreach (Pane pane in this)
 				pane.PaintAxesInRange(scaleInfo, graphics, offset, length);
 		}
 
@@ -168,7 +168,7 @@ namespace DravoTec.WinForms
 			rects.CopyTo (rectangleArray1, 0);
 			System.Drawing.Rectangle [] rectangleArray2 = new System.Drawing.Rectangle [rects.Length];
 			AxisPaint dwAxisMarks = AxisPaint.None;
-			foreach (Pane pane in (IEnumerable) this)
+			foreach (Pane pane in this)
 			{
 				rectangleArray1.CopyTo (rectangleArray2, 0);
 				dwAxisMarks |= pane.ResolveAxisPaint (painter, rectangleArray2, axisPaint);
@@ -179,7 +179,7 @@ namespace DravoTec.WinForms
 
 		internal void PaintAdornments(SeriesPainter painter, IAdornment adornment, bool flag)
 		{
-			foreach (Pane pane in (IEnumerable) this)
+			foreach (Pane pane in this)
 				pane.PaintPane (painter, adornment, flag);
 		}
 
@@ -188,7 +188,7 @@ namespace DravoTec.WinForms
 			// The first pane in list order that returns a hit wins, and null comes back when none
 			// does.
 			IUIObject uiObject = null;
-			foreach (Pane pane in (IEnumerable) this)
+			foreach (Pane pane in this)
 			{
 				uiObject = pane.HitTest (painter, rects, x, y, flag);
 				if (uiObject != null)
@@ -203,7 +203,7 @@ namespace DravoTec.WinForms
 				return null;
 			bool m_bHorizontal = Ambient.ScaleInfo.m_bHorizontal;
 			Pane pane1 = null;
-			foreach (Pane pane2 in (IEnumerable) this)
+			foreach (Pane pane2 in this)
 			{
 				System.Drawing.Rectangle boundingRectangle = pane2.BoundingRectangle;
 				// A point inside any pane is not on a border, so no drag starts.
@@ -256,7 +256,7 @@ namespace DravoTec.WinForms
 		public Pane HitTest(int x, int y)
 		{
 			Pane pane1 = null;
-			foreach (Pane pane2 in (IEnumerable) this)
+			foreach (Pane pane2 in this)
 			{
 				// The first pane in list order whose bounding rectangle contains the point is
 				// returned.
@@ -439,7 +439,7 @@ namespace DravoTec.WinForms
 					y = this.bounds.Bottom;
 				if (y < this.bounds.Y)
 					y = this.bounds.Y;
-				num = (double) (y - this.bounds.Y) * this.totalProportion / (double) this.bounds.Height;
+				num = (y - this.bounds.Y) * this.totalProportion / this.bounds.Height;
 			}
 			else
 			{
@@ -447,7 +447,7 @@ namespace DravoTec.WinForms
 					x = this.bounds.Right;
 				if (x < this.bounds.X)
 					x = this.bounds.X;
-				num = this.totalProportion - (double) (x - this.bounds.X) * this.totalProportion / (double) this.bounds.Width;
+				num = this.totalProportion - (x - this.bounds.X) * this.totalProportion / this.bounds.Width;
 			}
 			// num is kept between 1% and 99% of the total, so neither pane reaches zero; with a
 			// total of 2, the range is 0.02 to 1.98.

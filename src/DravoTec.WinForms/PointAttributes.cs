@@ -291,7 +291,7 @@ namespace DravoTec.WinForms {
                 if (FallBackAttributes.markerFont != null) {
                     return FallBackAttributes.markerFont;
                 }
-                return ((IAmbientDisplay) this.ambient).AmbientFont;
+                return this.ambient.AmbientFont;
             case AttributeCode.AlternateColor:
                 // Without a global alternate color, the opposite-effect shade of the same default
                 // series color is used, so the two stay paired.
@@ -301,19 +301,19 @@ namespace DravoTec.WinForms {
                 return FallBackAttributes.alternateColor;
             case AttributeCode.Border_Color:
                 if (FallBackAttributes.border.color.IsEmpty) {
-                    return ((IAmbientDisplay) this.ambient).GetElementColor(ElementColor.Border);
+                    return this.ambient.GetElementColor(ElementColor.Border);
                 }
                 return FallBackAttributes.border.color;
             case AttributeCode.PointLabels_TextColor:
                 if (FallBackAttributes.pointLabels.textColor.IsEmpty) {
-                    return ((IAmbientDisplay) this.ambient).GetElementColor(ElementColor.PointLabel);
+                    return this.ambient.GetElementColor(ElementColor.PointLabel);
                 }
                 return FallBackAttributes.pointLabels.textColor;
             case AttributeCode.PointLabels_Font:
                 if (FallBackAttributes.pointLabels.font != null) {
                     return FallBackAttributes.pointLabels.font;
                 }
-                return ((IAmbientDisplay) this.ambient).AmbientFont;
+                return this.ambient.AmbientFont;
             case AttributeCode.Pattern:
                 // A negative global pattern means unset. The default then cycles with the series
                 // index: series 55 gets 55 % 53 = 2, series 3 gets 3.
@@ -407,10 +407,10 @@ namespace DravoTec.WinForms {
                     if (xml) {
                         // XML element names are the enum names with underscores turned into dots,
                         // so a code such as PointLabels_Font gets a dotted name.
-                        name = ((object)attributeCode).ToString().Replace('_', '.');
+                        name = attributeCode.ToString().Replace('_', '.');
                     }
                     else {
-                        persistence.Serialize((string)null, (Enum)attributeCode, (Enum)null);
+                        persistence.Serialize(null, attributeCode, null);
                     }
                     // Codes past the end of attributeTypes (43 entries) have no known type, so
                     // only their code, in binary, is written for them and no value.
@@ -442,7 +442,7 @@ namespace DravoTec.WinForms {
                     value = null;
                     if (xml) {
                         attributeCode = (AttributeCode)i;
-                        name = ((object)attributeCode).ToString().Replace('_', '.');
+                        name = attributeCode.ToString().Replace('_', '.');
                         if (SerializeAttr(saving, persistence, name, ref value, attributeTypes[i])) {
                             if (value == null) {
                                 RemoveAttribute(attributeCode);
@@ -460,7 +460,7 @@ namespace DravoTec.WinForms {
                         // into the table. This bypasses SetAttribute, so no mask flags or repaints
                         // result; MergeMultiFlags can add the flags later. A code without a type
                         // entry is read and then dropped.
-                        attributeCode = (AttributeCode)persistence.Serialize((string)null, (Enum)attributeCode, (Enum)null);
+                        attributeCode = (AttributeCode)persistence.Serialize(null, attributeCode, null);
                         if ((int)attributeCode < attributeTypes.Length) {
                             SerializeAttr(saving, persistence, null, ref value, attributeTypes[(int) attributeCode]);
                             this.attributesTable[attributeCode] = value;
@@ -550,8 +550,8 @@ namespace DravoTec.WinForms {
                     // non-null object is returned that is not the instance passed in.
                     value2 = (Enum)Enum.Parse(attributeType, Enum.GetNames(attributeType)[0]);
                 }
-                value = persistence.Serialize(name, value2, (Enum)SerializeSentinel.Unset);
-                return value != null && (object)value2 != value;
+                value = persistence.Serialize(name, value2, SerializeSentinel.Unset);
+                return value != null && value2 != value;
             }
             if (attributeType == typeof(object)) {
                 // A value typed object is stored as its ToString text, so after a load it comes
@@ -566,12 +566,12 @@ namespace DravoTec.WinForms {
             // In binary form every remaining type, including links and axes, is handed to the
             // object serializer as a whole.
             if (0 == (persistence.Flags & PersFlags.XmlName)) {
-                value = persistence.Serialize(name, value, (string)null, ObjFlags.XmlName);
+                value = persistence.Serialize(name, value, null, ObjFlags.XmlName);
                 return true;
             }
             // In XML, non-axis objects such as links are also serialized whole, but with flags 0.
             if (!attributeType.IsSubclassOf(typeof(Axis))) {
-                value = persistence.Serialize(name, value, (string)null, 0);
+                value = persistence.Serialize(name, value, null, 0);
                 return true;
             }
             // Axes can't be stored as objects in XML, so only their index and, for AxisY, the pane
@@ -745,7 +745,7 @@ namespace DravoTec.WinForms {
             set {
                 // Assigning Color.Empty removes the override, so the point returns to the global
                 // or palette color.
-                SetAttribute(AttributeCode.Color, value.IsEmpty ? null : (object)value);
+                SetAttribute(AttributeCode.Color, value.IsEmpty ? null : value);
                 Repaint(RepaintFlags.SwitchMode | RepaintFlags.UpdateData);
             }
         }
@@ -758,7 +758,7 @@ namespace DravoTec.WinForms {
             set {
                 // As with Color, an empty value clears the override and the paired default shade
                 // applies again.
-                SetAttribute(AttributeCode.AlternateColor, value.IsEmpty ? null : (object)value);
+                SetAttribute(AttributeCode.AlternateColor, value.IsEmpty ? null : value);
                 Repaint(RepaintFlags.SwitchMode | RepaintFlags.UpdateData);
             }
         }

@@ -80,7 +80,7 @@ namespace DravoTec.WinForms
                         if (item != null)
                             return item;
                     }
-            return((PointAttributes)chart.AllSeries).ResolveAttribute(code,series,point,this);
+            return chart.AllSeries.ResolveAttribute(code,series,point,this);
         }
         /// <summary>
         /// The write goes to the first layer that already holds the code. Only that path repaints
@@ -171,7 +171,7 @@ namespace DravoTec.WinForms
                     Font font=(Font)GetAttributeValue(AttributeCode.PointLabels_Font);
                     Font newFont=ChartUtils.EditFont(font,ref handled);
 					// The font is written only when a different instance comes back.
-					if ( (object)newFont != (object)font )
+					if ( newFont != font )
 						SetAttributeValue( AttributeCode.PointLabels_Font, newFont );
                     break;
 				}

@@ -58,19 +58,19 @@ namespace DravoTec.WinForms {
         [NotifyParentProperty(true)]
         public Color TextColor {
             get { return (Color)Get(AttributeCode.PointLabels_TextColor); }
-            set { Set(AttributeCode.PointLabels_TextColor, value.IsEmpty && !(owner is GlobalAttributes) ? null : (object)value, RepaintFlags.UpdateData); }
+            set { Set(AttributeCode.PointLabels_TextColor, value.IsEmpty && !(owner is GlobalAttributes) ? null : value, RepaintFlags.UpdateData); }
         }
 
         [NotifyParentProperty(true)]
         public Color BackColor {
             get { return (Color)Get(AttributeCode.PointLabels_BackColor); }
-            set { Set(AttributeCode.PointLabels_BackColor, value.IsEmpty && !(owner is GlobalAttributes) ? null : (object)value, RepaintFlags.UpdateData); }
+            set { Set(AttributeCode.PointLabels_BackColor, value.IsEmpty && !(owner is GlobalAttributes) ? null : value, RepaintFlags.UpdateData); }
         }
 
         [NotifyParentProperty(true)]
         public Color BorderColor {
             get { return (Color)Get(AttributeCode.PointLabels_BorderColor); }
-            set { Set(AttributeCode.PointLabels_BorderColor, value.IsEmpty && !(owner is GlobalAttributes) ? null : (object)value, RepaintFlags.UpdateData); }
+            set { Set(AttributeCode.PointLabels_BorderColor, value.IsEmpty && !(owner is GlobalAttributes) ? null : value, RepaintFlags.UpdateData); }
         }
 
         [NotifyParentProperty(true)]

@@ -74,7 +74,7 @@ namespace DravoTec.WinForms
                 m_document.DocumentName = m_ambient.GetStringFromTable("Chart");
 			else
                 m_document.DocumentName = m_chart.Titles[0].Text;
-			if((int)m_orientation != (int)PageOrientation.Default)
+			if(m_orientation != (int)PageOrientation.Default)
                 m_document.DefaultPageSettings.Landscape = m_orientation == PageOrientation.Landscape;
 			if(m_margins != null)
                 m_document.DefaultPageSettings.Margins = m_margins;
@@ -182,7 +182,7 @@ namespace DravoTec.WinForms
 			System.Drawing.Printing.PageSettings settings = new System.Drawing.Printing.PageSettings();
 			if(m_margins != null)
 				settings.Margins = m_margins;
-			if((int)m_orientation != (int)PageOrientation.Default)
+			if(m_orientation != (int)PageOrientation.Default)
 				settings.Landscape = m_orientation == PageOrientation.Landscape;
 			pageSetupDlg.PageSettings = settings;
 			pageSetupDlg.AllowPaper = false;

@@ -147,7 +147,7 @@ namespace DravoTec.WinForms
 		private void Repaint(DravoTec.WinForms.Internal.RepaintFlags flags)
 		{
             if (_ambient != null)
-                ((DravoTec.WinForms.Internal.IAmbient)_ambient).Repaint(flags);
+                _ambient.Repaint(flags);
         }
 
 		/// <summary>
@@ -209,7 +209,7 @@ namespace DravoTec.WinForms
 			get
 			{
 				if (_loopMarker == null)
-					_loopMarker = new Line((DravoTec.WinForms.Internal.IAmbient)_ambient, (DravoTec.WinForms.Internal.ElementColor)6);
+					_loopMarker = new Line(_ambient, (DravoTec.WinForms.Internal.ElementColor)6);
 				return _loopMarker;
 			}
 		}

@@ -334,7 +334,7 @@ namespace DravoTec.WinForms {
                 return (short)GetAttribute(AttributeCode.MarkerStep, true);
             }
             set {
-                SetAttribute(AttributeCode.MarkerStep, (short)Math.Max((short)1, value));
+                SetAttribute(AttributeCode.MarkerStep, Math.Max((short)1, value));
                 Repaint(RepaintFlags.UpdateData);
             }
         }

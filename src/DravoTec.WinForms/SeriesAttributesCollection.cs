@@ -15,7 +15,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Default constructor. 
 		/// </summary>
-		public SeriesAttributesCollection() : this((IAmbient)null)
+		public SeriesAttributesCollection() : this(null)
 		{
 		}
 

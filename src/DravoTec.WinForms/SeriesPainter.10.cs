@@ -73,7 +73,7 @@ namespace DravoTec.WinForms {
 				m_lastSeries=m_firstSeries=m_currentSeries;
 				if(m_currentSeries<0 || m_currentSeries>=l_series)
 					return null;
-				LayoutPane(l_xgall,l_serPick,(int)activeAttributes.volume);
+				LayoutPane(l_xgall,l_serPick,activeAttributes.volume);
 			}
 			else
 			{

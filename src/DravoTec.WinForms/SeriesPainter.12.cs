@@ -91,7 +91,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private Color BackColor
 		{
-			get { return ((IAmbientDisplay)chartView).GetElementColor(ElementColor.ElementColorChartBackground); }
+			get { return chartView.GetElementColor(ElementColor.ElementColorChartBackground); }
 		}
 
 		/// <summary>
@@ -99,7 +99,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public override Color InsideColor
 		{
-			get { return ((IAmbientDisplay)chartView).GetElementColor(ElementColor.ElementColorPlotBackground); }
+			get { return chartView.GetElementColor(ElementColor.ElementColorPlotBackground); }
 		}
 
 		#endregion

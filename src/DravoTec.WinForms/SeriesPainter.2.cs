@@ -184,7 +184,7 @@ namespace DravoTec.WinForms
 			}
 			if (m_gxUtil != null)
 			{
-				((IDisposable)m_gxUtil).Dispose();
+				m_gxUtil.Dispose();
 				m_gxUtil = null;
 			}
 			if (m_engine3D != null)

@@ -278,7 +278,7 @@ namespace DravoTec.WinForms
 						&& !m_scaleInfo.m_multiStacked
 						&& (m_dwTypeProp & GalleryProp.ClipStraight) == 0
 						&& !m_hiddenLast;
-					ClipSegmentToRectangle(ref bounds, ref segment, (int)m_scaleInfo.m_xSign, (int)m_scaleInfo.m_ySign, connected, m_scaleInfo.m_bUseXData, outside, m_clippedFlags, ref clipPoints, ref clipCount);
+					ClipSegmentToRectangle(ref bounds, ref segment, m_scaleInfo.m_xSign, m_scaleInfo.m_ySign, connected, m_scaleInfo.m_bUseXData, outside, m_clippedFlags, ref clipPoints, ref clipCount);
 				}
 			}
 			// Saves the unclipped position before clip points overwrite m_xyIndex and m_xyValue.

@@ -156,7 +156,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
                     if (IsFlag(AttributesFlags.HideSeries)) {
                         continue;
                     }
-                    int dy = LayoutPane(columns, position, (int) m_attributesThis.volume);
+                    int dy = LayoutPane(columns, position, m_attributesThis.volume);
                     Suspend3DEngine();
                     int side; int cluster;
                     PaintGallery(out side, out cluster);
@@ -191,7 +191,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
         /// 2×3 ≥ 5, the count drops to 3; since 2×2 &lt; 5, it stops at 3 columns.
         /// </summary>
         private int CalculateGridColumns() {
-            double rectChartRatio = (double) m_scaleInfo.m_rcChart.Width / (double) m_scaleInfo.m_rcChart.Height;
+            double rectChartRatio = m_scaleInfo.m_rcChart.Width / (double) m_scaleInfo.m_rcChart.Height;
             int numSeriesTotal = m_scaleInfo.m_visibleSeriesCount - m_scaleInfo.m_nDepth + 1;
             int width = (int)Math.Ceiling(Math.Sqrt(numSeriesTotal * rectChartRatio));
             int height = (numSeriesTotal + width - 1) / width;
@@ -415,7 +415,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
                 paneData[previousPane].cluster = m_nCluster;
                 int iPaneIndex = m_axisY.GetPane().Index;
                 if (iPaneIndex != previousPane) {
-                    m_dAcumMax = m_dAcumMin = (double) 0;
+                    m_dAcumMax = m_dAcumMin = 0;
                     m_nDepth = Math.Max(m_scaleInfo.m_paneInfo[iPaneIndex].depth, 1);
                     m_nSideBySide = Math.Max(m_scaleInfo.m_paneInfo[iPaneIndex].sideBySide, 1);
                     m_nSide = paneData[iPaneIndex].side;

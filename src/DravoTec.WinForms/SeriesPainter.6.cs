@@ -189,7 +189,7 @@ namespace DravoTec.WinForms
 			{
 				Font font = m_attributesThis.pointLabels.font;
 				if (font == null)
-					font = ((IAmbientDisplay)chartView).AmbientFont;
+					font = chartView.AmbientFont;
 
 				m_labelFont = font;
 				m_labelsAlignment = m_attributesThis.pointLabels.alignment;
@@ -271,7 +271,7 @@ namespace DravoTec.WinForms
 				}
 
 				if (!m_attributesThis.pointLabels.borderColor.IsEmpty)
-					labelBorderPen = ChartUtils.CreatePen(m_attributesThis.pointLabels.borderColor, (float)m_attributesThis.pointLabels.borderWidth);
+					labelBorderPen = ChartUtils.CreatePen(m_attributesThis.pointLabels.borderColor, m_attributesThis.pointLabels.borderWidth);
 			}
 		}
 
@@ -346,7 +346,7 @@ namespace DravoTec.WinForms
 				if (m_markerFont != null)
 					m_markerFont.Dispose();
 
-				m_markerFont = new Font(fontName, (float)fontSize, fontStyle);
+				m_markerFont = new Font(fontName, fontSize, fontStyle);
 			}
 		}
 	}

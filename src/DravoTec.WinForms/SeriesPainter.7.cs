@@ -186,7 +186,7 @@ namespace DravoTec.WinForms
 			// With borders off, the marker outline takes the series colour.
 			Color c = GetBorderColor(!m_bBorders);
 
-			m_penMarker = ChartUtils.GetDefaultColoredPen( c, (float)m_attributesThis.border.width );
+			m_penMarker = ChartUtils.GetDefaultColoredPen( c, m_attributesThis.border.width );
 			if (m_attributesThis.borderEffect == BorderEffect.Raised)
 			{
 				// Raised markers draw their top and left edges with the stock white pen, which
@@ -470,7 +470,7 @@ namespace DravoTec.WinForms
 		public override void DrawMarker(int cx, int cy, int z)
 		{
 			// The series marker size is used as the radius.
-			DrawMarker(cx, cy, z, (int)m_attributesThis.markerSize);
+			DrawMarker(cx, cy, z, m_attributesThis.markerSize);
 		}
 		
 		public override void DrawMarker(int cx, int cy, int z, int radius)

@@ -80,7 +80,7 @@ namespace DravoTec.WinForms
             }
             finally
             {
-                ((IDisposable)pen).Dispose();
+                pen.Dispose();
             }
             // The floor is drawn after all the walls and without an outline pen.
             if (IsFlag(AttributesFlags.Show3D) && m_scaleInfo.HasFloor)
@@ -117,14 +117,14 @@ namespace DravoTec.WinForms
             // Monochrome charts always get white. Otherwise the colour comes from the view's axis
             // element colour.
             return !IsStyle(ChartStyles.Monochrome)
-                ? ((IAmbientDisplay)chartView).GetElementColor(ElementColor.m_ecAxis)
+                ? chartView.GetElementColor(ElementColor.m_ecAxis)
                 : Color.White;
         }
 
         public override Color SecondaryElementColor()
         {
             return !IsStyle(ChartStyles.Monochrome)
-                ? ((IAmbientDisplay)chartView).GetElementColor(ElementColor.m_ecGridMajor)
+                ? chartView.GetElementColor(ElementColor.m_ecGridMajor)
                 : Color.White;
         }
 
@@ -493,7 +493,7 @@ namespace DravoTec.WinForms
             {
                 // The border pen is at least 3 pixels wide so thin borders are easy to hit. All
                 // fills and pens are black so any painted pixel counts as a hit.
-                m_penBorder = ChartUtils.CreatePen(Color.Black, (float)Math.Max(3, (int)attributes.border.width));
+                m_penBorder = ChartUtils.CreatePen(Color.Black, Math.Max(3, (int)attributes.border.width));
                 m_brushFill = Brushes.Black;
                 m_penMarker = Pens.Black;
                 m_penMarkerLeft = Pens.Black;

@@ -428,7 +428,7 @@ namespace DravoTec.WinForms
         /// </summary>
         internal Color ResolveElementColor(ElementColor colorType, Color givenColor)
         {
-            return givenColor.IsEmpty ? ((IAmbientDisplay) chartView).GetElementColor(colorType) : givenColor;
+            return givenColor.IsEmpty ? chartView.GetElementColor(colorType) : givenColor;
         }
 
         /// <summary>

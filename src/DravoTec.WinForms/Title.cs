@@ -352,7 +352,7 @@ namespace DravoTec.WinForms
             try {
                 // A TextBox needs an opaque colour, so a background with alpha below 255 is
                 // replaced by the frame's surface colour.
-                textBox.BackColor = (backColor.A == 255) ? backColor : ((IAmbientDisplay)frameAmbient).GetElementColor(ElementColor.Surface);
+                textBox.BackColor = (backColor.A == 255) ? backColor : frameAmbient.GetElementColor(ElementColor.Surface);
             }
             catch (System.Security.SecurityException) { }
             // Far alignment shows the box right-to-left so the text sits at the far edge; other
@@ -537,7 +537,7 @@ namespace DravoTec.WinForms
 			}
 			else if (frameAmbient != null)
 			{
-				offset = ((IAmbientDisplay) frameAmbient).LogicalToPhysical(offset);
+				offset = frameAmbient.LogicalToPhysical(offset);
 			}
 			// Near shifts the start and shrinks the size, and Far only shrinks it. Example: Near,
 			// indentation 5, bounds (0,0,300,20) become (5,0,295,20). Center is left unchanged.
@@ -606,7 +606,7 @@ namespace DravoTec.WinForms
 		    // units, and only when a frame ambient exists.
 		    if (frameAmbient != null)
 		    {
-		        IAmbientDisplay display = (IAmbientDisplay) frameAmbient;
+		        IAmbientDisplay display = frameAmbient;
 		        size.Width += display.LogicalToPhysical(indentation);
 		        size.Height += display.LogicalToPhysical(separation);
 		    }
@@ -783,7 +783,7 @@ namespace DravoTec.WinForms
         /// The default value is <b>null</b>.
 		/// </value>
         [NotifyParentProperty(true)]
-		[DefaultValue((string) null)]
+		[DefaultValue(null)]
 		[EldevexDescription("Title.Text")]
 		public string Text
 		{

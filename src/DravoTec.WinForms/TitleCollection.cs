@@ -27,7 +27,7 @@ namespace DravoTec.WinForms
 		protected override void PrepareItemBeforeAdding(object item, int index)
 		{
 			base.PrepareItemBeforeAdding(item, index);
-			IFrameAmbient frameAmbient = Ambient as IFrameAmbient;
+			IFrameAmbient frameAmbient = Ambient ;
 			if (frameAmbient != null)
 				AmbientUtils.SetFrameAmbient(item, frameAmbient);
 		}
@@ -72,7 +72,7 @@ namespace DravoTec.WinForms
 		internal Title GetTitle(DockArea dock, AdornmentFlags2 flags)
 		{
 			Title first = null;
-			foreach (Title title in (IEnumerable)this)
+			foreach (Title title in this)
 			{
 				if (title.Dock != dock)
 					continue;
@@ -91,7 +91,7 @@ namespace DravoTec.WinForms
 		internal void GetDimensions(IGraphicsEx gx, RepaintFlags flags, ref Rectangle extents)
 		{
 			int maxWidth = 0;
-			foreach (Title title in (IEnumerable)this)
+			foreach (Title title in this)
 			{
 				title.Layout(gx, flags, ref extents, ref maxWidth);
 			}
@@ -103,7 +103,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal void PaintTitles(SeriesPainter painter, Rectangle[] areas)
 		{
-			foreach (Title title in (IEnumerable)this)
+			foreach (Title title in this)
 			{
 				Rectangle bounds = Rectangle.Empty;
 				title.Draw(painter, areas, ref bounds, false, HighlightState.Normal);

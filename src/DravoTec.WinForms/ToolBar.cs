@@ -1054,7 +1054,7 @@ namespace DravoTec.WinForms
 			
 			bool initialized = (barFlags & ToolBarFlags.Initialized) != 0;
 			
-			if (((object) this != evArgs.control) || initialized)
+			if ((this != evArgs.control) || initialized)
 			{
 				int ctl;
 				int pos = FindCommandPos (evArgs.nPos, evArgs.nID, out ctl);
@@ -1069,7 +1069,7 @@ namespace DravoTec.WinForms
 						{
 							SyncImageIndex (cmd, ctl);
 						}
-						else if ((object) this == evArgs.control)
+						else if (this == evArgs.control)
 						{
 							return;
 						}

@@ -98,7 +98,7 @@ namespace DravoTec.WinForms
 			{
 				if (toolBar == null)
 					return null;
-				return (ICommandCollection)toolBar.Commands;
+				return toolBar.Commands;
 			}
 		}
 

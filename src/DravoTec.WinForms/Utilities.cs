@@ -141,7 +141,7 @@ namespace DravoTec.WinForms
     {
       // Always throws. The message is built from the ErrSerializeClass resource and the type's
       // text.
-      throw new TypeLoadException(Chart.FormatResource("ErrSerializeClass", new object[] { (object) issue.ToString() }));
+      throw new TypeLoadException(Chart.FormatResource("ErrSerializeClass", new object[] { issue.ToString() }));
     }
 
     /// <summary>
@@ -428,7 +428,7 @@ namespace DravoTec.WinForms
     {
       if (obj == null)
         return null;
-      object obj1 = this.objectMap.GetObject((long) RuntimeHelpers.GetHashCode(obj));
+      object obj1 = this.objectMap.GetObject(RuntimeHelpers.GetHashCode(obj));
       if (obj1 != null && object.ReferenceEquals(obj1, obj))
         return obj1;
       if ((flags & Internal.ObjFlags.Collection) != 0)
@@ -442,17 +442,17 @@ namespace DravoTec.WinForms
             while (enumerator.MoveNext())
             {
               object obj2 = enumerator.Current;
-              this.Serialize(name, obj2, (string) null, (Internal.ObjFlags) 0);
+              this.Serialize(name, obj2, null, 0);
             }    
           }
         }
       }
-      this.objectMap.SetObject(obj, (long) RuntimeHelpers.GetHashCode(obj));
+      this.objectMap.SetObject(obj, RuntimeHelpers.GetHashCode(obj));
       Internal.IPersistable persistable = obj as Internal.IPersistable;
       // Passes false and this persister, so the object's members come back through the
       // default-giving overloads above.
       if (persistable != null)
-        persistable.Serialize(false, (Internal.IPersistBase) this);
+        persistable.Serialize(false, this);
       return obj;
     }
 

@@ -130,11 +130,11 @@ namespace DravoTec.WinForms.Adornments
 				{
 					this.Flags = (DravoTec.WinForms.Adornments.PainterFlags) (DravoTec.WinForms.Adornments.AdornmentPainter.ReadEnum(resolver, typeof(DravoTec.WinForms.Adornments.PainterFlags)));
 					// The border type is only in the file when InternalRectObj is set.
-					if ((this.Flags & DravoTec.WinForms.Adornments.PainterFlags.InternalRectObj) != ((DravoTec.WinForms.Adornments.PainterFlags) (0)))
+					if ((this.Flags & DravoTec.WinForms.Adornments.PainterFlags.InternalRectObj) != 0)
 					{
 						this.BorderType = (DravoTec.WinForms.Adornments.SimpleBorderType) (DravoTec.WinForms.Adornments.AdornmentPainter.ReadEnum(resolver, typeof(DravoTec.WinForms.Adornments.SimpleBorderType)));
 					}
-					if ((this.Flags & DravoTec.WinForms.Adornments.PainterFlags.BorderColor) != ((DravoTec.WinForms.Adornments.PainterFlags) (0)))
+					if ((this.Flags & DravoTec.WinForms.Adornments.PainterFlags.BorderColor) != 0)
 					{
 						string colorText = resolver.GetName();
 						// Text with no comma is an ElementColor name. Text with a comma is a
@@ -176,7 +176,7 @@ namespace DravoTec.WinForms.Adornments
 					}
 					// The gradient mode, gradient colour element and edge list are only present
 					// when GradientList is set.
-					if ((this.Flags & DravoTec.WinForms.Adornments.PainterFlags.GradientList) != ((DravoTec.WinForms.Adornments.PainterFlags) (0)))
+					if ((this.Flags & DravoTec.WinForms.Adornments.PainterFlags.GradientList) != 0)
 					{
 						this.GradientMode = (LinearGradientMode) (DravoTec.WinForms.Adornments.AdornmentPainter.ReadEnum(resolver, typeof(LinearGradientMode)));
 						this.GradientElement = (DravoTec.WinForms.Internal.ElementColor) (DravoTec.WinForms.Adornments.AdornmentPainter.ReadEnum(resolver, typeof(DravoTec.WinForms.Internal.ElementColor)));
@@ -206,7 +206,7 @@ namespace DravoTec.WinForms.Adornments
 			if (resolver.Exists(fileName))
 			{
 				flags = (PainterFlags) (DravoTec.WinForms.Adornments.AdornmentPainter.ReadEnum(resolver, typeof(DravoTec.WinForms.Adornments.PainterFlags)));
-				if ((flags & DravoTec.WinForms.Adornments.PainterFlags.InternalRectObj) != ((DravoTec.WinForms.Adornments.PainterFlags) (0)))
+				if ((flags & DravoTec.WinForms.Adornments.PainterFlags.InternalRectObj) != 0)
 				{
 					// The border type is read only to step past it.
 					resolver.GetName();

@@ -120,7 +120,7 @@ namespace DravoTec.WinForms.Adornments
 
 		void IDisposable.Dispose()
 		{
-			((AdornmentPainter) this).Dispose();
+			this.Dispose();
 		}
 
 		// !<Object> methods
@@ -476,10 +476,10 @@ namespace DravoTec.WinForms.Adornments
 			ColorMatrix newColorMatrix = new ColorMatrix();
 			// Each channel is scaled by the tint component over 255, so white leaves the bitmap
 			// unchanged and a lower alpha fades it.
-			newColorMatrix.Matrix00 = ((float) color.R) / 255f;
-			newColorMatrix.Matrix11 = ((float) color.G) / 255f;
-			newColorMatrix.Matrix22 = ((float) color.B) / 255f;
-			newColorMatrix.Matrix33 = ((float) color.A) / 255f;
+			newColorMatrix.Matrix00 = color.R/ 255f;
+			newColorMatrix.Matrix11 = color.G/ 255f;
+			newColorMatrix.Matrix22 = color.B/ 255f;
+			newColorMatrix.Matrix33 = color.A/ 255f;
 			attributes.SetWrapMode(WrapMode.Tile);
 			attributes.SetColorMatrix(newColorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 			return attributes;
@@ -492,7 +492,7 @@ namespace DravoTec.WinForms.Adornments
 			if (painterRef != null && (painterRef.Flags & PainterFlags.MaskExternal) != 0)
 				value = color;
 			else if (painterRef != null && this.FrameAmbient != null && this.BaseColor.IsEmpty)
-				value = ((DravoTec.WinForms.Internal.IAmbientDisplay) this.FrameAmbient).GetElementColor(painterRef.ColorElement);
+				value = this.FrameAmbient.GetElementColor(painterRef.ColorElement);
 			else
 				value = this.BaseColor;
 
@@ -529,7 +529,7 @@ namespace DravoTec.WinForms.Adornments
 			get
 			{
 				if (this.FrameAmbient != null && this.BaseColor.IsEmpty)
-					return ((DravoTec.WinForms.Internal.IAmbientDisplay) this.FrameAmbient).GetElementColor(this.painter.ColorElement);
+					return this.FrameAmbient.GetElementColor(this.painter.ColorElement);
 				return this.BaseColor;
 			}
 			set

@@ -357,7 +357,7 @@ namespace DravoTec.WinForms.Adornments
 				// An unset (Empty) colour falls back to the host frame's light element colour, so
 				// the default gradient follows the chart's display scheme.
 				if (color.IsEmpty && _host != null && _host.FrameAmbient != null)
-					return ((IAmbientDisplay)_host.FrameAmbient).GetElementColor( ElementColor.Light );
+					return _host.FrameAmbient.GetElementColor( ElementColor.Light );
 				return color;
 			}
 			set
@@ -382,7 +382,7 @@ namespace DravoTec.WinForms.Adornments
 				Color color = _colors.ColorTo;
 				// An unset end colour falls back to the frame's dark element colour.
 				if (color.IsEmpty && _host != null && _host.FrameAmbient != null)
-					return ((IAmbientDisplay)_host.FrameAmbient).GetElementColor( ElementColor.Dark );
+					return _host.FrameAmbient.GetElementColor( ElementColor.Dark );
 				return color;
 			}
 			set

@@ -116,7 +116,7 @@ namespace DravoTec.WinForms.Adornments
 				m_image = value;
 				if (m_host != null)
 				{
-					((IAmbientDisplay)m_host.FrameAmbient).Repaint();
+					m_host.FrameAmbient.Repaint();
 					m_host.OnAdornmentDirty(false, false);
 				}
 			}

@@ -290,7 +290,7 @@ namespace DravoTec.WinForms.Adornments
 					loc.Y -= nTotalHeight;
 
 				originalIgx.DrawImage(bmpMask, loc.X, loc.Y);
-				((IDisposable)pi.gx).Dispose();
+				pi.gx.Dispose();
 				pi.gx = originalIgx;
 
 				bmpMask.Dispose();
@@ -337,7 +337,7 @@ namespace DravoTec.WinForms.Adornments
 				if (originalIgx != null)
 				{
 					originalIgx.DrawImage(bmpSource, loc.X, loc.Y);
-					((IDisposable)pi.gx).Dispose();
+					pi.gx.Dispose();
 					pi.gx = originalIgx;
 					bmpSource.Dispose();
 				}
@@ -635,11 +635,11 @@ namespace DravoTec.WinForms.Adornments
 				{
 					Color colorStart;
 					if (_painter.BaseColor.IsEmpty)
-						colorStart = ((IAmbientDisplay)_painter.FrameAmbient).GetElementColor(_imagePainterFile.ColorElement);
+						colorStart = _painter.FrameAmbient.GetElementColor(_imagePainterFile.ColorElement);
 					else
 						colorStart = _painter.BaseColor;
 
-					Color colorEnd = ((IAmbientDisplay)_painter.FrameAmbient).GetElementColor(_imagePainterFile.GradientElement);
+					Color colorEnd = _painter.FrameAmbient.GetElementColor(_imagePainterFile.GradientElement);
 					Brush gradient = new LinearGradientBrush(rOuter, colorStart, colorEnd, _imagePainterFile.GradientMode);
 					pi.gx.FillRectangles(gradient, rs);
 					gradient.Dispose();

@@ -280,7 +280,7 @@ namespace DravoTec.WinForms.Adornments
 				// An empty stored colour means the ambient border colour is used while hosted;
 				// ShouldSerializeColor writes only an explicitly set colour.
 				if (m_host != null && m_clr.IsEmpty)
-					return ((IAmbientDisplay)m_host.FrameAmbient).GetElementColor(ElementColor.Border);
+					return m_host.FrameAmbient.GetElementColor(ElementColor.Border);
 				return m_clr;
 			}
 			set

@@ -154,7 +154,7 @@ namespace DravoTec.WinForms.Adornments
 			{
                 if (m_host == null)
                     return m_color;
-                return ((IAmbientDisplay)m_host.FrameAmbient).GetElementColor(ElementColor.Fore);
+                return m_host.FrameAmbient.GetElementColor(ElementColor.Fore);
             }
 			set
 			{
@@ -165,7 +165,7 @@ namespace DravoTec.WinForms.Adornments
                 if (m_host != null)
                 {
                     m_host.SetElementInfo(AdornmentElement.Color, value);
-                    ((IAmbientDisplay)m_host.FrameAmbient).Repaint();
+                    m_host.FrameAmbient.Repaint();
                     m_host.OnAdornmentDirty(false, false);
                 }
 			}

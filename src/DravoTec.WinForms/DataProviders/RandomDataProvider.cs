@@ -59,8 +59,8 @@ namespace DravoTec.WinForms.DataProviders
 			DravoTec.WinForms.Internal.AttributesBase basicAttrs = ambient.GlobalAttributes;
 			// Both iterators are struct fields, so Configure and the later GenerateValue calls
 			// change them in place; copying one to a local would lose its cached X values.
-			this.yIterator.Configure ((Axis) basicAttrs.axisY, points, false, (this.style & RandomDataStyles.NegativeValues) != 0);
-			this.xIterator.Configure ((Axis) basicAttrs.axisX, points, true, (this.style & RandomDataStyles.NegativeValues) != 0);
+			this.yIterator.Configure (basicAttrs.axisY, points, false, (this.style & RandomDataStyles.NegativeValues) != 0);
+			this.xIterator.Configure (basicAttrs.axisX, points, true, (this.style & RandomDataStyles.NegativeValues) != 0);
 			this.design = (Internal.IGalleryDesign) basicAttrs.galleryType.GetAttr (basicAttrs.galleryIndex, DravoTec.WinForms.Internal.GalleryAttribute.DesignObject, 0, null);
 			if (this.design != null)
 			{
@@ -637,7 +637,7 @@ namespace DravoTec.WinForms.DataProviders
 					case TypeCode.UInt32: return (uint) this.val;
 					case TypeCode.UInt64: return (ulong) this.val;
 					case TypeCode.Single: return (float) this.val;
-					case TypeCode.Double: return (double) this.val;
+					case TypeCode.Double: return this.val;
 					case TypeCode.Decimal: return (decimal) this.val;
 					case TypeCode.Byte: return (byte) this.val;
 					case TypeCode.DateTime:

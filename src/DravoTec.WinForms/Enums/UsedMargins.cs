@@ -9,9 +9,9 @@ namespace DravoTec.WinForms.Internal
 	[Flags]
 	public enum UsedMargins
 	{
-		Left	= (int)RepaintFlags.MarginLeft,
-		Top		= (int)RepaintFlags.MarginTop,
-		Right	= (int)RepaintFlags.MarginRight,
-		Bottom	= (int)RepaintFlags.MarginBottom,
+		Left	= RepaintFlags.MarginLeft,
+		Top		= RepaintFlags.MarginTop,
+		Right	= RepaintFlags.MarginRight,
+		Bottom	= RepaintFlags.MarginBottom,
 	}
 }

@@ -202,11 +202,11 @@ namespace DravoTec.WinForms.Galleries { public sealed class Area : IGalleryType 
 				// give a slope of -1 and an offset of 100, so with zeroPixel 70 the crossing is at
 				// x 30.
 				if ((base1 > zeroPixel && base2 < zeroPixel) || (base1 < zeroPixel && base2 > zeroPixel)) {
-					slope = (double)(base2 - base1) / (double)(x2 - x1);
+					slope = (base2 - base1) / (double)(x2 - x1);
 					offset = base1 - slope * x1;
 				}
 				else {
-					slope = (double)(y2 - y1) / (double)(x2 - x1);
+					slope = (y2 - y1) / (double)(x2 - x1);
 					offset = y1 - slope * x1;
 				}
 				int crossX = (int)((zeroPixel - offset) / slope);

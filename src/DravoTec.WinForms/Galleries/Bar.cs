@@ -45,7 +45,7 @@ namespace DravoTec.WinForms.Galleries
 
 		Internal.GalleryProp Internal.IGalleryType.GetProperties(int index)
 		{
-			Internal.GalleryProp properties = (Internal.GalleryProp)0;
+			Internal.GalleryProp properties = 0;
 
 			switch (index)
 			{

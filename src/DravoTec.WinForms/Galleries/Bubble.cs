@@ -119,7 +119,7 @@ namespace DravoTec.WinForms.Galleries
             // pixels.
             _markerSize = (int)(((_valueZ - _minVisRange)/(_maxVisRange - _minVisRange))*((m_bubbleSize*_min)/200.0));
 
-            if(pmb.m_bPaint && (int)pmb.m_clippedFlags==0)
+            if(pmb.m_bPaint && pmb.m_clippedFlags==0)
             {
                 _point = new Point3D();
                 _point.x = _x;

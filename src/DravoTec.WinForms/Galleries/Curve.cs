@@ -545,10 +545,10 @@ namespace DravoTec.WinForms.Galleries {
 					// Interpolates where the line from p1 meets the bottom edge, then the top
 					// edge; if neither lies in this step, the step is fully outside and is
 					// skipped.
-					int crossX = (int)( (double)( ( paint.m_minYPix - p1.y ) * ( x - p1.x ) ) / (double)( y - p1.y ) + p1.x );
+					int crossX = (int)( ( paint.m_minYPix - p1.y ) * ( x - p1.x ) / (double)( y - p1.y ) + p1.x );
 					int crossY;
 					if ( crossX < p1.x || crossX > x ) {
-						crossX = (int)( (double)( ( paint.m_maxYPix - p1.y ) * ( x - p1.x ) ) / (double)( y - p1.y ) + p1.x );
+						crossX = (int)( ( paint.m_maxYPix - p1.y ) * ( x - p1.x ) / (double)( y - p1.y ) + p1.x );
 						if ( crossX < p1.x || crossX > x ) {
 							bClipped = true;
 							continue;

@@ -215,7 +215,7 @@ namespace DravoTec.WinForms.Galleries {
 					if (pmb.m_bPaint && pmb.m_currentSeries != m_nCurrentSeries) {
 						int topPos = xyPos 
 							- pmb.m_scaleInfo.m_xSign * barWidth / 2;
-						int tickWidth = Math.Max(barWidth, (int)pmb.m_attributesThis.markerSize);
+						int tickWidth = Math.Max(barWidth, pmb.m_attributesThis.markerSize);
 						// The open tick is drawn on the side away from the close tick, as set by
 						// m_bHighLow.
 						if (!m_bPrevTruncated && !bThin && pmb.m_attributesThis.gallery == Gallery.OpenHighLowClose) {

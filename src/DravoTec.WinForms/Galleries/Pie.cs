@@ -874,9 +874,9 @@ namespace DravoTec.WinForms.Galleries
 			// each radius so that it matches slice angles on an ellipse.
 			dy = centerY - y;
 			dx = x - centerX;
-			hitRadius = (int)Math.Sqrt((double)(dx * dx) + (double)(dy * dy));
+			hitRadius = (int)Math.Sqrt(dx * dx+ (double)(dy * dy));
 
-			angle = GeometryMath.AngleOfVector((double)dx / (double)radiusX, (double)dy / (double)radiusY);
+			angle = GeometryMath.AngleOfVector(dx / (double)radiusX, dy / (double)radiusY);
 			GeometryMath.NormalizeAngle(ref angle);
 			data = pmb.m_scaleInfo.m_data;
 
@@ -924,7 +924,7 @@ namespace DravoTec.WinForms.Galleries
 					}
 
 					GeometryMath.ComputePointOnCircleRounded(angle, radiusX + offsetX, radiusY + offsetY, 0, 0, out px, out py);
-					outerRadius = (int)Math.Sqrt((double)(px * px + py * py));
+					outerRadius = (int)Math.Sqrt(px * px + py * py);
 
 					if (gallery == 13) {
 						offsetX += radiusX * doughnutThickness / 100;
@@ -934,7 +934,7 @@ namespace DravoTec.WinForms.Galleries
 					if (offsetX != 0 || offsetY != 0) {
 						int ix, iy;
 						GeometryMath.ComputePointOnCircleRounded(angle, offsetX, offsetY, 0, 0, out ix, out iy);
-						innerRadius = (int)Math.Sqrt((double)(ix * ix + iy * iy));
+						innerRadius = (int)Math.Sqrt(ix * ix + iy * iy);
 					}
 
 					// Both limits are inclusive, so a point exactly on the rim or on the hole's

@@ -102,9 +102,9 @@ namespace DravoTec.WinForms.Galleries
 
             // Area of the full triangle with base rc.Width and height cy less all gaps between
             // slices; for example, width 200, height 100 and one point gives 100*100 = 10000.
-            double dMaxAcum = ((double)cy-(double)(m_iSeparation*(iPoints-1)))*rc.Width/2;
+            double dMaxAcum = (cy-(double)(m_iSeparation*(iPoints-1)))*rc.Width/2;
 			
-			double dCyWCx = (double)cy / (double)xResp;
+			double dCyWCx = cy / (double)xResp;
 
 			face = (Face)(0xF<<16) | (Face)pmb.m_attributesThis.borderEffect;
 

@@ -62,7 +62,7 @@ namespace DravoTec.WinForms.Galleries
 			}
 			// The current schema writes the whole flag set as one enum value, compared against
 			// RadarOptions.Default.
-			m_style = (RadarOptions)pb.Serialize (null, (Enum)m_style, (Enum)RadarOptions.Default);
+			m_style = (RadarOptions)pb.Serialize (null, m_style, RadarOptions.Default);
 		}
 
 

@@ -516,7 +516,7 @@ namespace DravoTec.WinForms.Galleries
 			set { showGridLines = value; this.Repaint(); }
 		}
 
-		[DefaultValue((string)null)]
+		[DefaultValue(null)]
 		[Browsable(false)]
 		public Color[] Colors {
 			get {

@@ -31,7 +31,7 @@ namespace DravoTec.WinForms.Internal {
     }
 
     public override void Add(IDockableBar bar, bool designMode) {
-      Control barControl = (Control) bar.Control;
+      Control barControl = bar.Control;
       if (designMode) {
         barControl.Enabled = false;
       }
@@ -41,7 +41,7 @@ namespace DravoTec.WinForms.Internal {
     }
 
     public override void PostAdd(IDockableBar bar) {
-      ((IAmbientDisplay) Ambient).RecalcLayout();
+      Ambient.RecalcLayout();
     }
 
     public override void DeleteAll(bool disposing, object controlMain) {
@@ -66,7 +66,7 @@ namespace DravoTec.WinForms.Internal {
     }
 
     public override void RemoveBar(IDockableBar barImpl) {
-      Controls.Remove((Control) barImpl.Control);
+      Controls.Remove(barImpl.Control);
       base.RemoveBar(barImpl);
     }
   }

@@ -75,15 +75,15 @@ namespace DravoTec.WinForms.Internal {
 			// layout runs against the released adornments.
 			IgnoreLayout++;
 			if (m_adornmentBorder != null) {
-				((IDisposable)m_adornmentBorder).Dispose();
+				m_adornmentBorder.Dispose();
 				m_adornmentBorder = null;
 			}
 			if (m_adornmentBack != null) {
-				((IDisposable)m_adornmentBack).Dispose();
+				m_adornmentBack.Dispose();
 				m_adornmentBack = null;
 			}
 			if (m_adornmentBuiltin != null) {
-				((IDisposable)m_adornmentBuiltin).Dispose();
+				m_adornmentBuiltin.Dispose();
 				m_adornmentBuiltin = null;
 			}
 		}
@@ -260,7 +260,7 @@ namespace DravoTec.WinForms.Internal {
 			// stores the whole rectangle so painting uses the target surface's coordinates.
 			if((flags & LayoutFlag.NoVisible) == 0) {
 				m_frameClient.LayoutClient(args, LayoutClientState.Layout);
-				((IAmbientDisplay)m_frameClient).Repaint();
+				m_frameClient.Repaint();
 				m_rectInside.Size = args.m_rect.Size;
 			}
 			else {
@@ -452,15 +452,15 @@ namespace DravoTec.WinForms.Internal {
 				foreach (IDockableBar objBar in m_arrBars) {
 					if (objBar == null)
 						continue;
-					serializer.Serialize("_Pos", ref s, (short)0);
+					serializer.Serialize("_Pos", ref s, 0);
 					serializer.Serialize("_Contents", objBar, null, ObjFlags.Root);
 				}
 				s = 0;
-				serializer.Serialize("_Pos", ref s, (short)0);
+				serializer.Serialize("_Pos", ref s, 0);
 			}
 			else {
 				for (;;) {
-					serializer.Serialize("_Pos", ref s, (short)0);
+					serializer.Serialize("_Pos", ref s, 0);
 					if (s == 0)
 						break;
 					IDockableBar objBar = (IDockableBar)serializer.Serialize("_Contents", null, null, ObjFlags.Root);

@@ -251,7 +251,7 @@ namespace DravoTec.WinForms.Internal
 
 		public void DrawArc(Pen pen,int x,int y,int w,int h,double dStartAngle,double dSweepAngle)
 		{
-			g.DrawArc(pen,(float)x,(float)y,(float)w,(float)h,(float)dStartAngle,(float)dSweepAngle);
+			g.DrawArc(pen,x,y,w,h,(float)dStartAngle,(float)dSweepAngle);
 		}
 
 		public void DrawArc(Pen pen,float x,float y,float w,float h,double dStartAngle,double dSweepAngle)

@@ -38,9 +38,9 @@ namespace DravoTec.WinForms.Internal
 			persist.Serialize("User", ref this.userPalette, false);
 			if (this.userPalette)
 			{
-				this.seriesColors = (Color[])persist.Serialize("Colors", this.seriesColors, (string)null, ObjFlags.Array);
-				this.series = (byte[])persist.Serialize("Series", this.series, (string)null, ObjFlags.Array);
-				this.elements = (byte[])persist.Serialize("Elem", this.elements, (string)null, ObjFlags.Array);
+				this.seriesColors = (Color[])persist.Serialize("Colors", this.seriesColors, null, ObjFlags.Array);
+				this.series = (byte[])persist.Serialize("Series", this.series, null, ObjFlags.Array);
+				this.elements = (byte[])persist.Serialize("Elem", this.elements, null, ObjFlags.Array);
 				return;
 			}
 
@@ -113,7 +113,7 @@ namespace DravoTec.WinForms.Internal
 			}
 			else
 			{
-				result = this.seriesColors[(int)this.series[nSeries % 16]];
+				result = this.seriesColors[this.series[nSeries % 16]];
 			}
 			return result;
 		}
@@ -212,7 +212,7 @@ namespace DravoTec.WinForms.Internal
 			i = pos = 0;
 			while (i < MaxColors)
 			{
-				this.seriesColors[i] = Color.FromArgb((int)array[pos], (int)array[pos + 1], (int)array[pos + 2]);
+				this.seriesColors[i] = Color.FromArgb(array[pos], array[pos + 1], array[pos + 2]);
 				pos += 3;
 				i++;
 			}

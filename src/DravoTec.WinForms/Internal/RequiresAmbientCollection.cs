@@ -123,7 +123,7 @@ namespace DravoTec.WinForms.Internal {
 			// Assumes the ambient also implements IAmbientDisplay; any other ambient makes this
 			// cast throw.
 			if (ambient != null)
-				((IAmbientDisplay)ambient).Repaint();
+				ambient.Repaint();
 		}
 
 		/// <summary>

@@ -37,7 +37,7 @@ namespace DravoTec.WinForms
 			get { return (Color)owner.GetAttribute(AttributeCode.Border_Color, true); }
 			// Color.Empty removes a series or point override; on AllSeries it is stored, and the
 			// border takes the ambient colour again.
-			set { Set(AttributeCode.Border_Color, value.IsEmpty && !(owner is GlobalAttributes) ? null : (object)value); }
+			set { Set(AttributeCode.Border_Color, value.IsEmpty && !(owner is GlobalAttributes) ? null : value); }
 		}
 
 		[NotifyParentProperty(true)]

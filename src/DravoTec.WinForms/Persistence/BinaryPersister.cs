@@ -159,7 +159,7 @@ namespace DravoTec.Designer
 			}
 			else
 			{
-				writer.Write((int)0);
+				writer.Write(0);
 			}
 
 			return true;
@@ -191,7 +191,7 @@ namespace DravoTec.Designer
 		{
 			// Int32-based enums take 4 bytes; every other underlying type is widened to 8 bytes.
 			if (System.Enum.GetUnderlyingType(value.GetType()) == typeof(System.Int32))
-				writer.Write((System.Int32)Convert.ToInt32(value, this.culture));
+				writer.Write(Convert.ToInt32(value, this.culture));
 			else
 				writer.Write(Convert.ToInt64(value, this.culture));
 
@@ -226,8 +226,8 @@ namespace DravoTec.Designer
 			// The signature goes as raw chars with no length prefix, so the reader must know its
 			// length in advance.
 			writer.Write(signature.ToCharArray());
-			writer.Write((ushort)startFlags);
-			writer.Write((int)version);
+			writer.Write(startFlags);
+			writer.Write(version);
 
 			Type t = root.GetType();
 			this.rootAssembly = t.Assembly;
@@ -393,9 +393,9 @@ namespace DravoTec.Designer
 
 			// Only single-dimension length is recorded; the rank written is always 1.
 			int dim = 1;
-			writer.Write((int)dim);
+			writer.Write(dim);
 			dim = array.GetLength(0);
-			writer.Write((int)dim);
+			writer.Write(dim);
 
 			// Int32 and Double arrays are written as bare values with no per-item type code.
 			if (elementCode == TypeCode.Int32)
@@ -526,8 +526,8 @@ namespace DravoTec.Designer
 						// Tags after the type code: 0 enum, 1 colour or struct, 2 reference
 						// object, 3 array, 4 point.
 						writer.Write((byte)4);
-						writer.Write((Int32)pt.X);
-						writer.Write((Int32)pt.Y);
+						writer.Write(pt.X);
+						writer.Write(pt.Y);
 						return;
 					}
 

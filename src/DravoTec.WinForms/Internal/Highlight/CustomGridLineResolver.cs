@@ -27,7 +27,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 
             // The chosen grid line is matched by reference, so an equal but separate instance is
             // dimmed.
-            if (item == (object)this.item)
+            if (item == this.item)
                 return HighlightState.Highlighted;
 
             return HighlightState.Dimmed;

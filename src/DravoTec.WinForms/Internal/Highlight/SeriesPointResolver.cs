@@ -403,7 +403,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
         return HighlightState.Normal;
       state = (AxisValue) item;
       // The object cast forces a reference comparison of the two axes.
-      if ((object)state.Axis == (object)ax)
+      if (state.Axis == ax)
         return HighlightState.Highlighted;
       if (state.Axis.IsY() != ax.IsY())
         return HighlightState.Normal;

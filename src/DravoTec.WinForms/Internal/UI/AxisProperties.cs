@@ -34,7 +34,7 @@ namespace DravoTec.WinForms.Internal.UI {
 		public override void Bind (object ui, IUIObject obj, ControlFactory state) {
 			Axis selected = (obj as Axis);
 			chart = (Chart)ui;
-			ambient = (IAmbient)chart;
+			ambient = chart;
 			if (selected == null)
 				selected = chart.AxisY;
 			axis = selected;
@@ -172,7 +172,7 @@ namespace DravoTec.WinForms.Internal.UI {
 			axis.Staggered = twoLevelsCheck.Checked;
 
 			// Decimals and format are edited on a copy (labelFormat) and copied back only here.
-			ValueFormat f = (ValueFormat)axis.LabelsFormat;
+			ValueFormat f = axis.LabelsFormat;
 			f.Decimals = labelFormat.Decimals;
 			f.Format = labelFormat.Format;
 			ApplyScale ();

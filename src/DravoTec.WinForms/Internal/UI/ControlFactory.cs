@@ -72,7 +72,7 @@ namespace DravoTec.WinForms.Internal.UI
             m_parentUIObject = parentUIObject;
 			foreach (EditorTabPage page in m_tabs) 
 			{
-				m_tabPages.Controls.Add((Control)page);
+				m_tabPages.Controls.Add(page);
 				page.Bind(m_obj, m_parentUIObject, this);
 			}
 			// Marked before SelectedIndex is set, so the selection handler finds this tab already
@@ -238,7 +238,7 @@ namespace DravoTec.WinForms.Internal.UI
 			Chart chart = m_obj as Chart;
 			if (chart != null)
 			{
-				CommandUIEventArgs args = new CommandUIEventArgs(29696, (IHitTestElement)m_parentUIObject);
+				CommandUIEventArgs args = new CommandUIEventArgs(29696, m_parentUIObject);
 				chart.OnInternalCommand(args);
 				if (args.Handled)
 					return false;
@@ -287,7 +287,7 @@ namespace DravoTec.WinForms.Internal.UI
 		static internal void ApplyFormProperties(ResourceLookup resources, Form form)
 		{
 			resources.ChangeScope("$this");
-			ApplyControlProperties(resources, (Control)form);
+			ApplyControlProperties(resources, form);
 			object value = resources.ApplyResource("AutoScaleBaseSize");
 			if (value != null)
 				form.AutoScaleDimensions = (Size)value;

@@ -538,7 +538,7 @@ namespace DravoTec.WinForms.Internal.UI
             {
                 color = ChartUtils.GetColor(this.borderEffect, color);
             }
-            Pen pen = new Pen(color, (float) width);
+            Pen pen = new Pen(color, width);
             pen.DashStyle = style;
             return pen;
         }

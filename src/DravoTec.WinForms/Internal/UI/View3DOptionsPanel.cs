@@ -378,7 +378,7 @@ namespace DravoTec.WinForms.Internal.UI
 				sinY0 = Math.Sin(GeometryMath.DegreesToRadians(this.X)),
 				cosY0 = Math.Cos(GeometryMath.DegreesToRadians(this.X)),
 				cosZ = Math.Cos(GeometryMath.DegreesToRadians(90 - this.Y)),
-				radius = (double)(this.L1 * this.L1),
+				radius = this.L1 * this.L1,
 				sinY0sinY02 = 1 - sinY0 * sinY0 * cosZ * cosZ;
 
 			//Calculate ball coordinates in 3D
