@@ -1232,8 +1232,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				Rectangle r = (Rectangle)scaleInfo.m_rcChart;
-				return r;
+				return (Rectangle)scaleInfo.m_rcChart;
 			}
 		}
 

@@ -149,8 +149,7 @@ namespace DravoTec.WinForms
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public static IFrame CreateFrame(IFrameClient client)
 		{
-			IFrame frame = new DockableFrame(client);
-			return frame;
+			return new DockableFrame(client);
 		}
 
 		internal static void InitializeResources()
@@ -177,8 +176,7 @@ namespace DravoTec.WinForms
 
 		internal static object GetResource(string sName, bool bCSOnly)
 		{
-			object ret = ChartUtils.GetResourceObject(resourceSet, sName, bCSOnly);
-			return ret;
+			return ChartUtils.GetResourceObject(resourceSet, sName, bCSOnly);
 		}
 
 		internal void InitializeComponents()
@@ -605,8 +603,7 @@ namespace DravoTec.WinForms
 		{
 			// Builds the key in the form "_{id}_pers", so control ID "c1" gives "_c1_pers"; the
 			// invariant culture keeps the key independent of locale.
-			string sPersKey = String.Format(CultureInfo.InvariantCulture, "_{0}_pers", sControlID);
-			return sPersKey;
+			return String.Format(CultureInfo.InvariantCulture, "_{0}_pers", sControlID);
 		}
 
 		internal CultureInfo CultureResource
@@ -624,8 +621,7 @@ namespace DravoTec.WinForms
 		internal ResourceSet LoadResourceSet(String sName, Type typeForAsm)
 		{
 			ResourceManager resMan = CreateResourceManager(sName, typeForAsm);
-			ResourceSet resSet = resMan.GetResourceSet(CultureResource, true, true);
-			return resSet;
+			return resMan.GetResourceSet(CultureResource, true, true);
 		}
 
 		internal void EnsureLocalResources()

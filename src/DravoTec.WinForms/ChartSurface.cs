@@ -100,8 +100,7 @@ namespace DravoTec.WinForms
 				SeriesPainter painter = new SeriesPainter(chart, true, false);
 				painter.m_gx = gx;
 				HitType hitType;
-				IUIObject hit = painter.HitTest(x, y, out hitType);
-				return hit;
+				return painter.HitTest(x, y, out hitType);
 			}
 			finally
 			{

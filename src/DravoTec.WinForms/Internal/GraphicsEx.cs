@@ -157,8 +157,7 @@ namespace DravoTec.WinForms.Internal
 
 		public float GetFontHeight(Font font)
 		{
-			float nRetVal = font.GetHeight(g);
-			return nRetVal;
+			return font.GetHeight(g);
 		}
 
 		public void DrawString(string s,Font font,Brush brush,RectangleF r,StringFormat format)
