@@ -506,8 +506,7 @@ namespace DravoTec.WinForms
             if (!IsValidValue(value))
                 return new Size(0, 0);
             string text = format.FormatNumber(value * labelValue / roundingOffset);
-            SizeF textSize = g.MeasureString(text, font);
-            return textSize.ToSize();
+            return g.MeasureString(text, font).ToSize();
         }
 
         /// <summary>

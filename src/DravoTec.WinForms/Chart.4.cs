@@ -108,8 +108,7 @@ namespace DravoTec.WinForms
 				Axis[] axes = this.GetAllAxes(true);
 				for (int i = 0; i < axes.Length; i++)
 				{
-					Axis axis = axes[i];
-					axis.ClearLabels();
+					axes[i].ClearLabels();
 				}
 			}
 

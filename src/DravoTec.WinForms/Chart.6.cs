@@ -484,8 +484,7 @@ namespace DravoTec.WinForms
         private void InitializeDrawPanel()
         {
             // Starts from the ambient back color before any chart settings are applied.
-            Color bc = ambientBackColor.Get(this);
-            BackColor = bc;
+            BackColor = ambientBackColor.Get(this);
             // UserPaint, Opaque and AllPaintingInWmPaint together mean the control paints
             // everything itself and the background is not erased separately.
             SetStyle(
@@ -710,8 +709,7 @@ namespace DravoTec.WinForms
             {
                 // Demand throws SecurityException when the callers lack unmanaged code permission;
                 // the UnmanagedCode flag records the outcome either way.
-                SecurityPermission sp = new SecurityPermission(SecurityPermissionFlag.UnmanagedCode);
-                sp.Demand();
+                new SecurityPermission(SecurityPermissionFlag.UnmanagedCode).Demand();
                 this.internalFlags |= ChartFlags.UnmanagedCode;
                 return true;
             }

@@ -266,8 +266,7 @@ namespace DravoTec.WinForms
 			{
 				this.hitTestRoot.Invalidate();
 			}
-			ChartScaleInfo vm = this.scaleInfo;
-			vm.m_pendingUpdates |= RepaintFlags.Paint;
+			this.scaleInfo.m_pendingUpdates |= RepaintFlags.Paint;
 		}
 
 		object IContainerX.Window
@@ -740,8 +739,7 @@ namespace DravoTec.WinForms
 						char[] chars = Encoding.Unicode.GetChars(ms.GetBuffer(), 0, (int)ms.Length);
 						StringBuilder text = new StringBuilder(chars.Length);
 						text.Append(chars);
-						DataObject o = new DataObject(DataFormats.UnicodeText, text.ToString());
-						Clipboard.SetDataObject(o, true);
+						Clipboard.SetDataObject(new DataObject(DataFormats.UnicodeText, text.ToString()), true);
 						ms.Close();
 					}
 					break;

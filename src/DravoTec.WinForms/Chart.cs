@@ -620,8 +620,7 @@ namespace DravoTec.WinForms
 
 		internal ResourceSet LoadResourceSet(String sName, Type typeForAsm)
 		{
-			ResourceManager resMan = CreateResourceManager(sName, typeForAsm);
-			return resMan.GetResourceSet(CultureResource, true, true);
+			return CreateResourceManager(sName, typeForAsm).GetResourceSet(CultureResource, true, true);
 		}
 
 		internal void EnsureLocalResources()

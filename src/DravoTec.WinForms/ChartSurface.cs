@@ -346,8 +346,7 @@ namespace DravoTec.WinForms
 
 		bool IHighlightSource.IsHighlight(Chart chart, Point cursor, HighlightEventArgs e)
 		{
-			IHitTestElement element = HitTest(cursor.X, cursor.Y);
-			return element != null;
+			return HitTest(cursor.X, cursor.Y) != null;
 		}
 
 		void IHighlightSource.ResetMouse()

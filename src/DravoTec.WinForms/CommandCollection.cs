@@ -1236,8 +1236,7 @@ namespace DravoTec.WinForms
 			int cString = 0;
 			while (cString < cmds.Length)
 			{
-				Command item = cmds[cString];
-				this.Add(item);
+				this.Add(cmds[cString]);
 				cString++;
 			}
 		}

@@ -255,8 +255,7 @@ namespace DravoTec.WinForms
 				// is appended, after "=" when Text is not empty. For example Text "Max" and value
 				// 10 give "Max=10". A null axis (as from GetString) leaves just Text.
 				string text = FormatLabel(axis);
-				SizeF hv = gx.MeasureString(text, font);
-				Size textSize = hv.ToSize();
+				Size textSize = gx.MeasureString(text, font).ToSize();
 				int marginPixels = si.LogicalToPhysical(2);
 				// The text band is centred on the line position, two text heights wide, and shrunk
 				// by a two-logical-unit margin at both ends along the line.

@@ -47,8 +47,7 @@ namespace DravoTec.WinForms
 				if ((rf & repaintFlags) != 0)
 				{
 					Rectangle rc = new Rectangle(0, 0, 0, 0);
-					SizeF size = gfx.MeasureString(constLine.FormatLabel(a), constLine.Font);
-					Size extent = size.ToSize();
+					Size extent = gfx.MeasureString(constLine.FormatLabel(a), constLine.Font).ToSize();
 					// Four pixels are added to the measured label width, so a 30 pixel label
 					// reserves 34 on the side named by the flags.
 					ChartUtils.Adjust(ref rc, rf, extent.Width + 4);

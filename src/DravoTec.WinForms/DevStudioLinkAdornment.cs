@@ -127,8 +127,7 @@ namespace DravoTec.WinForms {
                         string tableFirst1 = ((IAmbient)owner).GetStringFromTable("DevStudioLink");
                         object[] array1 = new object[1];
                         array1[0] = url;
-                        string formatString1 = string.Format(culture1, tableFirst1, array1);
-                        owner.ShowErrorMessage(formatString1, null);
+                        owner.ShowErrorMessage(string.Format(culture1, tableFirst1, array1), null);
                     }
                 }
                 owner.License.HideMessages();
@@ -387,8 +386,7 @@ namespace DravoTec.WinForms {
                 }
                 if (image2 != null) {
                     if (attributes1 != null) {
-                        Rectangle rectangle5 = new Rectangle(point2, size1);
-                        graphics.DrawImage(image2, rectangle5, 0, 0, size1.Width, size1.Height, GraphicsUnit.Pixel, attributes1);
+                        graphics.DrawImage(image2, new Rectangle(point2, size1), 0, 0, size1.Width, size1.Height, GraphicsUnit.Pixel, attributes1);
                         attributes1.Dispose();
                     }
                     else {
@@ -584,8 +582,7 @@ namespace DravoTec.WinForms {
             Font font1 = new Font("Verdana", fontSize);
             Brush brush1 = new SolidBrush(color);
             StringFormat format1 = new StringFormat();
-            SizeF size1 = area.MeasureString(text, font1);
-            Size size2 = size1.ToSize();
+            Size size2 = area.MeasureString(text, font1).ToSize();
             format1.Alignment = StringAlignment.Center;
             if (top >= 0) {
                 bounds.Y = top;

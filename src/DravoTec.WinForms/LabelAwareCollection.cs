@@ -141,12 +141,10 @@ namespace DravoTec.WinForms {
 
 		string ILabelCollection.this[int index] {
 			get {
-				object o = this[index];
-				return ((ICollectionBinding)o).Text;
+				return ((ICollectionBinding)this[index]).Text;
 			}
 			set {
-				object o = this[index];
-				((ICollectionBinding)o).Text = value;
+				((ICollectionBinding)this[index]).Text = value;
 			}
 		}
 

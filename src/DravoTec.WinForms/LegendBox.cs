@@ -735,8 +735,7 @@ namespace DravoTec.WinForms
 			int b = (int)g.GetFontHeight(font);
 			m_textHeight = m_textRowHeight = b;
 			m_circleRadius = b / 2;
-			SizeF gSize = g.MeasureString("o", font);
-			Size s = gSize.ToSize();
+			Size s = g.MeasureString("o", font).ToSize();
 			m_textLineWidth = Math.Max(s.Width, 8);
 
 			// The widths and the line count are reset, and CalcItemLayout keeps the maximum over

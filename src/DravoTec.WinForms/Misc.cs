@@ -442,8 +442,7 @@ namespace DravoTec.WinForms
 		{
 			if (objParent == null)
 				return;
-			Command c = objParent[id];
-			c.AddState( CommandStates.Modified);
+			objParent[id].AddState( CommandStates.Modified);
 		}
 
 		private void checkGroups( int item)

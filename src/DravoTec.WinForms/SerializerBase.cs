@@ -391,8 +391,7 @@ namespace DravoTec.WinForms
 		}
 		public void CloseElement()
 		{
-			object node = this.elementStack.Pop();
-			this.FinishObject(node);
+			this.FinishObject(this.elementStack.Pop());
 		}
 		private object SerializeList(object target, System.Type type, DravoTec.WinForms.Internal.ObjFlags objFlags)
 		{

@@ -272,8 +272,7 @@ internal sealed partial class SeriesPainter : PaintMarkBase {
             info.m_nLabelCount = info.m_pLabel.Count;
             InitPointLabels(true);
             if (m_attributesThis.pointLabels.visible) {
-                SizeF sizeTemp = graphics.MeasureString(FormatPercentageLabel(info, 1.0, -1), m_labelFont);
-                info.m_szSizeLabel = sizeTemp.ToSize();
+                info.m_szSizeLabel = graphics.MeasureString(FormatPercentageLabel(info, 1.0, -1), m_labelFont).ToSize();
                 if (!IsLegendVisible()) {
                     Size szSize = System.Drawing.Size.Empty;
                     if (info.m_nLabelCount != 0) {

@@ -408,16 +408,14 @@ namespace DravoTec.WinForms
                 {
                     Rectangle[] array = m_scaleInfo.GetMarginsArray();
                     chart.AxesX.PaintAxes(this, array, axisPaint);
-                    PaneCollection chartPanes = chart.Panes;
-                    chartPanes.PaintAxes(this, array, needsRedraw ? AxisPaint.None : axisPaint);
+                    chart.Panes.PaintAxes(this, array, needsRedraw ? AxisPaint.None : axisPaint);
                 }
                 DrawScrollMarkers();
             }
 
             if (chart.ShouldSerializeExtensions())
             {
-                ExtensionCollection extensions = chart.Extensions;
-                extensions.Invoke(ExtensionTarget.Paint, IPaintXMethod.PaintAfter,
+                chart.Extensions.Invoke(ExtensionTarget.Paint, IPaintXMethod.PaintAfter,
                     new object[] { m_gx, (Rectangle)m_scaleInfo.m_rcControl, m_scaleInfo.IsPrinting, m_scaleInfo.m_nLogX, m_scaleInfo.m_nLogY });
             }
         }

@@ -133,8 +133,7 @@ namespace DravoTec.WinForms
 					
 					for (int i = 0; i < list.Length; i++)
 					{
-						ToolBarItem item = list[i];
-						item.ToolBar = this;
+						list[i].ToolBar = this;
 					}
 				}
 			}

@@ -441,8 +441,7 @@ namespace DravoTec.WinForms
           {
             while (enumerator.MoveNext())
             {
-              object obj2 = enumerator.Current;
-              this.Serialize(name, obj2, null, 0);
+              this.Serialize(name, enumerator.Current, null, 0);
             }    
           }
         }

@@ -239,8 +239,7 @@ namespace DravoTec.WinForms.Adornments
 				bmpMask = new Bitmap(pos.Width, nTotalHeight);
 
 				originalIgx = pi.gx;
-				Graphics gTemp = Graphics.FromImage(bmpMask);
-				pi.gx = new GraphicsEx(gTemp);
+				pi.gx = new GraphicsEx(Graphics.FromImage(bmpMask));
 
 				rc.X = 0; rc.Y = 0;
 				cy = nTotalHeight;
@@ -326,8 +325,7 @@ namespace DravoTec.WinForms.Adornments
 				{
 					bmpSource = new Bitmap(szPart.Width, pos.Height);
 					originalIgx = pi.gx;
-					Graphics gTemp = Graphics.FromImage(bmpSource);
-					pi.gx = new GraphicsEx(gTemp);
+					pi.gx = new GraphicsEx(Graphics.FromImage(bmpSource));
 
 					pos.X = 0; pos.Y = 0;
 				}

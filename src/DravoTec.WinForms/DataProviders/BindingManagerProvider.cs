@@ -37,8 +37,7 @@ namespace DravoTec.WinForms.DataProviders
 			if (ls == null)
 				return null;
 
-			System.Collections.IList il = ls.GetList();
-			return il as IBindingList;
+			return ls.GetList() as IBindingList;
 
 		}
 

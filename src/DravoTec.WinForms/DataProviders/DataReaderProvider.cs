@@ -143,8 +143,7 @@ namespace DravoTec.WinForms.DataProviders
 	
 		public override object GetValue(object obj)
 		{
-			IDataReader reader = (IDataReader)obj;
-			return reader.GetValue(index);
+			return ((IDataReader)obj).GetValue(index);
 		}
 		#endregion
 

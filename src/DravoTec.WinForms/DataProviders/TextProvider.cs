@@ -219,8 +219,7 @@ namespace DravoTec.WinForms.DataProviders
 					flags = InternalReadWord(firstRecord, wordLength, ref wordStart, true);
 					Type theType = DataTypeFromFlags(flags);
 					TextColumnDescriptor des = (TextColumnDescriptor)propDescs[i];
-					TextColumnDescriptor newDes = new TextColumnDescriptor(i, des.Name, theType);
-					propDescs[i] = newDes;
+					propDescs[i] = new TextColumnDescriptor(i, des.Name, theType);
 					++i;
 				}
 				hasHeaders = true;

@@ -304,8 +304,7 @@ namespace DravoTec.WinForms.Internal
 			}
 			else
 			{
-				SizeF tempSize = gx.MeasureString(text, font);
-				size = tempSize.ToSize();
+				size = gx.MeasureString(text, font).ToSize();
 				computeInflatedRect(pt, size, out boundingRectangle);
 			}
 			// Unrotated text yields null; callers use boundingRectangle alone in that case.

@@ -36,8 +36,7 @@ namespace DravoTec.WinForms.Internal
 		/// </summary>
 		public static GraphicsEx FromImage(Image img)
 		{
-			Graphics g = Graphics.FromImage(img);
-			GraphicsEx gx = new GraphicsEx(g);
+			GraphicsEx gx = new GraphicsEx(Graphics.FromImage(img));
 			gx.m_imageSaved = img;
 			return gx;
 		}
