@@ -479,7 +479,7 @@ namespace DravoTec.WinForms
             el = string.Format(culture, "<{0}{1}>\r\n", name, attrib);
 
             buffer.Append(el);
-            elements.Push(new OpenElement2(name, el));
+            elements.Push(new OpenElementInfo(name, el));
             return true;
         }
 
@@ -493,7 +493,7 @@ namespace DravoTec.WinForms
         /// </summary>
         bool CloseElement(bool dropEmpty)
         {
-            OpenElement2 el = elements.Pop();
+            OpenElementInfo el = elements.Pop();
 
             indent--;
 
@@ -687,14 +687,14 @@ namespace DravoTec.WinForms
                 stack = new Stack();
             }
 
-            public void Push(OpenElement2 v)
+            public void Push(OpenElementInfo v)
             {
                 stack.Push(v);
             }
 
-            public OpenElement2 Pop()
+            public OpenElementInfo Pop()
             {
-                return (OpenElement2)stack.Pop();
+                return (OpenElementInfo)stack.Pop();
             }
 
             public void Clear()
@@ -704,13 +704,13 @@ namespace DravoTec.WinForms
             #endregion 
         }
 
-        class OpenElement2
+        class OpenElementInfo
         {
             #region Fields
             public string Name;
             public string Text;
             #endregion 
-            public OpenElement2(string name, string text)
+            public OpenElementInfo(string name, string text)
             {
                 Name = name;
                 Text = text;

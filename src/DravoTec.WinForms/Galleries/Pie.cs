@@ -127,9 +127,9 @@ namespace DravoTec.WinForms.Galleries
 		/// <summary>
 		/// Number of series
 		///	</summary>
-		/// <param name="param0">PaintMark base data</param>
+		/// <param name="gallerySubType">PaintMark base data</param>
 		/// <returns>Number of series</returns>
-		int IGalleryType.GetNumSeries(int param0) {
+		int IGalleryType.GetNumSeries(int gallerySubType) {
 			// Always 1, whatever the argument, because Paint draws only pmb.m_currentSeries.
 			return 1;
 		}
@@ -137,9 +137,9 @@ namespace DravoTec.WinForms.Galleries
 		/// <summary>
 		/// Get gallery data
 		/// </summary>
-		/// <param name="param0">PaintMark base data</param>
+		/// <param name="gallerySubType">PaintMark base data</param>
 		/// <returns>Pie gallery data</returns>
-		GalleryProp IGalleryType.GetProperties(int param0) {
+		GalleryProp IGalleryType.GetProperties(int gallerySubType) {
 			// For example, with Stacked false the result is PieProperties | UnstackedProperties;
 			// the Stacked setter calls this again so that the global typeProp follows the flag.
 			long tmp = PieProperties | (Stacked ? StackedProperties : UnstackedProperties);
@@ -150,25 +150,25 @@ namespace DravoTec.WinForms.Galleries
 		/// <summary>
 		/// Returns gallery-specific data.
 		/// </summary>
-		/// <param name="param0">PaintMark base data</param>
-		/// <param name="param1">Attribute data descriptor</param>
-		/// <param name="param2">Attribute data to be set</param>
-		/// <param name="param3">PaintMark base data</param>
+		/// <param name="gallerySubType">PaintMark base data</param>
+		/// <param name="attribute">Attribute data descriptor</param>
+		/// <param name="defaultValue">Attribute data to be set</param>
+		/// <param name="pmb">PaintMark base data</param>
 		/// <returns>Depends on attribute</returns>
-		object IGalleryType.GetAttr(int param0, GalleryAttribute param1, object param2, PaintMarkBase param3)
+		object IGalleryType.GetAttr(int gallerySubType, GalleryAttribute attribute, object defaultValue, PaintMarkBase pmb)
 		{
 			// Reset restores the defaults and Highlight passes the value on to the chart; every
 			// other attribute, NumSeriesPaint included, leads to null.
-			switch(param1) {
+			switch(attribute) {
 				case GalleryAttribute.Reset :
 					Init();
 					break;
 				case GalleryAttribute.Highlight :
-					return Chart.ResolvePointAttributes(Gallery.Pie, param2);
+					return Chart.ResolvePointAttributes(Gallery.Pie, defaultValue);
 				case GalleryAttribute.NumSeriesPaint :
 					break;
 				case GalleryAttribute.DesignString:
-					name = param2 as string;
+					name = defaultValue as string;
 					break;
 			}
 			return null;
@@ -958,9 +958,9 @@ namespace DravoTec.WinForms.Galleries
 		/// <summary>
 		/// Saved for Refresh and the Stacked setter.
 		/// </summary>
-		void IRequiresAmbient.SetAmbient(IAmbient param0)
+		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
-			ambient = param0;
+			this.ambient = ambient;
 		}
 		#endregion
 

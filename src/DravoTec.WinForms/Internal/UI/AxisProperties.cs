@@ -247,30 +247,30 @@ namespace DravoTec.WinForms.Internal.UI {
 		private void Compute (ref double min, ref double max, ref double step) {
 			string AUTO = ambient.GetStringFromTable ("Auto");
 			double scale = axis.ScaleUnit;
-			string T3;
+			string text;
 			try {
-				T3 = this.stepText.Text;
+				text = this.stepText.Text;
 				// An empty field or the localized Auto word, compared case-insensitively in the
 				// label culture, sets step to 0 (Auto).
-				if (T3.Length != 0 && string.Compare (T3, AUTO, true, labelFormat.Culture) != 0)
+				if (text.Length != 0 && string.Compare (text, AUTO, true, labelFormat.Culture) != 0)
 					if (labelFormat.IsDateTime)
-						step = (labelFormat.IsTime ? (double)System.TimeSpan.Parse (T3).TotalDays : int.Parse (T3, labelFormat.Culture)) * scale;
+						step = (labelFormat.IsTime ? (double)System.TimeSpan.Parse (text).TotalDays : int.Parse (text, labelFormat.Culture)) * scale;
 					else 
-						step = labelFormat.Parse (T3) * scale;
+						step = labelFormat.Parse (text) * scale;
 				else
 					step = 0;
 			} catch (FormatException) {
 			}
 			try {
-				T3 = this.minText.Text;
-				if (T3.Length != 0 && string.Compare (T3, AUTO, true, labelFormat.Culture) != 0)
-					min = labelFormat.Parse (T3) * scale;
+				text = this.minText.Text;
+				if (text.Length != 0 && string.Compare (text, AUTO, true, labelFormat.Culture) != 0)
+					min = labelFormat.Parse (text) * scale;
 			} catch (FormatException) {
 			}
 			try {
-				T3 = this.maxText.Text;
-				if (T3.Length != 0 && string.Compare (T3, AUTO, true, labelFormat.Culture) != 0)
-					max = labelFormat.Parse (T3) * scale;
+				text = this.maxText.Text;
+				if (text.Length != 0 && string.Compare (text, AUTO, true, labelFormat.Culture) != 0)
+					max = labelFormat.Parse (text) * scale;
 			} catch (FormatException) {
 				return;
 			}

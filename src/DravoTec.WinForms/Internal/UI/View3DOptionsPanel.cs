@@ -10,7 +10,7 @@ namespace DravoTec.WinForms.Internal.UI
 	internal sealed class View3DOptionsPanel : EditorTabPage
 	{
 		System.Resources.ResourceSet Res;
-		Chart chart1;
+		Chart chart;
 		IAmbient ambient;
 
 		GroupBox groupColors;
@@ -54,8 +54,8 @@ namespace DravoTec.WinForms.Internal.UI
 
 		public override void Bind( object root, IUIObject elem, ControlFactory pb )
 		{
-			this.chart1 = (Chart)root;
-			this.ambient = this.chart1;
+			this.chart = (Chart)root;
+			this.ambient = this.chart;
 
 			this.Text = this.ambient.GetStringFromTable("General");
 		}
@@ -76,17 +76,17 @@ namespace DravoTec.WinForms.Internal.UI
 			this.SuspendLayout();
 			ResourceLookup hlp = new ResourceLookup(this.Res, typeof(View3DOptionsPanel));
 
-			this.cbAxes = ControlFactory.CreateCommandComboBox( hlp, "cbAxes", this.chart1.Commands, -1, 64, -1 );
+			this.cbAxes = ControlFactory.CreateCommandComboBox( hlp, "cbAxes", this.chart.Commands, -1, 64, -1 );
 			this.lbAxes = ControlFactory.CreateLabel( hlp, "lbAxes" );
-			this.cbStacked = ControlFactory.CreateCommandComboBox( hlp, "cbStacked", this.chart1.Commands, -1, 61, -1 );
+			this.cbStacked = ControlFactory.CreateCommandComboBox( hlp, "cbStacked", this.chart.Commands, -1, 61, -1 );
 			this.lbStacked = ControlFactory.CreateLabel( hlp, "lbStacked" );
 			this.checkCluster = ControlFactory.CreateCheckBox( hlp, "checkCluster" );
 			this.check3D = ControlFactory.CreateCheckBox( hlp, "check3D" );
 			this.checkRotated = ControlFactory.CreateCheckBox( hlp, "checkRotated" );
 			this.lbInsideColor = ControlFactory.CreateLabel( hlp, "lbInsideColor" );
-			this.cbBackColor = ControlFactory.CreateCommandEditor( hlp, "cbBackColor", this.chart1.Commands, 19, this.chart1.BackColor.ToArgb() );
+			this.cbBackColor = ControlFactory.CreateCommandEditor( hlp, "cbBackColor", this.chart.Commands, 19, this.chart.BackColor.ToArgb() );
 			this.lbBackColor = ControlFactory.CreateLabel( hlp, "lbBackColor" );
-			this.cbInsideColor = ControlFactory.CreateCommandEditor( hlp, "cbInsideColor", this.chart1.Commands, 19, this.chart1.PlotAreaColor.ToArgb() );
+			this.cbInsideColor = ControlFactory.CreateCommandEditor( hlp, "cbInsideColor", this.chart.Commands, 19, this.chart.PlotAreaColor.ToArgb() );
 			this.lbPalette = ControlFactory.CreateLabel( hlp, "lbPalette" );
 			this.cbPalette = ControlFactory.CreateComboBox( hlp, "cbPalette" );
 			this.lbXAngle = ControlFactory.CreateLabel( hlp, "lbXAngle" );
@@ -152,12 +152,12 @@ namespace DravoTec.WinForms.Internal.UI
 			bool flag3D = this.check3D.Checked;
 			Stacked stacked = (Stacked)this.cbStacked.SelectedIndex;
 
-			if( this.chart1.AllSeries.Stacked != stacked )
-				this.chart1.AllSeries.Stacked = stacked;
+			if( this.chart.AllSeries.Stacked != stacked )
+				this.chart.AllSeries.Stacked = stacked;
 
-			this.chart1.AxesStyle = (AxesStyle)this.cbAxes.SelectedIndex;
+			this.chart.AxesStyle = (AxesStyle)this.cbAxes.SelectedIndex;
 
-			Attributes3D view3d = this.chart1.View3D;
+			Attributes3D view3d = this.chart.View3D;
 			view3d.Cluster = this.checkCluster.Checked;
 			view3d.AngleX = this.X;
 			view3d.AngleY = this.Y;
@@ -165,36 +165,36 @@ namespace DravoTec.WinForms.Internal.UI
 			view3d.Enabled = flag3D;
 
 			if( this.checkSmooth.CheckState != CheckState.Indeterminate ) //keep previous state
-				this.chart1.Antialiasing = this.checkSmooth.Checked;
+				this.chart.Antialiasing = this.checkSmooth.Checked;
 
 			if( this.cbPalette.SelectedIndex != -1 )
-				this.chart1.Palette = ((IContainerX)this.chart1).PaletteNames[this.cbPalette.SelectedIndex];
+				this.chart.Palette = ((IContainerX)this.chart).PaletteNames[this.cbPalette.SelectedIndex];
 
 			int color = this.cbBackColor.GetSelectedId();
 			if( color != -1 )
-				this.chart1.BackColor = this.ambient.GetPaletteColor(color);
+				this.chart.BackColor = this.ambient.GetPaletteColor(color);
 
 			color = this.cbInsideColor.GetSelectedId();
 			if( color != -1 )
-				this.chart1.PlotAreaColor = this.ambient.GetPaletteColor(color);
+				this.chart.PlotAreaColor = this.ambient.GetPaletteColor(color);
 
-			this.chart1.ApplyRepaintFlags( RepaintFlags.RepaintAll );
+			this.chart.ApplyRepaintFlags( RepaintFlags.RepaintAll );
 		}
 
 		private void Init_Values()
 		{
-			this.checkCluster.Enabled =(this.chart1.AllSeries.TypeProp &
+			this.checkCluster.Enabled =(this.chart.AllSeries.TypeProp &
 				(GalleryProp.MustCluster | GalleryProp.NoCluster)) == 0;
 
-			Attributes3D view3d = this.chart1.View3D;
+			Attributes3D view3d = this.chart.View3D;
 			this.check3D.Checked = view3d.Enabled;
 			this.checkCluster.Checked = view3d.Cluster;
 			this.checkRotated.Checked = view3d.Rotated;
 			this.X = view3d.AngleX;
 			this.Y = view3d.AngleY;
-			this.cbStacked.SelectedIndex =(int)this.chart1.AllSeries.Stacked;
-			this.cbAxes.SelectedIndex =(int)this.chart1.AxesStyle;
-			this.checkSmooth.Checked = this.chart1.Antialiasing;
+			this.cbStacked.SelectedIndex =(int)this.chart.AllSeries.Stacked;
+			this.cbAxes.SelectedIndex =(int)this.chart.AxesStyle;
+			this.checkSmooth.Checked = this.chart.Antialiasing;
 
 			if(this.X > 180) X -= 360;
 			if(this.Y > 180) Y -= 360;
@@ -203,8 +203,8 @@ namespace DravoTec.WinForms.Internal.UI
 			this.SetAngleBall();
 
 			ComboBox.ObjectCollection items = this.cbPalette.Items;
-			string[] paletteNames = ((IContainerX)this.chart1).PaletteNames;
-			string palette = this.chart1.Palette;
+			string[] paletteNames = ((IContainerX)this.chart).PaletteNames;
+			string palette = this.chart.Palette;
 			if( paletteNames != null )
 			{
 				for(int i = 0; i < paletteNames.Length; i++)
@@ -226,11 +226,11 @@ namespace DravoTec.WinForms.Internal.UI
 		private void Enable3DControls()
 		{
 			bool enabled3D = this.check3D.Checked;
-			this.check3D.Enabled = this.chart1.IsChangeAllowed( AllowChanges.View3D ) &&
-				((this.chart1.AllSeries.TypeProp & GalleryProp.No3D) == 0);
+			this.check3D.Enabled = this.chart.IsChangeAllowed( AllowChanges.View3D ) &&
+				((this.chart.AllSeries.TypeProp & GalleryProp.No3D) == 0);
 
-			bool rotate = this.chart1.IsChangeAllowed( AllowChanges.Rotate ) &&
-				(this.chart1.AllSeries.TypeProp & (GalleryProp.No3D | GalleryProp.No3DView)) == 0;
+			bool rotate = this.chart.IsChangeAllowed( AllowChanges.Rotate ) &&
+				(this.chart.AllSeries.TypeProp & (GalleryProp.No3D | GalleryProp.No3DView)) == 0;
 			this.checkRotated.Enabled = enabled3D && rotate;
 
 			bool b = rotate && enabled3D && this.checkRotated.Checked;
@@ -245,9 +245,9 @@ namespace DravoTec.WinForms.Internal.UI
 			string s;
 
 			if (e.Index >= 0)
-				s = ((IContainerX)this.chart1).PaletteNames[e.Index];
+				s = ((IContainerX)this.chart).PaletteNames[e.Index];
 			else
-				s = this.chart1.Palette;
+				s = this.chart.Palette;
 
 			if (s != null)
 				ChartUtils.PaintPalette(e.Graphics, e.Bounds, s, (e.State & DrawItemState.Selected) != 0);
