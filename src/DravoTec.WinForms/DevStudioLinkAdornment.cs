@@ -127,7 +127,8 @@ namespace DravoTec.WinForms {
                         string tableFirst1 = ((IAmbient)owner).GetStringFromTable("DevStudioLink");
                         object[] array1 = new object[1];
                         array1[0] = url;
-                        owner.ShowErrorMessage(string.Format(culture1, tableFirst1, array1), null);
+                        string formatString1 = string.Format(culture1, tableFirst1, array1);
+                        owner.ShowErrorMessage(formatString1, (string)null);
                     }
                 }
                 owner.License.HideMessages();
@@ -386,7 +387,8 @@ namespace DravoTec.WinForms {
                 }
                 if (image2 != null) {
                     if (attributes1 != null) {
-                        graphics.DrawImage(image2, new Rectangle(point2, size1), 0, 0, size1.Width, size1.Height, GraphicsUnit.Pixel, attributes1);
+                        Rectangle rectangle5 = new Rectangle(point2, size1);
+                        graphics.DrawImage(image2, rectangle5, 0, 0, size1.Width, size1.Height, GraphicsUnit.Pixel, attributes1);
                         attributes1.Dispose();
                     }
                     else {
@@ -417,11 +419,11 @@ namespace DravoTec.WinForms {
                             // refused under the current permissions, it uses the alternate export
                             // at 2x.
                             this.chart.ExportImageSize = new Size(size2.Width * 4, size2.Height * 4);
-                            this.chartImage = this.chart.CreateMetafile(null);
+                            this.chartImage = this.chart.CreateMetafile((Stream)null);
                         }
                         catch (SecurityException) {
                             this.chart.ExportImageSize = new Size(size2.Width * 2, size2.Height * 2);
-                            this.chartImage = this.chart.CreateBitmap(null);
+                            this.chartImage = this.chart.CreateBitmap((Stream)null);
                         }
                         this.chart.IgnoreBackground = false;
                         this.chart.License.ShowMessages();
@@ -554,7 +556,7 @@ namespace DravoTec.WinForms {
             Font font1;
             int height1;
             if (fontSize != 0) {
-                font1 = new Font("Verdana", fontSize);
+                font1 = new Font("Verdana", (float)fontSize);
             }
             else {
                 return 0;
@@ -579,10 +581,11 @@ namespace DravoTec.WinForms {
             if (fontSize == 0) {
                 return;
             }
-            Font font1 = new Font("Verdana", fontSize);
+            Font font1 = new Font("Verdana", (float)fontSize);
             Brush brush1 = new SolidBrush(color);
             StringFormat format1 = new StringFormat();
-            Size size2 = area.MeasureString(text, font1).ToSize();
+            SizeF size1 = area.MeasureString(text, font1);
+            Size size2 = size1.ToSize();
             format1.Alignment = StringAlignment.Center;
             if (top >= 0) {
                 bounds.Y = top;
