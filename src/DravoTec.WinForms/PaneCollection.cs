@@ -115,11 +115,11 @@ namespace DravoTec.WinForms
 
 		internal void ArrangePanes(ScaleInfoBase scaleInfo, IGraphicsEx graphics, int offset, int length)
 		{
-			// num1 is the running offset, num2 the total fixed size of the visible panes, and num3
+			// offsetMin is the running offset, offsetMax starts as the total fixed size of the visible panes, and totalProportion
 			// the sum of their proportions.
-			int num1 = 0;
-			int num2 = 0;
-			double num3 = 0.0;
+			int offsetMin = 0;
+			int offsetMax = 0;
+			double totalProportion = 0.0;
 			bool flag = true;
 			foreach (Pane pane in this)
 			{
@@ -127,25 +127,25 @@ namespace DravoTec.WinForms
 				{
 					pane.UpdateTitleDock(scaleInfo);
 					// flag is true only for the first visible pane.
-					num2 += pane.ComputeLayoutSize(graphics, flag);
-					num3 += pane.Proportion;
+					offsetMax += pane.ComputeLayoutSize(graphics, flag);
+					totalProportion += pane.Proportion;
 					flag = false;
 				}
 			}
-			// num5 is the length left over for proportional sharing once the fixed sizes are taken
+			// freeLength is the length left over for proportional sharing once the fixed sizes are taken
 			// out; with length 400 and fixed sizes totalling 100, it is 300.
-			int num5 = length - num2;
-			if (length > 0 && num5 >= 0)
+			int freeLength = length - offsetMax;
+			if (length > 0 && freeLength >= 0)
 			{
-				// num4 is the proportion not yet handed out; with proportions 1 and 2, the first
-				// pane is called with num4 = 3 and the second with num4 = 2.
-				double num4 = num3;
+				// remainingProportion is the proportion not yet handed out; with proportions 1 and 2, the first
+				// pane is called with remainingProportion = 3 and the second with remainingProportion = 2.
+				double remainingProportion = totalProportion;
 				foreach (Pane pane in this)
 				{
 					if (pane.Visible)
 					{
-						pane.UpdateOffsets(num5, num4, num3, ref num1, ref num2);
-						num4 -= pane.Proportion;
+						pane.UpdateOffsets(freeLength, remainingProportion, totalProportion, ref offsetMin, ref offsetMax);
+						remainingProportion -= pane.Proportion;
 					}
 				}
 			}

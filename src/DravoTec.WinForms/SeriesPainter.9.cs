@@ -34,23 +34,23 @@ namespace DravoTec.WinForms
         /// </summary>
         private void DrawWallPlanes(Brush brush, int left, int right)
         {
-            Point3D[] array1;
-            Point3D[] array2;
+            Point3D[] wall;
+            Point3D[] floor;
             Pen pen;
             Rectangle rectangle;
             IEnumerator enumerator;
-            array1 = new Point3D[4];
-            array2 = new Point3D[4];
+            wall = new Point3D[4];
+            floor = new Point3D[4];
             // Every wall corner shares one depth, so the wall is a flat plane. Its y values are
             // filled in per pane inside the loop below.
-            array1[0].z = array1[1].z = array1[2].z = array1[3].z = m_scaleInfo.m_zWall;
-            array2[0].y = array2[1].y = array2[2].y = array2[3].y = m_rcChart.Bottom;
+            wall[0].z = wall[1].z = wall[2].z = wall[3].z = m_scaleInfo.m_zWall;
+            floor[0].y = floor[1].y = floor[2].y = floor[3].y = m_rcChart.Bottom;
             // The floor's front edge sits at z 0 and its back edge at m_zMax. With x set below,
             // the corners run front-left, front-right, back-right, back-left.
-            array2[0].z = array2[1].z = 0;
-            array2[2].z = array2[3].z = m_scaleInfo.m_zMax;
-            array2[0].x = array2[3].x = array1[0].x = array1[3].x = left;
-            array2[1].x = array2[2].x = array1[1].x = array1[2].x = right;
+            floor[0].z = floor[1].z = 0;
+            floor[2].z = floor[3].z = m_scaleInfo.m_zMax;
+            floor[0].x = floor[3].x = wall[0].x = wall[3].x = left;
+            floor[1].x = floor[2].x = wall[1].x = wall[2].x = right;
             pen = new Pen(brush);
             try
             {
@@ -64,9 +64,9 @@ namespace DravoTec.WinForms
                         rectangle = (Rectangle)enumerator.Current;
                         // The wall is inset one pixel at the pane's top and bottom. For a pane
                         // from y 100 to 200, the wall covers 101 to 199.
-                        array1[0].y = array1[1].y = rectangle.Top + 1;
-                        array1[2].y = array1[3].y = rectangle.Bottom - 1;
-                        m_engine3D.Polygon3D(graphics, array1, 4, brush, pen);
+                        wall[0].y = wall[1].y = rectangle.Top + 1;
+                        wall[2].y = wall[3].y = rectangle.Bottom - 1;
+                        m_engine3D.Polygon3D(graphics, wall, 4, brush, pen);
                     }
                 }
                 finally
@@ -85,7 +85,7 @@ namespace DravoTec.WinForms
             // The floor is drawn after all the walls and without an outline pen.
             if (IsFlag(AttributesFlags.Show3D) && m_scaleInfo.HasFloor)
             {
-                m_engine3D.Plane(graphics, array2, 4, brush, null);
+                m_engine3D.Plane(graphics, floor, 4, brush, null);
             }
         }
 

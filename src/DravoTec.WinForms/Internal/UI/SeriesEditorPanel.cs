@@ -123,14 +123,10 @@ namespace DravoTec.WinForms.Internal.UI
         {
             if (this.highlightBrush == null)
             {
-                Color color = SystemColors.Highlight;
-                byte num = color.R;
                 Color highlight = SystemColors.Highlight;
-                byte green = highlight.G;
-                Color color3 = SystemColors.Highlight;
                 // The highlight colour is used at alpha 0x40, a quarter of full opacity, so a
                 // selected owner-drawn item stays readable under it.
-                this.highlightBrush = new SolidBrush(Color.FromArgb(0x40, num, green, color3.B));
+                this.highlightBrush = new SolidBrush(Color.FromArgb(0x40, highlight.R, highlight.G, highlight.B));
             }
             this.SuspendLayout();
             ResourceLookup lookup = new ResourceLookup(this.resources, typeof(SeriesEditorPanel));
@@ -293,10 +289,10 @@ namespace DravoTec.WinForms.Internal.UI
             while (code <= code2)
             {
                 object attribute = allSeries.GetAttribute(code, false);
-                object obj3 = attributes.GetAttribute(code, false);
+                object seriesAttribute = attributes.GetAttribute(code, false);
                 // An attribute is removed only when both sides hold an explicit value and the two
                 // values are equal. A null on either side leaves the series unchanged.
-                if ((attribute != null) && (obj3 != null) && attribute.Equals(obj3))
+                if ((attribute != null) && (seriesAttribute != null) && attribute.Equals(seriesAttribute))
                 {
                     attributes.RemoveAttribute(code);
                 }
