@@ -18,37 +18,37 @@ namespace DravoTec.WinForms.Internal.Highlight {
   /// </summary>
   public sealed class SeriesPointResolver : IHighlightResolver {
     /// <summary>
-    /// Start of a half-open range of visible series positions, ending before ps; -1 when no series
+    /// Start of a half-open range of visible series positions, ending before seriesEnd; -1 when no series
     /// was chosen.
     /// </summary>
     private int firstSeries;
     private int pointIndex;
-    private int ps;
-    private Pane pa;
-    private Chart ch;
-    private Axis ax;
-    private Axis ay;
+    private int seriesEnd;
+    private Pane pane;
+    private Chart chart;
+    private Axis axisX;
+    private Axis axisY;
     /// <summary>
     /// Whether the selection sits between two points; TestSeriesPoint uses it to widen matching for
     /// connected markers.
     /// </summary>
     private bool between;
-    private bool conm;
+    private bool connectedMarkers;
     /// <summary>
     /// Point index compared instead of pointIndex when the item has ForcePoint set.
     /// </summary>
-    private int rp;
+    private int realPoint;
 
     public SeriesPointResolver(Chart chart, int series, int point, Pane pane, bool inBetween, bool connectedMarkers, int realPoint) {
-      ch = chart;
+      this.chart = chart;
       pointIndex = point;
       if (series != -1) {
         int visibleIndex, itemsCount;
         // Maps the series to its first visible position and item count, e.g. visibleIndex 3 and
-        // itemsCount 2 give firstSeries 3 and ps 5, so positions 3 and 4 match.
+        // itemsCount 2 give firstSeries 3 and seriesEnd 5, so positions 3 and 4 match.
         chart.GetSeriesPosition(series, out visibleIndex, out itemsCount);
         firstSeries = visibleIndex;
-        ps = visibleIndex + itemsCount;
+        seriesEnd = visibleIndex + itemsCount;
       } else {
         firstSeries = -1;
       }
@@ -56,13 +56,13 @@ namespace DravoTec.WinForms.Internal.Highlight {
       // Normal while dimming other axes.
       if (chart != null && point == -1) {
         SeriesAttributes seriesData = chart.Series[series];
-        ay = seriesData.AxisY;
-        ax = seriesData.AxisX;
+        axisY = seriesData.AxisY;
+        axisX = seriesData.AxisX;
       }
-      pa = pane;
+      this.pane = pane;
       between = inBetween;
-      conm = connectedMarkers;
-      rp = realPoint;
+      this.connectedMarkers = connectedMarkers;
+      this.realPoint = realPoint;
     }
 
     /// <summary>
@@ -76,7 +76,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
     }
 
     /// <summary>
-    /// Equality looks only at range start, point and between; pane, connected markers and rp do not
+    /// Equality looks only at range start, point and between; pane, connected markers and realPoint do not
     /// take part.
     /// </summary>
     public override bool Equals(object obj) {
@@ -93,7 +93,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
     public override int GetHashCode() { return base.GetHashCode(); }
 
     /// <summary>
-    /// A state point of -2 matches every point. Otherwise the item point is compared with rp or
+    /// A state point of -2 matches every point. Otherwise the item point is compared with realPoint or
     /// pointIndex, and connected markers on both sides allow a neighbour match.
     /// </summary>
     private bool TestSeriesPoint(SeriesPointInfo state) {
@@ -101,11 +101,11 @@ namespace DravoTec.WinForms.Internal.Highlight {
       if (p1 == -2)
         return true;
       if (state.ForcePoint) {
-        p2 = rp;
+        p2 = realPoint;
       } else {
         p2 = pointIndex;
       }
-      if (!conm || !state.ConnectedMarkers)
+      if (!connectedMarkers || !state.ConnectedMarkers)
         return p1 == p2;
       // With between set and p2 4, a plain item matches p1 4 or 5, while an in-between item
       // matches only 4.
@@ -121,7 +121,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
     }
     /// <summary>
     /// A state series of -2 matches all; otherwise the series must lie in firstSeries up to but not
-    /// including ps.
+    /// including seriesEnd.
     /// </summary>
     private bool TestSeries(SeriesPointInfo state) {
       int sr = state.Series;
@@ -131,7 +131,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
       if (sr < firstSeries) {
         return false;
       }
-      return sr < ps;
+      return sr < seriesEnd;
     }
 
     HighlightState IHighlightResolver.GetState(HighlightType itemType, object item) {
@@ -140,11 +140,11 @@ namespace DravoTec.WinForms.Internal.Highlight {
       SeriesPointInfo state = null;
       p2 = pointIndex;
       // Only these three kinds carry a SeriesPointInfo, and its ForcePoint flag swaps the compared
-      // point to rp.
+      // point to realPoint.
       if (itemType == HighlightType.Series || itemType == HighlightType.Point || itemType == HighlightType.SeriesPoint) {
         state = item as SeriesPointInfo;
         if (state.ForcePoint)
-          p2 = rp;
+          p2 = realPoint;
       }
       switch (itemType) {
         // Reacts only to whole-series selections. Series in range are highlighted; others are
@@ -155,7 +155,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
           toHighlight = TestSeries(state);
           if (toHighlight)
             return HighlightState.Highlighted;
-          if (pa == null || ch == null || ch.Series[state.Series].Pane == pa)
+          if (pane == null || chart == null || chart.Series[state.Series].Pane == pane)
             return HighlightState.Dimmed;
           return HighlightState.Normal;
         // Point items react only when no series was chosen.
@@ -169,7 +169,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
           toHighlight = true;
           if (firstSeries != -1) {
             toHighlight &= TestSeries(state);
-          } else if (pa != null && ch.Series[state.Series].Pane != pa) {
+          } else if (pane != null && chart.Series[state.Series].Pane != pane) {
             return HighlightState.Normal;
           }
           if (p2 != -1)
@@ -183,9 +183,9 @@ namespace DravoTec.WinForms.Internal.Highlight {
           if (p2 != -1 || firstSeries == -1)
             return HighlightState.Normal;
           AxisValue axisValue = (AxisValue)item;
-          if (axisValue.Axis == ay || axisValue.Axis == ax)
+          if (axisValue.Axis == axisY || axisValue.Axis == axisX)
             return HighlightState.Normal;
-          if (pa == null || pa == axisValue.Axis.GetPane())
+          if (pane == null || pane == axisValue.Axis.GetPane())
             return HighlightState.Dimmed;
           return HighlightState.Normal;
         }
@@ -230,7 +230,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
       if (typeItem == HighlightType.Series || typeItem == HighlightType.Point || typeItem == HighlightType.SeriesPoint) {
         state = item as SeriesPointInfo;
         if (state.ForcePoint)
-          p2 = rp;
+          p2 = realPoint;
       }
       switch (typeItem) {
       case HighlightType.Series:
@@ -264,7 +264,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
 
     HighlightingEventArgs IHighlightResolver.GetHighlightingEventArgs() {
       // The event carries the inverse of between.
-      return new HighlightingEventArgs(new PointHitElement(ch, firstSeries, pointIndex, !between, conm));
+      return new HighlightingEventArgs(new PointHitElement(chart, firstSeries, pointIndex, !between, connectedMarkers));
     }
   }
 
@@ -273,19 +273,19 @@ namespace DravoTec.WinForms.Internal.Highlight {
   /// PointAttributes.
   /// </summary>
   public sealed class PointAttributesResolver : IHighlightResolver {
-    private PointAttributes pa;
-    private Chart ch;
+    private PointAttributes attributes;
+    private Chart chart;
 
     public PointAttributesResolver(Chart chart, PointAttributes attributes) {
-      ch = chart;
-      pa = attributes;
+      this.chart = chart;
+      this.attributes = attributes;
     }
 
     public override bool Equals(object obj) {
       PointAttributesResolver p = obj as PointAttributesResolver;
       if (p == null)
         return false;
-      return pa == p.pa;
+      return attributes == p.attributes;
     }
 
     public override int GetHashCode() { return base.GetHashCode(); }
@@ -306,7 +306,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
             return HighlightState.Normal;
           // The style found for this series and point is compared by reference with the selected
           // one.
-          att = ch.Points.Find(state.Series, state.Point);
+          att = chart.Points.Find(state.Series, state.Point);
           break;
         case HighlightType.Attributes:
           att = (PointAttributes)item;
@@ -314,7 +314,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
         default:
           return HighlightState.Normal;
       }
-      if (att == pa)
+      if (att == attributes)
         return HighlightState.Highlighted;
       return HighlightState.Dimmed;
     }
@@ -334,7 +334,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
     }
 
     HighlightingEventArgs IHighlightResolver.GetHighlightingEventArgs() {
-      return new HighlightingEventArgs(pa);
+      return new HighlightingEventArgs(attributes);
     }
   }
 
@@ -344,9 +344,9 @@ namespace DravoTec.WinForms.Internal.Highlight {
   public sealed class SeriesPointInfo {
     private int series;
     private int point;
-    private bool inb;
-    private bool connm;
-    private bool fp;
+    private bool inBetween;
+    private bool connectedMarkers;
+    private bool forcePoint;
 
     public SeriesPointInfo() {
     }
@@ -362,18 +362,18 @@ namespace DravoTec.WinForms.Internal.Highlight {
     }
 
     public bool InBetween {
-      get { return inb; }
-      set { inb = value; }
+      get { return inBetween; }
+      set { inBetween = value; }
     }
 
     public bool ConnectedMarkers {
-      get { return connm; }
-      set { connm = value; }
+      get { return connectedMarkers; }
+      set { connectedMarkers = value; }
     }
 
     public bool ForcePoint {
-      get { return fp; }
-      set { fp = value; }
+      get { return forcePoint; }
+      set { forcePoint = value; }
     }
   }
 
@@ -382,17 +382,17 @@ namespace DravoTec.WinForms.Internal.Highlight {
   /// Normal.
   /// </summary>
   public class AxisResolver : IHighlightResolver {
-    private Axis ax;
+    private Axis axis;
 
     public AxisResolver(Axis axis) {
-      ax = axis;
+      this.axis = axis;
     }
 
     public override bool Equals(object obj) {
       AxisResolver r = obj as AxisResolver;
       if (r == null)
         return false;
-      return ax == r.ax;
+      return axis == r.axis;
     }
 
     public override int GetHashCode() { return base.GetHashCode(); }
@@ -403,9 +403,9 @@ namespace DravoTec.WinForms.Internal.Highlight {
         return HighlightState.Normal;
       state = (AxisValue) item;
       // The object cast forces a reference comparison of the two axes.
-      if (state.Axis == ax)
+      if (state.Axis == axis)
         return HighlightState.Highlighted;
-      if (state.Axis.IsY() != ax.IsY())
+      if (state.Axis.IsY() != axis.IsY())
         return HighlightState.Normal;
       return HighlightState.Dimmed;
     }
@@ -414,7 +414,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
       if (typeItem == HighlightType.Axis) {
         AxisValue state = (AxisValue) item;
         // Writes the selected axis into the item so the caller knows which axis to test.
-        state.Axis = ax;
+        state.Axis = axis;
         return Highlightable.Yes;
       }
       return Highlightable.No;
@@ -425,7 +425,7 @@ namespace DravoTec.WinForms.Internal.Highlight {
     }
 
     HighlightingEventArgs IHighlightResolver.GetHighlightingEventArgs() {
-      return new HighlightingEventArgs(ax);
+      return new HighlightingEventArgs(axis);
     }
   }
 
@@ -433,26 +433,26 @@ namespace DravoTec.WinForms.Internal.Highlight {
   /// With the single-argument constructor, Value stays 0.
   /// </summary>
   public sealed class AxisValue {
-    private Axis ax;
-    private double v;
+    private Axis axis;
+    private double dataValue;
 
     public AxisValue(Axis axis, double value) {
-      ax = axis;
-      v = value;
+      this.axis = axis;
+      this.dataValue = value;
     }
 
     public AxisValue(Axis axis) {
-      ax = axis;
+      this.axis = axis;
     }
 
     public Axis Axis {
-      get { return ax; }
-      set { ax = value; }
+      get { return axis; }
+      set { axis = value; }
     }
 
     public double Value {
-      get { return v; }
-      set { v = value; }
+      get { return dataValue; }
+      set { dataValue = value; }
     }
   }
 
@@ -528,20 +528,20 @@ namespace DravoTec.WinForms.Internal.Highlight {
   /// text.
   /// </summary>
   public sealed class AxisSectionTest {
-    private Axis ax;
-    private AxisSection sc;
+    private Axis axis;
+    private AxisSection section;
 
     public AxisSectionTest(Axis axis, AxisSection section) {
-      ax = axis;
-      sc = section;
+      this.axis = axis;
+      this.section = section;
     }
 
     public AxisSection Section {
-      get { return sc; }
+      get { return section; }
     }
     
     public Axis Axis {
-      get { return ax; }
+      get { return axis; }
     }
   }
 }
