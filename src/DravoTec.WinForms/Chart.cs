@@ -365,7 +365,7 @@ namespace DravoTec.WinForms
 		internal void OnCommand(object sender, CommandsEventArgs eventArgs)
 		{
 			UpdateCommandRouter(false);
-			commandRouter.OnCommandEvent2(sender, eventArgs);
+			commandRouter.OnCommandEvent(sender, eventArgs);
 		}
 
 		internal void SetSeriesGallery(int index, int id)

@@ -71,7 +71,7 @@ namespace DravoTec.WinForms
 			this.chart = target;
 			this.ambient = target;
 			DravoTec.WinForms.Internal.ICommandCollection commands = this.chart.Commands;
-			commands.CommandEvent += new DravoTec.WinForms.Internal.CommandEventHandler(this.OnCommandEvent2);
+			commands.CommandEvent += new DravoTec.WinForms.Internal.CommandEventHandler(this.OnCommandEvent);
 			commands.MeasureItem += new DravoTec.WinForms.Internal.MeasureItemCmdEventHandler(this.OnMeasureItem);
 			this.HookDrawItem(commands);
 		}
@@ -336,7 +336,7 @@ namespace DravoTec.WinForms
 		/// true to let the chart's own handling run afterwards. changed starts true from
 		/// RouteCommand and each handler may clear it.
 		/// </summary>
-		internal void OnCommandEvent2(object sender, DravoTec.WinForms.Internal.CommandsEventArgs args)
+		internal void OnCommandEvent(object sender, DravoTec.WinForms.Internal.CommandsEventArgs args)
 		{
 			bool changed;
 			DravoTec.WinForms.Internal.IUIObject target = args.uiObject;
