@@ -277,13 +277,13 @@ namespace DravoTec.WinForms
 			}
 			this.titleBlock.Flags &= ~AdornmentFlags2.MinMax;
 
-			bool flag = this.IsOnFarSide(scaleInfo);
+			bool farSide = this.IsOnFarSide(scaleInfo);
 			
 			// Horizontal titles dock top or bottom by side; vertical titles always dock Left, on
 			// either side.
 			if(IsHorizontal(scaleInfo))
 			{
-				if (flag)
+				if (farSide)
 				{
 					this.titleBlock.Dock = DockArea.Top;
 				}

@@ -1000,17 +1000,17 @@ namespace DravoTec.WinForms
 			// Cells are numbered row-major, the same order the paint loop uses. Example: with 3
 			// columns, row 1 and column 2 give entry 5. Groups are then skipped by their visible
 			// line count until the entry falls inside one.
-			int num = row * m_columns + column;
+			int entry = row * m_columns + column;
 
 			foreach (ILegendItemCollection ila in Series())
 			{
 				int lines = NLines(ila);
-				if (lines > num)
+				if (lines > entry)
 				{
 					itemCollection = ila;
 					break;
 				}
-				num -= lines;
+				entry -= lines;
 			}
 
 			if (itemCollection == null)
@@ -1052,9 +1052,9 @@ namespace DravoTec.WinForms
 						continue;
 				}
 
-				if (num == 0)
+				if (entry == 0)
 					break;
-				num--;
+				entry--;
 			}
 
 			// After the loop, seriesNum is the index of the entry reached. If the count ran out

@@ -120,16 +120,15 @@ namespace DravoTec.WinForms
 			int offsetMin = 0;
 			int offsetMax = 0;
 			double totalProportion = 0.0;
-			bool flag = true;
+			bool first = true;
 			foreach (Pane pane in this)
 			{
 				if (pane.Visible)
 				{
 					pane.UpdateTitleDock(scaleInfo);
-					// flag is true only for the first visible pane.
-					offsetMax += pane.ComputeLayoutSize(graphics, flag);
+					offsetMax += pane.ComputeLayoutSize(graphics, first);
 					totalProportion += pane.Proportion;
-					flag = false;
+					first = false;
 				}
 			}
 			// freeLength is the length left over for proportional sharing once the fixed sizes are taken
@@ -162,17 +161,17 @@ namespace DravoTec.WinForms
 
 		internal AxisPaint PaintAxes(SeriesPainter painter, System.Drawing.Rectangle [] rects, AxisPaint axisPaint)
 		{
-			// rectangleArray1 keeps the original rects, so each pane starts from the same input in
-			// its working copy rectangleArray2, and the flags from all panes are OR-ed together.
-			System.Drawing.Rectangle [] rectangleArray1 = new System.Drawing.Rectangle [rects.Length];
-			rects.CopyTo (rectangleArray1, 0);
-			System.Drawing.Rectangle [] rectangleArray2 = new System.Drawing.Rectangle [rects.Length];
+			// originalRects keeps the original rects, so each pane starts from the same input in
+			// its working copy paneRects, and the flags from all panes are OR-ed together.
+			System.Drawing.Rectangle [] originalRects = new System.Drawing.Rectangle [rects.Length];
+			rects.CopyTo (originalRects, 0);
+			System.Drawing.Rectangle [] paneRects = new System.Drawing.Rectangle [rects.Length];
 			AxisPaint dwAxisMarks = AxisPaint.None;
 			foreach (Pane pane in this)
 			{
-				rectangleArray1.CopyTo (rectangleArray2, 0);
-				dwAxisMarks |= pane.ResolveAxisPaint (painter, rectangleArray2, axisPaint);
-				ChartUtils.GrowToHold (rects, rectangleArray2);
+				originalRects.CopyTo (paneRects, 0);
+				dwAxisMarks |= pane.ResolveAxisPaint (painter, paneRects, axisPaint);
+				ChartUtils.GrowToHold (rects, paneRects);
 			}
 			return dwAxisMarks;
 		}
@@ -427,19 +426,19 @@ namespace DravoTec.WinForms
 
 		public void MouseTracking(int x, int y)
 		{
-			// Vertical case: with bounds Y 100, Height 200, total 2 and y 150, num = 50 × 2 / 200
-			// = 0.5. Horizontal case, measured from the left: with X 0, Width 200 and x 50, num =
+			// Vertical case: with bounds Y 100, Height 200, total 2 and y 150, proportion = 50 × 2 / 200
+			// = 0.5. Horizontal case, measured from the left: with X 0, Width 200 and x 50, proportion =
 			// 2 − 0.5 = 1.5.
-			double num = 0.0;
+			double proportion = 0.0;
 			if (!this.horizontal)
 			{
-				// The pointer is clamped to the joint bounds, so num stays between 0 and
+				// The pointer is clamped to the joint bounds, so proportion stays between 0 and
 				// totalProportion.
 				if (y > this.bounds.Bottom)
 					y = this.bounds.Bottom;
 				if (y < this.bounds.Y)
 					y = this.bounds.Y;
-				num = (y - this.bounds.Y) * this.totalProportion / this.bounds.Height;
+				proportion = (y - this.bounds.Y) * this.totalProportion / this.bounds.Height;
 			}
 			else
 			{
@@ -447,12 +446,12 @@ namespace DravoTec.WinForms
 					x = this.bounds.Right;
 				if (x < this.bounds.X)
 					x = this.bounds.X;
-				num = this.totalProportion - (x - this.bounds.X) * this.totalProportion / this.bounds.Width;
+				proportion = this.totalProportion - (x - this.bounds.X) * this.totalProportion / this.bounds.Width;
 			}
-			// num is kept between 1% and 99% of the total, so neither pane reaches zero; with a
+			// proportion is kept between 1% and 99% of the total, so neither pane reaches zero; with a
 			// total of 2, the range is 0.02 to 1.98.
-			num = Math.Min(Math.Max(num, this.totalProportion * 0.01), this.totalProportion * 0.99);
-			this.firstPane.Proportion = num;
+			proportion = Math.Min(Math.Max(proportion, this.totalProportion * 0.01), this.totalProportion * 0.99);
+			this.firstPane.Proportion = proportion;
 			// The second pane takes the remainder, so the two proportions always add up to
 			// totalProportion.
 			this.secondPane.Proportion = this.totalProportion - this.firstPane.Proportion;

@@ -95,8 +95,8 @@ namespace DravoTec.WinForms
 					if ( item == null )
 						continue;
 
-					object item1 = item.GetAttribute( code, false );
-					if ( item1 == null )
+					object existing = item.GetAttribute( code, false );
+					if ( existing == null )
 						continue;
 
 					item.SetAttribute( code, value );

@@ -139,7 +139,7 @@ namespace DravoTec.WinForms
             // The strip painting below applies only when a background is wanted, the chart is not
             // OnlyChart, the gallery has axes, the chart rectangle is not empty and no adornment
             // is given.
-            bool flag = paintBackground
+            bool paintStrips = paintBackground
                 && !IsStyle(ChartStyles.OnlyChart)
                 && (m_dwTypeProp & GalleryProp.Axis) != 0
                 && !m_scaleInfo.m_rcChart.IsEmpty()
@@ -148,12 +148,12 @@ namespace DravoTec.WinForms
             if (color != Color.Transparent)
             {
                 rectangle = (Rectangle)m_scaleInfo.m_rcControl;
-                Color color2 = InsideColor;
+                Color insideColor = InsideColor;
                 // In 2D with an opaque inside colour that differs from BackColor, only the four
                 // strips around the plot rectangle are filled. This leaves the plot area for the
                 // inside colour. In every other case the whole control rectangle goes to
                 // PaintBackground.
-                if (flag && !IsFlag(AttributesFlags.Show3D) && color2.A == 255 && color != color2)
+                if (paintStrips && !IsFlag(AttributesFlags.Show3D) && insideColor.A == 255 && color != insideColor)
                 {
                     Brush brush = new SolidBrush(color);
                     // The top strip runs from the control top down to the chart top plus one
@@ -240,35 +240,35 @@ namespace DravoTec.WinForms
                 return;
             }
             Point3D point3D;
-            int num;
-            int num2;
+            int wallWidth;
+            int slot;
             StringFormat stringFormat;
             Font font;
             Brush brush;
             int i;
-            int num3;
+            int seriesCount;
             Point point;
-            num = m_scaleInfo.LogicalToPhysical(m_scaleInfo.m_wallWidth);
+            wallWidth = m_scaleInfo.LogicalToPhysical(m_scaleInfo.m_wallWidth);
             // The label sits one wall width beyond the chart edge. It goes to the right side when
             // m_x3DSig is negative and to the left side otherwise.
-            point3D.x = m_scaleInfo.m_x3DSig < 0 ? m_scaleInfo.m_rcChart.right + num : m_scaleInfo.m_rcChart.left - num;
+            point3D.x = m_scaleInfo.m_x3DSig < 0 ? m_scaleInfo.m_rcChart.right + wallWidth : m_scaleInfo.m_rcChart.left - wallWidth;
             point3D.y = m_scaleInfo.m_rcChart.bottom;
             point3D.z = 0;
-            bool flag = (m_dwTypeProp & GalleryProp.ConnectedZAxis) != 0;
+            bool connectedDepth = (m_dwTypeProp & GalleryProp.ConnectedZAxis) != 0;
             // Depth is split into equal slots, one per depth step. For example, m_zMax 300 and
             // m_nDepth 3 give slots of 100.
-            num2 = m_scaleInfo.m_zMax / m_scaleInfo.m_nDepth;
+            slot = m_scaleInfo.m_zMax / m_scaleInfo.m_nDepth;
             stringFormat = new StringFormat();
             // In rotated views where the depth and x signs match, text is right-aligned so it
             // grows away from the wall.
             stringFormat.Alignment = (m_rotatedView && m_scaleInfo.m_zSig == m_scaleInfo.m_x3DSig) ? StringAlignment.Far : StringAlignment.Near;
-            stringFormat.LineAlignment = (flag && m_engine3D.AngleX == 90) ? StringAlignment.Center : StringAlignment.Near;
+            stringFormat.LineAlignment = (connectedDepth && m_engine3D.AngleX == 90) ? StringAlignment.Center : StringAlignment.Near;
             font = m_axisX.Font;
             brush = new SolidBrush(this.ResolveElementColor(ElementColor.m_ecAxisLabel, Color.Empty));
-            num3 = m_scaleInfo.m_data.Series;
+            seriesCount = m_scaleInfo.m_data.Series;
             // The loop counts over every series but skips hidden ones. Depth still uses the raw
             // index i, so a hidden series leaves an empty slot.
-            for (i = 0; i < num3; i++)
+            for (i = 0; i < seriesCount; i++)
             {
                 if (!chart.GetSeriesAttributes(i).Visible)
                 {
@@ -277,7 +277,7 @@ namespace DravoTec.WinForms
                 string value = iLabelCollection[i];
                 // Connected-depth galleries take the offset from GetZOffset. Otherwise the label
                 // sits at the slot centre. With slots of 100, series 1 lands at z 150.
-                point3D.z = flag ? num2 * i + ChartUtils.GetZOffset(num2, i, num3) : (num2 * i + num2 / 2);
+                point3D.z = connectedDepth ? slot * i + ChartUtils.GetZOffset(slot, i, seriesCount) : (slot * i + slot / 2);
                 point = m_engine3D.Project(ref point3D);
                 graphics.DrawString(value, font, brush, point.X, point.Y, stringFormat);
             }
@@ -293,26 +293,26 @@ namespace DravoTec.WinForms
         {
             if (!m_scaleInfo.IsPrinting && chart.RealTime.Mode == RealTimeMode.Loop)
             {
-                int num;
+                int markerPoint;
                 // A head position of 0 means the newest point wrapped to the end. With 50 points,
                 // the marker goes at point 49.
                 if (m_scaleInfo.m_data.RealTimeHeadPosition == 0)
                 {
-                    num = m_scaleInfo.m_pointCount - 1;
+                    markerPoint = m_scaleInfo.m_pointCount - 1;
                 }
                 else
                 {
-                    num = m_scaleInfo.m_data.RealTimeHeadPosition - 1;
+                    markerPoint = m_scaleInfo.m_data.RealTimeHeadPosition - 1;
                 }
                 // Nothing is drawn when the marker point lies outside the visible window. For
                 // scroll position 40 and 10 visible marks, only points 40 to 49 are drawn.
-                if (num < m_scaleInfo.m_nScrollPos || num - m_scaleInfo.m_nScrollPos >= m_scaleInfo.m_nNumMark)
+                if (markerPoint < m_scaleInfo.m_nScrollPos || markerPoint - m_scaleInfo.m_nScrollPos >= m_scaleInfo.m_nNumMark)
                 {
                     return;
                 }
                 // GetMarkerPos reads the current point and series from these shared fields. They
                 // are set here and left set after the call returns.
-                m_currentPoint = num;
+                m_currentPoint = markerPoint;
                 m_currentSeries = 0;
                 m_xyIndex = GetMarkerPos(m_currentSeries, m_currentPoint, out m_dXValue);
                 if ((m_scaleInfo.m_dwTypeProp & GalleryProp.Centered) == 0)
@@ -408,20 +408,20 @@ namespace DravoTec.WinForms
         private Brush CreateFillBrush(Color foreColor, Color backColor)
         {
             Image image;
-            int num;
+            int hatch;
             image = m_attributesThis.image;
             if (image != null)
             {
                 return new TextureBrush(image);
             }
-            num = (int)m_attributesThis.pattern;
-            if (num < 0)
+            hatch = (int)m_attributesThis.pattern;
+            if (hatch < 0)
             {
-                num = m_currentSeries;
+                hatch = m_currentSeries;
             }
             // HatchStyle values run from 0 to 52, and the modulo keeps the index in that range.
             // For example, series 55 gets hatch 2.
-            return new HatchBrush((HatchStyle)(num % 53), foreColor, backColor);
+            return new HatchBrush((HatchStyle)(hatch % 53), foreColor, backColor);
         }
 
         /// <summary>
