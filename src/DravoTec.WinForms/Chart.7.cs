@@ -55,8 +55,8 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal static PointAttributes ResolvePointAttributes(Gallery gallery, object highlightManager)
 		{
-			bool flag = false;
-			IHighlightManager dt = null;
+			bool highlightable = false;
+			IHighlightManager manager = null;
 			switch (gallery)
 			{
 				case Gallery.Lines:
@@ -80,13 +80,13 @@ namespace DravoTec.WinForms
 				// without BetweenSegments is returned. A null highlightManager, or one that is not a manager,
 				// falls through to the variant with borders between segments.
 				case Gallery.Pie:
-					flag = false;
-					dt = highlightManager as IHighlightManager;
-					if (dt != null)
+					highlightable = false;
+					manager = highlightManager as IHighlightManager;
+					if (manager != null)
 					{
-						flag = dt.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No;
+						highlightable = manager.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No;
 					}
-					if (flag)
+					if (highlightable)
 					{
 						if (Chart.sharedHighlightPieAttributes == null)
 						{

@@ -176,20 +176,20 @@ namespace DravoTec.WinForms
 			return dwAxisMarks;
 		}
 
-		internal void PaintAdornments(SeriesPainter painter, IAdornment adornment, bool flag)
+		internal void PaintAdornments(SeriesPainter painter, IAdornment adornment, bool isLast)
 		{
 			foreach (Pane pane in this)
-				pane.PaintPane (painter, adornment, flag);
+				pane.PaintPane (painter, adornment, isLast);
 		}
 
-		internal IUIObject FindUIObject(SeriesPainter painter, System.Drawing.Rectangle [] rects, int x, int y, bool flag)
+		internal IUIObject FindUIObject(SeriesPainter painter, System.Drawing.Rectangle [] rects, int x, int y, bool test)
 		{
 			// The first pane in list order that returns a hit wins, and null comes back when none
 			// does.
 			IUIObject uiObject = null;
 			foreach (Pane pane in this)
 			{
-				uiObject = pane.HitTest (painter, rects, x, y, flag);
+				uiObject = pane.HitTest (painter, rects, x, y, test);
 				if (uiObject != null)
 					break;
 			}
