@@ -286,7 +286,7 @@ namespace DravoTec.WinForms
             get
             {
                 // Designer default of 375 by 250 pixels.
-                return new Size(375, 250);
+                return new Size(DefaultWidth, DefaultHeight);
             }
         }
 

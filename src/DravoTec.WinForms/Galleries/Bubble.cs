@@ -26,7 +26,7 @@ namespace DravoTec.WinForms.Galleries
 
 		void Internal.IPersistable.Serialize(bool bInit, Internal.IPersistBase persist)
 		{
-            persist.Serialize("MaximumBubbleSize", ref m_bubbleSize, 20);
+            persist.Serialize("MaximumBubbleSize", ref m_bubbleSize, DefaultBubbleSize);
 		}
 
 		void Internal.IGalleryType.Reset()
@@ -162,7 +162,7 @@ namespace DravoTec.WinForms.Galleries
         /// Default: 20
         /// </summary>
         [EldevexDescription("Bubble.MaximumBubbleSize")]
-        [DefaultValue(20)]
+        [DefaultValue(DefaultBubbleSize)]
         public int MaximumBubbleSize
         {
             get { return m_bubbleSize; }

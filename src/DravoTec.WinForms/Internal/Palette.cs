@@ -113,7 +113,7 @@ namespace DravoTec.WinForms.Internal
 			}
 			else
 			{
-				result = this.seriesColors[this.series[nSeries % 16]];
+				result = this.seriesColors[this.series[nSeries % MaxSeriesColors]];
 			}
 			return result;
 		}
