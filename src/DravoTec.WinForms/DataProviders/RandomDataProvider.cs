@@ -5,7 +5,7 @@
  * values, from-values and values, and GetItemProperties turns them into ColumnDescriptor objects.
  * The chart moves through rows with MoveNext and reads each column through
  * ColumnDescriptor.GetValue. That call passes the provider back as the item and reaches the
- * provider's shared state: the row number `num`, the current field usage and the per-row buffer
+ * provider's shared state: the row number `row`, the current field usage and the per-row buffer
  * `ptr`/`values`.
  */
 using System;
@@ -27,7 +27,7 @@ namespace DravoTec.WinForms.DataProviders
 		/// <summary>
 		/// Current row, starting at -1 so the first MoveNext lands on row 0.
 		/// </summary>
-		int num;
+		int row;
 		AxisRange xIterator;
 		AxisRange yIterator;
 		Internal.IGalleryDesign design;
@@ -86,7 +86,7 @@ namespace DravoTec.WinForms.DataProviders
 					this.xIterator.SetCount (this.points);
 				}
 			}
-			this.num = -1;
+			this.row = -1;
 		}
 
 		bool IsFromCrossTabQuery
@@ -369,8 +369,8 @@ namespace DravoTec.WinForms.DataProviders
 
 		int Internal.IDataProvider.Position
 		{
-			get { return this.num; }
-			set { this.num = value; }
+			get { return this.row; }
+			set { this.row = value; }
 		}
 
 		int Internal.IDataProvider.Count
@@ -382,10 +382,10 @@ namespace DravoTec.WinForms.DataProviders
 		{
 			// Clears the usage, so a stale usage from the previous row's last column does not
 			// carry over.
-			this.num++;
+			this.row++;
 			this.currentFieldUsage = FieldUsage.Default;
 
-			if (this.num >= this.points)
+			if (this.row >= this.points)
 				return false;
 
 			return true;
@@ -435,9 +435,9 @@ namespace DravoTec.WinForms.DataProviders
 			double gen;
 
 			if (this.currentFieldUsage == FieldUsage.XValue)
-				gen = this.xIterator.GenerateValue (random, prev, this.num, false, false);
+				gen = this.xIterator.GenerateValue (random, prev, this.row, false, false);
 			else
-				gen = this.yIterator.GenerateValue (random, prev, this.num, this.hasFromValues,
+				gen = this.yIterator.GenerateValue (random, prev, this.row, this.hasFromValues,
 					this.currentFieldUsage == FieldUsage.FromValue);
 
 			if (design == null || this.currentFieldUsage != FieldUsage.Value)
@@ -451,7 +451,7 @@ namespace DravoTec.WinForms.DataProviders
 			{
 				this.values [0] = gen; 
 				design.GetRandomData (this.values, random, series, this.series,
-					this.num, this.points);
+					this.row, this.points);
 				this.ptr = 0;
 			}
 			return this.values [this.ptr++];
@@ -461,13 +461,13 @@ namespace DravoTec.WinForms.DataProviders
 		{
 			string body;
 			if (design != null)
-				body = design.GetLabel (this.num);
+				body = design.GetLabel (this.row);
 			else
 				body = string.Empty;
 
             // Falls back to the column name plus a 1-based row number, e.g. "Label 3" on row 2.
             if (String.IsNullOrEmpty(body))
-                return label + " " + (this.num + 1).ToString(CultureInfo.CurrentCulture);
+                return label + " " + (this.row + 1).ToString(CultureInfo.CurrentCulture);
 			return body;
 		}
 
@@ -477,7 +477,7 @@ namespace DravoTec.WinForms.DataProviders
 		/// </summary>
 		internal DateTime ShiftDate (DateTime start)
 		{
-			if (num == 0)
+			if (row == 0)
 				start = start.AddDays (-this.points);
 			return start.AddDays (1);
 		}
@@ -492,7 +492,7 @@ namespace DravoTec.WinForms.DataProviders
 			double max;
 			double region;
 			bool isXAxis;
-			int num;
+			int count;
 			double [] values;
 
 			public void Configure (Axis axis, int n, bool x, bool negative)
@@ -516,7 +516,7 @@ namespace DravoTec.WinForms.DataProviders
 				this.region = max - min;
 				this.max = max;
 				this.min = min;
-				this.num = n;
+				this.count = n;
 				this.isXAxis = x;
 			}
 
@@ -558,19 +558,19 @@ namespace DravoTec.WinForms.DataProviders
 				if (!isXAxis)
 					return GenerateRandomValue (random, prev, hasFromValues, useForImportOnly);
 
-				// Builds all `num` X values once, pins the ends near the axis edges (1 and 99 for
+				// Builds all `count` X values once, pins the ends near the axis edges (1 and 99 for
 				// 0..100) and sorts them. Row i then always reads the same increasing value.
 				if (values == null)
 				{
-					values = new double [num];
-					for (int j = 0; j < num; j++)
+					values = new double [count];
+					for (int j = 0; j < count; j++)
 					{
 						prev = GenerateRandomValue (random, prev, hasFromValues, useForImportOnly);
 						values [j] = prev;
 					}
 					values [0] = min + region / 100;
 					if (!useForImportOnly)
-						values [num - 1] = max - region / 100;
+						values [count - 1] = max - region / 100;
 					Array.Sort<double> (values);
 				}
 				return values [i];
@@ -581,9 +581,9 @@ namespace DravoTec.WinForms.DataProviders
 
 			public void SetCount (int n)
 			{
-				if (n != this.num)
+				if (n != this.count)
 				{
-					this.num = n;
+					this.count = n;
 					this.values = null;
 				}
 			}
