@@ -341,16 +341,16 @@ namespace DravoTec.WinForms
 		}
 		private HitTestEventArgs HitTestEventArgs(MouseEventArgs e)
 		{
-			IHitTestElement ite = null;
+			IHitTestElement element = null;
 			if (this.bar.ContainsPoint (e.X, e.Y) == true) {
-				ite = ((DravoTec.WinForms.Internal.IHitTest)this.bar).HitTest(e.X, e.Y);
+				element = ((DravoTec.WinForms.Internal.IHitTest)this.bar).HitTest(e.X, e.Y);
 			}
-			return CreateHitTestEventArgs (e, ite);
+			return CreateHitTestEventArgs (e, element);
 		}
 
-		private HitTestEventArgs CreateHitTestEventArgs(MouseEventArgs e, IHitTestElement ite)
+		private HitTestEventArgs CreateHitTestEventArgs(MouseEventArgs e, IHitTestElement element)
 		{
-			return new HitTestEventArgs (e, this, ite);
+			return new HitTestEventArgs (e, this, element);
 		}
 		#endregion
 	}
