@@ -1,5 +1,5 @@
 // Stand-in for the vendor's extension web service (the server behind the chart designer's
-// ExtensionService.WebService SOAP client, 001 ExtensionService/WebService.cs). The extension
+// ExtensionService.WebService SOAP client, src/DravoTec.Designer/ExtensionService/WebService.cs). The extension
 // manager asks it for the extensions published since its last check; this server answers from
 // an XML list of extensions it is given (extensions.xml), over HTTP on loopback.
 // Contract (from the client): binding WebServiceSoap, namespace http://tempuri.org/, one

@@ -1,5 +1,5 @@
 // Stand-in for the product installer's registry entries that the chart designer's extension
-// manager reads (001 ExtensionManager.cs): under HKLM\Software\Example Vendor\DravoTec for .NET\7.0
+// manager reads (src/DravoTec.Designer/ExtensionManager.cs): under HKLM\Software\Example Vendor\DravoTec for .NET\7.0
 // (ProductInfo.RegistryPath) the value PathName (also under the core's key), and the key
 // Extensions with the service URL (ServiceUrl, CheckForNew) and one subkey per installed
 // extension (Description, Assembly, ClassName, Platform, Combinable, NewControl). The installed
