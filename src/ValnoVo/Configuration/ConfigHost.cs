@@ -55,7 +55,7 @@ namespace ValnoVo.Configuration
         /// <summary>
         /// Whether the data connection of the gadget may be edited (GadgetConfigPanel.Secured).
         /// </summary>
-        internal bool aj()
+        internal bool IsSecured()
         {
             return secured;
         }
@@ -63,7 +63,7 @@ namespace ValnoVo.Configuration
         /// <summary>
         /// A pane changed its layout or the gadget its size: the host lays its panes out again.
         /// </summary>
-        internal void am()
+        internal void OnLayoutChanged()
         {
             if (layoutChanged != null)
                 layoutChanged(this, EventArgs.Empty);
@@ -73,7 +73,7 @@ namespace ValnoVo.Configuration
         /// Whether the gadget panel shows the navigation box: only a gadget holding more than one
         /// chart has charts to step through.
         /// </summary>
-        internal bool au()
+        internal bool ShowsNavigation()
         {
             return globalInfo != null && globalInfo.NumCharts > 1;
         }

@@ -80,7 +80,7 @@ namespace ValnoVo.Configuration
             this.colorScheme = colorScheme;
             active = true;
 
-            secured = host.aj();
+            secured = host.IsSecured();
 
             SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw |
                 ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
@@ -116,7 +116,7 @@ namespace ValnoVo.Configuration
         internal void RefreshLayout()
         {
             UpdateLayout();
-            host.am();
+            host.OnLayoutChanged();
             Invalidate();
         }
 
@@ -384,7 +384,7 @@ namespace ValnoVo.Configuration
             if (hostedControl.Size != globalInfo.Size)
             {
                 hostedControl.Size = globalInfo.Size;
-                host.am();
+                host.OnLayoutChanged();
 
                 OnResize(e);
             }
@@ -562,7 +562,7 @@ namespace ValnoVo.Configuration
             DrawPreview(graphics, thumbnail, 1);
 
             // Show navigation box..
-            if (!host.au())
+            if (!host.ShowsNavigation())
                 return;
 
             int chartCount = globalInfo.NumCharts;
