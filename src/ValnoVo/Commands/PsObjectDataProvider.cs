@@ -26,20 +26,20 @@ namespace ValnoVo.Commands
 		List<PropertyDescriptor> descriptors;
 		PowershellSource source;
 
-		public PsObjectDataProvider(PowershellSource A_0, ICollection<PSObject> A_1)
+		public PsObjectDataProvider(PowershellSource dataSource, ICollection<PSObject> objects)
 		{
-			source = A_0;
+			source = dataSource;
 			// ResetSource clears every cached column and field list, so each new collection is
 			// described again from its own first object.
-			ResetSource(A_1);
+			ResetSource(objects);
 		}
 
-		private void SetFields(string[] A_0, string[] A_1)
+		private void SetFields(string[] usedFieldNames, string[] valueFieldNames)
 		{
-			if (A_0 != null && A_0.Length > 0)
+			if (usedFieldNames != null && usedFieldNames.Length > 0)
 			{
 				usedFields = new StringCollection();
-				foreach (string item in A_0)
+				foreach (string item in usedFieldNames)
 				{
 					if (item != null)
 					{
@@ -54,10 +54,10 @@ namespace ValnoVo.Commands
 
 			// Value field names are lowercased here and in AddColumn, so matching them against
 			// property names ignores case.
-			if (A_1 != null && A_1.Length > 0)
+			if (valueFieldNames != null && valueFieldNames.Length > 0)
 			{
 				valueFields = new StringCollection();
-				foreach (string item in A_1)
+				foreach (string item in valueFieldNames)
 				{
 					if (item != null)
 					{
@@ -71,9 +71,9 @@ namespace ValnoVo.Commands
 			}
 		}
 
-		public void ResetSource(ICollection<PSObject> A_0)
+		public void ResetSource(ICollection<PSObject> objects)
 		{
-			items = A_0;
+			items = objects;
 			position = -1;
 
 			// Only one live enumerator is kept; the old one is disposed before a new collection
@@ -84,9 +84,9 @@ namespace ValnoVo.Commands
 				enumerator = null;
 			}
 
-			if (A_0 != null)
+			if (objects != null)
 			{
-				enumerator = A_0.GetEnumerator();
+				enumerator = objects.GetEnumerator();
 			}
 
 			properties = null;
@@ -178,22 +178,22 @@ namespace ValnoVo.Commands
 			properties = descriptors.ToArray();
 		}
 
-		private bool AddColumn(object A_0, ColumnDefinition A_1)
+		private bool AddColumn(object sender, ColumnDefinition definition)
 		{
-			PSPropertyInfo property = A_1.Property;
+			PSPropertyInfo property = definition.Property;
 			if (property == null)
 			{
-				PsPropertyDescriptor expressionColumn = new PsPropertyDescriptor(A_1.Name, A_1.Expression, A_1.ValueType);
+				PsPropertyDescriptor expressionColumn = new PsPropertyDescriptor(definition.Name, definition.Expression, definition.ValueType);
 				descriptors.Add(expressionColumn);
 				return true;
 			}
 
-			PsPropertyDescriptor column = new PsPropertyDescriptor(this, property, A_1.ValueType);
+			PsPropertyDescriptor column = new PsPropertyDescriptor(this, property, definition.ValueType);
 			// Only non-integral, non-date value fields are forced to double; integers and dates
 			// keep their own type.
 			if (valueFields != null && valueFields.Contains(property.Name.ToLowerInvariant()))
 			{
-				Type valueType = A_1.ValueType;
+				Type valueType = definition.ValueType;
 				if (!AppHelpers.IsIntegralType(valueType) && valueType != typeof(DateTime))
 				{
 					column.SetConvertToDouble(true);
@@ -249,7 +249,7 @@ namespace ValnoVo.Commands
 			}
 		}
 
-		internal PropertyDescriptor FindProperty(string A_0)
+		internal PropertyDescriptor FindProperty(string name)
 		{
 			EnsureProperties();
 			PropertyDescriptor[] r = properties;
@@ -257,7 +257,7 @@ namespace ValnoVo.Commands
 			{
 				PropertyDescriptor p = r[i];
 				// Column names are matched without regard to case.
-				if (String.Compare(p.Name, A_0, true) == 0)
+				if (String.Compare(p.Name, name, true) == 0)
 				{
 					return p;
 				}
@@ -265,9 +265,9 @@ namespace ValnoVo.Commands
 			return null;
 		}
 
-		void IChartPointFormatter.Format(PointAttributes A_0, List<ItemChangedHandler> A_1)
+		void IChartPointFormatter.Format(PointAttributes attributes, List<ItemChangedHandler> handlers)
 		{
-			source.AddPointCalculators(A_0, A_1);
+			source.AddPointCalculators(attributes, handlers);
 		}
 	}
 }

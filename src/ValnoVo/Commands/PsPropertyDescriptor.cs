@@ -28,33 +28,33 @@ namespace ValnoVo.Commands
 
         private CommandFlags flags;
 
-        public PsPropertyDescriptor(PsObjectDataProvider A_0, PSPropertyInfo A_1, Type A_2)
-            : base(A_1.Name, A_2)
+        public PsPropertyDescriptor(PsObjectDataProvider provider, PSPropertyInfo property, Type type)
+            : base(property.Name, type)
         {
-            this.provider = A_0;
-            this.memberType = A_1.MemberType;
+            this.provider = provider;
+            this.memberType = property.MemberType;
             if (this.memberType == PSMemberTypes.ScriptProperty || this.memberType == PSMemberTypes.NoteProperty)
             {
                 // Script and note properties have no fixed type, so a double column converts every
                 // value it reads.
-                if (A_2 == typeof(double))
+                if (type == typeof(double))
                 {
                     this.flags = this.flags | CommandFlags.Run;
                 }
             }
-            if (A_2 == typeof(DateTime))
+            if (type == typeof(DateTime))
             {
-                this.valueType = A_2;
+                this.valueType = type;
             }
             this.firstRead = true;
         }
 
-        public PsPropertyDescriptor(string A_0, ScriptBlock A_1, Type A_2)
-            : base(A_0, A_2)
+        public PsPropertyDescriptor(string name, ScriptBlock script, Type type)
+            : base(name, type)
         {
-            this.script = A_1;
+            this.script = script;
             this.invoker = new CommandHelpers.ScriptBlockInvoker(this.script);
-            if (A_2 == typeof(double))
+            if (type == typeof(double))
             {
                 this.flags = this.flags | CommandFlags.Run;
             }
@@ -70,22 +70,22 @@ namespace ValnoVo.Commands
         /// When the second argument is true, the value comes from values stored by SetExtra, keyed
         /// by row, instead of from the object.
         /// </summary>
-        internal object ReadValue(object A_0, bool A_1)
+        internal object ReadValue(object row, bool fromExtras)
         {
             object obj = null;
-            if (A_1)
+            if (fromExtras)
             {
-                if (!this.extras.TryGetValue(A_0, out obj))
+                if (!this.extras.TryGetValue(row, out obj))
                 {
                     return null;
                 }
             }
             else
             {
-                PSObject PSObject1 = (PSObject)A_0;
+                PSObject psObject = (PSObject)row;
                 if (this.script == null)
                 {
-                    PSMemberInfo item = PSObject1.Properties[base.Name];
+                    PSMemberInfo item = psObject.Properties[base.Name];
                     if (item == null)
                     {
                         return null;
@@ -94,13 +94,13 @@ namespace ValnoVo.Commands
                 }
                 else
                 {
-                    obj = this.invoker.Invoke(PSObject1);
+                    obj = this.invoker.Invoke(psObject);
                 }
                 PSObject baseObject = obj as PSObject;
                 if (baseObject != null)
                 {
                     obj = baseObject.BaseObject;
-                    // A wrapped null clears the reported type so that b falls back to the declared
+                    // A wrapped null clears the reported type so that PropertyType falls back to the declared
                     // property type.
                     if (obj == null)
                     {
@@ -159,19 +159,19 @@ namespace ValnoVo.Commands
             return Convert.ToDouble(obj);
         }
 
-        public override object GetValue(object A_0)
+        public override object GetValue(object component)
         {
-            bool flag = true;
+            bool fromExtras = true;
             if (this.extras == null)
             {
-                flag = false;
+                fromExtras = false;
             }
             object obj = null;
             // Any failure while reading, such as a script error or a failed conversion, gives a
             // null cell instead of an exception.
             try
             {
-                obj = this.ReadValue(A_0, flag);
+                obj = this.ReadValue(component, fromExtras);
             }
             catch (Exception)
             {
@@ -185,9 +185,9 @@ namespace ValnoVo.Commands
             return (this.flags & CommandFlags.Run) == CommandFlags.Run;
         }
 
-        public void SetConvertToDouble(bool A_0)
+        public void SetConvertToDouble(bool value)
         {
-            if (!A_0)
+            if (!value)
             {
                 this.flags = this.flags & ~CommandFlags.Run;
                 return;
@@ -195,13 +195,13 @@ namespace ValnoVo.Commands
             this.flags = this.flags | CommandFlags.Run;
         }
 
-        public void SetExtra(object A_0, object A_1)
+        public void SetExtra(object row, object value)
         {
             if (this.extras == null)
             {
                 this.extras = new Dictionary<object, object>();
             }
-            this.extras[A_0] = A_1;
+            this.extras[row] = value;
         }
 
         public override Type PropertyType

@@ -15,10 +15,10 @@ namespace ValnoVo.Commands
 		{
 		}
 
-		public override object GetValue(object A_0)
+		public override object GetValue(object component)
 		{
-			PSObject PSObject1 = A_0 as PSObject;
-			if (PSObject1 == null)
+			PSObject psObject = component as PSObject;
+			if (psObject == null)
 			{
 				// 1E+108 is returned both for a non-PSObject row and for a value that cannot be
 				// converted to double.
@@ -26,7 +26,7 @@ namespace ValnoVo.Commands
 			}
 			try
 			{
-				return Convert.ToDouble(PSObject1.BaseObject);
+				return Convert.ToDouble(psObject.BaseObject);
 			}
 			catch
 			{
