@@ -32,7 +32,7 @@ namespace ValnoVo
         private List<AxisState> axesX;
         private List<AxisState> axesY;
         private Chart chart;
-        private ChartInfo p;
+        private ChartInfo info;
         private Title[] extraTitles;
         private bool antialiasing;
         private ChartStyles extraStyle;
@@ -50,8 +50,8 @@ namespace ValnoVo
         public ChartStateSnapshot(ChartInfo info, Chart chart, bool thumbnail)
         {
             this.chart = chart;
-            this.p = info;
-            this.thumbnail = this.p.GlobalInfo.ThumbnailOnly || thumbnail;
+            this.info = info;
+            this.thumbnail = this.info.GlobalInfo.ThumbnailOnly || thumbnail;
             // Stores a separate Font copy, so that later changes to the chart's font do not alter
             // the saved font.
             this.savedFont = new Font(chart.Font, chart.Font.Style);
@@ -288,7 +288,7 @@ namespace ValnoVo
             this.chart.PostPaint -= new CustomPaintEventHandler(this.OnPostPaint);
             this.chart.PostPaint += new CustomPaintEventHandler(this.OnPostPaint);
             this.chart.Zoom = false;
-            if (this.p.IsMapEnabled)
+            if (this.info.IsMapEnabled)
             {
                 this.chart.Antialiasing = false;
             }
@@ -337,7 +337,7 @@ namespace ValnoVo
             {
                 return;
             }
-            if (this.p.IsWaitingForData)
+            if (this.info.IsWaitingForData)
             {
                 return;
             }
@@ -351,7 +351,7 @@ namespace ValnoVo
             Font font = this.chart.Font;
             Graphics graphics = e.Graphics;
             string label;
-            if ((this.p.m_supportedOptions & SmartSettings.AxisLabels) != 0)
+            if ((this.info.m_supportedOptions & SmartSettings.AxisLabels) != 0)
             {
                 label = ChartInfo.FormatAxisLabel(axisY, value, value, null);
             }
@@ -374,7 +374,7 @@ namespace ValnoVo
             {
                 return;
             }
-            if ((this.p.m_supportedOptions & SmartSettings.AxisLabels) != 0)
+            if ((this.info.m_supportedOptions & SmartSettings.AxisLabels) != 0)
             {
                 label = ChartInfo.FormatAxisLabel(axisY2, value, value, null);
             }
