@@ -13,7 +13,7 @@ namespace ValnoVo
     {
         private const BindingFlags MemberFlags = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public;
         private const DravoTec.WinForms.Internal.AttributeCode HighlightAttribute = (DravoTec.WinForms.Internal.AttributeCode)2;
-        private const SimpleBorderType FramedBorderType = (SimpleBorderType)1;
+        private const SimpleBorderType FramedBorderType = SimpleBorderType.Color;
         private const ChartStyles ThumbnailStyle = (ChartStyles)0x40000000;
         private const int SecondaryLabelRight = 120;
 

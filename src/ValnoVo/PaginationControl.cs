@@ -140,11 +140,11 @@ namespace ValnoVo
         private void UpdateColors()
         {
             IAmbientDisplay display = (IAmbientDisplay)this.globalInfo.m_currBaseInfo.GetService(typeof(IAmbientDisplay));
-            this.accentColor = display.GetElementColor((ElementColor)4);
-            this.backgroundColor = display.GetElementColor((ElementColor)1);
-            this.textColor = display.GetElementColor((ElementColor)8);
-            this.lineColor = display.GetElementColor((ElementColor)3);
-            this.activeTabColor = display.GetElementColor((ElementColor)0);
+            this.accentColor = display.GetElementColor(ElementColor.AxesAndGridlines);
+            this.backgroundColor = display.GetElementColor(ElementColor.AlternateBackground);
+            this.textColor = display.GetElementColor(ElementColor.AxisLabels);
+            this.lineColor = display.GetElementColor(ElementColor.Border);
+            this.activeTabColor = display.GetElementColor(ElementColor.Background);
             if (this.isGlass)
             {
                 HsvColor baseColor = HsvColor.FromColor(this.colorizationColor);

@@ -16,9 +16,9 @@ namespace ValnoVo.Configuration
     {
         private const int ConnectionAreaHeight = 114;
 
-        private const ImageState NormalState = 0;
-        private const ImageState DisabledState = (ImageState)1;
-        private const ImageState HoverState = (ImageState)2;
+        private const ImageState NormalState = ImageState.Normal;
+        private const ImageState DisabledState = ImageState.Disabled;
+        private const ImageState HoverState = ImageState.Hover;
 
         private Control hostedControl;
 
