@@ -65,7 +65,7 @@ namespace ValnoVo.Commands {
 	}
 
 	class ChartPointFiller {
-		PointAttributes attr0;
+		PointAttributes selectedAttr;
 		PointAttributes defAttr;
 		CommandHelpers.ScriptBlockInvoker script;
 		bool firstCall;
@@ -74,7 +74,7 @@ namespace ValnoVo.Commands {
 		RunspaceInvoke runspace;
 
 		internal ChartPointFiller(ScriptBlock block, PointAttributes attr, CommandState state) {
-			attr0 = attr;
+			selectedAttr = attr;
 			firstCall = true;
 			script = new CommandHelpers.ScriptBlockInvoker(block);
 			string scriptText;
@@ -114,7 +114,7 @@ namespace ValnoVo.Commands {
 			// Points whose result parses as true get the given attributes; all others get a shared
 			// default.
 			if (bool.TryParse(pointValue, out b) && b) {
-				args.Points[0, args.Index] = attr0;
+				args.Points[0, args.Index] = selectedAttr;
 				return;
 			}
 			args.Points[0, args.Index] = defAttr;
@@ -122,7 +122,7 @@ namespace ValnoVo.Commands {
 	}
 
 	class HostConsoleWriter : IConsoleHost {
-		bool readable;
+		bool hasError;
 		StringBuilder sb;
 		Control control;
 		ExceptionHandler handler;
@@ -154,27 +154,27 @@ namespace ValnoVo.Commands {
 		}
 
 		/// <summary>
-		/// When readable, the buffered text is passed to the handler wrapped in an exception;
+		/// When an error was written, the buffered text is passed to the handler wrapped in an exception;
 		/// otherwise the handler gets null. The call runs on the control's thread.
 		/// </summary>
 		void IConsoleHost.WriteLine(string str) {
 			if (control == null || handler == null)
 				return;
 			Exception x = null;
-			if (readable)
+			if (hasError)
 				x = new Exception(sb == null ? null : sb.ToString());
 			control.Invoke(handler, this, x);
 		}
 
 		public bool IsReadable() {
-			return readable;
+			return hasError;
 		}
 
 		public void SetReadable(bool value) {
-			readable = value;
+			hasError = value;
 		}
 
-		public string WindowSize { get { return sb == null ? null : sb.ToString(); } }
+		public string CapturedOutput { get { return sb == null ? null : sb.ToString(); } }
 	}
 
 	[Cmdlet("Send", "Mail")]
@@ -185,7 +185,7 @@ namespace ValnoVo.Commands {
 		object data;
 		IList<PSObject> images;
 		string[] attachments;
-		string mail;
+		string server;
 		string from;
 		PSCredential credential;
 
@@ -205,7 +205,7 @@ namespace ValnoVo.Commands {
 		public string[] Attachments { get { return attachments; } set { attachments = value; } }
 
 		[Parameter]
-		public string Server { get { return mail; } set { mail = value; } }
+		public string Server { get { return server; } set { server = value; } }
 
 		[Parameter]
 		public string From { get { return from; } set { from = value; } }
@@ -280,7 +280,7 @@ namespace ValnoVo.Commands {
 			Dictionary<string, PSObject> dic;
 			ChartLicense.Initialize();
 			MailSettings mail = Settings.CurrentInstance.Mail;
-			string server = string.IsNullOrEmpty(this.mail) ? mail.Server : this.mail;
+			string server = string.IsNullOrEmpty(this.server) ? mail.Server : this.server;
 			string sender = string.IsNullOrEmpty(this.from) ? mail.From : this.from;
 			if (string.IsNullOrEmpty(server) || string.IsNullOrEmpty(sender)) {
 				fields = new Collection<FieldDescription>();
