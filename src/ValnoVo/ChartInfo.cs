@@ -184,12 +184,12 @@ namespace ValnoVo {
       writer.Serialize("Chart", m_chart, null, ChartObjFlags);
       // The map flag is only written as true when map settings exist, so loading never finds a map
       // flag without settings to read.
-      bool abcIsMap = m_isMap && (m_colorMapSettings != null);
-      writer.Serialize("IsMap", ref abcIsMap, false);
+      bool isMap = m_isMap && (m_colorMapSettings != null);
+      writer.Serialize("IsMap", ref isMap, false);
       if (!save) {
         // On load the map state follows the stored flag: settings are created when it is set and
         // dropped when it is not, before SerializeSettings runs.
-        if (abcIsMap) {
+        if (isMap) {
           if (m_colorMapSettings == null) {
             m_colorMapSettings = new ColorMapSettings(this);
           }
@@ -199,7 +199,7 @@ namespace ValnoVo {
           m_isMap = false;
         }
       }
-      if (abcIsMap) {
+      if (isMap) {
         m_colorMapSettings.SerializeSettings(save, wp, formatReader, flags);
       }
       ((IDisposable)writer).Dispose();
@@ -246,16 +246,16 @@ namespace ValnoVo {
       }
     }
 
-    protected override void SerializeCore(bool save, ValnoVo.Data.IPersistWrapper abcObj, bool onlyMain, DataItem formatReader, SerializeFlags flags) {
-      m_supportedOptions = (SmartSettings)abcObj.Serialize("SmartSettings", m_supportedOptions, SmartSettings.AxisY | SmartSettings.Decimals | SmartSettings.AxisLabels);
+    protected override void SerializeCore(bool save, ValnoVo.Data.IPersistWrapper wrapper, bool onlyMain, DataItem formatReader, SerializeFlags flags) {
+      m_supportedOptions = (SmartSettings)wrapper.Serialize("SmartSettings", m_supportedOptions, SmartSettings.AxisY | SmartSettings.Decimals | SmartSettings.AxisLabels);
       if (save) {
         m_supportedSeries = m_chart.Data.Series;
         m_supportedPoints = m_chart.Data.Points;
       }
-      abcObj.Serialize("Series", ref m_supportedSeries, 0);
-      abcObj.Serialize("Points", ref m_supportedPoints, 0);
+      wrapper.Serialize("Series", ref m_supportedSeries, 0);
+      wrapper.Serialize("Points", ref m_supportedPoints, 0);
 
-      base.SerializeCore(save, abcObj, onlyMain, formatReader, flags);
+      base.SerializeCore(save, wrapper, onlyMain, formatReader, flags);
     }
 
     public override void FakeLastKnownData() {
@@ -265,24 +265,24 @@ namespace ValnoVo {
       }
     }
 
-    public override void PaintToGraphics(System.Drawing.Graphics abcGraphics, System.Drawing.Rectangle abcBounds, bool abcNoBgSquare, bool ExtendPaint) {
-      ((Control)m_chart).Size = abcBounds.Size;
-      m_chart.Paint(abcGraphics, abcBounds, abcNoBgSquare ? PlainPaint : BackgroundPaint);
+    public override void PaintToGraphics(System.Drawing.Graphics graphics, System.Drawing.Rectangle bounds, bool noBackground, bool ExtendPaint) {
+      ((Control)m_chart).Size = bounds.Size;
+      m_chart.Paint(graphics, bounds, noBackground ? PlainPaint : BackgroundPaint);
     }
 
-    public override void ExportImage(bool abcIsPng, string abcFilename, System.Drawing.Size abcSize) {
-      m_chart.ExportImageSize = abcSize;
-      ((Control)m_chart).Size = abcSize;
-      m_chart.Export(abcIsPng ? PngFormat : GifFormat, abcFilename);
+    public override void ExportImage(bool isPng, string filename, System.Drawing.Size size) {
+      m_chart.ExportImageSize = size;
+      ((Control)m_chart).Size = size;
+      m_chart.Export(isPng ? PngFormat : GifFormat, filename);
     }
 
-    public override bool SupportsTransparency(System.Drawing.Color abcColor) {
+    public override bool SupportsTransparency(System.Drawing.Color color) {
       if (!m_globalInfo.Glass) {
         return m_globalInfo.IsMultiUI;
       }
-      if (m_globalInfo.Floating && !abcColor.IsEmpty) {
-        m_chart.PageColor = abcColor;
-        ((Control)m_chart).BackColor = abcColor;
+      if (m_globalInfo.Floating && !color.IsEmpty) {
+        m_chart.PageColor = color;
+        ((Control)m_chart).BackColor = color;
         m_chart.ExtraStyle &= ~BackgroundStyle;
         m_chart.ExtraStyle &= ~Flat3DStyle;
       }
@@ -296,22 +296,22 @@ namespace ValnoVo {
       return new ChartStateSnapshot(this, m_chart, firstCreation);
     }
 
-    public override void MakeInteractive(bool abcInteractive, bool displayToolBar) {
-      HitTestEventHandler abcM = new HitTestEventHandler(this.MouseMove_DravoTec);
-      HitTestEventHandler abcM2 = new HitTestEventHandler(this.MouseDbClk_DravoTec);
-      if (abcInteractive) {
+    public override void MakeInteractive(bool interactive, bool displayToolBar) {
+      HitTestEventHandler mouseMoveHandler = new HitTestEventHandler(this.HandleMouseMoveForward);
+      HitTestEventHandler mouseDownHandler = new HitTestEventHandler(this.HandleMouseDownForward);
+      if (interactive) {
         if ((m_globalInfo.PredefinedSize >= PredefinedSize.Medium) && displayToolBar) {
           ((DockableBar)m_chart.ToolBar).Visible = true;
         }
-        m_chart.MouseMove += abcM;
-        m_chart.MouseDown += abcM2;
+        m_chart.MouseMove += mouseMoveHandler;
+        m_chart.MouseDown += mouseDownHandler;
       } else {
-        m_chart.MouseMove -= abcM;
-        m_chart.MouseDown -= abcM2;
+        m_chart.MouseMove -= mouseMoveHandler;
+        m_chart.MouseDown -= mouseDownHandler;
       }
     }
 
-    private void MouseDbClk_DravoTec(object sender, HitTestEventArgs e) {
+    private void HandleMouseDownForward(object sender, HitTestEventArgs e) {
       if (e.Button != MouseButtons.Left || e.Clicks != 1) {
         return;
       }
@@ -321,7 +321,7 @@ namespace ValnoVo {
       SendParentMouseMsg(m_control, WM_LBUTTONDOWN, e.AbsoluteLocation);
     }
     
-    private void  MouseMove_DravoTec(object sender, HitTestEventArgs e)
+    private void HandleMouseMoveForward(object sender, HitTestEventArgs e)
     {
       SendParentMouseMsg(m_control, WM_MOUSEMOVE, e.AbsoluteLocation);
     }
@@ -433,8 +433,8 @@ namespace ValnoVo {
       return false;
     }
 
-    public override DataItem BuildMulti(string abcUniqueId) {
-      MultiChartInfo copy = new MultiChartInfo(this, abcUniqueId, null);
+    public override DataItem BuildMulti(string uniqueId) {
+      MultiChartInfo copy = new MultiChartInfo(this, uniqueId, null);
       copy.SetMapMode(IsMapEnabled);
       return copy; 
     }
@@ -463,7 +463,7 @@ namespace ValnoVo {
       mgr.HighlightItem(null, args);
     }
     
-    public override ItemSettings Detect(Point detectionPoint, bool abcForTooltip) {
+    public override ItemSettings Detect(Point detectionPoint, bool forTooltip) {
       if (m_chart == null) return null;
       HitTestEventArgs hit = m_chart.HitTest(detectionPoint.X, detectionPoint.Y, true);
       ItemSettings dat;
@@ -471,7 +471,7 @@ namespace ValnoVo {
         dat = new ItemSettings();
         // Hovering again over the same point returns an empty title so the tooltip and highlight
         // are not rebuilt.
-        if (abcForTooltip && (m_lastClick == hit.Point) && (m_lastSeries == hit.Series)) {
+        if (forTooltip && (m_lastClick == hit.Point) && (m_lastSeries == hit.Series)) {
           dat.Title = string.Empty;
           return dat;
         }
@@ -481,14 +481,14 @@ namespace ValnoVo {
         // Tooltip line breaks are turned into <br/> for the display that shows the title.
         dat.Title = s.Replace("\n", "<br/>");
         dat.IsEnabled = false;
-        if (abcForTooltip) {
+        if (forTooltip) {
           UpdateHighlight(false);
         }
         return dat;
       }
       // After leaving a point, the first tooltip call clears the highlight and returns a default
       // item; later calls return null.
-      if (!abcForTooltip || (m_lastClick == -1 && m_lastSeries == -1)) {
+      if (!forTooltip || (m_lastClick == -1 && m_lastSeries == -1)) {
         return null;
       }
       m_chart.Highlight.ClearHighlight(null);
@@ -499,7 +499,7 @@ namespace ValnoVo {
       return dat;
     }
 
-    protected override void ExportTemplateCore(Stream abcOut, SerializeFlags options) {
+    protected override void ExportTemplateCore(Stream output, SerializeFlags options) {
       // Template-only content flags are added for the export and then the old flags are put back,
       // so later saves and exports are unchanged.
       FileContents oldLis = m_chart.TemplateContents;
@@ -510,7 +510,7 @@ namespace ValnoVo {
       }
       m_chart.TemplateContents = oldLis | allSerExportFlags;
       m_chart.FileContents = oldLis | allSerExportFlags | SeriesContents;
-      m_chart.Export(TemplateFormat, abcOut);
+      m_chart.Export(TemplateFormat, output);
       m_chart.TemplateContents = oldLis;
       m_chart.FileContents = oldList;
     }
@@ -527,11 +527,11 @@ namespace ValnoVo {
       SetPointAttrStreamThreadSafe(s_defaultTemplate);
     }
     
-    protected override void ImportTemplateCore(Stream abcIn, SerializeFlags options) {
+    protected override void ImportTemplateCore(Stream input, SerializeFlags options) {
       if ((options & SerializeFlags.Reset) != 0) {
         SetPointAttrStreamThreadSafe(s_defaultTemplate);
       }
-      m_chart.Import(TemplateFormat, abcIn);
+      m_chart.Import(TemplateFormat, input);
       m_originalTooltipFmt = m_chart.AxisX.LabelsFormat.Format;
     }
     
@@ -579,7 +579,7 @@ namespace ValnoVo {
       return chart;
     }
 
-    private static string blobsFmt(ValueFormat fmt, double dVal) {
+    private static string FormatWithTwoDecimals(ValueFormat fmt, double dVal) {
       string format;
       switch (fmt.Format) {
         case AxisFormat.Number:
@@ -603,32 +603,32 @@ namespace ValnoVo {
     /// 1,500 gives "1.50K" when decimals are 0. value picks the unit and intValue is what is
     /// printed.
     /// </summary>
-    internal static string FormatAxisLabel(Axis abcAxis, double value, double intValue, string add) {
-      ValueFormat abcFmt = abcAxis.LabelsFormat;
+    internal static string FormatAxisLabel(Axis axis, double value, double intValue, string add) {
+      ValueFormat format = axis.LabelsFormat;
       if (value >= 1000000d) {
         intValue /= 1000000d;
-        string pStr;
+        string text;
         // Whole values, or a format with explicit decimals, use the axis format; otherwise
-        // blobsFmt adds two decimals so something like 1.5K does not show as a rounded 2K.
-        if ((abcFmt.Decimals != 0) || (intValue == (int)intValue)) {
-          pStr = abcFmt.FormatNumber(intValue);
+        // FormatWithTwoDecimals adds two decimals so something like 1.5K does not show as a rounded 2K.
+        if ((format.Decimals != 0) || (intValue == (int)intValue)) {
+          text = format.FormatNumber(intValue);
         } else {
-          pStr = blobsFmt(abcFmt, intValue);
+          text = FormatWithTwoDecimals(format, intValue);
         }
-        return pStr + "M";
+        return text + "M";
       } else if (value >= 1000d) {
         intValue /= 1000d;
-        string pStr;
-        if ((abcFmt.Decimals != 0) || (intValue == (int)intValue)) {
-          pStr = abcFmt.FormatNumber(intValue);
+        string text;
+        if ((format.Decimals != 0) || (intValue == (int)intValue)) {
+          text = format.FormatNumber(intValue);
         } else {
-          pStr = blobsFmt(abcFmt, intValue);
+          text = FormatWithTwoDecimals(format, intValue);
         }
-        return pStr + "K";
+        return text + "K";
       } else if (add != null) {
         return add;
       }
-      return abcFmt.FormatNumber(intValue);
+      return format.FormatNumber(intValue);
     }
 
     private void OnGetAxisLabel(object sender, AxisLabelEventArgs e) {
@@ -673,10 +673,10 @@ namespace ValnoVo {
       }
     }
 
-    public override Control ReplaceControl(Control abcC) {
-      m_chart = (Chart)abcC;
+    public override Control ReplaceControl(Control control) {
+      m_chart = (Chart)control;
       m_container = null;
-      return base.ReplaceControl(abcC);
+      return base.ReplaceControl(control);
     }
 
     public override BaseInfo Clone() {
@@ -687,17 +687,17 @@ namespace ValnoVo {
       return pResult;
     }
 
-    public override void Close(bool abcSafe) {
-      base.Close(abcSafe);
+    public override void Close(bool dispose) {
+      base.Close(dispose);
       m_back = null;
       m_chart = null;
     }
 
-    public override void LoadMulti(DataItem abcInfo, int galleryIndex, ToolFlags flags) {
+    public override void LoadMulti(DataItem multiInfo, int galleryIndex, ToolFlags flags) {
       if (m_control == null) {
         CreateControl();
       }
-      base.LoadMulti(abcInfo, galleryIndex, flags);
+      base.LoadMulti(multiInfo, galleryIndex, flags);
     }
 
     public override string Identifier {
@@ -710,9 +710,9 @@ namespace ValnoVo {
       }
     }
 
-    public override void OnModified(Control abcControl) {
+    public override void OnModified(Control control) {
       if (IsMapEnabled && m_colorMapSettings.MapAttributes) {
-        OnChangedByUser(abcControl, new ChangedByUserEventArgs());
+        OnChangedByUser(control, new ChangedByUserEventArgs());
       }
     }
 
@@ -720,14 +720,14 @@ namespace ValnoVo {
       return (Map)m_chart.Extensions.Find(typeof(Map));
     }
 
-    internal static Map GetOrCreateMap(Chart abcChart, bool applyDefaultSource) {
-      object found = abcChart.Extensions.Find(typeof(Map));
+    internal static Map GetOrCreateMap(Chart chart, bool applyDefaultSource) {
+      object found = chart.Extensions.Find(typeof(Map));
       Map map;
       if (found != null) {
         map = (Map)found;
       } else {
         map = new Map();
-        map.Chart = abcChart;
+        map.Chart = chart;
       }
       map.MapSourceBasePath = Settings.MapsPath;
       if (applyDefaultSource) {
@@ -816,19 +816,19 @@ namespace ValnoVo {
     }
     
     private List<ItemChangedHandler> GetAttrSpecs(ChartPointArgs nameTable, string[] tip, ItemChangedHandler labelSpec) {
-      List<ItemChangedHandler> abcReturn = new List<ItemChangedHandler>();
+      List<ItemChangedHandler> handlers = new List<ItemChangedHandler>();
       if (labelSpec != null) {
-        abcReturn.Add(labelSpec);
+        handlers.Add(labelSpec);
       }
       if ((tip != null) && (tip.Length != 0)) {
         TooltipFormatter u = new TooltipFormatter(nameTable, tip);
-        abcReturn.Add(new ItemChangedHandler(u.FormatTooltip));
+        handlers.Add(new ItemChangedHandler(u.FormatTooltip));
       }
       IChartPointFormatter formatter = m_dataProvider as IChartPointFormatter;
       if (formatter != null) {
-        formatter.Format(m_pointAttributes, abcReturn);
+        formatter.Format(m_pointAttributes, handlers);
       }
-      return abcReturn;
+      return handlers;
     }
 
     public override void AddData(object data) {
@@ -862,21 +862,21 @@ namespace ValnoVo {
       m_chart.Data.Clear();
     }
 
-    private void ApplyCrosstab(DataSourceSettings settings, FieldMapCollection abcMap) {
+    private void ApplyCrosstab(DataSourceSettings settings, FieldMapCollection fieldMaps) {
       CrosstabDataProvider crosstab = new CrosstabDataProvider();
       if (((int)settings.Style & CrosstabStyle) != 0) {
         crosstab.RowHeadingSettings = CrosstabRowHeadings;
       }
-      if (abcMap != null) {
-        abcMap.Clear();
+      if (fieldMaps != null) {
+        fieldMaps.Clear();
         foreach (string s in m_rowHeadingFields) {
-          abcMap.Add(new FieldMap(s, FieldUsage.RowHeading));
+          fieldMaps.Add(new FieldMap(s, FieldUsage.RowHeading));
         }
         foreach (string s in m_colHeadingFields) {
-          abcMap.Add(new FieldMap(s, FieldUsage.ColumnHeading));
+          fieldMaps.Add(new FieldMap(s, FieldUsage.ColumnHeading));
         }
         foreach (string s in m_valueFields) {
-          abcMap.Add(new FieldMap(s, FieldUsage.Value));
+          fieldMaps.Add(new FieldMap(s, FieldUsage.Value));
         }
       }
       crosstab.DataSource = m_dataProvider;
@@ -1065,8 +1065,8 @@ namespace ValnoVo {
       e.Graphics.DrawImageUnscaled(errImg, 0, m_errorY);
     }
 
-    internal Command AddCommandByKind(string caption, CommandKind abcCommand, bool start) {
-      return AddCommand(caption, (int)abcCommand, start);
+    internal Command AddCommandByKind(string caption, CommandKind kind, bool start) {
+      return AddCommand(caption, (int)kind, start);
     }
 
     internal Command AddCommand(string caption, int buttonIndex, bool start) {
@@ -1140,9 +1140,9 @@ namespace ValnoVo {
         kind--;
       }
       if ((m_globalInfo.ChartHolder.Mode & Visibility.Shown) != 0) {
-        Command cmd1 = AddCommandByKind(Resources.Close, CommandKind.Close, false);
-        cmd1.ImageIndex = index++;
-        subCommands.Add(cmd1.ID);
+        Command closeCommand = AddCommandByKind(Resources.Close, CommandKind.Close, false);
+        closeCommand.ImageIndex = index++;
+        subCommands.Add(closeCommand.ID);
       } else {
         // The close image is still consumed when no close command is added, so the back image
         // keeps the same index into the appended image list.
@@ -1160,9 +1160,9 @@ namespace ValnoVo {
       commands.IgnoreDirty = false;
     }
 
-    public override void ChangeCursor(Cursor abcCursor) {
-      base.ChangeCursor(abcCursor);
-      Container.Cursor = abcCursor;
+    public override void ChangeCursor(Cursor cursor) {
+      base.ChangeCursor(cursor);
+      Container.Cursor = cursor;
     }
 
     public override void AttachEvents(bool full, bool attach) {
@@ -1325,13 +1325,13 @@ namespace ValnoVo {
       ChangeCursor(Cursors.Default);
     }
 
-    public override void DoCommand(ResultKind abcCmd) {
+    public override void DoCommand(ResultKind command) {
       // The default result kind means go back one drill-down level.
-      if (abcCmd == default(ResultKind)) {
+      if (command == default(ResultKind)) {
         DoDrillDown();
         return;
       }
-      base.DoCommand(abcCmd);
+      base.DoCommand(command);
     }
 
     private void DoDrillDown() {
@@ -1378,16 +1378,16 @@ namespace ValnoVo {
       }
     }
 
-    public override System.Drawing.Size GetPredefinedSize(PredefinedSize abcSize) {
-      return SizeForPredefined(abcSize);
+    public override System.Drawing.Size GetPredefinedSize(PredefinedSize size) {
+      return SizeForPredefined(size);
     }
 
     /// <summary>
     /// Returns Size.Empty for sizes not listed here.
     /// </summary>
-    internal static Size SizeForPredefined(PredefinedSize abcSize) {
+    internal static Size SizeForPredefined(PredefinedSize size) {
       Size s = Size.Empty;
-      switch (abcSize) {
+      switch (size) {
         case PredefinedSize.Icon:
           s = new Size(120, 90);
           break;
@@ -1421,11 +1421,11 @@ namespace ValnoVo {
           Dirty = true;
         }
       }
-      Size abcPredef = GetPredefinedSize(newSize);
+      Size size = GetPredefinedSize(newSize);
       if (bSizing) {
         switch (newSize) {
           case PredefinedSize.Icon:
-            m_customizer = new SidebarChartPanel(m_globalInfo, this, m_customizer, abcPredef);
+            m_customizer = new SidebarChartPanel(m_globalInfo, this, m_customizer, size);
             m_customizer.SetVisible(bSubsequent);
             break;
           case PredefinedSize.Smaller:
@@ -1441,7 +1441,7 @@ namespace ValnoVo {
           }
         }
       }
-      return abcPredef;
+      return size;
     }
 
     internal bool IsMapEnabled {

@@ -193,18 +193,18 @@ namespace ValnoVo
 
 		public override void MakeInteractive(bool allowMove, bool allowDrag)
 		{
-			MouseEventHandler o1 = new MouseEventHandler(this.HandleMouseMoveForward);
-			MouseEventHandler o2 = new MouseEventHandler(this.HandleMouseDownForward);
+			MouseEventHandler mouseMoveHandler = new MouseEventHandler(this.HandleMouseMoveForward);
+			MouseEventHandler mouseDownHandler = new MouseEventHandler(this.HandleMouseDownForward);
 
 			if (allowMove)
 			{
-				((Control) this.gauge).MouseMove += o1;
-				((Control) this.gauge).MouseDown += o2;
+				((Control) this.gauge).MouseMove += mouseMoveHandler;
+				((Control) this.gauge).MouseDown += mouseDownHandler;
 			}
 			else
 			{
-				((Control) this.gauge).MouseMove -= o1;
-				((Control) this.gauge).MouseDown -= o2;
+				((Control) this.gauge).MouseMove -= mouseMoveHandler;
+				((Control) this.gauge).MouseDown -= mouseDownHandler;
 			}
 		}
 
