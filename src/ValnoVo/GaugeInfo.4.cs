@@ -10,7 +10,7 @@ namespace ValnoVo
 		/// explicitly set Min/Max. The caller must pass a LinearGauge, because the cast throws for
 		/// any other BaseGauge. The option flag is passed through to every preset.
 		/// </summary>
-		private static void ConfigureGaugeScales(BaseGauge gauge, int style, bool option)
+		private static void ConfigureVerticalScales(BaseGauge gauge, int style, bool option)
 		{
 			// Out-of-range styles return before anything is read or changed, so the gauge keeps
 			// its current look.
@@ -71,7 +71,7 @@ namespace ValnoVo
 				ApplyBoldLinearBorder12Preset(linearGauge, scale, option);
 				break;
 			case 5:
-				ApplyRepeaterPreset2(linearGauge, scale, option);
+				ApplyVerticalRepeaterPreset(linearGauge, scale, option);
 				break;
 			case 6:
 				ApplyMarker05Preset(linearGauge, scale, option);
@@ -302,7 +302,7 @@ namespace ValnoVo
 		/// Style 5. It uses the Repeater05 filler with a FillerVolume of 0.7. Major ticks use the
 		/// "None" style, and medium and minor ticks are hidden, so only labels mark the scale.
 		/// </summary>
-		private static void ApplyRepeaterPreset2(LinearGauge gauge, LinearScale scale, bool option)
+		private static void ApplyVerticalRepeaterPreset(LinearGauge gauge, LinearScale scale, bool option)
 		{
 			Filler filler = new Filler();
 			Tickmark major = scale.Tickmarks.Major;

@@ -44,7 +44,7 @@ namespace ValnoVo
 
         /// <summary>
         /// Minimal preset with no border and no tick marks, leaving only the bar and a
-        /// default-styled filler centred in the gauge. It is not reached from RebuildGaugeScales.
+        /// default-styled filler centred in the gauge. It is not reached from ConfigureHorizontalScales.
         /// </summary>
         private static void ApplyCenteredPlainPreset(LinearGauge gauge, LinearScale scale, bool preview)
         {
@@ -66,7 +66,7 @@ namespace ValnoVo
         /// happens on a new LinearScale rather than the existing one, so no tick, filler or layout
         /// setting from the previous preset leaks into the next.
         /// </summary>
-        private static void RebuildGaugeScales(BaseGauge gauge, int style, bool preview)
+        private static void ConfigureHorizontalScales(BaseGauge gauge, int style, bool preview)
         {
             // Out-of-range preset indices leave the gauge untouched, including its border glare
             // and visibility.
@@ -134,7 +134,7 @@ namespace ValnoVo
                     ApplyOffsetTopPreset(linearGauge, linearScale, preview);
                     break;
                 case 6:
-                    ApplyRepeaterPreset(linearGauge, linearScale, preview);
+                    ApplyHorizontalRepeaterPreset(linearGauge, linearScale, preview);
                     break;
                 case 7:
                     StyleLinearGaugeMarker05(linearGauge, linearScale, preview);
@@ -220,7 +220,7 @@ namespace ValnoVo
             minor.Label.Position = Position.Inside;
             minor.Position = Position.Inside;
             minor.Size = 0.2f;
-            // Glare is set last so it overrides the false that RebuildGaugeScales sets before
+            // Glare is set last so it overrides the false that ConfigureHorizontalScales sets before
             // calling the preset.
             gauge.Border.Glare = true;
         }
@@ -396,7 +396,7 @@ namespace ValnoVo
 		/// Preset 6: a repeater-style filler at volume 0.7 fills the bar. Major ticks use style
 		/// "None", so only their labels show, and medium and minor ticks are hidden.
 		/// </summary>
-		private static void ApplyRepeaterPreset(LinearGauge gauge, LinearScale scale, bool preview)
+		private static void ApplyHorizontalRepeaterPreset(LinearGauge gauge, LinearScale scale, bool preview)
         {
             Filler filler = new DravoTec.WinForms.Gauge.Filler();
             Tickmark major = scale.Tickmarks.Major;

@@ -251,10 +251,10 @@ namespace ValnoVo
 					ConfigureRadialScales(gauge, index, fill);
 					break;
 				case GaugeType.Vertical:
-					ConfigureGaugeScales(gauge, index, fill);
+					ConfigureVerticalScales(gauge, index, fill);
 					break;
 				case GaugeType.Horizontal:
-					RebuildGaugeScales(gauge, index, fill);
+					ConfigureHorizontalScales(gauge, index, fill);
 					break;
 				case GaugeType.Digital:
 					ConfigureDigitalPanel(gauge, index, fill);
