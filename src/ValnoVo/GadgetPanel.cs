@@ -380,39 +380,39 @@ namespace ValnoVo
 			}
 			if (!usePixelate)
 			{
-				Brush brush1 = new SolidBrush(overlayColor);
-				Brush brush2 = null;
+				Brush normalBrush = new SolidBrush(overlayColor);
+				Brush highlightBrush = null;
 				if (iconFlags != -1)
-					brush2 = new SolidBrush(Color.FromArgb((int)byte.MaxValue, overlayColor));
-				Brush brush3 = brush1;
+					highlightBrush = new SolidBrush(Color.FromArgb((int)byte.MaxValue, overlayColor));
+				Brush backBrush = normalBrush;
 				if (iconFlags == 0)
 				{
 					PaintShowMagGlass(graphics, pen, left - 3, y);
-					brush3 = brush2;
+					backBrush = highlightBrush;
 				}
-				int num1 = PaintLabelSidebar(graphics, brush3, left, y) - 1;
-				PaintPlayUpButton(graphics, brush3, num1, y, true);
-				Brush brush4 = brush1;
+				int nextLeft = PaintLabelSidebar(graphics, backBrush, left, y) - 1;
+				PaintPlayUpButton(graphics, backBrush, nextLeft, y, true);
+				Brush middleBrush = normalBrush;
 				if (iconFlags == 1)
 				{
 					PaintShowMagGlass(graphics, pen, left + iconOffset - 2, y);
-					brush4 = brush2;
+					middleBrush = highlightBrush;
 				}
 				if (grayTab)
 				{
-					int num2 = PaintLabelSidebar(graphics, brush4, left + iconOffset + 3, y);
-					PaintLabelSidebar(graphics, brush4, num2, y);
+					int barLeft = PaintLabelSidebar(graphics, middleBrush, left + iconOffset + 3, y);
+					PaintLabelSidebar(graphics, middleBrush, barLeft, y);
 				}
 				else
-					PaintPlayUpButton(graphics, brush4, left + iconOffset + 3, y, false);
-				Brush brush5 = brush1;
+					PaintPlayUpButton(graphics, middleBrush, left + iconOffset + 3, y, false);
+				Brush nextBrush = normalBrush;
 				if (iconFlags == 2)
 				{
 					PaintShowMagGlass(graphics, pen, left + 2 * iconOffset - 1, y);
-					brush5 = brush2;
+					nextBrush = highlightBrush;
 				}
-				num1 = PaintPlayUpButton(graphics, brush5, left + 2 * iconOffset + 2, y, false);
-				PaintLabelSidebar(graphics, brush5, num1 - 1, y);
+				nextLeft = PaintPlayUpButton(graphics, nextBrush, left + 2 * iconOffset + 2, y, false);
+				PaintLabelSidebar(graphics, nextBrush, nextLeft - 1, y);
 				// The extra separator and magnifier glyph appear only when valid is false. Slot 3
 				// gets a full-alpha glyph and a highlight; otherwise the glyph is half
 				// transparent.
@@ -427,9 +427,9 @@ namespace ValnoVo
 					graphics.DrawLine(glassPen, left + 81, y + 11, left + 77, y + 15);
 					glassPen.Dispose();
 				}
-				brush1.Dispose();
-				if (brush2 != null)
-					brush2.Dispose();
+				normalBrush.Dispose();
+				if (highlightBrush != null)
+					highlightBrush.Dispose();
 			}
 			pen.Dispose();
 			graphics.SmoothingMode = smoothingMode;

@@ -16,7 +16,7 @@ namespace ValnoVo
 		Color m_backColor;
 		GaugeFont m_font;
 		HitFlags m_flags;
-		GaugeFont m_font2;
+		GaugeFont m_sizedFont;
 		GaugeFontSize m_fontSize;
 
 		// ------------------------------------------------------
@@ -53,18 +53,18 @@ namespace ValnoVo
 
             // Keeps the cached font only while its family and size still match; otherwise it is
             // disposed and rebuilt.
-            if (m_font2 != null && (m_font2.FontFamily.Name != m_font.FontFamily.Name || m_fontSize != gaugeFontSize))
+            if (m_sizedFont != null && (m_sizedFont.FontFamily.Name != m_font.FontFamily.Name || m_fontSize != gaugeFontSize))
 			{
-				m_font2.Dispose();
-				m_font2 = null;
+				m_sizedFont.Dispose();
+				m_sizedFont = null;
 			}
 			
-            if (m_font2 == null)
+            if (m_sizedFont == null)
 			{
-                m_font2 = new GaugeFont(m_font.FontFamily, gaugeFontSize, m_font.Style);
+                m_sizedFont = new GaugeFont(m_font.FontFamily, gaugeFontSize, m_font.Style);
                 m_fontSize = gaugeFontSize;
 			}
-			m_gauge.Font = m_font2;
+			m_gauge.Font = m_sizedFont;
 		}
 
 		// ------------------------------------------------------
@@ -91,11 +91,11 @@ namespace ValnoVo
 
             // Disposed only after the original font is reassigned, so the gauge never holds a
             // disposed font.
-            if (m_font2 != null)
+            if (m_sizedFont != null)
 			{
 				// restoring to non-resized state
-				m_font2.Dispose();
-				m_font2 = null;
+				m_sizedFont.Dispose();
+				m_sizedFont = null;
 			}
 		}
 

@@ -85,14 +85,14 @@ namespace ValnoVo
           // Rewinds first, so the whole stream is read regardless of its current position;
           // requires a seekable stream.
           stream.Position = 0L;
-          byte[] buffer1 = new byte[stream.Length];
+          byte[] buffer = new byte[stream.Length];
           int offset = 0;
           int read;
-          while (offset < buffer1.Length && (read = stream.Read(buffer1, offset, buffer1.Length - offset)) > 0)
+          while (offset < buffer.Length && (read = stream.Read(buffer, offset, buffer.Length - offset)) > 0)
           {
               offset += read;
           }
-          return buffer1;
+          return buffer;
       }
   }
 }

@@ -117,15 +117,15 @@ namespace ValnoVo.Commands {
 		/// </summary>
 		static string GetLocation(Cmdlet cmdlet, bool fileSystem, out object context) {
 			PathIntrinsics path;
-			string value;
-			string value2;
+			string providerName;
+			string providerPath;
 
 			context = GetExecutionContext(cmdlet);
 			path = ((SessionState)AppHelpers.GetPropertyValue(context, "SessionState")).Path;
 			if (fileSystem) return path.CurrentFileSystemLocation.Path;
-			value = path.CurrentLocation.Provider.Name;
-			value2 = path.CurrentLocation.ProviderPath;
-			return value + "::" + value2;
+			providerName = path.CurrentLocation.Provider.Name;
+			providerPath = path.CurrentLocation.ProviderPath;
+			return providerName + "::" + providerPath;
 		}
 
 		public static void SetDefaultRunspace(RunspaceInvoke invoke) {

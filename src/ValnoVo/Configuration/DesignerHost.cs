@@ -453,9 +453,9 @@ namespace ValnoVo.Configuration
                     {
                         collection.Add(str);
                     }
-                    foreach (string str2 in collection)
+                    foreach (string propertyName in collection)
                     {
-                        properties.Remove(str2);
+                        properties.Remove(propertyName);
                     }
                 }
             }
@@ -507,33 +507,33 @@ namespace ValnoVo.Configuration
             else
             {
                 string typeName = name.Substring(0, index);
-                string str2 = name.Substring(index + 1).Trim();
+                string assemblyName = name.Substring(index + 1).Trim();
                 // Short DravoTec references get the missing Culture and PublicKeyToken parts
                 // appended, so that they can equal an assembly's FullName and be found by
                 // Type.GetType. Any other assembly name is left as written.
-                if (str2.StartsWith("DravoTec"))
+                if (assemblyName.StartsWith("DravoTec"))
                 {
-                    if (!str2.Contains("Culture"))
+                    if (!assemblyName.Contains("Culture"))
                     {
-                        str2 = str2 + ", Culture=neutral";
+                        assemblyName = assemblyName + ", Culture=neutral";
                     }
-                    if (!str2.Contains("PublicKeyToken"))
+                    if (!assemblyName.Contains("PublicKeyToken"))
                     {
-                        str2 = str2 + ", PublicKeyToken=a1878e2052c08dce";
+                        assemblyName = assemblyName + ", PublicKeyToken=a1878e2052c08dce";
                     }
                 }
                 // The name is rebuilt with the completed assembly part so the Type.GetType
                 // fallback sees the same qualified name that was compared against the registered
                 // assemblies.
-                name = typeName + "," + str2;
-                foreach (Assembly assembly2 in this.assemblies)
+                name = typeName + "," + assemblyName;
+                foreach (Assembly assembly in this.assemblies)
                 {
                     // This is an exact, case-sensitive comparison with the full display name, so a
                     // reference missing a Version, or spaced differently from FullName, will not
                     // match here.
-                    if ((assembly2 != null) && (assembly2.FullName == str2))
+                    if ((assembly != null) && (assembly.FullName == assemblyName))
                     {
-                        type = assembly2.GetType(typeName, false, ignoreCase);
+                        type = assembly.GetType(typeName, false, ignoreCase);
                         if (type != null)
                         {
                             return type;
@@ -628,9 +628,9 @@ namespace ValnoVo.Configuration
         /// </summary>
         bool ISelectionService.GetComponentSelected(object component)
         {
-            foreach (object obj2 in this.propertyGrid.SelectedObjects)
+            foreach (object selected in this.propertyGrid.SelectedObjects)
             {
-                if (component == obj2)
+                if (component == selected)
                 {
                     return true;
                 }
