@@ -43,11 +43,11 @@ namespace ValnoVo
             base.OnPaint(e);
             System.Drawing.Graphics graphics = e.Graphics;
             DPIAwarePaint paint = new DPIAwarePaint(graphics);
-            paint.DrawImageUnscaled((Image)Resources.AboutBack, 0f, 0f);
+            paint.DrawImageUnscaled(Resources.AboutBack, 0f, 0f);
             // The close image is placed at design point (305, 250). OnMouseMove draws it at the
             // same point, so change both together.
             System.Drawing.PointF closeLocation = paint.Transform(305f, 250f);
-            paint.DrawImageUnscaled((Image)(this.isCloseHovered ? Resources.AboutCloseHover : Resources.AboutClose), closeLocation);
+            paint.DrawImageUnscaled(this.isCloseHovered ? Resources.AboutCloseHover : Resources.AboutClose, closeLocation);
             System.Drawing.Font font = new System.Drawing.Font(Settings.FontUIRegular, FontStyle.Bold);
             System.Drawing.Brush valueBrush = new SolidBrush(Color.FromArgb(117, 134, 151));
             System.Drawing.Brush labelBrush = new SolidBrush(Color.FromArgb(54, 68, 119));
@@ -60,17 +60,17 @@ namespace ValnoVo
             // Rows are at y = 113, 132, 151 and 170, with the serial on the last row.
             int y = 113;
             int lineHeight = 19;
-            graphics.DrawString(Resources.AboutName, font, labelBrush, paint.Transform((float)labelX, (float)y), format);
-            graphics.DrawString(this.userName, font, valueBrush, paint.Transform((float)valueX, (float)y));
+            graphics.DrawString(Resources.AboutName, font, labelBrush, paint.Transform(labelX, y), format);
+            graphics.DrawString(this.userName, font, valueBrush, paint.Transform(valueX, y));
             y += lineHeight;
-            graphics.DrawString(Resources.AboutCompany, font, labelBrush, paint.Transform((float)labelX, (float)y), format);
-            graphics.DrawString(this.companyName, font, valueBrush, paint.Transform((float)valueX, (float)y));
+            graphics.DrawString(Resources.AboutCompany, font, labelBrush, paint.Transform(labelX, y), format);
+            graphics.DrawString(this.companyName, font, valueBrush, paint.Transform(valueX, y));
             y += lineHeight;
-            graphics.DrawString(Resources.AboutVersion, font, labelBrush, paint.Transform((float)labelX, (float)y), format);
-            graphics.DrawString(this.version, font, valueBrush, paint.Transform((float)valueX, (float)y));
+            graphics.DrawString(Resources.AboutVersion, font, labelBrush, paint.Transform(labelX, y), format);
+            graphics.DrawString(this.version, font, valueBrush, paint.Transform(valueX, y));
             y += lineHeight;
-            graphics.DrawString(Resources.AboutSerial, font, labelBrush, paint.Transform((float)labelX, (float)y), format);
-            graphics.DrawString(this.serial, font, valueBrush, paint.Transform((float)valueX, (float)y));
+            graphics.DrawString(Resources.AboutSerial, font, labelBrush, paint.Transform(labelX, y), format);
+            graphics.DrawString(this.serial, font, valueBrush, paint.Transform(valueX, y));
             int daysRemaining = ChartLicense.GetDaysRemaining();
             // The trial notice appears only when there are days left; a result of zero or less
             // hides it.
@@ -107,7 +107,7 @@ namespace ValnoVo
                 System.Drawing.PointF closeLocation = paint.Transform(305f, 250f);
                 // This uses the same image choice and position as OnPaint, so the hover image
                 // exactly covers the normal one.
-                paint.DrawImageUnscaled((Image)(this.isCloseHovered ? Resources.AboutCloseHover : Resources.AboutClose), closeLocation);
+                paint.DrawImageUnscaled(this.isCloseHovered ? Resources.AboutCloseHover : Resources.AboutClose, closeLocation);
                 graphics.Dispose();
             }
         }

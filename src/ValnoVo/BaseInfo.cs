@@ -118,7 +118,7 @@ namespace ValnoVo {
                 && string.Compare(gadgetType, "Chart", true) != 0
                 && string.Compare(gadgetType, "Map", true) != 0) {
                 if (currInfo == null || currInfo.GetType() != typeof(GaugeInfo)) {
-                    return new GaugeInfo(globalInfo, (IDataSource)null, gadgetType);
+                    return new GaugeInfo(globalInfo, null, gadgetType);
                 }
                 GaugeInfo gaugeInfo = (GaugeInfo)currInfo;
                 GaugeType gaugeType = GaugeInfo.ParseGaugeType(gadgetType);
@@ -643,7 +643,7 @@ namespace ValnoVo {
         }
         
         public object GetData() {
-            if ((object) m_dataSource == null) {
+            if (m_dataSource == null) {
                 return null;
             }
             return m_dataSource.GetData(null);
@@ -724,7 +724,7 @@ namespace ValnoVo {
             if (!m_globalInfo.UseData) {
                 return;
             }
-            if (m_control == null || (object) m_dataSource == null) {
+            if (m_control == null || m_dataSource == null) {
                 return;
             }
             if (currentItem == -1) {
@@ -943,7 +943,7 @@ namespace ValnoVo {
             // The connection is closed after each successful read unless ShouldKeepConnection says
             // otherwise. In Auto mode, for example, a 30-second enabled refresh keeps the
             // connection open.
-            if (!ShouldKeepConnection() && (object) m_dataSource != null) {
+            if (!ShouldKeepConnection() && m_dataSource != null) {
                 m_dataSource.Close();
             }
             if (m_globalInfo.ChartHolder != null) {
@@ -1388,7 +1388,7 @@ namespace ValnoVo {
             }
             AppHelpers.SerializeTimeSpan(saving, pers, "RefreshInterval", ref m_refreshInterval, 0);
             pers.Serialize("RefreshEnabled", ref m_refreshEnabled, false);
-            m_keepConnection = (TriState) pers.Serialize("KeepConnection", (Enum) m_keepConnection, (Enum) TriState.Auto);
+            m_keepConnection = (TriState) pers.Serialize("KeepConnection", m_keepConnection, TriState.Auto);
             if ((templateFlags & SerializeFlags.NoFields) == 0) {
                 SerializeArray("UsedField", saving, pers, ref m_usedFields);
                 SerializeArray("ValueField", saving, pers, ref m_valueFields);

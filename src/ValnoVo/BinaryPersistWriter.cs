@@ -47,11 +47,11 @@ namespace ValnoVo
             // stay distinct.
             if (s == null)
             {
-                writer.Write((bool)true);
+                writer.Write(true);
             }
             else
             {
-                writer.Write((bool)false);
+                writer.Write(false);
                 writer.Write(s);
             }
         }

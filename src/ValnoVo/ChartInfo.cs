@@ -53,7 +53,7 @@ namespace ValnoVo {
     const CommandStyles ToggleStyle = CommandStyles.Toggle;
     const CommandId SubMenuId = (CommandId)29474;
     const RealTimeAction AppendAction = RealTimeAction.Append;
-    const RealTimeMode NoRealTime = (RealTimeMode)0;
+    const RealTimeMode NoRealTime = 0;
     const RowHeadingSettings CrosstabRowHeadings = (RowHeadingSettings)1;
     const ExplodingMode NoExploding = ExplodingMode.None;
 
@@ -104,7 +104,7 @@ namespace ValnoVo {
       get {
         if (m_container == null) {
           // The first child control of the chart is cached and used for cursor changes.
-          m_container = ((Control)m_chart).Controls[0];
+          m_container = m_chart.Controls[0];
         }
         return m_container;
       }
@@ -202,18 +202,18 @@ namespace ValnoVo {
       if (isMap) {
         m_colorMapSettings.SerializeSettings(save, wp, formatReader, flags);
       }
-      ((IDisposable)writer).Dispose();
+      writer.Dispose();
       PostSerialize(save, persistence, false);
     }
     
     protected override object PreSerialize(bool save, bool showErrors) {
       base.PreSerialize(save, showErrors);
       if (save && showErrors) {
-        Font ext = ((Control)m_chart).Font;
+        Font ext = m_chart.Font;
         // The default UI font at 8 pt regular is cleared before saving so it is not stored as a
         // custom font; the copy returned here is put back by PostSerialize.
         if (ext.Name == Settings.FontUI && ext.SizeInPoints == 8f && ext.Style == FontStyle.Regular) {
-          ((Control)m_chart).Font = null;
+          m_chart.Font = null;
           return new Font(ext, ext.Style);
         }
       }
@@ -228,12 +228,12 @@ namespace ValnoVo {
       if (save) {
         Font oldFont = (Font)persistence;
         if (oldFont != null) {
-          ((Control)m_chart).Font = oldFont;
+          m_chart.Font = oldFont;
         }
       } else {
         bool customFont = m_chart.ShouldSerializeFont();
         if (!customFont) {
-          Font currFont = ((Control)m_chart).Font;
+          Font currFont = m_chart.Font;
           // A font that is not Microsoft Sans Serif 8.25 regular counts as custom even if DravoTec
           // says it need not be serialized.
           customFont = currFont.Name != "Microsoft Sans Serif" || currFont.Size != 8.25 || currFont.Style != FontStyle.Regular;
@@ -241,7 +241,7 @@ namespace ValnoVo {
         // Fonts that are not custom are replaced with the UI font at 8 pt, the same font
         // CreateControl and Init set.
         if (!customFont) {
-          ((Control)m_chart).Font = new Font(Settings.FontUI, 8f);
+          m_chart.Font = new Font(Settings.FontUI, 8f);
         }
       }
     }
@@ -266,13 +266,13 @@ namespace ValnoVo {
     }
 
     public override void PaintToGraphics(System.Drawing.Graphics graphics, System.Drawing.Rectangle bounds, bool noBackground, bool ExtendPaint) {
-      ((Control)m_chart).Size = bounds.Size;
+      m_chart.Size = bounds.Size;
       m_chart.Paint(graphics, bounds, noBackground ? PlainPaint : BackgroundPaint);
     }
 
     public override void ExportImage(bool isPng, string filename, System.Drawing.Size size) {
       m_chart.ExportImageSize = size;
-      ((Control)m_chart).Size = size;
+      m_chart.Size = size;
       m_chart.Export(isPng ? PngFormat : GifFormat, filename);
     }
 
@@ -282,7 +282,7 @@ namespace ValnoVo {
       }
       if (m_globalInfo.Floating && !color.IsEmpty) {
         m_chart.PageColor = color;
-        ((Control)m_chart).BackColor = color;
+        m_chart.BackColor = color;
         m_chart.ExtraStyle &= ~BackgroundStyle;
         m_chart.ExtraStyle &= ~Flat3DStyle;
       }
@@ -301,7 +301,7 @@ namespace ValnoVo {
       HitTestEventHandler mouseDownHandler = new HitTestEventHandler(this.HandleMouseDownForward);
       if (interactive) {
         if ((m_globalInfo.PredefinedSize >= PredefinedSize.Medium) && displayToolBar) {
-          ((DockableBar)m_chart.ToolBar).Visible = true;
+          m_chart.ToolBar.Visible = true;
         }
         m_chart.MouseMove += mouseMoveHandler;
         m_chart.MouseDown += mouseDownHandler;
@@ -315,7 +315,7 @@ namespace ValnoVo {
       if (e.Button != MouseButtons.Left || e.Clicks != 1) {
         return;
       }
-      if (e.HitType == ToolBarHit && e.Object == (object)m_chart.ToolBar) {
+      if (e.HitType == ToolBarHit && e.Object == m_chart.ToolBar) {
         return;
       }
       SendParentMouseMsg(m_control, WM_LBUTTONDOWN, e.AbsoluteLocation);
@@ -354,7 +354,7 @@ namespace ValnoVo {
       m_chart.Export(BinaryFormat, stream);
       stream.Position = 0;
       chart.Import(BinaryFormat, stream);
-      ((Control)chart).Size = bounds.Size;
+      chart.Size = bounds.Size;
       chart.AllSeries.Border.BetweenSegments = true;
       for (int i = 0; i < chart.Data.Points; ++i) {
         chart.Points[i].Color = Color.White;
@@ -555,7 +555,7 @@ namespace ValnoVo {
         }
       }
       m_chart.Border = new SimpleBorder(ColorBorder, Color.Empty);
-      ((Control)m_chart).Font = new Font(Settings.FontUI, 8f);
+      m_chart.Font = new Font(Settings.FontUI, 8f);
       m_chart.Gallery = Gallery.Bar;
       // The reset state is captured only once, after the first Init has applied border, font and
       // gallery.
@@ -658,7 +658,7 @@ namespace ValnoVo {
         return;
       }
       m_chart = NewChartWithDefaultAxes();
-      ((Control)m_chart).Font = new Font(Settings.FontUI, 8f);
+      m_chart.Font = new Font(Settings.FontUI, 8f);
       m_chart.ExtraStyle |= DefaultExtraStyle;
       m_chart.Gallery = Gallery.Pie;
       ((Pie)m_chart.GalleryAttributes).Shadows = true;
@@ -1026,7 +1026,7 @@ namespace ValnoVo {
         m_chart.PostPaint -= new CustomPaintEventHandler(PostPaintDNA);
         m_chart.MouseUp -= new HitTestEventHandler(MouseUpDNA);
       }
-      ((Control)m_chart).Invalidate(true);
+      m_chart.Invalidate(true);
     }
 
     /// <summary>Shows the read error when the user clicks on the error icon.</summary>
@@ -1039,7 +1039,7 @@ namespace ValnoVo {
       // the error.
       if ((h.X >= 0) && (h.X <= img.Width) && (h.Y >= m_errorY)) {
         h.Handled = true;
-        AppHelpers.ShowError(null, ((Control)m_chart).Parent, LastReadError, Resources.ErrorReadingData);
+        AppHelpers.ShowError(null, m_chart.Parent, LastReadError, Resources.ErrorReadingData);
       }
     }
 
@@ -1237,7 +1237,7 @@ namespace ValnoVo {
         return;
       }
       // A press on the floating toolbar is left to the toolbar and does not start a drag.
-      if ((m_globalInfo != null) && m_globalInfo.Floating && (h.HitType == ToolBarHit) && (h.Object == (object)m_chart.ToolBar)) {
+      if ((m_globalInfo != null) && m_globalInfo.Floating && (h.HitType == ToolBarHit) && (h.Object == m_chart.ToolBar)) {
         return;
       }
       m_globalInfo.StartDrag(h);
@@ -1251,7 +1251,7 @@ namespace ValnoVo {
     }
     
     private void DoMouseUp(object obj, HitTestEventArgs h) {
-      if ((m_globalInfo != null) && m_globalInfo.Floating && (h.HitType == ToolBarHit) && (h.Object == (object)m_chart.ToolBar)) {
+      if ((m_globalInfo != null) && m_globalInfo.Floating && (h.HitType == ToolBarHit) && (h.Object == m_chart.ToolBar)) {
         return;
       }
       if (m_globalInfo.EndDrag(h)) {
@@ -1299,7 +1299,7 @@ namespace ValnoVo {
       object drillDownData = null;
       try {
         ChangeCursor(Cursors.WaitCursor);
-        drillDownData = m_dataSource.DrillDown(index, (Control)m_chart, new ValnoVo.Data.ExceptionHandler(OnAfterDrillDown));
+        drillDownData = m_dataSource.DrillDown(index, m_chart, new ValnoVo.Data.ExceptionHandler(OnAfterDrillDown));
       } catch (Exception ex) {
         OnAfterDrillDown(null, ex);
       }

@@ -257,16 +257,16 @@ namespace ValnoVo
 		{
 			if (this.placeholderEnabled)
 			{
-				Image placeHolder = (Image)global::ValnoVo.Resources.PlaceHolder;
-				gfx.DrawImageUnscaled((Image)global::ValnoVo.Resources.PlaceHolder, rect.X + (rect.Width - placeHolder.Width) / 2, rect.Y + (rect.Height - placeHolder.Height) / 2);
+				Image placeHolder = global::ValnoVo.Resources.PlaceHolder;
+				gfx.DrawImageUnscaled(global::ValnoVo.Resources.PlaceHolder, rect.X + (rect.Width - placeHolder.Width) / 2, rect.Y + (rect.Height - placeHolder.Height) / 2);
 			}
 			else
 			{
 				Bitmap image = new Bitmap(rect.Width, rect.Height);
-				Graphics graphics = Graphics.FromImage((Image)image);
+				Graphics graphics = Graphics.FromImage(image);
 				this.PaintContent(graphics, new Rectangle(0, 0, rect.Width, rect.Height), false, dataWindow);
 				graphics.Dispose();
-				gfx.DrawImageUnscaled((Image)image, rect.X, rect.Y);
+				gfx.DrawImageUnscaled(image, rect.X, rect.Y);
 				image.Dispose();
 			}
 		}
@@ -307,7 +307,7 @@ namespace ValnoVo
 		private static void PaintShowMagGlass(Graphics graphics, Pen pen, int x, int y)
 		{
 			y += 3;
-			Brush brush = (Brush)new SolidBrush(Color.FromArgb(48, (int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue));
+			Brush brush = new SolidBrush(Color.FromArgb(48, byte.MaxValue, byte.MaxValue, byte.MaxValue));
 			graphics.FillEllipse(brush, x, y, 14, 14);
 			brush.Dispose();
 			graphics.DrawEllipse(pen, x, y, 14, 14);
@@ -335,7 +335,7 @@ namespace ValnoVo
 		  int iconFlags,
 		  bool transparentInSidebar)
 		{
-			DrawCellFrame(graphics, x, y, tabWidth, tabHeight, usePixelate, grayTab, iconFlags, transparentInSidebar, this.selected, Color.FromArgb(128, (int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue), 22);
+			DrawCellFrame(graphics, x, y, tabWidth, tabHeight, usePixelate, grayTab, iconFlags, transparentInSidebar, this.selected, Color.FromArgb(128, byte.MaxValue, byte.MaxValue, byte.MaxValue), 22);
 		}
 
 		/// <summary>
@@ -383,7 +383,7 @@ namespace ValnoVo
 				Brush normalBrush = new SolidBrush(overlayColor);
 				Brush highlightBrush = null;
 				if (iconFlags != -1)
-					highlightBrush = new SolidBrush(Color.FromArgb((int)byte.MaxValue, overlayColor));
+					highlightBrush = new SolidBrush(Color.FromArgb(byte.MaxValue, overlayColor));
 				Brush backBrush = normalBrush;
 				if (iconFlags == 0)
 				{
@@ -517,7 +517,7 @@ namespace ValnoVo
 			if ((actionFlags & 1) != 0)
 			{
 				if (this.highlighted && this.screenshot != null)
-					graphics.DrawImageUnscaled((Image)this.screenshot, clientRect.Location);
+					graphics.DrawImageUnscaled(this.screenshot, clientRect.Location);
 				int topInset = PanelInset;
 				int bottomInset = PanelInset;
 				bool framed = true;
@@ -548,17 +548,17 @@ namespace ValnoVo
 					// pixel that is still magenta into a see-through pixel, so the content itself
 					// must not use that colour.
 					Bitmap maskImage = new Bitmap(clientWidth, height, PixelFormat.Format24bppRgb);
-					Graphics gfx = Graphics.FromImage((Image)maskImage);
-					Brush brush = (Brush)new SolidBrush(MaskColor);
+					Graphics gfx = Graphics.FromImage(maskImage);
+					Brush brush = new SolidBrush(MaskColor);
 					gfx.FillRectangle(brush, 0, 0, clientWidth, height);
 					brush.Dispose();
 					if (this.thumbnail != null)
-						graphics.DrawImageUnscaled((Image)this.thumbnail, clientRect.X, clientRect.Y);
+						graphics.DrawImageUnscaled(this.thumbnail, clientRect.X, clientRect.Y);
 					if (this.transparentSnapshot)
 					{
 						this.PaintContent(gfx, new Rectangle(new Point(0, 0), rect.Size), true, grayed);
 						if (grayed)
-							gfx.DrawImageUnscaled((Image)global::ValnoVo.Resources.DataErrorFlat, errorLocation.X, errorLocation.Y);
+							gfx.DrawImageUnscaled(global::ValnoVo.Resources.DataErrorFlat, errorLocation.X, errorLocation.Y);
 					}
 					else
 					{
@@ -568,15 +568,15 @@ namespace ValnoVo
 					gfx.Dispose();
 					maskImage.MakeTransparent(MaskColor);
 					Bitmap image = new Bitmap(clientWidth, height);
-					gfx = Graphics.FromImage((Image)image);
-					gfx.DrawImageUnscaled((Image)maskImage, 0, 0);
+					gfx = Graphics.FromImage(image);
+					gfx.DrawImageUnscaled(maskImage, 0, 0);
 					if (this.transparentSnapshot && this.expanded)
 						this.DrawCellFrame(gfx, clientRect.X, clientRect.Y + height - HeaderHeight, clientWidth, 10, false, grayTab, iconFlags, !this.transparentSnapshot);
 					gfx.Dispose();
 					// Pixels recorded by CompareBitmaps as background are cleared before the image
 					// is drawn.
 					AppHelpers.ClearPixelsAt(image, this.clearPoints);
-					graphics.DrawImageUnscaled((Image)image, contentX, contentY);
+					graphics.DrawImageUnscaled(image, contentX, contentY);
 					if (this.transparentSnapshot)
 						this.displayLocation = new Point(contentX, contentY);
 					else
@@ -595,9 +595,9 @@ namespace ValnoVo
 				if (framed)
 				{
 					int borderY = clientRect.Y + topInset;
-					graphics.DrawImageUnscaled((Image)global::ValnoVo.Resources.Border5, clientRect.X, borderY);
+					graphics.DrawImageUnscaled(global::ValnoVo.Resources.Border5, clientRect.X, borderY);
 					if (grayed)
-						graphics.DrawImageUnscaled((Image)global::ValnoVo.Resources.DataErrorFlat, errorLocation.X + clientRect.X, errorLocation.Y + borderY);
+						graphics.DrawImageUnscaled(global::ValnoVo.Resources.DataErrorFlat, errorLocation.X + clientRect.X, errorLocation.Y + borderY);
 					if (this.expanded)
 						this.DrawCellFrame(graphics, clientRect.X, clientRect.Y + height - HeaderHeight, clientWidth, 10, false, grayTab, iconFlags, true);
 				}
@@ -617,13 +617,13 @@ namespace ValnoVo
 			Point errorLocation)
 		{
 			Bitmap image = new Bitmap(imageRect.Width, imageRect.Height);
-			Graphics gfx = Graphics.FromImage((Image)image);
-			Brush brush = (Brush)new SolidBrush(colorToMaskOut);
+			Graphics gfx = Graphics.FromImage(image);
+			Brush brush = new SolidBrush(colorToMaskOut);
 			gfx.FillRectangle(brush, imageRect);
 			brush.Dispose();
 			this.gadget.PaintForMask(gfx, paddedRect, metadata, colorToMaskOut, grayFlag);
 			if (grayFlag)
-				gfx.DrawImageUnscaled((Image)global::ValnoVo.Resources.DataError, errorLocation);
+				gfx.DrawImageUnscaled(global::ValnoVo.Resources.DataError, errorLocation);
 			// Expanded snapshots carry the toolbar shape in black pixelate form at the header row,
 			// so the toolbar also ends up in the mask.
 			if (this.expanded)
@@ -709,7 +709,7 @@ namespace ValnoVo
 			if (this.highlighted)
 			{
 				this.screenshot = snapshot;
-				maskImage.SetImage((Bitmap)null);
+				maskImage.SetImage(null);
 			}
 			maskImage.ReleaseImage();
 			compareImage.ReleaseImage();

@@ -89,16 +89,16 @@ namespace ValnoVo
             // swallowed, so the rebuild still runs with whatever was captured up to that point.
             try
             {
-                if (((Gauge)linearGauge).ShouldSerializeMainValue())
+                if (linearGauge.ShouldSerializeMainValue())
                 {
-                    mainValue = ((Gauge)linearGauge).MainValue;
+                    mainValue = linearGauge.MainValue;
                 }
                 mainScale = linearGauge.MainScale;
-                if (((Range)mainScale).ShouldSerializeMin())
+                if (mainScale.ShouldSerializeMin())
                 {
                     myMin = mainScale.Min;
                 }
-                if (((Range)mainScale).ShouldSerializeMax())
+                if (mainScale.ShouldSerializeMax())
                 {
                     myMax = mainScale.Max;
                 }

@@ -34,17 +34,17 @@ namespace ValnoVo
 				// Removing a handler with a new delegate works because delegates compare by target
 				// and method. If the handler was never attached, the removal does nothing.
 				this.gauge.PostPaint -= new CustomPaintEventHandler(this.PaintErrorImage);
-				((Control) this.gauge).MouseClick -= new MouseEventHandler(this.HandleMouseClick);
+				this.gauge.MouseClick -= new MouseEventHandler(this.HandleMouseClick);
 			}
 			else
 			{
 				this.gauge.PostPaint += new CustomPaintEventHandler(this.PaintErrorImage);
-				((Control) this.gauge).MouseClick += new MouseEventHandler(this.HandleMouseClick);
+				this.gauge.MouseClick += new MouseEventHandler(this.HandleMouseClick);
 				// The icon's size follows the approximate preset size, so that size is computed
 				// before the first paint.
 				this.CalcPredefined();
 			}
-			((Control) this.gauge).Invalidate();
+			this.gauge.Invalidate();
 		}
 
 		private void HandleMouseClick(object sender, MouseEventArgs e)
@@ -57,7 +57,7 @@ namespace ValnoVo
 				{
 					Image im = this.SelectErrorImage();
 					if (e.X <= im.Width)
-						AppHelpers.ShowError((ChartForm) null, (IWin32Window) ((Control) this.gauge).Parent, this.LastReadError, Resources.ErrorReadingData);
+						AppHelpers.ShowError(null, this.gauge.Parent, this.LastReadError, Resources.ErrorReadingData);
 				}
 			}
 		}
@@ -198,13 +198,13 @@ namespace ValnoVo
 
 			if (allowMove)
 			{
-				((Control) this.gauge).MouseMove += mouseMoveHandler;
-				((Control) this.gauge).MouseDown += mouseDownHandler;
+				this.gauge.MouseMove += mouseMoveHandler;
+				this.gauge.MouseDown += mouseDownHandler;
 			}
 			else
 			{
-				((Control) this.gauge).MouseMove -= mouseMoveHandler;
-				((Control) this.gauge).MouseDown -= mouseDownHandler;
+				this.gauge.MouseMove -= mouseMoveHandler;
+				this.gauge.MouseDown -= mouseDownHandler;
 			}
 		}
 
@@ -298,7 +298,7 @@ namespace ValnoVo
 		public override void AddCommands(bool isSimple)
 		{
 			this.contextMenu = this.BuildMenu();
-			((Control) this.gauge).MouseClick += new MouseEventHandler(this.ShowContextMenu);
+			this.gauge.MouseClick += new MouseEventHandler(this.ShowContextMenu);
 		}
 
 		private void ShowContextMenu(object sender, MouseEventArgs e)
@@ -306,7 +306,7 @@ namespace ValnoVo
 			if (e.Button != MouseButtons.Right)
 				return;
 
-			this.contextMenu.Show((Control) this.gauge, e.Location);
+			this.contextMenu.Show(this.gauge, e.Location);
 		}
 
 		#region Predefined
@@ -422,29 +422,29 @@ namespace ValnoVo
 			// when either interactivity or commands are off.
 			if (addCommands && this.m_globalInfo.Floating)
 			{
-				((Control) this.gauge).MouseDown +=
+				this.gauge.MouseDown +=
 					new MouseEventHandler(this.HandleDragStart);
-				((Control) this.gauge).MouseMove +=
+				this.gauge.MouseMove +=
 					new MouseEventHandler(this.HandleDragMove);
-				((Control) this.gauge).MouseUp +=
+				this.gauge.MouseUp +=
 					new MouseEventHandler(this.HandleDragEnd);
 			}
 			else if (!attachInteractive || !addCommands)
 			{
-				((Control) this.gauge).MouseDown -=
+				this.gauge.MouseDown -=
 					new MouseEventHandler(this.HandleDragStart);
-				((Control) this.gauge).MouseMove -=
+				this.gauge.MouseMove -=
 					new MouseEventHandler(this.HandleDragMove);
-				((Control) this.gauge).MouseUp -=
+				this.gauge.MouseUp -=
 					new MouseEventHandler(this.HandleDragEnd);
 			}
 			if (attachInteractive && this.SupportsDrillDown)
 			{
 				if (addCommands)
-					((Control) this.gauge).MouseDoubleClick +=
+					this.gauge.MouseDoubleClick +=
 						new MouseEventHandler(this.HandleDrillDown);
 				else
-					((Control) this.gauge).MouseDoubleClick -=
+					this.gauge.MouseDoubleClick -=
 						new MouseEventHandler(this.HandleDrillDown);
 			}
 		}
@@ -461,7 +461,7 @@ namespace ValnoVo
 				this.ChangeCursor(Cursors.WaitCursor);
 				this.m_dataSource.DrillDown(
 					0,
-					(Control) this.gauge,
+					this.gauge,
 					new ExceptionHandler(this.ShowDrillDownError));
 			}
 			catch (Exception exc)
@@ -587,7 +587,7 @@ namespace ValnoVo
 		{
 			// The clone gets no data source. Only the host, the gauge type and the back color are
 			// copied, on a freshly created control.
-			GaugeInfo clone = new GaugeInfo(m_globalInfo, (IDataSource) null);
+			GaugeInfo clone = new GaugeInfo(m_globalInfo, null);
 			clone.AmbientHost = this.AmbientHost;
 			clone.gaugeType = this.gaugeType;
 			clone.CreateControl();

@@ -236,7 +236,7 @@ namespace ValnoVo
 
         internal ISecureText NextSecureText
         {
-            get { return ((object)m_nextSecureText == null) ? m_secureText : m_nextSecureText; }
+            get { return (m_nextSecureText == null) ? m_secureText : m_nextSecureText; }
         }
 
         internal ISecureText SecureText
@@ -399,7 +399,7 @@ namespace ValnoVo
             {
                 string name = null;
                 // ClearText is never written by name. A missing name on load means ClearText.
-                if (saving && (object)m_secureText != null && !(m_secureText is ClearText))
+                if (saving && m_secureText != null && !(m_secureText is ClearText))
                     name = m_secureText.GetType().FullName;
                 pers.Serialize("SecureText", ref name);
 
@@ -1182,7 +1182,7 @@ namespace ValnoVo
             {
                 string name = setInfo.Caption;
                 persist.Serialize(null, ref name);
-                setInfo.SerializeState(true, (IPersistWrapperEx)persist, m_dataHandler);
+                setInfo.SerializeState(true, persist, m_dataHandler);
                 transparent |= setInfo.IsTransparent;
             }
             persist.Serialize(null, ref transparent, false);
@@ -1221,7 +1221,7 @@ namespace ValnoVo
                 // share it.
                 baseContol = BaseInfo.BuildSpecific(this, name, baseContol);
                 DataItem setInfo = baseContol.BuildMulti(null);
-                setInfo.SerializeState(false, (IPersistWrapperEx)persist, m_dataHandler);
+                setInfo.SerializeState(false, persist, m_dataHandler);
 
                 m_items.Add(setInfo);
             }
@@ -1263,7 +1263,7 @@ namespace ValnoVo
             // A pending secure text replaces the current one only at save time, so NextSecureText
             // returns the pending value until a save commits it. The current item writes its
             // template below with it too, as each item's template names the secure text it holds.
-            if ((object)m_nextSecureText != null)
+            if (m_nextSecureText != null)
             {
                 m_secureText = m_nextSecureText;
                 m_nextSecureText = null;
@@ -1329,7 +1329,7 @@ namespace ValnoVo
                     if (streamSettings != null)
                     {
                         m_secureText = i.EncryptedValue;
-                        if ((object)m_secureText == null)
+                        if (m_secureText == null)
                             m_secureText = new ClearText();
                         baseInfo.SecureText = m_secureText;
                         baseInfo.Serialize(false, streamSettings, i, 0);
@@ -1338,7 +1338,7 @@ namespace ValnoVo
                     else
                     {
                         m_secureText = i.EncryptedBackup;
-                        if ((object)m_secureText == null)
+                        if (m_secureText == null)
                             m_secureText = new ClearText();
                         baseInfo.SecureText = m_secureText;
                         Stream oldTemplate = m_dataHandler.ReadStream(i.CachedData);
@@ -1467,9 +1467,9 @@ namespace ValnoVo
             RemoveSettings();
             // The cast assumes every ISecureText is disposable. The field is cleared so that
             // SerializeCore installs a fresh instance when reading.
-            if ((object)m_secureText != null)
+            if (m_secureText != null)
             {
-                ((IDisposable) m_secureText).Dispose();
+                m_secureText.Dispose();
                 m_secureText = null;
             }
         }

@@ -174,7 +174,7 @@ namespace ValnoVo
         private int CalculateWidth(Size clientSize)
         {
             float ratio = 0.75f;
-            int available = (int)(ratio * (float)clientSize.Width);
+            int available = (int)(ratio * clientSize.Width);
             this.showLabel = true;
             this.showTabs = true;
             this.labelOnly = false;
@@ -226,12 +226,12 @@ namespace ValnoVo
         {
             ImageAttributes imageAttributes = new ImageAttributes();
             ColorMatrix colorMatrix = new ColorMatrix();
-            colorMatrix.Matrix00 = (float)color.R / 255f;
-            colorMatrix.Matrix11 = (float)color.G / 255f;
-            colorMatrix.Matrix22 = (float)color.B / 255f;
+            colorMatrix.Matrix00 = color.R / 255f;
+            colorMatrix.Matrix11 = color.G / 255f;
+            colorMatrix.Matrix22 = color.B / 255f;
             if (alpha != -1)
             {
-                colorMatrix.Matrix33 = (float)alpha / 255f;
+                colorMatrix.Matrix33 = alpha / 255f;
             }
             imageAttributes.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
             return imageAttributes;

@@ -141,7 +141,7 @@ namespace ValnoVo.Commands {
 			string location;
 
 			RunspaceInvoke invoke;
-			invoke = CreateRunspaceInvoke((Cmdlet)null, state, null, out location);
+			invoke = CreateRunspaceInvoke(null, state, null, out location);
 			SetDefaultRunspace(invoke);
 		}
 

@@ -438,7 +438,7 @@ namespace ValnoVo.Commands {
 			}
 
 			if ( store.EnterChild( "Fields" ) ) {
-				IPersistWrapper wrapper = (IPersistWrapper)store;
+				IPersistWrapper wrapper = store;
 				StringCollection valueFields = new StringCollection();
 				string labelField = null;
 				string name = null;

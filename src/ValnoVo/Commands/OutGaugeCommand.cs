@@ -44,7 +44,7 @@ namespace ValnoVo.Commands
 			get
 			{
 				// A script block takes precedence over the field name when both were assigned.
-				return ((m_scriptBlock != null) ? (object) m_scriptBlock : (object) m_value);
+				return ((m_scriptBlock != null) ? m_scriptBlock : m_value);
 			}
 			set
 			{

@@ -40,7 +40,7 @@ namespace ValnoVo.Commands
         private bool SelectValueField(object sender, ColumnDefinition column)
         {
             bool integral = AppHelpers.IsIntegralType(column.ValueType);
-            this.m_info.m_valueFields = new string[] { ((PSMemberInfo) column.Property).Name };
+            this.m_info.m_valueFields = new string[] { column.Property.Name };
             return !integral;
         }
 
@@ -48,11 +48,11 @@ namespace ValnoVo.Commands
         {
             isDeferred = false;
             isFlag = false;
-            string name = ((PSMemberInfo) property).Name;
-            Type type = Type.GetType(((PSMemberInfo) property).TypeNameOfValue);
+            string name = property.Name;
+            Type type = Type.GetType(property.TypeNameOfValue);
             if (type == null)
             {
-                if (((PSMemberInfo) property).MemberType != PSMemberTypes.NoteProperty)
+                if (property.MemberType != PSMemberTypes.NoteProperty)
                 {
                     return null;
                 }
@@ -70,14 +70,14 @@ namespace ValnoVo.Commands
             }
             // Note properties whose names begin with "PS" are treated as deferred flags, so
             // ClassifyProperty drops them unless they are named in the requested property list.
-            if ((((PSMemberInfo) property).MemberType == PSMemberTypes.NoteProperty) && name.StartsWith("PS"))
+            if ((property.MemberType == PSMemberTypes.NoteProperty) && name.StartsWith("PS"))
             {
                 isDeferred = true;
                 isFlag = true;
             }
             // Script properties report a declared type that may not match what the script returns,
             // so the value itself is inspected; a failure keeps the declared type.
-            if (((PSMemberInfo) property).MemberType == PSMemberTypes.ScriptProperty)
+            if (property.MemberType == PSMemberTypes.ScriptProperty)
             {
                 this.TryResolveValueType(property, ref type);
             }
@@ -112,7 +112,7 @@ namespace ValnoVo.Commands
             {
                 if (isFlag)
                 {
-                    if ((this.m_properties == null) || !this.m_properties.Contains(((PSMemberInfo) property).Name))
+                    if ((this.m_properties == null) || !this.m_properties.Contains(property.Name))
                     {
                         return null;
                     }
@@ -204,7 +204,7 @@ namespace ValnoVo.Commands
             // the caller gets at least one field; an object with no properties offers nothing.
             if (!found && (first != null))
             {
-                return this.m_filter.Invoke(this, new ColumnDefinition(first, (Type) null));
+                return this.m_filter.Invoke(this, new ColumnDefinition(first, null));
             }
             return true;
         }
@@ -253,7 +253,7 @@ namespace ValnoVo.Commands
                 // A null name list allows numeric parsing for every property; otherwise the
                 // lower-cased name must be listed. Parsing uses the current culture, so "1,5" may
                 // parse differently across locales.
-                if ((this.m_numericNames == null) || this.m_numericNames.Contains(((PSMemberInfo) property).Name.ToLowerInvariant()))
+                if ((this.m_numericNames == null) || this.m_numericNames.Contains(property.Name.ToLowerInvariant()))
                 {
                     double number;
                     if (double.TryParse(property.Value.ToString(), out number))

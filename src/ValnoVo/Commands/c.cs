@@ -299,7 +299,7 @@ namespace ValnoVo.Commands {
 			bool invalid = false;
 			SmtpClient client = new SmtpClient(server);
 			if (credential != null)
-				client.Credentials = (System.Net.ICredentialsByHost)credential.GetNetworkCredential();
+				client.Credentials = credential.GetNetworkCredential();
 
 			MailMessage message = new MailMessage();
 			MailAddress address = ParseAddress(sender);
