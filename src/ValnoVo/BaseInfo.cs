@@ -771,8 +771,7 @@ namespace ValnoVo {
             if (m_dataThread != null) {
                 m_dataEvent.Set();
             } else {
-                ThreadStart threadStart = new ThreadStart(this.ThreadWorker);
-                m_dataThread = new Thread(threadStart);
+                m_dataThread = new Thread(new ThreadStart(this.ThreadWorker));
                 m_dataThread.Start();
             }
             // In synchronous mode ProcessData runs here on the calling thread, after the worker
@@ -1777,8 +1776,7 @@ namespace ValnoVo {
         }
 
         private void OnSize(object sender, EventArgs e) {
-            PredefinedSize predefinedSize = (PredefinedSize) ((ToolStripMenuItem) sender).Tag;
-            m_globalInfo.PredefinedSize = predefinedSize;
+            m_globalInfo.PredefinedSize = (PredefinedSize) ((ToolStripMenuItem) sender).Tag;
         }   
 
         private void OnClose(object sender, EventArgs e) {

@@ -1338,8 +1338,7 @@ namespace ValnoVo {
       if ((m_drillDownBack == null) || (m_drillDownBack.Count <= 0)) {
         return;
       }
-      ChartSnapshot dd = m_drillDownBack.Pop();
-      dd.RestoreChart(this);
+      m_drillDownBack.Pop().RestoreChart(this);
       AddCommands(true);
       if (m_back != null) {
         m_back.Enabled = m_drillDownBack.Count > 0;

@@ -199,8 +199,7 @@ namespace ValnoVo
 
         internal void ResetGuid()
         {
-            Guid g = Guid.NewGuid();
-            m_guid = g.ToString();
+            m_guid = Guid.NewGuid().ToString();
         }
 
         internal string SidebarPkgName

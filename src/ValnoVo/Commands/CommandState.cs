@@ -90,8 +90,7 @@ namespace ValnoVo.Commands
 					});
 					for (int i = 0; i < parts.Length; i++)
 					{
-						string s = parts[i];
-						collection.Add(s);
+						collection.Add(parts[i]);
 					}
 				}
 				return collection;

@@ -490,8 +490,7 @@ namespace ValnoVo.Commands {
 
 			// Rebind the data to the chart based on the command arguments...
 			StartDataBinding();
-			DravoTec.WinForms.Internal.IDataProvider provider = ps.Provider;
-			m_chartInfo.DataProvider = provider;
+			m_chartInfo.DataProvider = ps.Provider;
 			ps.ExitDataBinding();
 
 			base.EndProcessing();
@@ -743,8 +742,7 @@ namespace ValnoVo.Commands {
 		private void OnDrillDown( object sender, HitTestEventArgs e ) {
 			// The object under the double-clicked point is recorded for the next command, and
 			// closing the form ends the chart display.
-			PSObject mshObject = inputObjects[e.Point];
-			Add( mshObject );
+			Add( inputObjects[e.Point] );
 
 			form.Close();
 		}

@@ -83,8 +83,7 @@ namespace ValnoVo.Configuration
         {
             if (this.componentChanged != null)
             {
-                ComponentChangedEventArgs e = new ComponentChangedEventArgs(component, member, oldValue, newValue);
-                this.componentChanged(this, e);
+                this.componentChanged(this, new ComponentChangedEventArgs(component, member, oldValue, newValue));
             }
         }
 

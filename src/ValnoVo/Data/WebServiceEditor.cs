@@ -120,8 +120,7 @@ namespace ValnoVo.Data
             ComboBox.ObjectCollection parameters = this.parameterCombo.Items;
             foreach (ParameterInfo parameter in methodInfo.GetParameters())
             {
-                ParameterItem parameter2 = new ParameterItem(parameter);
-                parameters.Add(parameter2);
+                parameters.Add(new ParameterItem(parameter));
             }
 
             // Selecting the first parameter here lets CreateValueControl build a control straight
