@@ -16,18 +16,18 @@ namespace ValnoVo
 	/// </summary>
 	class DataFieldBinder
 	{
-		public DataFieldBinder(ChartPointArgs jeWin, ChartInfo dp)
+		public DataFieldBinder(ChartPointArgs pointArgs, ChartInfo chartInfo)
 		{
-			info = dp;
-			string[] m_vf = dp.m_valueFields;
-			string m_lbl = dp.m_labelField;
+			info = chartInfo;
+			string[] valueFields = chartInfo.m_valueFields;
+			string labelField = chartInfo.m_labelField;
 
 			// Explicit value fields take precedence; the field map is consulted only when none
 			// were given, and a label is taken from it only when none was given either.
-			if (m_vf == null || m_vf.Length == 0)
+			if (valueFields == null || valueFields.Length == 0)
 			{
 				// auto-discover fields
-				DravoTec.WinForms.FieldMapCollection fields = dp.m_chart.DataSourceSettings.Fields;
+				DravoTec.WinForms.FieldMapCollection fields = chartInfo.m_chart.DataSourceSettings.Fields;
 				// An empty map is filled from the schema first, so the discovery below sees the
 				// schema's fields.
 				if (fields.Count == 0)
@@ -44,34 +44,34 @@ namespace ValnoVo
 						{
 							cnt++;
 						}
-						else if (m_lbl == null)
+						else if (labelField == null)
 						{
-							// The first Label field wins, since m_lbl is no longer null after it
+							// The first Label field wins, since labelField is no longer null after it
 							// is set.
 							if (fmap.Usage == DravoTec.WinForms.FieldUsage.Label)
 							{
-								m_lbl = fmap.Name;
+								labelField = fmap.Name;
 							}
 						}
 					}
 					// Counted in a first pass so the array holds exactly the Value fields, in
 					// field-map order, which also fixes their series order.
-					m_vf = new string[cnt];
+					valueFields = new string[cnt];
 					int j=0;
 					foreach (DravoTec.WinForms.FieldMap fmap in fields)
 					{
 						// make sure it's value
 						if (fmap.Usage == DravoTec.WinForms.FieldUsage.Value)
 						{
-							m_vf[j++] = fmap.Name;
+							valueFields[j++] = fmap.Name;
 						}
 					}
 				}
 			}
 
 			// initialize value and label properties
-			valueProps = jeWin.ResolveDescriptors(m_vf ?? new string[0]);
-			labelProp = jeWin.FindDescriptor(m_lbl);
+			valueProps = pointArgs.ResolveDescriptors(valueFields ?? new string[0]);
+			labelProp = pointArgs.FindDescriptor(labelField);
 		}
 
 		public void FillDataValues(object data, ChartPointArgs gHelper)

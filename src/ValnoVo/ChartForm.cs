@@ -176,13 +176,13 @@ namespace ValnoVo
             base.WndProc(ref m);
         }
 
-        public void ApplyInfo(BaseInfo c, bool inPipedData)
+        public void ApplyInfo(BaseInfo baseInfo, bool inPipedData)
         {
-            bi = c;
-            info = c.GlobalInfo;
+            bi = baseInfo;
+            info = baseInfo.GlobalInfo;
             paintHandler.globalInfo = info;
             info.ChartHolder = this;
-            this.control = c.m_control;
+            this.control = baseInfo.m_control;
 
             if (info.Configure)
             {
@@ -197,7 +197,7 @@ namespace ValnoVo
                 Size useSize = info.FormSize;
                 if (useSize.Width == 0 || useSize.Height == 0)
                 {
-                    useSize = c.DefaultSize;
+                    useSize = baseInfo.DefaultSize;
                 }
                 ClientSize = useSize;
             }
@@ -303,9 +303,9 @@ namespace ValnoVo
             PlaceControl(control, r);
         }
 
-        void ResetTransparency(BaseInfo c)
+        void ResetTransparency(BaseInfo baseInfo)
         {
-            c.ResetTransparency();
+            baseInfo.ResetTransparency();
             // On systems older than Vista, the colour key also has to be cleared on the form.
             if (!AppHelpers.IsVistaOrLater())
             {
@@ -313,7 +313,7 @@ namespace ValnoVo
             }
         }
 
-        void IGadgetPresenter.ApplyInfo(BaseInfo c, bool arrange)
+        void IGadgetPresenter.ApplyInfo(BaseInfo baseInfo, bool arrange)
         {
             // In Configure mode the border, colours and transparency stay at their defaults.
             if (info.Configure) return;
@@ -321,13 +321,13 @@ namespace ValnoVo
             ControlBox = !info.Floating;
             Color color = controlBackground;
 
-            if (c == null) c = bi;
+            if (baseInfo == null) baseInfo = bi;
 
             if (!info.Floating)
             {
                 FormBorderStyle = FormBorderStyle.Sizable;
                 ResetBackColor();
-                ResetTransparency(c);
+                ResetTransparency(baseInfo);
             }
             else
             {
@@ -338,7 +338,7 @@ namespace ValnoVo
                 if (!glassChecked)
                 {
                     glassChecked = true;
-                    info.IsGlass = info.Glass && c.SupportsTransparency(Color.Empty) && AppHelpers.IsAeroEnabled();
+                    info.IsGlass = info.Glass && baseInfo.SupportsTransparency(Color.Empty) && AppHelpers.IsAeroEnabled();
                 }
 
                 if (info.IsGlass)
@@ -353,15 +353,15 @@ namespace ValnoVo
                     // Black is the background colour that lets the extended frame show through as
                     // glass.
                     this.BackColor = Color.Black;
-                    c.SupportsTransparency(Color.Black);
+                    baseInfo.SupportsTransparency(Color.Black);
                 }
                 else if (info.NumCharts > 1 && info.PredefinedSize != default(PredefinedSize))
                 {
                     this.BackColor = color;
-                    ResetTransparency(c);
+                    ResetTransparency(baseInfo);
                     TransparencyKey = color;
                 }
-                else if (c.SupportsTransparency(color))
+                else if (baseInfo.SupportsTransparency(color))
                 {
                     this.BackColor = color;
                     TransparencyKey = color;
@@ -443,7 +443,7 @@ namespace ValnoVo
             }
         }
 
-        void IGadgetPresenter.PositionItem(ItemKind kind, BaseInfo c, int index, int previousIndex)
+        void IGadgetPresenter.PositionItem(ItemKind kind, BaseInfo baseInfo, int index, int previousIndex)
         {
             // previousIndex is -1 when there was no earlier item. This notification uses bi before
             // it is replaced below.
@@ -452,9 +452,9 @@ namespace ValnoVo
                 bi.ShowErrorChanged();
             }
 
-            bi = c;
+            bi = baseInfo;
             this.control = bi.m_control;
-            paintHandler.ArrangeDefault(c);
+            paintHandler.ArrangeDefault(baseInfo);
 
             if (bi != null && bi.m_control != null)
             {
@@ -463,7 +463,7 @@ namespace ValnoVo
 
             // The automation Ready marker is set as soon as the item has no data source or no data
             // to wait for.
-            if (automationStrip != null && (c.DataSource == null || !c.DataSource.HasData))
+            if (automationStrip != null && (baseInfo.DataSource == null || !baseInfo.DataSource.HasData))
             {
                 automationStrip.SetReady(true);
             }

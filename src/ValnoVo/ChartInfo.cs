@@ -821,8 +821,8 @@ namespace ValnoVo {
         handlers.Add(labelSpec);
       }
       if ((tip != null) && (tip.Length != 0)) {
-        TooltipFormatter u = new TooltipFormatter(nameTable, tip);
-        handlers.Add(new ItemChangedHandler(u.FormatTooltip));
+        TooltipFormatter tipFormatter = new TooltipFormatter(nameTable, tip);
+        handlers.Add(new ItemChangedHandler(tipFormatter.FormatTooltip));
       }
       IChartPointFormatter formatter = m_dataProvider as IChartPointFormatter;
       if (formatter != null) {
@@ -1018,19 +1018,19 @@ namespace ValnoVo {
       if (LastReadError != null) {
         // Handlers are added each time an error is shown, and are removed once the error clears.
         m_chart.PostPaint += new CustomPaintEventHandler(PostPaintDNA);
-        m_chart.MouseUp += new HitTestEventHandler(MouseUpDNA);
+        m_chart.MouseUp += new HitTestEventHandler(HandleErrorIconMouseUp);
         CalcPredefined();
         // Assigns View3D.Enabled to itself after CalcPredefined.
         m_chart.View3D.Enabled = m_chart.View3D.Enabled;
       } else {
         m_chart.PostPaint -= new CustomPaintEventHandler(PostPaintDNA);
-        m_chart.MouseUp -= new HitTestEventHandler(MouseUpDNA);
+        m_chart.MouseUp -= new HitTestEventHandler(HandleErrorIconMouseUp);
       }
       m_chart.Invalidate(true);
     }
 
     /// <summary>Shows the read error when the user clicks on the error icon.</summary>
-    void MouseUpDNA(object sender, HitTestEventArgs h) {
+    void HandleErrorIconMouseUp(object sender, HitTestEventArgs h) {
       if ((h.Button != MouseButtons.Left) || (h.Clicks != 1)) {
         return;
       }

@@ -24,9 +24,9 @@ namespace ValnoVo
       /// <summary>
       /// Passes the shared GlobalInfo straight to ChartForm; no extra setup here.
       /// </summary>
-      public ToolWindowForm( GlobalInfo p )
+      public ToolWindowForm( GlobalInfo globalInfo )
          :
-         base( p )
+         base( globalInfo )
       {
       }
 

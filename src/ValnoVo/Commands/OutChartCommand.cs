@@ -58,7 +58,7 @@ namespace ValnoVo.Commands {
 		/// An object specifying the value to validate.
 		/// </param>
 		///
-		/// <param name="ss">
+		/// <param name="byValue">
 		/// Flag passed on when a calculated field is added.
 		/// </param>
 		///
@@ -68,7 +68,7 @@ namespace ValnoVo.Commands {
 		/// Hashtable.
 		/// </returns>
 		/////////////////////////////////////////////////////////////////////////
-		private string ValidateParameter( object obj, bool ss ) {
+		private string ValidateParameter( object obj, bool byValue ) {
 			string returnVal;
 
 			// if the parameter is a string, then it is a field
@@ -81,7 +81,7 @@ namespace ValnoVo.Commands {
 			ScriptBlock sb = obj as ScriptBlock;
 			if ( sb != null ) {
 				returnVal = sb.ToString();
-				ps.AddField( returnVal, sb, ss );
+				ps.AddField( returnVal, sb, byValue );
 				return returnVal;
 			}
 
@@ -93,7 +93,7 @@ namespace ValnoVo.Commands {
 					// ScriptBlock, throws here and is reported as an invalid hash value.
 					string name = ht["Name"].ToString();
 					ScriptBlock exp = (ScriptBlock)ht["Expression"];
-					ps.AddField( name, exp, ss );
+					ps.AddField( name, exp, byValue );
 					return name;
 				}
 				catch {
