@@ -1,5 +1,5 @@
-// The presenter and creator programs (018_ValnoVo/Presenter -> ValnoVo.Presenter.exe,
-// 025_ValnoVo/Creator -> ValnoVo.Creator.exe) and the mobile client's gadget server stand-in start ValnoVo's own internal classes (ChartForm,
+// The presenter and creator programs (ValnoVo.Presenter.exe, ValnoVo.Creator.exe) and the
+// mobile client's gadget server stand-in start ValnoVo's own internal classes (ChartForm,
 // GlobalInfo, IpcHostForm, IpcChannel, GadgetDesignerForm); the tests reach them too.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.Presenter")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ValnoVo.Creator")]

@@ -1,6 +1,3 @@
-// IpcHostForm is a class only 022 holds (022 WinForm.cs, whose other classes are twins of 018's
-// ChartForm and ToolWindowForm and stay out of the build); brought over unchanged onto 018's
-// ChartForm.
 using System;
 using System.Drawing;
 using System.Windows.Forms;

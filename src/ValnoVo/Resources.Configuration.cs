@@ -1,7 +1,7 @@
 /*
- * The keys of the designer (025 GadgetDesignerForm and dialogs) and of the data-source wizard pages
- * (019 Configuration/Data). They live in their own resource set "ValnoVo.Configuration.Resources"
- * (025 src/Configuration/Resources.resx).
+ * The keys of the designer (GadgetDesignerForm and its dialogs) and of the data-source wizard
+ * pages (Configuration/Data). They live in their own resource set "ValnoVo.Configuration.Resources"
+ * (Configuration/Resources.resx).
  */
 namespace ValnoVo
 {
