@@ -24,7 +24,7 @@ namespace ValnoVo {
   /// or map, handles drill-down with a back stack, real-time appends, error display and dragging of
   /// floating gadgets.
   /// </summary>
-  internal partial class ChartInfo : BaseInfo, IFileDialog {
+  internal partial class ChartInfo : BaseInfo, IPathResolver {
     const int WM_MOUSEMOVE = 0x200;
     const int WM_LBUTTONDOWN = 0x201;
     const int CrosstabStyle = 2048;
@@ -1462,7 +1462,7 @@ namespace ValnoVo {
     /// Resolves adornment names from text: image, simple or none borders, a named ImageBorderType,
     /// or solid and gradient backgrounds. Unknown names give Low.
     /// </summary>
-    LookupKind IFileDialog.Pick(ref string value, Type type, string name, ref object result) {
+    LookupKind IPathResolver.Load(ref string value, Type type, string name, ref object result) {
       if (type == typeof(IBorderAdornment)) {
         string border = value;
         if (border != null) {

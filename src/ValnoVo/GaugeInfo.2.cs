@@ -1,6 +1,6 @@
 namespace ValnoVo
 {
-    internal partial class GaugeInfo : BaseInfo, IFileDialog
+    internal partial class GaugeInfo : BaseInfo, IPathResolver
     {
         /// <summary>
         /// Hit testing gives the same combined tooltip for every point; the resulting item is never

@@ -4,7 +4,7 @@ using DravoTec.WinForms.Adornments;
 using DravoTec.WinForms.Gauge;
 
 namespace ValnoVo {
-	internal partial class GaugeInfo : BaseInfo, IFileDialog {
+	internal partial class GaugeInfo : BaseInfo, IPathResolver {
 		
 		/// <summary>
 		/// Applies the "CircularBorder06" preset to a radial gauge; the design flag is accepted but

@@ -3,7 +3,7 @@ using DravoTec.WinForms.Gauge.Internal;
 using System.Drawing;
 namespace ValnoVo
 {
-	internal partial class GaugeInfo : BaseInfo, IFileDialog
+	internal partial class GaugeInfo : BaseInfo, IPathResolver
 	{
 		/// <summary>
 		/// Restyles a linear gauge with one of ten presets (0–9) and keeps its main value and any

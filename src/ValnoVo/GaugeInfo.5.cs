@@ -6,7 +6,7 @@ using DravoTec.WinForms.Gauge.Internal;
 
 namespace ValnoVo
 {
-	partial class GaugeInfo : BaseInfo, IFileDialog
+	partial class GaugeInfo : BaseInfo, IPathResolver
 	{
         /// <summary>
         /// Layout shared with the mid-plain preset, but anchored left of centre at x 0.35 and with

@@ -13,7 +13,7 @@ using System.Reflection;
 
 namespace ValnoVo
 {
-    internal partial class GaugeInfo : BaseInfo, IFileDialog
+    internal partial class GaugeInfo : BaseInfo, IPathResolver
     {
         private static void StyleLinearGaugeMarker05(LinearGauge gauge, LinearScale scale, bool designMode)
         {
@@ -269,7 +269,7 @@ namespace ValnoVo
         /// the name was recognised and result was set; Low means it was not, and result is left
         /// untouched. Name must not be null, because ToLower is called on it.
         /// </summary>
-        LookupKind IFileDialog.Pick(ref string name, Type type, string propertyName, ref object result)
+        LookupKind IPathResolver.Load(ref string name, Type type, string propertyName, ref object result)
         {
             // The fixed keywords are matched on this lower-cased copy, so "Needle" and "NEEDLE"
             // both match. The FillerStyle search below compares the original name

@@ -11,7 +11,7 @@ namespace ValnoVo
 {
 	#region GaugeInfo
 	
-	internal partial class GaugeInfo: BaseInfo, IFileDialog
+	internal partial class GaugeInfo: BaseInfo, IPathResolver
 	{
 		#region color array
 		internal static Color[] PaletteColors

@@ -23,7 +23,7 @@ namespace ValnoVo
 {
 	using SysaVo.DravoTec.Base;
 
-	internal partial class GaugeInfo : BaseInfo, IFileDialog
+	internal partial class GaugeInfo : BaseInfo, IPathResolver
 	{
 		#region Error Handling
 

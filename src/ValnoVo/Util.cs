@@ -145,13 +145,13 @@ namespace ValnoVo
         Async = 2
     }
 
-    internal interface IFileDialog
+    internal interface IPathResolver
     {
         /// <summary>
-        /// fileName and state are ref so the dialog can hand back the chosen path and updated
-        /// state.
+        /// Turns a name into an object of the given type for the named property; name and result
+        /// are ref so the resolver can hand back the name used and the object made.
         /// </summary>
-        LookupKind Pick(ref string fileName, Type type, string filter, ref object state);
+        LookupKind Load(ref string name, Type type, string propertyName, ref object result);
         string FixPath(string fileName, string defaultExtension, string defaultFolder);
     }
 

@@ -491,7 +491,7 @@ namespace ValnoVo.Commands
 				errors.Add(err);
 		}
 
-		internal void BindFromSource(IFileDialog dataSource, string id, Object commandObject, NamedValueList bindings) {
+		internal void BindFromSource(IPathResolver resolver, string id, Object commandObject, NamedValueList bindings) {
 			// When no bindings are given, the template fields grouped under id (matched
 			// case-sensitively against the prefix) are used; when neither yields a list, nothing
 			// is bound.
@@ -499,7 +499,7 @@ namespace ValnoVo.Commands
 				bindings = GetTemplateFields(id, false);
 			if (bindings == null)
 				return;
-			SettingList bindErrors = ChartBinder.Bind(dataSource, commandObject, bindings);
+			SettingList bindErrors = ChartBinder.Bind(resolver, commandObject, bindings);
 			if (bindErrors != null)
 				AddErrors(bindErrors);
 		}
@@ -560,7 +560,7 @@ namespace ValnoVo.Commands
 			// Template expressions and post properties serve as defaults under the command's own.
 			this.ps.Expressions = mergeExpressions(ds.Expressions, this.ps.Expressions);
 			this.ps.PostProperties = mergeExpressions(ds.PostProperties, this.ps.PostProperties);
-			((IDataSourceBinding)this.ps).Browse(bi as IFileDialog, bi.m_control);
+			((IDataSourceBinding)this.ps).Browse(bi as IPathResolver, bi.m_control);
 
 			bi.m_dataSource = m_dataSource;
 		}

@@ -5,7 +5,7 @@
  * and matched without regard to case; a number part indexes the collection before it. Examples:
  * "gallery" sets Chart.Gallery, "axisy_min" Chart.AxisY.Min, "titles_0_text" Chart.Titles[0].Text.
  * Values arrive as text and are converted to the property's type: first the gadget description is
- * asked (IFileDialog.Pick turns names such as "image" or "needle" into objects), then enums
+ * asked (IPathResolver.Load turns names such as "image" or "needle" into objects), then enums
  * (names, case ignored), then the type's TypeConverter (invariant culture). Every argument that
  * cannot be bound becomes a SettingEntry (Name empty, Category the argument name, Value the value
  * given, Description the reason) in the returned list, which the commands report as errors.
@@ -57,7 +57,7 @@ namespace ValnoVo.Commands
 		/// Binds every entry of bindings to target, asking host (may be null) to convert values
 		/// to objects. Returns null when nothing failed.
 		/// </summary>
-		internal static SettingList Bind(IFileDialog host, object target, NamedValueList bindings)
+		internal static SettingList Bind(IPathResolver host, object target, NamedValueList bindings)
 		{
 			if (bindings == null || target == null)
 				return null;
@@ -77,7 +77,7 @@ namespace ValnoVo.Commands
 		/// </summary>
 		internal static SettingList Bind(GaugeInfo info, BaseGauge gauge, NamedValueList args)
 		{
-			return Bind((IFileDialog)info, gauge, args);
+			return Bind((IPathResolver)info, gauge, args);
 		}
 
 		/// <summary>
@@ -128,7 +128,7 @@ namespace ValnoVo.Commands
 		/// Walks the path from target and sets the last property. Returns null on success or the
 		/// reason of the failure.
 		/// </summary>
-		private static string BindPath(IFileDialog host, object target, string name, object value)
+		private static string BindPath(IPathResolver host, object target, string name, object value)
 		{
 			string[] parts = name.Split(PathSeparator);
 			object current = target;
@@ -220,7 +220,7 @@ namespace ValnoVo.Commands
 			return null;
 		}
 
-		private static object Convert(IFileDialog host, object value, Type type, string propertyName)
+		private static object Convert(IPathResolver host, object value, Type type, string propertyName)
 		{
 			PSObject psObject = value as PSObject;
 			if (psObject != null)
@@ -237,7 +237,7 @@ namespace ValnoVo.Commands
 			if (host != null)
 			{
 				object result = null;
-				if (host.Pick(ref text, type, propertyName, ref result) == LookupKind.Medium && result != null)
+				if (host.Load(ref text, type, propertyName, ref result) == LookupKind.Medium && result != null)
 					return result;
 			}
 			Type underlying = Nullable.GetUnderlyingType(type) ?? type;

@@ -594,7 +594,7 @@ namespace ValnoVo.Commands
             }
         }
 
-        void IDataSourceBinding.Browse(IFileDialog target, object chart)
+        void IDataSourceBinding.Browse(IPathResolver target, object chart)
         {
             if (propertyHashtable == null)
             {

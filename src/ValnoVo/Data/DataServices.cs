@@ -19,7 +19,7 @@ namespace ValnoVo.Data
         /// </summary>
         object GetValue(object source, string name);
         void SetEnabled(bool enabled);
-        void Browse(IFileDialog dialog, object source);
+        void Browse(IPathResolver resolver, object source);
         bool IsEnabled { get; }
     }
 
