@@ -1017,13 +1017,13 @@ namespace ValnoVo {
       }
       if (LastReadError != null) {
         // Handlers are added each time an error is shown, and are removed once the error clears.
-        m_chart.PostPaint += new CustomPaintEventHandler(PostPaintDNA);
+        m_chart.PostPaint += new CustomPaintEventHandler(PaintErrorImage);
         m_chart.MouseUp += new HitTestEventHandler(HandleErrorIconMouseUp);
         CalcPredefined();
         // Assigns View3D.Enabled to itself after CalcPredefined.
         m_chart.View3D.Enabled = m_chart.View3D.Enabled;
       } else {
-        m_chart.PostPaint -= new CustomPaintEventHandler(PostPaintDNA);
+        m_chart.PostPaint -= new CustomPaintEventHandler(PaintErrorImage);
         m_chart.MouseUp -= new HitTestEventHandler(HandleErrorIconMouseUp);
       }
       m_chart.Invalidate(true);
@@ -1054,7 +1054,7 @@ namespace ValnoVo {
     }
 
     /// <summary>Paints the error icon at the bottom of the chart when the data could not be read.</summary>
-    void PostPaintDNA(object sender, CustomPaintEventArgs e) {
+    void PaintErrorImage(object sender, CustomPaintEventArgs e) {
       // The size category is recalculated when the holder has been resized, so the icon matches
       // the current size.
       if (m_errorLastSize != m_globalInfo.ChartHolder.ClientSize) {

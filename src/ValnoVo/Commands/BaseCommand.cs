@@ -680,7 +680,7 @@ namespace ValnoVo.Commands
 			{
 				// With this flag the spec is only passed on the command line of a new process and
 				// no channel is used.
-				forceNewProcess(isGroup, executable, spec);
+				StartNewProcess(isGroup, executable, spec);
 				return true;
 			}
 
@@ -753,7 +753,7 @@ namespace ValnoVo.Commands
 						string arguments = "/namedpipes \"" + spec + "\"";
 						try
 						{
-							forceNewProcess(true, executable, arguments);
+							StartNewProcess(true, executable, arguments);
 						}
 						catch
 						{
@@ -797,7 +797,7 @@ namespace ValnoVo.Commands
 		/// process can take messages; Close only releases the handle and leaves the process
 		/// running.
 		/// </summary>
-		private static void forceNewProcess(bool notify, string executable, string arguments)
+		private static void StartNewProcess(bool notify, string executable, string arguments)
 		{
 			ProcessStartInfo psi = new ProcessStartInfo(Path.Combine(AppPath, executable + ".exe"), arguments);
 			Process viewer = new Process();
