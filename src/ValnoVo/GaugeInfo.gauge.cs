@@ -540,12 +540,12 @@ namespace ValnoVo
 				PersFlags.afU,
 				null);
 
-			PersistBaseWrapper2 ssf = new PersistBaseWrapper2(pb, writing);
+			GaugePersistBaseWrapper wrapper = new GaugePersistBaseWrapper(pb, writing);
 
 			if (writing)
-				((IPersistWrapper) ssf).SecureText = this.m_secureText;
+				((IPersistWrapper) wrapper).SecureText = this.m_secureText;
 
-			this.SerializeCore(writing, ssf, true, info, 0);
+			this.SerializeCore(writing, wrapper, true, info, 0);
 
 			byte[] data = null;
 			// When writing, the gauge's own XML export is stored as one byte block. When reading,

@@ -8,13 +8,13 @@ namespace ValnoVo
 {
 	// ------------------------------------------------------
 
-	class PersistBaseWrapper2: IPersistWrapper
+	class GaugePersistBaseWrapper: IPersistWrapper
 	{
 		private IPersistBase _object;
 		private ISecureText secureText;
 		private bool save;
 		private PersWrapperFlags flags;
-		public PersistBaseWrapper2(IPersistBase obj, bool save)
+		public GaugePersistBaseWrapper(IPersistBase obj, bool save)
 		{
 			this._object = obj;
 			this.save = save;
