@@ -29,7 +29,7 @@ namespace ValnoVo
     {
         private object m_objBinding;
         private string m_Name;
-        private BaseInfo oI;
+        private BaseInfo info;
         private bool isDefNameVisible;
         private object m_CachedData;
         protected bool isTransparent;
@@ -49,7 +49,7 @@ namespace ValnoVo
         {
             this.m_Name = name;
             this.m_objBinding = objBinding;
-            this.oI = info;
+            this.info = info;
             this.isDefNameVisible = true;
         }
 
@@ -131,7 +131,7 @@ namespace ValnoVo
         {
             get
             {
-                return this.oI;
+                return this.info;
             }
         }
 
