@@ -121,10 +121,10 @@ namespace ValnoVo
             }
             // Adds 8 pixels of slack to the longest name and never goes below one tab width, so an
             // empty list still gets a 16-pixel label.
-            this.labelWidth = Math.Max((int)maxWidth + 8, 16);
+            this.labelWidth = Math.Max((int)maxWidth + 8, TabWidth);
             // The active tab's 16-pixel slot inside fullWidth is swapped for the label width,
             // hence the subtraction.
-            this.labeledWidth = this.fullWidth + this.labelWidth - 16;
+            this.labeledWidth = this.fullWidth + this.labelWidth - TabWidth;
             this.labelOnlyWidth = this.labelWidth + ButtonsWidth;
             graphics.Dispose();
         }
