@@ -883,11 +883,11 @@ namespace ValnoVo {
       settings.DataSource = crosstab;
     }
 
-    public override void ReadData(object newDataStream, NamedValueList attrs, ChartParts flag) {
+    public override void ReadData(object newDataStream, NamedValueList attrs, ChartParts parts) {
       if (newDataStream == null) {
         return;
       }
-      if ((flag & ChartParts.Markers) != 0) {
+      if ((parts & ChartParts.Markers) != 0) {
         m_chart.AxisX.LabelsFormat.Format = m_originalTooltipFmt;
       }
       IDataSourceBinding binding = m_dataSource as IDataSourceBinding;
@@ -899,13 +899,13 @@ namespace ValnoVo {
         m_waitingForData = false;
         m_chart.SetMessageText("NoData", null);
       }
-      if ((flag & ChartParts.Ticks) != 0) {
+      if ((parts & ChartParts.Ticks) != 0) {
         CalculateUsedFields();
       }
       DravoTec.WinForms.Internal.IDataProvider dp = newDataStream as DravoTec.WinForms.Internal.IDataProvider;
       // dp is used without a null check, so newDataStream must be a DravoTec data provider.
       int count = dp.Count;
-      bool newData = (flag & ChartParts.Markers) != 0;
+      bool newData = (parts & ChartParts.Markers) != 0;
       // An empty result clears old points only when the source reports that it has data.
       if (count == 0) {
         if (m_dataSource.HasData) {
@@ -913,7 +913,7 @@ namespace ValnoVo {
         }
         return;
       }
-      if ((flag & (ChartParts.Labels | ChartParts.Markers)) != 0) {
+      if ((parts & (ChartParts.Labels | ChartParts.Markers)) != 0) {
         m_chart.Data.Clear();
         if (!HasGalleryCapability(m_chart)) {
           m_chart.Points.Clear();
@@ -989,13 +989,13 @@ namespace ValnoVo {
         }
       }
 
-      if ((flag & ChartParts.Titles) != 0) {
-        AxisAdjuster.ApplySmartSettings(m_chart, m_supportedOptions, (flag & ChartParts.Ticks) != 0);
+      if ((parts & ChartParts.Titles) != 0) {
+        AxisAdjuster.ApplySmartSettings(m_chart, m_supportedOptions, (parts & ChartParts.Ticks) != 0);
       }
       ChartPointArgs args = new ChartPointArgs(m_chart, m_dataProvider);
       List<ItemChangedHandler> specs = GetAttrSpecs(args, tipFields, null);
       InvokeDataHandlers(args, specs);
-      if (binding != null && (flag & ChartParts.Shadows) == 0) {
+      if (binding != null && (parts & ChartParts.Shadows) == 0) {
         binding.Browse(this, m_chart);
       }
 
@@ -1006,7 +1006,7 @@ namespace ValnoVo {
         m_globalInfo.ChartHolder.Start();
       }
       m_maxY2Usage = lastSeriesCount;
-      if (IsMapEnabled && (m_globalInfo.Configure || (flag & ChartParts.Bands) != 0)) {
+      if (IsMapEnabled && (m_globalInfo.Configure || (parts & ChartParts.Bands) != 0)) {
         m_colorMapSettings.ApplyConditionalColors(m_chart, true, false);
       }
     }

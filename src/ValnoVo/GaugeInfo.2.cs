@@ -4,13 +4,13 @@ namespace ValnoVo
     {
         /// <summary>
         /// Hit testing gives the same combined tooltip for every point; the resulting item is never
-        /// enabled and is the default only when the flag is false.
+        /// enabled and is the default only when it is not asked for a tooltip.
         /// </summary>
-        public override ItemSettings Detect(System.Drawing.Point point, bool flag)
+        public override ItemSettings Detect(System.Drawing.Point point, bool forTooltip)
         {
             ItemSettings settings;
             settings = new ItemSettings();
-            settings.IsDefault = !flag;
+            settings.IsDefault = !forTooltip;
             settings.IsEnabled = false;
             System.Text.StringBuilder builder;
             builder = new System.Text.StringBuilder();
