@@ -537,7 +537,7 @@ namespace ValnoVo
 			pb.Start(
 				this.gauge,
 				"DravoTec.PS",
-				PersFlags.afU,
+				PersFlags.Verify,
 				null);
 
 			GaugePersistBaseWrapper wrapper = new GaugePersistBaseWrapper(pb, writing);
@@ -562,7 +562,7 @@ namespace ValnoVo
 				"GaugeData",
 				data,
 				null,
-				ObjFlags.afS | ObjFlags.ape);
+				ObjFlags.ValueNotPtr | ObjFlags.Always);
 
 			if (!writing)
 			{

@@ -13,9 +13,8 @@ namespace SysaVo.DravoTec.Base
 	public enum PersFlags
 	{
 		None = 0,
-		/// <summary>The reader checks the signature written by Start (named three ways by the callers).</summary>
+		/// <summary>The reader checks the signature written by Start (named two ways by the callers).</summary>
 		Verify = 1,
-		afU = Verify,
 		DataOnDemand = Verify,
 	}
 
@@ -26,11 +25,9 @@ namespace SysaVo.DravoTec.Base
 		None = 0,
 		/// <summary>The value is stored itself (a byte block, a string, a number), not a reference.</summary>
 		ValueNotPtr = 1,
-		afS = ValueNotPtr,
 		SerializeAsElement = ValueNotPtr,
 		/// <summary>The value is written even when it equals its default.</summary>
 		Always = 2,
-		ape = Always,
 		MustSerialize = Always,
 		All = 7,
 	}
