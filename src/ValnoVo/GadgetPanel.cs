@@ -276,7 +276,7 @@ namespace ValnoVo
 			this.InvalidateContent();
 		}
 
-		private static int PaintLabelSidebar(Graphics graphics, Brush buttonBrush, int x, int y)
+		private static int PaintButtonBar(Graphics graphics, Brush buttonBrush, int x, int y)
 		{
 			SmoothingMode smoothingMode = graphics.SmoothingMode;
 			graphics.SmoothingMode = SmoothingMode.None;
@@ -285,7 +285,7 @@ namespace ValnoVo
 			return x + 3;
 		}
 
-		private static int PaintPlayUpButton(Graphics graphics, Brush buttonBrush, int x, int y, bool pointLeft)
+		private static int PaintButtonArrow(Graphics graphics, Brush buttonBrush, int x, int y, bool pointLeft)
 		{
 			Point[] points = new Point[3];
 			if (pointLeft)
@@ -304,7 +304,7 @@ namespace ValnoVo
 			return x + 8;
 		}
 
-		private static void PaintShowMagGlass(Graphics graphics, Pen pen, int x, int y)
+		private static void PaintButtonHighlight(Graphics graphics, Pen pen, int x, int y)
 		{
 			y += 3;
 			Brush brush = new SolidBrush(Color.FromArgb(48, byte.MaxValue, byte.MaxValue, byte.MaxValue));
@@ -387,32 +387,32 @@ namespace ValnoVo
 				Brush backBrush = normalBrush;
 				if (iconFlags == 0)
 				{
-					PaintShowMagGlass(graphics, pen, left - 3, y);
+					PaintButtonHighlight(graphics, pen, left - 3, y);
 					backBrush = highlightBrush;
 				}
-				int nextLeft = PaintLabelSidebar(graphics, backBrush, left, y) - 1;
-				PaintPlayUpButton(graphics, backBrush, nextLeft, y, true);
+				int nextLeft = PaintButtonBar(graphics, backBrush, left, y) - 1;
+				PaintButtonArrow(graphics, backBrush, nextLeft, y, true);
 				Brush middleBrush = normalBrush;
 				if (iconFlags == 1)
 				{
-					PaintShowMagGlass(graphics, pen, left + iconOffset - 2, y);
+					PaintButtonHighlight(graphics, pen, left + iconOffset - 2, y);
 					middleBrush = highlightBrush;
 				}
 				if (grayTab)
 				{
-					int barLeft = PaintLabelSidebar(graphics, middleBrush, left + iconOffset + 3, y);
-					PaintLabelSidebar(graphics, middleBrush, barLeft, y);
+					int barLeft = PaintButtonBar(graphics, middleBrush, left + iconOffset + 3, y);
+					PaintButtonBar(graphics, middleBrush, barLeft, y);
 				}
 				else
-					PaintPlayUpButton(graphics, middleBrush, left + iconOffset + 3, y, false);
+					PaintButtonArrow(graphics, middleBrush, left + iconOffset + 3, y, false);
 				Brush nextBrush = normalBrush;
 				if (iconFlags == 2)
 				{
-					PaintShowMagGlass(graphics, pen, left + 2 * iconOffset - 1, y);
+					PaintButtonHighlight(graphics, pen, left + 2 * iconOffset - 1, y);
 					nextBrush = highlightBrush;
 				}
-				nextLeft = PaintPlayUpButton(graphics, nextBrush, left + 2 * iconOffset + 2, y, false);
-				PaintLabelSidebar(graphics, nextBrush, nextLeft - 1, y);
+				nextLeft = PaintButtonArrow(graphics, nextBrush, left + 2 * iconOffset + 2, y, false);
+				PaintButtonBar(graphics, nextBrush, nextLeft - 1, y);
 				// The extra separator and magnifier glyph appear only when valid is false. Slot 3
 				// gets a full-alpha glyph and a highlight; otherwise the glyph is half
 				// transparent.
@@ -420,7 +420,7 @@ namespace ValnoVo
 				{
 					graphics.DrawLine(pen, left + 68, y + 4, left + 68, bottom - 4);
 					if (iconFlags == 3)
-						PaintShowMagGlass(graphics, pen, left + 75, y);
+						PaintButtonHighlight(graphics, pen, left + 75, y);
 					int alpha = iconFlags == 3 ? 255 : 128;
 					Pen glassPen = new Pen(Color.FromArgb(alpha, 255, 255, 255), 1.7f);
 					graphics.DrawEllipse(glassPen, left + 80, y + 6, 6, 6);
