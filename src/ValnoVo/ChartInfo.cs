@@ -466,25 +466,25 @@ namespace ValnoVo {
     public override ItemSettings Detect(Point detectionPoint, bool forTooltip) {
       if (m_chart == null) return null;
       HitTestEventArgs hit = m_chart.HitTest(detectionPoint.X, detectionPoint.Y, true);
-      ItemSettings dat;
+      ItemSettings settings;
       if ((hit.HitType == BetweenHit) || (hit.HitType == PointHit)) {
-        dat = new ItemSettings();
+        settings = new ItemSettings();
         // Hovering again over the same point returns an empty title so the tooltip and highlight
         // are not rebuilt.
         if (forTooltip && (m_lastClick == hit.Point) && (m_lastSeries == hit.Series)) {
-          dat.Title = string.Empty;
-          return dat;
+          settings.Title = string.Empty;
+          return settings;
         }
         m_lastClick = hit.Point;
         m_lastSeries = hit.Series;
         string s = m_chart.ExpandMacros(m_chart.ToolTipFormat, hit.Series, hit.Point, hit.HitType == BetweenHit);
         // Tooltip line breaks are turned into <br/> for the display that shows the title.
-        dat.Title = s.Replace("\n", "<br/>");
-        dat.IsEnabled = false;
+        settings.Title = s.Replace("\n", "<br/>");
+        settings.IsEnabled = false;
         if (forTooltip) {
           UpdateHighlight(false);
         }
-        return dat;
+        return settings;
       }
       // After leaving a point, the first tooltip call clears the highlight and returns a default
       // item; later calls return null.
@@ -494,9 +494,9 @@ namespace ValnoVo {
       m_chart.Highlight.ClearHighlight(null);
       m_lastClick = -1;
       m_lastSeries = -1;
-      dat = new ItemSettings();
-      dat.IsDefault = true;
-      return dat;
+      settings = new ItemSettings();
+      settings.IsDefault = true;
+      return settings;
     }
 
     protected override void ExportTemplateCore(Stream output, SerializeFlags options) {

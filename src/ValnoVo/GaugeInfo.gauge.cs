@@ -162,33 +162,33 @@ namespace ValnoVo
 
 		internal static BaseGauge CreateGauge(GaugeType gt, int index)
 		{
-			BaseGauge bas = null;
+			BaseGauge created = null;
 			switch (gt)
 			{
 				case GaugeType.Vertical:
-					bas = new VerticalGauge();
+					created = new VerticalGauge();
 					break;
 				case GaugeType.Radial:
-					bas = new RadialGauge();
+					created = new RadialGauge();
 					break;
 				case GaugeType.Horizontal:
-					bas = new HorizontalGauge();
+					created = new HorizontalGauge();
 					break;
 				case GaugeType.Digital:
-					DigitalPanel dp = new DigitalPanel();
+					DigitalPanel panel = new DigitalPanel();
 					// The digital panel's appearance size is set to 1 when it is created.
-					dp.Appearance.Size = 1f;
-					bas = dp;
+					panel.Appearance.Size = 1f;
+					created = panel;
 					break;
 				default:
 					return null;
 			}
-			ApplyPaletteByName(bas, "BlackForest");
+			ApplyPaletteByName(created, "BlackForest");
 			// A negative index skips scale setup and leaves a bare gauge with only the palette
 			// applied.
 			if (index >= 0)
-				ConfigureGauge(bas, gt, index, true);
-			return bas;
+				ConfigureGauge(created, gt, index, true);
+			return created;
 		}
 
 		public override void MakeInteractive(bool allowMove, bool allowDrag)
@@ -279,13 +279,13 @@ namespace ValnoVo
 			this.Dirty = true;
 			if (this.m_globalInfo != null)
 			{
-				int m_index = this.m_globalInfo.CurrentChart;
-				List<DataItem> lsi = this.m_globalInfo.Items;
+				int index = this.m_globalInfo.CurrentChart;
+				List<DataItem> items = this.m_globalInfo.Items;
 				// The item for the current chart is kept in step with the new type, so a later
 				// LoadMulti rebuilds the same kind of gauge. The cast assumes every item is a
 				// GaugeMultiData.
-				if (lsi != null && m_index < lsi.Count)
-					((GaugeInfo.GaugeMultiData) lsi[m_index]).SetGaugeType(gt);
+				if (items != null && index < items.Count)
+					((GaugeInfo.GaugeMultiData) items[index]).SetGaugeType(gt);
 			}
 			// An index at or past the ScaleMargin count is reset to 0 before the configuration
 			// uses it.
@@ -451,9 +451,9 @@ namespace ValnoVo
 
 		private void HandleDrillDown(object sender, MouseEventArgs e)
 		{
-			HitTestTargetStack htt = this.gauge.HitTest(e.Location);
+			HitTestTargetStack targets = this.gauge.HitTest(e.Location);
 			// Only hits deeper than the control itself start a drill-down.
-			if (htt.Count <= 1)
+			if (targets.Count <= 1)
 				return;
 
 			try
@@ -605,7 +605,7 @@ namespace ValnoVo
 
 		#region Multi
 
-		public override void LoadMulti(DataItem item, int m_index, ToolFlags options)
+		public override void LoadMulti(DataItem item, int index, ToolFlags options)
 		{
 			GaugeInfo.GaugeMultiData ginfo = (GaugeInfo.GaugeMultiData) item;
 			BaseGauge oldGauge = this.gauge;
@@ -622,7 +622,7 @@ namespace ValnoVo
 				this.gaugeType = ginfo.GetGaugeType();
 				this.CreateControl();
 			}
-			base.LoadMulti(item, m_index, options);
+			base.LoadMulti(item, index, options);
 			if (newGauge != oldGauge)
 				ValnoVo.GlobalInfo.ReplaceControl(oldGauge, newGauge);
 		}
