@@ -502,17 +502,17 @@ namespace ValnoVo {
     protected override void ExportTemplateCore(Stream output, SerializeFlags options) {
       // Template-only content flags are added for the export and then the old flags are put back,
       // so later saves and exports are unchanged.
-      FileContents oldLis = m_chart.TemplateContents;
-      FileContents oldList = m_chart.FileContents;
-      FileContents allSerExportFlags = TemplateExtraContents;
+      FileContents oldTemplateContents = m_chart.TemplateContents;
+      FileContents oldFileContents = m_chart.FileContents;
+      FileContents exportContents = TemplateExtraContents;
       if (HasGalleryCapability(m_chart)) {
-        allSerExportFlags |= CapabilityContents;
+        exportContents |= CapabilityContents;
       }
-      m_chart.TemplateContents = oldLis | allSerExportFlags;
-      m_chart.FileContents = oldLis | allSerExportFlags | SeriesContents;
+      m_chart.TemplateContents = oldTemplateContents | exportContents;
+      m_chart.FileContents = oldTemplateContents | exportContents | SeriesContents;
       m_chart.Export(TemplateFormat, output);
-      m_chart.TemplateContents = oldLis;
-      m_chart.FileContents = oldList;
+      m_chart.TemplateContents = oldTemplateContents;
+      m_chart.FileContents = oldFileContents;
     }
 
     // make quasi-atomic
@@ -680,11 +680,11 @@ namespace ValnoVo {
     }
 
     public override BaseInfo Clone() {
-      ChartInfo pResult = new ChartInfo(m_globalInfo, null);
-      pResult.AmbientHost = AmbientHost;
-      pResult.CreateControl();
-      pResult.SetMapEnabled(IsMapEnabled);
-      return pResult;
+      ChartInfo clone = new ChartInfo(m_globalInfo, null);
+      clone.AmbientHost = AmbientHost;
+      clone.CreateControl();
+      clone.SetMapEnabled(IsMapEnabled);
+      return clone;
     }
 
     public override void Close(bool dispose) {
@@ -902,9 +902,9 @@ namespace ValnoVo {
       if ((parts & ChartParts.Ticks) != 0) {
         CalculateUsedFields();
       }
-      DravoTec.WinForms.Internal.IDataProvider dp = newDataStream as DravoTec.WinForms.Internal.IDataProvider;
-      // dp is used without a null check, so newDataStream must be a DravoTec data provider.
-      int count = dp.Count;
+      DravoTec.WinForms.Internal.IDataProvider provider = newDataStream as DravoTec.WinForms.Internal.IDataProvider;
+      // The provider is used without a null check, so newDataStream must be a DravoTec data provider.
+      int count = provider.Count;
       bool newData = (parts & ChartParts.Markers) != 0;
       // An empty result clears old points only when the source reports that it has data.
       if (count == 0) {
@@ -923,9 +923,9 @@ namespace ValnoVo {
       if ((m_dataSource.DrillDownFlags & ValnoVo.Data.DrillDownFlags.NoTooltips) != 0) {
         tipFields = null;
       }
-      if (newData || m_dataProvider != dp) {
+      if (newData || m_dataProvider != provider) {
         m_lastReadData = DateTime.Now;
-        m_dataProvider = dp;
+        m_dataProvider = provider;
       } else if (binding != null) {
         binding.SetEnabled(false);
       }
