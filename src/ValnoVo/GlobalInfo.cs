@@ -1208,7 +1208,7 @@ namespace ValnoVo
             int numCharts = 0;
             persist.Serialize(null, ref numCharts, 0);
 
-            BaseInfo baseContol = null;
+            BaseInfo baseControl = null;
             m_items = new List<DataItem>();
 
             for (int i = 0; i < numCharts; i++)
@@ -1218,8 +1218,8 @@ namespace ValnoVo
 
                 // The previous BaseInfo is passed in, which may let consecutive items of one type
                 // share it.
-                baseContol = BaseInfo.BuildSpecific(this, name, baseContol);
-                DataItem setInfo = baseContol.BuildMulti(null);
+                baseControl = BaseInfo.BuildSpecific(this, name, baseControl);
+                DataItem setInfo = baseControl.BuildMulti(null);
                 setInfo.SerializeState(false, persist, m_dataHandler);
 
                 m_items.Add(setInfo);
@@ -1556,25 +1556,25 @@ namespace ValnoVo
 
         internal void Init()
         {
-            BaseInfo baseConrol = new ChartInfo(this, null);
-            baseConrol.CreateControl();
-            baseConrol.Init(false, "Chart");
-            m_currBaseInfo = baseConrol;
+            BaseInfo baseControl = new ChartInfo(this, null);
+            baseControl.CreateControl();
+            baseControl.Init(false, "Chart");
+            m_currBaseInfo = baseControl;
             InitMultiItems(true, null);
         }
 
         internal void Init(string gadgetType, object dataSource)
         {
-            BaseInfo baseConrol = BaseInfo.BuildSpecific(this, gadgetType, null);
-            baseConrol.CreateControl();
-            baseConrol.Init(false, gadgetType);
-            baseConrol.DataSource = dataSource as IDataSource;
+            BaseInfo baseControl = BaseInfo.BuildSpecific(this, gadgetType, null);
+            baseControl.CreateControl();
+            baseControl.Init(false, gadgetType);
+            baseControl.DataSource = dataSource as IDataSource;
 
             m_floating = false;
             m_topmost = false;
             m_gadgetMode = GadgetMode.Prompt;
             m_group = null;
-            m_currBaseInfo = baseConrol;
+            m_currBaseInfo = baseControl;
             InitMultiItems(true, null);
         }
 
