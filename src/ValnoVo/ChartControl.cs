@@ -101,8 +101,8 @@ namespace ValnoVo
 				try
 				{
 					object oVal = oCurr;
-					ValnoVo.Data.IDataSourceBinding da = info.DataSource as ValnoVo.Data.IDataSourceBinding;
-					if (da != null) oVal = da.GetValue(oVal);
+					ValnoVo.Data.IDataSourceBinding binding = info.DataSource as ValnoVo.Data.IDataSourceBinding;
+					if (binding != null) oVal = binding.GetValue(oVal);
 					dVal = Convert.ToDouble(oVal);
 					points[0, gHelper.Index] = dVal;
 				}

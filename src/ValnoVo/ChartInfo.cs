@@ -1123,7 +1123,7 @@ namespace ValnoVo {
       Command cmdSize = AddCommandByKind(Resources.Size, CommandKind.Size, false);
       subCommands.Add(cmdSize.ID);
 
-      ResourceManager local = Resources.ResourceManager;
+      ResourceManager resourceManager = Resources.ResourceManager;
       SubCommandCollection sizeCommands = cmdSize.SubCommands;
       CommandKind kind = CommandKind.SizeLarger;
       PredefinedSize minSize = PredefinedSize.Icon;
@@ -1134,7 +1134,7 @@ namespace ValnoVo {
       // so each menu entry's command id lines up with the size it names; in sidebar magnify mode
       // Icon is left out.
       for (PredefinedSize pSize = PredefinedSize.Larger; pSize >= minSize; pSize--) {
-        string name = local.GetString("Size" + pSize.ToString());
+        string name = resourceManager.GetString("Size" + pSize.ToString());
         Command cmd = AddCommandByKind(name, kind, false);
         sizeCommands.Add(cmd.ID);
         kind--;

@@ -459,12 +459,12 @@ namespace ValnoVo
         // finds the index of the gauge's palette in the palette names
         internal static int FindPaletteIndex( BaseGauge target )
         {
-            String sPalette = target.Palette.Name;
+            String paletteName = target.Palette.Name;
             
             for( int i=0; i<paletteNames.Length; i++ )
             {
                 // Match is case-insensitive; -1 means the palette name is not in paletteNames.
-                if( String.Compare( sPalette, paletteNames[i], true ) == 0 )
+                if( String.Compare( paletteName, paletteNames[i], true ) == 0 )
                     return i;
             }
             

@@ -607,7 +607,7 @@ namespace ValnoVo
 
 		public override void LoadMulti(DataItem item, int index, ToolFlags options)
 		{
-			GaugeInfo.GaugeMultiData ginfo = (GaugeInfo.GaugeMultiData) item;
+			GaugeInfo.GaugeMultiData multiData = (GaugeInfo.GaugeMultiData) item;
 			BaseGauge oldGauge = this.gauge;
 			BaseGauge newGauge = this.gauge;
 
@@ -615,11 +615,11 @@ namespace ValnoVo
 			{
 				// SetGaugeType always creates a new control. The old one is swapped out of its
 				// parent after the base load, by the comparison below.
-				newGauge = this.SetGaugeType(ginfo.GetGaugeType());
+				newGauge = this.SetGaugeType(multiData.GetGaugeType());
 			}
 			else
 			{
-				this.gaugeType = ginfo.GetGaugeType();
+				this.gaugeType = multiData.GetGaugeType();
 				this.CreateControl();
 			}
 			base.LoadMulti(item, index, options);

@@ -169,18 +169,18 @@ namespace ValnoVo.Commands {
 		/// file beside the app is tried before a bare session.
 		/// </summary>
 		public static RunspaceInvoke CreateRunspaceInvoke(Cmdlet cmdlet, CommandState state, string snapIns, out string location) {
-			RunspaceConfiguration rspaceConf;
+			RunspaceConfiguration runspaceConfiguration;
 			string[] names;
 			RunspaceInvoke invoke;
 
 			if (cmdlet != null) {
-				rspaceConf = GetRunspaceConfigurationWithPath(cmdlet, out location);
-				invoke = new RunspaceInvoke(rspaceConf);
+				runspaceConfiguration = GetRunspaceConfigurationWithPath(cmdlet, out location);
+				invoke = new RunspaceInvoke(runspaceConfiguration);
 				return invoke;
 			}
 
 			if ((state != null && string.IsNullOrEmpty(state.SnapIns) == false) || string.IsNullOrEmpty(snapIns) == false) {
-				rspaceConf = RunspaceConfiguration.Create();
+				runspaceConfiguration = RunspaceConfiguration.Create();
 				// Only reached when state is non-null with extensions, because explicit names were
 				// empty.
 				if (string.IsNullOrEmpty(snapIns))
@@ -190,9 +190,9 @@ namespace ValnoVo.Commands {
 				names = snapIns.Split('|');
 				for (int i = 0; i < names.Length; i++) {
 					PSSnapInException warning;
-					rspaceConf.AddPSSnapIn(names[i], out warning);
+					runspaceConfiguration.AddPSSnapIn(names[i], out warning);
 				}
-				invoke = new RunspaceInvoke(rspaceConf);
+				invoke = new RunspaceInvoke(runspaceConfiguration);
 			} else {
 				try {
 					invoke = new RunspaceInvoke(Path.Combine(Settings.AppPath, "ValnoVo.psc1"));
@@ -303,23 +303,23 @@ namespace ValnoVo.Commands {
 				parametersForPrivateMethod = new object[3];
 				parametersForPrivateMethod[1] = parameters;
 				parametersForPrivateMethod[2] = new object[] { };
-				InvokeRawMethodInfo = typeof(ScriptBlock).GetMethod("InvokeRaw", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(object), typeof(object), typeof(object[]) }, null);
-				SBlock = scriptBlock;
+				invokeRawMethod = typeof(ScriptBlock).GetMethod("InvokeRaw", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(object), typeof(object), typeof(object[]) }, null);
+				this.scriptBlock = scriptBlock;
 			}
 
 			public object Invoke(object input) {
 				parametersForPrivateMethod[0] = input;
 				parameters[0] = input;
-				return InvokeRawMethodInfo.Invoke(SBlock, parametersForPrivateMethod);
+				return invokeRawMethod.Invoke(scriptBlock, parametersForPrivateMethod);
 			}
 
 			object[] parameters;
 
 			object[] parametersForPrivateMethod;
 
-			MethodInfo InvokeRawMethodInfo;
+			MethodInfo invokeRawMethod;
 
-			ScriptBlock SBlock;
+			ScriptBlock scriptBlock;
 
 		}
 

@@ -204,10 +204,10 @@ namespace ValnoVo.Commands
 				}
 				string name = input.Substring(index, end - index);
 				object value = engine.SessionState.PSVariable.GetValue(name);
-				PSObject pSObject = value as PSObject;
-				if (pSObject != null)
+				PSObject psObject = value as PSObject;
+				if (psObject != null)
 				{
-					value = pSObject.BaseObject;
+					value = psObject.BaseObject;
 				}
 				// Unknown or null variables are left as written; start is not moved, so their text
 				// is copied later with the rest.
@@ -279,10 +279,10 @@ namespace ValnoVo.Commands
 					object value = engine.SessionState.PSVariable.GetValue("pgCredential");
 					if (value != null)
 					{
-						PSObject pSObject = value as PSObject;
-						if (pSObject != null)
+						PSObject psObject = value as PSObject;
+						if (psObject != null)
 						{
-							value = pSObject.BaseObject;
+							value = psObject.BaseObject;
 						}
 						PSCredential credential = value as PSCredential;
 						if (credential != null)

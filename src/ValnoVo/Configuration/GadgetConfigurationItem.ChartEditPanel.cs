@@ -221,9 +221,9 @@ namespace ValnoVo.Configuration
 
       Graphics g = e.Graphics;
       DPIAwarePaint wrapper = new DPIAwarePaint(g);
-      Image backgnd = m_color_scheme.GradientBottom;
+      Image background = m_color_scheme.GradientBottom;
       // Tiles the gradient image along the bottom edge across the full client width.
-      AppHelpers.DrawTiledImage(g, backgnd, ClientSize.Height - backgnd.Height, 0, ClientSize.Width);
+      AppHelpers.DrawTiledImage(g, background, ClientSize.Height - background.Height, 0, ClientSize.Width);
       Pen pen = new Pen(m_color_scheme.TasksBorder, 2.0f);
       Point p = linkGallery.Location;
       // The separator sits 18 scaled units above the gallery link and runs from x 12 to 260.

@@ -185,24 +185,24 @@ namespace ValnoVo.Configuration
         private class RingBufferEnumerator : IEnumerator<T0>
         {
             // the collection to enumerate
-            RingBuffer<T0> _fiFo;
+            RingBuffer<T0> _buffer;
             // index of previous returned item
             int _index;
             // has the youngest item already been returned
             bool _returned;
 
-            public RingBufferEnumerator(RingBuffer<T0> fiFo)
+            public RingBufferEnumerator(RingBuffer<T0> buffer)
             {
-                _fiFo = fiFo;
+                _buffer = buffer;
                 // Starts one past the newest so the first MoveNext lands on the newest.
-                _index = _fiFo._topIndex + 1; // begin one item behind (-1 for _topIndex is the youngest)
+                _index = _buffer._topIndex + 1; // begin one item behind (-1 for _topIndex is the youngest)
             }
 
             T0 IEnumerator<T0>.Current
             {
                 get 
                 {
-                    return _fiFo._members[_index]; 
+                    return _buffer._members[_index]; 
                 }
             }
 
@@ -215,7 +215,7 @@ namespace ValnoVo.Configuration
             {
                 get 
                 {
-                    return _fiFo._members[_index]; 
+                    return _buffer._members[_index]; 
                 }
             }
 
@@ -232,13 +232,13 @@ namespace ValnoVo.Configuration
                 {
                     // A list that is not full has no items after slot 0, so enumeration ends here;
                     // an empty list also ends here because the start index is 0.
-                    if (!_fiFo.IsFull)
+                    if (!_buffer.IsFull)
                         return false;
-                    _index = _fiFo._listSize - 1;
+                    _index = _buffer._listSize - 1;
                 }
 
                 // on normal break
-                if (_index != _fiFo._topIndex)
+                if (_index != _buffer._topIndex)
                     return true;
 
                 // the youngest item is returned once only
@@ -252,7 +252,7 @@ namespace ValnoVo.Configuration
 
             void System.Collections.IEnumerator.Reset()
             {
-                _index = _fiFo._topIndex + 1;
+                _index = _buffer._topIndex + 1;
                 _returned = false;
             }
         }
