@@ -42,7 +42,7 @@ namespace ValnoVo.Configuration
         #region Private Fields
 
         private string _registryKey;
-        private RingBuffer<string> _fiFo;
+        private RingBuffer<string> _files;
 
         private ToolStripMenuItem _recentMenu;
         private bool _dirty;
@@ -65,7 +65,7 @@ namespace ValnoVo.Configuration
         /// </summary>
         public RecentFilesMenu(int listSize, string registry, ToolStripMenuItem recentMenu, EventHandler itemClick)
         {
-            _fiFo = new RingBuffer<string>(listSize);
+            _files = new RingBuffer<string>(listSize);
 
             _recentMenu = recentMenu;
             _itemClick = itemClick;
@@ -102,11 +102,11 @@ namespace ValnoVo.Configuration
             {
                 // Adding oldest first makes File0 the newest entry again, because each Add becomes
                 // the newest.
-                _fiFo.Add(list[index]);
+                _files.Add(list[index]);
             }
 
             // show the files
-            if (_fiFo.GetCount() > 0)
+            if (_files.GetCount() > 0)
                 UpdateMenu();
         }
 
@@ -145,7 +145,7 @@ namespace ValnoVo.Configuration
 
             // order with one based index
             int index = 1;
-            foreach (string @file in _fiFo)
+            foreach (string @file in _files)
             {
                 // the click  event
                 FileToolStripMenuItem item = new FileToolStripMenuItem(@file, index);
@@ -184,7 +184,7 @@ namespace ValnoVo.Configuration
 
             // all entries
             int index = 0;
-            foreach (string @file in _fiFo)
+            foreach (string @file in _files)
             {
                 // Enumeration goes newest to oldest, so File0 is always the newest, matching the
                 // read order in the constructor.
@@ -193,7 +193,7 @@ namespace ValnoVo.Configuration
             }
 
             // invalidate all entries in the registry behind the valid entries (i.e. index)
-            for (; index < _fiFo.GetCapacity(); index++)
+            for (; index < _files.GetCapacity(); index++)
             {
                 try
                 {
@@ -214,20 +214,20 @@ namespace ValnoVo.Configuration
 
         public int GetCount()
         {
-            return _fiFo.GetCount();
+            return _files.GetCount();
         }
 
         public string GetFileAt(int index)
         {
             // 0 is the newest file; an index at or past GetCount throws
             // ArgumentOutOfRangeException.
-            return _fiFo.GetFromNewest(index);
+            return _files.GetFromNewest(index);
         }
 
         // open a recent file menu: store it and create a menu item, when necessary
         public void AddFile(string file)
         {
-            int index = _fiFo.IndexOf(file);
+            int index = _files.IndexOf(file);
 
             // The file is already the newest, so nothing changes and the menu stays clean.
             if (index == 0)
@@ -236,26 +236,26 @@ namespace ValnoVo.Configuration
             // no success
             if (index == -1)
             {
-                _fiFo.Add(file);
+                _files.Add(file);
                 UpdateMenu();
                 return;
             }
 
             // move to the begin of the list
-            _fiFo.Remove(file);
-            _fiFo.Add(file);
+            _files.Remove(file);
+            _files.Add(file);
             UpdateMenu();
         }
 
         public void RemoveFile(string file)
         {
-            _fiFo.Remove(file);
+            _files.Remove(file);
             UpdateMenu();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return (_fiFo as System.Collections.IEnumerable).GetEnumerator();
+            return (_files as System.Collections.IEnumerable).GetEnumerator();
         }
         #endregion
     }

@@ -2,7 +2,7 @@ namespace ValnoVo.Configuration
 {
     using System.Collections.Generic;
 
-    internal partial class RingBuffer<T0>
+    internal partial class RingBuffer<T>
     {
         /// <summary>
         /// The number of items held (at most the capacity).
@@ -15,9 +15,9 @@ namespace ValnoVo.Configuration
         /// <summary>
         /// The age of item: 0 for the newest, GetCount() - 1 for the oldest, -1 when it is not held.
         /// </summary>
-        public int IndexOf(T0 item)
+        public int IndexOf(T item)
         {
-            EqualityComparer<T0> comparer = EqualityComparer<T0>.Default;
+            EqualityComparer<T> comparer = EqualityComparer<T>.Default;
             for (int age = 0; age < _members.Count; age++)
             {
                 if (comparer.Equals(GetFromNewest(age), item))

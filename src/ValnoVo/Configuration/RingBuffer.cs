@@ -7,14 +7,14 @@ namespace ValnoVo.Configuration
     /// <summary>
     /// This first in first out (FIFO) collection has a fixed capacity. Data which is added below the capacity are regular additions to a list. When the capacity index is reached adding new items to the end will drop the first items in the list.
     /// </summary>
-    internal partial class RingBuffer<T0> : ICollection<T0>
+    internal partial class RingBuffer<T> : ICollection<T>
     {
         #region Private Fields
 
         /// <summary>
         /// The members internally may grow up to _listSize and may never exceed it. This list is used to define the ordering of added items.
         /// </summary>
-        private List<T0> _members;
+        private List<T> _members;
         /// <summary>
         /// This is the logical end of at what position the list of items is stored. It is always the latest element.
         /// </summary>
@@ -33,7 +33,7 @@ namespace ValnoVo.Configuration
         public RingBuffer(int size)
         {
             // Starts empty and grows up to size; after that Add overwrites slots in place.
-            _members = new List<T0>(size);
+            _members = new List<T>(size);
             _listSize = size;
             _topIndex = -1;
         }
@@ -64,7 +64,7 @@ namespace ValnoVo.Configuration
         /// <summary>
         /// Add new items to the end of the fifo. This increments the top index and puts the item behind the last item. When the list size is reached, the oldest element is overwritten.
         /// </summary>
-        public void Add(T0 item)
+        public void Add(T item)
         {
             // first time: grow up to the full capacity, i.e. up to List.Capacity
             if (!IsFull)
@@ -93,7 +93,7 @@ namespace ValnoVo.Configuration
         /// <summary>
         /// Check for an item
         /// </summary>
-        public bool Contains(T0 item)
+        public bool Contains(T item)
         {
             return _members.Contains(item);
         }
@@ -101,7 +101,7 @@ namespace ValnoVo.Configuration
         /// <summary>
         /// index an item in regards to it's age: 0 is youngest, _listSize-1 is the oldest item
         /// </summary>
-        public T0 GetFromNewest(int age)
+        public T GetFromNewest(int age)
         {
             if (age >= _members.Count)
                 throw new System.ArgumentOutOfRangeException();
@@ -112,7 +112,7 @@ namespace ValnoVo.Configuration
             return _members[_topIndex - age];
         }
 
-        void ICollection<T0>.CopyTo(T0[] array, int arrayIndex)
+        void ICollection<T>.CopyTo(T[] array, int arrayIndex)
         {
             // trivial case
             if (_topIndex == -1)
@@ -138,23 +138,23 @@ namespace ValnoVo.Configuration
         /// <summary>
         /// Returns the number of items in the list
         /// </summary>
-        int ICollection<T0>.Count
+        int ICollection<T>.Count
         {
             get { return _members.Count; }
         }
 
-        bool ICollection<T0>.IsReadOnly
+        bool ICollection<T>.IsReadOnly
         {
             get { return false; }
         }
 
-        public bool Remove(T0 item)
+        public bool Remove(T item)
         {
             // restore the age order, oldest first, before the list shrinks
             if (IsFull && _topIndex != _listSize - 1)
             {
                 // Oldest part first: the slots after top, then slots 0 through top.
-                List<T0> ordered = _members.GetRange(_topIndex + 1, _listSize - _topIndex - 1);
+                List<T> ordered = _members.GetRange(_topIndex + 1, _listSize - _topIndex - 1);
                 ordered.AddRange(_members.GetRange(0, _topIndex + 1));
                 _members = ordered;
                 _topIndex = _listSize - 1;
@@ -169,7 +169,7 @@ namespace ValnoVo.Configuration
             return false;
         }
 
-        IEnumerator<T0> IEnumerable<T0>.GetEnumerator()
+        IEnumerator<T> IEnumerable<T>.GetEnumerator()
         {
             return new RingBufferEnumerator(this);
         }
@@ -182,23 +182,23 @@ namespace ValnoVo.Configuration
         #endregion
 
         #region Enumerator
-        private class RingBufferEnumerator : IEnumerator<T0>
+        private class RingBufferEnumerator : IEnumerator<T>
         {
             // the collection to enumerate
-            RingBuffer<T0> _buffer;
+            RingBuffer<T> _buffer;
             // index of previous returned item
             int _index;
             // has the youngest item already been returned
             bool _returned;
 
-            public RingBufferEnumerator(RingBuffer<T0> buffer)
+            public RingBufferEnumerator(RingBuffer<T> buffer)
             {
                 _buffer = buffer;
                 // Starts one past the newest so the first MoveNext lands on the newest.
                 _index = _buffer._topIndex + 1; // begin one item behind (-1 for _topIndex is the youngest)
             }
 
-            T0 IEnumerator<T0>.Current
+            T IEnumerator<T>.Current
             {
                 get 
                 {
