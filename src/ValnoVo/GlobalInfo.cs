@@ -1320,8 +1320,8 @@ namespace ValnoVo
                     }
 
                     Stream streamSettings = m_dataHandler.ReadStream(i.Tag);
-                    ISecureText save1 = baseInfo.SecureText;
-                    ISecureText save2 = m_secureText;
+                    ISecureText savedInfoSecureText = baseInfo.SecureText;
+                    ISecureText savedSecureText = m_secureText;
                     // Saved settings in Tag were written under EncryptedValue, and the cached
                     // template under EncryptedBackup. Each is read back with the secure text it
                     // was written with, falling back to ClearText when none was recorded.
@@ -1347,8 +1347,8 @@ namespace ValnoVo
                     }
 
                     // restore to correct secure values
-                    baseInfo.SecureText = save1;
-                    m_secureText = save2;
+                    baseInfo.SecureText = savedInfoSecureText;
+                    m_secureText = savedSecureText;
 
                     templateStream = new MemoryStream();
                     baseInfo.SecureText = m_secureText;
