@@ -1,5 +1,5 @@
 // Stands in for the SMTP server (mail relay) that ValnoVo's Send-Mail hands its messages to
-// (018 Commands/c.cs SendMailCommand: System.Net.Mail.SmtpClient on the host of the setting
+// (src/ValnoVo/Commands/SendMailCommand.cs: System.Net.Mail.SmtpClient on the host of the setting
 // GlobalSettings.xml <send-mail><Server>, port 25). It listens on one loopback address, holds the
 // SMTP dialogue (EHLO/HELO, MAIL FROM, RCPT TO, DATA, RSET, NOOP, VRFY, HELP, QUIT) and keeps
 // every message it accepts: in memory (Messages) and, when a folder is given, as NNNN.eml files.
