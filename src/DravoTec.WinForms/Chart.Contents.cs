@@ -5,7 +5,7 @@ using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms
 {
-	// vv-core: members ValnoVo (ChartInfo, ChartStateSnapshot) uses on the chart.
+	// Members ValnoVo (ChartInfo, ChartStateSnapshot) uses on the chart.
 	public partial class Chart
 	{
 		/// <summary>

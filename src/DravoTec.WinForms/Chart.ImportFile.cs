@@ -2,7 +2,7 @@ using System.IO;
 
 namespace DravoTec.WinForms
 {
-	// vv-cmd: Chart member ValnoVo's Out-Chart uses (it reads My Documents\DefaultChart.pgt).
+	// The Chart member that ValnoVo's Out-Chart uses (it reads My Documents\DefaultChart.pgt).
 	public partial class Chart
 	{
 		/// <summary>
