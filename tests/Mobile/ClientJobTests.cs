@@ -23,7 +23,7 @@ using PreloadStyle = mobile::ValnoVo.PreloadStyle;
 using DisplayForm = mobile::ValnoVo.MobileClient.DisplayForm;
 using AddForm = mobile::ValnoVo.MobileClient.AddForm;
 using BrowseForm = mobile::ValnoVo.MobileClient.BrowseForm;
-using Form1 = mobile::ValnoVo.MobileClient.Form1;
+using MainForm = mobile::ValnoVo.MobileClient.MainForm;
 using SettingsForm = mobile::ValnoVo.MobileClient.SettingsForm;
 using AboutForm = mobile::ValnoVo.MobileClient.AboutForm;
 using MobileComboBox = mobile::ValnoVo.MobileClient.MobileComboBox;
@@ -466,7 +466,7 @@ namespace MobileClientTests
             MobileGadget.SaveList();
             string folder = Path.Combine(m_appData, "ValnoVo");
             Assert.True(File.Exists(Path.Combine(folder, "gadget" + dropped.ID + ".xml")));
-            using (Form1 main = new Form1())
+            using (MainForm main = new MainForm())
             {
                 main.Show();
                 var list = (mobile::ValnoVo.MobileClient.GadgetListBox)Field(main, "m_gadgetList");

@@ -9,7 +9,7 @@ namespace ValnoVo.MobileClient
         static void Main()
         {
             Application.AddMessageFilter(new CaptionOkButton());
-            Application.Run(new Form1());
+            Application.Run(new MainForm());
         }
     }
 }

@@ -10,8 +10,8 @@ namespace ValnoVo.MobileClient {
     /// Main screen: the gadget list under an optional header, with a File menu that becomes Delete
     /// while editing.
     /// </summary>
-    public class Form1 : Form {
-        public Form1() {
+    public class MainForm : Form {
+        public MainForm() {
             // Settings and device settings must be ready before the form is built and the header
             // measured.
             Settings.Load();
