@@ -461,7 +461,7 @@ namespace DravoTec.WinForms {
 				items = horizontalScroll.labels;
 
 			if (xValuesShared && items is AxisX)
-				return new LabelCollection2(items as Axis, data);
+				return new XValueLabelCollection(items as Axis, data);
 			return items.Labels;
 		}
 
@@ -2540,11 +2540,11 @@ namespace DravoTec.WinForms {
 		/// Label collection over the shared X values, formatted with the axis format, so header
 		/// edits change the X data itself.
 		/// </summary>
-		private class LabelCollection2 : ILabelCollection {
+		private class XValueLabelCollection : ILabelCollection {
 			private IData				data;
 			private ValueFormat			format;
 
-			public LabelCollection2(Axis axis, IData data) {
+			public XValueLabelCollection(Axis axis, IData data) {
 				format = axis.GetValueFormat();
 				this.data = data;
 			}

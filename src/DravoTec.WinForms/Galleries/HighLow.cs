@@ -32,7 +32,7 @@ namespace DravoTec.WinForms.Galleries {
 		object IGalleryType.GetAttr(int gallerySubType, GalleryAttribute attribute, object defaultValue, PaintMarkBase pmb) {
 			switch (attribute) {
 				case GalleryAttribute.DesignObject:
-					return new RandomGalleryDesign2(gallerySubType, 
+					return new HighLowRandomGalleryDesign(gallerySubType, 
 						m_bHighLowClose4Series);
 				case GalleryAttribute.DynamicSeries:
 					// The series are walked in descending order, so the group extends downward
@@ -292,12 +292,12 @@ namespace DravoTec.WinForms.Galleries {
 		bool m_bHighLowClose4Series;
 		string m_string;
 	}
-	sealed internal class RandomGalleryDesign2 : IGalleryDesign {
+	sealed internal class HighLowRandomGalleryDesign : IGalleryDesign {
 		private Gallery m_gallery;
 		private double m_maxY;
 		private double m_minY;
 		private bool m_HiLowClose4Series;
-		public RandomGalleryDesign2(int gallery, bool HighLowClose4Series) {
+		public HighLowRandomGalleryDesign(int gallery, bool HighLowClose4Series) {
 			m_gallery = (Gallery)gallery;
 			m_HiLowClose4Series = HighLowClose4Series;
 		}
