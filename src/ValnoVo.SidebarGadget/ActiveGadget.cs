@@ -132,11 +132,12 @@ namespace ValnoVo
             RegistryKey ctrl = k.CreateSubKey("Control");
             ctrl.Close();
 
-            // Set the implemented categories, putting instantiable
-            // and safe for scripting in there
+            // Leave safe for scripting and safe for initialization out of the
+            // implemented categories (removing any an earlier registration left),
+            // so that only trusted hosts such as the sidebar can script the control
             RegistryKey impl = k.OpenSubKey("Implemented Categories", true);
-            impl.CreateSubKey("{7DD95801-9882-11CF-9FA9-00AA006C42C4}").Close();
-            impl.CreateSubKey("{7DD95802-9882-11CF-9FA9-00AA006C42C4}").Close();
+            impl.DeleteSubKey("{7DD95801-9882-11CF-9FA9-00AA006C42C4}", false);
+            impl.DeleteSubKey("{7DD95802-9882-11CF-9FA9-00AA006C42C4}", false);
             impl.Close();
 
             // Next create the CodeBase entry - needed if not string named and GACced.

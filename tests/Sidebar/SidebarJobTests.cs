@@ -399,5 +399,27 @@ namespace ValnoVo.SidebarTests
 				SidebarHost.Leave();
 			}
 		}
+
+		[Fact]
+		public void RegisteringTheControlDoesNotMarkItSafeForScripting()
+		{
+			// as regasm registers it, over a registration that claimed safe for scripting
+			string clsid = "CLSID\\{3fd421d0-0253-4eb2-aa64-c239f0f3c9fb}";
+			Registry.ClassesRoot.CreateSubKey(clsid + "\\InprocServer32").Close();
+			Registry.ClassesRoot.CreateSubKey(clsid + "\\Implemented Categories\\{7DD95801-9882-11CF-9FA9-00AA006C42C4}").Close();
+			try
+			{
+				ActiveGadget.RegisterClass("HKEY_CLASSES_ROOT\\" + clsid);
+				using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(clsid))
+				{
+					Assert.NotNull(key.OpenSubKey("Control"));
+					Assert.Empty(key.OpenSubKey("Implemented Categories").GetSubKeyNames());
+				}
+			}
+			finally
+			{
+				Registry.ClassesRoot.DeleteSubKeyTree(clsid);
+			}
+		}
 	}
 }
