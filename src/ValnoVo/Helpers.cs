@@ -366,7 +366,7 @@ namespace ValnoVo
 					size = source.Read(buffer, 0, buffer.Length);
 					destination.Write(buffer, 0, size);
 				}
-				while (size == buffer.Length);
+				while (size > 0);
 			}
 			finally
 			{

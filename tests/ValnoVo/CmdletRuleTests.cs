@@ -175,5 +175,31 @@ namespace ValnoVo.Tests.Cmdlets
 				Assert.Equal(region, map.FindMapRegion(region).DataText);
 			Assert.Null(map.FindMapRegion("Atlantis"));
 		}
+
+		/// <summary>A stream that gives at most 100 bytes a read, as a network stream may.</summary>
+		private class TrickleStream : MemoryStream
+		{
+			public TrickleStream(byte[] data) : base(data) { }
+
+			public override int Read(byte[] buffer, int offset, int count)
+			{
+				return base.Read(buffer, offset, Math.Min(count, 100));
+			}
+		}
+
+		[Fact]
+		public void AStreamReadInShortPiecesIsCopiedWhole()
+		{
+			byte[] data = Enumerable.Range(0, 1000).Select(i => (byte)i).ToArray();
+			string file = (string)((ISerializer)new FileStreamAdapter()).LoadStream(new TrickleStream(data));
+			try
+			{
+				Assert.Equal(data, File.ReadAllBytes(file));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
 	}
 }
