@@ -187,8 +187,9 @@ namespace DravoTec.WinForms.Statistical{
             {
                 return false;
             }  
-            // The current Y limits are stored again before recomputing, so a later deactivation
-            // restores the latest scale.
+            // The Y limits of the source data are stored again before recomputing, so a later
+            // deactivation restores the scale of the latest data.
+            this.dualData.RawData.RecalculateScale();
             SaveScale();
             Recalculate(this.dualData);
             return true;

@@ -63,6 +63,20 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void HistogramGivesBackTheScaleOfChangedData()
+		{
+			using (StatisticsHost host = new StatisticsHost(Counts))
+			{
+				host.Statistics.Gallery.Current = StatisticalGallery.Histogram;
+				host.Chart.Data[0, 0] = 60;
+				host.Render();
+				// Leaving the histogram puts back the Y scale of the values, not of the counts.
+				host.Chart.Gallery = Gallery.Lines;
+				Assert.True(host.Chart.AxisY.Max >= 60, "axis max " + host.Chart.AxisY.Max);
+			}
+		}
+
+		[Fact]
 		public void HistogramNormalCurveTails()
 		{
 			using (StatisticsHost host = new StatisticsHost(Counts))
