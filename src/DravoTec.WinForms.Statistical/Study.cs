@@ -229,7 +229,7 @@ namespace DravoTec.WinForms.Statistical
 			if (_stat == null)
 				return double.NaN;
 
-			if (Calculators.Count == 0)
+			if (Calculators == null || Calculators.Count == 0)
 				return double.NaN;
 
 			switch (_type / IdOffset)

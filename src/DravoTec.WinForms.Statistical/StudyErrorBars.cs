@@ -85,7 +85,7 @@ namespace DravoTec.WinForms.Statistical {
 		protected override double GetValue(int series) {
 			if (double.IsNaN(Value))
 				// Series -1 (none selected) has a value only when there is a single series.
-				return (series < 0 && Calculators.Count != 1) ? double.NaN : Calculators[System.Math.Max(series, 0)].Get(analysis);
+				return (Calculators == null || series < 0 && Calculators.Count != 1) ? double.NaN : Calculators[System.Math.Max(series, 0)].Get(analysis);
 			else
 				return Value;
 		}

@@ -37,6 +37,14 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void StudyWithoutAChartShowsNoValue()
+		{
+			Statistics statistics = new Statistics();
+			Assert.Equal("    ", Shown(statistics.Studies.Add(Analysis.Variance), 0));
+			Assert.Equal("    ", Shown(statistics.Studies.Add(Analysis.ErrorBars), 0));
+		}
+
+		[Fact]
 		public void SigmaAndQuartileStripes()
 		{
 			using (StatisticsHost host = new StatisticsHost(A))
