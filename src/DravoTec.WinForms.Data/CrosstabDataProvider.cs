@@ -158,12 +158,14 @@ namespace DravoTec.WinForms.DataProviders
 		    { 
 				// The getter also detects the source provider, so a data source assigned before a
 				// chart existed gets its provider on first read. Once a provider exists,
-				// SetDataSource returns early and keeps it.
+				// SetDataSource returns early and keeps it until another data source is assigned.
 				this.SetDataSource(this.dataSource);
                 return this.dataSource;
             }
             set 
             {
+                this.detachDataSource();
+                this.sourceDataProvider = null;
                 this.dataSource = value;
                 this.SetDataSource(this.dataSource);
             }
@@ -213,8 +215,8 @@ namespace DravoTec.WinForms.DataProviders
             if (dataSource == null)
                 return;
 
-            // The provider is detected only once; a later data source is stored but keeps the
-            // provider already found.
+            // The provider is detected only once for a data source; the DataSource setter drops
+            // it so that a newly assigned source gets its own.
             if (this.sourceDataProvider != null)
                 return;
 

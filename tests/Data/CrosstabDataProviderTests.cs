@@ -62,6 +62,25 @@ namespace DravoTec.WinForms.Data.Tests
 		}
 
 		[Fact]
+		public void ANewDataSourceIsRead()
+		{
+			using (ChartHost host = new ChartHost())
+			{
+				Chart chart = host.Chart;
+				Map(chart, "Month", FieldUsage.RowHeading, "Region", FieldUsage.ColumnHeading, "Sales", FieldUsage.Value);
+				CrosstabDataProvider provider = new CrosstabDataProvider(SalesTable());
+				chart.DataSourceSettings.DataSource = provider;
+				provider.DataSource = Table("Month", typeof(string), "Region", typeof(string), "Sales", typeof(double),
+					new object[] { "Apr", "North", 70.0 });
+				chart.DataSourceSettings.ReloadData();
+
+				Assert.Equal(1, chart.Data.Points);
+				Assert.Equal(70.0, chart.Data[0, 0]);
+				Assert.Equal("North", chart.Series[0].Text);
+			}
+		}
+
+		[Fact]
 		public void SeriesAndPointsAreNumberedInTheOrderTheirHeadingsFirstAppear()
 		{
 			using (ChartHost host = new ChartHost())
