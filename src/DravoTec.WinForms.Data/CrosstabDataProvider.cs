@@ -747,6 +747,7 @@ namespace DravoTec.WinForms.DataProviders
             this.classifyFields();
 
             rowHeadingFound=false;
+            this.parsedDateFormat=false;
             properties=this.sourceDataProvider.GetItemProperties();
 
             foreach (FieldMap valueField in this.sourceFieldMapping)

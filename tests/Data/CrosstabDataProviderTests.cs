@@ -181,6 +181,24 @@ namespace DravoTec.WinForms.Data.Tests
 		}
 
 		[Fact]
+		public void DatesAreXValuesAgainOnceTheSecondRowHeadingIsDropped()
+		{
+			DateTime day = new DateTime(2020, 2, 1);
+			using (ChartHost host = new ChartHost())
+			{
+				Chart chart = host.Chart;
+				Map(chart, "Day", FieldUsage.RowHeading, "Quarter", FieldUsage.RowHeading, "Region", FieldUsage.ColumnHeading, "Sales", FieldUsage.Value);
+				chart.DataSourceSettings.DataSource = new CrosstabDataProvider(Table(
+					"Day", typeof(DateTime), "Quarter", typeof(string), "Region", typeof(string), "Sales", typeof(double),
+					new object[] { day, "Q1", "East", 1.0 }));
+				Assert.False(chart.Data.X.HasData);
+				chart.DataSourceSettings.Fields.RemoveAt(1);
+				chart.DataSourceSettings.ReloadData();
+				Assert.Equal(day.ToOADate(), chart.Data.X[0, 0]);
+			}
+		}
+
+		[Fact]
 		public void CompressedXValuesNumberThePointsWithinEachColumn()
 		{
 			DataTable table = Table("X", typeof(int), "Region", typeof(string), "Sales", typeof(double),
