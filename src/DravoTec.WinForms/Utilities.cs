@@ -3,10 +3,10 @@
  * chart settings are restored, and supplies a persister that answers every request with a default
  * value. NameEscaper does the lookups: ResolveType and ResolveGalleryType search the given
  * assemblies and then fall back to a few array types or the gallery assemblies. LoadAssemblyByName
- * maps core framework names to assemblies that are already loaded, rewrites the rest and loads
- * them with a fixed key token. DefaultPersister remembers the objects it has visited so each one
- * is walked only once, and PersistenceBase holds the flags, version and culture that persisters
- * share.
+ * maps core framework names to assemblies that are already loaded, rewrites the chart's own names
+ * and loads them with a fixed key token, and refuses any other name. DefaultPersister remembers
+ * the objects it has visited so each one is walked only once, and PersistenceBase holds the flags,
+ * version and culture that persisters share.
  */
 namespace DravoTec.WinForms
 {
@@ -73,7 +73,8 @@ namespace DravoTec.WinForms
     /// <summary>
     /// Tries three sources in order: the caller's creation handler, a public parameterless
     /// constructor, and, for array types, an empty array. Returns null when none applies, for
-    /// example for a non-array type with no public parameterless constructor.
+    /// example for a non-array type with no public parameterless constructor, and for any
+    /// non-array type outside the chart's own assemblies.
     /// </summary>
     public static object CreateSerializedObject(
       Type serializedType,
@@ -81,6 +82,11 @@ namespace DravoTec.WinForms
       Assembly cmdAssembly)
     {
       object obj = null;
+
+      // A stream creates only the chart's own objects and arrays, never a framework type it
+      // names.
+      if (!serializedType.IsArray && !IsChartAssemblyName(serializedType.Assembly.GetName().Name))
+        return null;
 
       if (internalCreateObject != null)
       {
@@ -194,6 +200,9 @@ namespace DravoTec.WinForms
         return typeof(System.Windows.Forms.BorderStyle).Assembly;
 
       shortName = NameEscaper.ReplaceDravoTecPrefix(shortName);
+      // Apart from the three above, only the chart's own assemblies are loaded by name.
+      if (!IsChartAssemblyName(shortName))
+        throw new TypeLoadException(name);
       // With systemAssembly set, the rest of the display name after the comma stays behind the
       // rewritten short name. Otherwise only the short name survives, so any version or culture
       // parts are dropped.
@@ -221,6 +230,14 @@ namespace DravoTec.WinForms
       if (!internalCalled && lpComma != -1)
         assemblyName = assemblyName.Substring(0,lpComma);
       return assemblyName;
+    }
+
+    /// <summary>
+    /// The chart and its extensions: the assemblies whose simple name starts with DravoTec.
+    /// </summary>
+    internal static bool IsChartAssemblyName(string shortName)
+    {
+      return shortName.StartsWith("DravoTec.", StringComparison.Ordinal);
     }
 
     public static string NormalizeTypeName (string ns)
