@@ -651,6 +651,7 @@ namespace DravoTec.WinForms
 			catch (SecurityException)
 			{
 			}
+			base.OnParentChanged(e);
 		}
 
 		#endregion

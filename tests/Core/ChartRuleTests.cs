@@ -10,8 +10,9 @@ using Xunit;
 namespace DravoTec.WinForms.Tests.Core
 {
 	/// <summary>
-	/// What the jobs rest on: a chart saved and read back (binary and XML) holds the same, and an
-	/// extension that paints with the chart takes part in its painting.
+	/// What the jobs rest on: a chart saved and read back (binary and XML) holds the same, an
+	/// extension that paints with the chart takes part in its painting, and a chart taken out of its
+	/// container and put back tells its ParentChanged subscribers.
 	/// </summary>
 	public class ChartRuleTests
 	{
@@ -178,6 +179,20 @@ namespace DravoTec.WinForms.Tests.Core
 			{
 				Calls.Add("Recalc");
 				return false;
+			}
+		}
+
+		[Fact]
+		public void TakingTheChartOutOfItsFormAndBackRaisesParentChanged()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				int raised = 0;
+				System.Windows.Forms.Control form = host.Chart.Parent;
+				host.Chart.ParentChanged += delegate { raised++; };
+				form.Controls.Remove(host.Chart);
+				form.Controls.Add(host.Chart);
+				Assert.Equal(2, raised);
 			}
 		}
 
