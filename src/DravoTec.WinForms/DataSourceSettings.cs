@@ -283,9 +283,13 @@ namespace DravoTec.WinForms {
 			// Set between BeginUpdate and EndUpdate so that OnDataChanged ignores notifications
 			// caused by the reload itself.
 			this.privateFlags |= UpdateState.Updating;
-			this.ReadData();
-			this.privateFlags &= ~UpdateState.Updating;
-			this.owner.EndUpdate();
+			try {
+				this.ReadData();
+			}
+			finally {
+				this.privateFlags &= ~UpdateState.Updating;
+				this.owner.EndUpdate();
+			}
 		}
 
 		/// <summary>
