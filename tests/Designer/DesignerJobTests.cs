@@ -484,6 +484,18 @@ namespace DravoTec.Designer.Tests
 		}
 
 		[Fact]
+		public void TheChartsColoursAndAdornmentsAreWrittenToCodeAsSet()
+		{
+			using (DesignedChart d = new DesignedChart())
+			{
+				d.Chart.Border = new DravoTec.WinForms.Adornments.SimpleBorder(DravoTec.WinForms.Adornments.SimpleBorderType.Raised);
+				string code = d.Host.WriteCode("Form1");
+				// The border's colour was never set, so the code leaves it to the chart.
+				Assert.Contains("this.chart1.Border = new DravoTec.WinForms.Adornments.SimpleBorder(DravoTec.WinForms.Adornments.SimpleBorderType.Raised);", code);
+			}
+		}
+
+		[Fact]
 		public void ASeriesOnTheSecondaryYAxisIsWrittenToCodeAndReadBack()
 		{
 			using (DesignedChart d = new DesignedChart())

@@ -31,9 +31,10 @@ namespace DravoTec.WinForms.Adornments
                 objTypeValue = value.GetType().GetProperty("Type").GetValue(value, null);
                 objColorValue = (Color)value.GetType().GetProperty("Color").GetValue(value, null);
 
-                // An empty colour picks the one-argument constructor, so generated code only
-                // passes a colour that was actually set.
-                if (objColorValue.IsEmpty)
+                // An empty colour, or the host's ambient one reported for a colour never set,
+                // picks the one-argument constructor, so generated code only passes a colour that
+                // was actually set.
+                if (objColorValue.IsEmpty || !TypeDescriptor.GetProperties(value)["Color"].ShouldSerializeValue(value))
                 {
                     ConstructorInfo ci = typeof(SimpleBorder).GetConstructor(new Type[] { typeof(SimpleBorderType) });
                     return new InstanceDescriptor(ci, new object[] { objTypeValue });
