@@ -489,9 +489,15 @@ namespace DravoTec.Designer.Tests
 			using (DesignedChart d = new DesignedChart())
 			{
 				d.Chart.Border = new DravoTec.WinForms.Adornments.SimpleBorder(DravoTec.WinForms.Adornments.SimpleBorderType.Raised);
+				d.Chart.Background = new DravoTec.WinForms.Adornments.SolidBackground(System.Drawing.Color.Red);
 				string code = d.Host.WriteCode("Form1");
 				// The border's colour was never set, so the code leaves it to the chart.
 				Assert.Contains("this.chart1.Border = new DravoTec.WinForms.Adornments.SimpleBorder(DravoTec.WinForms.Adornments.SimpleBorderType.Raised);", code);
+				using (Form form = ChartCodeWriter.ReadBack(code, "DesignedForms.Form1"))
+				{
+					Chart chart = form.Controls.OfType<Chart>().Single();
+					Assert.Equal(System.Drawing.Color.Red.ToArgb(), chart.BackColor.ToArgb());
+				}
 			}
 		}
 

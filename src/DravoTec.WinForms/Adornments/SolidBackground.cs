@@ -148,13 +148,13 @@ namespace DravoTec.WinForms.Adornments
 		/// </summary>
 		public Color Color
 		{
-			// Once attached, the value reported comes from the host's ambient Fore colour, which
-			// can differ from the stored m_color.
+			// Once attached, the value reported comes from the host's ambient Background colour,
+			// which the setter sets and which can differ from the stored m_color.
 			get
 			{
                 if (m_host == null)
                     return m_color;
-                return m_host.FrameAmbient.GetElementColor(ElementColor.Fore);
+                return m_host.FrameAmbient.GetElementColor(ElementColor.Background);
             }
 			set
 			{
