@@ -585,7 +585,7 @@ namespace DravoTec.WinForms
         [EditorBrowsable(EditorBrowsableState.Never)]
         public bool ShouldSerializeForeColor()
         {
-            return !this.ambientBorderColor.IsFromAmbient;
+            return this.ForeColor != Control.DefaultForeColor;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

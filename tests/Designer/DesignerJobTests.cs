@@ -488,8 +488,11 @@ namespace DravoTec.Designer.Tests
 		{
 			using (DesignedChart d = new DesignedChart())
 			{
+				d.Chart.ForeColor = System.Drawing.Color.Blue;
 				d.Chart.Border = new DravoTec.WinForms.Adornments.SimpleBorder(DravoTec.WinForms.Adornments.SimpleBorderType.Raised);
 				d.Chart.Background = new DravoTec.WinForms.Adornments.SolidBackground(System.Drawing.Color.Red);
+				// ShouldSerializeForeColor answers by the fore colour itself.
+				Assert.True(d.Chart.ShouldSerializeForeColor());
 				string code = d.Host.WriteCode("Form1");
 				// The border's colour was never set, so the code leaves it to the chart.
 				Assert.Contains("this.chart1.Border = new DravoTec.WinForms.Adornments.SimpleBorder(DravoTec.WinForms.Adornments.SimpleBorderType.Raised);", code);
