@@ -158,12 +158,14 @@ namespace DravoTec.Designer.Maps
             }
             m_ch.ConditionalAttributes.SuspendUpdate();
                
-            double min = double.Parse(m_txtMin.Text);
-            double max = double.Parse(m_txtMax.Text);
+            // A box left empty (the validator keeps no earlier number for it) reads as 0.
+            double min, max;
+            double.TryParse(m_txtMin.Text, out min);
+            double.TryParse(m_txtMax.Text, out max);
             
-            // The width is truncated to an integer: min 0, max 10 and 3 intervals give width 3 and
-            // ranges 0-3, 3-6, 6-9.
-            int blockSize = (int)((decimal)(max - min) / m_Intervals.Value);
+            // Equal widths that end at max: min 0, max 2.5 and 2 intervals give width 1.25 and
+            // ranges 0-1.25, 1.25-2.5.
+            double blockSize = (double)((decimal)(max - min) / m_Intervals.Value);
 
             for (int i = 0; (decimal)i < m_Intervals.Value; i++)
             {

@@ -112,7 +112,7 @@ namespace DravoTec.WinForms.Maps.Tests
 		}
 
 		[Fact]
-		public void TheColourRangePageSplitsARangeWithDecimalEnds()
+		public void TheColourRangePageSplitsARangeWithADecimalEndOrAnEmptyMinimum()
 		{
 			Chart.SetLicenseString(string.Empty);
 			using (HostForm form = new HostForm())
@@ -127,20 +127,37 @@ namespace DravoTec.WinForms.Maps.Tests
 						w.Form.Close();
 					if (w.TypeName == "Wizard")
 					{
-						// Next to the ranges page, a range 0.5 to 2.5 added there, Next clicked to the colour range page (one interval)
+						// Next to the ranges page, a range 0 to 2.5 added there, Next clicked to the colour range page (one interval)
 						DesignedChart.Call(w.Form, "m_btnNext_Click", null, null);
 						DesignedChart.Call(w.Form, "m_btnNext_Click", null, null);
 						object ranges = DesignedChart.Field(w.Form, "currentPage");
 						DesignedChart.Call(ranges, "OnAddNewClick", null, EventArgs.Empty);
-						((TextBox)DesignedChart.Field(ranges, "txtFrom")).Text = "0.5";
+						((TextBox)DesignedChart.Field(ranges, "txtFrom")).Text = "0";
 						((TextBox)DesignedChart.Field(ranges, "txtTo")).Text = "2.5";
 						Click((Control)DesignedChart.Field(w.Form, "nextLinkLabel"));
 						Chart preview = ((DravoTec.Wizard.IWizardComponentPreview)DesignedChart.Field(w.Form, "previewWizard")).Chart;
-						w.Form.FormClosing += delegate { bands = DesignedChart.Field(w.Form, "currentPage").GetType().Name + " " + string.Join(" ", preview.ConditionalAttributes.Cast<ConditionalAttributes>().Select(c => c.Text)); };
+						Func<string> texts = () => string.Join(" ", preview.ConditionalAttributes.Cast<ConditionalAttributes>().Select(c => c.Text));
+						w.Form.FormClosing += delegate
+						{
+							object page = DesignedChart.Field(w.Form, "currentPage");
+							bands = page.GetType().Name + " " + texts();
+							// the minimum box emptied, then two intervals (a failure is noted: thrown here, it
+							// would stop the timer that closes the windows)
+							try
+							{
+								((TextBox)DesignedChart.Field(page, "m_txtMin")).Text = "";
+								((NumericUpDown)DesignedChart.Field(page, "m_Intervals")).Value = 2;
+								bands += ", " + texts();
+							}
+							catch (Exception e)
+							{
+								bands += ", " + e.GetType().Name;
+							}
+						};
 					}
 					return w.TypeName == "MessageBoxForm";
 				}, 10);
-				Assert.Equal("MultiSeriesConditionalAttributesPage 0.5-2.5", bands);
+				Assert.Equal("MultiSeriesConditionalAttributesPage 0-2.5, 0-1.25 1.25-2.5", bands);
 			}
 		}
 	}
