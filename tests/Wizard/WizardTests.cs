@@ -165,6 +165,33 @@ namespace DravoTec.Wizard.Tests
 		}
 
 		[Fact]
+		public void TheDataErrorPageGrowsBackForALongerMessage()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				System.Data.DataTable table = new System.Data.DataTable("Names");
+				table.Columns.Add("Name", typeof(string));
+				table.Rows.Add("Ann");
+				SmartTagItem source = d.Host.FindSmartTagItem(d.Chart, "DataSource");
+				source.Property.SetValue(source.List, table);
+				int[] heights = null;
+				RunWizard(d, "DataWizard", (wizard, columns) =>
+				{
+					// no numeric column: a one-line message shrinks the panel
+					DataErrorPage error = (DataErrorPage)Next(wizard);
+					Panel panel = (Panel)DesignedChart.Field(error, "m_panelErrorMessage");
+					int shrunk = panel.Height;
+					// then a message as tall as the label takes (four lines)
+					error.ErrorDescription = "1\n2\n3\n4";
+					DesignedChart.Call(error, "RecalcLayoutPosition");
+					heights = new[] { shrunk, panel.Height, panel.MaximumSize.Height };
+				});
+				Assert.True(heights[0] < heights[2]);
+				Assert.Equal(heights[2], heights[1]);
+			}
+		}
+
+		[Fact]
 		public void AFinancialChartsValueColumnsSwapAfterAWeekNumberColumn()
 		{
 			using (DesignedChart d = new DesignedChart(BinFolder))
