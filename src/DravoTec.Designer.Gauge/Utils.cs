@@ -528,8 +528,8 @@ internal class ProjectWrapper : ReflectedWrapperBase {
         System.Type[] interfaces = target.GetType().GetInterfaces();
         foreach (System.Type interfaceType in interfaces) {
             // The TemplatePath property is read from the first implemented interface whose name
-            // does not contain "VSProject".
-            if (interfaceType.Name.IndexOf("VSProject")<0) {
+            // contains "VSProject" (the project's VSProject side, which has it).
+            if (interfaceType.Name.IndexOf("VSProject")>=0) {
                 System.Reflection.PropertyInfo templatePathProperty = interfaceType.GetProperty("TemplatePath");
                 string templatePath = (string) templatePathProperty.GetValue(target, new object[0]);
                 return templatePath;

@@ -61,6 +61,50 @@ namespace DravoTec.Designer.Gauge.Tests
 			Exception thrown = Assert.Throws<TargetInvocationException>(() => Invoke(titles, "IGaugeTitleService", "GetTitleIndex", new object[] { null }));
 			Assert.IsType<InvalidOperationException>(thrown.InnerException);
 		}
+
+		[Fact]
+		public void AProjectAddsAnItemFromItsTemplateFolder()
+		{
+			FakeProject project = new FakeProject();
+			object wrapper = Activator.CreateInstance(typeof(DesignerServiceProvider).Assembly.GetType("ProjectWrapper"), project);
+			Assert.NotNull(GaugeDesignHost.Call(wrapper, "AddFromTemplate", "Gauge.vb", "Gauge1.vb"));
+			Assert.Equal(new object[] { System.IO.Path.Combine("/templates", "Gauge.vb") + " Gauge1.vb" }, project.Items.ToArray());
+		}
+	}
+
+	/// <summary>An automation project: its items, and the template folder its VSProject side gives.</summary>
+	public interface Project
+	{
+		object ProjectItems { get; }
+	}
+
+	public interface VSProject
+	{
+		string TemplatePath { get; }
+	}
+
+	public sealed class FakeProject : Project, VSProject
+	{
+		public readonly FakeProjectItems Items = new FakeProjectItems();
+
+		public object ProjectItems
+		{
+			get { return Items; }
+		}
+
+		public string TemplatePath
+		{
+			get { return "/templates"; }
+		}
+	}
+
+	public sealed class FakeProjectItems : System.Collections.ArrayList
+	{
+		public object AddFromTemplate(string fileName, string name)
+		{
+			Add(fileName + " " + name);
+			return this;
+		}
 	}
 
 	/// <summary>A gauge-side library of its own: a container handing out a provider of its services.</summary>
