@@ -113,29 +113,6 @@ namespace DravoTec.WinForms.Data.Tests
 		}
 
 		[Fact]
-		public void AReadThatFailsOnTextDoesNotLeaveTheChartSuspended()
-		{
-			DataTable table = new DataTable("Sales");
-			table.Columns.Add("Month", typeof(string));
-			table.Columns.Add("North", typeof(string));
-			table.Rows.Add("Jan", "n/a");
-			using (ChartHost host = new ChartHost())
-			{
-				host.Chart.DataSourceSettings.Fields.Add(new FieldMap("Month", FieldUsage.Label));
-				host.Chart.DataSourceSettings.Fields.Add(new FieldMap("North", FieldUsage.Value));
-				Assert.Throws<FormatException>(() => host.Chart.DataSourceSettings.DataSource = table);
-				table.Rows[0]["North"] = "12";
-				// The chart is not left suspended: reading again repaints it.
-				bool repainted = false;
-				foreach (Control surface in host.Chart.Controls)
-					surface.Invalidated += delegate { repainted = true; };
-				host.Chart.DataSourceSettings.ReloadData();
-				Assert.Equal(12.0, host.Chart.Data[0, 0]);
-				Assert.True(repainted);
-			}
-		}
-
-		[Fact]
 		public void DataReaderIsReadToItsEnd()
 		{
 			using (ChartHost host = new ChartHost())
@@ -227,6 +204,14 @@ namespace DravoTec.WinForms.Data.Tests
 				host.Chart.DataSourceSettings.Fields.Add(new FieldMap("Month", FieldUsage.Label));
 				host.Chart.DataSourceSettings.Fields.Add(new FieldMap("North", FieldUsage.Value));
 				Assert.Throws<FormatException>(() => host.Chart.DataSourceSettings.DataSource = table);
+				table.Rows[0]["North"] = "12";
+				// The chart is not left suspended: reading again repaints it.
+				bool repainted = false;
+				foreach (Control surface in host.Chart.Controls)
+					surface.Invalidated += delegate { repainted = true; };
+				host.Chart.DataSourceSettings.ReloadData();
+				Assert.Equal(12.0, host.Chart.Data[0, 0]);
+				Assert.True(repainted);
 			}
 		}
 
