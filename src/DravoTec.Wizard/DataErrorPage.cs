@@ -179,9 +179,9 @@ namespace DravoTec.Wizard {
 		/// <summary>
 		/// Does nothing once the description label has reached its maximum height of 48 while the
 		/// error panel has its full height. Otherwise it fits the error panel to the label (within
-		/// the panel's size limits) and moves the title and grid after it. For
-		/// example, with LogicalToPhysical returning its input, a label at Y 4 with height 13 gives
-		/// a panel height of 24. The title then moves to 40+24+8=72 and the grid to 72+27+8=107.
+		/// the panel's size limits) and moves the title and grid after it. For example, with
+		/// LogicalToPhysical returning its input, a label at Y 4 with height 13 gives a panel height
+		/// of 24. The title then moves to 40+24+8=72 and the grid to 72+27+8=107.
 		/// </summary>
 		private void RecalcLayoutPosition()
 		{
