@@ -1,6 +1,6 @@
 /*
- * Exception type for the inter-process layer, built on Marker2: one constructor records a numeric
- * severity in the inherited AppStackTrace member and clears Index when it equals 2; a protected
+ * Exception type for the inter-process layer, built on NamedPipeException: one constructor records
+ * a numeric severity in the inherited cause member and clears bConnect when it equals 2; a protected
  * constructor supports deserialization.
  */
 using System;
@@ -11,7 +11,7 @@ namespace ValnoVo.IPC
     /// <summary>
 	/// Exception raised by the inter-process communication layer
 	/// </summary>
-	internal class IpcChannel : Marker2
+	internal class IpcChannel : NamedPipeException
 	{
 		#region " Constructors, Destructor "
 
@@ -27,12 +27,12 @@ namespace ValnoVo.IPC
 		/// <param name="severity"></param>
 		public IpcChannel(string message, int severity) : base(message)
 		{
-			this.AppStackTrace = severity;
-			// Only exactly 2 clears Index; any other value, including larger ones, leaves it as
+			this.cause = severity;
+			// Only exactly 2 clears bConnect; any other value, including larger ones, leaves it as
 			// the base set it.
 			if (severity == 2)
 			{
-				this.Index = false;
+				this.bConnect = false;
 			}
 		}	
     
