@@ -543,12 +543,12 @@ namespace ValnoVo
                     else
                     {
                         Type type = Type.GetType(secureText);
-                        // A type name that does not resolve to an ISecureText leaves m_secureText
-                        // null.
+                        // A type name that does not resolve to an ISecureText makes the load
+                        // fail.
                         if (typeof(ISecureText).IsAssignableFrom(type))
                             m_secureText = type.GetConstructor(Type.EmptyTypes).Invoke(null) as ISecureText;
                         else
-                            m_secureText = null;
+                            throw new Exception("Unsupported SecureText type");
                     }
                 }
 
