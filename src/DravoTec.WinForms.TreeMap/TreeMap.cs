@@ -180,7 +180,7 @@ namespace DravoTec.WinForms.Galleries
 				pm.m_pointSign = +1;
 				pm.m_currentPoint = 0;
 				pm.m_firstPoint = 0;
-				pm.m_lastPoint = n;
+				pm.m_lastPoint = n - 1;
 			}
 
 			// The region starts as the whole plot rectangle, with the series total as the value

@@ -28,10 +28,18 @@ namespace DravoTec.WinForms.Data.Tests
 		/// pixel count and box.</summary>
 		private static int[] Paint(TreeMap tm, int width, int height, out Rectangle[] bounds, params double[] values)
 		{
+			return Paint(tm, false, width, height, out bounds, values);
+		}
+
+		/// <summary>With detecting, Paint runs as a hit test runs it; the painter reports no hit,
+		/// so every point is drawn.</summary>
+		private static int[] Paint(TreeMap tm, bool detecting, int width, int height, out Rectangle[] bounds, double[] values)
+		{
 			using (Chart chart = NewChart(values))
 			using (Bitmap bitmap = new Bitmap(width + 20, height + 20))
 			using (TreeMapPainter painter = new TreeMapPainter((IData)chart.Data, bitmap, new Rectangle(10, 10, width, height)))
 			{
+				painter.m_bDetecting = detecting;
 				int first, total;
 				((IGalleryType)tm).Paint(0, painter, out first, out total);
 				return painter.CountPixels(values.Length, out bounds);
@@ -150,6 +158,18 @@ namespace DravoTec.WinForms.Data.Tests
 			Rectangle[] boxes;
 			int[] counts = Paint(NewTreeMap(layout), 400, 300, out boxes, values);
 			AssertProportional(counts, values, 0.01);
+		}
+
+		[Fact]
+		public void HitTestingFindsEachPointWhereItIsPainted()
+		{
+			// 0.1, 0.2 and 0.3 leave the last point a share just below 1 in floating point: it is
+			// still given all that is left, in the hit test as in the paint.
+			double[] values = { 0.1, 0.2, 0.3 };
+			Rectangle[] painted, detected;
+			Paint(NewTreeMap(TreeMapLayout.Naive), 400, 300, out painted, values);
+			Paint(NewTreeMap(TreeMapLayout.Naive), true, 400, 300, out detected, values);
+			Assert.Equal(painted, detected);
 		}
 
 		[Fact]
