@@ -174,7 +174,8 @@ namespace DravoTec.WinForms.Galleries
 			bool hidePointLabels = false;
 
 			// While hit-testing, the point range is set to cover the whole series from the first
-			// point.
+			// point. A paint starts on the first point too: in a grid of several series, the
+			// series painted before this one left the current point on its last point.
 			if (pm.m_bDetecting)
 			{
 				pm.m_pointSign = +1;
@@ -182,6 +183,8 @@ namespace DravoTec.WinForms.Galleries
 				pm.m_firstPoint = 0;
 				pm.m_lastPoint = n - 1;
 			}
+			else
+				pm.m_currentPoint = pm.m_firstPoint;
 
 			// The region starts as the whole plot rectangle, with the series total as the value
 			// still to place.

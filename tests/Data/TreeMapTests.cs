@@ -81,5 +81,34 @@ namespace DravoTec.WinForms.Data.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void EachSeriesDrawsAllItsPointsInItsOwnCell()
+		{
+			// Two series are drawn side by side, each a tree map of its own values.
+			DravoTec.WinForms.Tests.LicensedChart.Enter();
+			double[][] values = { new double[] { 50, 30, 20 }, new double[] { 20, 30, 50 } };
+			using (ChartHost host = new ChartHost(500, 400))
+			{
+				Setup(host.Chart, TreeMapLayout.Squarified, values[0]);
+				host.Chart.Data.Series = 2;
+				for (int s = 0; s < 2; s++)
+					for (int i = 0; i < 3; i++)
+					{
+						host.Chart.Data[s, i] = values[s][i];
+						host.Chart.Points[s, i].Color = Colors[3 * s + i];
+					}
+				using (Bitmap bitmap = host.Render())
+				{
+					int[] counts = CountColors(bitmap, 6);
+					for (int s = 0; s < 2; s++)
+					{
+						double total = counts[3 * s] + counts[3 * s + 1] + counts[3 * s + 2];
+						for (int i = 0; i < 3; i++)
+							Assert.InRange(counts[3 * s + i] / total, values[s][i] / 100 - 0.03, values[s][i] / 100 + 0.03);
+					}
+				}
+			}
+		}
 	}
 }
