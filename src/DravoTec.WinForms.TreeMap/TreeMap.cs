@@ -297,9 +297,11 @@ namespace DravoTec.WinForms.Galleries
 		{
 			// set up the random stuff
 			Random rnd;
-			// Random choices are never redrawn while hit-testing. Detection therefore walks the
-			// same layout that was painted.
-			if (!pm.m_bDetecting)
+			// While hit-testing, random choices are drawn only when there are none for these
+			// points yet (the mouse came before the paint); otherwise detection walks the same
+			// layout that was painted.
+			if (!pm.m_bDetecting || _randomHorizontal == null
+				|| _randomHorizontal.Length != treeMapParams.ItemCount)
 			{
 				if (_randomHorizontal == null || _randomHorizontal.Length != treeMapParams.ItemCount 
 					|| _randomSeed != treeMapParams.Area)

@@ -83,6 +83,20 @@ namespace DravoTec.WinForms.Data.Tests
 		}
 
 		[Fact]
+		public void HitTestingFindsAPointRightAfterRandomLocationsAreTurnedOn()
+		{
+			// The mouse can reach the chart before it is painted again.
+			DravoTec.WinForms.Tests.LicensedChart.Enter();
+			using (ChartHost host = new ChartHost(500, 400))
+			{
+				TreeMap tm = Setup(host.Chart, TreeMapLayout.Squarified, 50, 30, 20);
+				System.Windows.Forms.Application.DoEvents();
+				tm.RandomLocations = true;
+				Assert.InRange(host.Chart.HitTest(250, 200, true).Point, 0, 2);
+			}
+		}
+
+		[Fact]
 		public void EachSeriesDrawsAllItsPointsInItsOwnCell()
 		{
 			// Two series are drawn side by side, each a tree map of its own values.
