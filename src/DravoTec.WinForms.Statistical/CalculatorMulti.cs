@@ -299,9 +299,9 @@ namespace DravoTec.WinForms.Statistical
 			switch (test)
 			{
 				case TestMulti.TTestMeans:
-					// Chooses the pooled-variance t-test when the F-test for equal variances
-					// passes at 0.95, and the separate-variance form otherwise.
-					if (PerformTest(TestMulti.FTestEqual, 0.95))
+					// Chooses the pooled-variance t-test unless the F-test finds the variances
+					// different at 0.95, and the separate-variance form then.
+					if (!PerformTest(TestMulti.FTestEqual, 0.95))
 						return PerformTest(TestMulti.TTestEqualVariances);
 
 					return PerformTest(TestMulti.TTestDifferentVariances);

@@ -126,6 +126,20 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void TTestOnMeansWithDifferentVariances()
+		{
+			// Variances 1 and 100: F = 100 on (2, 2) has P = 100 / 101, so the variances differ
+			// and the separate-variance test is taken: t = (2 - 10) / sqrt(101 / 3), with
+			// (101/3)^2 / ((1/3)^2 / 2 + (100/3)^2 / 2) = 2.04 degrees of freedom, used as 2.
+			using (StatisticsHost host = new StatisticsHost(new double[] { 1, 2, 3 }, new double[] { 0, 10, 20 }))
+			{
+				CalculatorMulti c = host.Statistics.Calculators;
+				Assert.True(c.PerformTest(TestMulti.FTestEqual, 0.95));
+				Assert.Equal(Distributions.CumulativeT(-8 / Math.Sqrt(101.0 / 3), 2), c.PerformTest(TestMulti.TTestMeans), 12);
+			}
+		}
+
+		[Fact]
 		public void MatchedSamplesT()
 		{
 			// Differences -1, -2, 0: mean -1, standard deviation 1, t = -1 / (1 / sqrt 3).
