@@ -267,7 +267,9 @@ namespace DravoTec.WinForms.Statistical
 
 				for (int i = 0; i < length; i++)
 				{
-					m_Calculators[i].SampleData = value;
+					// Slots past the packed series may never have been filled.
+					if (m_Calculators[i] != null)
+						m_Calculators[i].SampleData = value;
 				}
 			}
 		}

@@ -42,8 +42,13 @@ namespace DravoTec.WinForms.Tests.Statistical
 		[Fact]
 		public void PopulationDataDividesByN()
 		{
-			using (StatisticsHost host = new StatisticsHost(A))
+			// The first series is ignored and a third one added, so A is analysed by the first
+			// calculator and the last one is left unused.
+			using (StatisticsHost host = new StatisticsHost(new double[] { 1, 2, 3 }, A))
 			{
+				host.Statistics.IgnoredSeries = new int[] { 0 };
+				StatisticsHost.SetData(host.Chart, new double[][] { new double[] { 1, 2, 3 }, A, A });
+				host.Render().Dispose();
 				host.Statistics.SampleData = false;
 				Calculator c = host.Statistics.Calculators[0];
 				Assert.Equal(4.0, c.Get(Analysis.Variance), 10);
