@@ -67,10 +67,11 @@ namespace DravoTec.WinForms.Statistical
         static bool Smooth(double[] x, double[] y, int count, double span, int iterations, double delta, double[] smoothed, double[] robustWeights, double[] residuals)
         {
             // With fewer than two points there is nothing to smooth; a single point is copied as
-            // is. With zero points this indexes past the arrays and throws.
+            // is, and zero points leave the empty arrays.
             if (count < 2)
             {
-                smoothed[0] = y[0];
+                if (count == 1)
+                    smoothed[0] = y[0];
                 return false;
             }
             // Above 100 points, delta is forced to 1/50 of the x range, so the caller's value is
@@ -280,8 +281,10 @@ namespace DravoTec.WinForms.Statistical
             for (int i = 0; i < SeriesCount; i++)
             {
                 // The calculators keep their data sorted by value, so the curve is drawn against
-                // the x values it was smoothed over, in ascending order.
-                Paint(gx, r, printing, logX, logY, curvesX[i], curves[i]);
+                // the x values it was smoothed over, in ascending order. A series with fewer than
+                // two values has no curve to draw.
+                if (curves[i].Length > 1)
+                    Paint(gx, r, printing, logX, logY, curvesX[i], curves[i]);
             }
             return false;
         }

@@ -208,6 +208,20 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void LowessOverASeriesWithoutValues()
+		{
+			// The second series has every point hidden and the third all but one: the chart is
+			// drawn with the first series' curve alone.
+			using (StatisticsHost host = new StatisticsHost(A, new double[0], new double[] { 3 }))
+			{
+				StudyLowess lowess = (StudyLowess)host.Statistics.Studies.Add(Analysis.Lowess);
+				host.Render().Dispose();
+				Assert.Equal(8, lowess.Residuals[0].Length);
+				Assert.Empty(lowess.Residuals[1]);
+			}
+		}
+
+		[Fact]
 		public void ZScoresAddAnAxis()
 		{
 			using (StatisticsHost host = new StatisticsHost(A))
