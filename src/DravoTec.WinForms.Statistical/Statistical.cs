@@ -496,6 +496,7 @@ namespace DravoTec.WinForms.Statistical
             {
                 return null;
             }
+            CalculateCurveIfDirty();
             StringBuilder builder = new StringBuilder();
             bool started = false;
             // Builds the equation from the highest power down, for example "1.5*X^2 - 3*X + 2". If

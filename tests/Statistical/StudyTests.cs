@@ -222,6 +222,19 @@ namespace DravoTec.WinForms.Tests.Statistical
 		}
 
 		[Fact]
+		public void PolynomialEquationFollowsTheDegree()
+		{
+			// x^3 at x = 1..8: the fit of degree 3 is the cubic itself.
+			using (StatisticsHost host = new StatisticsHost(new double[] { 1, 8, 27, 64, 125, 216, 343, 512 }))
+			{
+				StudyPolynomialRegression fit = (StudyPolynomialRegression)host.Statistics.Studies.Add(Analysis.PolynomialRegression);
+				host.Render().Dispose();
+				fit.Degree = 3;
+				Assert.Equal((1.0).ToString("N4", host.Statistics.Culture) + "*X^3", Shown(fit, 0));
+			}
+		}
+
+		[Fact]
 		public void ZScoresAddAnAxis()
 		{
 			using (StatisticsHost host = new StatisticsHost(A))
