@@ -334,7 +334,7 @@ namespace ValnoVo.PresenterTests
 		}
 
 		[Fact]
-		public void ADoubleClickOnAPointRunsTheDrillDownScriptWithThePointsParameter()
+		public void ADoubleClickOnAPointRunsTheDrillDownScriptWithThePointsParameters()
 		{
 			Presenter presenter = PresenterHost.Presenter;
 			string group = NewGroup();
@@ -343,11 +343,12 @@ namespace ValnoVo.PresenterTests
 			string csv = Path.Combine(folder, "main.csv");
 			File.WriteAllText(csv, "Name,Value\na,1\nb,2\nc,3\n");
 			File.WriteAllText(Path.Combine(folder, "b.csv"), "Name,Value\nb1,5\nb2,6\n");
-			// The script ends with the point's parameter: ... -Output '<folder>/b.png' for point 1.
+			// The script ends with the point's parameters: ... '<folder>/' 'b.png' for point 1; the
+			// first does not read the point.
 			string picture = Path.Combine(folder, "b.png");
-			string script = "Import-Csv '" + Path.Combine(folder, "b.csv") + "' | Out-Chart -Values Value -Label Name -Output";
+			string script = "& { Import-Csv '" + Path.Combine(folder, "b.csv") + "' | Out-Chart -Values Value -Label Name -Output (`$args[0] + `$args[1]) }";
 			PresenterHost.Run("Import-Csv '" + csv + "' | Out-Chart -Values Value -Label Name -Group " + group
-				+ " -DrillDown_Script \"" + script + "\" -DrillDown_Parameter { '" + folder + "/' + $_.Name + '.png' }");
+				+ " -DrillDown_Script \"" + script + "\" -DrillDown_Parameter \"'" + folder + "/'\", { $_.Name + '.png' }");
 			Assert.True(PresenterHost.WaitFor(() => PresenterHost.FindGroup(group) != null), "no gadget window for the group");
 			PresenterHost.OnUi(() =>
 			{

@@ -1072,10 +1072,7 @@ namespace ValnoVo.Commands
                 for (int i = 0; i < drillDownParameters.Length; i++)
                 {
                     string drillDownParameter = drillDownParameters[i];
-                    if (drillDownParameter.Contains("$_"))
-                    {
-                        invokers[i] = new CommandHelpers.ScriptBlockInvoker(CommandHelpers.CreateScriptBlock(drillDownParameter, cmdlet, invocationInfo));
-                    }
+                    invokers[i] = new CommandHelpers.ScriptBlockInvoker(CommandHelpers.CreateScriptBlock(drillDownParameter, cmdlet, invocationInfo));
                 }
             }
 
