@@ -718,7 +718,9 @@ namespace ValnoVo {
         /// Starts a data load for a chart index, where -1 means the current chart. The work is done
         /// on the background thread. ProcessData ignores a result if the current chart or the
         /// control type has changed in the meantime. The Read flag, or a host without a created
-        /// handle, makes this call block until the data has been processed.
+        /// handle, makes this call block until the data has been processed. The Read flag gets a
+        /// new worker thread: the running one may be waiting in Invoke for this thread, which
+        /// cannot take the call while it blocks here.
         /// </summary>
         public void Refresh(int currentItem, AccessFlags flags) {
             if (!m_globalInfo.UseData) {
@@ -730,8 +732,17 @@ namespace ValnoVo {
             if (currentItem == -1) {
                 currentItem = m_globalInfo.CurrentChart;
             }
+            // The running worker is ended as RemoveSettings ends it, and ProcessData drops the
+            // result it may still hand over.
+            if ((flags & AccessFlags.Read) != 0 && m_dataThread != null) {
+                m_dataState.IsCancelled = true;
+                m_dataEvent.Set();
+                m_dataState = null;
+                m_dataEvent = null;
+                m_dataThread = null;
+            }
             // One LoadState is reused across calls, and the worker thread captured it at creation.
-            // It must therefore be updated in place and not replaced while the thread is alive.
+            // It must therefore be updated in place and not replaced while the thread serves it.
             if (m_dataState == null) {
                 m_dataState = new LoadState();
             }
@@ -787,16 +798,16 @@ namespace ValnoVo {
         /// <summary>
         /// Runs on the data thread. It captures the event, load state and source once, so this loop
         /// keeps serving the same LoadState object that Refresh reuses and mutates on later calls.
-        /// RemoveSettings sets IsCancelled, signals the event and then nulls the fields, and this
-        /// loop sees the captured objects.
+        /// RemoveSettings, or Refresh for a read that waits, sets IsCancelled, signals the event and
+        /// then nulls the fields, and this loop sees the captured objects.
         /// </summary>
         private void ThreadWorker() {
             ManualResetEvent dataEvent = m_dataEvent;
             LoadState state = m_dataState;
             IDataSource dataSource = m_dataSource;
             // Each pass fetches data, hands it to the UI thread, then blocks until Refresh or
-            // RemoveSettings signals the event. A single thread serves every refresh for the
-            // lifetime of the gadget.
+            // RemoveSettings signals the event. A single thread serves every refresh until it is
+            // cancelled.
             do {
                 OnRefreshWorkerProcess(state);
                 if (state.IsCancelled) {
@@ -860,8 +871,9 @@ namespace ValnoVo {
         }
         
         /// <summary>
-        /// Applies a finished load on the UI thread. Results for a chart that is no longer current,
-        /// or for a control of another type, are dropped, although the wait cursor is still reset.
+        /// Applies a finished load on the UI thread. Results of a cancelled worker, for a chart that
+        /// is no longer current, or for a control of another type, are dropped, although the wait
+        /// cursor is still reset.
         /// OnErrorChanged fires only on a transition between the success and failure states.
         /// </summary>
         private void ProcessData(object state, EventArgs args) {
@@ -869,7 +881,7 @@ namespace ValnoVo {
             if (loadState.IsLoaded) {
                 ChangeCursor(Cursors.Default);
             }
-            if (m_globalInfo.CurrentChart != loadState.Attempts) {
+            if (loadState.IsCancelled || m_globalInfo.CurrentChart != loadState.Attempts) {
                 return;
             }
             if (m_control == null || m_control.GetType() != loadState.SourceType) {

@@ -330,6 +330,31 @@ namespace ValnoVo.PresenterTests
 
 			File.WriteAllText(csv, "Name,Value\na,10\nb,20\nc,30\nd,40\n");
 			Assert.True(PresenterHost.WaitFor(() => Values(group) == "10|20|30|40"), "after the change: " + PresenterHost.OnUi(() => Values(group)));
+
+			// A read that waits for its data (as loading the gadget's settings does) while the
+			// worker waits for the window's thread to take the refresh it has just read.
+			File.WriteAllText(csv, "Name,Value\na,5\n");
+			BaseInfo info = PresenterHost.OnUi(() => PresenterHost.FindGroup(group).GetGlobalInfo().m_currBaseInfo);
+			System.Reflection.FieldInfo stateField = typeof(BaseInfo).GetField("m_dataState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			System.Threading.Thread reader = new System.Threading.Thread(() => PresenterHost.OnUi(() =>
+			{
+				LoadState state = (LoadState)stateField.GetValue(info);
+				object shown = state.Result;
+				info.Refresh(-1, 0);
+				for (int i = 0; i < 100 && state.Result == shown; i++)
+					System.Threading.Thread.Sleep(100);
+				System.Threading.Thread.Sleep(500);
+				info.Refresh(-1, AccessFlags.Read);
+				return true;
+			}));
+			reader.IsBackground = true;
+			reader.Start();
+			bool ended = reader.Join(20000);
+			// a hung window is let go, for the tests after this one
+			if (!ended)
+				((LoadState)stateField.GetValue(info)).CompletedEvent.Set();
+			Assert.True(ended, "the read that waits for its data hung the window");
+			Assert.True(PresenterHost.WaitFor(() => Values(group) == "5"), "after the read: " + PresenterHost.OnUi(() => Values(group)));
 			File.Delete(csv);
 		}
 
