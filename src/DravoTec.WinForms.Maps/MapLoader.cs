@@ -332,15 +332,18 @@ namespace DravoTec.WinForms.Maps
         if (!_isDesignMode)
           throw new FileNotFoundException("The file name you are trying to load " + (string)path + " was not found.");
       }
-      catch (XmlException)
+      catch (XmlException e)
       {
-        // A markup or argument error during parsing leaves _mapElements unchanged, so LoadMap may
-        // return the previous collection or null.
+        // A markup or argument error during parsing is reported as a malformed region is. Only a
+        // name that did not resolve (a null path) makes LoadMap return null.
         CleanupMemoryStream(fromStream);
+        throw new MapSourceException("The map file " + (string)path + " cannot be read: " + e.Message, e);
       }
-      catch (ArgumentException)
+      catch (ArgumentException e)
       {
         CleanupMemoryStream(fromStream);
+        if (path != null)
+          throw new MapSourceException("The map file " + (string)path + " cannot be read: " + e.Message, e);
       }
       finally
       {

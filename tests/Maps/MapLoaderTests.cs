@@ -123,6 +123,12 @@ namespace DravoTec.WinForms.Maps.Tests
 
 				host.Write("twoshapes.svg", Map("<g id=\"Two\"><path d=\"M0 0 H10 V10 H0 z\"/><path d=\"M20 0 H30 V10 H20 z\"/><text>Two</text></g>"));
 				Assert.Throws<MapSourceException>(() => host.Map.MapSource = "twoshapes.svg");
+
+				// Broken markup, and a fill the loader cannot read, are reported the same way.
+				host.Write("unclosed.svg", Map(Region("Box", "<path d=\"M0 0 H10 V10 H0 z\"/>", "Box")).Replace("</svg>", ""));
+				Assert.Throws<MapSourceException>(() => host.Map.MapSource = "unclosed.svg");
+				host.Write("shortfill.svg", Map(Region("Box", "<path d=\"M0 0 H10 V10 H0 z\" style=\"fill:#F80\"/>", "Box")));
+				Assert.Throws<MapSourceException>(() => host.Map.MapSource = "shortfill.svg");
 			}
 		}
 
