@@ -368,7 +368,7 @@ namespace DravoTec.WinForms.Maps
 			}
 			else
 			{
-				if (this.mapData.DualData || dualDataSet)
+				if ((this.mapData != null && this.mapData.DualData) || dualDataSet)
 				{
 					SetDualData(false);
 				}
