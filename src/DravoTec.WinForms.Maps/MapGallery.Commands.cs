@@ -39,10 +39,10 @@ public partial class MapGallery : Internal.IGalleryTypeEx, Internal.IScrollBarCo
     public bool ShouldSerializeRegionAlternateTextColor()
     {
         // Serialized only when a color is set and it differs from the ambient default; with no
-        // Ambient this getter still casts it.
+        // Ambient there is no default, so a set color is serialized.
         if (!backColor.IsEmpty)
         {
-            return !backColor.Equals(((Internal.IAmbientDisplay)Ambient).GetElementColor(Internal.ElementColor.FormAreaText));
+            return Ambient == null || !backColor.Equals(((Internal.IAmbientDisplay)Ambient).GetElementColor(Internal.ElementColor.FormAreaText));
         }
         return false;
     }
