@@ -55,10 +55,9 @@ namespace DravoTec.WinForms.DataProviders
 					{
 						continue;
 					}
-					// Throws if an inner list is empty; with entries, the first non-null value
-					// decides the type and an all-null list keeps the first entry's type (DBNull
-					// for a null entry).
-					columnType = (column[0] ?? DBNull.Value).GetType();
+					// The first non-null value decides the type, an all-null list keeps the first
+					// entry's type (DBNull for a null entry) and an empty list has DBNull's.
+					columnType = ((column.Count > 0 ? column[0] : null) ?? DBNull.Value).GetType();
 					foreach (object value in column)
 					{
 						if (value == DBNull.Value || value == null)
@@ -82,8 +81,9 @@ namespace DravoTec.WinForms.DataProviders
 			else
 			{
 				// Only the first item decides the shape; an object type exposes its public
-				// properties as fields, a primitive or string becomes the single field Field0.
-				Type type = this.list[0].GetType();
+				// properties as fields, a primitive or string becomes the single field Field0. An
+				// empty list has no item and no fields.
+				Type type = (this.list.Count > 0) ? this.list[0].GetType() : typeof(object);
 				if (System.Type.GetTypeCode(type) == TypeCode.Object)
 				{
 					PropertyInfo[] properties = type.GetProperties();

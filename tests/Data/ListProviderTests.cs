@@ -61,10 +61,11 @@ namespace DravoTec.WinForms.Data.Tests
 		{
 			using (ChartHost host = new ChartHost())
 			{
-				IList columns = new ArrayList { new[] { 1.0, 2.0, 3.0 }, new List<int> { 7, 8 } };
+				IList columns = new ArrayList { new[] { 1.0, 2.0, 3.0 }, new List<int> { 7, 8 }, new double[0] };
 				host.Chart.DataSourceSettings.DataSource = new ListProvider(columns);
 				Chart chart = host.Chart;
-				// Each inner list is a column; the longest decides the number of rows.
+				// Each inner list is a column; the longest decides the number of rows. A column with
+				// no values has no type to chart.
 				Assert.Equal(2, chart.Data.Series);
 				Assert.Equal(3, chart.Data.Points);
 				Assert.Equal(new[] { 1.0, 2.0, 3.0 }, new[] { chart.Data[0, 0], chart.Data[0, 1], chart.Data[0, 2] });
@@ -116,6 +117,16 @@ namespace DravoTec.WinForms.Data.Tests
 			IDataProvider provider = new ListProvider(new ArrayList());
 			Assert.Equal(0, provider.Count);
 			Assert.False(provider.MoveNext());
+			// A crosstab asks its source for the fields before reading a row.
+			using (ChartHost host = new ChartHost())
+			{
+				Chart chart = host.Chart;
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Month", FieldUsage.RowHeading));
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Units", FieldUsage.ColumnHeading));
+				chart.DataSourceSettings.Fields.Add(new FieldMap("Amount", FieldUsage.Value));
+				chart.DataSourceSettings.DataSource = new CrosstabDataProvider(new ListProvider(new List<Sale>()));
+				Assert.Equal(0, chart.Data.Points);
+			}
 		}
 	}
 }
