@@ -217,9 +217,10 @@ namespace DravoTec.WinForms.DataProviders
 			{
 				list = value;
 				// Resetting to -1 and unbinding lets the next GetItemProperties rebuild
-				// descriptors for the new list; count is left as it was.
+				// descriptors for the new list; count is cleared so the new list is counted.
 				position = -1;
 				bound = false;
+				count = 0;
 			}
 		}
 	}

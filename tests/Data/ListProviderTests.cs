@@ -30,7 +30,8 @@ namespace DravoTec.WinForms.Data.Tests
 			using (ChartHost host = new ChartHost())
 			{
 				List<Sale> sales = new List<Sale> { new Sale("Jan", 10, 1), new Sale("Feb", 20, 2), new Sale("Mar", 30, 3) };
-				host.Chart.DataSourceSettings.DataSource = new ListProvider(sales);
+				ListProvider provider = new ListProvider(sales);
+				host.Chart.DataSourceSettings.DataSource = provider;
 				Chart chart = host.Chart;
 				// Public properties are the fields: Month labels the points, Amount and Units are series.
 				Assert.Equal(2, chart.Data.Series);
@@ -40,6 +41,10 @@ namespace DravoTec.WinForms.Data.Tests
 				Assert.Equal("Feb", chart.AxisX.Labels[1]);
 				Assert.Equal("Amount", chart.Series[0].Text);
 				Assert.Equal("Units", chart.Series[1].Text);
+				// A new list in its place is counted afresh: an empty one leaves no points.
+				provider.List = new List<Sale>();
+				chart.DataSourceSettings.ReloadData();
+				Assert.Equal(0, chart.Data.Points);
 			}
 		}
 
