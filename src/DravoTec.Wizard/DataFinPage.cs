@@ -143,9 +143,10 @@ namespace DravoTec.Wizard
 
 			// A single string, date or integral column becomes a fixed label. A string or date
 			// column wins when it is the only one of its type; an integral column counts only when
-			// there are no strings or dates. If no column passes the test, the label stays empty
-			// and untagged, so no label field is mapped.
-			if ((columnColl.Dates == 1) || (columnColl.Strings == 1) || (columnColl.Integrals == 1))
+			// there are no strings or dates, and not when the gallery needs every numeric column
+			// as a value. If no column passes the test, the label stays empty and untagged, so no
+			// label field is mapped.
+			if ((columnColl.Dates == 1) || (columnColl.Strings == 1) || ((columnColl.Integrals == 1) && (columnColl.Numerics != numSeries)))
 			{
 				Label label = new Label();
 				label.Location = new Point(0, 2);

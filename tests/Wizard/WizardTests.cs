@@ -223,6 +223,28 @@ namespace DravoTec.Wizard.Tests
 			}
 		}
 
+		[Fact]
+		public void AFinancialChartTakesItsOnlyWholeNumberColumnAsAValue()
+		{
+			using (DesignedChart d = new DesignedChart(BinFolder))
+			{
+				System.Data.DataTable table = new System.Data.DataTable("Prices");
+				// four prices for the candle's four fields, the lows in whole numbers
+				table.Columns.Add("Low", typeof(int));
+				foreach (string column in new[] { "Open", "Close", "High" })
+					table.Columns.Add(column, typeof(double));
+				table.Rows.Add(1, 2.0, 3.0, 4.0);
+				table.Rows.Add(2, 3.0, 4.0, 5.0);
+				d.Chart.Gallery = Gallery.Candlestick;
+				SmartTagItem source = d.Host.FindSmartTagItem(d.Chart, "DataSource");
+				source.Property.SetValue(source.List, table);
+				string second = null;
+				RunWizard(d, "DataWizard", (wizard, columns) => second = Next(wizard).GetType().Name);
+				Assert.Equal("DataFinPage", second);
+				Assert.Equal(new[] { "Low", "Open", "Close", "High" }, d.Chart.DataSourceSettings.Fields.Cast<FieldMap>().Select(f => f.Name).ToArray());
+			}
+		}
+
 		/// <summary>Selects the list entry whose field of the given name holds the value.</summary>
 		static void Choose(ListBox list, string field, string value)
 		{
