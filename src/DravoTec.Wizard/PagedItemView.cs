@@ -197,11 +197,14 @@ namespace DravoTec.Wizard
 
 			if(!sorted && !binarySearch)
 			{
+				// The selection follows its item to the item's new place.
+				object selected = SelectedItem;
 				factories.Sort(new ItemComparer());
+				selectedItem = factories.IndexOf(selected);
 				sorted = true;
 			}
 
-			// A negative result means no match, and the selection stays as it was.
+			// A negative result means no match, and the same item stays selected.
 			int factoryID = factories.BinarySearch(new ItemComparer(null, id, null, false, null, 0), new ItemComparer());
 			if(factoryID < 0)
 			{

@@ -113,9 +113,20 @@ namespace DravoTec.Wizard.Tests
 		{
 			using (DesignedChart d = new DesignedChart(BinFolder))
 			{
-				RunWizard(d, "SelectGallery", (wizard, p) => PickGallery(p, "Bar", 2));
+				object chosen = null, kept = null;
+				RunWizard(d, "SelectGallery", (wizard, p) =>
+				{
+					PickGallery(p, "Bar", 2);
+					// a search for a name the list lacks leaves the chosen entry selected
+					object view = DesignedChart.Field(p, "m_clvIcons");
+					PropertyInfo selected = view.GetType().GetProperty("SelectedItem");
+					chosen = selected.GetValue(view, null);
+					Assert.False((bool)DesignedChart.Call(view, "SelectByText", "Pyramid"));
+					kept = selected.GetValue(view, null);
+				});
 				Assert.Equal(Gallery.Bar, d.Chart.Gallery);
 				Assert.Equal(Stacked.Stacked100, d.Chart.AllSeries.Stacked);
+				Assert.Same(chosen, kept);
 			}
 		}
 
