@@ -1172,7 +1172,7 @@ namespace DravoTec.WinForms
 		public void RemoveAt (int position, int count)
 		{
 			int last;
-			int lengthOld = items.Length;
+			int lengthOld = Length;
 			
 			if (position >= lengthOld)
 			{

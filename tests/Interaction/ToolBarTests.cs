@@ -84,6 +84,21 @@ namespace DravoTec.WinForms.Tests.Interaction
 			}
 		}
 
+		[Fact]
+		public void AClearedToolBarHasNoItemsAndTakesNewOnes()
+		{
+			using (CoreChartHost host = new CoreChartHost())
+			{
+				ToolBar bar = host.Chart.ToolBar;
+				bar.Clear();
+				Assert.Equal(0, bar.Length);
+				// as on a bar of items, a position past the end removes nothing
+				bar.RemoveAt(0);
+				bar.Insert(0, new ToolBarItem((int)CommandId.Show3D));
+				Assert.Equal(1, bar.Length);
+			}
+		}
+
 		/// <summary>The chart's menu bar: shown above the plot, its menus open and their items run.</summary>
 		[Fact]
 		public void TheMenuBarsMenusSwitchTheLegendAndTheGallery()
